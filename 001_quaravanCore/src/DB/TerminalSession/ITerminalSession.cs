@@ -1,0 +1,65 @@
+using quaravan.Core.Auth;
+using quaravan.ToolBox;
+using quaravan.ToolBox.Misc;
+using System;
+using System.Collections.Generic;
+using quaravan.ToolBox.Drivers.ESCL;
+using quaravan.ToolBox.Drivers.ESCL.Jobs;
+using quaravan.ToolBox.Drivers.WSD;
+using quaravan.Core.JobParser;
+using quaravan.Core.DB.NestedBson;
+using quaravan.ToolBox.Drivers.WSD.Jobs;
+using quaravan.ToolBox.Drivers.WSD.ScanJobs;
+using Parameters = System.Collections.Generic.Dictionary<string, string>;
+using quaravan.Core.Documents;
+using quaravan.ToolBox.Drivers.WSD.JobStatistics;
+using quaravan.ToolBox.Printer.Command.RemoteControl;
+using quaravan.ToolBox.Printer.Command;
+using quaravan.Core.DB.Terminal;
+using quaravan.ToolBox.Printer.Command.RemoteControl.Device;
+using quaravan.ToolBox.Printer.Command.RemoteControl.Spooler;
+
+namespace quaravan.Core.DB.TerminalSession { 
+	/// <summary>
+	/// TerminalId, LoginTime and Created have no setter. Login records the project and subproject.
+	/// </summary>
+	public interface ITerminalSession {
+			OID  Oid {get; }
+			OID  UserId { get; set; }
+			OID  TerminalId { get; }
+			String TerminalIp { get; set; } 
+			String Project { get; set; }
+			String Subproject { get; set; }
+			String Card { get; set; }
+			/// <summary>
+			/// Budget and every balance and booking field are int, so they share one integer unit.
+			/// Fractional amounts would need a type change.
+			/// </summary>
+			int Budget { get; set; }
+			DateTime LoginTime { get; }
+			DateTime Created { get; }
+			DateTime LastAlive { get; set; }
+			void Login(String project, string subproject);
+			bool ActiveSnmpAccounting { get;set;} 
+			int OldBalance { get;set;}
+			int NewBalance { get;set;}
+			/// <summary>
+			/// Each token comes in a refreshed and a no-refresh form, kept side by side.
+			/// </summary>
+			String AccessTokenRefreshed { get;set;}
+			String AccessTokenNoRefresh { get;set;}
+			String SessionTokenRefreshed { get;set;}
+			String SessionTokenNoRefresh { get;set;}
+			int ExpiresIn { get;set; }
+			int NumDigits { get;set;}
+			bool CancelledSession { get;set;}
+			/// <summary>
+			/// TimeStampEnd and CancelledSession are settable and describe how the session ended.
+			/// </summary>
+			DateTime TimeStampEnd { get;set; }
+			int AmountBooked { get;set;}
+			int StartBalance { get;set;}
+			int EndBalance { get;set;}					
+	}
+
+}

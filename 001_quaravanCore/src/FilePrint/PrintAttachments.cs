@@ -1,0 +1,376 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Aspose.Words;
+using quaravan.Core.App;
+using quaravan.Core.DB;
+using quaravan.Core.DB.MailPrint;
+using quaravan.Core.Log;
+using quaravan.Core.Misc;
+using quaravan.ToolBox.Cloud;
+using quaravan.ToolBox.Common;
+using quaravan.ToolBox.Logger;
+using quaravan.ToolBox.Misc;
+using Text = quaravan.Core.Misc.Text;
+
+namespace quaravan.Core.FilePrint
+{
+	public class PrintAttachments
+	{
+		private Aspose.Email.MailMessage message;
+
+		private IMailPrint mailPrint;
+
+		private IUser user;
+
+		private IQueue queue;
+
+		private int usedSlots;
+
+		public PrintAttachments(Aspose.Email.MailMessage message, IMailPrint mailPrint)
+		{
+			this.message = message;
+			this.mailPrint = mailPrint;
+		}
+
+		public void ReserveSlots()
+		{
+			AsposeWorker.ActiveSlots += message.Attachments.Count;
+			usedSlots = message.Attachments.Count;
+			if (mailPrint.PrintBody)
+			{
+				AsposeWorker.ActiveSlots++;
+				usedSlots++;
+			}
+		}
+
+		public void ThreadCallback()
+		{
+			try
+			{
+				bool mailPrintExtraLogging = App.Config.MailPrintExtraLogging;
+				string text = string.Empty;
+				string text2 = string.Empty;
+				if (message.From == null || message.From.Address == null)
+				{
+					Log.Logger.System().Error("Can't get message.From");
+				}
+				else
+				{
+					text = message.From.Address;
+				}
+				if (message.Subject == null)
+				{
+					Log.Logger.System().Error("Can't get message.Subject");
+				}
+				else
+				{
+					text2 = message.Subject;
+				}
+				queue = DataBase.QueueFactory.FindByOID(mailPrint.QueueId);
+				if (queue == null)
+				{
+					Log.Logger.System().Error("Can't find queue. From: " + text + " Subject: " + text2);
+					EventLogger.Error("event.mailprint.queue.error", new string[1] { mailPrint.Name });
+					return;
+				}
+				if (!string.IsNullOrEmpty(text))
+				{
+					user = DataBase.UserFactory.FindByMailAddress(text);
+				}
+				if (user == null)
+				{
+					if (mailPrint.UseExistingUser)
+					{
+						if (mailPrint.UserID != null)
+						{
+							user = DataBase.UserFactory.FindByOID(mailPrint.UserID);
+						}
+						else
+						{
+							Log.Logger.System().Error("Can't find user for mailAddress. From: " + text + " Subject: " + text2);
+							EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, text, text2 });
+							return;
+						}
+					}
+					else if (mailPrint.CreateNewUser)
+					{
+						user = DataBase.UserFactory.FindByMailAddress(text);
+						if (user == null)
+						{
+							user = DataBase.UserFactory.Create(text, UserCreatorType.MailPrint);
+							user.Fullname = text;
+							user.Login.Type = LoginType.MailAddressAndPassword;
+							user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
+							user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
+							user.PrimaryEmail = text;
+							user.Login.Password = user.Pin;
+						}
+					}
+					else
+					{
+						Log.Logger.System().Error("Can't find user for mailAddress. From:" + text + " Subject:" + text2);
+						EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, text, text2 });
+						return;
+					}
+				}
+				Log.Logger.General().Info(mailPrint.Name, "Converting email. User:" + user.Name + " From:" + text + " Subject:" + text2 + " Attachments:" + message.Attachments.Count);
+				EventLogger.Info("event.mailprint", new string[4]
+				{
+					mailPrint.Name,
+					text,
+					text2,
+					message.Attachments.Count.ToString()
+				});
+				if (mailPrint.PrintBody)
+				{
+					try
+					{
+						try
+						{
+							MemoryStream memoryStream = new MemoryStream();
+							message.Save(memoryStream, Aspose.Email.SaveOptions.DefaultMhtml);
+							LoadOptions loadOptions = new LoadOptions();
+							loadOptions.LoadFormat = LoadFormat.Mhtml;
+							Document document = new Document(memoryStream, loadOptions);
+							Aspose.Words.Saving.PdfSaveOptions pdfSaveOptions = new Aspose.Words.Saving.PdfSaveOptions();
+							MemoryStream memoryStream2 = new MemoryStream();
+							document.Save(memoryStream2, pdfSaveOptions);
+							string text4 = text2;
+							if (string.IsNullOrWhiteSpace(text4))
+							{
+								text4 = Text.GetText("event.mailprint.no_subject");
+							}
+							string text5 = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
+							for (int i = 0; i < text5.Length; i++)
+							{
+								char c = text5[i];
+								text4 = text4.Replace(c.ToString(), "");
+							}
+							PrintJobInfo printJobInfo = new PrintJobInfo();
+							printJobInfo.DocumentName = text4;
+							printJobInfo.SubmissionTime = DateTime.Now;
+							printJobInfo.JobOwner = user.Name;
+							printJobInfo.SendingHost = text;
+							IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInfo, CreatorType.MailPrint);
+							string documentName = printJobInfo.DocumentName + Common.SplitterBetweenNameAndJobId + job.JobId;
+							PrintPdf.Print(queue, memoryStream2, documentName);
+							Log.Logger.General().Info(mailPrint.Name, "Convert and print body done. User:" + user.Name + " From:" + text + " Subject:" + text2);
+						}
+						catch (Exception ex)
+						{
+							Log.Logger.General().Error(mailPrint.Name, "Error while printing email body. From:" + text + " Subject:" + text2 + " " + ex);
+							EventLogger.Error("event.mailprint.print_attachment.exception", new string[4] { mailPrint.Name, ex.Message, text, text2 });
+						}
+					}
+					finally
+					{
+						usedSlots--;
+						AsposeWorker.ActiveSlots--;
+					}
+				}
+				bool mailPrintMultiThread = App.Config.MailPrintMultiThread;
+				foreach (Aspose.Email.Attachment attachment in message.Attachments)
+				{
+					if (mailPrintMultiThread)
+					{
+						new Thread(PrintAttachmentCallback)
+						{
+							Name = SmallBusiness.GetNameForThread(),
+							Priority = ThreadPriority.BelowNormal
+						}.Start(attachment);
+					}
+					else
+					{
+						PrintAttachmentCallback(attachment);
+					}
+				}
+			}
+			catch (Exception ex2)
+			{
+				Log.Logger.General().Error(mailPrint.Name, "Exception. " + ex2);
+				EventLogger.Error("event.mailprint.print_attachment.exception", new string[4]
+				{
+					mailPrint.Name,
+					ex2.Message,
+					message.From.Address,
+					message.Subject
+				});
+			}
+			finally
+			{
+				try
+				{
+					AsposeWorker.ActiveSlots -= usedSlots;
+					message.Dispose();
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+
+		private void PrintAttachmentCallback(object o)
+		{
+			IConverter converter = null;
+			string empty = string.Empty;
+			try
+			{
+				bool mailPrintExtraLogging = App.Config.MailPrintExtraLogging;
+				Aspose.Email.Attachment attachment = (Aspose.Email.Attachment)o;
+				Stream stream = new MemoryStream();
+				attachment.Save(stream);
+				empty = "Attachement:" + attachment.Name + " (" + stream.Length + "bytes) From:" + message.From?.ToString() + " Subject:" + message.Subject;
+				PrintJobInfo printJobInformation = new PrintJobInfo
+				{
+					DocumentName = attachment.Name,
+					SubmissionTime = DateTime.Now,
+					JobOwner = user.Name,
+					SendingHost = message.From.Address
+				};
+				IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInformation, CreatorType.MailPrint);
+				string fileName_ = attachment.Name + Common.SplitterBetweenNameAndJobId + job.JobId;
+				bool dontRecordDocumentNames = App.Config.DontRecordDocumentNames;
+				string text = (dontRecordDocumentNames ? "***" : fileName_);
+				dontRecordDocumentNames = App.Config.DontRecordUserNames;
+				string text2 = (dontRecordDocumentNames ? "*" : user.Name);
+				string text3 = attachment.Name.Split('.').Last().ToUpperInvariant();
+				converter = new LocalConverter();
+				Func<Stream, string, Stream> convert = null;
+				switch (text3)
+				{
+				case "PDF":
+					convert = converter.ConvertPdf;
+					break;
+				case "DOC":
+				case "XML":
+				case "XPS":
+				case "RTF":
+				case "HTM":
+				case "ODT":
+				case "SWF":
+				case "TXT":
+				case "DOCX":
+				case "HTML":
+				case "EPUB":
+				case "XHTML":
+				case "MHTML":
+					convert = converter.ConvertWords;
+					break;
+				case "XLS":
+				case "ODS":
+				case "CSV":
+				case "XLSX":
+				case "XLSM":
+				case "XLSB":
+					convert = converter.ConvertCells;
+					break;
+				case "PPT":
+				case "POT":
+				case "PPS":
+				case "ODP":
+				case "PPSX":
+				case "PPTX":
+				case "POTX":
+				case "PPTM":
+					convert = converter.ConvertSlides;
+					break;
+				case "PNG":
+				case "TIF":
+				case "GIF":
+				case "JPG":
+				case "BMP":
+				case "EMF":
+				case "ICO":
+				case "WMF":
+				case "JPEG":
+				case "TIFF":
+				case "EXIF":
+				case "ICON":
+					if (mailPrint.MinImageSize > 0 && stream.Length < mailPrint.MinImageSize)
+					{
+						Log.Logger.System().Info("Image size is too small. " + empty);
+					}
+					else
+					{
+						convert = (Stream fileStream, string fileName) => converter.ConvertImages(fileStream, fileName, queue.ConvertImageSize.ToString());
+					}
+					break;
+				}
+				if (convert == null)
+				{
+					Log.Logger.General().Error(mailPrint.Name, "Unknown extension:" + text3 + " " + empty);
+					EventLogger.Error("event.mailprint.unknown.extension", new string[4] { mailPrint.Name, attachment.Name, message.From.Address, message.Subject });
+					return;
+				}
+				IMonitor monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID);
+				try
+				{
+					using (Stream stream2 = convert(stream, fileName_))
+					{
+						if (stream2 != null && stream2.Length > 0)
+						{
+							if (queue.Type == QueueType.MirrorPrinter && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp)
+							{
+								AsposeCloudProtocol.DocumentAnalyzeData documentMetaData = SimplePrint.GetDocumentMetaData(stream2);
+								IJob job2 = SimplePrint.CreatePrintJob(user, queue, printJobInformation, stream2, CreatorType.MailPrint, -1L, -1L, mailPrint.Name, documentMetaData);
+								fileName_ = fileName_ + Common.SplitterBetweenNameAndJobId + job2.JobId;
+								dontRecordDocumentNames = App.Config.DontRecordDocumentNames;
+								text = (dontRecordDocumentNames ? "***" : fileName_);
+								dontRecordDocumentNames = App.Config.DontRecordUserNames;
+								text2 = (dontRecordDocumentNames ? "*" : user.Name);
+								Log.Logger.General().Info(mailPrint.Name, "[{0}] convert and print '{1}'", text2, text);
+							}
+							else
+							{
+								PrintPdf.Print(queue, stream2, fileName_);
+								Log.Logger.General().Info(mailPrint.Name, "[{0}] convert and print '{1}'", text2, text);
+							}
+						}
+						else
+						{
+							Log.Logger.General().Info(mailPrint.Name, "Creating print job failed. Returned after convertion stream is null or empty");
+						}
+					}
+				}
+				finally
+				{
+					try
+					{
+						if (App.Config.CloudMode || (queue.Type == QueueType.MirrorPrinter && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp))
+						{
+							DataBase.JobFactory.Delete(job);
+						}
+					}
+					catch (Exception ex)
+					{
+						Log.Logger.System().Error(ex);
+					}
+				}
+			}
+			catch (Exception ex2)
+			{
+				Log.Logger.General().Error(mailPrint.Name, "Error while printing attachment. " + empty + " " + ex2);
+				EventLogger.Error("event.mailprint.print_attachment.exception", new string[4]
+				{
+					mailPrint.Name,
+					ex2.Message,
+					message.From.Address,
+					message.Subject
+				});
+			}
+			finally
+			{
+				try
+				{
+					usedSlots--;
+					AsposeWorker.ActiveSlots--;
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using quaravan.PmBridge.Misc;
+
+namespace quaravan.PmBridge.GetFromDM.Data
+{
+    /// <summary>
+    /// Reply to a direct-print readiness notice.
+    /// </summary>
+    public sealed class ReadyToPrintEbxDirectResponse : IResponse
+    {
+        #region Members
+
+        /// <summary>
+        /// Defaults to None; only set on failure.
+        /// </summary>
+        private BridgeErrorCode errorCode = BridgeErrorCode.None;
+        private string errorDesc = string.Empty;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Defaults to false, so the job is kept unless the server asks to delete it.
+        /// </summary>
+        public bool Delete { get; set; }
+
+        public BridgeErrorCode ErrorCode
+        {
+            get { return this.errorCode; }
+            set { this.errorCode = value; }
+        }
+
+        public string ErrorDescription
+        {
+            get { return this.errorDesc; }
+            set { this.errorDesc = value; }
+        }
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+using quaravan.PmBridge.Misc;
+
+namespace quaravan.PmBridge.GetFromDM.Data
+{
+    /// <summary>
+    /// Signals that a job is ready for instant printing. Unlike the job-event requests, it has no
+    /// small-business base data.
+    /// </summary>
+    public sealed class ReadyToPrintInstantRequest : IMonitorRequest
+    {
+        #region Properties
+
+        public string MonitorOid { get; set; }
+
+        public string Server { get; set; }
+        public string JobID { get; set; }
+
+        #endregion
+    }
+}

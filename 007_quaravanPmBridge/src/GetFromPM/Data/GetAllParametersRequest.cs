@@ -1,0 +1,9 @@
+namespace quaravan.PmBridge.GetFromPM.Data
+{
+	public sealed class GetAllParametersRequest : Misc.IRequest
+	{
+		public GetAllParametersRequest()
+		{
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using quaravan.PmBridge.Misc;
+
+namespace quaravan.PmBridge.GetFromPM.Data
+{
+	public sealed class GetIppCertificateResponse : IResponse
+	{
+		public byte[] CertificateData { get; set; }
+
+		BridgeErrorCode errorCode;
+		public BridgeErrorCode ErrorCode
+		{
+			get { return errorCode;  }
+			set { errorCode = value; }
+		}
+
+		string errorDesc = string.Empty;
+		public string ErrorDescription
+		{
+			get { return errorDesc;  }
+			set { errorDesc = value; }
+		}
+	}
+}

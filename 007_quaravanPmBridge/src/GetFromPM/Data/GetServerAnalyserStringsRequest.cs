@@ -1,0 +1,6 @@
+namespace quaravan.PmBridge.GetFromPM.Data
+{
+    public sealed class GetServerAnalyserStringsRequest : Misc.IRequest
+    {
+    }
+}

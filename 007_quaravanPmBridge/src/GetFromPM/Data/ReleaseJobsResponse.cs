@@ -1,0 +1,31 @@
+using quaravan.PmBridge.Misc;
+
+namespace quaravan.PmBridge.GetFromPM.Data
+{
+    /// <summary>
+    /// PM needs to return if the jobs could be released
+    /// </summary>
+    public sealed class ReleaseJobsResponse : IResponse
+    {
+        private BridgeErrorCode errorCode;
+        private string errorDesc = string.Empty;
+
+        public bool Result { get; set; }
+
+        #region IResponse Members
+
+        public BridgeErrorCode ErrorCode
+        {
+            get { return this.errorCode; }
+            set { this.errorCode = value; }
+        }
+
+        public string ErrorDescription
+        {
+            get { return this.errorDesc; }
+            set { this.errorDesc = value; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,21 @@
+using quaravan.PmBridge.Misc;
+
+namespace quaravan.PmBridge.GetFromPM.Data
+{
+	public sealed class SetStartupInfoResponse : IResponse
+	{
+		BridgeErrorCode errorCode;
+		public BridgeErrorCode ErrorCode
+		{
+			get { return errorCode; }
+			set { errorCode = value; }
+		}
+
+		string errorDesc = string.Empty;
+		public string ErrorDescription
+		{
+			get { return errorDesc; }
+			set { errorDesc = value; }
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace OXPd.Domain.Options
+{
+	/// <summary>
+	/// <para>XML Schema Documentation: Progress Dialog Mode</para>
+	/// </summary>
+	[System.SerializableAttribute()]
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.6.1055.0")]
+	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.hp.com/schemas/imaging/OXPd/domain/options/2017/04/04")]
+	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.hp.com/schemas/imaging/OXPd/domain/options/2017/04/04")]
+	public enum ProgressDialogMode
+	{
+		
+		Off = 0,
+		
+		On = 1,
+		
+		Other = 2,
+	}
+}

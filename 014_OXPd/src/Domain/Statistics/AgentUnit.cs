@@ -1,0 +1,21 @@
+namespace OXPd.Domain.Statistics
+{
+	/// <summary>
+	/// <para>XML Schema Documentation: Agent Unit</para>
+	/// </summary>
+	[System.SerializableAttribute()]
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.6.1055.0")]
+	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.hp.com/schemas/imaging/OXPd/domain/statistics/2014/06/26")]
+	[System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.hp.com/schemas/imaging/OXPd/domain/statistics/2014/06/26")]
+	public enum AgentUnit
+	{
+		
+		Drops = 0,
+		
+		Pixels = 1,
+		
+		Impressions = 2,
+		
+		Other = 3,
+	}
+}

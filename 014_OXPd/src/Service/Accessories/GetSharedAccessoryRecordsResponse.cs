@@ -1,0 +1,34 @@
+namespace OXPd.Service.Accessories {
+    using OXPd.Common;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetSharedAccessoryRecordsResponse", WrapperNamespace="http://www.hp.com/schemas/imaging/OXPd/service/accessories/2010/04/14", IsWrapped=true)]
+    public class GetSharedAccessoryRecordsResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.hp.com/schemas/imaging/OXPd/service/accessories/2010/04/14", Order=0)]
+        [System.Xml.Serialization.XmlArrayItemAttribute(IsNullable=false)]
+        public SharedAccessoryRecord[] GetSharedAccessoryRecordsResult;
+        
+        public GetSharedAccessoryRecordsResponse() {
+        }
+        
+        public GetSharedAccessoryRecordsResponse(SharedAccessoryRecord[] GetSharedAccessoryRecordsResult) {
+            this.GetSharedAccessoryRecordsResult = GetSharedAccessoryRecordsResult;
+        }
+
+        /// <summary>
+        /// Generate a string of all defined fields
+        /// </summary>
+        /// <returns>String of all fields</returns>
+        public override System.String ToString()
+        {
+            OXPdStringBuilder sb = new OXPdStringBuilder();
+            sb.AddList<SharedAccessoryRecord>(this.GetSharedAccessoryRecordsResult, "GetSharedAccessoryRecordsResult", false);
+            return sb.ToString();
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace ApplicationInfo
+{
+    public class PrintClient
+    {
+        /// <summary>
+        /// Gives "bririTo PrintClient".
+        /// </summary>
+        public const string Name = Product.CompileName + " PrintClient";
+    }
+}

@@ -1,0 +1,11 @@
+namespace quaravan.ToolBox.Misc
+{
+    /// <summary>
+    /// Display theme.
+    /// </summary>
+    public enum EbnDisplayMode 
+    {
+        DARK = 0,
+        BRIGHT = 1
+    }
+}

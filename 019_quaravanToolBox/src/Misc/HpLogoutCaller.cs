@@ -1,0 +1,14 @@
+namespace quaravan.ToolBox.Misc
+{
+    /// <summary>
+    /// What started a logout; numbered by position.
+    /// </summary>
+    public enum HpLogoutCaller
+    {
+        Card,
+        SmartOne,
+        SignoutNotification,
+        Management,
+        HpSessionCleaner
+    }
+}

@@ -1,0 +1,15 @@
+namespace quaravan.ToolBox.Misc
+{
+    /// <summary>
+    /// Queued is zero and so is the default.
+    /// </summary>
+    public enum PrintJobStatus
+    {
+        Queued = 0,
+        Ready = 1,
+        PrinterManager = 2,
+        Transfer = 3,
+        Printed = 4,
+        Error = 5
+    }
+}

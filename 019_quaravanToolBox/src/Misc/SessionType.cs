@@ -1,0 +1,11 @@
+namespace quaravan.ToolBox.Misc
+{
+    /// <summary>
+    /// Other is first and so is the default.
+    /// </summary>
+    public enum SessionType
+    {
+        Other,
+        Hp,
+    }
+}
