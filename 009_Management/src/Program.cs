@@ -24,7 +24,11 @@ namespace Management
             {
                 MessageBox.Show(e.ToString());
             }
-            System.Diagnostics.Process.Start("http://127.0.0.1:" + Port.ToString());
+            // Mono finds no browser for a URL on Linux: hand it to xdg-open there.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdg-open", "http://127.0.0.1:" + Port.ToString()) { UseShellExecute = false });
+            else
+                System.Diagnostics.Process.Start("http://127.0.0.1:" + Port.ToString());
         }
     }
 }
