@@ -1,4 +1,4 @@
-using quaravan.ToolBox.Common.PrintPreview;
+using static quaravan.ToolBox.Common.PrintPreview;
 
 namespace quaravan.ToolBox.Cloud
 {

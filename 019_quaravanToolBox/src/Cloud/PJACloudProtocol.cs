@@ -1,5 +1,5 @@
 using quaravan.ToolBox.Common;
-using quaravan.ToolBox.Common.DeepPclXlParser;
+using static quaravan.ToolBox.Common.DeepPclXlParser;
 
 namespace quaravan.ToolBox.Cloud
 {

@@ -17,6 +17,11 @@ namespace quaravan.ToolBox.Logger
             context = callerContext;
         }
 
+        public void Info(string message)
+        {
+            DoLog(null, Log.Format(message), LogLevelType.Info);
+        }
+
         public void Info(int i, string line, params object[] args)
         {
             Info(i.ToString(), Log.Format(line, args));
@@ -37,6 +42,16 @@ namespace quaravan.ToolBox.Logger
             DoLog(id, lines, LogLevelType.Info);
         }
 
+        public void Error(string message)
+        {
+            DoLog(null, Log.Format(message), LogLevelType.Error);
+        }
+
+        public void Error(Exception ex)
+        {
+            DoLog(null, ex);
+        }
+
         public void Error(int i, string line, params object[] args)
         {
             Error(i.ToString(), line, args);
@@ -55,6 +70,11 @@ namespace quaravan.ToolBox.Logger
         public void Error(string id, Exception ex)
         {
             DoLog(id, ex);
+        }
+
+        public void Warning(string message)
+        {
+            DoLog(null, Log.Format(message), LogLevelType.Warning);
         }
 
         public void Warning(int i, string line, params object[] args)
