@@ -9,7 +9,7 @@ namespace quaravan.ToolBox.Misc.Snmp
 {
     public class SnmpCommunication
     {
-        public SnmpCommunication(string ip, int snmpPort, int snmpTimeout, string publicCommunity, bool throwSocketException)
+        public SnmpCommunication(string ip, int snmpPort, int snmpTimeout, string publicCommunity, bool throwSocketException = false)
         {
             this.ip = ip;
             port = snmpPort;
