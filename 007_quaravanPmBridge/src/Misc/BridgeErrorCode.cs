@@ -17,6 +17,7 @@ namespace quaravan.PmBridge.Misc
         NoQuota = 8,
         NoPermissions = 9,
         WrongPort = 10,
-        QueueNotFound = 11
+        QueueNotFound = 11,
+        MissingParameter = 12
     }
 }
