@@ -31,7 +31,7 @@ namespace quaravan.LdapProxy.Ldap {
 				if (length > 0) {
 					String value = String.Empty;
 					Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-					if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.OctetString) {
+					if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.OctetString) {
 						int valueLength = ReadLength(stream, ref count);
 						if (valueLength > 0) {
 							ReadContent(stream, valueLength, ref count, out value);
@@ -43,7 +43,7 @@ namespace quaravan.LdapProxy.Ldap {
 
 					value = String.Empty;
 					Asn1Identifier identifier2 = ReadIdentifier(stream, ref count);
-					if (count > 0 && identifier2.Class == Asn1Class.Universal && identifier2.Primitive == true && identifier2.TagNumber == (int)UniversalTagNumber.OctetString) {
+					if (count > 0 && identifier2.Class == Asn1Class.Universal && identifier2.Primitive == true && identifier2.TagNumber == (int)Asn1Tag.OctetString) {
 						int valueLength = ReadLength(stream, ref count);
 						if (valueLength > 0) {
 							ReadContent(stream, valueLength, ref count, out value);

@@ -8,6 +8,7 @@ using System.IO;
 namespace quaravan.LdapProxy.Ldap {
 	using quaravan.Core;
 	using quaravan.Core.Misc;
+	using quaravan.Core.App;
 	/// <summary>
 	/// Class LdapSearchRequest
 	/// </summary>
@@ -66,7 +67,7 @@ namespace quaravan.LdapProxy.Ldap {
 		/// <param name="count">The count.</param>
 		public LdapSearchRequest(Stream stream, ref int count) {
 			this.BaseObject = ReadBaseObject(stream, ref count);
-			if(App.Config.CloudMode)
+			if(Config.CloudMode)
 				try {
 					this.Serial = this.BaseObject.Split(new String[] { "serial=" }, StringSplitOptions.None)[1];
 				} catch (Exception ex) {
@@ -96,7 +97,7 @@ namespace quaravan.LdapProxy.Ldap {
 			String baseObject = string.Empty;
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.OctetString) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.OctetString) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					ReadContent(stream, length, ref count, out baseObject);
@@ -119,7 +120,7 @@ namespace quaravan.LdapProxy.Ldap {
 			int intScope = 0;
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.Enumerated) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.Enumerated) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					ReadContent(stream, length, ref count, out intScope);
@@ -150,7 +151,7 @@ namespace quaravan.LdapProxy.Ldap {
 			int intDerefAliases = 0;
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.Enumerated) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.Enumerated) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					ReadContent(stream, length, ref count, out intDerefAliases);
@@ -183,7 +184,7 @@ namespace quaravan.LdapProxy.Ldap {
 			int sizeLimit = 0;
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.Integer) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.Integer) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					ReadContent(stream, length, ref count, out sizeLimit);
@@ -205,7 +206,7 @@ namespace quaravan.LdapProxy.Ldap {
 			int timeLimit = 0;
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.Integer) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.Integer) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					ReadContent(stream, length, ref count, out timeLimit);
@@ -227,7 +228,7 @@ namespace quaravan.LdapProxy.Ldap {
 			bool typeOnly = true;
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.Boolean) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.Bool) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					ReadContent(stream, length, ref count, out typeOnly);
@@ -249,7 +250,7 @@ namespace quaravan.LdapProxy.Ldap {
 			List<String> ret = new List<String>();
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == false && identifier.TagNumber == (int)UniversalTagNumber.Sequence) {
+			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == false && identifier.TagNumber == (int)Asn1Tag.Sequence) {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					int curCount = count;

@@ -10,20 +10,16 @@ using quaravan.Core.App;
 using quaravan.Core.App.SecurityGroups;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
-using quaravan.Core.DBManagement.DBManager;
+using static quaravan.Core.DB.DataBase;
 using quaravan.LdapProxy.Ldap.Asn1;
 using quaravan.LdapProxy.Log;
-using quaravan.LdapProxy.Ldap.dataservices.v1;
-using quaravan.Core.App.Certificate;
 using System.Collections.Concurrent;
-using quaravan.Core.Auth.AzureAdAuthentication;
+using static quaravan.Core.Auth.AzureAdAuthentication;
 using quaravan.Core.Misc;
 using quaravan.Core.Util.Checker;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.Util;
-using quaravan.Core.DB.Models;
 
 namespace quaravan.LdapProxy.Ldap {
 	internal sealed class LdapSession {
@@ -110,7 +106,7 @@ namespace quaravan.LdapProxy.Ldap {
 									var bindResponse = DoBind(stream, messageId, ref remaining);
 
 									State = (bindResponse.ErrorCode == LdapResultCode.Success)
-										? LdapSessionState.Ready
+										? LdapSessionState.Bind
 										: LdapSessionState.Close;
 									return bindResponse.GetBytes();
 
@@ -1183,7 +1179,7 @@ namespace quaravan.LdapProxy.Ldap {
 
 				if (device != null && user.Name == UserFactory.GetUnknownCard().Name)
 				{
-					ebxSession.Status = EbxSessionStatus.NOCARD;
+					ebxSession.Status = EbxSessionStatus.CardAssign;
 					if (ebxSession.Status != oldStatus)
 						Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus to " + ((EbxSessionStatus)ebxSession.Status).ToString() + " for " + user.Name);
 					return false;
@@ -1197,7 +1193,7 @@ namespace quaravan.LdapProxy.Ldap {
 						Logger.General().Info(device.UniqueIdentifier, "Detected User login. Checking for Active Jobs.");
 						if (Core.DB.DataBase.EbxWorkflowFactory.HasUserActiveJobs(user))
 						{
-							ebxSession.Status = EbxSessionStatus.JOB_RUNNING;
+							ebxSession.Status = EbxSessionStatus.ActiveJobs;
 							if (ebxSession.Status != oldStatus)
 								Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus to " + ((EbxSessionStatus)ebxSession.Status).ToString() + " for " + user.Name);
 							Logger.General().Info(device.UniqueIdentifier, $" user '{user.Name}' has active workflows");
@@ -1209,7 +1205,7 @@ namespace quaravan.LdapProxy.Ldap {
 						Logger.General().Info(device.UniqueIdentifier, "Detected Printjob login. Checking for Active Jobs on other devices.");
 						if (Core.DB.DataBase.EbxWorkflowFactory.HasUserActiveJobsOnOtherDevices(device, user))
 						{
-							ebxSession.Status = EbxSessionStatus.JOB_RUNNING;
+							ebxSession.Status = EbxSessionStatus.ActiveJobs;
 							if (ebxSession.Status != oldStatus)
 								Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus to " + ((EbxSessionStatus)ebxSession.Status).ToString() + " for " + user.Name);
 							Logger.General().Info(device.UniqueIdentifier, $" user '{user.Name}' has active workflows");
@@ -1220,7 +1216,7 @@ namespace quaravan.LdapProxy.Ldap {
 					BalanceChecker balanceChecker = new BalanceChecker();
 					if (!balanceChecker.HasUserEnoughBalanceToLogin(user, device))
 					{
-						ebxSession.Status = EbxSessionStatus.OUT_OF_DEPOSIT;
+						ebxSession.Status = EbxSessionStatus.NoBalance;
 						if (ebxSession.Status != oldStatus)
 							Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus to " + ((EbxSessionStatus)ebxSession.Status).ToString() + " for " + user.Name);
 						Logger.General().Info(device.UniqueIdentifier, $" user '{user.Name}' has not enough balance");
@@ -1231,7 +1227,7 @@ namespace quaravan.LdapProxy.Ldap {
 
 				if (device != null && user.ProjectSettings.Use && user.ProjectSettings.Required && user.ProjectSettings.LastProject == string.Empty)
 				{
-					ebxSession.Status = EbxSessionStatus.NO_PROJECT;
+					ebxSession.Status = EbxSessionStatus.NeedProject;
 					if (ebxSession.Status != oldStatus)
 						Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus to " + ((EbxSessionStatus)ebxSession.Status).ToString() + " for " + user.Name);
 					Logger.General().Info(device.UniqueIdentifier, $" user '{user.Name}' needs project");
@@ -1242,7 +1238,7 @@ namespace quaravan.LdapProxy.Ldap {
 			}
 			else
 			{
-				ebxSession.Status = EbxSessionStatus.LICENSE_CHECK_FAILED;
+				ebxSession.Status = EbxSessionStatus.NoLicense;
 				Logger.General().Error(device.UniqueIdentifier, $" device is not licensed");
 				if (ebxSession.Status != oldStatus)
 					Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus to " + ((EbxSessionStatus)ebxSession.Status).ToString() + " for " + user.Name);
@@ -1298,54 +1294,54 @@ namespace quaravan.LdapProxy.Ldap {
 			}
 				
 			
-			if (hasLicenseAndPermission == PermissionCheckerResult.DeviceHasNoLicense)
+			if (hasLicenseAndPermission == PermissionCheckerResult.NoLicense)
 			{
 				Logger.General().Error(device.UniqueIdentifier, " this device is not licensed");
 				return false;
 			}
-			else if (hasLicenseAndPermission == PermissionCheckerResult.UserDisabled)
+			else if (hasLicenseAndPermission == PermissionCheckerResult.NoUserPerm)
 			{
 				Logger.General().Info(device.UniqueIdentifier, $" user '{user.Name}' has no '{permission.ToString()}' permisson on this device");
-				ebxStatus = EbxRightStatus.USER;
+				ebxStatus = EbxRightStatus.NoPermUser;
 			}
-			else if (hasLicenseAndPermission == PermissionCheckerResult.DepartmentDisabled)
+			else if (hasLicenseAndPermission == PermissionCheckerResult.NoDepartmentPerm)
 			{
 				Logger.General().Info(device.UniqueIdentifier, $" department '{user.DepartmentName}' has no '{permission.ToString()}' permisson on this device");
-				ebxStatus = EbxRightStatus.DEPARTMENT;
+				ebxStatus = EbxRightStatus.NoPermDepartment;
 			}
-			else if (hasLicenseAndPermission == PermissionCheckerResult.SecurityGroupDisabled)
+			else if (hasLicenseAndPermission == PermissionCheckerResult.NoGroupPerm)
 			{
 				Logger.General().Info(device.UniqueIdentifier, $" security group of user '{user.Name}' has no '{permission.ToString()}' permisson on this device");
-				ebxStatus = EbxRightStatus.ADGROUP;
+				ebxStatus = EbxRightStatus.NoPermGroup;
 			}
-			else if (hasLicenseAndPermission == PermissionCheckerResult.AzureAdGroupDisabled)
+			else if (hasLicenseAndPermission == PermissionCheckerResult.NoGroupEntraIdPerm)
 			{
 				Logger.General().Info(device.UniqueIdentifier, $" Entra ID group of user '{user.Name}' has no '{permission.ToString()}' permisson on this device");
-				ebxStatus = EbxRightStatus.AZUREADGROUP;
+				ebxStatus = EbxRightStatus.NoPermGroupEntraId;
 			}
-			else if (hasLicenseAndPermission == PermissionCheckerResult.DeviceAndFallbackDisabled)
+			else if (hasLicenseAndPermission == PermissionCheckerResult.NoDevicePerm)
 			{
 				Logger.General().Info(device.UniqueIdentifier, $" no '{permission.ToString()}' permisson for this device");
-				ebxStatus = EbxRightStatus.PRINTERDRIVER;
+				ebxStatus = EbxRightStatus.NoPermDevice;
 			}
 			else
 			{
 				var quotaChecker = new QuotaChecker();
-				var userDepartmentTypeHasEnoughQuota = quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.USER_DEPARTMENT_TYPE);
+				var userDepartmentTypeHasEnoughQuota = quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Total);
 
-				if (userDepartmentTypeHasEnoughQuota == QuotaChecker.QuotaCheckerResult.Ok)
+				if (userDepartmentTypeHasEnoughQuota == QuotaChecker.QuotaCheckerResult.OK)
 				{
 					switch (permission)
 					{	 
 						case EbxPermission.Copy:
-							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.USER_DEPARTMENT_TYPE_COPY));
+							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Copy));
 							break;
 						case EbxPermission.Scan:
-							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.USER_DEPARTMENT_TYPE_SCAN));
+							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Scan));
 							break;
 						case EbxPermission.Print:
 						case EbxPermission.DirectPrint:
-							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.USER_DEPARTMENT_TYPE_PRINT));
+							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Print));
 							break;
 						case EbxPermission.ExternalAccess:
 						case EbxPermission.ScanToNetwork:
@@ -1375,7 +1371,7 @@ namespace quaravan.LdapProxy.Ldap {
 
 			ebxSession.SetRight(permission, ebxStatus);
 
-			return (ebxStatus == EbxRightStatus.ALLOWED);
+			return (ebxStatus == EbxRightStatus.OK);
 		}
 
 
@@ -1389,14 +1385,14 @@ namespace quaravan.LdapProxy.Ldap {
 		{
 			switch (result)
 			{
-				case QuotaChecker.QuotaCheckerResult.No_Print_Balance:
-					return EbxRightStatus.PERSONAL_PRINT_QUOTA;
-				case QuotaChecker.QuotaCheckerResult.No_Scan_Balance:
-					return EbxRightStatus.PERSONAL_SCAN_QUOTA;
-				case QuotaChecker.QuotaCheckerResult.No_Copy_Balance:
-					return EbxRightStatus.PERSONAL_COPY_QUOTA;
+				case QuotaChecker.QuotaCheckerResult.NoUserQuota:
+					return EbxRightStatus.NoQuotaUser;
+				case QuotaChecker.QuotaCheckerResult.NoDepartmentQuota:
+					return EbxRightStatus.NoQuotaDepartment;
+				case QuotaChecker.QuotaCheckerResult.NoDeviceQuota:
+					return EbxRightStatus.NoQuotaDevice;
 				default:
-					return EbxRightStatus.ALLOWED;
+					return EbxRightStatus.OK;
 			}
 		}
 	}

@@ -41,7 +41,7 @@ namespace quaravan.LdapProxy.Ldap {
 				int length = ReadLength(stream, ref count);
 				if (length > 0) {
 					Asn1Identifier identifier = ReadIdentifier(stream, ref count);
-					if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)UniversalTagNumber.OctetString) {
+					if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == true && identifier.TagNumber == (int)Asn1Tag.OctetString) {
 						int valueLength = ReadLength(stream, ref count);
 						if (valueLength > 0) {
 							string value = string.Empty;
@@ -50,7 +50,7 @@ namespace quaravan.LdapProxy.Ldap {
 							Type = value;
 
 							Asn1Identifier identifier2 = ReadIdentifier(stream, ref count);
-							if (identifier2.Class == Asn1Class.Universal && identifier2.Primitive == false && identifier2.TagNumber == (int)UniversalTagNumber.Sequence) {
+							if (identifier2.Class == Asn1Class.Universal && identifier2.Primitive == false && identifier2.TagNumber == (int)Asn1Tag.Sequence) {
 								int length2 = ReadLength(stream, ref count);
 								while(count > 0 && length2 > 0) {
 									int curCount = count;
