@@ -3,7 +3,6 @@ using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.PrinterManager.Monitor;
 using quaravan.PrinterManager.Service;
-using quaravan.PrinterManager.UpdateHelp;
 using quaravan.ToolBox.Common;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;

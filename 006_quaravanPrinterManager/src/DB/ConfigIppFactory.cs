@@ -52,7 +52,7 @@ namespace quaravan.PrinterManager.DB
 				cacheSmallBusiness.TryAdd(uid, null);
 				return;
 			}
-			StartupInfoData[] smallBusinessDatas = CloudManager.StartupInfo.SmallBusinessDatas;
+			var smallBusinessDatas = CloudManager.StartupInfo.SmallBusinessDatas;
 			foreach (StartupInfoData startupInfoData in smallBusinessDatas)
 			{
 				configCacheLastReadSmallBusiness.TryAdd(startupInfoData.Uid, DateTime.MinValue);

@@ -1,7 +1,6 @@
 namespace quaravan.PrinterManager.DB {
     using System;
     using System.Net.NetworkInformation;
-    using quaravan.ToolBox.DB;
 
     public class DataBase {
 

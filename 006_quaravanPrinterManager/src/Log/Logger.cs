@@ -21,7 +21,7 @@ internal sealed class Logger : ILogger
   public string GetLoggerInfoLine()
   {
     return
-      $" {PrinterManager.Misc.ApplicationInfo.Product.Name}.PrinterManager version 5.7.3";
+      $" {ApplicationInfo.Product.Name}.PrinterManager version 5.7.3";
   }
   private Logger()
   {

@@ -514,6 +514,25 @@ namespace quaravan.PrinterManager.Misc
             set { Registry.SetValue(key, "PclXlDeepAnalysis", (value == true) ? 1 : 0, RegistryValueKind.DWord); }
         }
 
+        public override long PclXlDeepAnalysisMaxJobSize
+        {
+            get
+            {
+                long val = 0;
+                long.TryParse(
+                    Registry.GetValue(key, "PclXlDeepAnalysisMaxJobSize", 1024L * 1024 * 500).ToString(),
+                    out val);
+                return val;
+            }
+            set { Registry.SetValue(key, "PclXlDeepAnalysisMaxJobSize", value, RegistryValueKind.QWord); }
+        }
+
+        public override bool PclXlDeepAnalysisSkipIfJobEndPjl
+        {
+            get { return (int)Registry.GetValue(key, "PclXlDeepAnalysisSkipIfJobEndPjl", 1) == 1; }
+            set { Registry.SetValue(key, "PclXlDeepAnalysisSkipIfJobEndPjl", (value == true) ? 1 : 0, RegistryValueKind.DWord); }
+        }
+
         public override bool XpsFastAnalysis
         {
             get { return (int)Registry.GetValue(key, "XpsFastAnalysis", 1) == 1; }
@@ -733,6 +752,18 @@ namespace quaravan.PrinterManager.Misc
         {
             get { return (int)Registry.GetValue(key, "TcpClientCloseTimeout", -1); }
             set { Registry.SetValue(key, "TcpClientCloseTimeout", value, RegistryValueKind.DWord); }
+        }
+
+        public override string CloudPJAModuleAddress
+        {
+            get { return (string)Registry.GetValue(key, "CloudPJAModuleAddress", @"http://localhost:11101"); }
+            set { Registry.SetValue(key, "CloudPJAModuleAddress", value ?? string.Empty, RegistryValueKind.String); }
+        }
+
+        public override bool SendErrorMessageInCloudManager
+        {
+            get { return (int)Registry.GetValue(key, "SendErrorMessageInCloudManager", 1) != 0; }
+            set { Registry.SetValue(key, "SendErrorMessageInCloudManager", (value == true) ? 1 : 0, RegistryValueKind.DWord); }
         }
 
         public override bool ServerAnalyserIsActive

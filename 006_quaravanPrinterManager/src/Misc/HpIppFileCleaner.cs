@@ -46,7 +46,7 @@ namespace quaravan.PrinterManager.Misc {
 					// Only names with at least two underscores and an IPP extension are matched.
 					var files = dirInfo.GetFiles("*_*_*.IPP");
 					if (files.Length > 0) {
-						Logger.General().Info("Found {0} old files", files.Length);
+						Logger.General().Info(null, "Found {0} old files", files.Length);
 					}
 					foreach (var file in files) {
 						// A file is removed once its last write is at least one day old; newer

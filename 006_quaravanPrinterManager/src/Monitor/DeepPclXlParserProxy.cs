@@ -1,10 +1,9 @@
-using System.Configuration.Install;
 using System.Net.Http;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.PJACloudProtocol;
+using static quaravan.ToolBox.Cloud.PJACloudProtocol;
 using quaravan.ToolBox.Common;
 using quaravan.ToolBox.Misc;
 using System;

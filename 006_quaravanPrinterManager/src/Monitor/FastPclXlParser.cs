@@ -37,7 +37,7 @@ namespace quaravan.PrinterManager.Monitor
                 {
                     try
                     {
-                        using (CryptoStream cs2 = Crypter.GetCsDecrypt(fileName, ref r1))
+                        using (CryptoStream cs2 = Crypter.GetCsDecrypt(fileName, out r1))
                         {
                             int n = 1024;
                             if (jobInfo.Size < n)
@@ -82,7 +82,7 @@ namespace quaravan.PrinterManager.Monitor
                 {
                     try
                     {
-                        using (CryptoStream style = Crypter.GetCsDecrypt(fileName, ref r1))
+                        using (CryptoStream style = Crypter.GetCsDecrypt(fileName, out r1))
                         {
                             int n = 131072;
                             if (jobInfo.Size < n)

@@ -3,7 +3,7 @@ using MongoDB.Driver.Builders;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using quaravan.PmBridge.GetFromPM.Data;
-using quaravan.PrinterManager.DB.DataBase;
+using static quaravan.PrinterManager.DB.DataBase;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.ToolBox.Cloud;
@@ -200,7 +200,7 @@ namespace quaravan.PrinterManager.Monitor
 
                                         // Jobs are not removed here; a job stays in the key and is
                                         // seen again on every pass until RemoveJob deletes it.
-                                        JobHandler.ProcessNewIppJob(IppJob.Parse(name, properties));
+                                        JobHandler.ProcessNewIppJob(IppJob.ParseFromDb(name, properties));
                                     }
                                 }
                             }

@@ -225,7 +225,7 @@ namespace quaravan.PrinterManager.Monitor
                 }
                 catch (Exception) { }
             })
-            { Name = SmallBusiness.GetNameForThread("StartExe", Util.SourceFile, Util.Line(0)) }.Start();
+            { Name = SmallBusiness.GetNameForThread("StartExe") }.Start();
         }
         /// <summary>
         /// Sends the outage report on its own thread after ReportRestartDelay, so the restart does
@@ -245,7 +245,7 @@ namespace quaravan.PrinterManager.Monitor
                     Logger.System().Error(ex);
                 }
             })
-            { Name = SmallBusiness.GetNameForThread("ReportRestart", Util.SourceFile, Util.Line(0)) }.Start();
+            { Name = SmallBusiness.GetNameForThread("ReportRestart") }.Start();
         }
         /// <summary>
         /// Sets the variable both machine-wide and in the child's own environment block.
@@ -271,7 +271,7 @@ namespace quaravan.PrinterManager.Monitor
                 {
                     SmallBusiness.StaticUid = "bririTo.system";
                 }
-                Thread.CurrentThread.Name = SmallBusiness.GetNameForThread("log", Util.SourceFile, Util.Line(0));
+                Thread.CurrentThread.Name = SmallBusiness.GetNameForThread("log");
             }
 
             string logLine = e.Data;
@@ -297,7 +297,7 @@ namespace quaravan.PrinterManager.Monitor
             {
                 SmallBusiness.StaticUid = "bririTo.system";
             }
-            Thread.CurrentThread.Name = SmallBusiness.GetNameForThread("Check", Util.SourceFile, Util.Line(0));
+            Thread.CurrentThread.Name = SmallBusiness.GetNameForThread("Check");
 
             int counter = 0;
             while (true)

@@ -2,7 +2,6 @@ using quaravan.PmBridge.GetFromDM.Data;
 using quaravan.PmBridge.Misc;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
-using quaravan.PrinterManager.Monitor.Watchdog;
 using quaravan.PrinterManager.Net;
 using quaravan.PrinterManager.Printing;
 using quaravan.ToolBox.Misc;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Aspose.Pdf;
+using ColorType = Aspose.Pdf.ColorType;
 using quaravan.ToolBox.Common;
 using System.IO;
 using quaravan.ToolBox.Misc;

@@ -12,7 +12,6 @@ using System.IO;
 using System.Management;
 using System.Security.Cryptography;
 using System.Threading;
-using Extensions = quaravan.ToolBox.Misc.Extensions;
 using Tools = quaravan.PrinterManager.Misc.Tools;
 
 namespace quaravan.PrinterManager.Monitor

@@ -3,7 +3,6 @@ using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Registry;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -375,7 +374,7 @@ namespace quaravan.PrinterManager.Monitor
 
         }
 
-        public static PrintQueue GetPrintQueue(string name, bool administratePrinter)
+        public static PrintQueue GetPrintQueue(string name, bool administratePrinter = false)
         {
             if (administratePrinter)
                 return new PrintQueue(GetLocalPrintServer(), name, PrintSystemDesiredAccess.AdministratePrinter);

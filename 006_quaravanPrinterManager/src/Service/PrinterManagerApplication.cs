@@ -8,23 +8,13 @@ using System.Printing;
 using System.Threading;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using quaravan.PrinterManager.Api.Tool;
-using quaravan.PrinterManager.Api.Type;
 using quaravan.PrinterManager.DB;
-using quaravan.PrinterManager.Jobs;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
-using quaravan.PrinterManager.Misc.Cloud;
 using quaravan.PrinterManager.Monitor;
 using quaravan.PrinterManager.Net;
-using quaravan.PrinterManager.Net.Rest.Api;
-using quaravan.PrinterManager.PrintProvider;
-using quaravan.PrinterManager.Src.Misc.Types;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Extern;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Xml;
-using LogLevel = quaravan.PrinterManager.Type.LogLevel;
 
 namespace quaravan.PrinterManager.Service
 {
