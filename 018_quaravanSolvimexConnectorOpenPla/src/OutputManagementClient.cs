@@ -7,6 +7,9 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.Text;
 using System.Xml.Serialization;
@@ -17,7 +20,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
     {
         #region ClientBase
 
-        private OutputManagementServicePortTypeClient client = new OutputManagementServicePortTypeClient();
+        private OutputManagementServicePortTypeClient client;
         private string ip = string.Empty;
 
         public OutputManagementClient(string ip, int port, bool ssl)
@@ -36,9 +39,20 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             myBinding.ReaderQuotas.MaxNameTableCharCount = 32768;
             myBinding.CloseTimeout = new TimeSpan(0, 10, 0);
             myBinding.OpenTimeout = new TimeSpan(0, 10, 0);
-            client.Endpoint.Binding = myBinding;
-            client.Endpoint.Address = new EndpointAddress(string.Format("{0}://{1}:{2}/OutputManagementService/", ssl ? "https" : "http", this.ip, port));
+            if (ssl)
+            {
+                // Devices answer with their own self-signed certificate, which is accepted as the
+                // other device links accept it.
+                ServicePointManager.ServerCertificateValidationCallback -= AcceptDeviceCertificate;
+                ServicePointManager.ServerCertificateValidationCallback += AcceptDeviceCertificate;
+            }
+            client = new OutputManagementServicePortTypeClient(myBinding, new EndpointAddress(string.Format("{0}://{1}:{2}/OutputManagementService/", ssl ? "https" : "http", this.ip, port)));
             client.Open();
+        }
+
+        private static bool AcceptDeviceCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            return true;
         }
 
         /// <summary>
