@@ -8,6 +8,7 @@ using quaravan.PmBridge.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.PmBridge.GetFromPM.Data;
+using Crypter = quaravan.PmBridge.Misc.Crypter;
 
 namespace quaravan.PmBridge.GetFromPM
 {

@@ -15,11 +15,13 @@ namespace quaravan.PmBridge.Misc
         private const string ClassTag = "class";
         private const string DataTag = "data";
 
-        private static TripleDESCrypter crypter = new TripleDESCrypter("TRIPLEDES_KEY_PLACEHOLDER", "IV_PLACEHOLDER", Config.CryptDataPrinterManagerCommunication);
+        // The TripleDES key is only needed (and checked) while the link is encrypted.
+        private static TripleDESCrypter crypter = Config.CryptDataPrinterManagerCommunication ? new TripleDESCrypter("TRIPLEDES_KEY_PLACEHOLDER", "IV_PLACEHOLDER", true) : null;
 
         private static byte[] Encrypt(JObject json)
         {
-            string encrypted = crypter.Encrypt(StringCompressor.CompressString(json.ToString(Formatting.None)));
+            string compressed = StringCompressor.CompressString(json.ToString(Formatting.None));
+            string encrypted = crypter != null ? crypter.Encrypt(compressed) : compressed;
             if (Config.LogDataPrinterManagerCommunication) Logger.System().Info(json.ToString(Formatting.Indented));
             return Encoding.Default.GetBytes(HttpUtility.UrlEncode(encrypted, Encoding.UTF8));
         }
@@ -29,7 +31,8 @@ namespace quaravan.PmBridge.Misc
             string decrypted = string.Empty;
             try
             {
-                decrypted = crypter.Decrypt(HttpUtility.UrlDecode(cipherText.Trim(), Encoding.UTF8));
+                decrypted = HttpUtility.UrlDecode(cipherText.Trim(), Encoding.UTF8);
+                if (crypter != null) decrypted = crypter.Decrypt(decrypted);
                 decrypted = StringCompressor.DecompressString(decrypted);
                 if (Config.LogDataPrinterManagerCommunication)
                 {

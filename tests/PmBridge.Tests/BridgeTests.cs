@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using quaravan.PmBridge.GetFromDM;
+using quaravan.PmBridge.GetFromDM.Data;
+using quaravan.PmBridge.GetFromPM;
+using quaravan.PmBridge.GetFromPM.Data;
+using quaravan.PmBridge.Misc;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace PmBridge.Tests
+{
+    /// <summary>
+    /// Requests and replies through the bridge's own serialization over loopback TCP. The link runs
+    /// unencrypted (registry setting CryptDataPrinterManagerCommunication = 0): the tree holds no key.
+    /// </summary>
+    public class BridgeTests
+    {
+        public BridgeTests()
+        {
+            Config.CryptDataPrinterManagerCommunication = false;
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>Repeats the call while the listener is not up yet (its thread starts late).</summary>
+        static T Call<T>(Func<T> call) where T : IResponse
+        {
+            var watch = Stopwatch.StartNew();
+            T response;
+            do
+            {
+                response = call();
+                if (response.ErrorCode != BridgeErrorCode.SocketException) break;
+                Thread.Sleep(200);
+            }
+            while (watch.Elapsed < TimeSpan.FromSeconds(20));
+            return response;
+        }
+
+        [Fact]
+        public void DataManagerRequestReachesPrinterManagerHandlerAndReplyComesBack()
+        {
+            int port = FreePort();
+            var handler = new PrinterManagerSide();
+            handler.Start(port);
+            try
+            {
+                var response = Call(() => new PrinterManagerBridge("127.0.0.1", port).GetQueueList(new GetQueueListRequest()));
+
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.Equal(new List<string> { "Secure", "Direct Ä" }, response.QueueList);
+            }
+            finally
+            {
+                handler.Stop();
+            }
+        }
+
+        [Fact]
+        public void PrinterManagerRequestReachesDataManagerHandlerWithMonitorAndSender()
+        {
+            int port = FreePort();
+            var handler = new DataManagerSide();
+            handler.Start(port);
+            try
+            {
+                var request = new SetJobStatusRequest { JobId = "job-17", Status = PrintJobStatus.Printed, LastError = "paper jam" };
+                var response = Call(() => new DataManagerBridge("127.0.0.1", port, "monitor-oid-1").SetJobStatus(request));
+
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.True(response.Ok);
+                Assert.Equal("job-17", handler.Received.JobId);
+                Assert.Equal(PrintJobStatus.Printed, handler.Received.Status);
+                Assert.Equal("paper jam", handler.Received.LastError);
+                Assert.Equal("monitor-oid-1", handler.Received.MonitorOid);
+                Assert.Equal("monitor-oid-1|127.0.0.1", handler.UpdatedMonitor);
+            }
+            finally
+            {
+                handler.Stop();
+            }
+        }
+
+        [Fact]
+        public void MalformedReplyBecomesUnknownResponseError()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (NetworkStream stream = client.GetStream())
+                    {
+                        stream.Read(new byte[65536], 0, 65536);
+                        byte[] reply = Encoding.ASCII.GetBytes("this is no bridge reply");
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true };
+            server.Start();
+            try
+            {
+                var response = new PrinterManagerBridge("127.0.0.1", port).GetQueueList(new GetQueueListRequest());
+
+                Assert.Equal(BridgeErrorCode.UnknownResponse, response.ErrorCode);
+                Assert.Empty(response.QueueList);
+            }
+            finally
+            {
+                listener.Stop();
+                server.Join(5000);
+            }
+        }
+    }
+}
