@@ -88,11 +88,11 @@ namespace EF.PrintClient
                             // to a dead host would block for the OS default.
                             var success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromMilliseconds(Program.connectionTimeout), false);
 
-                            if (!success)
+                            if (!success || !mTCP.Connected)
                             {
                                 mTCP.Close();
-                                // Thrown so this case goes into the TimeoutException handler,
-                                // which counts it toward the retry limit.
+                                // Thrown so this case, and an attempt that finished but failed, goes
+                                // into the TimeoutException handler, which counts it toward the retry limit.
                                 throw new TimeoutException();
                             }
                             // we have connected

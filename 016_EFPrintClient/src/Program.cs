@@ -92,7 +92,7 @@ namespace EF.PrintClient
 				allowClosing = false;
 				language = System.Globalization.CultureInfo.CurrentCulture.Name;
 				language = language.Substring(0, language.IndexOf("-"));
-				var vi = FileVersionInfo.GetVersionInfo(Process.GetCurrentProcess().MainModule.FileName);
+				var vi = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
 				//Kommandozeile einlesen falls vorhanden.
 				if (!string.IsNullOrEmpty(vi.LegalTrademarks))
 				{

@@ -1,0 +1,202 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using EF.PrintClient;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Dialog = EF.PrintClient.PopUp;
+
+namespace PopUp.Tests
+{
+    /// <summary>
+    /// Sets up what Program.Main sets up (info window, tray icon, menu entries) on a UI thread with
+    /// its own message loop, and points the client at the loopback popup server.
+    /// </summary>
+    public sealed class ClientFixture : IDisposable
+    {
+        public readonly LoopbackPopupServer Server = new LoopbackPopupServer();
+
+        public ClientFixture()
+        {
+            var ready = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                Program.notiIco = new NotifyIcon { Icon = Program.Product.TaskbarIcon };
+                Program.jobTimeSave = new MenuItem();
+                Program.userDataSave = new MenuItem();
+                Program.infoFenster = new Info();
+                Program.infoFenster.ShowInfoFenster();
+                Program.infoFenster.HideInfoFenster();
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ready.Wait(30000));
+            Program.argsServerIP = "127.0.0.1";
+            Program.argsServerPort = Server.Port;
+            Program.language = "en";
+            Program.user.WindowsIdentity = "alice";
+            Program.user.MachineName = "PC1";
+            Server.Answer = r => (string)r["op"] == "text_request" ? Texts.ToString() : "no_new_data";
+            Assert.True(Text.TextAbfragen());
+        }
+
+        public static readonly JObject Texts = new JObject
+        {
+            { "popup.gui.popup.controls.btn_submit", "OK" },
+            { "popup.gui.popup.controls.lbl_pages", "pages" },
+            { "popup.status.noconnection", "offline" },
+            { "popup.status.connection", "online" },
+            { "popup.notify.context.info", "About" },
+            { "popup.notify.context.exit", "Quit" },
+            { "popup.notify.context.savejobs", "Skip {0} jobs" },
+            { "popup.notify.balloon.title", "Print pop-up" },
+        };
+
+        public T OnUi<T>(Func<T> f)
+        {
+            return (T)Program.infoFenster.Invoke(f);
+        }
+
+        /// <summary>The open job dialogs, read on the UI thread.</summary>
+        internal Dialog[] Dialogs()
+        {
+            return OnUi(() => Application.OpenForms.OfType<Dialog>().Where(d => d.Visible).ToArray());
+        }
+
+        public void Dispose()
+        {
+            Server.Answer = r => "no_new_data";
+            Program.infoFenster.BeginInvoke(new MethodInvoker(Application.ExitThread));
+            Server.Dispose();
+        }
+    }
+
+    public class PopUpClientTests : IClassFixture<ClientFixture>
+    {
+        private readonly ClientFixture f;
+        private readonly LoopbackPopupServer server;
+
+        public PopUpClientTests(ClientFixture fixture)
+        {
+            f = fixture;
+            server = fixture.Server;
+        }
+
+        /// <summary>Serves the job once to whoever asks (the test or a poll the client left running).</summary>
+        private void ServeJobOnce(JObject job, Func<JObject, string> other)
+        {
+            int served = 0;
+            server.Answer = r =>
+            {
+                if ((string)r["op"] == "status_request")
+                    return Interlocked.Exchange(ref served, 1) == 0 ? job.ToString() : "no_new_data";
+                return other(r);
+            };
+        }
+
+        [Fact]
+        public void TextRequest_FillsTheMenuTextsInTheClientsLanguage()
+        {
+            server.Answer = r => (string)r["op"] == "text_request" ? ClientFixture.Texts.ToString() : "no_new_data";
+            Program.contextExit = "Exit";
+
+            Assert.True(Text.TextAbfragen());
+
+            JObject request = server.Next("text_request");
+            Assert.Equal("en", (string)request["lang"]);
+            Assert.Equal("Quit", Program.contextExit);
+            Assert.Equal("About", Program.contextInfo);
+            Assert.Equal("online", Program.connection);
+            Assert.Equal("OK", Program.text[0, 1]);
+        }
+
+        [Fact]
+        public void StatusRequest_OpensTheJobDialog_AndTheAnswerCarriesTheUsersChoice()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J1" }, { "doc_name", "report.pdf" }, { "pages", 3 }, { "copies", 2 },
+                { "teamprint_private", true }, { "popup_type", "Confirmation" },
+            };
+            ServeJobOnce(job, r => "ok");
+
+            Status.StatusAbfragen();
+
+            JObject status = server.Next("status_request");
+            Assert.Equal("alice", (string)status["windows_identy"]);
+            Assert.Equal("PC1", (string)status["machine_name"]);
+            Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J1"));
+            Assert.NotNull(dialog);
+            Assert.Equal("report.pdf", f.OnUi(() => dialog.lbl_docName.Text));
+            Assert.Equal("2 x 3 pages", f.OnUi(() => dialog.lbl_pages.Text));
+            Assert.NotNull(server.Next("job_check"));
+
+            f.OnUi(() =>
+            {
+                Control<CheckBox>(dialog, "chk_teamprint").Checked = true;
+                Control<Button>(dialog, "btn_submit").PerformClick();
+                return 0;
+            });
+
+            JObject answer = server.Next("job_answer");
+            Assert.NotNull(answer);
+            Assert.Equal("J1", (string)answer["job_id"]);
+            Assert.True((bool)answer["chk_teamprint_private"]);
+            Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+        }
+
+        [Fact]
+        public void SavedChoice_AnswersTheNextJobWithoutTheDialog_AndCountsDown()
+        {
+            Program.user.SaveJobs = 2;
+            Program.user.ProjectId = "P7";
+            Program.user.SubProject = "S1";
+            var job = new JObject
+            {
+                { "job_id", "J2" }, { "doc_name", "memo.txt" }, { "pages", 1 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "Project" },
+            };
+            try
+            {
+                ServeJobOnce(job, r => "ok");
+
+                Status.StatusAbfragen();
+
+                JObject answer = server.Next("job_answer");
+                Assert.NotNull(answer);
+                Assert.Equal("J2", (string)answer["job_id"]);
+                Assert.Equal("P7", (string)answer["project_id"]);
+                Assert.Equal("S1", (string)answer["subproject"]);
+                Assert.NotNull(WaitFor(() => Program.user.SaveJobs == 1 ? "counted" : null));
+                Assert.Empty(f.Dialogs().Where(d => d.printjob_id == "J2"));
+            }
+            finally
+            {
+                Program.user.SaveJobs = 0;
+            }
+        }
+
+        private static T Control<T>(Dialog dialog, string name)
+        {
+            return (T)typeof(Dialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+        }
+
+        private static T WaitFor<T>(Func<T> probe, int timeoutMs = 15000) where T : class
+        {
+            var sw = Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < timeoutMs)
+            {
+                T value = probe();
+                if (value != null)
+                    return value;
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+    }
+}
