@@ -39,6 +39,7 @@ namespace OXPd.Common
 
     [Serializable]
     [XmlType(Namespace = "http://www.hp.com/schemas/imaging/OXPd/common/2010/04/14")]
+    [XmlInclude(typeof(WebResourceWithTimeoutAndRetry))]
     public class WebResourceWithTimeout : WebResource
     {
         public ushort connectionTimeout { get; set; }

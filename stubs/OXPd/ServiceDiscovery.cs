@@ -81,10 +81,13 @@ namespace OXPd.Helpers
         /// <summary>Where a device serves its discovery document.</summary>
         public const string DiscoveryPath = "/OXPd/discovery";
 
-        /// <summary>Throws (WebException, InvalidOperationException) when the device cannot be read.</summary>
+        /// <summary>
+        /// Throws (WebException, InvalidOperationException) when the device cannot be read. The
+        /// port is read unsigned, so ports above 32767 pass through a short.
+        /// </summary>
         public static OXPdDiscoveryTree GetOXPdDiscoveryTree(string hostname, short port, bool ssl)
         {
-            string url = (ssl ? "https://" : "http://") + hostname + ":" + port + DiscoveryPath;
+            string url = (ssl ? "https://" : "http://") + hostname + ":" + (ushort)port + DiscoveryPath;
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "GET";
             request.Timeout = 30000;
