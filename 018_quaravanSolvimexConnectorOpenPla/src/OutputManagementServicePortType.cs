@@ -1082,6 +1082,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDepartmentUserList getDepartmentUserList;
     }
     
@@ -1092,6 +1093,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getDepartmentUserListResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDepartmentUserListResponse getDepartmentUserListResponse;
     }
     
@@ -1105,6 +1107,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getGroupList getGroupList;
     }
     
@@ -1115,6 +1118,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getGroupListResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getGroupListResponse getGroupListResponse;
     }
     
@@ -1128,6 +1132,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getGroupUserList getGroupUserList;
     }
     
@@ -1138,6 +1143,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getGroupUserListResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getGroupUserListResponse getGroupUserListResponse;
     }
     
@@ -1151,6 +1157,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createUser createUser;
     }
     
@@ -1161,6 +1168,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class createUserResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createUserResponse createUserResponse;
     }
     
@@ -1174,6 +1182,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteUser deleteUser;
     }
     
@@ -1184,6 +1193,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteUserResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteUserResponse deleteUserResponse;
     }
     
@@ -1197,6 +1207,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getUserInfo", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("Item", IsNullable=false)]
         public string[] getUserInfo;
     }
@@ -1208,6 +1219,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getUserInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getUserInfoResponse getUserInfoResponse;
     }
     
@@ -1221,6 +1233,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setUserInfo setUserInfo;
     }
     
@@ -1231,6 +1244,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setUserInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setUserInfoResponse setUserInfoResponse;
     }
     
@@ -1244,6 +1258,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllQuota getAllQuota;
     }
     
@@ -1254,6 +1269,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllQuotaResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllQuotaResponse getAllQuotaResponse;
     }
     
@@ -1267,6 +1283,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setAllQuota setAllQuota;
     }
     
@@ -1277,6 +1294,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setAllQuotaResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setAllQuotaResponse setAllQuotaResponse;
     }
     
@@ -1290,6 +1308,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getJobQuota getJobQuota;
     }
     
@@ -1300,6 +1319,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getJobQuotaResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getJobQuotaResponse getJobQuotaResponse;
     }
     
@@ -1313,6 +1333,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setJobQuota setJobQuota;
     }
     
@@ -1323,6 +1344,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setJobQuotaResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setJobQuotaResponse setJobQuotaResponse;
     }
     
@@ -1336,6 +1358,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resetAllQuota resetAllQuota;
     }
     
@@ -1346,6 +1369,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class resetAllQuotaResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resetAllQuotaResponse resetAllQuotaResponse;
     }
     
@@ -1359,6 +1383,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getNetworkSetting getNetworkSetting;
     }
     
@@ -1369,6 +1394,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getNetworkSettingResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getNetworkSettingResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getNetworkSettingResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("NetworkSetting", IsNullable=false)]
         public abstractNetworkSettingType[] getNetworkSettingResponse1;
     }
@@ -1383,6 +1409,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("setNetworkSetting", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("NetworkSetting", IsNullable=false)]
         public abstractNetworkSettingType[] setNetworkSetting;
     }
@@ -1394,6 +1421,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setNetworkSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setNetworkSettingResponse setNetworkSettingResponse;
     }
     
@@ -1407,6 +1435,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getQuotaManagementSetting getQuotaManagementSetting;
     }
     
@@ -1417,6 +1446,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getQuotaManagementSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getQuotaManagementSettingResponse getQuotaManagementSettingResponse;
     }
     
@@ -1430,6 +1460,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setQuotaManagementSetting setQuotaManagementSetting;
     }
     
@@ -1440,6 +1471,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setQuotaManagementSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setQuotaManagementSettingResponse setQuotaManagementSettingResponse;
     }
     
@@ -1453,6 +1485,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getApplicationEnvironmentSetting getApplicationEnvironmentSetting;
     }
     
@@ -1463,6 +1496,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getApplicationEnvironmentSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getApplicationEnvironmentSettingResponse getApplicationEnvironmentSettingResponse;
     }
     
@@ -1476,6 +1510,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setApplicationEnvironmentSetting setApplicationEnvironmentSetting;
     }
     
@@ -1486,6 +1521,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setApplicationEnvironmentSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setApplicationEnvironmentSettingResponse setApplicationEnvironmentSettingResponse;
     }
     
@@ -1499,6 +1535,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllStandardSoftwareInfo getAllStandardSoftwareInfo;
     }
     
@@ -1509,6 +1546,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllStandardSoftwareInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllStandardSoftwareInfoResponse getAllStandardSoftwareInfoResponse;
     }
     
@@ -1522,6 +1560,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getRoleNames getRoleNames;
     }
     
@@ -1532,6 +1571,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getRoleNamesResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getRoleNamesResponse getRoleNamesResponse;
     }
     
@@ -1545,6 +1585,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getRole getRole;
     }
     
@@ -1555,6 +1596,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getRoleResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getRoleResponse getRoleResponse;
     }
     
@@ -1568,6 +1610,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setRole setRole;
     }
     
@@ -1578,6 +1621,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setRoleResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setRoleResponse setRoleResponse;
     }
     
@@ -1591,6 +1635,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createRole createRole;
     }
     
@@ -1601,6 +1646,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class createRoleResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createRoleResponse createRoleResponse;
     }
     
@@ -1614,6 +1660,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteRole deleteRole;
     }
     
@@ -1624,6 +1671,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteRoleResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteRoleResponse deleteRoleResponse;
     }
     
@@ -1637,6 +1685,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importRoleInfoFile importRoleInfoFile;
     }
     
@@ -1647,6 +1696,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class importRoleInfoFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importRoleInfoFileResponse importRoleInfoFileResponse;
     }
     
@@ -1660,6 +1710,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportRoleInfoFile exportRoleInfoFile;
     }
     
@@ -1670,6 +1721,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class exportRoleInfoFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportRoleInfoFileResponse exportRoleInfoFileResponse;
     }
     
@@ -1683,6 +1735,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getSecuritySetting getSecuritySetting;
     }
     
@@ -1693,6 +1746,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getSecuritySettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getSecuritySettingResponse getSecuritySettingResponse;
     }
     
@@ -1706,6 +1760,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setSecuritySetting setSecuritySetting;
     }
     
@@ -1716,6 +1771,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setSecuritySettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setSecuritySettingResponse setSecuritySettingResponse;
     }
     
@@ -1726,6 +1782,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAuthenticationInfoRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAuthenticationInfo getAuthenticationInfo;
     }
     
@@ -1736,6 +1793,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAuthenticationInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAuthenticationInfoResponse getAuthenticationInfoResponse;
     }
     
@@ -1749,6 +1807,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createDepartment createDepartment;
     }
     
@@ -1759,6 +1818,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class createDepartmentResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createDepartmentResponse createDepartmentResponse;
     }
     
@@ -1772,6 +1832,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteDepartment deleteDepartment;
     }
     
@@ -1782,6 +1843,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteDepartmentResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteDepartmentResponse deleteDepartmentResponse;
     }
     
@@ -1795,6 +1857,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getDepartmentInfo", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("Item", IsNullable=false)]
         public string[] getDepartmentInfo;
     }
@@ -1806,6 +1869,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getDepartmentInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDepartmentInfoResponse getDepartmentInfoResponse;
     }
     
@@ -1819,6 +1883,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setDepartmentInfo setDepartmentInfo;
     }
     
@@ -1829,6 +1894,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setDepartmentInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setDepartmentInfoResponse setDepartmentInfoResponse;
     }
     
@@ -1842,6 +1908,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createGroup createGroup;
     }
     
@@ -1852,6 +1919,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class createGroupResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createGroupResponse createGroupResponse;
     }
     
@@ -1865,6 +1933,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteGroup deleteGroup;
     }
     
@@ -1875,6 +1944,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteGroupResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteGroupResponse deleteGroupResponse;
     }
     
@@ -1888,6 +1958,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getGroup getGroup;
     }
     
@@ -1898,6 +1969,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getGroupResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getGroupResponse getGroupResponse;
     }
     
@@ -1911,6 +1983,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setGroup setGroup;
     }
     
@@ -1921,6 +1994,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setGroupResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setGroupResponse setGroupResponse;
     }
     
@@ -1931,6 +2005,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class loginRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public login login;
     }
     
@@ -1941,6 +2016,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class loginResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public loginResponse loginResponse;
     }
     
@@ -1954,6 +2030,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public logout logout;
     }
     
@@ -1964,6 +2041,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class logoutResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public logoutResponse logoutResponse;
     }
     
@@ -1977,6 +2055,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public keepSessionAlive keepSessionAlive;
     }
     
@@ -1987,6 +2066,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class keepSessionAliveResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public keepSessionAliveResponse keepSessionAliveResponse;
     }
     
@@ -2000,6 +2080,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getLog getLog;
     }
     
@@ -2010,6 +2091,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getLogResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getLogResponse getLogResponse;
     }
     
@@ -2023,6 +2105,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearAllLog clearAllLog;
     }
     
@@ -2033,6 +2116,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class clearAllLogResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearAllLogResponse clearAllLogResponse;
     }
     
@@ -2046,6 +2130,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearLog clearLog;
     }
     
@@ -2056,6 +2141,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class clearLogResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearLogResponse clearLogResponse;
     }
     
@@ -2069,6 +2155,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getCounter getCounter;
     }
     
@@ -2079,6 +2166,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getCounterResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getCounterResponse getCounterResponse;
     }
     
@@ -2092,6 +2180,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPrintCount getPrintCount;
     }
     
@@ -2102,6 +2191,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getPrintCountResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPrintCountResponse getPrintCountResponse;
     }
     
@@ -2115,6 +2205,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getScanCount getScanCount;
     }
     
@@ -2125,6 +2216,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getScanCountResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getScanCountResponse getScanCountResponse;
     }
     
@@ -2138,6 +2230,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getFaxTransmissionCount getFaxTransmissionCount;
     }
     
@@ -2148,6 +2241,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getFaxTransmissionCountResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getFaxTransmissionCountResponse getFaxTransmissionCountResponse;
     }
     
@@ -2161,6 +2255,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getFaxReceptionCount getFaxReceptionCount;
     }
     
@@ -2171,6 +2266,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getFaxReceptionCountResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getFaxReceptionCountResponse getFaxReceptionCountResponse;
     }
     
@@ -2184,6 +2280,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDeviceTotal getDeviceTotal;
     }
     
@@ -2194,6 +2291,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getDeviceTotalResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDeviceTotalResponse getDeviceTotalResponse;
     }
     
@@ -2207,6 +2305,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resetAllCounters resetAllCounters;
     }
     
@@ -2217,6 +2316,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class resetAllCountersResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resetAllCountersResponse resetAllCountersResponse;
     }
     
@@ -2230,6 +2330,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resetCounter resetCounter;
     }
     
@@ -2240,6 +2341,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class resetCounterResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resetCounterResponse resetCounterResponse;
     }
     
@@ -2253,6 +2355,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public lockControlPanel lockControlPanel;
     }
     
@@ -2263,6 +2366,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class lockControlPanelResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public lockControlPanelResponse lockControlPanelResponse;
     }
     
@@ -2276,6 +2380,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public releaseControlPanel releaseControlPanel;
     }
     
@@ -2286,6 +2391,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class releaseControlPanelResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public releaseControlPanelResponse releaseControlPanelResponse;
     }
     
@@ -2299,6 +2405,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public lockScreen lockScreen;
     }
     
@@ -2309,6 +2416,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class lockScreenResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public lockScreenResponse lockScreenResponse;
     }
     
@@ -2322,6 +2430,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public releaseScreen releaseScreen;
     }
     
@@ -2332,6 +2441,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class releaseScreenResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public releaseScreenResponse releaseScreenResponse;
     }
     
@@ -2345,6 +2455,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getBasicDeviceInfo getBasicDeviceInfo;
     }
     
@@ -2355,6 +2466,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getBasicDeviceInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getBasicDeviceInfoResponse getBasicDeviceInfoResponse;
     }
     
@@ -2368,6 +2480,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDeviceStatus getDeviceStatus;
     }
     
@@ -2378,6 +2491,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getDeviceStatusResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDeviceStatusResponse getDeviceStatusResponse;
     }
     
@@ -2391,6 +2505,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public requestPowerControl requestPowerControl;
     }
     
@@ -2401,6 +2516,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class requestPowerControlResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public requestPowerControlResponse requestPowerControlResponse;
     }
     
@@ -2414,6 +2530,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteAllEWBHistory deleteAllEWBHistory;
     }
     
@@ -2424,6 +2541,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteAllEWBHistoryResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteAllEWBHistoryResponse deleteAllEWBHistoryResponse;
     }
     
@@ -2437,6 +2555,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getImageLog getImageLog;
     }
     
@@ -2447,6 +2566,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getImageLogResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getImageLogResponse getImageLogResponse;
     }
     
@@ -2460,6 +2580,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearAllImageLog clearAllImageLog;
     }
     
@@ -2470,6 +2591,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class clearAllImageLogResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearAllImageLogResponse clearAllImageLogResponse;
     }
     
@@ -2483,6 +2605,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearImageLog clearImageLog;
     }
     
@@ -2493,6 +2616,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class clearImageLogResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public clearImageLogResponse clearImageLogResponse;
     }
     
@@ -2506,6 +2630,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getImageLogSetting getImageLogSetting;
     }
     
@@ -2516,6 +2641,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getImageLogSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getImageLogSettingResponse getImageLogSettingResponse;
     }
     
@@ -2529,6 +2655,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setImageLogSetting setImageLogSetting;
     }
     
@@ -2539,6 +2666,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setImageLogSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setImageLogSettingResponse setImageLogSettingResponse;
     }
     
@@ -2552,6 +2680,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getComponentInfo getComponentInfo;
     }
     
@@ -2562,6 +2691,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getComponentInfoResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getComponentInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getComponentInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("Component", IsNullable=false)]
         public abstractComponentType[] getComponentInfoResponse1;
     }
@@ -2576,6 +2706,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteAllUserCache deleteAllUserCache;
     }
     
@@ -2586,6 +2717,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteAllUserCacheResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteAllUserCacheResponse deleteAllUserCacheResponse;
     }
     
@@ -2596,6 +2728,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class loginMDSRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public loginMDS loginMDS;
     }
     
@@ -2606,6 +2739,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class loginMDSResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public loginMDSResponse loginMDSResponse;
     }
     
@@ -2616,6 +2750,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class logoutMDSRequest {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public logoutMDS logoutMDS;
     }
     
@@ -2626,6 +2761,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class logoutMDSResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public logoutMDSResponse logoutMDSResponse;
     }
     
@@ -2639,6 +2775,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getMDSSetting getMDSSetting;
     }
     
@@ -2649,6 +2786,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getMDSSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getMDSSettingResponse getMDSSettingResponse;
     }
     
@@ -2662,6 +2800,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setMDSSetting setMDSSetting;
     }
     
@@ -2672,6 +2811,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setMDSSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setMDSSettingResponse setMDSSettingResponse;
     }
     
@@ -2685,6 +2825,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getEnergySaveSetting getEnergySaveSetting;
     }
     
@@ -2695,6 +2836,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getEnergySaveSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getEnergySaveSettingResponse getEnergySaveSettingResponse;
     }
     
@@ -2708,6 +2850,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setEnergySaveSetting setEnergySaveSetting;
     }
     
@@ -2718,6 +2861,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setEnergySaveSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setEnergySaveSettingResponse setEnergySaveSettingResponse;
     }
     
@@ -2731,6 +2875,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public changeEWBURL changeEWBURL;
     }
     
@@ -2741,6 +2886,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class changeEWBURLResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public changeEWBURLResponse changeEWBURLResponse;
     }
     
@@ -2754,6 +2900,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public selectScreen selectScreen;
     }
     
@@ -2764,6 +2911,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class selectScreenResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public selectScreenResponse selectScreenResponse;
     }
     
@@ -2777,6 +2925,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public chargeQuota chargeQuota;
     }
     
@@ -2787,6 +2936,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class chargeQuotaResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public chargeQuotaResponse chargeQuotaResponse;
     }
     
@@ -2800,6 +2950,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getShutdownSetting getShutdownSetting;
     }
     
@@ -2810,6 +2961,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getShutdownSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getShutdownSettingResponse getShutdownSettingResponse;
     }
     
@@ -2823,6 +2975,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setShutdownSetting setShutdownSetting;
     }
     
@@ -2833,6 +2986,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setShutdownSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setShutdownSettingResponse setShutdownSettingResponse;
     }
     
@@ -2846,6 +3000,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeLogEvent subscribeLogEvent;
     }
     
@@ -2856,6 +3011,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class subscribeLogEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeLogEventResponse subscribeLogEventResponse;
     }
     
@@ -2869,6 +3025,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewLogEventSubscription renewLogEventSubscription;
     }
     
@@ -2879,6 +3036,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class renewLogEventSubscriptionResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewLogEventSubscriptionResponse renewLogEventSubscriptionResponse;
     }
     
@@ -2892,6 +3050,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeLogEvent unsubscribeLogEvent;
     }
     
@@ -2902,6 +3061,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class unsubscribeLogEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeLogEventResponse unsubscribeLogEventResponse;
     }
     
@@ -2915,6 +3075,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllLogEventSubscriptionInfo getAllLogEventSubscriptionInfo;
     }
     
@@ -2925,6 +3086,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllLogEventSubscriptionInfoResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getAllLogEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getAllLogEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("SubscriptionInfo", IsNullable=false)]
         public logEventListSubscriptionInfoType[] getAllLogEventSubscriptionInfoResponse1;
     }
@@ -2939,6 +3101,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeCredentialEvent subscribeCredentialEvent;
     }
     
@@ -2949,6 +3112,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class subscribeCredentialEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeCredentialEventResponse subscribeCredentialEventResponse;
     }
     
@@ -2962,6 +3126,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewCredentialEventSubscription renewCredentialEventSubscription;
     }
     
@@ -2972,6 +3137,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class renewCredentialEventSubscriptionResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewCredentialEventSubscriptionResponse renewCredentialEventSubscriptionResponse;
     }
     
@@ -2985,6 +3151,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeCredentialEvent unsubscribeCredentialEvent;
     }
     
@@ -2995,6 +3162,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class unsubscribeCredentialEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeCredentialEventResponse unsubscribeCredentialEventResponse;
     }
     
@@ -3008,6 +3176,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllCredentialEventSubscriptionInfo getAllCredentialEventSubscriptionInfo;
     }
     
@@ -3018,6 +3187,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllCredentialEventSubscriptionInfoResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getAllCredentialEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getAllCredentialEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("SubscriptionInfo", IsNullable=false)]
         public credentialEventListSubscriptionInfoType[] getAllCredentialEventSubscriptionInfoResponse1;
     }
@@ -3032,6 +3202,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public remoteMDSSessionStart remoteMDSSessionStart;
     }
     
@@ -3042,6 +3213,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class remoteMDSSessionStartResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public remoteMDSSessionStartResponse remoteMDSSessionStartResponse;
     }
     
@@ -3055,6 +3227,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importEwbErrorPage importEwbErrorPage;
     }
     
@@ -3065,6 +3238,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class importEwbErrorPageResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importEwbErrorPageResponse importEwbErrorPageResponse;
     }
     
@@ -3078,6 +3252,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importTemplate importTemplate;
     }
     
@@ -3088,6 +3263,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class importTemplateResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importTemplateResponse importTemplateResponse;
     }
     
@@ -3101,6 +3277,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportTemplate exportTemplate;
     }
     
@@ -3111,6 +3288,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class exportTemplateResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportTemplateResponse exportTemplateResponse;
     }
     
@@ -3124,6 +3302,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPowerConsumption getPowerConsumption;
     }
     
@@ -3134,6 +3313,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getPowerConsumptionResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPowerConsumptionResponse getPowerConsumptionResponse;
     }
     
@@ -3147,6 +3327,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPanelManagementSetting getPanelManagementSetting;
     }
     
@@ -3157,6 +3338,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getPanelManagementSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPanelManagementSettingResponse getPanelManagementSettingResponse;
     }
     
@@ -3170,6 +3352,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPanelManagementSetting setPanelManagementSetting;
     }
     
@@ -3180,6 +3363,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setPanelManagementSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPanelManagementSettingResponse setPanelManagementSettingResponse;
     }
     
@@ -3193,6 +3377,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllEmbeddedApplicationInfo getAllEmbeddedApplicationInfo;
     }
     
@@ -3203,6 +3388,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllEmbeddedApplicationInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllEmbeddedApplicationInfoResponse getAllEmbeddedApplicationInfoResponse;
     }
     
@@ -3216,6 +3402,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getEnableFunctions getEnableFunctions;
     }
     
@@ -3226,6 +3413,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getEnableFunctionsResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getEnableFunctionsResponse getEnableFunctionsResponse;
     }
     
@@ -3239,6 +3427,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setEnableFunctions setEnableFunctions;
     }
     
@@ -3249,6 +3438,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setEnableFunctionsResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setEnableFunctionsResponse setEnableFunctionsResponse;
     }
     
@@ -3262,6 +3452,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHomeScreenFileList getHomeScreenFileList;
     }
     
@@ -3272,6 +3463,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getHomeScreenFileListResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHomeScreenFileListResponse getHomeScreenFileListResponse;
     }
     
@@ -3285,6 +3477,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importHomeScreenFile importHomeScreenFile;
     }
     
@@ -3295,6 +3488,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class importHomeScreenFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importHomeScreenFileResponse importHomeScreenFileResponse;
     }
     
@@ -3308,6 +3502,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportHomeScreenFile exportHomeScreenFile;
     }
     
@@ -3318,6 +3513,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class exportHomeScreenFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportHomeScreenFileResponse exportHomeScreenFileResponse;
     }
     
@@ -3331,6 +3527,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteHomeScreenFile deleteHomeScreenFile;
     }
     
@@ -3341,6 +3538,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteHomeScreenFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteHomeScreenFileResponse deleteHomeScreenFileResponse;
     }
     
@@ -3354,6 +3552,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getSharedHomeSetting getSharedHomeSetting;
     }
     
@@ -3364,6 +3563,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getSharedHomeSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getSharedHomeSettingResponse getSharedHomeSettingResponse;
     }
     
@@ -3377,6 +3577,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setSharedHomeSetting setSharedHomeSetting;
     }
     
@@ -3387,6 +3588,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setSharedHomeSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setSharedHomeSettingResponse setSharedHomeSettingResponse;
     }
     
@@ -3400,6 +3602,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importProjectCodeInfoFile importProjectCodeInfoFile;
     }
     
@@ -3410,6 +3613,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class importProjectCodeInfoFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importProjectCodeInfoFileResponse importProjectCodeInfoFileResponse;
     }
     
@@ -3423,6 +3627,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportProjectCodeInfoFile exportProjectCodeInfoFile;
     }
     
@@ -3433,6 +3638,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class exportProjectCodeInfoFileResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportProjectCodeInfoFileResponse exportProjectCodeInfoFileResponse;
     }
     
@@ -3446,6 +3652,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createProjectCodeInfo createProjectCodeInfo;
     }
     
@@ -3456,6 +3663,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class createProjectCodeInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createProjectCodeInfoResponse createProjectCodeInfoResponse;
     }
     
@@ -3469,6 +3677,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getProjectCodeInfo", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("Item", IsNullable=false)]
         public string[] getProjectCodeInfo;
     }
@@ -3480,6 +3689,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getProjectCodeInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getProjectCodeInfoResponse getProjectCodeInfoResponse;
     }
     
@@ -3493,6 +3703,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setProjectCodeInfo setProjectCodeInfo;
     }
     
@@ -3503,6 +3714,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setProjectCodeInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setProjectCodeInfoResponse setProjectCodeInfoResponse;
     }
     
@@ -3516,6 +3728,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteProjectCodeInfo deleteProjectCodeInfo;
     }
     
@@ -3526,6 +3739,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteProjectCodeInfoResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteProjectCodeInfoResponse deleteProjectCodeInfoResponse;
     }
     
@@ -3539,6 +3753,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHomeButton getHomeButton;
     }
     
@@ -3549,6 +3764,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getHomeButtonResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHomeButtonResponse getHomeButtonResponse;
     }
     
@@ -3562,6 +3778,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setHomeButton setHomeButton;
     }
     
@@ -3572,6 +3789,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setHomeButtonResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setHomeButtonResponse setHomeButtonResponse;
     }
     
@@ -3585,6 +3803,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHomeSetting getHomeSetting;
     }
     
@@ -3595,6 +3814,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getHomeSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHomeSettingResponse getHomeSettingResponse;
     }
     
@@ -3608,6 +3828,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setHomeSetting setHomeSetting;
     }
     
@@ -3618,6 +3839,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setHomeSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setHomeSettingResponse setHomeSettingResponse;
     }
     
@@ -3631,6 +3853,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getConnectorEnvironmentSetting getConnectorEnvironmentSetting;
     }
     
@@ -3641,6 +3864,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getConnectorEnvironmentSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getConnectorEnvironmentSettingResponse getConnectorEnvironmentSettingResponse;
     }
     
@@ -3654,6 +3878,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setConnectorEnvironmentSetting setConnectorEnvironmentSetting;
     }
     
@@ -3664,6 +3889,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setConnectorEnvironmentSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setConnectorEnvironmentSettingResponse setConnectorEnvironmentSettingResponse;
     }
     
@@ -3677,6 +3903,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPrintDataConverterSetting getPrintDataConverterSetting;
     }
     
@@ -3687,6 +3914,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getPrintDataConverterSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPrintDataConverterSettingResponse getPrintDataConverterSettingResponse;
     }
     
@@ -3700,6 +3928,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPrintDataConverterSetting setPrintDataConverterSetting;
     }
     
@@ -3710,6 +3939,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setPrintDataConverterSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPrintDataConverterSettingResponse setPrintDataConverterSettingResponse;
     }
     
@@ -3723,6 +3953,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHddBackupSetting getHddBackupSetting;
     }
     
@@ -3733,6 +3964,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getHddBackupSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getHddBackupSettingResponse getHddBackupSettingResponse;
     }
     
@@ -3746,6 +3978,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setHddBackupSetting setHddBackupSetting;
     }
     
@@ -3756,6 +3989,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setHddBackupSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setHddBackupSettingResponse setHddBackupSettingResponse;
     }
     
@@ -3769,6 +4003,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public loginMDSToken loginMDSToken;
     }
     
@@ -3779,6 +4014,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class loginMDSTokenResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public loginMDSTokenResponse loginMDSTokenResponse;
     }
     
@@ -3792,6 +4028,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllCustomSizeScanSetting getAllCustomSizeScanSetting;
     }
     
@@ -3802,6 +4039,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllCustomSizeScanSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllCustomSizeScanSettingResponse getAllCustomSizeScanSettingResponse;
     }
     
@@ -3815,6 +4053,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setAllCustomSizeScanSetting setAllCustomSizeScanSetting;
     }
     
@@ -3825,6 +4064,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setAllCustomSizeScanSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setAllCustomSizeScanSettingResponse setAllCustomSizeScanSettingResponse;
     }
     
@@ -3838,6 +4078,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPrinterSetting getPrinterSetting;
     }
     
@@ -3848,6 +4089,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getPrinterSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPrinterSettingResponse getPrinterSettingResponse;
     }
     
@@ -3861,6 +4103,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPrinterSetting setPrinterSetting;
     }
     
@@ -3871,6 +4114,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setPrinterSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPrinterSettingResponse setPrinterSettingResponse;
     }
     
@@ -3884,6 +4128,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPanelCustomizeSetting getPanelCustomizeSetting;
     }
     
@@ -3894,6 +4139,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getPanelCustomizeSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getPanelCustomizeSettingResponse getPanelCustomizeSettingResponse;
     }
     
@@ -3907,6 +4153,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPanelCustomizeSetting setPanelCustomizeSetting;
     }
     
@@ -3917,6 +4164,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setPanelCustomizeSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setPanelCustomizeSettingResponse setPanelCustomizeSettingResponse;
     }
     
@@ -3930,6 +4178,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getCertificateSetting getCertificateSetting;
     }
     
@@ -3940,6 +4189,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getCertificateSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getCertificateSettingResponse getCertificateSettingResponse;
     }
     
@@ -3953,6 +4203,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setCertificateSetting setCertificateSetting;
     }
     
@@ -3963,6 +4214,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class setCertificateSettingResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public setCertificateSettingResponse setCertificateSettingResponse;
     }
     
@@ -3976,6 +4228,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createCertificate createCertificate;
     }
     
@@ -3986,6 +4239,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class createCertificateResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public createCertificateResponse createCertificateResponse;
     }
     
@@ -3999,6 +4253,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteCertificate deleteCertificate;
     }
     
@@ -4009,6 +4264,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class deleteCertificateResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public deleteCertificateResponse deleteCertificateResponse;
     }
     
@@ -4022,6 +4278,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importCertificate importCertificate;
     }
     
@@ -4032,6 +4289,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class importCertificateResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public importCertificateResponse importCertificateResponse;
     }
     
@@ -4045,6 +4303,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportCertificate exportCertificate;
     }
     
@@ -4055,6 +4314,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class exportCertificateResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public exportCertificateResponse exportCertificateResponse;
     }
     
@@ -4068,6 +4328,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public installUserPaperType installUserPaperType;
     }
     
@@ -4078,6 +4339,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class installUserPaperTypeResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public installUserPaperTypeResponse installUserPaperTypeResponse;
     }
     
@@ -4091,6 +4353,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public uninstallUserPaperType uninstallUserPaperType;
     }
     
@@ -4101,6 +4364,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class uninstallUserPaperTypeResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public uninstallUserPaperTypeResponse uninstallUserPaperTypeResponse;
     }
     
@@ -4114,6 +4378,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllUserPaperType getAllUserPaperType;
     }
     
@@ -4124,6 +4389,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllUserPaperTypeResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllUserPaperTypeResponse getAllUserPaperTypeResponse;
     }
     
@@ -4137,6 +4403,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllWorkflow getAllWorkflow;
     }
     
@@ -4147,6 +4414,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllWorkflowResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllWorkflowResponse getAllWorkflowResponse;
     }
     
@@ -4160,6 +4428,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getWorkflow getWorkflow;
     }
     
@@ -4170,6 +4439,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getWorkflowResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getWorkflowResponse getWorkflowResponse;
     }
     
@@ -4183,6 +4453,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public endWorkflow endWorkflow;
     }
     
@@ -4193,6 +4464,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class endWorkflowResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public endWorkflowResponse endWorkflowResponse;
     }
     
@@ -4206,6 +4478,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public suspendWorkflow suspendWorkflow;
     }
     
@@ -4216,6 +4489,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class suspendWorkflowResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public suspendWorkflowResponse suspendWorkflowResponse;
     }
     
@@ -4229,6 +4503,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resumeWorkflow resumeWorkflow;
     }
     
@@ -4239,6 +4514,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class resumeWorkflowResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public resumeWorkflowResponse resumeWorkflowResponse;
     }
     
@@ -4252,6 +4528,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeDeviceEvent subscribeDeviceEvent;
     }
     
@@ -4262,6 +4539,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class subscribeDeviceEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeDeviceEventResponse subscribeDeviceEventResponse;
     }
     
@@ -4275,6 +4553,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewDeviceEventSubscription renewDeviceEventSubscription;
     }
     
@@ -4285,6 +4564,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class renewDeviceEventSubscriptionResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewDeviceEventSubscriptionResponse renewDeviceEventSubscriptionResponse;
     }
     
@@ -4298,6 +4578,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeDeviceEvent unsubscribeDeviceEvent;
     }
     
@@ -4308,6 +4589,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class unsubscribeDeviceEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeDeviceEventResponse unsubscribeDeviceEventResponse;
     }
     
@@ -4321,6 +4603,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllDeviceEventSubscriptionInfo getAllDeviceEventSubscriptionInfo;
     }
     
@@ -4331,6 +4614,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllDeviceEventSubscriptionInfoResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getAllDeviceEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getAllDeviceEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("SubscriptionInfo", IsNullable=false)]
         public deviceEventListSubscriptionInfoType[] getAllDeviceEventSubscriptionInfoResponse1;
     }
@@ -4345,6 +4629,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeUserEvent subscribeUserEvent;
     }
     
@@ -4355,6 +4640,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class subscribeUserEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeUserEventResponse subscribeUserEventResponse;
     }
     
@@ -4368,6 +4654,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewUserEventSubscription renewUserEventSubscription;
     }
     
@@ -4378,6 +4665,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class renewUserEventSubscriptionResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewUserEventSubscriptionResponse renewUserEventSubscriptionResponse;
     }
     
@@ -4391,6 +4679,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeUserEvent unsubscribeUserEvent;
     }
     
@@ -4401,6 +4690,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class unsubscribeUserEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeUserEventResponse unsubscribeUserEventResponse;
     }
     
@@ -4414,6 +4704,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllUserEventSubscriptionInfo getAllUserEventSubscriptionInfo;
     }
     
@@ -4424,6 +4715,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllUserEventSubscriptionInfoResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getAllUserEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getAllUserEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("SubscriptionInfo", IsNullable=false)]
         public userEventListSubscriptionInfoType[] getAllUserEventSubscriptionInfoResponse1;
     }
@@ -4438,6 +4730,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeWorkflowEvent subscribeWorkflowEvent;
     }
     
@@ -4448,6 +4741,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class subscribeWorkflowEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public subscribeWorkflowEventResponse subscribeWorkflowEventResponse;
     }
     
@@ -4461,6 +4755,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewWorkflowEventSubscription renewWorkflowEventSubscription;
     }
     
@@ -4471,6 +4766,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class renewWorkflowEventSubscriptionResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public renewWorkflowEventSubscriptionResponse renewWorkflowEventSubscriptionResponse;
     }
     
@@ -4484,6 +4780,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeWorkflowEvent unsubscribeWorkflowEvent;
     }
     
@@ -4494,6 +4791,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class unsubscribeWorkflowEventResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public unsubscribeWorkflowEventResponse unsubscribeWorkflowEventResponse;
     }
     
@@ -4507,6 +4805,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getAllWorkflowEventSubscriptionInfo getAllWorkflowEventSubscriptionInfo;
     }
     
@@ -4517,6 +4816,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getAllWorkflowEventSubscriptionInfoResponse {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Name="getAllWorkflowEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlArrayAttribute("getAllWorkflowEventSubscriptionInfoResponse", Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         [System.Xml.Serialization.XmlArrayItemAttribute("SubscriptionInfo", IsNullable=false)]
         public workflowEventListSubscriptionInfoType[] getAllWorkflowEventSubscriptionInfoResponse1;
     }
@@ -4531,6 +4831,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getUserList getUserList;
     }
     
@@ -4541,6 +4842,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getUserListResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getUserListResponse getUserListResponse;
     }
     
@@ -4554,6 +4856,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         public sessionTokenType sessionHeader;
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDepartmentList getDepartmentList;
     }
     
@@ -4564,6 +4867,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
     public partial class getDepartmentListResponse1 {
         
         [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
         public getDepartmentListResponse getDepartmentListResponse;
     }
     
