@@ -71,7 +71,7 @@ namespace quaravan.ToolBox.Cloud
         /// answers or a retry limit shuts the process down. It is called at startup and then hourly
         /// from the update thread.
         /// </summary>
-        public static void UpdateStartupInfo(bool firstStart, string uid, string otp, string token)
+        public static void UpdateStartupInfo(bool firstStart, string uid, string otp, string token = null)
         {
             string currentUid = string.Empty;
             // While the request runs, the shared uid is switched to the system identity. It is
