@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.ServiceProcess;
 using System.Threading;
 using Microsoft.Win32;
+using ServiceManager;
 
 namespace Service
 {
@@ -28,6 +29,12 @@ namespace Service
     /// </summary>
     internal ServiceStatus GetStatus()
     {
+      // Mono has no service manager: its stand-in gives the state there.
+      if (MonoServiceManager.InUse)
+      {
+        ServiceControllerStatus? status = MonoServiceManager.GetStatus(name);
+        return status == null ? ServiceStatus.None : status == ServiceControllerStatus.Running ? ServiceStatus.Running : ServiceStatus.Stopped;
+      }
       ServiceController controller = GetService();
       if (controller != null)
       {
@@ -57,6 +64,11 @@ namespace Service
 
     internal void Start()
     {
+      if (MonoServiceManager.InUse)
+      {
+        MonoServiceManager.Start(name);
+        return;
+      }
       ServiceController controller = GetService();
       if (controller != null)
       {
@@ -74,6 +86,11 @@ namespace Service
 
     internal void Stop()
     {
+      if (MonoServiceManager.InUse)
+      {
+        MonoServiceManager.Stop(name);
+        return;
+      }
       ServiceController controller = GetService();
       if (controller != null)
       {
