@@ -474,8 +474,9 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         [XmlElementAttribute(Order=2)] public string Balance { get; set; }
     }
 
+    // In the namespace of ItemChoiceType, whose values name its elements.
     [System.SerializableAttribute()]
-    [XmlTypeAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
+    [XmlTypeAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/Common")]
     public partial class quotaManagementSettingType {
         [XmlElementAttribute("LocalQuota", typeof(jobQuotaType), Order=0)]
         [XmlElementAttribute("NetworkQuota", typeof(jobQuotaType), Order=0)]

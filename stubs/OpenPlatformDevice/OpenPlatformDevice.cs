@@ -24,6 +24,7 @@ namespace OpenPlatformDevice
         static readonly XNamespace Xop = "http://www.w3.org/2004/08/xop/include";
         public static readonly XNamespace Dc = "http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration";
         public static readonly XNamespace Log = "http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceRecord/Log";
+        public static readonly XNamespace EventService = "http://www.solvimextec.co.jp/e-STUDIO/EventService";
 
         readonly HttpListener listener = new HttpListener();
         readonly Thread thread;
@@ -124,6 +125,34 @@ namespace OpenPlatformDevice
         public string[] Subscribers(string kind)
         {
             lock (sync) { return subscriptions.TryGetValue(kind, out List<string> a) ? a.ToArray() : new string[0]; }
+        }
+
+        /// <summary>
+        /// Sends an event notification as the device does, to each address subscribed to the kind ("Device",
+        /// "User", "Workflow"): a one-way SOAP message whose body is &lt;deviceEventNotification&gt; (and so on)
+        /// in the EventService namespace, holding the given content. Returns how many addresses took it.
+        /// </summary>
+        public int Notify(string kind, params object[] content)
+        {
+            string operation = char.ToLowerInvariant(kind[0]) + kind.Substring(1) + "EventNotification";
+            byte[] message = Encoding.UTF8.GetBytes(new XElement(Soap + "Envelope", new XElement(Soap + "Body", new XElement(EventService + operation, content))).ToString(SaveOptions.DisableFormatting));
+            int sent = 0;
+            foreach (string address in Subscribers(kind))
+            {
+                try
+                {
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(address);
+                    request.Method = "POST";
+                    request.ContentType = "text/xml; charset=utf-8";
+                    request.Headers["SOAPAction"] = "\"" + EventService.NamespaceName + "/" + operation + "\"";
+                    request.Timeout = 10000;
+                    using (Stream stream = request.GetRequestStream()) { stream.Write(message, 0, message.Length); }
+                    using (request.GetResponse()) { }
+                    sent++;
+                }
+                catch (WebException) { }
+            }
+            return sent;
         }
 
         /// <summary>The balance the device holds for a user, as the device was given it.</summary>
