@@ -535,6 +535,18 @@ namespace OXPd.Domain.Media {
         ISO_INDEXCARD_100x150mm,
         
         AnyCustom,
+        
+        // Oversize variants the product's paper-format mapping (001 HpTools) names; no member above
+        // stands for them.
+        IsoA1Plus,
+        
+        IsoA2Plus,
+        
+        IsoA4Plus,
+        
+        IsoA5Extra,
+        
+        NaLetterPlus,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.6.1055.0")]
