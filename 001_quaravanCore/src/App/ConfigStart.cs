@@ -3,7 +3,6 @@ using System.Linq;
 
 using quaravan.Core.App;
 
-using quaravan.ToolBox.Logging;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.Log;
 

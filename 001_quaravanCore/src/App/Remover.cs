@@ -302,7 +302,7 @@ namespace quaravan.Core.App
             {
                 if( task.Class == ToolBox.Misc.TaskType.UserImport)
                 {
-                    Misc.Map<string, object> args = task.Args;
+                    ToolBox.Misc.Map<string, object> args = task.Args;
                     // Entries are compared as exact strings, so "a, b" keeps " b" even when b is
                     // removed. Except also drops duplicates: "a,a,b" minus {b} gives "a". An empty
                     // arg splits to one empty entry and is written back as an empty string.
@@ -312,7 +312,7 @@ namespace quaravan.Core.App
                     task.Args = args;
                 }else if(task.Class == ToolBox.Misc.TaskType.UserExport)
                 {
-                    Misc.Map<string, object> args = task.Args;
+                    ToolBox.Misc.Map<string, object> args = task.Args;
                     string[] oidsStrings = args.GetStringValue("oids").Split(',').Except(userOidsStrings).ToArray();
                     args.Put("oids", string.Join(",", oidsStrings));
                     task.Args = args;
@@ -342,14 +342,14 @@ namespace quaravan.Core.App
             {
                 if (task.Class == ToolBox.Misc.TaskType.UserImport)
                 {
-                    Misc.Map<string, object> args = task.Args;
+                    ToolBox.Misc.Map<string, object> args = task.Args;
                     string[] newDepartmentsNames = args.GetStringValue("departments").Split(',').Except(OidsStrings).ToArray();
                     args.Put("departments", string.Join(",", newDepartmentsNames));
                     task.Args = args;
                 }
                 else if (task.Class == ToolBox.Misc.TaskType.UserExport)
                 {
-                    Misc.Map<string, object> args = task.Args;
+                    ToolBox.Misc.Map<string, object> args = task.Args;
                     string[] oidsStrings = args.GetStringValue("oids").Split(',').Except(OidsStrings).ToArray();
                     args.Put("oids", string.Join(",", oidsStrings));
                     task.Args = args;

@@ -1,5 +1,5 @@
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 using System;

@@ -6,15 +6,13 @@ using quaravan.Core;
 using quaravan.Core.App;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Misc.TypeFinder;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Pwd;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,7 +25,6 @@ using System.Net.Http.Headers;
 using System.Security;
 using System.Text;
 using System.Threading;
-using TrapServer.Controllers;
 
 namespace quaravan.Core.Auth
 {

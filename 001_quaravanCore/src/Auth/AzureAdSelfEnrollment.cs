@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;

@@ -1,4 +1,4 @@
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;

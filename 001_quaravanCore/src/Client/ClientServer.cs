@@ -2,9 +2,7 @@ namespace quaravan.Core.Client
 {
     using quaravan.Core.DB;
     using quaravan.Core.DB.Client;
-    using quaravan.Core.DB.DataBase;
-    using quaravan.Core.Fax;
-    using quaravan.Core.JsonModels;
+    using static quaravan.Core.DB.DataBase;
     using quaravan.Core.Log;
     using quaravan.Core.Misc;
     using quaravan.ToolBox.Cloud;

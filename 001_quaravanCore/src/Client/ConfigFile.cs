@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.Dependency;
 using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
 using System.Security.Cryptography;

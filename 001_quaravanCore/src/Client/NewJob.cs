@@ -5,7 +5,6 @@ using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Util;
-using quaravan.Core.Util.Dependency;
 using quaravan.ToolBox.Misc;
 using Newtonsoft.Json.Linq;
 using System;

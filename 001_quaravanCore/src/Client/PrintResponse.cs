@@ -2,7 +2,6 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.Dependency;
 using quaravan.ToolBox.Misc;
 using Newtonsoft.Json;
 using System;

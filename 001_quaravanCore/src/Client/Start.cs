@@ -3,7 +3,6 @@ using quaravan.Core.DB.Client;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.Dependency;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

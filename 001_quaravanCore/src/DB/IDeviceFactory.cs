@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.Web;
 using quaravan.ToolBox.Misc;

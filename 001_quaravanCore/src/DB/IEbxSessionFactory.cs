@@ -38,9 +38,9 @@ namespace quaravan.Core.DB
         long Delete(OID oid);
         void DeleteHpSession(IEbxSession session);
         /// <summary>
-        /// accountingPriority defaults to Normal, so a call with five arguments gets Normal
-        /// priority.
+        /// accountingPriority defaults to BudgetInternal, so a call with five arguments takes the
+        /// internal budget first.
         /// </summary>
-        void ReduceBudgetAndBalance(IEbxSession session, IUser user, IDevice device, int amount, HpJobType hpJobType, AccountingPriority accountingPriority = AccountingPriority.Normal);
+        void ReduceBudgetAndBalance(IEbxSession session, IUser user, IDevice device, int amount, HpJobType hpJobType, AccountingPriority accountingPriority = AccountingPriority.BudgetInternal);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using quaravan.ToolBox.Misc;
 
-using quaravan.ToolBox.WinApi;
 
 namespace quaravan.Core.DB
 {

@@ -1,5 +1,4 @@
 using System;
-using quaravan.Core.App.Solvimex;
 
 namespace quaravan.Core.DB
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using quaravan.Core.App.Solvimex;
 
 namespace quaravan.Core.DB
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.App.SecurityGroups;
-using quaravan.Core.Auth.AzureAdAuthentication;
+using static quaravan.Core.Auth.AzureAdAuthentication;
 
 namespace quaravan.Core.DB
 {

@@ -1,4 +1,3 @@
-using quaravan.Core.Server.Ipp;
 using quaravan.Core.App;
 using quaravan.Core.Web;
 using quaravan.ToolBox.Misc;

@@ -1,7 +1,7 @@
 using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
 using quaravan.Core.App.SecurityGroups;
-using quaravan.Core.Auth.AzureAdAuthentication;
+using static quaravan.Core.Auth.AzureAdAuthentication;
 
 namespace quaravan.Core.DB
 {

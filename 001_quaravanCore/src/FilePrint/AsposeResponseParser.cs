@@ -1,7 +1,7 @@
 using quaravan.Core.App;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
+using static quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using quaravan.ToolBox.Misc;
 using System;
 using System.Collections.Generic;

@@ -10,12 +10,10 @@ using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.MailPrint;
-using quaravan.Core.FilePrint.Connectors;
 using quaravan.Core.Misc;
-using quaravan.Core.Authentication;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
+using static quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using quaravan.ToolBox.Misc;
 using Logger = quaravan.Core.Log.Logger;
 

@@ -1,8 +1,7 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using quaravan.ToolBox.Common;
 using quaravan.ToolBox.Misc;
 using System;

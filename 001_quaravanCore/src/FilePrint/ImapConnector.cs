@@ -1,8 +1,9 @@
 using Aspose.Email;
 using Aspose.Email.Clients;
 using Aspose.Email.Clients.Imap;
+using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailPrint;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;

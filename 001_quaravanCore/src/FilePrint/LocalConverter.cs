@@ -1,5 +1,4 @@
 using quaravan.ToolBox.Common;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using System;
 using System.IO;
 using quaravan.ToolBox.Cloud;

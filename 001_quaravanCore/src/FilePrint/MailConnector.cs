@@ -1,6 +1,7 @@
 using quaravan.Core.Auth;
+using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailPrint;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;

@@ -3,7 +3,7 @@ using System.Net;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.MailPrint;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.Misc;
 using quaravan.Core.DB.MailTemplate;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Aspose.Email.Clients.Pop3;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailPrint;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;

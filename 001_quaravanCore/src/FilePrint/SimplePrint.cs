@@ -2,7 +2,7 @@ using Aspose.Pdf;
 using Aspose.Pdf.Devices;
 using Aspose.Pdf.Facades;
 using quaravan.Core.Log;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
+using static quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using quaravan.ToolBox.Misc;
 using System;
 using System.Collections.Generic;

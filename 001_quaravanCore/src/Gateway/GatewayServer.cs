@@ -1,11 +1,10 @@
 using quaravan.Core.App;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.Gateway;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Drawing;
 using quaravan.ToolBox.Misc;
 using Newtonsoft.Json.Linq;
 using System;
@@ -19,7 +18,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using static quaravan.ToolBox.Cloud.Models;
 
 namespace quaravan.Core.Gateway
 {

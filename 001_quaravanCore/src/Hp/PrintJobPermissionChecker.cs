@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.App.SecurityGroups;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.Log;
 

@@ -1,6 +1,5 @@
 using quaravan.Core.DB;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.Server.Log;
 using System;
 using System.Security.Authentication;
 using System.Net.Mail;

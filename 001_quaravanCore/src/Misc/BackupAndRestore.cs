@@ -9,7 +9,6 @@ using System.Security.Policy;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
-using quaravan.Core.Server;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;

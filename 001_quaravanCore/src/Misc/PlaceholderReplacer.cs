@@ -441,89 +441,89 @@ namespace quaravan.Core.Misc
             switch (placeholder)
             {
                 case EPlaceholder.ProductName:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.general.product_name"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.general.product_name"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.ProductVersion:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.general.product_version"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.general.product_version"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.CurrentDate:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.general.current_date"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.general.current_date"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.CurrentTime:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.general.current_time"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.general.current_time"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.UsernameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.username_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.username_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.UsernameOld:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.username_old"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.username_old"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.UsernameNew:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.username_new"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.username_new"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Aliases:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.aliases"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.aliases"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.FullnameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.fullname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.fullname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Department:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.department"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.department"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.MailFrom:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.mail_from"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.mail_from"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.MailTo:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.mail_to"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.mail_to"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.MailSize:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.mail_size"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.mail_size"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.MailMaxSize:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.mail_max_size"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.mail_max_size"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.HomeDir:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.home_dir"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.home_dir"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Balance:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.balance"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.balance"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Limit:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.limit"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.limit"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Reserved:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.reserved"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.reserved"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Warnlimit:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.warn_limit"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.warn_limit"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Pin:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.pin"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.pin"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.PasswordResetUrl:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.user.password_reset_url"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.user.password_reset_url"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.JobnameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.jobname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.jobname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.FilenameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.filename_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.filename_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.DateSubmitted:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.submission_date"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.submission_date"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.TimeSubmitted:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.submission_time"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.submission_time"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.QueuenameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.queuename_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.queuename_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.QueuenameOld:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.queuename_old"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.queuename_old"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.QueuenameNew:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.queuename_new"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.queuename_new"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.QueueType:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.queuename_type"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.queuename_type"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.DevicenameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.devicename_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.devicename_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.ProjectNameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.projectname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.projectname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.SubProjectNameDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.subprojectname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.subprojectname_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.PopupTypeDefault:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.popuptype_default"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.popuptype_default"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Pages:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.pages"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.pages"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Cost:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.cost"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.cost"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.CurrentQuota:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.current_quota"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.current_quota"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.RequiredQuota:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.job.required_quota"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.job.required_quota"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.MaintenanceEnd:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.other.maintenance_end"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.other.maintenance_end"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.InternalLink:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.other.internal_link"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.other.internal_link"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.ExternalLink:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.other.external_link"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.other.external_link"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.Subject:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.other.subject"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.other.subject"), GetPlaceholderStringFromPlaceholder(placeholder));
                 case EPlaceholder.RuleName:
-                    return string.Format(quaravan.Core.Text.GetText("placeholder.description.other.rule_name"), GetPlaceholderStringFromPlaceholder(placeholder));
+                    return string.Format(quaravan.Core.Misc.Text.GetText("placeholder.description.other.rule_name"), GetPlaceholderStringFromPlaceholder(placeholder));
                 default:
                     return null;
             }

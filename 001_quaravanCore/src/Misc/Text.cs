@@ -13,7 +13,6 @@ using quaravan.Core.App;
 using quaravan.Core.Log;
 using quaravan.Core.Properties;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Extensions.Text;
 using quaravan.ToolBox.Misc;
 
 

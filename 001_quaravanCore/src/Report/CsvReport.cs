@@ -9,7 +9,7 @@ using quaravan.Core.App;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.DB;
 using quaravan.ToolBox;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.Core.Log;
 

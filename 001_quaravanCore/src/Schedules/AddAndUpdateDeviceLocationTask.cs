@@ -3,7 +3,7 @@ using quaravan.ToolBox.Misc;
 using System;
 using quaravan.Core.DB;
 using quaravan.Core.App.Management;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.Core.Util.Snmp;
 using quaravan.ToolBox;

@@ -3,7 +3,7 @@ using System.Globalization;
 
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.DataBase.factory;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;

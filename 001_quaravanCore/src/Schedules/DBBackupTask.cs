@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Logger;
 

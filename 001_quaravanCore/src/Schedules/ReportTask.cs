@@ -5,7 +5,7 @@ using System.Net.Mail;
 using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Report;

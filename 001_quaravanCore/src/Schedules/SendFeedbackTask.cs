@@ -9,7 +9,7 @@ using Microsoft.Win32;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 
 namespace quaravan.Core.Schedules
 {

@@ -5,7 +5,7 @@ using quaravan.Core.Sync;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.Misc;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 
 namespace quaravan.Core.Schedules
 {

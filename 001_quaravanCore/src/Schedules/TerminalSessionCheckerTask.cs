@@ -1,6 +1,6 @@
 using System;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.App;

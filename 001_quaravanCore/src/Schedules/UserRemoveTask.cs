@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.App;

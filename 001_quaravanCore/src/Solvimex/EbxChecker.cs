@@ -4,7 +4,7 @@ using System;
 using quaravan.Core.Util.Snmp;
 using quaravan.Core.Log;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.App;
 using quaravan.Core.Misc;
 

@@ -10,7 +10,6 @@ using static quaravan.Core.Auth.AzureAdAuthentication;
 using static quaravan.Core.Auth.LdapAuthentication;
 using quaravan.Core.DB;
 using quaravan.Core.DB.MailTemplate;
-using quaravan.Core.DBUpdate;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox;

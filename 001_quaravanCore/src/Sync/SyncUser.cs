@@ -4,8 +4,8 @@ using System.DirectoryServices;
 using System.DirectoryServices.AccountManagement;
 using System.Text.RegularExpressions;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.Auth.AzureAdAuthentication;
-using quaravan.Core.Auth.LdapAuthentication;
+using static quaravan.Core.Auth.AzureAdAuthentication;
+using static quaravan.Core.Auth.LdapAuthentication;
 using quaravan.Core.DB;
 using quaravan.Core.DB.NestedBson;
 

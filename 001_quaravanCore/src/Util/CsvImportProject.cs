@@ -7,7 +7,7 @@ using quaravan.Core.Misc;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Cloud;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 
 namespace quaravan.Core.Util
 {

@@ -1,6 +1,6 @@
 using quaravan.Core.Checker.Job;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailTemplate;
 using quaravan.Core.Envoirement;
 using quaravan.Core.Log;

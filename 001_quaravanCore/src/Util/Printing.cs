@@ -1,7 +1,7 @@
 using quaravan.Core.Misc;
 using quaravan.Core.Log;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.Client;
 using quaravan.PmBridge.GetFromPM.Data;
 using quaravan.ToolBox.Misc;

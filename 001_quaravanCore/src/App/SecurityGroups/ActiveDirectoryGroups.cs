@@ -7,11 +7,8 @@ using System.Threading;
 using System.Diagnostics;
 
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Interfaces;
-using quaravan.ToolBox.Logging;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
-using quaravan.Core.Interfaces;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 

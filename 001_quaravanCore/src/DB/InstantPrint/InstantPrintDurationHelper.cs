@@ -1,5 +1,4 @@
-using quaravan.DataBase;
-using quaravan.ToolBox.DB;
+using static quaravan.Core.DB.DataBase;
 using quaravan.ToolBox.Misc;
 
 namespace quaravan.Core.DB.InstantPrint

@@ -1,6 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
-using static quaravan.Core.Misc.MailTemplateHelper;
+using static quaravan.Core.DB.MailTemplate.MailTemplateHelper;
 
 namespace quaravan.Core.DB.MailTemplate
 {

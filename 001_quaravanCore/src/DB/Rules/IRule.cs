@@ -1,6 +1,5 @@
-using quaravan.Core.DB.MultiTableInheritance;
 using quaravan.Core.DB.NestedBson;
-using quaravan.Core.Auth.AzureAdAuthentication;
+using static quaravan.Core.Auth.AzureAdAuthentication;
 using quaravan.Core.App.SecurityGroups;
 using quaravan.ToolBox.Misc;
 using System;

@@ -3,7 +3,6 @@ using quaravan.ToolBox.Misc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
-using quaravan.Core.DB.MultiTableInheritance;
 using quaravan.Core.Web;
 namespace quaravan.Core.DB.Rules
 {

@@ -1,7 +1,6 @@
 using quaravan.Core.DB;
 using quaravan.Core.Util.Snmp;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.Server.Helper;
 namespace quaravan.Core.DB.SnmpTable{
     /// <summary>
     /// Uses the same service names as IPriceTable but holds strings, so a counter lines up with its

@@ -2,8 +2,6 @@ using quaravan.Core.DB;
 using quaravan.ToolBox;
 using quaravan.Core.Util.Snmp;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.Server.Log;
-using quaravan.Core.Server.Helper;
 using System.Collections.Generic;
 using quaravan.Core;
 namespace quaravan.Core.DB.SnmpTable {

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using quaravan.ToolBox.Cloud;
-using quaravan.Core.Server.Helper;
 namespace quaravan.Core.DB.Stat{
     public interface IStatFactory{
         IStat FindByOID(OID oid);

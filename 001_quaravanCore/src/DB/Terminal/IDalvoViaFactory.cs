@@ -2,8 +2,6 @@ using quaravan.Core.DB;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
-using quaravan.Core.Server.Helper;
-using quaravan.Core.Server.Log;
 using quaravan.Core.Web;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.DB.Terminal;

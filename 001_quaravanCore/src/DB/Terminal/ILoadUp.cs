@@ -1,5 +1,4 @@
 using quaravan.Core.DB.Terminal;
-using quaravan.Core.Server.Helper;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
 using System;

@@ -1,7 +1,5 @@
-using quaravan.Core.Server.Helper;
 using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
-using quaravan.Core.Server.Log;
 using quaravan.Core.DB;
 
 namespace quaravan.Core.DB.Terminal {

@@ -3,21 +3,9 @@ using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
 using System;
 using System.Collections.Generic;
-using quaravan.ToolBox.Drivers.ESCL;
-using quaravan.ToolBox.Drivers.ESCL.Jobs;
-using quaravan.ToolBox.Drivers.WSD;
-using quaravan.Core.JobParser;
 using quaravan.Core.DB.NestedBson;
-using quaravan.ToolBox.Drivers.WSD.Jobs;
-using quaravan.ToolBox.Drivers.WSD.ScanJobs;
 using Parameters = System.Collections.Generic.Dictionary<string, string>;
-using quaravan.Core.Documents;
-using quaravan.ToolBox.Drivers.WSD.JobStatistics;
-using quaravan.ToolBox.Printer.Command.RemoteControl;
-using quaravan.ToolBox.Printer.Command;
 using quaravan.Core.DB.Terminal;
-using quaravan.ToolBox.Printer.Command.RemoteControl.Device;
-using quaravan.ToolBox.Printer.Command.RemoteControl.Spooler;
 
 namespace quaravan.Core.DB.TerminalSession { 
 	/// <summary>

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.DB;
-using quaravan.Core.Server.Helper;
 using quaravan.Core.Web;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;

@@ -1,9 +1,7 @@
-using quaravan.Core.Server.Helper;
 using quaravan.ToolBox.Misc;
 using System;
 using quaravan.Core.DB;
 using quaravan.Core;
-using quaravan.Core.Server.Log;
 using System.Security.Cryptography;
 
 namespace quaravan.Core.DB.WixInstaller {

@@ -1,11 +1,9 @@
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.DB;
-using quaravan.Core.Server.Helper;
 using System.Xml.Serialization;
 using System;
 using quaravan.Core;
-using quaravan.Core.Server.Log;
 
 namespace quaravan.Core.DB.WixInstaller {
     public interface IWixInstallerFactory {

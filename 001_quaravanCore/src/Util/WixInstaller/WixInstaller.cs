@@ -4,7 +4,7 @@ using quaravan.ToolBox.Misc;
 using quaravan.ToolBox.Logger;
 using quaravan.Core.DB.Client;
 using quaravan.Core.App;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using System;
 using System.IO;
 using System.Collections.Generic;
