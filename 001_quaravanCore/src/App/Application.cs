@@ -13,10 +13,10 @@ namespace quaravan.Core.App
     static class Application
     {
         /// <summary>
-        /// Evaluated once when the type is initialised. Two product names are recognised and any
-        /// other gives unknown.
+        /// Evaluated once when the type is initialised. Two product names are recognised; any other
+        /// gives a value no declared CSProduct member stands for (unknown).
         /// </summary>
-        public static CSProduct CSProduct = ApplicationInfo.Product.Name == "MOPS" ? CSProduct.Mops : ApplicationInfo.Product.Name == "bririTo" ? CSProduct.bririTo : CSProduct.unknown;
+        public static CSProduct CSProduct = ApplicationInfo.Product.Name == "MOPS" ? CSProduct.MOPS : ApplicationInfo.Product.Name == "bririTo" ? CSProduct.BRIRITO : (CSProduct)(-1);
         internal static ProgrammVersion PackageVersion
         {
             get

@@ -395,7 +395,7 @@ namespace quaravan.Core.App
 
         public static string[] BraintreeDepositValues
         {
-            get { return GetJson("BraintreeDepositValues", new string[0]()); }
+            get { return GetJson("BraintreeDepositValues", new string[0]); }
             set { SetJson("BraintreeDepositValues", value); }
         }
 
@@ -1284,16 +1284,16 @@ namespace quaravan.Core.App
             set { SetDb("CurrencyFormatUsage", value ? 1 : 0); }
         }
 
-        public static string CurrencyNegativePattern
+        public static int CurrencyNegativePattern
         {
-            get { return GetDb("CurrencyNegativePattern", "-n $"); }
-            set { SetDb("CurrencyNegativePattern", value ?? string.Empty); }
+            get { return GetDb("CurrencyNegativePattern", (int)(8)); }
+            set { SetDb("CurrencyNegativePattern", value); }
         }
 
-        public static string CurrencyPositivePattern
+        public static int CurrencyPositivePattern
         {
-            get { return GetDb("CurrencyPositivePattern", "n $"); }
-            set { SetDb("CurrencyPositivePattern", value ?? string.Empty); }
+            get { return GetDb("CurrencyPositivePattern", (int)(3)); }
+            set { SetDb("CurrencyPositivePattern", value); }
         }
 
         public static string CurrencySymbol
@@ -2009,10 +2009,10 @@ namespace quaravan.Core.App
             set { SetDb("HpCheckCostsBeforePrint", value ? 1 : 0); }
         }
 
-        public static int HpConnectionTimeout
+        public static ushort HpConnectionTimeout
         {
-            get { return GetDb("HpConnectionTimeout", (int)(10000)); }
-            set { SetDb("HpConnectionTimeout", value); }
+            get { return (ushort)GetDb("HpConnectionTimeout", (int)10000); }
+            set { SetDb("HpConnectionTimeout", (int)value); }
         }
 
         public static bool HpDeviceDefaultOptionsEditable
@@ -2063,22 +2063,22 @@ namespace quaravan.Core.App
             set { SetDb("HpRemotePanelEnabled", value ? 1 : 0); }
         }
 
-        public static int HpResponseTimeout
+        public static ushort HpResponseTimeout
         {
-            get { return GetDb("HpResponseTimeout", (int)(30000)); }
-            set { SetDb("HpResponseTimeout", value); }
+            get { return (ushort)GetDb("HpResponseTimeout", (int)30000); }
+            set { SetDb("HpResponseTimeout", (int)value); }
         }
 
-        public static int HpRetries
+        public static ushort HpRetries
         {
-            get { return GetDb("HpRetries", (int)(3)); }
-            set { SetDb("HpRetries", value); }
+            get { return (ushort)GetDb("HpRetries", (int)3); }
+            set { SetDb("HpRetries", (int)value); }
         }
 
-        public static int HpRetryInterval
+        public static ushort HpRetryInterval
         {
-            get { return GetDb("HpRetryInterval", (int)(1000)); }
-            set { SetDb("HpRetryInterval", value); }
+            get { return (ushort)GetDb("HpRetryInterval", (int)1000); }
+            set { SetDb("HpRetryInterval", (int)value); }
         }
 
         public static int HpScanCanceledWaitDeleteHpJob
@@ -2211,6 +2211,12 @@ namespace quaravan.Core.App
         {
             get { return GetDb("KeepReportFiles", 0) == 1; }
             set { SetDb("KeepReportFiles", value ? 1 : 0); }
+        }
+
+        public static Lang Language
+        {
+            get { return (Lang)GetDb("Language", "en"); }
+            set { SetDb("Language", value == null ? "en" : value.ToString()); }
         }
 
         public static string LdapAdminName

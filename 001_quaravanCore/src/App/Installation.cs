@@ -283,7 +283,7 @@ namespace quaravan.Core.App
                         
                     if ((licensePeriodOfValidity == 0 || licenseValidTime > runtime))
                     {
-                        if (status == LicenseDataStatus.Correct)
+                        if (status == LicenseDataStatus.OK)
                         {
                             calculatedMode = SetInstallationDataFromLicense(licenseDataEfMops, licenseDataTallezo);
                             licenceActive = calculatedMode == Mode.Licensed;
@@ -437,7 +437,7 @@ namespace quaravan.Core.App
             }
 
             LicenseDataStatus licenseDataStatus = ApplicationInfo.Product.Name == "talleZo" ? licenseDataTallezo.Validate() : licenseDataEfMops.Validate();
-            if (licenseDataStatus == LicenseDataStatus.Correct)
+            if (licenseDataStatus == LicenseDataStatus.OK)
             {
                 if (ApplicationInfo.Product.Name == "talleZo")
                 {

@@ -106,11 +106,11 @@ namespace quaravan.Core.App
                 var validHw = currentToken.BiosID == licenceToken.BiosID || currentToken.SystemID == licenceToken.SystemID;
                 bool ok = validDomain && (validHw || validHostname);
                 if (ok)
-                    return LicenseDataStatus.Correct;
+                    return LicenseDataStatus.OK;
                 else if (validDomain || validHw)
-                    return LicenseDataStatus.Correct;
+                    return LicenseDataStatus.OK;
             }
-            return LicenseDataStatus.Incorrect;
+            return LicenseDataStatus.None;
         }
 
         internal InstallToken GetCurrentToken()

@@ -112,16 +112,16 @@ namespace quaravan.Core.App
 
                 if (domainCorrect && (biosIdCorrect || hostNameCorrect))
                 {
-                    return LicenseDataStatus.Valid;
+                    return LicenseDataStatus.OK;
                 }
 
                 if (domainCorrect || biosIdCorrect)
                 {
-                    return LicenseDataStatus.Valid;
+                    return LicenseDataStatus.OK;
                 }
             }
 
-            return LicenseDataStatus.Invalid;
+            return LicenseDataStatus.None;
         }
 
         internal InstallToken GetCurrentToken()

@@ -1,4 +1,5 @@
 using System;
+using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
 
 namespace quaravan.Core.App

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using quaravan.Core.Log;
 using System;
+using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -84,7 +84,7 @@ namespace quaravan.Core.App
         {
             //delete associated jobs
             List<DB.IJob> jobs = DB.DataBase.JobFactory.GetAllForUsers(userOids);
-            new Util.JobRemover().DeleteJobsNoSourceLog(jobs, ToolBox.Misc.EcoReason.TotalDelete);
+            new Util.JobRemover().DeleteJobsNoSourceLog(jobs, ToolBox.Misc.EcoReason.DeletedByPolicy);
 
             //delete user permissions
             DB.DataBase.PermissionFactory.DeleteAllForUsers(execUser, userOids);
@@ -239,7 +239,7 @@ namespace quaravan.Core.App
             {
                 // Only EntraId permissions are checked, and the group domain is matched by the
                 // string form of the oid. Each match is deleted in its own call.
-                if(permission.ContentType == ToolBox.Misc.PermContentType.EntraId && permission.GroupEntraIdDomain.ToString() == domain.Oid.ToString())
+                if(permission.ContentType == ToolBox.Misc.PermContentType.Group_Entra_Id && permission.GroupEntraIdDomain.ToString() == domain.Oid.ToString())
                 {
                     DB.DataBase.PermissionFactory.Delete(execUser, new List<DB.OID> { permission.Oid });
                 }

@@ -39,7 +39,7 @@ namespace quaravan.Core.Auth
                     throw AuthException.UserNotAllowed;
                 }
 
-                if (user.Login.Type == LoginType.Database)
+                if (user.Login.Type == LoginType.Internal)
                 {
                     if (isRadiusAuth)
                     {
@@ -59,12 +59,12 @@ namespace quaravan.Core.Auth
                     return user;
                 }
 
-                if (user.Login.Type == LoginType.LDAP)
+                if (user.Login.Type == LoginType.Ldap)
                 {
                     return LdapAuthentication.Validate(user.Name, password);
                 }
 
-                if (user.Login.Type == LoginType.AzureAD)
+                if (user.Login.Type == LoginType.AzureAd)
                 {
                     return AzureAdAuthentication.Validate(user.Name, password);
                 }
@@ -90,8 +90,8 @@ namespace quaravan.Core.Auth
 
             if (popup && Config.PopupCreateUnknownUsers)
             {
-                IUser newUser = DataBase.UserFactory.Create(userName, UserCreatorType.UserAuth);
-                newUser.Login.Type = LoginType.Database;
+                IUser newUser = DataBase.UserFactory.Create(userName, UserCreatorType.INTERNAL);
+                newUser.Login.Type = LoginType.Internal;
                 newUser.Login.Password = password;
                 newUser.PopupType = Config.UnknownUserPopupType;
                 Logger
@@ -128,18 +128,18 @@ namespace quaravan.Core.Auth
                     return user;
                 }
 
-                if (user.Login.Type == LoginType.AD)
+                if (user.Login.Type == LoginType.Domain)
                 {
                     DomainAuthentication domain = new DomainAuthentication();
                     return domain.ValidateBySamAccountName(user);
                 }
 
-                if (user.Login.Type == LoginType.LDAP)
+                if (user.Login.Type == LoginType.Ldap)
                 {
                     return LdapAuthentication.ValidateByName(user);
                 }
 
-                if (user.Login.Type == LoginType.AzureAD)
+                if (user.Login.Type == LoginType.AzureAd)
                 {
                     return AzureAdAuthentication.ValidateByName(user);
                 }
@@ -173,14 +173,14 @@ namespace quaravan.Core.Auth
 
                 if (popup && Config.PopupCreateUnknownUsers)
                 {
-                    newUser = DataBase.UserFactory.Create(userName, UserCreatorType.UserAuth);
+                    newUser = DataBase.UserFactory.Create(userName, UserCreatorType.INTERNAL);
                 }
                 else
                 {
-                    newUser = DataBase.UserFactory.Create(userName, UserCreatorType.UserPrintPin);
+                    newUser = DataBase.UserFactory.Create(userName, UserCreatorType.INTERNAL);
                 }
 
-                newUser.Login.Type = LoginType.Database;
+                newUser.Login.Type = LoginType.Internal;
 
                 if (popup)
                 {
@@ -226,18 +226,18 @@ namespace quaravan.Core.Auth
                     return user;
                 }
 
-                if (user.Login.Type == LoginType.AD)
+                if (user.Login.Type == LoginType.Domain)
                 {
                     DomainAuthentication domain = new DomainAuthentication();
                     return domain.ValidateBySamAccountName(user);
                 }
 
-                if (user.Login.Type == LoginType.LDAP)
+                if (user.Login.Type == LoginType.Ldap)
                 {
                     return LdapAuthentication.ValidateByName(user);
                 }
 
-                if (user.Login.Type == LoginType.AzureAD)
+                if (user.Login.Type == LoginType.AzureAd)
                 {
                     return AzureAdAuthentication.ValidateByName(user);
                 }
@@ -280,18 +280,18 @@ namespace quaravan.Core.Auth
                     return user;
                 }
 
-                if (user.Login.Type == LoginType.AD)
+                if (user.Login.Type == LoginType.Domain)
                 {
                     DomainAuthentication domain = new DomainAuthentication();
                     return domain.ValidateBySamAccountName(user);
                 }
 
-                if (user.Login.Type == LoginType.LDAP)
+                if (user.Login.Type == LoginType.Ldap)
                 {
                     return LdapAuthentication.ValidateByName(user);
                 }
 
-                if (user.Login.Type == LoginType.AzureAD)
+                if (user.Login.Type == LoginType.AzureAd)
                 {
                     return AzureAdAuthentication.ValidateByName(user);
                 }
@@ -324,7 +324,7 @@ namespace quaravan.Core.Auth
                 return false;
             }
 
-            if (user.Login.Type != LoginType.AD && user.Login.Type != LoginType.LDAP && user.Login.Type != LoginType.AzureAD)
+            if (user.Login.Type != LoginType.Domain && user.Login.Type != LoginType.Ldap && user.Login.Type != LoginType.AzureAd)
             {
                 return false;
             }
@@ -349,7 +349,7 @@ namespace quaravan.Core.Auth
                 return false;
             }
 
-            if (user.Login.Type == LoginType.AD)
+            if (user.Login.Type == LoginType.Domain)
             {
                 if (manuallyStarted)
                 {
@@ -387,7 +387,7 @@ namespace quaravan.Core.Auth
                 }
             }
 
-            if (user.Login.Type == LoginType.LDAP)
+            if (user.Login.Type == LoginType.Ldap)
             {
                 if (manuallyStarted)
                 {
@@ -425,7 +425,7 @@ namespace quaravan.Core.Auth
                 }
             }
 
-            if (user.Login.Type == LoginType.AzureAD)
+            if (user.Login.Type == LoginType.AzureAd)
             {
                 if (manuallyStarted)
                 {
@@ -475,7 +475,7 @@ namespace quaravan.Core.Auth
                 return pin;
             }
 
-            if (user.Login.Type != LoginType.AD && user.Login.Type != LoginType.LDAP && user.Login.Type != LoginType.AzureAD)
+            if (user.Login.Type != LoginType.Domain && user.Login.Type != LoginType.Ldap && user.Login.Type != LoginType.AzureAd)
             {
                 return pin;
             }
@@ -500,19 +500,19 @@ namespace quaravan.Core.Auth
                 return pin;
             }
 
-            if (user.Login.Type == LoginType.AD)
+            if (user.Login.Type == LoginType.Domain)
             {
                 DomainAuthentication domainAuth = new DomainAuthentication();
                 return domainAuth.UpdatePin(user, domain, pin, alwaysOverwrite);
             }
 
-            if (user.Login.Type == LoginType.LDAP)
+            if (user.Login.Type == LoginType.Ldap)
             {
                 LdapAuthentication domainAuth = new LdapAuthentication();
                 return domainAuth.UpdatePin(user, domain, pin, alwaysOverwrite);
             }
 
-            if (user.Login.Type == LoginType.AzureAD)
+            if (user.Login.Type == LoginType.AzureAd)
             {
                 return AzureAdAuthentication.UpdatePin(user, domain, pin, alwaysOverwrite);
             }

@@ -214,7 +214,7 @@ namespace quaravan.Core.Auth
 		{
 			var domain = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
 			if (domain == null ||
-				domain.Type != DomainType.AZURE_AD ||
+				domain.Type != DomainType.AzureAd ||
 				domain.AzureAd.SelfEnrollment)
 			{
 				return new List<AzureAdGroup>();
@@ -297,9 +297,9 @@ namespace quaravan.Core.Auth
 
 		private static void CheckAndSetEntraIdGroupsActive2()
 		{
-			foreach (IPermission permission in DataBase.PermissionFactory.GetAll())
+			foreach (DB.IPermission permission in DataBase.PermissionFactory.GetAll())
 			{
-				if (permission.ContentType == PermContentType.AZURE_AD_GROUPS)
+				if (permission.ContentType == PermContentType.Group_Entra_Id)
 				{
 					if (permission.DirectPermsOrNull != null)
 					{
@@ -705,7 +705,7 @@ namespace quaravan.Core.Auth
 			try
 			{
 				var user = DataBase.UserFactory.FindByNameOrAliasOrUpn(username, true);
-				if (user == null || user.Login.Type != LoginType.AZURE_AD)
+				if (user == null || user.Login.Type != LoginType.AzureAd)
 					throw AuthException.UserNotFound;
 
 				var domain = DataBase.DomainFactory.FindByName(user.Login.DomainName);

@@ -246,7 +246,7 @@ namespace quaravan.Core.Auth
         {
             // Domain defaults below are copied only here, at creation. UpdateUserInfo does not
             // apply them again.
-            IUser user = UserFactory.Create(name, UserCreatorType.AzureDomainEnrollment);
+            IUser user = UserFactory.Create(name, UserCreatorType.USER_PORTAL);
             /*
              *  Pin is generated and set if generate random is on.
              *  Otherwise the pin will be set when user manualy deside to set pin using the userportal.

@@ -356,8 +356,8 @@ namespace quaravan.Core.Auth
 				// this login are stored only on a new record; an existing user gets neither here.
 				if (user == null && Config.DomainUserAutoCreate)
 				{
-					user = DataBase.UserFactory.Create(userPrincipal.SamAccountName, UserCreatorType.DomainAutomatic);
-					user.Login.Type = LoginType.DomainAD;
+					user = DataBase.UserFactory.Create(userPrincipal.SamAccountName, UserCreatorType.IMPORT);
+					user.Login.Type = LoginType.Domain;
 					user.Login.DomainId = domain.Oid;
 					user.Login.DomainName = domain.Name;
 					user.Login.Guid = userPrincipal.Guid.ToString();
@@ -505,7 +505,7 @@ namespace quaravan.Core.Auth
 						IDepartment departmentFactory = DataBase.DepartmentFactory.FindByName(text2, true);
 						if (departmentFactory == null)
 						{
-							departmentFactory = DataBase.DepartmentFactory.Create(text2, DepartmentType.Unit, text3);
+							departmentFactory = DataBase.DepartmentFactory.Create(text2, DepartmentType.OrgUnit, text3);
 						}
 						user.SetDepartment(departmentFactory);
 						return;
@@ -522,8 +522,8 @@ namespace quaravan.Core.Auth
 				// the user found by name, and creates one only when that is null.
 				if (user == null && Config.DomainUserAutoCreate)
 				{
-					user = DataBase.UserFactory.Create(ldapUser.Name, UserCreatorType.DomainAutomatic);
-					user.Login.Type = LoginType.DomainLDAP;
+					user = DataBase.UserFactory.Create(ldapUser.Name, UserCreatorType.IMPORT);
+					user.Login.Type = LoginType.Ldap;
 					user.Login.DomainId = domain.Oid;
 					user.Login.DomainName = domain.Name;
 					user.Fullname = ldapUser.FullName;
@@ -614,7 +614,7 @@ namespace quaravan.Core.Auth
 						IDepartment departmentFactory2 = DataBase.DepartmentFactory.FindByName(text5, true);
 						if (departmentFactory2 == null)
 						{
-							departmentFactory2 = DataBase.DepartmentFactory.Create(text5, DepartmentType.Unit, text6);
+							departmentFactory2 = DataBase.DepartmentFactory.Create(text5, DepartmentType.OrgUnit, text6);
 						}
 						user.SetDepartment(departmentFactory2);
 						return;
@@ -629,8 +629,8 @@ namespace quaravan.Core.Auth
 			{
 				if (user == null && Config.DomainUserAutoCreate)
 				{
-					user = DataBase.UserFactory.Create(azureAdUser.UserPrincipalName, UserCreatorType.DomainAutomatic);
-					user.Login.Type = LoginType.DomainAzureAd;
+					user = DataBase.UserFactory.Create(azureAdUser.UserPrincipalName, UserCreatorType.IMPORT);
+					user.Login.Type = LoginType.AzureAd;
 					user.Login.DomainId = domain.Oid;
 					user.Login.DomainName = domain.Name;
 					user.Fullname = azureAdUser.FullName;
@@ -728,7 +728,7 @@ namespace quaravan.Core.Auth
 						IDepartment departmentFactory3 = DataBase.DepartmentFactory.FindByName(text7, true);
 						if (departmentFactory3 == null)
 						{
-							departmentFactory3 = DataBase.DepartmentFactory.Create(text7, DepartmentType.Unit, text8);
+							departmentFactory3 = DataBase.DepartmentFactory.Create(text7, DepartmentType.OrgUnit, text8);
 						}
 						user.SetDepartment(departmentFactory3);
 						return;

@@ -78,8 +78,8 @@ namespace quaravan.Core.Auth
 
                 if (user == null)
                 {
-                    user = DataBase.UserFactory.Create(username, UserCreatorType.UserPrintPin);
-                    user.Login.Type = LoginType.Database;
+                    user = DataBase.UserFactory.Create(username, UserCreatorType.INTERNAL);
+                    user.Login.Type = LoginType.Internal;
                     Logger
                         .System()
                         .Info($"New internal user '{user.Name}' created");

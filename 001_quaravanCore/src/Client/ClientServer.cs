@@ -207,7 +207,7 @@ namespace quaravan.Core.Client
 
             if (CloudManager.StartupInfo.IsSmallBusinessHost)
             {
-                _ = ToolBox.Cloud.SmallBusiness.SetUidFromHost(context.Request.Headers.Get("Host"));
+                ToolBox.Cloud.SmallBusiness.SetUidFromHost(context.Request.Headers.Get("Host"));
 
                 StartupInfoData startupInfoData = ToolBox.Cloud.CloudManager.StartupInfo.SmallBusinessDatas.FirstOrDefault(d => d.Uid == SmallBusiness.StaticUid);
                 if (startupInfoData == null)
@@ -303,7 +303,7 @@ namespace quaravan.Core.Client
                 {
                     OperationId = clientOperationId,
                     Ok = false,
-                    ErrorType = ClientOperationErrorType.Other,
+                    ErrorType = ClientOperationErrorType.OtherError,
                     ErrorMessage = ex.Message,
                     Created = DateTime.Now
                 });
@@ -333,7 +333,7 @@ namespace quaravan.Core.Client
                     {
                         OperationId = clientOperationId,
                         Ok = false,
-                        ErrorType = ClientOperationErrorType.Other,
+                        ErrorType = ClientOperationErrorType.OtherError,
                         ErrorMessage = ex.Message,
                         Created = DateTime.Now
                     });
@@ -749,7 +749,7 @@ namespace quaravan.Core.Client
                                     Logger.General().Info(client.Id, "Found ClientOperationState OperationId=" + releaseJobClientOperation.OperationId + " clientOperationState.ErrorMessage=" + clientOperationState.ErrorMessage);
                                 }
 
-                                if (clientOperationState.ErrorType == ClientOperationErrorType.Other)
+                                if (clientOperationState.ErrorType == ClientOperationErrorType.OtherError)
                                 {
                                     EventLogger.Error("client_service.error.printing", new[] { clientOperationState.ErrorMessage, GetPrintJobsString(releaseJobInfos) });
                                     errorPrinting = releaseJobInfos.Count;

@@ -93,26 +93,26 @@ namespace quaravan.Core.Client
                if ( Config.StartPopupServer && Config.PopupAssignUnknownJobs && ( Config.UnknownUserPopupType == PopupType.UnknownUserAfterFailedLogin || Config.UnknownUserPopupType == PopupType.UnknownUserBeforeAnyLogin || Config.UnknownUserPopupType == PopupType.MultipleUserAssignment ) )
                   {
                      // Creates a user named after the job for popups like "WithCode" and "No user known"
-                     string tempJobHolder = CreatorType.Client.ToString() + "_" + Guid.NewGuid().ToString();
-                     IUser tempUserWhichHoldsTheJobSoThatThePopupCanBeConfigured = DataBase.UserFactory.Create( tempJobHolder, UserCreatorType.Client );
+                     string tempJobHolder = CreatorType.CLIENT_SERVICE.ToString() + "_" + Guid.NewGuid().ToString();
+                     IUser tempUserWhichHoldsTheJobSoThatThePopupCanBeConfigured = DataBase.UserFactory.Create( tempJobHolder, UserCreatorType.POPUP );
 
 						// in order to create the popup, a job must be created but not be associated with the job, because no user is known yet
 						// this job then gets associated with the temporary user, which will be reassigned to a real user when the popup is handled
-						popupUnknownUserJob = DataBase.JobFactory.Create( tempUserWhichHoldsTheJobSoThatThePopupCanBeConfigured, queue, printJobData, CreatorType.Client, false );
+						popupUnknownUserJob = DataBase.JobFactory.Create( tempUserWhichHoldsTheJobSoThatThePopupCanBeConfigured, queue, printJobData, CreatorType.CLIENT_SERVICE, false );
 
 						// BEGIN create user for popup job depending on string JobId
-						user = DataBase.UserFactory.Create( CreatorType.Client.ToString() + "_" + printJobData.SendingHost + "_" + popupUnknownUserJob.JobId, UserCreatorType.Client );
+						user = DataBase.UserFactory.Create( CreatorType.CLIENT_SERVICE.ToString() + "_" + printJobData.SendingHost + "_" + popupUnknownUserJob.JobId, UserCreatorType.POPUP );
 						user.PopupUnknownUserJobId = popupUnknownUserJob.JobId;
 						user.PopupType = Config.UnknownUserPopupType;
-						user.Login.Type = LoginType.Password;
+						user.Login.Type = LoginType.Internal;
 						user.Login.Password = Tools.GetUniqueKey( 16 ); // this password will never be used
-						user.AccountingType = UserAccType.NotSet;
+						user.AccountingType = UserAccType.None;
 						user.IsActivated = false;
 						// END create user for popup job
 						popupUnknownUserJob.ChangeUser( user );
 						popupUnknownUserJob.PopupType = Config.UnknownUserPopupType;
 
-						Logger.General().Info( jobSendingHost, CreatorType.Client.ToString() + " Created job for " + popupUnknownUserJob.UserName );
+						Logger.General().Info( jobSendingHost, CreatorType.CLIENT_SERVICE.ToString() + " Created job for " + popupUnknownUserJob.UserName );
 
                      // delete temporary holder user at DB
                      List<OID> tempUserOids = new List<OID>();

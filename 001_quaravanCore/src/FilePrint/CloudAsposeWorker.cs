@@ -198,7 +198,7 @@ namespace quaravan.Core.FilePrint
                                 {
                                     EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
                                     MailPrintName = mailPrint.Name,
-                                    Type = CloudHeaderType.MailPrint,
+                                    Type = CloudHeaderType.GetEmailAndConvert,
                                     AsposeMailProtocol = GetAsposeMailProtocol(mailPrint)
                                 };
 
@@ -334,7 +334,7 @@ namespace quaravan.Core.FilePrint
                 var hdr = new AsposeConvertMailsRequest()
                 {
                     EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
-                    Type = CloudHeaderType.MailPrint,
+                    Type = CloudHeaderType.GetEmailAndConvert,
                     ConvertFormat = format,
                     MinImageSize = mailPrint.MinImageSize,
                     MailPrintDeleteMail = Config.MailPrintDeleteMail,
@@ -423,7 +423,7 @@ namespace quaravan.Core.FilePrint
                 {
                     EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
                     MailPrintName = mailPrint.Name,
-                    Type = CloudHeaderType.MailPrint,
+                    Type = CloudHeaderType.GetEmailAndConvert,
                     AsposeMailProtocol = GetAsposeMailProtocol(mailPrint),
                 };
 
@@ -515,9 +515,9 @@ namespace quaravan.Core.FilePrint
                         user = DataBase.UserFactory.FindByMailAddress(mailAddress);
                         if (user == null)
                         {
-                            user = DataBase.UserFactory.Create(mailAddress, UserCreatorType.MailPrint);
+                            user = DataBase.UserFactory.Create(mailAddress, UserCreatorType.MAIL_PRINT);
                             user.Fullname = mailAddress;
-                            user.Login.Type = LoginType.Manual;
+                            user.Login.Type = LoginType.Internal;
                             user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
                             user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
                             user.PrimaryEmail = mailAddress;
@@ -541,7 +541,7 @@ namespace quaravan.Core.FilePrint
                 }
 
                 var createdJob = SimplePrint.CreatePrintJob(user, queue, printJobInfo, fileStream,
-                    quaravan.ToolBox.Misc.CreatorType.MailPrint, convertionTime, convTime, mailPrint.Name, analyzeData);
+                    quaravan.ToolBox.Misc.CreatorType.EMAIL, convertionTime, convTime, mailPrint.Name, analyzeData);
 
                 var doc = jobName + Common.SplitterBetweenNameAndJobId + createdJob.JobId;
 
@@ -572,12 +572,12 @@ namespace quaravan.Core.FilePrint
                 var connector = new ImapConnector(mailPrint);
                 isMailPrinting = connector.CheckMail(mailInfo.From, mailInfo.Subject, mailInfo.Size, mailPrint);
             }
-            else if (mailPrint.Protocol == MailPrintProtocol.EWS && mailPrint.Exchange != null)
+            else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE && mailPrint.Exchange != null)
             {
                 var connector = new ExchangeConnector(mailPrint);
                 isMailPrinting = connector.CheckMail(mailInfo.From, mailInfo.Subject, mailInfo.Size, mailPrint);
             }
-            else if (mailPrint.Protocol == MailPrintProtocol.ExchangeOnline && mailPrint.ExchangeOnline != null)
+            else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE_ONLINE && mailPrint.ExchangeOnline != null)
             {
                 var connector = new ExchangeOnlineConnector(mailPrint);
                 isMailPrinting = connector.CheckMail(mailInfo.From, mailInfo.Subject, mailInfo.Size, mailPrint);
@@ -627,7 +627,7 @@ namespace quaravan.Core.FilePrint
                     ClientTimeout = Config.MailPrintImapTimeout
                 };
             }
-            else if (resultProtocol.Protocol == MailPrintProtocol.EWS && mailPrint.Exchange != null)
+            else if (resultProtocol.Protocol == MailPrintProtocol.EXCHANGE && mailPrint.Exchange != null)
             {
                 resultProtocol.ExchangeProtocol = new AsposeMailProtocol.Exchange()
                 {
@@ -638,7 +638,7 @@ namespace quaravan.Core.FilePrint
                     ClientTimeout = Config.MailPrintExchangeTimeout
                 };
             }
-            else if (resultProtocol.Protocol == MailPrintProtocol.ExchangeOnline && mailPrint.ExchangeOnline != null)
+            else if (resultProtocol.Protocol == MailPrintProtocol.EXCHANGE_ONLINE && mailPrint.ExchangeOnline != null)
             {
                 resultProtocol.ExchangeOnlineProtocol = new AsposeMailProtocol.ExchangeOnline()
                 {

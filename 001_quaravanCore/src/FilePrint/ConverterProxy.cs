@@ -88,7 +88,7 @@ namespace quaravan.Core.FilePrint {
         client.Timeout = TimeSpan.FromMilliseconds(App.Config.AsposeModuleRequestTimeout).Add(TimeSpan.FromMinutes(1)); //Adding 1 minute to ensure that Cloud will response before MPS
         AsposeConvertFileRequest convertRequest = new AsposeConvertFileRequest {
           EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
-          Type = CloudHeaderType.Small,
+          Type = CloudHeaderType.ConvertToPdf,
           Method = methodName,
           FileId = filename,
           ConvertFormat = convertFormat

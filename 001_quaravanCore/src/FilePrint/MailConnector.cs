@@ -91,9 +91,9 @@ namespace quaravan.Core.FilePrint
                     user = UserFactory.FindByMailAddress(this.from);
                     if (user == null)
                     {
-                        user = UserFactory.Create(this.from, ToolBox.Misc.UserCreatorType.MailPrint);
+                        user = UserFactory.Create(this.from, ToolBox.Misc.UserCreatorType.MAIL_PRINT);
                         user.Fullname = this.from;
-                        user.Login.Type = LoginType.Anonymous;
+                        user.Login.Type = LoginType.Internal;
                         user.Pin = UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
                         user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
                         user.PrimaryEmail = this.from;
@@ -239,10 +239,10 @@ namespace quaravan.Core.FilePrint
                         case MailPrintProtocol.IMAP:
                             count = new ImapConnector(mailPrint).TestServer();
                             break;
-                        case MailPrintProtocol.Exchange:
+                        case MailPrintProtocol.EXCHANGE:
                             count = new ExchangeConnector(mailPrint).TestServer();
                             break;
-                        case MailPrintProtocol.ExchangeOnline:
+                        case MailPrintProtocol.EXCHANGE_ONLINE:
                             count = new ExchangeOnlineConnector(mailPrint).TestServer();
                             break;
                     }
@@ -288,14 +288,14 @@ namespace quaravan.Core.FilePrint
                 if (String.IsNullOrEmpty(mailPrint.Imap.Username))
                     return false;
             }
-            else if (mailPrint.Protocol == MailPrintProtocol.Exchange)
+            else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE)
             {
                 if (String.IsNullOrEmpty(mailPrint.Exchange.EwsUrl))
                     return false;
                 if (String.IsNullOrEmpty(mailPrint.Exchange.Username))
                     return false;
             }
-            else if (mailPrint.Protocol == MailPrintProtocol.ExchangeOnline)
+            else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE_ONLINE)
             {
                 if (String.IsNullOrEmpty(mailPrint.ExchangeOnline.ClientId))
                     return false;

@@ -103,7 +103,7 @@ namespace quaravan.Core.FilePrint
                         Stream stream;
                         if (new FileInfo(currentItem.UniqueFilepath).Extension.Equals(".enc"))
                         {
-                            stream = Crypter.GetCsDecrypt(currentItem.UniqueFilepath, ref secondfileSteam);
+                            stream = Crypter.GetCsDecrypt(currentItem.UniqueFilepath, out secondfileSteam);
                             // Outside cloud mode, the file is fully decrypted into memory and the
                             // crypto stream is disposed before printing.
                             if (!Core.App.Config.CloudMode)

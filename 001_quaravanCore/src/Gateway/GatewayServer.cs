@@ -282,7 +282,7 @@ namespace quaravan.Core.Gateway
                 {
                     OperationId = gatewayOperationId,
                     Ok = false,
-                    ErrorType = GatewayOperationErrorType.GeneralException,
+                    ErrorType = GatewayOperationErrorType.OtherError,
                     ErrorMessage = ex.Message,
                     Created = DateTime.Now
                 });
@@ -307,7 +307,7 @@ namespace quaravan.Core.Gateway
                     {
                         OperationId = gatewayOperationId,
                         Ok = false,
-                        ErrorType = GatewayOperationErrorType.GeneralException,
+                        ErrorType = GatewayOperationErrorType.OtherError,
                         ErrorMessage = ex.Message,
                         Created = DateTime.Now
                     });

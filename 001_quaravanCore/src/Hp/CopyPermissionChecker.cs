@@ -94,7 +94,7 @@ namespace quaravan.Core.Hp
             }
 
             return DataBase.PermissionFactory.CheckUserHpPermission(user, groups, device, hpPermissionKey) ==
-                   PermissionCheckerResult.Ok;
+                   PermissionCheckerResult.OK;
         }
     }
 }

@@ -272,7 +272,7 @@ namespace quaravan.Core.Hp
                 proxyConfiguration.serverContextId = device.IpAddress;
                 proxyConfiguration.enableSignInChoice = false;
                 proxyConfiguration.authorizationAgent = new WebResourceWithTimeout();
-                proxyConfiguration.authorizationAgent.binding = Binding.SOAPOverHTTP;
+                proxyConfiguration.authorizationAgent.binding = Binding.Soap12;
                 proxyConfiguration.authorizationAgent.uri = HpTools.GetServiceAddress() + "/AuthorizationAgent/AuthorizationAgentService.svc";
                 proxyConfiguration.authorizationAgent.connectionTimeout = Core.App.Config.HpConnectionTimeout;
                 proxyConfiguration.authorizationAgent.responseTimeout = Core.App.Config.HpResponseTimeout;
@@ -320,13 +320,13 @@ namespace quaravan.Core.Hp
                 a.name = HpTools.GetName();
                 a.localizedName = new LocalizedString[] { new LocalizedString() { value = HpTools.GetName(), code = "en-US" } };
                 a.localizedDescription = new LocalizedString[] { new LocalizedString() { value = HpTools.GetName(), code = "en-US" } };
-                a.authenticationAgent = new WebResourceWithTimeout() { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, uri = HpTools.GetServiceAddress() + "/AuthenticationAgent/AuthenticationAgentService.svc", binding = Binding.SOAPOverHTTP };
+                a.authenticationAgent = new WebResourceWithTimeout() { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, uri = HpTools.GetServiceAddress() + "/AuthenticationAgent/AuthenticationAgentService.svc", binding = Binding.Soap12 };
                 a.enablePrePromptCheck = false;
-                Core.Log.Logger.General().Info(device.IpAddress, "UseEmbedded=" + (device.HpOrNull.LoginType == ToolBox.Misc.EHpPanelLoginType.EmbeddedWebBrowser).ToString());
-                if (device.HpOrNull.LoginType == ToolBox.Misc.EHpPanelLoginType.EmbeddedWebBrowser)
-                    a.userPromptTarget = new BrowserTargetCommon() { initialPostQueryFormatString = "ServerContextId=" + device.IpAddress, webApplication = new WebResource() { uri = HpTools.GetWebServerAddress() + "/?page=credentials", binding = Binding.HTTP } };
+                Core.Log.Logger.General().Info(device.IpAddress, "UseEmbedded=" + (device.HpOrNull.LoginType == ToolBox.Misc.EHpPanelLoginType.Embedded).ToString());
+                if (device.HpOrNull.LoginType == ToolBox.Misc.EHpPanelLoginType.Embedded)
+                    a.userPromptTarget = new BrowserTargetCommon() { initialPostQueryFormatString = "ServerContextId=" + device.IpAddress, webApplication = new WebResource() { uri = HpTools.GetWebServerAddress() + "/?page=credentials", binding = Binding.Plain } };
                 else
-                    a.userPromptTarget = new BrowserTargetCommon() { initialPostQueryFormatString = "ServerContextId=" + device.IpAddress, webApplication = new WebResource() { uri = HpTools.GetWebServerAddress() + "/?page=login", binding = Binding.HTTP } };
+                    a.userPromptTarget = new BrowserTargetCommon() { initialPostQueryFormatString = "ServerContextId=" + device.IpAddress, webApplication = new WebResource() { uri = HpTools.GetWebServerAddress() + "/?page=login", binding = Binding.Plain } };
                 a.enableSignoutNotification = true;
                 a.signoutNotificationMaxRetries = Core.App.Config.HpRetries;
                 a.signoutNotificationRetryInterval = Core.App.Config.HpRetryInterval;
@@ -518,7 +518,7 @@ namespace quaravan.Core.Hp
                 proxyConfiguration.enablePostAuthCreditsStringCheck = true;
                 proxyConfiguration.enableStartJobPrePromptCheck = true;
                 proxyConfiguration.quotaAgent = new WebResourceWithTimeout();
-                proxyConfiguration.quotaAgent.binding = Binding.SOAPOverHTTP;
+                proxyConfiguration.quotaAgent.binding = Binding.Soap12;
                 proxyConfiguration.quotaAgent.uri = HpTools.GetServiceAddress() + "/QuotaAgent/QuotaAgentService.svc";
                 proxyConfiguration.quotaAgent.connectionTimeout = Core.App.Config.HpConnectionTimeout;
                 proxyConfiguration.quotaAgent.responseTimeout = Core.App.Config.HpResponseTimeout;
@@ -528,13 +528,13 @@ namespace quaravan.Core.Hp
                 proxyConfiguration.limitReachedUserPromptTarget = new BrowserTargetCommon();
                 proxyConfiguration.limitReachedUserPromptTarget.initialPostQueryFormatString = "limitReachedUserPromptTarget_initialPostQueryFormatString";
                 proxyConfiguration.limitReachedUserPromptTarget.webApplication = new WebResource();
-                proxyConfiguration.limitReachedUserPromptTarget.webApplication.binding = Binding.HTTP;
+                proxyConfiguration.limitReachedUserPromptTarget.webApplication.binding = Binding.Plain;
                 proxyConfiguration.limitReachedUserPromptTarget.webApplication.uri = HpTools.GetWebServerAddress() + "/?page=message&message_label=limitReachedUserPromptTarget&message_ok=ok";
                 proxyConfiguration.limitReachedUserPromptTarget.webApplication.networkCredentials = null;
                 proxyConfiguration.startJobUserPromptTarget = new BrowserTargetCommon();
                 proxyConfiguration.startJobUserPromptTarget.initialPostQueryFormatString = "startJobUserPromptTarget_initialPostQueryFormatString";
                 proxyConfiguration.startJobUserPromptTarget.webApplication = new WebResource();
-                proxyConfiguration.startJobUserPromptTarget.webApplication.binding = Binding.HTTP;
+                proxyConfiguration.startJobUserPromptTarget.webApplication.binding = Binding.Plain;
                 proxyConfiguration.startJobUserPromptTarget.webApplication.uri = HpTools.GetWebServerAddress() + "/?page=message&message_label=startJobUserPromptTarget&message_ok=ok";
                 proxyConfiguration.startJobUserPromptTarget.webApplication.networkCredentials = null;
                 p.SetConfiguration(proxyConfiguration);
@@ -591,7 +591,7 @@ namespace quaravan.Core.Hp
                     TopLevelButtonRecord toplevel = new TopLevelButtonRecord();
                     toplevel.browserTarget = new BrowserTarget();
                     toplevel.browserTarget.webApplication = new WebResource();
-                    toplevel.browserTarget.webApplication.binding = Binding.HTTP;
+                    toplevel.browserTarget.webApplication.binding = Binding.Plain;
                     toplevel.browserTarget.webApplication.uri = HpTools.GetWebServerAddress() + "/?page=printjobs";
                     toplevel.requestedPosition = 1;
                     toplevel.id = Guid.NewGuid().ToString();
@@ -621,7 +621,7 @@ namespace quaravan.Core.Hp
                     TopLevelButtonRecord toplevel = new TopLevelButtonRecord();
                     toplevel.browserTarget = new BrowserTarget();
                     toplevel.browserTarget.webApplication = new WebResource();
-                    toplevel.browserTarget.webApplication.binding = Binding.HTTP;
+                    toplevel.browserTarget.webApplication.binding = Binding.Plain;
                     toplevel.browserTarget.webApplication.uri = HpTools.GetWebServerAddress() + "/?page=copy";
                     toplevel.requestedPosition = 2;
                     toplevel.id = Guid.NewGuid().ToString();
@@ -648,7 +648,7 @@ namespace quaravan.Core.Hp
                     TopLevelButtonRecord toplevel = new TopLevelButtonRecord();
                     toplevel.browserTarget = new BrowserTarget();
                     toplevel.browserTarget.webApplication = new WebResource();
-                    toplevel.browserTarget.webApplication.binding = Binding.HTTP;
+                    toplevel.browserTarget.webApplication.binding = Binding.Plain;
                     toplevel.browserTarget.webApplication.uri = HpTools.GetWebServerAddress() + "/?page=scan";
                     toplevel.requestedPosition = 3;
                     toplevel.id = Guid.NewGuid().ToString();
@@ -904,7 +904,7 @@ namespace quaravan.Core.Hp
                 s.localizedDescription = new LocalizedString[] { new LocalizedString() { value = HpTools.GetName(), code = "en-US" } };
                 s.serverContextId = device.IpAddress;
                 s.statisticsAgent = new WebResourceWithTimeoutAndRetry();
-                s.statisticsAgent.binding = Binding.SOAPOverHTTP;
+                s.statisticsAgent.binding = Binding.Soap12;
                 s.statisticsAgent.uri = HpTools.GetServiceAddress() + "/StatisticsAgent/StatisticsAgentService.svc";
                 s.statisticsAgent.connectionTimeout = Core.App.Config.HpConnectionTimeout;
                 s.statisticsAgent.responseTimeout = Core.App.Config.HpResponseTimeout;
@@ -1084,8 +1084,8 @@ namespace quaravan.Core.Hp
             public CopyOptions GetDefaultCopyOptions()
             {
                 CopyOptions copyOptions = Proxy.GetCopyProxy(device).GetDefaultCopyOptions();
-                copyOptions.scanSource = OXPd.Domain.Options.ScanSourceId.FeedInput;
-                copyOptions.originalMediaSize = OXPd.Domain.Media.MediaSizeId.A4;
+                copyOptions.scanSource = OXPd.Domain.Options.ScanSourceId.Adf;
+                copyOptions.originalMediaSize = OXPd.Domain.Media.MediaSizeId.ISO_A4_210x297mm;
                 copyOptions.outputMediaSize = (OXPd.Domain.Media.MediaSizeId)129;
                 return copyOptions;
             }
@@ -1124,7 +1124,7 @@ namespace quaravan.Core.Hp
                 if (!copyTicketValidation.isTicketValid)
                     throw new Exception("Copy Ticket is not Valid. " + copyTicketValidation);
 
-                copyTicket.callback = new WebResourceWithTimeoutAndRetry { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, retryInterval = Core.App.Config.HpRetryInterval, maxConsecutiveRetries = Core.App.Config.HpRetries, uri = HpTools.GetServiceAddress() + "/Copy/CopyServiceCallback.svc", binding = Binding.SOAPOverHTTP };
+                copyTicket.callback = new WebResourceWithTimeoutAndRetry { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, retryInterval = Core.App.Config.HpRetryInterval, maxConsecutiveRetries = Core.App.Config.HpRetries, uri = HpTools.GetServiceAddress() + "/Copy/CopyServiceCallback.svc", binding = Binding.Soap12 };
 
                 // The job is bound to the UI context id without refresh and to the device IP as
                 // server context.
@@ -1292,7 +1292,7 @@ namespace quaravan.Core.Hp
             public BasicOptions GetDefaultBasicOptions(TransmissionMode transmissionMode)
             {
                 BasicOptions basicOptions = Proxy.GetScanProxy(device).GetDefaultBasicOptions(transmissionMode);
-                basicOptions.fileType = FileType.PDF;
+                basicOptions.fileType = FileType.Pdf;
                 basicOptions.resolution = Resolution.DPI_300;
 
                 return basicOptions;
@@ -1309,7 +1309,7 @@ namespace quaravan.Core.Hp
             public BasicOptions2 GetDefaultBasicOptions2(TransmissionMode transmissionMode)
             {
                 BasicOptions2 basicOptions2 = Proxy.GetScanProxy(device).GetDefaultBasicOptions2(transmissionMode);
-                basicOptions2.fileType = FileType.PDF;
+                basicOptions2.fileType = FileType.Pdf;
                 basicOptions2.resolution = Resolution.DPI_300;
                 return basicOptions2;
             }
@@ -1399,11 +1399,11 @@ namespace quaravan.Core.Hp
 
                 switch (scanType)
                 {
-                    case ToolBox.Misc.HpJobType.Scan4Mail:
+                    case ToolBox.Misc.HpJobType.SCAN_4_MAIL:
                         DB.DataBase.HpJobFactory.CreateScan4Mail(session, hpGuid);
                         break;
 
-                    case ToolBox.Misc.HpJobType.Scan4Net:
+                    case ToolBox.Misc.HpJobType.SCAN_4_NET:
                         DB.DataBase.HpJobFactory.CreateScan4Net(session, hpGuid);
                         break;
 
@@ -1435,8 +1435,8 @@ namespace quaravan.Core.Hp
                 // in the same millisecond get the same base.
                 scanTicket.scanFileNameBase = CreateScanFileName();
                 scanTicket.transmissionMode = TransmissionMode.StoreInNetworkFolder;
-                scanTicket.callback = new WebResourceWithTimeoutAndRetry { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, retryInterval = Core.App.Config.HpRetryInterval, maxConsecutiveRetries = Core.App.Config.HpRetries, uri = HpTools.GetServiceAddress() + "/Scan/ScanServiceCallback.svc", binding = Binding.SOAPOverHTTP };
-                scanTicket.destination = new WebResourceWithTimeoutAndRetry { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, retryInterval = Core.App.Config.HpRetryInterval, maxConsecutiveRetries = Core.App.Config.HpRetries, uri = HpTools.GetWebServerAddress() + ScanUploadDirectory, binding = Binding.HTTP };
+                scanTicket.callback = new WebResourceWithTimeoutAndRetry { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, retryInterval = Core.App.Config.HpRetryInterval, maxConsecutiveRetries = Core.App.Config.HpRetries, uri = HpTools.GetServiceAddress() + "/Scan/ScanServiceCallback.svc", binding = Binding.Soap12 };
+                scanTicket.destination = new WebResourceWithTimeoutAndRetry { connectionTimeout = Core.App.Config.HpConnectionTimeout, responseTimeout = Core.App.Config.HpResponseTimeout, retryInterval = Core.App.Config.HpRetryInterval, maxConsecutiveRetries = Core.App.Config.HpRetries, uri = HpTools.GetWebServerAddress() + ScanUploadDirectory, binding = Binding.Plain };
 
                 ScanTicketValidation scanTicketValidation = ValidateScanTicket(scanTicket);
                 if (scanTicketValidation.isScanTicketValid == false)
@@ -1464,8 +1464,8 @@ namespace quaravan.Core.Hp
 
                 scanTicket.scanFileNameBase = CreateScanFileName();
                 scanTicket.transmissionMode = TransmissionMode.StoreInNetworkFolder;
-                scanTicket.callback = new WebResourceWithTimeout { connectionTimeout = (ushort)60, responseTimeout = (ushort)60, uri = HpTools.GetServiceAddress() + "/Scan/ScanServiceCallback.svc", binding = Binding.SOAPOverHTTP };
-                scanTicket.destination = new WebResourceWithTimeoutAndRetry { connectionTimeout = (ushort)60, responseTimeout = (ushort)60, uri = HpTools.GetWebServerAddress() + ScanUploadDirectory, binding = Binding.HTTP, maxConsecutiveRetries = (ushort)3, retryInterval = 1 };
+                scanTicket.callback = new WebResourceWithTimeout { connectionTimeout = (ushort)60, responseTimeout = (ushort)60, uri = HpTools.GetServiceAddress() + "/Scan/ScanServiceCallback.svc", binding = Binding.Soap12 };
+                scanTicket.destination = new WebResourceWithTimeoutAndRetry { connectionTimeout = (ushort)60, responseTimeout = (ushort)60, uri = HpTools.GetWebServerAddress() + ScanUploadDirectory, binding = Binding.Plain, maxConsecutiveRetries = (ushort)3, retryInterval = 1 };
 
                 // This is set after the user options are applied, so it replaces any custom width
                 // they contained.
@@ -1540,7 +1540,7 @@ namespace quaravan.Core.Hp
 
                 IAccessoriesProxy p = Proxy.GetAccessoriesProxy(device);
                 OwnedAccessoryRecord ona = new OwnedAccessoryRecord();
-                ona.callback = new WebResourceWithTimeout() { connectionTimeout = 20, responseTimeout = 20, uri = HpTools.GetServiceAddress() + "/Accessories/AccessoriesServiceCallback.svc", binding = Binding.SOAPOverHTTP, networkCredentials = null };
+                ona.callback = new WebResourceWithTimeout() { connectionTimeout = 20, responseTimeout = 20, uri = HpTools.GetServiceAddress() + "/Accessories/AccessoriesServiceCallback.svc", binding = Binding.Soap12, networkCredentials = null };
                 ona.serverContextId = device.IpAddress;
                 ona.vendorId = vendorId_TWN3;
                 ona.productId = productId_TWN3;
@@ -1663,7 +1663,7 @@ namespace quaravan.Core.Hp
                     connectionTimeout = 20,
                     responseTimeout = 20,
                     uri = HpTools.GetServiceAddress() + "/Accessories/AccessoriesServiceCallback.svc",
-                    binding = Binding.SOAPOverHTTP,
+                    binding = Binding.Soap12,
                     networkCredentials = null,
                 };
 
@@ -1829,7 +1829,7 @@ namespace quaravan.Core.Hp
             {
                 UiConfiguration p = new UiConfiguration(device);
                 p.EndSession();
-                device.HpOrNull.LastPage = ToolBox.Misc.HpPage.Undefined;
+                device.HpOrNull.LastPage = ToolBox.Misc.HpPage.UNKNOWN;
             }
             catch (Exception)
             {
@@ -2301,11 +2301,11 @@ namespace quaravan.Core.Hp
             if (DB.DataBase.EbxSessionFactory.FindHpOkSession(device) != null)
                 return;
 
-            if (device.HpOrNull.LastPage == ToolBox.Misc.HpPage.ServiceMode)
+            if (device.HpOrNull.LastPage == ToolBox.Misc.HpPage.SERVICE_MODE)
                 return;
 
             UiEndSession();
-            device.HpOrNull.LastPage = ToolBox.Misc.HpPage.ServiceMode;
+            device.HpOrNull.LastPage = ToolBox.Misc.HpPage.SERVICE_MODE;
 
             if (!string.IsNullOrEmpty(message))
                 device.ServiceModeMessage = message;
@@ -2329,26 +2329,26 @@ namespace quaravan.Core.Hp
         /// </summary>
         public void UiShowMessage(ToolBox.Misc.HpMessageType type, string context, string message, string messageOkLabel, int resetTime, Dictionary<string, string> customParams = null)
         {
-            if (device.HpOrNull.LastPage == ToolBox.Misc.HpPage.Message)
+            if (device.HpOrNull.LastPage == ToolBox.Misc.HpPage.MESSAGE)
             {
                 return;
             }
 
 
             UiEndSession();
-            device.HpOrNull.LastPage = ToolBox.Misc.HpPage.Message;
+            device.HpOrNull.LastPage = ToolBox.Misc.HpPage.MESSAGE;
 
             string title = string.Empty;
             // A type outside Info, Warning and Error gets an empty title.
             switch (type)
             {
-                case ToolBox.Misc.HpMessageType.Info:
+                case ToolBox.Misc.HpMessageType.INFO:
                     title = Core.Misc.Text.GetTextEwb("hp.message.page.title_info");
                     break;
-                case ToolBox.Misc.HpMessageType.Warning:
+                case ToolBox.Misc.HpMessageType.WARNING:
                     title = Core.Misc.Text.GetTextEwb("hp.message.page.title_warning");
                     break;
-                case ToolBox.Misc.HpMessageType.Error:
+                case ToolBox.Misc.HpMessageType.ERROR:
                     title = Core.Misc.Text.GetTextEwb("hp.message.page.title_error");
                     break;
             }

@@ -50,7 +50,7 @@ namespace quaravan.Core.Hp
             string logData = string.Empty;
             foreach (IHpJob hpj in hpJobs)
             {
-                if (hpj.Type == HpJobType.print)
+                if (hpj.Type == HpJobType.PRINT)
                 {
                     string logData2 = string.Empty;
                     // A print job with no stored job still gets a bare "STOP PRINT - " line.
@@ -144,17 +144,17 @@ namespace quaravan.Core.Hp
 
             foreach (IHpJob hpJob in hpJobs)
             {
-                if (hpJob.Status == HpJobStatus.Canceling)
+                if (hpJob.Status == HpJobStatus.CancelStarted)
                     continue; // nao cancelar o que ja esta a ser cancelado
 
                 // The status is set before the device call. A call that throws leaves the job
                 // marked Canceling and ends the loop for the remaining jobs.
-                hpJob.Status = HpJobStatus.Canceling;
-                Logger.General().Info(device.IpAddress, "Canceling " + hpJob.Type.ToString() + " id=" + (hpJob.Type == HpJobType.print ? hpJob.HpPrintJobId.ToString() : hpJob.HpGuid));
+                hpJob.Status = HpJobStatus.CancelStarted;
+                Logger.General().Info(device.IpAddress, "Canceling " + hpJob.Type.ToString() + " id=" + (hpJob.Type == HpJobType.PRINT ? hpJob.HpPrintJobId.ToString() : hpJob.HpGuid));
 
                 // Print jobs stay Canceling here, while copy, scan and e-mail jobs are set
                 // Finished once the cancel call returns. Other types are only marked and logged.
-                if (hpJob.Type == HpJobType.print)
+                if (hpJob.Type == HpJobType.PRINT)
                 {
                     IppResponse ippResponse = cnn.PrintCancel(device, hpJob);
                     string httpStatusCode = string.Empty;
@@ -170,22 +170,22 @@ namespace quaravan.Core.Hp
                     } catch (Exception) { }
                     Logger.General().Info(device.IpAddress, hpJob.Type.ToString() + " job for " + username + " canceled. StatusCode=" + httpStatusCode + " JobState=" + hpJobState);
                 }
-                else if (hpJob.Type == HpJobType.copy)
+                else if (hpJob.Type == HpJobType.COPY)
                 {
-                    if (hpJob.Status != HpJobStatus.Finished)
+                    if (hpJob.Status != HpJobStatus.Printed)
                     {
                         cnn.CopyCancel(session, hpJob);
                         Logger.General().Info(device.IpAddress, hpJob.Type.ToString() + " job for " + username + " canceled");
-                        hpJob.Status = HpJobStatus.Finished;
+                        hpJob.Status = HpJobStatus.Printed;
                     }
                 }
-                else if (hpJob.Type == HpJobType.scan || hpJob.Type == HpJobType.email)
+                else if (hpJob.Type == HpJobType.SCAN_4_NET || hpJob.Type == HpJobType.SCAN_4_MAIL)
                 {
-                    if (hpJob.Status != HpJobStatus.Finished)
+                    if (hpJob.Status != HpJobStatus.Printed)
                     {
                         cnn.ScanCancelJob(session, hpJob);
                         Logger.General().Info(device.IpAddress, hpJob.Type.ToString() + " job for " + username + " canceled");
-                        hpJob.Status = HpJobStatus.Finished;
+                        hpJob.Status = HpJobStatus.Printed;
                     }
                 }
             }

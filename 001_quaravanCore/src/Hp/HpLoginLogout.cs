@@ -206,10 +206,10 @@ namespace quaravan.Core.Hp
                     while (CheckAndWaitWhileHpJobsAvailable(hpOkSession))
                     {                        
                         var freshDevice = DataBase.DeviceFactory.FindByOID(device.Oid);
-                        if (freshDevice.HpOrNull.LastPage != HpPage.ClassicScan && freshDevice.HpOrNull.LastPage != HpPage.ClassicCopy)
+                        if (freshDevice.HpOrNull.LastPage != HpPage.SCAN && freshDevice.HpOrNull.LastPage != HpPage.COPY)
                         {
                             var endSessionHpConnector = new HpConnector(freshDevice);
-                            endSessionHpConnector.UiShowMessage(HpMessageType.Info, "hp_running_jobs", Text.GetText("hp.panel.message.finishing_running_jobs.title"), null);
+                            endSessionHpConnector.UiShowMessage(HpMessageType.INFO, "hp_running_jobs", Text.GetText("hp.panel.message.finishing_running_jobs.title"), null);
                             UiInactivityTimer.GetInstance(freshDevice).Start();
                         }                        
                         System.Threading.Thread.Sleep(1000);
@@ -409,7 +409,7 @@ namespace quaravan.Core.Hp
                 // A job counts as failed once LastActive plus WorkflowErrorTimeout seconds has
                 // passed. LastActive 10:00:00 with timeout 300 fails from 10:05:00 on.
                 var hpJobsWithError = hpJobs.FindAll(jobs => ((jobs.LastActive.AddSeconds(user.Ewb.WorkflowErrorTimeout) - DateTime.Now).TotalSeconds <= 0)).ToList();
-                var hpJobsFinished = hpJobs.FindAll(jobs => ((jobs.Status == HpJobStatus.Finished))).ToList();
+                var hpJobsFinished = hpJobs.FindAll(jobs => ((jobs.Status == HpJobStatus.Printed))).ToList();
                 
                 //there are running jobs which have died because of errors
                 if (hpJobsWithError.Count > 0)
@@ -460,7 +460,7 @@ namespace quaravan.Core.Hp
                 parameter.Add("device_id", device.Oid.ToString());
 
                 var hpConnector = new HpConnector(device);
-                hpConnector.UiShowMessage(HpMessageType.Info, "already_logged_in", "", parameter);                
+                hpConnector.UiShowMessage(HpMessageType.INFO, "already_logged_in", "", parameter);                
                 return true;
             }
 
@@ -480,7 +480,7 @@ namespace quaravan.Core.Hp
                 parameter.Add("user_id", user.Oid.ToString());
                 parameter.Add("device_id", device.Oid.ToString());
                 var hpConnector = new HpConnector(device);
-                hpConnector.UiShowMessage(HpMessageType.Info, "user_has_no_balance", "", parameter);
+                hpConnector.UiShowMessage(HpMessageType.INFO, "user_has_no_balance", "", parameter);
                 return false;
             }
             return true;

@@ -706,7 +706,7 @@ namespace quaravan.Core.Hp
                         ClickElementWithId(Screen.Credentials.CardLogin.LoginWithoutCardButton.Id);
                         Thread.Sleep(500);
                         break;
-                    case EHpPanelLoginMethod.UsernameAndPassword:
+                    case EHpPanelLoginMethod.UsernamePassword:
                         ClickElementWithId(Screen.Credentials.UsernamePasswordLogin.ChangeLoginType_SwitchToPinButton.Id);
                         Thread.Sleep(500);
                         break;
@@ -776,7 +776,7 @@ namespace quaravan.Core.Hp
                         ClickElementWithId(Screen.Credentials.PinLogin.ChangeLoginType_SwitchToUserPasswordButton.Id);
                         Thread.Sleep(500);
                         break;
-                    case EHpPanelLoginMethod.UsernameAndPassword:
+                    case EHpPanelLoginMethod.UsernamePassword:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

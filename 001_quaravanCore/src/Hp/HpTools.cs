@@ -119,7 +119,7 @@ namespace quaravan.Core.Hp
       {
         foreach (JobDestination jobDestination in jobDestinations)
         {
-          if (jobDestination == JobDestination.CLOUD)
+          if (jobDestination == JobDestination.WebService)
             return HpJobType.Fax;
           return HpJobType.Scan;
         }
@@ -135,42 +135,42 @@ namespace quaravan.Core.Hp
     {
       switch (mediaSizeId)
       {
-        case MediaSizeId.IsoA0:
+        case MediaSizeId.ISO_A0_841x1189mm:
           return PaperFormat.A0;
-        case MediaSizeId.IsoA1:
+        case MediaSizeId.ISO_A1_594x841mm:
         case MediaSizeId.IsoA1Plus:
           return PaperFormat.A1;
-        case MediaSizeId.IsoA2:
+        case MediaSizeId.ISO_A2_420x594mm:
         case MediaSizeId.IsoA2Plus:
           return PaperFormat.A2;
-        case MediaSizeId.IsoA3:
+        case MediaSizeId.ISO_A3_297x420mm:
           return PaperFormat.A3;
         case MediaSizeId.IsoA4Plus:
           return PaperFormat.A4;
-        case MediaSizeId.IsoA5:
+        case MediaSizeId.ISO_A5_148x210mm:
           return PaperFormat.A5;
         case MediaSizeId.IsoA5Extra:
           return PaperFormat.A5_EXTRA;
-        case MediaSizeId.NaComm10:
+        case MediaSizeId.Envelope_Comm10_4point125x9point5in:
           return PaperFormat.ENVELOPE;
-        case MediaSizeId.NaLetter:
+        case MediaSizeId.ANSI_A_8point5x11in:
         case MediaSizeId.NaLetterPlus:
-          return PaperFormat.LETTER;
-        case MediaSizeId.NaLetterRotated:
+          return PaperFormat.Letter;
+        case MediaSizeId.ANSI_A_Rotated_8point5x11in:
           return PaperFormat.LETTER_ROTATED;
         case MediaSizeId.Custom:
         case MediaSizeId.NaIndexed:
           return PaperFormat.CUSTOM;
-        case MediaSizeId.JisB0:
+        case MediaSizeId.JIS_B0_1030x1456mm:
           return PaperFormat.B0;
-        case MediaSizeId.JisB1:
+        case MediaSizeId.JIS_B1_728x1030mm:
           return PaperFormat.B1;
-        case MediaSizeId.JisB2:
+        case MediaSizeId.JIS_B2_515x728mm:
           return PaperFormat.B2;
-        case MediaSizeId.JisB3:
+        case MediaSizeId.JIS_B3_364x515mm:
           return PaperFormat.B3;
         default:
-          return PaperFormat.UNKNOWN;
+          return PaperFormat.Unknown;
       }
     }
 
@@ -239,7 +239,7 @@ namespace quaravan.Core.Hp
           // refusal at the next step.
           if (reset)
           {
-            ofId.HpOrNull.LastPage = HpPage.NULL;
+            ofId.HpOrNull.LastPage = HpPage.UNKNOWN;
           }
 
           // A refusal page already shown short-circuits to false without contacting the panel
@@ -247,7 +247,7 @@ namespace quaravan.Core.Hp
           if (ofId.HpOrNull.LastPage == HpPage.NO_SMARTONE_ASSIGNED || ofId.HpOrNull.LastPage == HpPage.NO_LICENSE)
             return false;
           bool flag = ofId.HpOrNull.LastPage == HpPage.NO_LICENSE;
-          if (ofId.HpOrNull != null && ofId.HpOrNull.LoginType == EHpPanelLoginType.SMARTONE)
+          if (ofId.HpOrNull != null && ofId.HpOrNull.LoginType == EHpPanelLoginType.Smartone)
           {
             if (ofId.HpOrNull.SmartOneOID.IsNull)
             {
@@ -319,7 +319,7 @@ namespace quaravan.Core.Hp
       }
       else
       {
-        if (device.HpOrNull.LoginType != EHpPanelLoginType.SMARTONE)
+        if (device.HpOrNull.LoginType != EHpPanelLoginType.Smartone)
           return;
         ISmartOne ofTargetDevice = DataBase.SmartOneFactory.FindOneByTargetDevice(device.Oid);
         if (ofTargetDevice != null)
@@ -383,7 +383,7 @@ namespace quaravan.Core.Hp
     public static void ResetDeviceValuesOnServerStart(IDevice device)
     {
       device.HpOrNull.LogoutStarted = false;
-      device.HpOrNull.LastPage = HpPage.NULL;
+      device.HpOrNull.LastPage = HpPage.UNKNOWN;
       HpTools.SetDeviceOptions(device, true);
       HpTools.CheckHpForSmartOneOrLicense(device, true);
       if (device.HpOrNull.ShowWelcomeScreen)
@@ -499,7 +499,7 @@ namespace quaravan.Core.Hp
     /// </summary>
     public static bool IsMoneyModeEnabled(IDevice device, IUser user)
     {
-      if (device.HpOrNull.LoginType == EHpPanelLoginType.SMARTONE)
+      if (device.HpOrNull.LoginType == EHpPanelLoginType.Smartone)
         return true;
       if (user != null && user.AccountingType == UserAccType.USER)
         return true;

@@ -31,7 +31,7 @@ namespace quaravan.Core.Hp
                     List<SecurityGroup> securityGroups = ad.GetSecurityGroupsForUser(user, true);
 
                     PermissionCheckerResult permissionCheckerResult = PermissionFactory.CheckUserHpPermission(user, securityGroups, device, property.Key);
-                    if (PermissionCheckerResult.Ok == permissionCheckerResult)
+                    if (PermissionCheckerResult.OK == permissionCheckerResult)
                         permissions[property.Key] = true;
                     else
                         permissions[property.Key] = false;

@@ -56,10 +56,10 @@ namespace quaravan.Core.Hp
                 // Any other scan method is ignored.
                 switch (scanMethod)
                 {
-                    case HpScanMethod.Email:
+                    case HpScanMethod.Mail:
                         ScanToMail(user, fileNames);
                         break;
-                    case HpScanMethod.File:
+                    case HpScanMethod.Smb:
                         ScanToSmb(user, fileNames);
                         break;
                 }

@@ -102,7 +102,7 @@ namespace quaravan.Core.Hp
                             if (Config.DevelopmentMode && currentDeviceFromDatabase.HpOrNull != null)
                             {
                                 if (currentDeviceFromDatabase.HpOrNull.ShowWelcomeScreen ||
-                                    (currentDeviceFromDatabase.HpOrNull.IsConfigured && (currentDeviceFromDatabase.HpOrNull.LastPage == HpPage.WELCOME || currentDeviceFromDatabase.HpOrNull.LastPage == HpPage.TryLogin)))
+                                    (currentDeviceFromDatabase.HpOrNull.IsConfigured && (currentDeviceFromDatabase.HpOrNull.LastPage == HpPage.WELCOME || currentDeviceFromDatabase.HpOrNull.LastPage == HpPage.LOGIN_STARTED)))
                                 {
                                     CheckDeviceConfigurationForWelcomeScreenOrMessageScreen(currentDeviceFromDatabase);
                                 }
@@ -199,6 +199,24 @@ namespace quaravan.Core.Hp
                 dict.TryAdd(device.Oid, uiInactivityTimer);
             }
             return dict[device.Oid];
+        }
+
+        /// <summary>
+        /// Pages that show the user a result, a message or a choice: without a session they stay
+        /// until the welcome-screen timeout instead of being ended at once.
+        /// </summary>
+        private static bool IsPageWhichShouldRemainOnScreenUntilTimeout(HpPage page)
+        {
+            return page == HpPage.MESSAGE || page == HpPage.MESSAGE_STARTED || page == HpPage.PRINT || page == HpPage.COPY
+                || page == HpPage.SCAN || page == HpPage.PROJECT_SELECTION || page == HpPage.CARD_SELF_ASSIGNMENT || page == HpPage.CREDENTIALS;
+        }
+
+        /// <summary>
+        /// Pages the timer never ends: service mode and a login in progress.
+        /// </summary>
+        private static bool IsPageWhichShouldForceRemainOnScreen(HpPage page)
+        {
+            return page == HpPage.SERVICE_MODE || page == HpPage.SERVICE_MODE_STARTED || page == HpPage.LOGIN_STARTED;
         }
     }
 }

@@ -35,10 +35,10 @@ namespace quaravan.Core.Misc
 			{
 				default:
 					return String.Empty;
-				case EHpPanelCardAssignmentConfirmMethod.USER_PASSWORD:
+				case EHpPanelCardAssignmentConfirmMethod.UsernamePassword:
 					return Text.GetText("hp.panel.setting.card.assign.method.username_password");
 
-				case EHpPanelCardAssignmentConfirmMethod.PIN:
+				case EHpPanelCardAssignmentConfirmMethod.Pin:
 					return Text.GetText("hp.panel.setting.card.assign.method.pin");
 			}
 		}
@@ -64,7 +64,7 @@ namespace quaravan.Core.Misc
 			// InvalidOperationException if that value is absent.
 			if (jArray.Count <= 0)
 			{
-				CardAssignmentConfirmMethod firstMethodAndName = GetCardAssignmentConfirmMethods(device).First(t => t.Method == EHpPanelCardAssignmentConfirmMethod.USER_PASSWORD);
+				CardAssignmentConfirmMethod firstMethodAndName = GetCardAssignmentConfirmMethods(device).First(t => t.Method == EHpPanelCardAssignmentConfirmMethod.UsernamePassword);
 				jArray.Add(new JObject
 				{
 					{ "method", firstMethodAndName.Method.ToString() },

@@ -64,7 +64,7 @@ namespace quaravan.Core.Misc
                 }
             }
 
-            if (profile.Converter == CardProfileConvertType.Ascii)
+            if (profile.Converter == CardProfileConvertType.ToAscii)
             {
                 try
                 {
@@ -76,14 +76,14 @@ namespace quaravan.Core.Misc
                     log.Add("  can't convert '" + card + "' to ASCII: " + e.Message);
                 }
             }
-            else if (profile.Converter == CardProfileConvertType.Hex)
+            else if (profile.Converter == CardProfileConvertType.ToHex)
             {
                 // Never throws. Each character becomes two lowercase hex digits: "A1" becomes
                 // "4131".
                 card = ConvertToHex(card);
                 log.Add("  to HEX > '" + card + "'");
             }
-            else if (profile.Converter == CardProfileConvertType.Decimal)
+            else if (profile.Converter == CardProfileConvertType.ToDecimal)
             {
                 try
                 {
@@ -150,7 +150,7 @@ namespace quaravan.Core.Misc
             returnValue.Add("testReverse", Data2hex(card));
 
             // Converter
-            if (profile.Converter == CardProfileConvertType.Ascii)
+            if (profile.Converter == CardProfileConvertType.ToAscii)
             {
                 try
                 {
@@ -161,11 +161,11 @@ namespace quaravan.Core.Misc
                     returnValue.Add("errorConverter", string.Format(Text.GetText("card.test.error.converter"), e.Message));
                 }
             }
-            else if (profile.Converter == CardProfileConvertType.Hex)
+            else if (profile.Converter == CardProfileConvertType.ToHex)
             {
                 card = ConvertToHex(card);
             }
-            else if (profile.Converter == CardProfileConvertType.Decimal)
+            else if (profile.Converter == CardProfileConvertType.ToDecimal)
             {
                 try
                 {

@@ -96,7 +96,7 @@ internal sealed class Notification
         catch (Exception ex)
         {
             // Send failures are logged and swallowed, so callers never see them.
-            Logger.General().Error(exception: ex);
+            Logger.General().Error(ex);
             EventLogger.Error("event.notification.error.details", new List<string>
             {
                 to,
@@ -166,7 +166,7 @@ internal sealed class Notification
         }
         catch (Exception ex)
         {
-            Logger.General().Error(exception: ex);
+            Logger.General().Error(ex);
             // By this point message may already hold the filled template rather than the caller's
             // text.
             EventLogger.Error("event.notification.error.details", new List<string>

@@ -24,24 +24,24 @@ namespace quaravan.Core.Report
             DateTime today = DateTime.Today;
             switch (timeTemplate)
             {
-                case ReportFilterTimespanTemplate.allTime:
+                case ReportFilterTimespanTemplate.All:
                     // To ends up as 30 Dec 9999 23:59:59.999, not DateTime.MaxValue itself.
                     return new ReportFilterTimespan(DateTime.MinValue, DateTime.MaxValue);
 
-                case ReportFilterTimespanTemplate.customTimespan:
+                case ReportFilterTimespanTemplate.Free:
                     // One day is added so the chosen end day is included: 3 Mar to 5 Mar ends at 5
                     // Mar 23:59:59.999. A to on the last day DateTime can hold would overflow
                     // here.
                     to = to.AddDays(1);
                     return new ReportFilterTimespan(from, to);
 
-                case ReportFilterTimespanTemplate.today:
+                case ReportFilterTimespanTemplate.Today:
                     return new ReportFilterTimespan(today, today.AddDays(1));
 
-                case ReportFilterTimespanTemplate.currentMonth:
+                case ReportFilterTimespanTemplate.ThisMonth:
                     return CalculateMonthInterval(today);
 
-                case ReportFilterTimespanTemplate.previousMonth:
+                case ReportFilterTimespanTemplate.LastMonth:
                     {
                         // AddMonths clamps the day, so 31 Mar steps back to the end of February
                         // and stays in the previous month.
@@ -49,10 +49,10 @@ namespace quaravan.Core.Report
                         return CalculateMonthInterval(statTime);
                     }
 
-                case ReportFilterTimespanTemplate.currentQuarter:
+                case ReportFilterTimespanTemplate.ThisQuarter:
                     return CalculateQuarterInterval(today);
 
-                case ReportFilterTimespanTemplate.previousQuarter:
+                case ReportFilterTimespanTemplate.LastQuarter:
                     {
                         // Going back three months always lands in the previous quarter; January
                         // rolls back to October of the previous year.
@@ -60,34 +60,34 @@ namespace quaravan.Core.Report
                         return CalculateQuarterInterval(statTime);
                     }
 
-                case ReportFilterTimespanTemplate.currentYear:
+                case ReportFilterTimespanTemplate.ThisYear:
                     return CalculateYearInterval(today);
 
-                case ReportFilterTimespanTemplate.previousYear:
+                case ReportFilterTimespanTemplate.LastYear:
                     {
                         DateTime statTime = today.AddYears(-1);
                         return CalculateYearInterval(statTime);
                     }
 
-                case ReportFilterTimespanTemplate.previousMonthsFromToday:
+                case ReportFilterTimespanTemplate.Month1:
                     {
                         const int nextMonth = 1;
                         return CalculatePreviousMonthInterval(nextMonth);
                     }
 
-                case ReportFilterTimespanTemplate.previous3Months:
+                case ReportFilterTimespanTemplate.Month3:
                     {
                         const int nextMonth = 3;
                         return CalculatePreviousMonthInterval(nextMonth);
                     }
 
-                case ReportFilterTimespanTemplate.previous6Months:
+                case ReportFilterTimespanTemplate.Month6:
                     {
                         const int nextMonth = 6;
                         return CalculatePreviousMonthInterval(nextMonth);
                     }
 
-                case ReportFilterTimespanTemplate.previousYearFromToday:
+                case ReportFilterTimespanTemplate.Month12:
                     {
                         const int nextMonth = 12;
                         return CalculatePreviousMonthInterval(nextMonth);

@@ -148,15 +148,15 @@ namespace quaravan.Core.Sync
 		/// </summary>
 		private void Run()
 		{
-			if (domain.Type == DomainType.ActiveDirectoryDomain)
+			if (domain.Type == DomainType.ActiveDirectory)
 			{
 				RunActiveDirectory();
 			}
-			else if (domain.Type == DomainType.LdapDomain)
+			else if (domain.Type == DomainType.Ldap)
 			{
 				RunLdap();
 			}
-			else if (domain.Type == DomainType.AzureAdDomain)
+			else if (domain.Type == DomainType.AzureAd)
 			{
 				RunAzureAd();
 			}
@@ -442,7 +442,7 @@ namespace quaravan.Core.Sync
 						{
 							// An internal SqlServerLogin user with the same name is taken over
 							// only when OverwriteInternalUser is set.
-							if (sameNameUser.Login.Type == LoginType.SqlServerLogin && domain.Import.OverwriteInternalUser)
+							if (sameNameUser.Login.Type == LoginType.Internal && domain.Import.OverwriteInternalUser)
 							{
 								UpdateWhileImport(sameNameUser, adUser, doSyncLog);
 								doSyncLog = false;
@@ -693,7 +693,7 @@ namespace quaravan.Core.Sync
 					}
 					else if (sameNameUser != null)
 					{
-						if (sameNameUser.Login.Type == LoginType.SqlServerLogin && domain.Import.OverwriteInternalUser)
+						if (sameNameUser.Login.Type == LoginType.Internal && domain.Import.OverwriteInternalUser)
 						{
 							UpdateWhileImport(sameNameUser, ldapUser, doSyncLog);
 							doSyncLog = false;
@@ -968,7 +968,7 @@ namespace quaravan.Core.Sync
 					}
 					else if (sameNameUser != null)
 					{
-						if (sameNameUser.Login.Type == LoginType.SqlServerLogin && domain.Import.OverwriteInternalUser)
+						if (sameNameUser.Login.Type == LoginType.Internal && domain.Import.OverwriteInternalUser)
 						{
 							UpdateWhileImport(sameNameUser, azureAdUser, doSyncLog);
 							doSyncLog = false;

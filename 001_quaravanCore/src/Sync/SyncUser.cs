@@ -417,7 +417,7 @@ namespace quaravan.Core.Sync {
                 // Departments created here are always of type AdGroup.
                 IDepartment foundDepartment = DataBase.DepartmentFactory.FindByName(department, true);
                 if (foundDepartment == null) {
-                    foundDepartment = DataBase.DepartmentFactory.Create(department, DepartmentType.AdGroup, departmentDescription);
+                    foundDepartment = DataBase.DepartmentFactory.Create(department, DepartmentType.Group, departmentDescription);
                 }
                 // Oid and name come from the stored department rather than the attribute text, so
                 // the user always points at a record that exists.
@@ -452,7 +452,7 @@ namespace quaravan.Core.Sync {
             }
             
             // Directory logins keep no password, so it is always set empty.
-            user.Login.Type = LoginType.Windows;
+            user.Login.Type = LoginType.Domain;
             user.Login.DomainId = domain.Oid;
             user.Login.DomainName = domain.Name;
             user.Login.Password = string.Empty;
@@ -567,7 +567,7 @@ namespace quaravan.Core.Sync {
                     
                 IDepartment foundDepartment = DataBase.DepartmentFactory.FindByName(department, true);
                 if (foundDepartment == null) {
-                    foundDepartment = DataBase.DepartmentFactory.Create(department, DepartmentType.AdGroup, departmentDescription);
+                    foundDepartment = DataBase.DepartmentFactory.Create(department, DepartmentType.Group, departmentDescription);
                 }
                 user.DepartmentOid = foundDepartment.Oid;
                 user.DepartmentName = foundDepartment.Name;
@@ -685,7 +685,7 @@ namespace quaravan.Core.Sync {
                     
                 IDepartment foundDepartment = DataBase.DepartmentFactory.FindByName(department, true);
                 if (foundDepartment == null) {
-                    foundDepartment = DataBase.DepartmentFactory.Create(department, DepartmentType.AdGroup, departmentDescription);
+                    foundDepartment = DataBase.DepartmentFactory.Create(department, DepartmentType.Group, departmentDescription);
                 }
                 user.DepartmentOid = foundDepartment.Oid;
                 user.DepartmentName = foundDepartment.Name;
@@ -701,7 +701,7 @@ namespace quaravan.Core.Sync {
                 user.TempAlias = azureAdUser.Alias;
             }
             
-            user.Login.Type = LoginType.Azure;
+            user.Login.Type = LoginType.AzureAd;
             user.Login.DomainId = domain.Oid;
             user.Login.DomainName = domain.Name;
             user.Login.Password = string.Empty;

@@ -138,7 +138,7 @@ namespace quaravan.Core.App.DeviceStates
             Snmp snmp = new Snmp(device, HEALTH_SNMP_TIMEOUT_MS, false);
             device.DeviceHealthStatus = snmp.GetDeviceStatus();
 
-            if (device.DeviceHealthStatus == DeviceStatus.OFFLINE)
+            if (device.DeviceHealthStatus == DeviceStatus.Offline)
             {
                 device.Uptime = 0;
                 return;
@@ -150,15 +150,15 @@ namespace quaravan.Core.App.DeviceStates
             {
                 string location = string.Empty;
 
-                if (device.Type == DeviceType.EBX || device.Type == DeviceType.GP)
+                if (device.Type == DeviceType.Ebx || device.Type == DeviceType.GP)
                 {
                     location = snmp.GetDeviceLocation();
                 }
-                else if (device.Type == DeviceType.HP)
+                else if (device.Type == DeviceType.Hp)
                 {
                     location = new HpConnector(device).DeviceInfoGetLocation();
                 }
-                else if (device.Type == DeviceType.ESF)
+                else if (device.Type == DeviceType.Esf)
                 {
                     location = snmp.GetEsfDeviceLocation();
                 }
@@ -186,18 +186,18 @@ namespace quaravan.Core.App.DeviceStates
             // drawer
             switch (device.Type)
             {
-                case DeviceType.EBX:
+                case DeviceType.Ebx:
                 case DeviceType.GP:
                     snmp.GetAndSetDrawerStatus();
                     snmp.SetTonerLevels();
                     device.LastOnline = DateTime.Now;
                     break;
-                case DeviceType.HP:
+                case DeviceType.Hp:
                     snmp.SetHpDrawerLevels();
                     snmp.SetHpTonerLevels();
                     device.LastOnline = DateTime.Now;
                     break;
-                case DeviceType.ESF:
+                case DeviceType.Esf:
                     DataBase.DeviceFactory.SetEsfTonerLevels(device);
                     break;
                 default:

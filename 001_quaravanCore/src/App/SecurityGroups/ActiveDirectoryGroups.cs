@@ -109,7 +109,7 @@ namespace quaravan.Core.App.SecurityGroups
             // for all ActiveDirectory domains do
             foreach (IDomain domain in quaravan.Core.DB.DataBase.DomainFactory.GetAll())
             {
-                if (domain.Type == DomainType.AD)
+                if (domain.Type == DomainType.ActiveDirectory)
                 {
                     string domainIdentifier = domain.Host + "/\\" + domain.Name;
 
@@ -193,7 +193,7 @@ namespace quaravan.Core.App.SecurityGroups
             // for all desired domains, check cache status
             foreach (IDomain domain in domains)
             {
-                if (domain.Type == DomainType.AD)
+                if (domain.Type == DomainType.ActiveDirectory)
                 {
                     string domainIdentifier = domain.Host + "/\\" + domain.Name;
 
@@ -251,7 +251,7 @@ namespace quaravan.Core.App.SecurityGroups
 
             foreach (var domain in domains)
             {
-                if (domain.Type == DomainType.AD)
+                if (domain.Type == DomainType.ActiveDirectory)
                 {
                     using (PrincipalContext principalContext = string.IsNullOrEmpty(domain.Credential.Username) ? new PrincipalContext(ContextType.Domain) : new PrincipalContext(ContextType.Domain, domain.Host, domain.Credential.Username, domain.Credential.Password))
                     {
@@ -288,7 +288,7 @@ namespace quaravan.Core.App.SecurityGroups
             {
                 IDomain domain = quaravan.Core.DB.DataBase.DomainFactory.FindByOID(domainGuid.DomainOID);
 
-                if (domain.Type != DomainType.AD)
+                if (domain.Type != DomainType.ActiveDirectory)
                 {
                     return null;
                 }
@@ -389,7 +389,7 @@ namespace quaravan.Core.App.SecurityGroups
                 IDomain domain = null;
 
                 // only check user's group memberships if is domain user
-                if (user.Login.Type == LoginType.AD)
+                if (user.Login.Type == LoginType.Domain)
                 {
                     domain = quaravan.Core.DB.DataBase.DomainFactory.FindByOID(user.Login.DomainId);
                     if (domain != null)
@@ -480,7 +480,7 @@ namespace quaravan.Core.App.SecurityGroups
 
                 foreach (IPermission permission in permissions)
                 {
-                    if (permission.ContentType == PermContentType.GROUP)
+                    if (permission.ContentType == PermContentType.Group)
                     {
                         DomainGuid dg = null;
 

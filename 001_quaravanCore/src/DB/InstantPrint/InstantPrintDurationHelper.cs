@@ -33,7 +33,7 @@ namespace quaravan.Core.DB.InstantPrint
             // example, 45 becomes "45" followed by the minute unit.
             if (durationMinutes < MINUTES_PER_HOUR)
             {
-                var unit = InstantPrintUnitEnumParser.GetStringFromUnit(durationMinutes, EInstantPrintUnit.minutes, shortUnit);
+                var unit = InstantPrintUnitEnumParser.GetStringFromUnit(durationMinutes, EInstantPrintUnit.Minutes, shortUnit);
                 result = $"{durationMinutes} {unit}";
                 return result;
             }
@@ -44,8 +44,8 @@ namespace quaravan.Core.DB.InstantPrint
                 // dropped.
                 var duration_hours = durationMinutes / MINUTES_PER_HOUR;
                 var duration_minutes = durationMinutes % MINUTES_PER_HOUR;
-                var hourUnit = InstantPrintUnitEnumParser.GetStringFromUnit(duration_hours, EInstantPrintUnit.hours, shortUnit);
-                var minuteUnit = InstantPrintUnitEnumParser.GetStringFromUnit(duration_minutes, EInstantPrintUnit.minutes, shortUnit);
+                var hourUnit = InstantPrintUnitEnumParser.GetStringFromUnit(duration_hours, EInstantPrintUnit.Hours, shortUnit);
+                var minuteUnit = InstantPrintUnitEnumParser.GetStringFromUnit(duration_minutes, EInstantPrintUnit.Minutes, shortUnit);
                 var durationHoursText = "";
                 var durationMinutesText = "";
                 var glue = "";

@@ -36,9 +36,9 @@ namespace quaravan.Core.DB.InstantPrint
             // falls back to the minutes texts.
             switch (unit)
             {
-                case EInstantPrintUnit.minutes:
+                case EInstantPrintUnit.Minutes:
                     return shortUnit ? Text.GetText("general.time.minutes.short") : Text.GetText("general.time.minute");
-                case EInstantPrintUnit.hours:
+                case EInstantPrintUnit.Hours:
                     return shortUnit ? Text.GetText("general.time.hours.short") : Text.GetText("general.time.hour");
                 default:
                     return shortUnit ? Text.GetText("general.time.minutes.short") : Text.GetText("general.time.minutes");

@@ -42,7 +42,7 @@ namespace quaravan.Core.Util.Checker
             IDevice device = null;
             // For queues that are not Ebx, the device stays null. It is still passed to CalcPrice
             // and HasUserEbxPrintPermissions in the non-direct branch.
-            if (queue.Type == QueueType.Ebx)
+            if (queue.Type == QueueType.EbxDirect)
             {
                 device = DataBase.DeviceFactory.FindByOID(queue.TargetDeviceID);
             }
@@ -120,10 +120,10 @@ namespace quaravan.Core.Util.Checker
                 // other than the three below are checked for permission only.
                 if (!hasPermission)
                 {
-                    result.Reason = JobErrorReason.NoPermission;
+                    result.Reason = JobErrorReason.NoPermissions;
                     result.Message = message;
                 }
-                else if (user.AccountingType == UserAccType.Debit)
+                else if (user.AccountingType == UserAccType.Protocol)
                 {
                     if (!hasQuota)
                     {
@@ -131,7 +131,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = quotaMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.Credit)
+                else if (user.AccountingType == UserAccType.Balance)
                 {
                     if (!hasBalance)
                     {
@@ -139,18 +139,18 @@ namespace quaravan.Core.Util.Checker
                         result.Message = balanceMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+                else if (user.AccountingType == UserAccType.QuotaAndBalance)
                 {
                     // Quota is tried first. If quota is enough, the balance is not reduced.
                     // Otherwise the balance is charged. Only when both fail is the job rejected,
                     // with both messages joined. The passed-in user object is changed here.
                     if (hasQuota)
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.NoneForDirect;
+                        user.ReducingBalanceType = ReduceBalanceType.None;
                     }
                     else if (hasBalance)
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.Yes;
+                        user.ReducingBalanceType = ReduceBalanceType.Balance;
                     }
                     else
                     {
@@ -170,10 +170,10 @@ namespace quaravan.Core.Util.Checker
                
                 if (!hasPermission)
                 {
-                    result.Reason = JobErrorReason.NoPermission;
+                    result.Reason = JobErrorReason.NoPermissions;
                     result.Message = message;
                 }
-                else if (user.AccountingType == UserAccType.Debit)
+                else if (user.AccountingType == UserAccType.Protocol)
                 {
                     if (!hasQuota)
                     {
@@ -181,7 +181,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = quotaMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.Credit)
+                else if (user.AccountingType == UserAccType.Balance)
                 {
                     if (!hasBalance)
                     {
@@ -189,15 +189,15 @@ namespace quaravan.Core.Util.Checker
                         result.Message = balanceMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+                else if (user.AccountingType == UserAccType.QuotaAndBalance)
                 {
                     if (hasQuota)
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.NoneForDirect;
+                        user.ReducingBalanceType = ReduceBalanceType.None;
                     }
                     else if (hasBalance)
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.Yes;
+                        user.ReducingBalanceType = ReduceBalanceType.Balance;
                     }
                     else
                     {
@@ -207,7 +207,7 @@ namespace quaravan.Core.Util.Checker
                 }
             }
 
-            if (result.Reason != JobErrorReason.None)
+            if (result.Reason != JobErrorReason.Ok)
             {
                 IQueue movedToQueue = null;
                 // The handler's return value decides the outcome. Either Delete is set or
@@ -257,16 +257,16 @@ namespace quaravan.Core.Util.Checker
             // message is still empty at this point, so Message stays empty unless a check below
             // fails.
             result.Message = message;
-            result.Reason = JobErrorReason.None;
+            result.Reason = JobErrorReason.Ok;
             var groups = (new ActiveDirectoryGroups()).GetSecurityGroupsForUser(user, true);
             // message is reused as the out parameter, so it carries the permission text from here
             // on.
             if (!DataBase.PermissionFactory.HasUserDirectPrintPermissions(user, queue, groups, job.Color, out message))
             {
-                result.Reason = JobErrorReason.NoPermission;
+                result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Debit)
+            else if (user.AccountingType == UserAccType.Protocol)
             {
                 if (!hasQuota)
                 {
@@ -274,7 +274,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Credit)
+            else if (user.AccountingType == UserAccType.Balance)
             {
                 if (!hasBalance)
                 {
@@ -282,15 +282,15 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if (hasQuota)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.NoneForDirect;
+                    user.ReducingBalanceType = ReduceBalanceType.None;
                 }
                 else if (hasBalance)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Yes;
+                    user.ReducingBalanceType = ReduceBalanceType.Balance;
                 }
                 else
                 {
@@ -315,12 +315,12 @@ namespace quaravan.Core.Util.Checker
                         quaravan.Core.Log.Logger.General(nameof(CheckDirektJobAndHandleError)).Error(queue.DirectOrNull.IpAddress, "Error on DirectPrint on device checker with SNMP {0}", message);
                         message = message + " " + resultMessage + "<br>";
                     }
-                    result.Reason = JobErrorReason.DeviceSnmp;
+                    result.Reason = JobErrorReason.SnmpError;
                     result.Message = message;
                 }
             }
 
-            if (result.Reason != JobErrorReason.None)
+            if (result.Reason != JobErrorReason.Ok)
             {
                 quaravan.Core.DB.IQueue movedToQueue = null;
                 bool delete = new JobErrorHandler().HandleErrorDirectPrint(queue, user, job, result.Reason, result.Message, out movedToQueue);
@@ -347,7 +347,7 @@ namespace quaravan.Core.Util.Checker
             string message = string.Empty;
 
             result.Message = message;
-            result.Reason = JobErrorReason.None;
+            result.Reason = JobErrorReason.Ok;
 
             // Only Print and PrintAndFax devices get the SNMP and error-code checks.
             bool isDirectDeviceType = device.Type == DeviceType.Print || device.Type == DeviceType.PrintAndFax;
@@ -360,10 +360,10 @@ namespace quaravan.Core.Util.Checker
 
             if (!hasPermission)
             {
-                result.Reason = JobErrorReason.NoPermission;
+                result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Debit)
+            else if (user.AccountingType == UserAccType.Protocol)
             {
                 if (!hasQuota)
                 {
@@ -371,7 +371,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Credit)
+            else if (user.AccountingType == UserAccType.Balance)
             {
                 if (!hasBalance)
                 {
@@ -379,15 +379,15 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if (hasQuota)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.NoneForDirect;
+                    user.ReducingBalanceType = ReduceBalanceType.None;
                 }
                 else if (hasBalance)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Yes;
+                    user.ReducingBalanceType = ReduceBalanceType.Balance;
                 }
                 else
                 {
@@ -430,7 +430,7 @@ namespace quaravan.Core.Util.Checker
                         message = message + " " + Core.Misc.Text.GetText(msg) + ".<br>";
                     }
 
-                    result.Reason = JobErrorReason.Device;
+                    result.Reason = JobErrorReason.DeviceError;
                     result.Message = message;
                 }
             }
@@ -450,14 +450,14 @@ namespace quaravan.Core.Util.Checker
                         quaravan.Core.Log.Logger.General(nameof(CheckEbxDirektJobAndHandleError)).Info(device.IpAddress, "JobChecker (user=" + job.UserName + " job=" + job.DocumentName + ") DeviceStatus=" + s);
                         message = message + s + "<br>";
                     }
-                    result.Reason = JobErrorReason.Device;
+                    result.Reason = JobErrorReason.DeviceError;
                     result.Message = message;
                 }
             }
 
             // Only ESF devices whose subsystem is exactly "print" are checked. The comparison is
             // case-sensitive.
-            if (device.Type == DeviceType.Esf && device.DeviceHealthStatus != DeviceStatus.Ready && device.EsfDeviceSubsystem.Equals("print"))
+            if (device.Type == DeviceType.Esf && device.DeviceHealthStatus != DeviceStatus.Ok && device.EsfDeviceSubsystem.Equals("print"))
             {
                 string msg = string.Empty;
                 switch (device.DeviceHealthStatus)
@@ -478,11 +478,11 @@ namespace quaravan.Core.Util.Checker
                     message = message + " " + Core.Misc.Text.GetText(msg) + ".<br>" + device.EsfDeviceStatusMessage + ".<br>";
                 }
 
-                result.Reason = JobErrorReason.Device;
+                result.Reason = JobErrorReason.DeviceError;
                 result.Message = message;
             }
 
-            if (result.Reason != JobErrorReason.None)
+            if (result.Reason != JobErrorReason.Ok)
             {
                 // HandleError only returns a delete flag, so MoveToQueue is never set on this
                 // path.
@@ -502,7 +502,7 @@ namespace quaravan.Core.Util.Checker
             string message = string.Empty;
 
             result.Message = message;
-            result.Reason = JobErrorReason.None;
+            result.Reason = JobErrorReason.Ok;
 
             bool isDirectDeviceType = device.Type == DeviceType.Print || device.Type == DeviceType.PrintAndFax;
             var groups = (new ActiveDirectoryGroups()).GetSecurityGroupsForUser(user, true);
@@ -514,10 +514,10 @@ namespace quaravan.Core.Util.Checker
 
             if (!hasPermission)
             {
-                result.Reason = JobErrorReason.NoPermission;
+                result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Debit)
+            else if (user.AccountingType == UserAccType.Protocol)
             {
                 if (!hasQuota)
                 {
@@ -525,7 +525,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Credit)
+            else if (user.AccountingType == UserAccType.Balance)
             {
                 if (!hasBalance)
                 {
@@ -533,15 +533,15 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if (hasQuota)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.NoneForDirect;
+                    user.ReducingBalanceType = ReduceBalanceType.None;
                 }
                 else if (hasBalance)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Yes;
+                    user.ReducingBalanceType = ReduceBalanceType.Balance;
                 }
                 else
                 {
@@ -556,7 +556,7 @@ namespace quaravan.Core.Util.Checker
 
                 DeviceStatus deviceStatus = snmp.GetDeviceStatus();
                 // Any status other than Ready fails, including statuses that have no detail text.
-                if (deviceStatus != DeviceStatus.Ready)
+                if (deviceStatus != DeviceStatus.Ok)
                 {
                     string msg = string.Empty;
                     switch (deviceStatus)
@@ -582,7 +582,7 @@ namespace quaravan.Core.Util.Checker
                         message = message + " " + Core.Misc.Text.GetText(msg) + ".<br>";
                     }
 
-                    result.Reason = JobErrorReason.Device;
+                    result.Reason = JobErrorReason.DeviceError;
                     result.Message = message;
                 }
             }
@@ -599,12 +599,12 @@ namespace quaravan.Core.Util.Checker
                         quaravan.Core.Log.Logger.General(nameof(CheckInstantPrintJobAndHandleError)).Info(device.IpAddress , "JobChecker (user=" + job.UserName + " job=" + job.DocumentName + ") DeviceStatus=" + s);
                         message = message + s + "<br>";
                     }
-                    result.Reason = JobErrorReason.Device;
+                    result.Reason = JobErrorReason.DeviceError;
                     result.Message = message;
                 }
             }
 
-            if (device.Type == DeviceType.Esf && device.DeviceHealthStatus != DeviceStatus.Ready && device.EsfDeviceSubsystem.Equals("print"))
+            if (device.Type == DeviceType.Esf && device.DeviceHealthStatus != DeviceStatus.Ok && device.EsfDeviceSubsystem.Equals("print"))
             {
                 string msg = string.Empty;
                 switch (device.DeviceHealthStatus)
@@ -624,11 +624,11 @@ namespace quaravan.Core.Util.Checker
                     message = message + " " + Core.Misc.Text.GetText(msg) + ".<br>" + device.EsfDeviceStatusMessage + ".<br>";
                 }
 
-                result.Reason = JobErrorReason.Device;
+                result.Reason = JobErrorReason.DeviceError;
                 result.Message = message;
             }
 
-            if (result.Reason != JobErrorReason.None)
+            if (result.Reason != JobErrorReason.Ok)
             {
                 // MoveToQueue is never set on this path either, only Delete.
                 result.Delete = new JobErrorHandler().HandleError(queue, user, job, device, result.Message, result.Reason);

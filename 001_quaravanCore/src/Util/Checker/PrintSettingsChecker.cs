@@ -221,11 +221,11 @@ namespace quaravan.Core.Util.Checker
             {
                 if (user.DefaultDuplex)
                 {
-                    return EbxDuplexMode.DEFAULTDUPLEX;
+                    return EbxDuplexMode.DuplexBook;
                 }
                 else if (user.DefaultSimplex)
                 {
-                    return EbxDuplexMode.DEFAULTSIMPLEX;
+                    return EbxDuplexMode.Simplex;
                 }
 
                 IDepartment department = GetDepartmentForUser(user);
@@ -233,11 +233,11 @@ namespace quaravan.Core.Util.Checker
                 {
                     if (department.DefaultDuplex)
                     {
-                        return EbxDuplexMode.DEFAULTDUPLEX;
+                        return EbxDuplexMode.DuplexBook;
                     }
                     else if (department.DefaultSimplex)
                     {
-                        return EbxDuplexMode.DEFAULTSIMPLEX;
+                        return EbxDuplexMode.Simplex;
                     }
 
                 }
@@ -246,14 +246,14 @@ namespace quaravan.Core.Util.Checker
 
             if (device != null && device.DefaultDuplex)
             {
-                return EbxDuplexMode.DEFAULTDUPLEX;
+                return EbxDuplexMode.DuplexBook;
             }
             else if (device != null && device.DefaultSimplex)
             {
-                return EbxDuplexMode.DEFAULTSIMPLEX;
+                return EbxDuplexMode.Simplex;
             }
 
-            return EbxDuplexMode.DONOTSET;
+            return EbxDuplexMode.None;
         }
 
         public static bool CheckForceDuplex(IJob job, IDevice device)
