@@ -6,6 +6,7 @@ namespace quaravan.ToolBox.Misc
     public enum AccountingPriority
     {
         BudgetInternal = 0,
-        BudgetExternal = 1
+        BudgetExternal = 1,
+        Normal = 2
     }
 }

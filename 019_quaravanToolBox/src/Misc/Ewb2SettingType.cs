@@ -12,6 +12,7 @@ namespace quaravan.ToolBox.Misc
         Enum,
         Float,
         List,
+        Action,
         Unknown = -1
     }
 }

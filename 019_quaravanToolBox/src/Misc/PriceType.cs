@@ -34,6 +34,7 @@ namespace quaravan.ToolBox.Misc
         SendFax_Quota,
         Scan4Mail_Quota,
         Scan4Net_Quota,
-        PlotterUnitPrice_Quota
+        PlotterUnitPrice_Quota,
+        no_printing
     }
 }
