@@ -22,7 +22,7 @@ namespace EF.PrintClient
 
             // Cloud host or cloud mode goes over HTTPS; every other server gets a raw TLS socket
             // below.
-            if (Program.argsServerIP.Contains("bririto.example") || Program.cloud)
+            if (Program.argsServerIP.Contains(Program.CLOUD_DOMAIN) || Program.cloud)
             {
                 Stream responseStream = null;
                 // Up to six attempts while missedConnections starts at zero. The counter is shared

@@ -99,7 +99,7 @@ namespace EF.PrintClient
             SslStream ssl = null;
             Stream responseStream = null;
 
-            if (Program.argsServerIP.Contains("bririto.example") || Program.cloud)
+            if (Program.argsServerIP.Contains(Program.CLOUD_DOMAIN) || Program.cloud)
             {
                 try
                 {
