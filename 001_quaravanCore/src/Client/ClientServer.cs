@@ -2,9 +2,7 @@ namespace quaravan.Core.Client
 {
     using quaravan.Core.DB;
     using quaravan.Core.DB.Client;
-    using quaravan.Core.DB.DataBase;
-    using quaravan.Core.Fax;
-    using quaravan.Core.JsonModels;
+    using static quaravan.Core.DB.DataBase;
     using quaravan.Core.Log;
     using quaravan.Core.Misc;
     using quaravan.ToolBox.Cloud;
@@ -209,7 +207,7 @@ namespace quaravan.Core.Client
 
             if (CloudManager.StartupInfo.IsSmallBusinessHost)
             {
-                _ = ToolBox.Cloud.SmallBusiness.SetUidFromHost(context.Request.Headers.Get("Host"));
+                ToolBox.Cloud.SmallBusiness.SetUidFromHost(context.Request.Headers.Get("Host"));
 
                 StartupInfoData startupInfoData = ToolBox.Cloud.CloudManager.StartupInfo.SmallBusinessDatas.FirstOrDefault(d => d.Uid == SmallBusiness.StaticUid);
                 if (startupInfoData == null)
@@ -305,7 +303,7 @@ namespace quaravan.Core.Client
                 {
                     OperationId = clientOperationId,
                     Ok = false,
-                    ErrorType = ClientOperationErrorType.Other,
+                    ErrorType = ClientOperationErrorType.OtherError,
                     ErrorMessage = ex.Message,
                     Created = DateTime.Now
                 });
@@ -335,7 +333,7 @@ namespace quaravan.Core.Client
                     {
                         OperationId = clientOperationId,
                         Ok = false,
-                        ErrorType = ClientOperationErrorType.Other,
+                        ErrorType = ClientOperationErrorType.OtherError,
                         ErrorMessage = ex.Message,
                         Created = DateTime.Now
                     });
@@ -751,7 +749,7 @@ namespace quaravan.Core.Client
                                     Logger.General().Info(client.Id, "Found ClientOperationState OperationId=" + releaseJobClientOperation.OperationId + " clientOperationState.ErrorMessage=" + clientOperationState.ErrorMessage);
                                 }
 
-                                if (clientOperationState.ErrorType == ClientOperationErrorType.Other)
+                                if (clientOperationState.ErrorType == ClientOperationErrorType.OtherError)
                                 {
                                     EventLogger.Error("client_service.error.printing", new[] { clientOperationState.ErrorMessage, GetPrintJobsString(releaseJobInfos) });
                                     errorPrinting = releaseJobInfos.Count;
