@@ -1,11 +1,12 @@
 // Stand-in for the Windows service manager, the host of the DataManager and PrinterManager services, which
 // Mono does not implement (ServiceController throws NotImplementedException). As on Windows, a service is
 // installed when the registry holds its ImagePath under HKLM\System\CurrentControlSet\Services\<name>
-// (Mono's file registry here). Debian's mono-service runs that program; the pid in its lock file tells
-// whether the service runs, and SIGTERM stops it (mono-service then calls the service's OnStop).
+// (Mono's file registry here). Debian's mono-service runs that program; the pid in its lock file, once that
+// process catches SIGTERM, tells that the service runs, and SIGTERM stops it (mono-service then calls OnStop).
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
 using Microsoft.Win32;
@@ -50,7 +51,8 @@ namespace ServiceManager
         return;
       using (var kill = Process.Start(new ProcessStartInfo("kill", pid.ToString()) { UseShellExecute = false }))
         kill.WaitForExit();
-      while (RunningPid(name) != 0)
+      // mono-service removes its lock file on the way out: wait for the process itself to end.
+      while (Status(pid) != null)
         Thread.Sleep(500);
     }
 
@@ -65,17 +67,35 @@ namespace ServiceManager
       return Path.Combine(Path.GetTempPath(), name + ".lock");
     }
 
-    /// <summary>The pid from the lock file while that process lives (not a zombie), else 0.</summary>
+    /// <summary>
+    /// The pid from the lock file while that process catches SIGTERM, else 0: mono-service writes the lock
+    /// before it starts the service and sets up its signal handlers only after OnStart, and a SIGTERM
+    /// before then would kill it without OnStop.
+    /// </summary>
     private static int RunningPid(string name)
     {
       int pid;
       if (!File.Exists(LockFile(name)) || !int.TryParse(File.ReadAllText(LockFile(name)).Trim(), out pid))
         return 0;
-      string stat = "/proc/" + pid + "/stat";
-      if (!File.Exists(stat))
+      string[] status = Status(pid);
+      if (status == null)
         return 0;
-      string state = File.ReadAllText(stat);
-      return state.Substring(state.LastIndexOf(')') + 2, 1) == "Z" ? 0 : pid;
+      string caught = status.First(l => l.StartsWith("SigCgt:")).Substring(7).Trim();
+      return (Convert.ToUInt64(caught, 16) & (1UL << 14)) != 0 ? pid : 0;
+    }
+
+    /// <summary>The lines of /proc/pid/status while the process lives (not a zombie), else null.</summary>
+    private static string[] Status(int pid)
+    {
+      try
+      {
+        string[] status = File.ReadAllLines("/proc/" + pid + "/status");
+        return status.Any(l => l.StartsWith("State:") && l.Contains("Z")) ? null : status;
+      }
+      catch (IOException)
+      {
+        return null;
+      }
     }
   }
 }

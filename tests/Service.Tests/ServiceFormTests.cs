@@ -73,16 +73,44 @@ class DataManagerService : ServiceBase
         public void StartAndStop_RunAndEndTheServiceProgram()
         {
             var handler = new ServiceHandler(InstalledServiceFixture.DmService);
+            string before = installed.Events;
             Assert.Equal(ServiceStatus.Stopped, handler.GetStatus());
             Assert.Equal(ServiceStatus.None, new ServiceHandler("bririTo.PrinterManager").GetStatus());
 
             Assert.True(Task.Run(() => handler.Start()).Wait(30000));
             Assert.Equal(ServiceStatus.Running, handler.GetStatus());
-            Assert.True(WaitFor(() => installed.Events == "start\n"));
+            Assert.True(WaitFor(() => installed.Events == before + "start\n"));
 
             Assert.True(Task.Run(() => handler.Stop()).Wait(30000));
             Assert.Equal(ServiceStatus.Stopped, handler.GetStatus());
-            Assert.True(WaitFor(() => installed.Events == "start\nstop\n"));
+            Assert.True(WaitFor(() => installed.Events == before + "start\nstop\n"));
+        }
+
+        [Fact]
+        public void Form_ShowsEachServicesButton_FromItsState()
+        {
+            var handler = new ServiceHandler(InstalledServiceFixture.DmService);
+            using (var form = new ServicesForm())
+            {
+                Assert.Equal("Start", Button(form, "BtnDataManager").Text);
+                Assert.True(Button(form, "BtnDataManager").Enabled);
+                Assert.Equal("Install", Button(form, "BtnPrinterManager").Text);
+            }
+            try
+            {
+                Assert.True(Task.Run(() => handler.Start()).Wait(30000));
+                using (var form = new ServicesForm())
+                    Assert.Equal("Stop", Button(form, "BtnDataManager").Text);
+            }
+            finally
+            {
+                Assert.True(Task.Run(() => handler.Stop()).Wait(30000));
+            }
+        }
+
+        private static Button Button(ServicesForm form, string name)
+        {
+            return (Button)typeof(ServicesForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         private static bool WaitFor(Func<bool> probe)
