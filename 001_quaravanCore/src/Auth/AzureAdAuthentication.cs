@@ -6,15 +6,13 @@ using quaravan.Core;
 using quaravan.Core.App;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Misc.TypeFinder;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Pwd;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -27,7 +25,6 @@ using System.Net.Http.Headers;
 using System.Security;
 using System.Text;
 using System.Threading;
-using TrapServer.Controllers;
 
 namespace quaravan.Core.Auth
 {
@@ -217,7 +214,7 @@ namespace quaravan.Core.Auth
 		{
 			var domain = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
 			if (domain == null ||
-				domain.Type != DomainType.AZURE_AD ||
+				domain.Type != DomainType.AzureAd ||
 				domain.AzureAd.SelfEnrollment)
 			{
 				return new List<AzureAdGroup>();
@@ -300,9 +297,9 @@ namespace quaravan.Core.Auth
 
 		private static void CheckAndSetEntraIdGroupsActive2()
 		{
-			foreach (IPermission permission in DataBase.PermissionFactory.GetAll())
+			foreach (DB.IPermission permission in DataBase.PermissionFactory.GetAll())
 			{
-				if (permission.ContentType == PermContentType.AZURE_AD_GROUPS)
+				if (permission.ContentType == PermContentType.Group_Entra_Id)
 				{
 					if (permission.DirectPermsOrNull != null)
 					{
@@ -708,7 +705,7 @@ namespace quaravan.Core.Auth
 			try
 			{
 				var user = DataBase.UserFactory.FindByNameOrAliasOrUpn(username, true);
-				if (user == null || user.Login.Type != LoginType.AZURE_AD)
+				if (user == null || user.Login.Type != LoginType.AzureAd)
 					throw AuthException.UserNotFound;
 
 				var domain = DataBase.DomainFactory.FindByName(user.Login.DomainName);

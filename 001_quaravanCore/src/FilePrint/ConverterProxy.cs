@@ -2,10 +2,9 @@ using quaravan.ToolBox.Logger;
 using quaravan.Core.App;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
+using static quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using quaravan.ToolBox.Common;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Misc.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -89,7 +88,7 @@ namespace quaravan.Core.FilePrint {
         client.Timeout = TimeSpan.FromMilliseconds(App.Config.AsposeModuleRequestTimeout).Add(TimeSpan.FromMinutes(1)); //Adding 1 minute to ensure that Cloud will response before MPS
         AsposeConvertFileRequest convertRequest = new AsposeConvertFileRequest {
           EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
-          Type = CloudHeaderType.Small,
+          Type = CloudHeaderType.ConvertToPdf,
           Method = methodName,
           FileId = filename,
           ConvertFormat = convertFormat
