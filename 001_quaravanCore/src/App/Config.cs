@@ -14,7 +14,7 @@ namespace quaravan.Core.App
     /// The settings of the DataManager. Every property reads and writes the registered
     /// IConfigFactory (DataBase.ConfigFactory) under its own name; until a factory is registered a
     /// read gives the default and a write is dropped. The settings needed to start the database
-    /// (RegistryToDbTransfer's start list) and CloudMode live in the start-config file instead.
+    /// (RegistryToDbTransfer's start list) live in the start-config file instead.
     /// Switches are stored as 0/1, enums as their number, lists as JSON text.
     /// </summary>
     public class Config
@@ -1238,8 +1238,8 @@ namespace quaravan.Core.App
 
         public static bool CloudMode
         {
-            get { return GetFile("CloudMode", 0) == 1; }
-            set { SetFile("CloudMode", value ? 1 : 0); }
+            get { return GetDb("CloudMode", 0) == 1; }
+            set { SetDb("CloudMode", value ? 1 : 0); }
         }
 
         public static string CloudReportGeneratorAddress
@@ -1596,10 +1596,10 @@ namespace quaravan.Core.App
             set { SetDb("EbnDisplayModeDefault", (int)value); }
         }
 
-        public static string EbxLargeFormats
+        public static List<PaperFormat> EbxLargeFormats
         {
-            get { return GetDb("EbxLargeFormats", string.Empty); }
-            set { SetDb("EbxLargeFormats", value ?? string.Empty); }
+            get { return GetJson("EbxLargeFormats", new List<PaperFormat> { PaperFormat.A3 }); }
+            set { SetJson("EbxLargeFormats", value); }
         }
 
         public static bool EbxOnlyPrintDirectly
@@ -1748,9 +1748,9 @@ namespace quaravan.Core.App
             set { SetDb("EsfInitDeviceTimeout", value); }
         }
 
-        public static List<string> EsfLargeFormats
+        public static List<PaperFormat> EsfLargeFormats
         {
-            get { return GetJson("EsfLargeFormats", new List<string>()); }
+            get { return GetJson("EsfLargeFormats", new List<PaperFormat> { PaperFormat.A3 }); }
             set { SetJson("EsfLargeFormats", value); }
         }
 

@@ -221,7 +221,7 @@ internal sealed class Notification
         message = PlaceholderReplacer.Replace(message, PlaceholderReplacer.EPlaceholder.Cost, job != null && device != null
             ? new CurrencyBuilder().Create((long)new PriceCalculator().CalcPrice(user, device, job), true)
             : "");
-        message = PlaceholderReplacer.Replace(message, PlaceholderReplacer.EPlaceholder.TotalPages,
+        message = PlaceholderReplacer.Replace(message, PlaceholderReplacer.EPlaceholder.Pages,
             job != null && device != null ? new QuotaChecker().SumUpCosts(new List<IJob>
                 {
                     job

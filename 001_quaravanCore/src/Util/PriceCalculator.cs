@@ -3,9 +3,7 @@ using quaravan.Core.DB;
 using quaravan.Core.DB.PriceTable;
 using quaravan.Core.Log;
 using quaravan.Core.Util.Snmp;
-using quaravan.ToolBox.DB.SQL;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Logging;
 using quaravan.Core.App;
 
 namespace quaravan.Core.Util

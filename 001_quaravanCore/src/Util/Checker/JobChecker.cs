@@ -123,7 +123,7 @@ namespace quaravan.Core.Util.Checker
                     result.Reason = JobErrorReason.NoPermissions;
                     result.Message = message;
                 }
-                else if (user.AccountingType == UserAccType.Protocol)
+                else if (user.AccountingType == UserAccType.Debit)
                 {
                     if (!hasQuota)
                     {
@@ -131,7 +131,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = quotaMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.Balance)
+                else if (user.AccountingType == UserAccType.Credit)
                 {
                     if (!hasBalance)
                     {
@@ -139,7 +139,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = balanceMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.QuotaAndBalance)
+                else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
                 {
                     // Quota is tried first. If quota is enough, the balance is not reduced.
                     // Otherwise the balance is charged. Only when both fail is the job rejected,
@@ -173,7 +173,7 @@ namespace quaravan.Core.Util.Checker
                     result.Reason = JobErrorReason.NoPermissions;
                     result.Message = message;
                 }
-                else if (user.AccountingType == UserAccType.Protocol)
+                else if (user.AccountingType == UserAccType.Debit)
                 {
                     if (!hasQuota)
                     {
@@ -181,7 +181,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = quotaMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.Balance)
+                else if (user.AccountingType == UserAccType.Credit)
                 {
                     if (!hasBalance)
                     {
@@ -189,7 +189,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = balanceMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.QuotaAndBalance)
+                else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
                 {
                     if (hasQuota)
                     {
@@ -266,7 +266,7 @@ namespace quaravan.Core.Util.Checker
                 result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Protocol)
+            else if (user.AccountingType == UserAccType.Debit)
             {
                 if (!hasQuota)
                 {
@@ -274,7 +274,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Balance)
+            else if (user.AccountingType == UserAccType.Credit)
             {
                 if (!hasBalance)
                 {
@@ -282,7 +282,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.QuotaAndBalance)
+            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
             {
                 if (hasQuota)
                 {
@@ -363,7 +363,7 @@ namespace quaravan.Core.Util.Checker
                 result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Protocol)
+            else if (user.AccountingType == UserAccType.Debit)
             {
                 if (!hasQuota)
                 {
@@ -371,7 +371,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Balance)
+            else if (user.AccountingType == UserAccType.Credit)
             {
                 if (!hasBalance)
                 {
@@ -379,7 +379,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.QuotaAndBalance)
+            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
             {
                 if (hasQuota)
                 {
@@ -517,7 +517,7 @@ namespace quaravan.Core.Util.Checker
                 result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Protocol)
+            else if (user.AccountingType == UserAccType.Debit)
             {
                 if (!hasQuota)
                 {
@@ -525,7 +525,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Balance)
+            else if (user.AccountingType == UserAccType.Credit)
             {
                 if (!hasBalance)
                 {
@@ -533,7 +533,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.QuotaAndBalance)
+            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
             {
                 if (hasQuota)
                 {

@@ -56,7 +56,7 @@ namespace quaravan.Core.Util.Checker
 
             // Credit users are held to Total, Color and Print. Balance users are held only to
             // Total, and other accounting types skip the user checks.
-            if (user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Credit)
             {
                 // Comparing with a null limit is false for lifted nullable operators; HasValue
                 // makes the unlimited case explicit.
@@ -254,7 +254,7 @@ namespace quaravan.Core.Util.Checker
 
             // User limits count only for Credit and Balance users. For other accounting types only
             // device and department take part.
-            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.Balance)
             {
                 if (user.Quota.Total.HasValue) res.Total = user.Quota.Total;
                 if (user.Quota.Color.HasValue) res.Color = user.Quota.Color;
@@ -414,7 +414,7 @@ namespace quaravan.Core.Util.Checker
             var presum = SumUpCosts(jobs, false);
 
             bool anyIsOk = true;
-            if (user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Credit)
             {
                 // A limit of exactly 0 refuses even when the batch has no pages at all. Comparing
                 // with null is false in C#, so an unset limit never triggers this.
@@ -540,7 +540,7 @@ namespace quaravan.Core.Util.Checker
 
             var lang = App.Config.Language;
 
-            if (user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Credit)
             {
                 if (user.Quota.Total != null
                     && pages > user.Quota.Total)
@@ -682,7 +682,7 @@ namespace quaravan.Core.Util.Checker
         {
             QuotaCheckerResult ret = QuotaCheckerResult.OK;
 
-            if (user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Credit)
             {
                 // Only Credit users have their per-type limit checked. Other accounting types skip
                 // straight to the department.
@@ -728,7 +728,7 @@ namespace quaravan.Core.Util.Checker
                 if (ret != QuotaCheckerResult.OK)
                 {
                     Logger.General().Info(id: device.UniqueIdentifier,
-                                          message: string.Format("not enough '{0}' quota for user '{1}'",
+                                          line: string.Format("not enough '{0}' quota for user '{1}'",
                                                                  type.ToString(),
                                                                  user.Name));
                 }
@@ -745,7 +745,7 @@ namespace quaravan.Core.Util.Checker
                 if (ret != QuotaCheckerResult.OK)
                 {
                     Logger.General().Info(id: device.UniqueIdentifier,
-                                          message: string.Format("not enough '{0}' quota for user '{1}'",
+                                          line: string.Format("not enough '{0}' quota for user '{1}'",
                                                                  type.ToString(),
                                                                  user.Name));
                 }
@@ -798,7 +798,7 @@ namespace quaravan.Core.Util.Checker
                     if (ret != QuotaCheckerResult.OK)
                     {
                         Logger.General().Info(id: device.UniqueIdentifier,
-                                              message: string.Format("not enough '{0}' quota for department '{1}'",
+                                              line: string.Format("not enough '{0}' quota for department '{1}'",
                                                                      type.ToString(),
                                                                      department.Name));
                     }
@@ -849,7 +849,7 @@ namespace quaravan.Core.Util.Checker
                 if (ret != QuotaCheckerResult.OK)
                 {
                     Logger.General().Info(id: device.UniqueIdentifier,
-                                          message: string.Format("not enough '{0}' quota for device '{1}'",
+                                          line: string.Format("not enough '{0}' quota for device '{1}'",
                                                                  type.ToString(),
                                                                  device.UniqueIdentifier));
                 }
@@ -876,7 +876,7 @@ namespace quaravan.Core.Util.Checker
                 if (ret != QuotaCheckerResult.OK)
                 {
                     Logger.General().Info(id: device.UniqueIdentifier,
-                                          message: string.Format("not enough Total quota for user '{0}'",
+                                          line: string.Format("not enough Total quota for user '{0}'",
                                                                  user.Name));
                 }
             }
@@ -892,7 +892,7 @@ namespace quaravan.Core.Util.Checker
                     if (ret != QuotaCheckerResult.OK)
                     {
                         Logger.General().Info(id: device.UniqueIdentifier,
-                                              message: string.Format("not enough Total quota for department '{0}'",
+                                              line: string.Format("not enough Total quota for department '{0}'",
                                                                      department.Name));
                     }
                 }
@@ -907,7 +907,7 @@ namespace quaravan.Core.Util.Checker
                 if (ret != QuotaCheckerResult.OK)
                 {
                     Logger.General().Info(id: device.UniqueIdentifier,
-                                          message: string.Format("not enough Total quota for device '{0}'",
+                                          line: string.Format("not enough Total quota for device '{0}'",
                                                                  device.UniqueIdentifier));
                 }
             }
@@ -947,7 +947,7 @@ namespace quaravan.Core.Util.Checker
             pages = pages * GetQuotaWeight(format) * (copies < 1 ? 1 : copies);
 
             bool enough = true;
-            if (user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Credit)
             {
                 if (user.Quota.Total != null
                     && pages > user.Quota.Total)
@@ -1107,13 +1107,13 @@ namespace quaravan.Core.Util.Checker
                     pages = (int)Math.Ceiling(pages / (decimal)2);
                 }
 
-                if (user != null && user.AccountingType == UserAccType.Balance)
+                if (user != null && user.AccountingType == UserAccType.Credit)
                 {
                     var x = ReduceHelper(user.Quota, type, pages, color);
                     if (x.Count > 0)
                     {
                         Logger.General().Info(id: devid,
-                                              message: string.Format("user '{0}': reduce quotas '{1}' by {2} pages",
+                                              line: string.Format("user '{0}': reduce quotas '{1}' by {2} pages",
                                                                      user.Name,
                                                                      String.Join("', '", x.ToArray()),
                                                                      pages));
@@ -1121,7 +1121,7 @@ namespace quaravan.Core.Util.Checker
                     else
                     {
                         Logger.General().Info(id: devid,
-                                              message: string.Format("user '{0}': no quotas reduced",
+                                              line: string.Format("user '{0}': no quotas reduced",
                                                                      user.Name));
                     }
                 }
@@ -1136,7 +1136,7 @@ namespace quaravan.Core.Util.Checker
                     if (x.Count > 0)
                     {
                         Logger.General().Info(id: devid,
-                                              message: string.Format("user '{0}': reduce quotas '{1}' by {2} pages",
+                                              line: string.Format("user '{0}': reduce quotas '{1}' by {2} pages",
                                                                      user.Name,
                                                                      String.Join("', '", x.ToArray()),
                                                                      pages));
@@ -1144,7 +1144,7 @@ namespace quaravan.Core.Util.Checker
                     else
                     {
                         Logger.General().Info(id: devid,
-                                              message: string.Format("user '{0}': no quotas reduced",
+                                              line: string.Format("user '{0}': no quotas reduced",
                                                                      user.Name));
                     }
                 }
@@ -1157,14 +1157,14 @@ namespace quaravan.Core.Util.Checker
                     if (x.Count > 0)
                     {
                         Logger.General().Info(id: device.UniqueIdentifier,
-                                              message: string.Format("reduce device quotas '{0}' by {1} pages",
+                                              line: string.Format("reduce device quotas '{0}' by {1} pages",
                                                                      String.Join("', '", x.ToArray()),
                                                                      pages));
                     }
                     else
                     {
                         Logger.General().Info(id: device.UniqueIdentifier,
-                                              message: "no device quotas reduced");
+                                              line: "no device quotas reduced");
                     }
                 }
 
@@ -1177,7 +1177,7 @@ namespace quaravan.Core.Util.Checker
                     if (x.Count > 0)
                     {
                         Logger.General().Info(id: devid,
-                                              message: string.Format("department '{0}': reduce quotas '{1}' by {2} pages",
+                                              line: string.Format("department '{0}': reduce quotas '{1}' by {2} pages",
                                                                      department.Name,
                                                                      String.Join("', '", x.ToArray()),
                                                                      pages));
@@ -1185,7 +1185,7 @@ namespace quaravan.Core.Util.Checker
                     else
                     {
                         Logger.General().Info(id: devid,
-                                              message: string.Format("department '{0}': no quotas reduced",
+                                              line: string.Format("department '{0}': no quotas reduced",
                                                                      department.Name));
                     }
                 }

@@ -1,7 +1,6 @@
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Util;
-using quaravan.ToolBox.Extension;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
 using quaravan.ToolBox.Misc.Snmp;
@@ -12,7 +11,6 @@ using System.Text;
 using quaravan.Core.DB;
 using quaravan.Core.DB.SnmpTable;
 using quaravan.Core.App;
-using quaravan.ToolBox.Misc.Setting.SnmpSetting;
 
 namespace quaravan.Core.Util.Snmp
 {

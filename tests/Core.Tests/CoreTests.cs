@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using quaravan.Core.App;
+using quaravan.Core.DB;
+using quaravan.Core.Misc;
+using quaravan.Core.Misc.Currency;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace Core.Tests
+{
+    [Collection("Config")]
+    public class ConfigTests
+    {
+        [Fact]
+        public void SettingsAreReadAndWrittenThroughTheRegisteredFactory()
+        {
+            TestConfigFactory factory = TestConfigFactory.Register();
+
+            // Defaults until something is stored.
+            Assert.Equal(11080, Config.HttpPort);
+            Assert.False(Config.UseSSL);
+
+            Config.HttpPort = 8080;
+            Config.UseSSL = true;
+            Config.UnknownUserPopupType = PopupType.Username;
+            Config.EbxLargeFormats = new List<PaperFormat> { PaperFormat.A3, PaperFormat.Tabloid };
+
+            // Stored under the property's name, switches as 0/1 and enums as numbers, as the
+            // registry values copied into the database are.
+            Assert.Equal(8080, factory.Values["HttpPort"]);
+            Assert.Equal(1, factory.Values["UseSSL"]);
+            Assert.Equal((int)PopupType.Username, factory.Values["UnknownUserPopupType"]);
+
+            Assert.Equal(8080, Config.HttpPort);
+            Assert.True(Config.UseSSL);
+            Assert.Equal(PopupType.Username, Config.UnknownUserPopupType);
+            Assert.Equal(new List<PaperFormat> { PaperFormat.A3, PaperFormat.Tabloid }, Config.EbxLargeFormats);
+        }
+
+        [Fact]
+        public void CurrencyIsShownWithTheConfiguredFormat()
+        {
+            TestConfigFactory.Register();
+            Config.CurrencySymbol = "EUR";
+            Config.CurrencyDecimalSymbol = ",";
+            Config.CurrencyDigitsAfterDecimal = 2;
+            Config.CurrencyPositivePattern = 3;
+            Config.CurrencyNegativePattern = 8;
+
+            CurrencyBuilder builder = new CurrencyBuilder();
+            Assert.Equal("12,34 EUR", builder.Create(1234, true, true));
+            Assert.Equal("-12,34 EUR", builder.Create(-1234, true, true));
+            Assert.Equal("12,34", builder.Create(1234, true, false));
+            Assert.Equal("1234", builder.Create(1234, false, true));
+        }
+    }
+
+    [Collection("Config")]
+    public class TextTests
+    {
+        [Fact]
+        public void TextsComeFromTheEnglishTableAndPlaceholdersAreFilled()
+        {
+            TestConfigFactory.Register();
+
+            Assert.Equal("Send failed", Text.GetText("setting.email.send.failed", Languages.English));
+            // An unknown key comes back as the key itself.
+            Assert.Equal("no.such.key", Text.GetText("no.such.key", Languages.English));
+
+            // A template of the mail texts: the job's page count and the product version.
+            string template = Text.GetText("mail.template.context.description.error.snmp_error", Languages.English) + ": ::pages pages, version ::product_version";
+            string text = PlaceholderReplacer.Replace(template, PlaceholderReplacer.EPlaceholder.Pages, "3");
+            text = PlaceholderReplacer.ReplaceDefaultPlaceholder(text);
+            Assert.Equal("Context description error snmp error: 3 pages, version 5.7.3", text);
+        }
+    }
+
+    [Collection("Config")]
+    public class CardNumberConverterTests
+    {
+        private sealed class Profile : ICardProfile
+        {
+            public OID Oid { get { return null; } }
+            public string Name { get; set; }
+            public int SkipFront { get; set; }
+            public int SkipRear { get; set; }
+            public int DataLength { get; set; }
+            public bool Reverse { get; set; }
+            public CardProfileConvertType Converter { get; set; }
+            public CardProfileFormatType Formater { get; set; }
+            public bool DefaultProfile { get { return false; } }
+            public System.DateTime Created { get { return System.DateTime.Now; } }
+            public void SetDefaultFlag(bool isDefault) { }
+            public string PrepareCardID(string ipOrSerial, string card) { return new CardNumberConverter(this).PrepareCardID(ipOrSerial, card); }
+        }
+
+        [Fact]
+        public void CardNumbersAreCutConvertedAndFormatted()
+        {
+            TestConfigFactory.Register();
+
+            // Skip two at the front and one at the rear, then each character as two hex digits.
+            Profile hex = new Profile { SkipFront = 2, SkipRear = 1, Converter = CardProfileConvertType.ToHex, Formater = CardProfileFormatType.UpperCase };
+            Assert.Equal("4A4B", new CardNumberConverter(hex).PrepareCardID("test", "..JK!"));
+
+            // Hex digits to their decimal number.
+            Profile dec = new Profile { Converter = CardProfileConvertType.ToDecimal };
+            Assert.Equal("255", new CardNumberConverter(dec).PrepareCardID("test", "FF"));
+
+            // Pairs of hex digits to characters; an odd count is left as it is.
+            Profile ascii = new Profile { Converter = CardProfileConvertType.ToAscii, Formater = CardProfileFormatType.LowerCase };
+            Assert.Equal("a1", new CardNumberConverter(ascii).PrepareCardID("test", "4131"));
+            Assert.Equal("413", new CardNumberConverter(ascii).PrepareCardID("test", "413"));
+
+            // Too long for a decimal number: the card stays as read.
+            Assert.Equal("0123456789ABCDEF0", new CardNumberConverter(dec).PrepareCardID("test", "0123456789ABCDEF0"));
+        }
+    }
+}
