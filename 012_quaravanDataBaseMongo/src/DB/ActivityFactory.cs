@@ -107,7 +107,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IActivity Create(ActivityType type, IUser user, int delta, int newBalance, int oldBalance, string execUser)
         {
             string domain = string.Empty;
-            if (user != null && user.Login.Type == LoginType.Windows)
+            if (user != null && user.Login.Type == LoginType.Domain)
             {
                 domain = user.Login.DomainName;
             }
@@ -150,7 +150,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IActivity CreateBraintreePayPal(IUser user, int delta, int newBalance, DateTime braintreeCreated, string paypalEmail, string paypalName)
         {
             string domain = string.Empty;
-            if (user != null && user.Login.Type == LoginType.Windows)
+            if (user != null && user.Login.Type == LoginType.Domain)
             {
                 domain = user.Login.DomainName;
             }
@@ -228,7 +228,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IActivity CreatePayPal(IUser user, int delta, int newBalance, DateTime paypalCreated, string paypalEmail, string paypalName, ActivityType activityType)
         {
             string domain = string.Empty;
-            if (user != null && user.Login.Type == LoginType.Windows)
+            if (user != null && user.Login.Type == LoginType.Domain)
             {
                 domain = user.Login.DomainName;
             }
@@ -343,7 +343,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     switch (activity.Type)
                     {
-                        case ActivityType.Adding:
+                        case ActivityType.AddBalance:
                         case ActivityType.BraintreeCreditCard:
                         case ActivityType.BraintreePayPal:
                         case ActivityType.PayPalMoveToAccount:
@@ -355,7 +355,7 @@ namespace quaravan.DataBase.Mongo.DB
                             // other type without old_balance shows 0.
                             oldBalance = activity.NewBalance - activity.Delta;
                             break;
-                        case ActivityType.Collecting:
+                        case ActivityType.ReduceBalance:
                             // Collecting subtracts value from the balance, so the old balance is
                             // new + value. A collection of 200 leaving 300 gives an old balance of
                             // 500. If value were ever stored negative for this type, this would
@@ -786,7 +786,7 @@ namespace quaravan.DataBase.Mongo.DB
                     try
                     {
                         IUser user = Core.DB.DataBase.UserFactory.FindByName(UserName, false);
-                        if (user != null && user.Login.Type == LoginType.Windows)
+                        if (user != null && user.Login.Type == LoginType.Domain)
                         {
                             domain = user.Login.DomainName;
                         }

@@ -110,14 +110,14 @@ namespace quaravan.DataBase.Mongo.DB
                     bsonDocument2.Add("reverse", (BsonValue)false);
                     BsonDocument bsonDocument3 = bsonDocument2;
                     string key1 = "converter";
-                    CardProfileConvertType convertType = CardProfileConvertType.NONE;
+                    CardProfileConvertType convertType = CardProfileConvertType.None;
                     string str1 = convertType.ToString();
                     // Enums are stored by name, and the getters parse them back with NONE as the
                     // fallback, so renaming an enum member breaks reading of stored profiles.
                     bsonDocument3.Add(key1, (BsonValue)str1);
                     BsonDocument bsonDocument4 = bsonDocument2;
                     string key2 = "formater";
-                    CardProfileFormatType cardProfileFormatType = CardProfileFormatType.NONE;
+                    CardProfileFormatType cardProfileFormatType = CardProfileFormatType.None;
                     string str2 = cardProfileFormatType.ToString();
                     bsonDocument4.Add(key2, (BsonValue)str2);
                     bsonDocument2.Add("created", (BsonValue)DateTime.Now);
@@ -261,7 +261,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 get
                 {
-                    return EnumUtil.Parse<CardProfileConvertType>(this.GetAsString("converter"), CardProfileConvertType.NONE);
+                    return EnumUtil.Parse<CardProfileConvertType>(this.GetAsString("converter"), CardProfileConvertType.None);
                 }
                 set
                 {
@@ -273,7 +273,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 get
                 {
-                    return EnumUtil.Parse<CardProfileFormatType>(this.GetAsString("formater"), CardProfileFormatType.NONE);
+                    return EnumUtil.Parse<CardProfileFormatType>(this.GetAsString("formater"), CardProfileFormatType.None);
                 }
                 set
                 {

@@ -66,7 +66,7 @@ namespace quaravan.DataBase.Mongo.DB
             /// Builds a fresh list on every access, each entry bound to its array position, so
             /// entries read before an add or remove may point at a different queue afterwards.
             /// </summary>
-            public List<IClientQueue> Queues => GetList(Keys.QUEUES, (i) => new ClientQueueBson(this, i));
+            public List<IClientQueue> Queues => GetList<IClientQueue>(Keys.QUEUES, (i) => new ClientQueueBson(this, i));
             /// <summary>
             /// Returns false, and writes nothing, when a queue with the same oid is already
             /// present, so adding the same queue twice is harmless.

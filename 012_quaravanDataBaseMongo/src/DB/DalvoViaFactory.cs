@@ -19,13 +19,6 @@ using quaravan.DataBase.Mongo.Misc.PaginatedList;
 using quaravan.Core.Misc;
 using quaravan.Core.Web;
 using quaravan.DataBase.Mongo.Misc;
-using quaravan.Core.Plugins;
-using quaravan.DataBase.Mongo.DB.CardProfile;
-using quaravan.Core.DB.Update;
-using quaravan.Core.DB.Miscellaneous;
-using quaravan.Core.DB.Index;
-using quaravan.Core.DB.Touchpoint;
-using quaravan.Core.DB.IndividualCall;
 using System.ComponentModel;
 
 namespace quaravan.DataBase.Mongo.DB {
@@ -515,7 +508,7 @@ namespace quaravan.DataBase.Mongo.DB {
 			}
 
 			public AccountingType CopyAccountingType {
-				get { return EnumUtil.Parse<AccountingType>(GetAsString(Keys.COPYACCOUNTING), AccountingType.None); }
+				get { return EnumUtil.Parse<AccountingType>(GetAsString(Keys.COPYACCOUNTING), AccountingType.Off); }
 				set { SetString(Keys.COPYACCOUNTING, value.ToString()); }
 			}
 
@@ -551,7 +544,7 @@ namespace quaravan.DataBase.Mongo.DB {
 				get { return prices ?? (prices = new PricesBson(this)); }
 			}
 			public sealed class PricesBson : TalleZoPrices {
-				public PricesBson(DalvoVia parent) : base(parent, Keys.DOCQPRICES) { }
+				public PricesBson(DalvoVia parent) : base(parent, DalvoVia.Keys.DOCQPRICES) { }
 			}
 
 			public void SetTargetQueue(IQueue queue) {

@@ -10,26 +10,18 @@ namespace quaravan.DataBase.Mongo.DB
 	using MongoDB.Bson;
 	using MongoDB.Driver;
 	using MongoDB.Driver.Builders;
-	using MongoDB.Driver.GridFS;
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 
 	using quaravan.DataBase.Mongo.DB.NestedBson;
-	using quaravan.DataBase.Mongo.DB.Spooler;
 
 	using quaravan.ToolBox.Misc;
 	using quaravan.Core.App;
-	using quaravan.Core.App.Report;
-	using quaravan.Core.App.Security;
 	using quaravan.Core.DB;
 	using quaravan.Core.DB.NestedBson;
-	using quaravan.Core.DB.Spooler;
-	using quaravan.Core.Printer;
-	using quaravan.Core.Printer.Airprint;
-	using quaravan.Core.Print;
-	using quaravan.Core.Print.Bill;
 	using quaravan.Core.Web;
 
+	using quaravan.DataBase.Mongo.Misc;
 	using quaravan.DataBase.Mongo.Misc.PaginatedList;
 	using quaravan.DataBase.Mongo.Misc.ComplexList;
     using quaravan.DataBase.Mongo.Misc.SelectionBox;
@@ -201,7 +193,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 get
                 {
-                    return GetList(Department.Keys.ROLES, i => new RoleBson(this, i));
+                    return GetList<IRole>(Department.Keys.ROLES, i => new RoleBson(this, i));
                 }
             }
 

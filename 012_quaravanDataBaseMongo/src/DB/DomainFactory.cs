@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using quaravan.Core.DB.Split;
 using quaravan.Core.App;
 using System.Security.Policy;
 
@@ -276,17 +275,17 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     get
                     {
-                        PopupType popupType = EnumUtil.Parse<PopupType>(GetAsString(BaseKeys.POPUP_TYPE), PopupType.NONE);
+                        PopupType popupType = EnumUtil.Parse<PopupType>(GetAsString(BaseKeys.POPUP_TYPE), PopupType.None);
                         // Without ProVersion, every popup type reads as NONE, whatever is stored.
-                        if (popupType != PopupType.NONE && !Core.App.Installation.ProVersion)
+                        if (popupType != PopupType.None && !Core.App.Installation.ProVersion)
                         {
-                            return PopupType.NONE;
+                            return PopupType.None;
                         }
                         return popupType;
                     }
                     set
                     {
-                        var popupType = value == PopupType.NONE && !Core.App.Installation.ProVersion ? PopupType.NONE : value;
+                        var popupType = value == PopupType.None && !Core.App.Installation.ProVersion ? PopupType.None : value;
                         SetString(BaseKeys.POPUP_TYPE, popupType.ToString());
                     }
                 }
@@ -968,7 +967,7 @@ namespace quaravan.DataBase.Mongo.DB
             // Only Azure AD domains whose addition field is present, non-null and non-empty are
             // returned. All three conditions are needed, because Exists alone also matches null
             // and "".
-            foreach (BsonDocument domainBson in new MongoDbClient().GetDatabase().GetCollection(CollectionName).FindAs(typeof(BsonDocument), Query.And(Query.EQ(Domain.Keys.TYPE, DomainType.AZURE_AD.ToString()), Query.Exists("azure_ad.addition"), Query.NE("azure_ad.addition", BsonNull.Value), Query.NE("azure_ad.addition", ""))))
+            foreach (BsonDocument domainBson in new MongoDbClient().GetDatabase().GetCollection(CollectionName).FindAs(typeof(BsonDocument), Query.And(Query.EQ(Domain.Keys.TYPE, DomainType.AzureAd.ToString()), Query.Exists("azure_ad.addition"), Query.NE("azure_ad.addition", BsonNull.Value), Query.NE("azure_ad.addition", ""))))
             {
                 domains.Add(new Domain(domainBson));
             }
@@ -1055,7 +1054,7 @@ namespace quaravan.DataBase.Mongo.DB
             // reset, even if there are more Azure AD domains.
             foreach (IDomain domain in this.GetAll())
             {
-                if (domain.Type == DomainType.AZURE_AD)
+                if (domain.Type == DomainType.AzureAd)
                 {
                     // Each assignment writes through to the database immediately via the nested
                     // setters. Setting MinValue stores 0 ticks, which the getter reads back as "no

@@ -54,7 +54,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             MongoCollection mongoCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
             IMongoQuery query = Query.And(
-                                    Query.EQ(EbxSession.Keys.STATUS, EbxSessionStatus.DEVICE_LOCKED.ToString()),
+                                    Query.EQ(EbxSession.Keys.STATUS, EbxSessionStatus.DeviceLocked.ToString()),
                                     Query.EQ(EbxSession.Keys.DEVICE_ID, device.Oid.ToBoid()));
             MongoCursor<BsonDocument> cursor = mongoCollection.FindAs<BsonDocument>(query);
             cursor.SetSortOrder(SortBy.Ascending(EbxSession.Keys.CREATED));
@@ -182,8 +182,8 @@ namespace quaravan.DataBase.Mongo.DB
         {
             MongoCollection mongoCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
             IMongoQuery query = Query.And(Query.EQ(EbxSession.Keys.DEVICE_ID, device.Oid.ToBoid()),
-                                          Query.EQ(EbxSession.Keys.STATUS, EbxSessionStatus.LOGGED_IN.ToString()),
-                                          Query.EQ(EbxSession.Keys.TYPE, SessionType.HP_SINGLETON.ToString()));
+                                          Query.EQ(EbxSession.Keys.STATUS, EbxSessionStatus.OK.ToString()),
+                                          Query.EQ(EbxSession.Keys.TYPE, SessionType.Hp.ToString()));
             MongoCursor<BsonDocument> cursor = mongoCollection.FindAs<BsonDocument>(query);
             cursor.SetSortOrder(SortBy.Ascending(EbxSession.Keys.CREATED));
             cursor.SetLimit(1);
@@ -222,7 +222,7 @@ namespace quaravan.DataBase.Mongo.DB
             IEbxSession sess = FindSession(device, user);
             if (sess == null)
             {
-                sess = Create(device, user, SessionType.DEFAULT);
+                sess = Create(device, user, SessionType.Other);
             }
             return sess;
         }
@@ -241,7 +241,7 @@ namespace quaravan.DataBase.Mongo.DB
             IEbxSession sess = FindSession(device, user);
             if (sess == null)
             {
-                return Create(device, user, SessionType.HP_SINGLETON);
+                return Create(device, user, SessionType.Hp);
             }
             throw AuthException.SingletonSession;
         }
@@ -255,7 +255,7 @@ namespace quaravan.DataBase.Mongo.DB
             IEbxSession sess = FindDeviceLockedSession(device);
             if (sess == null)
             {
-                Create(device, null, SessionType.DEFAULT);
+                Create(device, null, SessionType.Other);
             }
         }
 
@@ -283,11 +283,11 @@ namespace quaravan.DataBase.Mongo.DB
                     // The name is stored next to the id for readability. Lookups in this class
                     // never use it.
                     bsonDoc["user_id_hrn"] = user.Name;
-                    bsonDoc[EbxSession.Keys.STATUS] = EbxSessionStatus.LOGGED_IN.ToString();
+                    bsonDoc[EbxSession.Keys.STATUS] = EbxSessionStatus.OK.ToString();
                 }
                 else
                 {
-                    bsonDoc[EbxSession.Keys.STATUS] = EbxSessionStatus.DEVICE_LOCKED.ToString();
+                    bsonDoc[EbxSession.Keys.STATUS] = EbxSessionStatus.DeviceLocked.ToString();
                 }
 
                 bsonDoc[EbxSession.Keys.DEVICE_ID] = device.Oid.ToBoid();
@@ -303,7 +303,7 @@ namespace quaravan.DataBase.Mongo.DB
                 bsonDoc[EbxSession.Keys.TYPE] = type.ToString();
 
                 //Add the HP_Session only if the session is an HP_SINGLETON
-                if (type == SessionType.HP_SINGLETON)
+                if (type == SessionType.Hp)
                 {
                     var hpSessionBsonDoc = new BsonDocument();
                     hpSessionBsonDoc[EbxSession.HpSessionBson.HpKeys.LAST_ACTIVE] = DateTime.Now;
@@ -390,7 +390,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             List<IEbxSession> result = new List<IEbxSession>();
             foreach (BsonDocument sessionBson in new MongoDbClient().GetDatabase().GetCollection(CollectionName)
-                            .FindAs<BsonDocument>(Query.And(Query.GT(EbxSession.Keys.BUDGET, 0), Query.NE(EbxSession.Keys.TYPE, SessionType.HP_SINGLETON.ToString()))))
+                            .FindAs<BsonDocument>(Query.And(Query.GT(EbxSession.Keys.BUDGET, 0), Query.NE(EbxSession.Keys.TYPE, SessionType.Hp.ToString()))))
             {
                 result.Add(new EbxSession(sessionBson));
             }
@@ -437,7 +437,7 @@ namespace quaravan.DataBase.Mongo.DB
                 .Remove(
                     Query.And(
                         Query.EQ(EbxSession.Keys.BUDGET, 0),
-                        Query.NE(EbxSession.Keys.TYPE, SessionType.HP_SINGLETON.ToString())),
+                        Query.NE(EbxSession.Keys.TYPE, SessionType.Hp.ToString())),
                     WriteConcern.Acknowledged);
 
             if (!result.Ok)
@@ -499,7 +499,7 @@ namespace quaravan.DataBase.Mongo.DB
                                 Query.LT(EbxSession.Keys.CREATED, new BsonDateTime(DateTime.Now.AddHours(-1 * sessionLifetimeHours)))
                             )
                         ),
-                        Query.NE(EbxSession.Keys.TYPE, SessionType.HP_SINGLETON.ToString())
+                        Query.NE(EbxSession.Keys.TYPE, SessionType.Hp.ToString())
                     );
 
                 var result = mongoCollection.Remove(
@@ -528,7 +528,7 @@ namespace quaravan.DataBase.Mongo.DB
         public void RemoveDeviceLockedSessions(IDevice device)
         {
             WriteConcernResult result = new MongoDbClient().GetDatabase().GetCollection(CollectionName)
-                            .Remove(Query.And(Query.EQ(EbxSession.Keys.STATUS, EbxSessionStatus.DEVICE_LOCKED.ToString()), Query.EQ(EbxSession.Keys.DEVICE_ID, device.Oid.ToBoid())), WriteConcern.Acknowledged);
+                            .Remove(Query.And(Query.EQ(EbxSession.Keys.STATUS, EbxSessionStatus.DeviceLocked.ToString()), Query.EQ(EbxSession.Keys.DEVICE_ID, device.Oid.ToBoid())), WriteConcern.Acknowledged);
 
             if (!result.Ok)
             {
@@ -562,10 +562,10 @@ namespace quaravan.DataBase.Mongo.DB
             // and the balance unchanged.
             switch (accountingPriority)
             {
-                case AccountingPriority.INTERNAL_BUDGET:
+                case AccountingPriority.BudgetInternal:
                     ReduceBudgetInternal(session, user, device, amount, hpJobType);
                     break;
-                case AccountingPriority.EXTERNAL_BUDGET:
+                case AccountingPriority.BudgetExternal:
                     ReduceBudgetExternal(session, user, device, amount, hpJobType);
                     break;
             }
@@ -644,7 +644,7 @@ namespace quaravan.DataBase.Mongo.DB
             }
 
             //Reduce Balance only on prepaid. On Postpaid and Free we reduce the budget (big to negative), should never be reduced to less negative
-            if (balanceToReduce > 0 && user.AccountingType == UserAccType.PREPAID)
+            if (balanceToReduce > 0 && user.AccountingType == UserAccType.Balance)
             {
                 user.ReduceBalance(balanceToReduce);
             }
@@ -710,7 +710,7 @@ namespace quaravan.DataBase.Mongo.DB
             }
 
             //Reduce Balance only on prepaid. On Postpaid and Free we reduce the budget (big to negative, should never be reduced to less negative)
-            if (balanceToReduce > 0 && user.AccountingType == UserAccType.PREPAID)
+            if (balanceToReduce > 0 && user.AccountingType == UserAccType.Balance)
             {
                 user.ReduceBalance(balanceToReduce);
             }
@@ -720,7 +720,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             List<IEbxSession> result = new List<IEbxSession>();
             foreach (BsonDocument sessionBson in new MongoDbClient().GetDatabase().GetCollection(CollectionName)
-                            .FindAs<BsonDocument>(Query.And(Query.EQ(EbxSession.Keys.TYPE, SessionType.HP_SINGLETON.ToString()))))
+                            .FindAs<BsonDocument>(Query.And(Query.EQ(EbxSession.Keys.TYPE, SessionType.Hp.ToString()))))
             {
                 result.Add(new EbxSession(sessionBson));
             }
@@ -873,7 +873,7 @@ namespace quaravan.DataBase.Mongo.DB
             public EbxSessionStatus Status
             {
                 // A missing or unreadable status is reported as LOGGED_IN.
-                get { return EnumUtil.Parse<EbxSessionStatus>(GetAsString(Keys.STATUS), EbxSessionStatus.LOGGED_IN); }
+                get { return EnumUtil.Parse<EbxSessionStatus>(GetAsString(Keys.STATUS), EbxSessionStatus.OK); }
                 set
                 {
                     SetString(Keys.STATUS, value.ToString());
@@ -949,7 +949,7 @@ namespace quaravan.DataBase.Mongo.DB
             /// </summary>
             public void Login(string project, string subproject)
             {
-                bson[Keys.STATUS] = EbxSessionStatus.LOGGED_IN.ToString();
+                bson[Keys.STATUS] = EbxSessionStatus.OK.ToString();
                 bson[Keys.RIGHTS] = new BsonDocument();
                 bson[Keys.LOGIN_TIME] = DateTime.Now;
 
@@ -1003,34 +1003,34 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 switch (permission)
                 {
-                    case EbxPermission.COPY_JOB:
+                    case EbxPermission.CopyJob:
                         return Keys.COPY_JOB;
-                    case EbxPermission.PRINT_JOB:
+                    case EbxPermission.PrintJob:
                         return Keys.PRINT_JOB;
-                    case EbxPermission.PRINT_MANAGEMENT:
+                    case EbxPermission.PrintManagement:
                         return Keys.PRINT_MANAGEMENT;
-                    case EbxPermission.REMOTE_SCAN:
+                    case EbxPermission.RemoteScan:
                         return Keys.REMOTE_SCAN;
-                    case EbxPermission.INTERNET_FAX_TRANSMISSION:
+                    case EbxPermission.InternetFaxTransmission:
                         return Keys.INTERNET_FAX_TRANSMISSION;
-                    case EbxPermission.FAX_TRANSMISSION:
+                    case EbxPermission.FaxTransmission:
                         return Keys.FAX_TRANSMISSION;
-                    case EbxPermission.FAX_RECEIVED_PRINT:
+                    case EbxPermission.FaxReceivedPrint:
                         return Keys.FAX_RECEIVED_PRINT;
-                    case EbxPermission.COLOR_PRINT:
+                    case EbxPermission.ColorPrint:
                         return Keys.COLOR_PRINT;
-                    case EbxPermission.STORE_TO_LOCAL_STORAGE:
+                    case EbxPermission.StoreToLocalStorage:
                         return Keys.STORE_TO_LOCAL_STORAGE;
-                    case EbxPermission.STORE_TO_USB_DEVICE:
+                    case EbxPermission.StoreToUSBDevice:
                         return Keys.STORE_TO_USB_DEVICE;
 
-                    case EbxPermission.SEND_EMAIL:
+                    case EbxPermission.SendEmail:
                         return Keys.SEND_EMAIL;
-                    case EbxPermission.STORE_TO_REMOTE_SERVER:
+                    case EbxPermission.StoreToRemoteServer:
                         return Keys.STORE_TO_REMOTE_SERVER;
-                    case EbxPermission.WSSCAN_PUSH:
+                    case EbxPermission.WSScanPush:
                         return Keys.WSSCAN_PUSH;
-                    case EbxPermission.EFILING_ACCESS:
+                    case EbxPermission.eFilingAccess:
                         return Keys.EFILING_ACCESS;
 
                     default:

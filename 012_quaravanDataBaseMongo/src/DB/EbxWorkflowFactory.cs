@@ -324,8 +324,8 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Keys.DEVICE_ID, device.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
                         Query.Or(
-                            Query.EQ(Keys.STATUS, WorkflowEventNameType.Device_Paused.ToString()),
-                            Query.EQ(Keys.STATUS, WorkflowEventNameType.Device_Suspended.ToString()))
+                            Query.EQ(Keys.STATUS, WorkflowEventNameType.Pause.ToString()),
+                            Query.EQ(Keys.STATUS, WorkflowEventNameType.Suspend.ToString()))
                         )
                     );
 

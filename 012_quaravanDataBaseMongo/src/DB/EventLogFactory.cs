@@ -111,7 +111,7 @@ namespace quaravan.DataBase.Mongo.DB {
                 Logger.General().Error("Error: " + result.ErrorMessage);
                 throw new MongoException(result.ErrorMessage);
             }
-            Logger.General().Info("{0} event logs deleted", oids.Count);
+            Logger.General().Info(null, "{0} event logs deleted", oids.Count);
             return result.DocumentsAffected;
         }
 
@@ -144,7 +144,7 @@ namespace quaravan.DataBase.Mongo.DB {
                     Logger.General().Error("Error: " + result.ErrorMessage);
                     throw new MongoException(result.ErrorMessage);
                 }
-                Logger.General().Info("{0} event logs deleted older than {1} hours", result.DocumentsAffected, hours);
+                Logger.General().Info(null, "{0} event logs deleted older than {1} hours", result.DocumentsAffected, hours);
             }
         }
 

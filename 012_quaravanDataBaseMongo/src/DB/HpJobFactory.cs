@@ -388,7 +388,7 @@ namespace quaravan.DataBase.Mongo.DB
 			MongoCollection hpJobCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
 			// Jobs without a "job_status" field also match, since the not-equal query includes
 			// documents missing the field.
-			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.And(Query.EQ("session_oid", ebxSession.Oid.ToBoid()), Query.NE("job_status", HpJobStatus.JOB_CANCELLED.ToString())));
+			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.And(Query.EQ("session_oid", ebxSession.Oid.ToBoid()), Query.NE("job_status", HpJobStatus.Cancelled.ToString())));
 			SortByBuilder sb = new SortByBuilder().Descending("created");
 			hpJobCursor.SetSortOrder(sb);
 			foreach (BsonDocument hpJobBson in hpJobCursor)
@@ -445,7 +445,7 @@ namespace quaravan.DataBase.Mongo.DB
 
 		public IHpJob CreatePrint(IEbxSession session, IJob job)
 		{
-			return Create(session, HpJobType.PULL_PRINT, null, job);
+			return Create(session, HpJobType.PRINT, null, job);
 		}
 
 		public IHpJob CreateCopy(IEbxSession session, string hpGuid)
@@ -455,12 +455,12 @@ namespace quaravan.DataBase.Mongo.DB
 
 		public IHpJob CreateScan4Mail(IEbxSession session, string hpGuid)
 		{
-			return Create(session, HpJobType.SCAN4MAIL, hpGuid, null);
+			return Create(session, HpJobType.SCAN_4_MAIL, hpGuid, null);
 		}
 
 		public IHpJob CreateScan4Net(IEbxSession session, string hpGuid)
 		{
-			return Create(session, HpJobType.SCAN4NET, hpGuid, null);
+			return Create(session, HpJobType.SCAN_4_NET, hpGuid, null);
 		}
 
 		/// <summary>
@@ -479,7 +479,7 @@ namespace quaravan.DataBase.Mongo.DB
 					newHpJob["job_type"] = type.ToString();
 					// Print jobs are tied to the source job and start with print id 0; other types
 					// carry the device guid instead.
-					if (type == HpJobType.PULL_PRINT)
+					if (type == HpJobType.PRINT)
 					{
 						newHpJob["hp_print_job_id"] = 0;
 						newHpJob["job_id"] = job.JobId;
@@ -488,7 +488,7 @@ namespace quaravan.DataBase.Mongo.DB
 					{
 						newHpJob["hp_guid"] = hpGuid;
 					}
-					newHpJob["job_status"] = HpJobStatus.JOB_CREATED.ToString();
+					newHpJob["job_status"] = HpJobStatus.Ready.ToString();
 					newHpJob["created"] = DateTime.Now;
 					newHpJob["last_active"] = DateTime.Now;
 					newHpJob["pages"] = new BsonArray();

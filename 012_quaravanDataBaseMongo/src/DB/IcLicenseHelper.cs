@@ -27,7 +27,7 @@ namespace quaravan.DataBase.Mongo.DB
 				{
 					try
 					{
-						if (Installation.LicenseMode == Installation.Mode.Hardware && (Installation.HasValidVersion || Installation.HasMaintenance))
+						if (Installation.LicenseMode == Installation.Mode.Licensed && (Installation.HasValidVersion || Installation.HasMaintenance))
 						{
 							int max = Installation.IcLicensesCount;
 							if (max > 0)

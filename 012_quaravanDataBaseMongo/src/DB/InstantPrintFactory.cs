@@ -45,7 +45,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     // Each item wraps the parent document at its array position, so edits to an
                     // item touch that document's array slot and not a detached copy.
-                    return GetList(Keys.QUEUE_DEVICE_RELATIONS, (i => { return new QueueDeviceRelationBson(this, i); }));
+                    return GetList<IQueueDeviceRelation>(Keys.QUEUE_DEVICE_RELATIONS, (i => { return new QueueDeviceRelationBson(this, i); }));
                 }
                 set
                 {

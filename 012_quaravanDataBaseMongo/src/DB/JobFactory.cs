@@ -446,21 +446,21 @@ namespace quaravan.DataBase.Mongo.DB
                     queryAndCombiner.CombinedQuery
                 );
             cursor.SetSkip(skip);
-            if (sortOrder == EwbJoblistSort.filenameAsc)
+            if (sortOrder == EwbJoblistSort.DocumentNameAsc)
             {
                 // "doc_name_sort" is the lower-cased copy written by Create, which gives a
                 // case-insensitive order. Jobs created without a document name have no such field.
                 cursor.SetSortOrder(SortBy.Ascending("doc_name_sort"));
             }
-            else if (sortOrder == EwbJoblistSort.filenameDesc)
+            else if (sortOrder == EwbJoblistSort.DocumentNameDesc)
             {
                 cursor.SetSortOrder(SortBy.Descending("doc_name_sort"));
             }
-            else if (sortOrder == EwbJoblistSort.submissionAsc)
+            else if (sortOrder == EwbJoblistSort.DateTimeAsc)
             {
                 cursor.SetSortOrder(SortBy.Ascending(Job.Keys.CREATED));
             }
-            else if (sortOrder == EwbJoblistSort.submissionDesc)
+            else if (sortOrder == EwbJoblistSort.DateTimeDesc)
             {
                 cursor.SetSortOrder(SortBy.Descending(Job.Keys.CREATED));
             }
@@ -529,19 +529,19 @@ namespace quaravan.DataBase.Mongo.DB
                     queryAndCombiner.CombinedQuery
                 );
             cursor.SetSkip(skip);
-            if (sortOrder == EwbJoblistSort.filenameAsc)
+            if (sortOrder == EwbJoblistSort.DocumentNameAsc)
             {
                 cursor.SetSortOrder(SortBy.Ascending("doc_name_sort"));
             }
-            else if (sortOrder == EwbJoblistSort.filenameDesc)
+            else if (sortOrder == EwbJoblistSort.DocumentNameDesc)
             {
                 cursor.SetSortOrder(SortBy.Descending("doc_name_sort"));
             }
-            else if (sortOrder == EwbJoblistSort.submissionAsc)
+            else if (sortOrder == EwbJoblistSort.DateTimeAsc)
             {
                 cursor.SetSortOrder(SortBy.Ascending(Job.Keys.CREATED));
             }
-            else if (sortOrder == EwbJoblistSort.submissionDesc)
+            else if (sortOrder == EwbJoblistSort.DateTimeDesc)
             {
                 cursor.SetSortOrder(SortBy.Descending(Job.Keys.CREATED));
             }
@@ -581,7 +581,7 @@ namespace quaravan.DataBase.Mongo.DB
                     Query.And(
                         Query.EQ(Job.Keys.QUEUE_ID, queueOid.ToBoid()),
                         Query.NE(Job.Keys.HIDDEN, true),
-                        Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.printed.ToString())
+                        Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.Printed.ToString())
                     )).Count();
             }
         }
@@ -760,7 +760,7 @@ namespace quaravan.DataBase.Mongo.DB
                                         // waiting is deleted outright. A job still waiting, or one
                                         // whose print subdocument is gone, only has its print
                                         // subdocument removed.
-                                        if (jobCheck.PrintOrNull != null && jobCheck.PrintOrNull.Status != PrintJobStatus.waiting)
+                                        if (jobCheck.PrintOrNull != null && jobCheck.PrintOrNull.Status != PrintJobStatus.Queued)
                                         {
                                             Logger.General().Info(device.UniqueIdentifier, "ResetEwbSinglePrint. Removing EwbSinglePrint job for " + user.Name + ". JobID: " + jobCheck.JobId + " Reason: " + reason + " (FirstJob->Sleep=" + sleep + ")");
                                             this.Delete(jobCheck);
@@ -984,7 +984,7 @@ namespace quaravan.DataBase.Mongo.DB
                     // (Orientation "1") with duplex "1" and sheet "1" gives twiddle, while
                     // portrait with duplex "1" and sheet "0" gives bidirectional.
                     if (string.IsNullOrEmpty(jobInfo.Pjl.Duplex))
-                        bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.off.ToString();
+                        bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                     else if (jobInfo.Pjl.Duplex == "0" || jobInfo.Pjl.Duplex == "1" || jobInfo.Pjl.Duplex == "2")
                     {
                         if (!string.IsNullOrEmpty(jobInfo.Pjl.Duplex) && !string.IsNullOrEmpty(jobInfo.Pjl.SheetOrientation))
@@ -1000,7 +1000,7 @@ namespace quaravan.DataBase.Mongo.DB
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "0")
                                     bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.diagonal.ToString();
                                 else
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.off.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                             }
                             else
                             {
@@ -1013,11 +1013,11 @@ namespace quaravan.DataBase.Mongo.DB
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "1")
                                     bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.diagonal.ToString();
                                 else
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.off.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                             }
                         }
                         else
-                            bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.off.ToString();
+                            bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                     }
                     else
                     {
@@ -1027,7 +1027,7 @@ namespace quaravan.DataBase.Mongo.DB
                         if (Enum.TryParse(jobInfo.Pjl.Duplex, out duplexMode))
                             bson[Job.Keys.DUPLEX_MODE] = duplexMode.ToString();
                         else
-                            bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.off.ToString();
+                            bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                     }
 
                     bson[Job.Keys.RENDER_MODE] = jobInfo.Pjl.RenderMode;
@@ -1428,7 +1428,7 @@ namespace quaravan.DataBase.Mongo.DB
                     Query.NE(Job.Keys.HIDDEN, true),
                     Query.EQ(Job.Keys.QUEUE_ID, queue.Oid.ToBoid()),
                     Query.In(Job.Keys.USER_ID, new BsonArray(userFilter)),
-                    Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.printed.ToString())                    
+                    Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.Printed.ToString())                    
                     );
                 }
                 
@@ -1446,7 +1446,7 @@ namespace quaravan.DataBase.Mongo.DB
                     query = Query.And(
                     Query.NE(Job.Keys.HIDDEN, true),
                     Query.EQ(Job.Keys.QUEUE_ID, queue.Oid.ToBoid()),
-                    Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.printed.ToString())
+                    Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.Printed.ToString())
                     );
                     
                 }
@@ -1547,7 +1547,7 @@ namespace quaravan.DataBase.Mongo.DB
                     query = Query.And(
                         Query.NE(Job.Keys.HIDDEN, true),
                         Query.EQ(Job.Keys.QUEUE_ID, queue.Oid.ToBoid()),
-                        Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.printed.ToString()));
+                        Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.Printed.ToString()));
 
                 }
             }
@@ -1566,7 +1566,7 @@ namespace quaravan.DataBase.Mongo.DB
                     Query.NE(Job.Keys.HIDDEN, true),
                     Query.EQ(Job.Keys.QUEUE_ID, queue.Oid.ToBoid()),
                     Query.In(Job.Keys.USER_ID, new BsonArray(userFilter)),
-                    Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.printed.ToString()));
+                    Query.NE(Job.Keys.PRINT + "." + Job.Keys.STATUS, PrintJobStatus.Printed.ToString()));
                 }
             }
             MongoCollection col = 
@@ -1955,7 +1955,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     return EnumUtil.Parse(
                             GetAsString(Keys.DUPLEX_MODE),
-                            EbxDuplexMode.off);
+                            EbxDuplexMode.None);
                 }
             }
 
@@ -1965,7 +1965,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     return EnumUtil.Parse(
                             GetAsString(Keys.DUPLEX_MODE),
-                            HpDuplexMode.off);
+                            HpDuplexMode.None);
                 }
             }
 
@@ -2112,7 +2112,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     return EnumUtil.Parse<SnmpAccountingStatus>(
                         GetAsString(Keys.SNMP_ACCOUNTING_STATUS),
-                        SnmpAccountingStatus.none);
+                        SnmpAccountingStatus.None);
                 }
                 set
                 {
@@ -2126,7 +2126,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 get
                 {
-                    return EnumUtil.Parse<CreatorType>(GetAsString(Keys.CREATOR), CreatorType.Unknown);
+                    return EnumUtil.Parse<CreatorType>(GetAsString(Keys.CREATOR), CreatorType.UNKNOWN);
                 }
                 set
                 {
@@ -2212,7 +2212,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     return EnumUtil.Parse(
                             GetAsString(Keys.PJL_HEADER_TYPE),
-                            PjlHeaderType.Default);
+                            PjlHeaderType.UNKNOWN);
                 }
                 set
                 {
@@ -2233,7 +2233,7 @@ namespace quaravan.DataBase.Mongo.DB
                 print.PrintUserName = user.Name;
                 print.PrintUserOid = user.Oid;
                 print.SetDevice(device);
-                print.Status = PrintJobStatus.waiting;
+                print.Status = PrintJobStatus.Queued;
 
                 return print;
             }
@@ -2250,7 +2250,7 @@ namespace quaravan.DataBase.Mongo.DB
                 print.SetTargetQueue(targetQueue);
                 print.PrintUserName = user.Name;
                 print.PrintUserOid = user.Oid;
-                print.Status = PrintJobStatus.waiting;
+                print.Status = PrintJobStatus.Queued;
 
                 return print;
             }
@@ -2354,7 +2354,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         return EnumUtil.Parse(
                                 GetAsString(Keys.SET_DUPLEX),
-                                EbxDuplexMode.off);
+                                EbxDuplexMode.None);
                     }
                     set
                     {
@@ -2372,7 +2372,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         return EnumUtil.Parse(
                                 GetAsString(Keys.SET_DUPLEX),
-                                HpDuplexMode.off);
+                                HpDuplexMode.None);
                     }
                     set
                     {
@@ -2386,7 +2386,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         return EnumUtil.Parse(
                                 GetAsString(Keys.SET_STAPLE),
-                                EbxStapleMode.off);
+                                EbxStapleMode.None);
                     }
                     set
                     {

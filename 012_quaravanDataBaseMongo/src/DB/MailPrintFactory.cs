@@ -57,7 +57,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 // New accounts always start with the Existing user type. Callers change it
                 // afterwards through the Type property.
-                ToolBox.Misc.MailPrintUserType userType = ToolBox.Misc.MailPrintUserType.Existing;
+                ToolBox.Misc.MailPrintUserType userType = ToolBox.Misc.MailPrintUserType.KNOWN_USERS;
                 MongoDB.Driver.MongoDatabase database = new MongoDbClient().GetDatabase(null);
 
                 // RequestStart keeps the lookup and the insert on one connection, so the insert
@@ -715,7 +715,7 @@ namespace quaravan.DataBase.Mongo.DB
                     // A missing or unparsable value is read as Existing, which matches what Create
                     // writes.
                     return ToolBox.Misc.EnumUtil.Parse<ToolBox.Misc.MailPrintUserType>(
-                        base.GetAsString(Keys.USERTYPE), ToolBox.Misc.MailPrintUserType.Existing);
+                        base.GetAsString(Keys.USERTYPE), ToolBox.Misc.MailPrintUserType.KNOWN_USERS);
                 }
                 set
                 {

@@ -133,7 +133,7 @@ namespace quaravan.DataBase.Mongo.DB {
                     if (Enum.TryParse<MailTemplateHelper.EMailTemplateContext>(this.GetAsString(Keys.CONTEXT), out context)) {
                         return context;
                     }
-                    return MailTemplateHelper.EMailTemplateContext.DUMMY;
+                    return MailTemplateHelper.EMailTemplateContext.Unknown;
                 }
                 set {
                     this.SetString(Keys.CONTEXT, value.ToString());

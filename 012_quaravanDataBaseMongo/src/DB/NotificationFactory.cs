@@ -203,7 +203,7 @@ namespace quaravan.DataBase.Mongo.DB
                 // Only logs when something was actually removed, to keep the log free of empty
                 // runs.
                 if (result.DocumentsAffected > 0)
-                    Log.Logger.General().Info("{0} notification deleted older than {1} hours", result.DocumentsAffected, hours);
+                    Log.Logger.General().Info(null, "{0} notification deleted older than {1} hours", result.DocumentsAffected, hours);
             }
         }
 
@@ -321,7 +321,7 @@ namespace quaravan.DataBase.Mongo.DB
                 throw new MongoException(result.ErrorMessage);
             }
             // The logged count is the number of ids requested, not the number removed.
-            Log.Logger.General().Info("{0} event logs deleted", oids.Count);
+            Log.Logger.General().Info(null, "{0} event logs deleted", oids.Count);
             return result.DocumentsAffected;
         }
     }

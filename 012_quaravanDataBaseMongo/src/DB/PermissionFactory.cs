@@ -454,7 +454,7 @@ namespace quaravan.DataBase.Mongo.DB
         public bool HasGroupEntraId()
         {
             // This matches the EntraIdGroup content type across all permission types.
-            return FindOne(Query.EQ("content_type", PermContentType.EntraIdGroup.ToString())) != null;
+            return FindOne(Query.EQ("content_type", PermContentType.Group_Entra_Id.ToString())) != null;
         }
 
         #endregion
@@ -537,7 +537,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateAllDirect(string execUser, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Direct, null, null, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Direct, null, null, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on ALL direct queues created", execUser, azureAdGroup.DisplayName);
             return result;
@@ -627,7 +627,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateDirect(string execUser, IQueue directQueue, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Direct, directQueue, null, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Direct, directQueue, null, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on direct queue '{2}' created", execUser, azureAdGroup.DisplayName, directQueue.Name);
             return result;
@@ -717,7 +717,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateAllEbx(string execUser, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Ebx, null, null, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Ebx, null, null, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on ALL Ebx device created", execUser, azureAdGroup.DisplayName);
             return result;
@@ -810,7 +810,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateEbx(string execUser, IDevice ebxDevice, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Ebx, null, ebxDevice, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Ebx, null, ebxDevice, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on Ebx device '{2}' created", execUser, azureAdGroup.DisplayName, ebxDevice.UniqueIdentifier);
@@ -901,7 +901,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateAllEsf(string execUser, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Esf, null, null, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Esf, null, null, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on ALL Esf device created", execUser, azureAdGroup.DisplayName);
@@ -993,7 +993,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateEsf(string execUser, IDevice esfDevice, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Esf, null,null, esfDevice, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Esf, null,null, esfDevice, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on Esf device '{2}' created", execUser, azureAdGroup.DisplayName, esfDevice.UniqueIdentifier);
@@ -1087,7 +1087,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateAllHp(string execUser, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Hp, null, null, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Hp, null, null, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on ALL HP device created", execUser, azureAdGroup.DisplayName);
@@ -1181,7 +1181,7 @@ namespace quaravan.DataBase.Mongo.DB
         public IPermission CreateHp(string execUser, IDevice hpDevice, AzureAdGroup azureAdGroup)
         {
 
-            IPermission result = Create(PermissionType.Hp, null, hpDevice, null, PermContentType.EntraIdGroup, null, null, null, azureAdGroup);
+            IPermission result = Create(PermissionType.Hp, null, hpDevice, null, PermContentType.Group_Entra_Id, null, null, null, azureAdGroup);
 
 
             Logger.Management().Info("[{0}] new permission for group '{1}' on Hp device '{2}' created", execUser, azureAdGroup.DisplayName, hpDevice.IpAddress);
@@ -1272,7 +1272,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     andQuery.Add(Query.EQ("group_domain_guid", securityGroup.DomainGuid.ToString()));
                 }
-                else if (contentType == PermContentType.EntraIdGroup && azureAdGroup != null)
+                else if (contentType == PermContentType.Group_Entra_Id && azureAdGroup != null)
                 {
                     andQuery.Add(Query.EQ("group_entra_id_object_id", azureAdGroup.ObjectId));
                 }
@@ -1316,7 +1316,7 @@ namespace quaravan.DataBase.Mongo.DB
                         // writes only the name to this field.
                         permBson.Add("group_domain_hrn", securityGroup.Domain.Name + "@" + securityGroup.Domain.Host);
                     }
-                    else if (contentType == PermContentType.EntraIdGroup)
+                    else if (contentType == PermContentType.Group_Entra_Id)
                     {
                         permBson.Add("group_entra_id_display_name", azureAdGroup.DisplayName);
                         permBson.Add("group_entra_id_object_id", azureAdGroup.ObjectId);
@@ -1794,7 +1794,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         logNotes.Add(string.Format("  group '{0}' on direct queue '{1}'", doc["group"].AsString, path == "" ? "Default" : path));
                     }
-                    else if (doc["content_type"].AsString == PermContentType.EntraIdGroup.ToString())
+                    else if (doc["content_type"].AsString == PermContentType.Group_Entra_Id.ToString())
                     {
                         logNotes.Add(string.Format("  group_entra_id '{0}' on direct queue '{1}'", doc["group_entra_id_display_name"].AsString, path == "" ? "Default" : path));
                     }
@@ -1819,7 +1819,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         logNotes.Add(string.Format("  group '{0}' on ebx device '{1}'", doc["group"].AsString, path == "" ? "Default" : path));
                     }
-                    else if (doc["content_type"].AsString == PermContentType.EntraIdGroup.ToString())
+                    else if (doc["content_type"].AsString == PermContentType.Group_Entra_Id.ToString())
                     {
                         logNotes.Add(string.Format("  group_entra_id '{0}' on ebx device '{1}'", doc["group_entra_id_display_name"].AsString, path == "" ? "Default" : path));
                     }
@@ -1928,7 +1928,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         logNotes.Add(string.Format("  group '{0}' on direct queue '{1}'", doc["group"].AsString, path == "" ? "Default" : path));
                     }
-                    else if (doc["content_type"].AsString == PermContentType.EntraIdGroup.ToString())
+                    else if (doc["content_type"].AsString == PermContentType.Group_Entra_Id.ToString())
                     {
                         logNotes.Add(string.Format("  group_entra_id '{0}' on direct queue '{1}'", doc["group_entra_id_display_name"].AsString, path == "" ? "Default" : path));
                     }
@@ -1957,7 +1957,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         logNotes.Add(string.Format("  group '{0}' on ebx device '{1}'", doc["group"].AsString, path == "" ? "Default" : path));
                     }
-                    else if (doc["content_type"].AsString == PermContentType.EntraIdGroup.ToString())
+                    else if (doc["content_type"].AsString == PermContentType.Group_Entra_Id.ToString())
                     {
                         logNotes.Add(string.Format("  group_entra_id '{0}' on ebx device '{1}'", doc["group_entra_id_display_name"].AsString, path == "" ? "Default" : path));
                     }
@@ -1986,7 +1986,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         logNotes.Add(string.Format("  group '{0}' on esf device '{1}'", doc["group"].AsString, path == "" ? "Default" : path));
                     }
-                    else if (doc["content_type"].AsString == PermContentType.EntraIdGroup.ToString())
+                    else if (doc["content_type"].AsString == PermContentType.Group_Entra_Id.ToString())
                     {
                         logNotes.Add(string.Format("  group '{0}' on esf device '{1}'", doc["group_entra_id_display_name"].AsString, path == "" ? "Default" : path));
                     }
@@ -2190,7 +2190,7 @@ namespace quaravan.DataBase.Mongo.DB
                 : Query.And(Query.EQ("content_type", PermContentType.Group.ToString()), Query.In("group_domain_guid", groups)));
             orQuery.Add(groupsEntraId.Count == 0
                 ? Query.Null
-                : Query.And(Query.EQ("content_type", PermContentType.EntraIdGroup.ToString()), Query.In("group_entra_id_object_id", groupsEntraId)));
+                : Query.And(Query.EQ("content_type", PermContentType.Group_Entra_Id.ToString()), Query.In("group_entra_id_object_id", groupsEntraId)));
             // Default entries always apply, whatever the user.
             orQuery.Add(Query.EQ("content_type", PermContentType.Default.ToString()));
 
@@ -2206,12 +2206,12 @@ namespace quaravan.DataBase.Mongo.DB
         {
             // The checks run in a fixed order: a missing device, then the license, then the
             // permission key. A missing device is reported before any query is made.
-            if (device == null) { return PermissionCheckerResult.NoDevice; }
+            if (device == null) { return PermissionCheckerResult.NoDevicePerm; }
             if (device.IsLicensedOrTrial() == false) { return PermissionCheckerResult.NoLicense; }
 
             string permKey = GetKeyForPermission(permission);
             // An enum value without a key mapping is allowed without looking at the database.
-            if (String.IsNullOrEmpty(permKey)) { return PermissionCheckerResult.AllowPrint; }
+            if (String.IsNullOrEmpty(permKey)) { return PermissionCheckerResult.OK; }
 
             // Cloud groups are fetched only when the caller passed null. The fetched list is
             // handed back through the ref parameter, so a second check in the same request can
@@ -2228,12 +2228,12 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public PermissionCheckerResult CheckUserEsfPermission(IUser user, List<SecurityGroup> securityGroups, IDevice device, EsfPermission permission)
         {
-            if (device == null) { return PermissionCheckerResult.NoDevice; }
+            if (device == null) { return PermissionCheckerResult.NoDevicePerm; }
             if (device.IsLicensedOrTrial() == false) { return PermissionCheckerResult.NoLicense; }
 
             string permKey = GetKeyForEsfPermission(permission);
             // An Esf action without a key mapping is allowed, just as for Ebx.
-            if (String.IsNullOrEmpty(permKey)) { return PermissionCheckerResult.AllowPrint; }
+            if (String.IsNullOrEmpty(permKey)) { return PermissionCheckerResult.OK; }
 
             // The cloud groups are fetched on every Esf check, since this overload takes no list
             // from the caller.
@@ -2244,12 +2244,12 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public PermissionCheckerResult CheckUserHpPermission(IUser user, List<SecurityGroup> securityGroups, IDevice device, string supportedPermissionKey)
         {
-            if (device == null) { return PermissionCheckerResult.NoDevice; }
+            if (device == null) { return PermissionCheckerResult.NoDevicePerm; }
             if (device.IsLicensedOrTrial() == false) { return PermissionCheckerResult.NoLicense; }
 
             // An empty HP key is allowed. The key is passed through unchanged, so it must be one
             // of the field names stored under "hp".
-            if (String.IsNullOrEmpty(supportedPermissionKey)) { return PermissionCheckerResult.AllowPrint; }
+            if (String.IsNullOrEmpty(supportedPermissionKey)) { return PermissionCheckerResult.OK; }
 
             return HasUserPermission(user, securityGroups, AzureAdAuthentication.GetGroupsForUser(user, false), device.Oid, "hp", "device_id", supportedPermissionKey);
         }
@@ -2262,7 +2262,7 @@ namespace quaravan.DataBase.Mongo.DB
             List<AzureAdGroup> lst = null;
             // AllowPrint is the only result that means permission. NoDevice, NoLicense and every
             // Forbidden value map to false.
-            if (CheckUserEbxPermission(user, securityGroups, device, permission, ref lst) == PermissionCheckerResult.AllowPrint)
+            if (CheckUserEbxPermission(user, securityGroups, device, permission, ref lst) == PermissionCheckerResult.OK)
             {
                 return true;
             }
@@ -2274,7 +2274,7 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public bool HasUserEsfPermission(IUser user, IDevice device, List<SecurityGroup> securityGroups, EsfPermission permission)
         {
-            if (CheckUserEsfPermission(user, securityGroups, device, permission) == PermissionCheckerResult.AllowPrint)
+            if (CheckUserEsfPermission(user, securityGroups, device, permission) == PermissionCheckerResult.OK)
             {
                 return true;
             }
@@ -2294,7 +2294,7 @@ namespace quaravan.DataBase.Mongo.DB
             // message is set before the outcome is known. On the allowed path without color it
             // holds whatever GenerateMessage returns for AllowPrint.
             message = GenerateMessage(perm, false, user, null, device);
-            if (perm == PermissionCheckerResult.AllowPrint)
+            if (perm == PermissionCheckerResult.OK)
             {
                 // Color requires a second check. Print permission is necessary but not sufficient,
                 // and the message is replaced with the color-specific text.
@@ -2304,8 +2304,8 @@ namespace quaravan.DataBase.Mongo.DB
                     // fetched once per call.
                     perm = CheckUserEbxPermission(user, securityGroups, device, EbxPermission.ColorPrint, ref lst);
                     message = GenerateMessage(perm, true, user, null, device);
-                    if (perm != PermissionCheckerResult.AllowPrint) Logger.General().Info(null, "user '" + user.Name + "' device '" + device.UniqueIdentifier + "' " + message);
-                    return perm == PermissionCheckerResult.AllowPrint;
+                    if (perm != PermissionCheckerResult.OK) Logger.General().Info(null, "user '" + user.Name + "' device '" + device.UniqueIdentifier + "' " + message);
+                    return perm == PermissionCheckerResult.OK;
                 }
                 return true;
             }
@@ -2331,14 +2331,14 @@ namespace quaravan.DataBase.Mongo.DB
             List<AzureAdGroup> lst = null;
             PermissionCheckerResult perm = CheckUserEbxPermission(user, securityGroups, device, EbxPermission.PrintJob, ref lst);
             message = GenerateMessage(perm, false, user, null, device);
-            if (perm == PermissionCheckerResult.AllowPrint)
+            if (perm == PermissionCheckerResult.OK)
             {
                 if (color == true)
                 {
                     perm = CheckUserEbxPermission(user, securityGroups, device, EbxPermission.ColorPrint, ref lst);
                     message = GenerateMessage(perm, true, user, null, device);
-                    if (perm != PermissionCheckerResult.AllowPrint) Logger.General().Info(null, "user '" + user.Name + "' device '" + device.UniqueIdentifier + "' " + message);
-                    return perm == PermissionCheckerResult.AllowPrint;
+                    if (perm != PermissionCheckerResult.OK) Logger.General().Info(null, "user '" + user.Name + "' device '" + device.UniqueIdentifier + "' " + message);
+                    return perm == PermissionCheckerResult.OK;
                 }
                 return true;
             }
@@ -2377,14 +2377,14 @@ namespace quaravan.DataBase.Mongo.DB
             // Direct queues use "queue_id" as the id key and the plain keys "print" and "color",
             // matching the keys Create writes under "direct".
             PermissionCheckerResult perm = HasUserPermission(user, securityGroups, azureAdGroups, queue.Oid, "direct", "queue_id", "print");
-            if (perm == PermissionCheckerResult.AllowPrint)
+            if (perm == PermissionCheckerResult.OK)
             {
                 if (color == true)
                 {
                     perm = HasUserPermission(user, securityGroups, azureAdGroups, queue.Oid, "direct", "queue_id", "color");
                     message = GenerateMessage(perm, true, user, queue, null);
-                    if (perm != PermissionCheckerResult.AllowPrint) Logger.General().Info(null, "user '" + user.Name + "' queue '" + queue.Name + "' " + message);
-                    return (perm == PermissionCheckerResult.AllowPrint);
+                    if (perm != PermissionCheckerResult.OK) Logger.General().Info(null, "user '" + user.Name + "' queue '" + queue.Name + "' " + message);
+                    return (perm == PermissionCheckerResult.OK);
                 }
                 return true;
             }
@@ -2413,13 +2413,13 @@ namespace quaravan.DataBase.Mongo.DB
                 // the same argument rules.
                 switch (perm)
                 {
-                    case PermissionCheckerResult.UserAuthForbidden:
+                    case PermissionCheckerResult.NoUserPerm:
                         message = string.Format(Text.GetText("permission_checker.no_color_user", quaravan.Core.App.Config.Language), user.Name);
                         break;
                     // NoDevice is the result for a denying default entry as well as for a missing
                     // device. The device or queue name is added when either is known, and the
                     // argument is empty otherwise.
-                    case PermissionCheckerResult.NoDevice:
+                    case PermissionCheckerResult.NoDevicePerm:
                         string DeviceName = string.Empty;
                         if (device != null)
                         {
@@ -2434,17 +2434,17 @@ namespace quaravan.DataBase.Mongo.DB
 
                         message = string.Format(Text.GetText("permission_checker.no_color_device", quaravan.Core.App.Config.Language), DeviceName);
                         break;
-                    case PermissionCheckerResult.DepartmentAuthForbidden:
+                    case PermissionCheckerResult.NoDepartmentPerm:
                         // The department text is given the user's department name, not the
                         // department entry that denied the action.
                         message = string.Format(Text.GetText("permission_checker.no_color_department", quaravan.Core.App.Config.Language), user.DepartmentName);
                         break;
-                    case PermissionCheckerResult.GroupAuthForbidden:
+                    case PermissionCheckerResult.NoGroupPerm:
                         // For group denials the user name is given, because HasUserPermission does
                         // not report which group denied.
                         message = string.Format(Text.GetText("permission_checker.no_color_group", quaravan.Core.App.Config.Language), user.Name);
                         break;
-                    case PermissionCheckerResult.EntraIdGroupAuthForbidden:
+                    case PermissionCheckerResult.NoGroupEntraIdPerm:
                         message = string.Format(Text.GetText("permission_checker.no_color_group_entra_id", quaravan.Core.App.Config.Language), user.Name);
                         break;
                     // AllowPrint, NoLicense and any other result produce an empty message.
@@ -2456,10 +2456,10 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 switch (perm)
                 {
-                    case PermissionCheckerResult.UserAuthForbidden:
+                    case PermissionCheckerResult.NoUserPerm:
                         message = string.Format(Text.GetText("permission_checker.no_print_user", quaravan.Core.App.Config.Language), user.Name);
                         break;
-                    case PermissionCheckerResult.NoDevice:
+                    case PermissionCheckerResult.NoDevicePerm:
                         string DeviceName = string.Empty;
                         if (device != null)
                         {
@@ -2472,13 +2472,13 @@ namespace quaravan.DataBase.Mongo.DB
                         }
                         message = string.Format(Text.GetText("permission_checker.no_print_device", quaravan.Core.App.Config.Language), DeviceName);
                         break;
-                    case PermissionCheckerResult.DepartmentAuthForbidden:
+                    case PermissionCheckerResult.NoDepartmentPerm:
                         message = string.Format(Text.GetText("permission_checker.no_print_department", quaravan.Core.App.Config.Language), user.DepartmentName);
                         break;
-                    case PermissionCheckerResult.GroupAuthForbidden:
+                    case PermissionCheckerResult.NoGroupPerm:
                         message = string.Format(Text.GetText("permission_checker.no_print_group", quaravan.Core.App.Config.Language), user.Name);
                         break;
-                    case PermissionCheckerResult.EntraIdGroupAuthForbidden:
+                    case PermissionCheckerResult.NoGroupEntraIdPerm:
                         message = string.Format(Text.GetText("permission_checker.no_print_group_entra_id", quaravan.Core.App.Config.Language), user.Name);
                         break;
                     default: break;
@@ -2535,14 +2535,14 @@ namespace quaravan.DataBase.Mongo.DB
                 case EsfPermission.ColorPrint: return "color_print";
                 
 
-                case EsfPermission.FaxFunction: return "fax_function";
-                case EsfPermission.FaxPrint: return "fax_print";
+                case EsfPermission.FaxTransmission: return "fax_function";
+                case EsfPermission.FaxReceivedPrint: return "fax_print";
                 case EsfPermission.UsbColorPrint: return "usb_color_print";
                 case EsfPermission.UsbPrint: return "usb_print";
                 case EsfPermission.UsbScan: return "usb_scan";
-                case EsfPermission.FtpFunction: return "ftp_function";
-                case EsfPermission.EmailFunction: return "email_function";
-                case EsfPermission.HeldJobFunction: return "held_jobs";
+                case EsfPermission.Ftp: return "ftp_function";
+                case EsfPermission.Email: return "email_function";
+                case EsfPermission.HeldJobs: return "held_jobs";
 
 
                 
@@ -2649,7 +2649,7 @@ namespace quaravan.DataBase.Mongo.DB
                             // and not null.
                             if (values[offset + 2] != false) { values[offset + 2] = value; }
                             break;
-                        case PermContentType.EntraIdGroup:
+                        case PermContentType.Group_Entra_Id:
                             // This applies the same rule to EntraID groups: a deny from any
                             // matching cloud group sticks regardless of the order the documents
                             // come back in.
@@ -2677,19 +2677,19 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 if (!values[i].HasValue) continue;
 
-                if (values[i].Value) return PermissionCheckerResult.AllowPrint;
-                if (i == 0 || i == 5) return PermissionCheckerResult.UserAuthForbidden;
-                if (i == 1 || i == 6) return PermissionCheckerResult.DepartmentAuthForbidden;
-                if (i == 2 || i == 7) return PermissionCheckerResult.GroupAuthForbidden;
-                if (i == 3 || i == 8) return PermissionCheckerResult.EntraIdGroupAuthForbidden;
+                if (values[i].Value) return PermissionCheckerResult.OK;
+                if (i == 0 || i == 5) return PermissionCheckerResult.NoUserPerm;
+                if (i == 1 || i == 6) return PermissionCheckerResult.NoDepartmentPerm;
+                if (i == 2 || i == 7) return PermissionCheckerResult.NoGroupPerm;
+                if (i == 3 || i == 8) return PermissionCheckerResult.NoGroupEntraIdPerm;
                 // A deny that comes from a default entry is reported as NoDevice. This is the
                 // value GenerateMessage turns into the "device" text.
-                if (i == 4 || i == 9) return PermissionCheckerResult.NoDevice;
+                if (i == 4 || i == 9) return PermissionCheckerResult.NoDevicePerm;
             }
 
             // When no matching entry sets this permission at all, the action is allowed. An empty
             // collection therefore permits everything.
-            return PermissionCheckerResult.AllowPrint;
+            return PermissionCheckerResult.OK;
         }
 
         #endregion

@@ -221,7 +221,7 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				// The value is stored as a string, and Undefined is passed as the fallback for a
 				// missing or unparsable value.
-				get { return EnumUtil.Parse(GetAsString(Keys.PLOTTER_ACCOUNTING_TYPE), PlotterAccountingType.Undefined); }
+				get { return EnumUtil.Parse(GetAsString(Keys.PLOTTER_ACCOUNTING_TYPE), PlotterAccountingType.NoPlotter); }
 				// The enum member name is written as text, so renaming a PlotterAccountingType
 				// member breaks the link to values already stored.
 				set { SetString(Keys.PLOTTER_ACCOUNTING_TYPE, value.ToString()); }
@@ -448,7 +448,7 @@ namespace quaravan.DataBase.Mongo.DB
 				{PriceTable.Keys.SENDFAX, 0},
 				{PriceTable.Keys.SCAN4MAIL, 0},
 				{PriceTable.Keys.SCAN4NET, 0},
-				{PriceTable.Keys.PLOTTER_ACCOUNTING_TYPE, PlotterAccountingType.Undefined},
+				{PriceTable.Keys.PLOTTER_ACCOUNTING_TYPE, PlotterAccountingType.NoPlotter},
 				{PriceTable.Keys.PLOTTER_UNIT_PRICE, 0},
 
 				{PriceTable.Keys.COPYA3_QUOTA, 0},

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 using quaravan.Core.DB;
-using quaravan.Core.DB.Patient;
 
 using quaravan.DataBase.Mongo.Misc;
 using quaravan.DataBase.Mongo.Misc.PaginatedList;
 using quaravan.DataBase.Mongo.Misc.ComplexList;
 using quaravan.DataBase.Mongo.Misc.SelectionBox;
-using quaravan.DataBase.Mongo.Misc.Service.MongoObjectToPoco;
 using quaravan.DataBase.Mongo.Log;
 
 using MongoDB.Bson;
@@ -22,8 +20,6 @@ using Newtonsoft.Json.Linq;
 
 using quaravan.Core.Web;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.DateTime;
-using quaravan.ToolBox.Extensions;
 
 namespace quaravan.DataBase.Mongo.DB
 {
@@ -58,7 +54,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             if ((oid != null) && (!oid.IsNull))
             {
-                return this.FindOne(Query.EQ(DBBson.Keys._ID, oid.ToBoid()));
+                return this.FindOne(Query.EQ(DBBson._ID, oid.ToBoid()));
             }
             return null;
         }
@@ -130,7 +126,7 @@ namespace quaravan.DataBase.Mongo.DB
             // projects that match the pattern are returned.
             if (user != null)
             {
-                qAnd.Add(Query.Or(Query.In(DBBson.Keys._ID, new BsonArray(user.ProjectSettings.ProjectIds)),
+                qAnd.Add(Query.Or(Query.In(DBBson._ID, new BsonArray(user.ProjectSettings.ProjectIds)),
                                   Query.EQ(Project.Keys.GLOBAL, true)));
             }
 
@@ -153,7 +149,7 @@ namespace quaravan.DataBase.Mongo.DB
         public List<IProject> GetUserAndGlobal(List<OID> projectIds, string search, int skip, int limit, bool desc, ref long count)
         {
             BsonRegularExpression sp = new BsonRegularExpression("^" + EscapeSearch(search), "i");
-            IMongoQuery Q = Query.Or(Query.And(Query.In(DBBson.Keys._ID, new BsonArray(projectIds)), Query.EQ(desc ? Project.Keys.DESCRIPTION : Project.Keys.NAME, sp)),
+            IMongoQuery Q = Query.Or(Query.And(Query.In(DBBson._ID, new BsonArray(projectIds)), Query.EQ(desc ? Project.Keys.DESCRIPTION : Project.Keys.NAME, sp)),
                                      Query.And(Query.EQ(Project.Keys.GLOBAL, true), Query.EQ(desc ? Project.Keys.DESCRIPTION : Project.Keys.NAME, sp)));
                                      
             return this.GetUserAndGlobalForQuery(Q, skip, limit, desc, ref count);
@@ -194,8 +190,8 @@ namespace quaravan.DataBase.Mongo.DB
             // Favourites are excluded from both the user's own and the global projects, so this
             // list and GetUserFavorites do not overlap.
             IMongoQuery query = Query.Or(
-                                    Query.And(Query.In(DBBson.Keys._ID, new BsonArray(projectIds)), Query.NotIn(DBBson.Keys._ID, new BsonArray(favorites)), extraOr),
-                                    Query.And(Query.EQ(Project.Keys.GLOBAL, true), Query.NotIn(DBBson.Keys._ID, new BsonArray(favorites)), extraOr)
+                                    Query.And(Query.In(DBBson._ID, new BsonArray(projectIds)), Query.NotIn(DBBson._ID, new BsonArray(favorites)), extraOr),
+                                    Query.And(Query.EQ(Project.Keys.GLOBAL, true), Query.NotIn(DBBson._ID, new BsonArray(favorites)), extraOr)
                                 );
 
             return this.GetUserAndGlobalForQuery(query, skip, limit, desc, ref count);
@@ -204,7 +200,7 @@ namespace quaravan.DataBase.Mongo.DB
         public List<IProject> GetUserAndGlobal(List<OID> projectIds, string search, int skip, int limit, ref long count)
         {
             BsonRegularExpression sp = new BsonRegularExpression("^" + EscapeSearch(search), "i");
-            IMongoQuery Q = Query.Or(Query.And(Query.In(DBBson.Keys._ID, new BsonArray(projectIds)), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))),
+            IMongoQuery Q = Query.Or(Query.And(Query.In(DBBson._ID, new BsonArray(projectIds)), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))),
                                      Query.And(Query.EQ(Project.Keys.GLOBAL, true), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))));
 
             return this.GetUserAndGlobalForQuery(Q, skip, limit, false, ref count);
@@ -213,8 +209,8 @@ namespace quaravan.DataBase.Mongo.DB
         public List<IProject> GetUserAndGlobal(List<OID> favorites, List<OID> projectIds, string search, int skip, int limit, ref long count)
         {
             BsonRegularExpression sp = new BsonRegularExpression("^" + EscapeSearch(search), "i");
-            IMongoQuery Q = Query.Or(Query.And(Query.In(DBBson.Keys._ID, new BsonArray(projectIds)), Query.NotIn(DBBson.Keys._ID, new BsonArray(favorites)), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))),
-                                     Query.And(Query.EQ(Project.Keys.GLOBAL, true), Query.NotIn(DBBson.Keys._ID, new BsonArray(favorites)), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))));
+            IMongoQuery Q = Query.Or(Query.And(Query.In(DBBson._ID, new BsonArray(projectIds)), Query.NotIn(DBBson._ID, new BsonArray(favorites)), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))),
+                                     Query.And(Query.EQ(Project.Keys.GLOBAL, true), Query.NotIn(DBBson._ID, new BsonArray(favorites)), Query.Or(Query.EQ(Project.Keys.NAME, sp), Query.EQ(Project.Keys.DESCRIPTION, sp))));
 
             return this.GetUserAndGlobalForQuery(Q, skip, limit, false, ref count);
         }
@@ -284,7 +280,7 @@ namespace quaravan.DataBase.Mongo.DB
             // Name and description are repeated outside extraOr, which already contains them, so
             // the result is the same as using extraOr alone.
             IMongoQuery Q = Query.Or(Query.And(
-                                        Query.In(DBBson.Keys._ID, new BsonArray(projectIds)),
+                                        Query.In(DBBson._ID, new BsonArray(projectIds)),
                                         Query.Or(
                                             Query.EQ(Project.Keys.NAME, sp),
                                             Query.EQ(Project.Keys.DESCRIPTION, sp),
@@ -356,7 +352,7 @@ namespace quaravan.DataBase.Mongo.DB
         public long GetUserAndGlobalCount(List<OID> projectIds)
         {
             MongoDbClient mc = new MongoDbClient();
-            return mc.GetDatabase().GetCollection(CollectionName).Count(Query.Or(Query.In(DBBson.Keys._ID, new BsonArray(projectIds)), Query.EQ(Project.Keys.GLOBAL, true)));
+            return mc.GetDatabase().GetCollection(CollectionName).Count(Query.Or(Query.In(DBBson._ID, new BsonArray(projectIds)), Query.EQ(Project.Keys.GLOBAL, true)));
         }
 
         public List<IProject> GetAllForOIDs(IEnumerable<OID> oids)
@@ -365,7 +361,7 @@ namespace quaravan.DataBase.Mongo.DB
             MongoDbClient mc = new MongoDbClient();
 
             MongoCursor<BsonDocument> Cursor = mc.GetDatabase().GetCollection(CollectionName)
-                .FindAs<BsonDocument>(Query.In(DBBson.Keys._ID, new BsonArray(oids)))
+                .FindAs<BsonDocument>(Query.In(DBBson._ID, new BsonArray(oids)))
                 .SetSortOrder(SortBy.Ascending("name_sort", Project.Keys.NAME));
 
             foreach (BsonDocument bson in Cursor)
@@ -424,7 +420,7 @@ namespace quaravan.DataBase.Mongo.DB
             // Names are collected before the remove so they can still be logged once the documents
             // are gone.
             foreach (BsonDocument bson in Collection
-                                        .FindAs<BsonDocument>(Query.In(DBBson.Keys._ID, new BsonArray(oids)))
+                                        .FindAs<BsonDocument>(Query.In(DBBson._ID, new BsonArray(oids)))
                                         .SetFields(Fields.Include(Project.Keys.NAME)))
             {
                 if (bson.Contains(Project.Keys.NAME))
@@ -433,7 +429,7 @@ namespace quaravan.DataBase.Mongo.DB
                 }
             }
             
-            WriteConcernResult result = Collection.Remove(Query.In(DBBson.Keys._ID, new BsonArray(oids)), WriteConcern.Acknowledged);
+            WriteConcernResult result = Collection.Remove(Query.In(DBBson._ID, new BsonArray(oids)), WriteConcern.Acknowledged);
             if (!result.Ok)
             {
                 Logger.General().Error(null, "Error: " + result.ErrorMessage);
@@ -469,10 +465,10 @@ namespace quaravan.DataBase.Mongo.DB
             List<OID> oids = new List<OID>();
             MongoCursor<BsonDocument> cursor = new MongoDbClient().GetDatabase().GetCollection(CollectionName)
                 .FindAs<BsonDocument>(Query.And(query));
-            cursor.Fields = new FieldsBuilder().Include(DBBson.Keys._ID);
+            cursor.Fields = new FieldsBuilder().Include(DBBson._ID);
             foreach (BsonDocument bson in cursor)
             {
-                oids.Add(new BOID(bson[DBBson.Keys._ID].AsObjectId));
+                oids.Add(new BOID(bson[DBBson._ID].AsObjectId));
             }
             return oids;
         }
@@ -504,7 +500,7 @@ namespace quaravan.DataBase.Mongo.DB
             MongoCollection Collection = mc.GetDatabase().GetCollection(CollectionName);
 
             // A null query is replaced by an _id-exists test so that every document is counted.
-            var q = query == null ? Query.Exists(DBBson.Keys._ID) : query;
+            var q = query == null ? Query.Exists(DBBson._ID) : query;
 
             return Collection.Count(q);
         }

@@ -140,7 +140,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 licenses = Core.App.Installation.PrinterLicensesCount;
             }
-            else if (Core.App.Installation.LicenseMode == Core.App.Installation.Mode.Full)
+            else if (Core.App.Installation.LicenseMode == Core.App.Installation.Mode.Licensed)
             {
                 licenses = Core.App.Installation.Queues;
             }
@@ -161,7 +161,7 @@ namespace quaravan.DataBase.Mongo.DB
                     var queue = new Queue(q);
                     queues.Add(queue);
 
-                    if (queue.Type == QueueType.Hard || queue.Type == QueueType.RedirectDirect) counter++;
+                    if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect) counter++;
                     continue;
                 }
 
@@ -186,7 +186,7 @@ namespace quaravan.DataBase.Mongo.DB
             var cursorQueues = db.GetCollection(CollectionName).FindAs<BsonDocument>(
                 Query.And(
                     Query.EQ("ebx_device_id", deviceId.ToBoid()),
-                    Query.EQ("type", QueueType.EBX.ToString())
+                    Query.EQ("type", QueueType.EbxDirect.ToString())
                 )
             );
             cursorQueues.SetSortOrder(SortBy.Descending("type_sort", "type").Ascending("name_sort", "name"));
@@ -227,7 +227,7 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public List<IQueue> GetAllVirtualQueues()
         {
-            var virtualQueues = GetAllForTypes(QueueType.Virtual, QueueType.EBXV);
+            var virtualQueues = GetAllForTypes(QueueType.Virtual, QueueType.IppVirtual);
             var queuesEveryMonitorHas = Core.DB.DataBase.MonitorFactory.GetAll().Select(monitor => GetAllForMonitor(monitor.Oid));
             var allQueues = new List<IQueue>();
             foreach (var queues in queuesEveryMonitorHas)
@@ -267,7 +267,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Query.And(
                     Query.Or(
                         Query.EQ("type", QueueType.Virtual.ToString()),
-                        Query.EQ("type", QueueType.EBXV.ToString())
+                        Query.EQ("type", QueueType.IppVirtual.ToString())
                     ),
                     Query.Exists("delete_jobs_after_hours"),
                     Query.GT("delete_jobs_after_hours", 0)
@@ -325,10 +325,10 @@ namespace quaravan.DataBase.Mongo.DB
             // non-null ipp_queue and a device assigned.
             var cursorQueues = db.GetCollection(CollectionName).FindAs<BsonDocument>(
                 Query.Or(
-                    Query.EQ("type", QueueType.EBXV.ToString()),
-                    Query.EQ("type", QueueType.RedirectDirect.ToString()),
+                    Query.EQ("type", QueueType.IppVirtual.ToString()),
+                    Query.EQ("type", QueueType.IppDirect.ToString()),
                     Query.And(
-                        Query.EQ("type", QueueType.EBX.ToString()),
+                        Query.EQ("type", QueueType.EbxDirect.ToString()),
                         Query.Exists("ipp_queue"),
                         Query.NE("ipp_queue", BsonNull.Value),
                         Query.NE("ebx_device_id", BsonNull.Value)
@@ -353,10 +353,10 @@ namespace quaravan.DataBase.Mongo.DB
                 Query.And(
                     Query.EQ("monitor_id", monitorId.ToBoid()),
                 Query.Or(
-                    Query.EQ("type", QueueType.EBXV.ToString()),
-                    Query.EQ("type", QueueType.RedirectDirect.ToString()),
+                    Query.EQ("type", QueueType.IppVirtual.ToString()),
+                    Query.EQ("type", QueueType.IppDirect.ToString()),
                     Query.And(
-                        Query.EQ("type", QueueType.EBX.ToString()),
+                        Query.EQ("type", QueueType.EbxDirect.ToString()),
                         Query.Exists("ipp_queue"),
                         Query.NE("ipp_queue", BsonNull.Value),
                         Query.NE("ebx_device_id", BsonNull.Value)
@@ -388,8 +388,8 @@ namespace quaravan.DataBase.Mongo.DB
             var cursorQueues = db.GetCollection(CollectionName).FindAs<BsonDocument>(
                 Query.And(
                     Query.Or(
-                        Query.EQ("type", QueueType.Hard.ToString()),
-                        Query.EQ("type", QueueType.RedirectDirect.ToString())
+                        Query.EQ("type", QueueType.Direct.ToString()),
+                        Query.EQ("type", QueueType.IppDirect.ToString())
                     ),
                     Query.EQ("monitor_id", monitorOid.ToBoid()),
                     Query.NE("direct.auto_detect_ip", false)
@@ -453,10 +453,10 @@ namespace quaravan.DataBase.Mongo.DB
         public JObject GetIppQueuesForSelectionBox(ISelectionBoxParameters args)
         {
             var selectionBoxHandler = new SelectionBoxHandler(args, this);
-            selectionBoxHandler.ExtendQueryBy(Query.Or(Query.EQ("type", QueueType.EBXV.ToString()),
-                                                       Query.EQ("type", QueueType.RedirectDirect.ToString()),
+            selectionBoxHandler.ExtendQueryBy(Query.Or(Query.EQ("type", QueueType.IppVirtual.ToString()),
+                                                       Query.EQ("type", QueueType.IppDirect.ToString()),
                                                        Query.And(
-                                                           Query.EQ("type", QueueType.EBX.ToString()),
+                                                           Query.EQ("type", QueueType.EbxDirect.ToString()),
                                                            Query.Exists("ipp_queue"),
                                                            Query.NE("ipp_queue", BsonNull.Value),
                                                            Query.NE("ebx_device_id", BsonNull.Value)
@@ -471,7 +471,7 @@ namespace quaravan.DataBase.Mongo.DB
             var selectionBoxHandler = new SelectionBoxHandler(args, this);
             selectionBoxHandler.ExtendQueryBy(Query.Or(
                                                   Query.EQ("type", QueueType.Virtual.ToString()),
-                                                  Query.EQ("type", QueueType.EBXV.ToString())
+                                                  Query.EQ("type", QueueType.IppVirtual.ToString())
                                               ));
             
             return selectionBoxHandler.GetJson();
@@ -490,14 +490,14 @@ namespace quaravan.DataBase.Mongo.DB
             var selectionBoxHandler = new SelectionBoxHandler(args, this);
             selectionBoxHandler.ExtendQueryBy(Query.EQ("monitor_id", localMonitorId.ToBoid()));
             selectionBoxHandler.ExtendQueryBy(Query.Or(
-                Query.EQ("type", QueueType.Hard.ToString()),
+                Query.EQ("type", QueueType.Direct.ToString()),
                 Query.EQ("type", QueueType.Virtual.ToString()),
                 Query.And(
-                    Query.EQ("type", QueueType.EBX.ToString()),
+                    Query.EQ("type", QueueType.EbxDirect.ToString()),
                     Query.NotExists("ipp_queue"),
                     Query.NE("ebx_device_id", BsonNull.Value)
                     ),
-                Query.EQ("type", QueueType.EBXV.ToString())
+                Query.EQ("type", QueueType.IppVirtual.ToString())
             ));
             
             return selectionBoxHandler.GetJson();
@@ -514,10 +514,10 @@ namespace quaravan.DataBase.Mongo.DB
             var selectionBoxHandler = new SelectionBoxHandler(args, this);
             selectionBoxHandler.ExtendQueryBy(Query.EQ("monitor_id", localMonitorId.ToBoid()));
             selectionBoxHandler.ExtendQueryBy(Query.Or(
-                Query.EQ("type", QueueType.EBXV.ToString()),
-                Query.EQ("type", QueueType.RedirectDirect.ToString()),
+                Query.EQ("type", QueueType.IppVirtual.ToString()),
+                Query.EQ("type", QueueType.IppDirect.ToString()),
                 Query.And(
-                    Query.EQ("type", QueueType.EBX.ToString()),
+                    Query.EQ("type", QueueType.EbxDirect.ToString()),
                     Query.Exists("ipp_queue"),
                     Query.NE("ipp_queue", BsonNull.Value),
                     Query.NE("ebx_device_id", BsonNull.Value)
@@ -534,7 +534,7 @@ namespace quaravan.DataBase.Mongo.DB
             var selectionBoxHandler = new SelectionBoxHandler(args, this);
             selectionBoxHandler.ExtendQueryBy(Query.Or(
                                                   Query.EQ("type", QueueType.Virtual.ToString()),
-                                                  Query.EQ("type", QueueType.EBX.ToString())
+                                                  Query.EQ("type", QueueType.EbxDirect.ToString())
                                               ));
             return selectionBoxHandler.GetJson();
         }
@@ -542,8 +542,8 @@ namespace quaravan.DataBase.Mongo.DB
         public JArray GetDirectQueuesForSelectionBox(ISelectionBoxParameters args)
         {
             SelectionBoxHandler selectionBoxHandler = new SelectionBoxHandler(args, this);
-            selectionBoxHandler.ExtendQueryBy(Query.Or(Query.EQ("type", QueueType.Hard.ToString()),
-                                                        Query.EQ("type", QueueType.RedirectDirect.ToString())
+            selectionBoxHandler.ExtendQueryBy(Query.Or(Query.EQ("type", QueueType.Direct.ToString()),
+                                                        Query.EQ("type", QueueType.IppDirect.ToString())
                                                     ));
             return selectionBoxHandler.GetJsonArray();
         }
@@ -553,10 +553,10 @@ namespace quaravan.DataBase.Mongo.DB
             SelectionBoxHandler selectionBoxHandler = new SelectionBoxHandler(args, this);
             // Windows-side queues: direct, virtual, and EBX queues without an IPP queue that have
             // a device assigned.
-            selectionBoxHandler.ExtendQueryBy(Query.Or(Query.EQ("type", QueueType.Hard.ToString()),
+            selectionBoxHandler.ExtendQueryBy(Query.Or(Query.EQ("type", QueueType.Direct.ToString()),
                                                         Query.EQ("type", QueueType.Virtual.ToString()),
                                                         Query.And(
-                                                            Query.EQ("type", QueueType.EBX.ToString()),
+                                                            Query.EQ("type", QueueType.EbxDirect.ToString()),
                                                             Query.NotExists("ipp_queue"),
                                                             Query.NE("ebx_device_id", BsonNull.Value)
                                                         )
@@ -580,9 +580,9 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     // A Hard target that prints neither raw nor via IPP may only fall back to
                     // virtual or EBXV queues, even when redirecting to direct or EBX is allowed.
-                    if (targetQueue.Type == QueueType.Hard && (!targetQueue.DirectOrNull.RawPrint && !targetQueue.DirectOrNull.IppPrint))
+                    if (targetQueue.Type == QueueType.Direct && (!targetQueue.DirectOrNull.RawPrint && !targetQueue.DirectOrNull.IppPrint))
                     {
-                        if ((myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.EBXV) &&
+                        if ((myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.IppVirtual) &&
                             !myOneQueue.Oid.Equals(targetQueue.Oid))
                         {
                             allPossibleFallbackQueues.Add(new JObject
@@ -593,7 +593,7 @@ namespace quaravan.DataBase.Mongo.DB
                             });
                         }
                     }
-                    else if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.EBXV || myOneQueue.Type == QueueType.EBX)
+                    else if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.IppVirtual || myOneQueue.Type == QueueType.EbxDirect)
                     {
                         if (!myOneQueue.Oid.Equals(targetQueue.Oid))
                         {
@@ -605,7 +605,7 @@ namespace quaravan.DataBase.Mongo.DB
                             });
                         }
                     }
-                    else if ((myOneQueue.Type == QueueType.Hard || myOneQueue.Type == QueueType.RedirectDirect) && 
+                    else if ((myOneQueue.Type == QueueType.Direct || myOneQueue.Type == QueueType.IppDirect) && 
                         myOneQueue.DirectOrNull != null &&
                         !myOneQueue.Oid.Equals(targetQueue.Oid) && 
                         !myOneQueue.DirectOrNull.FallbackQueueID.Equals(targetQueue.Oid) &&
@@ -626,7 +626,7 @@ namespace quaravan.DataBase.Mongo.DB
                 }
                 else
                 {
-                    if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.EBXV)
+                    if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.IppVirtual)
                     {
                         if (!myOneQueue.Oid.Equals(targetQueue.Oid))
                         {
@@ -666,7 +666,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     if (Core.App.Config.AllowRedirectToDirectOrEbx)
                     {
-                        if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.EBXV || myOneQueue.Type == QueueType.EBX)
+                        if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.IppVirtual || myOneQueue.Type == QueueType.EbxDirect)
                         {
                             if (!allQueuesForDevice.Contains(myOneQueue.Oid))
                             {
@@ -677,7 +677,7 @@ namespace quaravan.DataBase.Mongo.DB
                                 });
                             }
                         }
-                        else if ((myOneQueue.Type == QueueType.Hard || myOneQueue.Type == QueueType.RedirectDirect) && 
+                        else if ((myOneQueue.Type == QueueType.Direct || myOneQueue.Type == QueueType.IppDirect) && 
                             myOneQueue.DirectOrNull != null &&
                             !allQueuesForDevice.Contains(myOneQueue.Oid) &&
                             !allQueuesForDevice.Contains(myOneQueue.DirectOrNull.FallbackQueueID) &&
@@ -697,7 +697,7 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                     else
                     {
-                        if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.EBXV)
+                        if (myOneQueue.Type == QueueType.Virtual || myOneQueue.Type == QueueType.IppVirtual)
                         {
                             if (!allQueuesForDevice.Contains(myOneQueue.Oid))
                             {
@@ -808,9 +808,9 @@ namespace quaravan.DataBase.Mongo.DB
                         // other types DirectOrNull adds it on first read.
                         switch (type)
                         {
-                            case QueueType.Hard:
-                            case QueueType.EBX:
-                            case QueueType.RedirectDirect:
+                            case QueueType.Direct:
+                            case QueueType.EbxDirect:
+                            case QueueType.IppDirect:
                             {
                                 bsonQueue["direct"] = new BsonDocument();
                                 break;
@@ -907,7 +907,7 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public void UpdateLicenses()
         {
-            var _hardQueues = GetAllForTypes(QueueType.Hard, QueueType.RedirectDirect);
+            var _hardQueues = GetAllForTypes(QueueType.Direct, QueueType.IppDirect);
             // The same license rules as GetAllForMonitorAndCheckLicense; keep the two blocks
             // identical.
             var licenses = Core.App.Installation.MaxQueuesInTrial;
@@ -915,7 +915,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 licenses = Core.App.Installation.PrinterLicensesCount;
             }
-            else if (Core.App.Installation.LicenseMode == Core.App.Installation.Mode.Full)
+            else if (Core.App.Installation.LicenseMode == Core.App.Installation.Mode.Licensed)
             {
                 licenses = Core.App.Installation.Queues;
             }
@@ -1000,7 +1000,7 @@ namespace quaravan.DataBase.Mongo.DB
             if (queue.DirectOrNull == null) return 0;
 
             var prices = queue.DirectOrNull.Prices;
-            var queues = GetAllForTypes(QueueType.Hard, QueueType.RedirectDirect);
+            var queues = GetAllForTypes(QueueType.Direct, QueueType.IppDirect);
             int count = 0;
             foreach (var q in queues)
             {
@@ -1061,7 +1061,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             try
             {
-                List<IQueue> ebxQueues = GetAllForType(QueueType.EBX);
+                List<IQueue> ebxQueues = GetAllForType(QueueType.EbxDirect);
                 List<OID> unassignedOids = new List<OID>();
                 foreach (IQueue queue in ebxQueues)
                 {
@@ -1108,7 +1108,7 @@ namespace quaravan.DataBase.Mongo.DB
             var collection = database.GetCollection(CollectionName);
             var results = collection.FindAs<BsonDocument>(Query.And(
                 Query.In("_id", new BsonArray(oids)),
-                Query.EQ("type", QueueType.Hard.ToString())
+                Query.EQ("type", QueueType.Direct.ToString())
             )).SetFields(Fields.Include("name"));
             var names = new List<string>();
             var list = new List<OID>();
@@ -1736,8 +1736,8 @@ namespace quaravan.DataBase.Mongo.DB
 
                 public void DeleteFormat(PaperFormat format)
                 {
-                    // PaperFormat.None is never removed.
-                    if (format == PaperFormat.None) return;
+                    // PaperFormat.Unknown is never removed.
+                    if (format == PaperFormat.Unknown) return;
                     if (!bson.Contains(Keys.PRICES))
                     {
                         bson.Add(Keys.PRICES, new BsonArray());
@@ -1921,14 +1921,14 @@ namespace quaravan.DataBase.Mongo.DB
             OID monitorOid = new BOIDFactory().Parse(monitor_Id);
             if (filter_Printers.Equals("true"))
             {
-                query.Add(Query.Or(Query.EQ("type", QueueType.Hard.ToString()),
-                                   Query.EQ("type", QueueType.RedirectDirect.ToString()))
+                query.Add(Query.Or(Query.EQ("type", QueueType.Direct.ToString()),
+                                   Query.EQ("type", QueueType.IppDirect.ToString()))
                     );
             }
             else
             {
                 query.Add(Query.Or(Query.EQ("type", QueueType.Virtual.ToString()),
-                                   Query.EQ("type", QueueType.EBXV.ToString()))
+                                   Query.EQ("type", QueueType.IppVirtual.ToString()))
                     );
             }
 

@@ -64,13 +64,13 @@ namespace quaravan.DataBase.Mongo.DB {
             /// </summary>
             public ReportCategory Category {
                 get {
-                    return EnumUtil.Parse<ReportCategory>(GetAsString(Keys.CATEGORY), ReportCategory.None);
+                    return EnumUtil.Parse<ReportCategory>(GetAsString(Keys.CATEGORY), ReportCategory.Custom);
                 }
             }
 
             public ReportField GroupByFirst {
                 get {
-                    return EnumUtil.Parse<ReportField>(GetAsString (Keys.GROUPBY1), ReportField.Empty);
+                    return EnumUtil.Parse<ReportField>(GetAsString (Keys.GROUPBY1), ReportField.Unused);
                 }
                 set {
                     SetGroupByFields (value, 0);
@@ -79,7 +79,7 @@ namespace quaravan.DataBase.Mongo.DB {
 
             public ReportField GroupBySecond {
                 get {
-                    return EnumUtil.Parse<ReportField>(GetAsString(Keys.GROUPBY2), ReportField.Empty);
+                    return EnumUtil.Parse<ReportField>(GetAsString(Keys.GROUPBY2), ReportField.Unused);
                 }
                 set {
                     SetGroupByFields (value, 1);
@@ -88,7 +88,7 @@ namespace quaravan.DataBase.Mongo.DB {
 
             public ReportField GroupByThird {
                 get {
-                    return EnumUtil.Parse<ReportField>(GetAsString(Keys.GROUPBY3), ReportField.Empty);
+                    return EnumUtil.Parse<ReportField>(GetAsString(Keys.GROUPBY3), ReportField.Unused);
                 }
                 set {
                     SetGroupByFields (value, 2);
@@ -113,7 +113,7 @@ namespace quaravan.DataBase.Mongo.DB {
 
                 var uniquefields = new List<ReportField>();
                 foreach (var item in fields) {
-                    if (item != ReportField.Empty) {
+                    if (item != ReportField.Unused) {
                         // Project is only kept when the installation is Pro or the product name is
                         // "MOPS"; otherwise a Project entry is silently dropped and the later
                         // slots move up. Example: Device, Project, User becomes Device, User,
@@ -131,7 +131,7 @@ namespace quaravan.DataBase.Mongo.DB {
                 // Pads back up to three entries so that indexes 0 to 2 below always exist, even
                 // when every slot was Empty or filtered out.
                 for (int i = uniquefields.Count; i < fields.Count; i++) {
-                    uniquefields.Add (ReportField.Empty);
+                    uniquefields.Add (ReportField.Unused);
                 }
 
                 // All three keys are rewritten every time, so a document missing any of them gets
@@ -156,7 +156,7 @@ namespace quaravan.DataBase.Mongo.DB {
                 get {
                     // A missing or unparseable value reads as Ascending; the detailed standard
                     // templates never store sort_type.
-                    return EnumUtil.Parse<ReportSortDirection>(GetAsString(Keys.SORTTYPE), ReportSortDirection.Ascending);
+                    return EnumUtil.Parse<ReportSortDirection>(GetAsString(Keys.SORTTYPE), ReportSortDirection.Asc);
                 }
                 set {
                     SetString(Keys.SORTTYPE, value.ToString());
@@ -302,7 +302,7 @@ namespace quaravan.DataBase.Mongo.DB {
             if (Application.CSProduct == CSProduct.DesktopEdition) {
                 foreach (var doc in cursor) {
                     if (!ContainsInGroup(doc, ReportField.Project.ToString()) &&
-                            !ContainsInGroup(doc, ReportField.Recordtype.ToString()) &&
+                            !ContainsInGroup(doc, ReportField.RecordType.ToString()) &&
                             doc ["category"].ToString() != ReportCategory.Eco.ToString() &&
                             doc ["category"].ToString() != ReportCategory.Transaction.ToString()) {
                         result.Add(new Report(doc));
@@ -343,11 +343,11 @@ namespace quaravan.DataBase.Mongo.DB {
                 // "name_sort" holds the lower-case name for case-insensitive ordering; Create and
                 // DeepCopy always set it, while the standard templates do not carry it.
                 report ["name_sort"] = name.ToLowerInvariant();
-                report [Report.Keys.CATEGORY] = ReportCategory.None.ToString();
+                report [Report.Keys.CATEGORY] = ReportCategory.Custom.ToString();
                 report [Report.Keys.DETAILED] = isDetailed;
-                report [Report.Keys.GROUPBY1] = ReportField.Empty.ToString();
-                report [Report.Keys.GROUPBY2] = ReportField.Empty.ToString();
-                report [Report.Keys.GROUPBY3] = ReportField.Empty.ToString();
+                report [Report.Keys.GROUPBY1] = ReportField.Unused.ToString();
+                report [Report.Keys.GROUPBY2] = ReportField.Unused.ToString();
+                report [Report.Keys.GROUPBY3] = ReportField.Unused.ToString();
                 report [Report.Keys.ORDER] = 9999;
                 report [Report.Keys.CREATED]= DateTime.Now;
                 // When a template with this name already exists, Save returns that one and nothing
@@ -396,7 +396,7 @@ namespace quaravan.DataBase.Mongo.DB {
             document.Set("name_sort", name.ToLowerInvariant());
             // The copy becomes a custom template: category None, order 9999 and a fresh creation
             // time, keeping the grouping, sort, detail and filter settings of the source.
-            document.Set(Report.Keys.CATEGORY, ReportCategory.None.ToString());
+            document.Set(Report.Keys.CATEGORY, ReportCategory.Custom.ToString());
             document.Set(Report.Keys.ORDER, 9999);
             document.Set(Report.Keys.CREATED, DateTime.Now);
 
@@ -495,23 +495,23 @@ namespace quaravan.DataBase.Mongo.DB {
             userSummaryReport = new BsonDocument ();
             userSummaryReport.Add ("name", "user.summary");
             userSummaryReport.Add ("category", ReportCategory.User.ToString());
-            userSummaryReport.Add ("groupby1", ReportField.User.ToString());
-            userSummaryReport.Add ("groupby2", ReportField.Empty.ToString());
-            userSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            userSummaryReport.Add ("groupby1", ReportField.Username.ToString());
+            userSummaryReport.Add ("groupby2", ReportField.Unused.ToString());
+            userSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             // Summary templates set sort_by and sort_type; the detailed ones leave them out and so
             // read the defaults.
             userSummaryReport.Add ("detailed", false);
-            userSummaryReport.Add ("sort_by", ReportField.User.ToString());
-            userSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            userSummaryReport.Add ("sort_by", ReportField.Username.ToString());
+            userSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             userSummaryReport.Add ("order", 100);
             userSummaryReport.Add ("created", DateTime.Now);
 
             userDetailedReport = new BsonDocument ();
             userDetailedReport.Add ("name", "user.detailed");
             userDetailedReport.Add ("category", ReportCategory.User.ToString ());
-            userDetailedReport.Add ("groupby1", ReportField.User.ToString());
-            userDetailedReport.Add ("groupby2", ReportField.Empty.ToString());
-            userDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            userDetailedReport.Add ("groupby1", ReportField.Username.ToString());
+            userDetailedReport.Add ("groupby2", ReportField.Unused.ToString());
+            userDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             userDetailedReport.Add ("detailed", true);
             userDetailedReport.Add ("order", 101);
             userDetailedReport.Add ("created", DateTime.Now);
@@ -519,11 +519,11 @@ namespace quaravan.DataBase.Mongo.DB {
             userDeviceSummaryReport = new BsonDocument();
             userDeviceSummaryReport.Add ("name", "user.device.summary");
             userDeviceSummaryReport.Add ("category", ReportCategory.User.ToString());
-            userDeviceSummaryReport.Add ("groupby1", ReportField.User.ToString());
+            userDeviceSummaryReport.Add ("groupby1", ReportField.Username.ToString());
             userDeviceSummaryReport.Add ("groupby2", ReportField.Device.ToString());
-            userDeviceSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
-            userDeviceSummaryReport.Add ("sort_by", ReportField.User.ToString());
-            userDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            userDeviceSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
+            userDeviceSummaryReport.Add ("sort_by", ReportField.Username.ToString());
+            userDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             userDeviceSummaryReport.Add ("detailed", false);
             userDeviceSummaryReport.Add ("order", 102);
             userDeviceSummaryReport.Add ("created", DateTime.Now);
@@ -531,9 +531,9 @@ namespace quaravan.DataBase.Mongo.DB {
             userDeviceDetailedReport = new BsonDocument ();
             userDeviceDetailedReport.Add ("name", "user.device.detailed");
             userDeviceDetailedReport.Add ("category", ReportCategory.User.ToString ());
-            userDeviceDetailedReport.Add ("groupby1", ReportField.User.ToString());
+            userDeviceDetailedReport.Add ("groupby1", ReportField.Username.ToString());
             userDeviceDetailedReport.Add ("groupby2", ReportField.Device.ToString());
-            userDeviceDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            userDeviceDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             userDeviceDetailedReport.Add ("detailed", true);
             userDeviceDetailedReport.Add ("order", 103);
             userDeviceDetailedReport.Add ("created", DateTime.Now);
@@ -541,11 +541,11 @@ namespace quaravan.DataBase.Mongo.DB {
             userProjectSummaryReport = new BsonDocument();
             userProjectSummaryReport.Add ("name", "user.project.summary");
             userProjectSummaryReport.Add ("category", ReportCategory.User.ToString());
-            userProjectSummaryReport.Add ("groupby1", ReportField.User.ToString());
+            userProjectSummaryReport.Add ("groupby1", ReportField.Username.ToString());
             userProjectSummaryReport.Add ("groupby2", ReportField.Project.ToString());
-            userProjectSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
-            userProjectSummaryReport.Add ("sort_by", ReportField.User.ToString());
-            userProjectSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            userProjectSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
+            userProjectSummaryReport.Add ("sort_by", ReportField.Username.ToString());
+            userProjectSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             userProjectSummaryReport.Add ("detailed", false);
             userProjectSummaryReport.Add ("order", 104);
             userProjectSummaryReport.Add ("created", DateTime.Now);
@@ -553,9 +553,9 @@ namespace quaravan.DataBase.Mongo.DB {
             userProjectDetailedReport = new BsonDocument ();
             userProjectDetailedReport.Add ("name", "user.project.detailed");
             userProjectDetailedReport.Add ("category", ReportCategory.User.ToString ());
-            userProjectDetailedReport.Add ("groupby1", ReportField.User.ToString());
+            userProjectDetailedReport.Add ("groupby1", ReportField.Username.ToString());
             userProjectDetailedReport.Add ("groupby2", ReportField.Project.ToString());
-            userProjectDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            userProjectDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             userProjectDetailedReport.Add ("detailed", true);
             userProjectDetailedReport.Add ("order", 105);
             userProjectDetailedReport.Add ("created", DateTime.Now);
@@ -563,11 +563,11 @@ namespace quaravan.DataBase.Mongo.DB {
             userRecordTypeSummaryReport = new BsonDocument();
             userRecordTypeSummaryReport.Add ("name", "user.rectype.summary");
             userRecordTypeSummaryReport.Add ("category", ReportCategory.User.ToString());
-            userRecordTypeSummaryReport.Add ("groupby1", ReportField.User.ToString());
-            userRecordTypeSummaryReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            userRecordTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
-            userRecordTypeSummaryReport.Add ("sort_by", ReportField.User.ToString());
-            userRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            userRecordTypeSummaryReport.Add ("groupby1", ReportField.Username.ToString());
+            userRecordTypeSummaryReport.Add ("groupby2", ReportField.RecordType.ToString());
+            userRecordTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
+            userRecordTypeSummaryReport.Add ("sort_by", ReportField.Username.ToString());
+            userRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             userRecordTypeSummaryReport.Add ("detailed", false);
             userRecordTypeSummaryReport.Add ("order", 106);
             userRecordTypeSummaryReport.Add ("created", DateTime.Now);
@@ -575,9 +575,9 @@ namespace quaravan.DataBase.Mongo.DB {
             userRecordTypeDetailedReport = new BsonDocument ();
             userRecordTypeDetailedReport.Add ("name", "user.rectype.detailed");
             userRecordTypeDetailedReport.Add ("category", ReportCategory.User.ToString ());
-            userRecordTypeDetailedReport.Add ("groupby1", ReportField.User.ToString());
-            userRecordTypeDetailedReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            userRecordTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            userRecordTypeDetailedReport.Add ("groupby1", ReportField.Username.ToString());
+            userRecordTypeDetailedReport.Add ("groupby2", ReportField.RecordType.ToString());
+            userRecordTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             userRecordTypeDetailedReport.Add ("detailed", true);
             userRecordTypeDetailedReport.Add ("order", 107);
             userRecordTypeDetailedReport.Add ("created", DateTime.Now);
@@ -585,11 +585,11 @@ namespace quaravan.DataBase.Mongo.DB {
             userJobColorTypeSummaryReport = new BsonDocument();
             userJobColorTypeSummaryReport.Add ("name", "user.job.color.summary");
             userJobColorTypeSummaryReport.Add ("category", ReportCategory.User.ToString());
-            userJobColorTypeSummaryReport.Add ("groupby1", ReportField.User.ToString());
-            userJobColorTypeSummaryReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            userJobColorTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
-            userJobColorTypeSummaryReport.Add ("sort_by", ReportField.User.ToString());
-            userJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            userJobColorTypeSummaryReport.Add ("groupby1", ReportField.Username.ToString());
+            userJobColorTypeSummaryReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            userJobColorTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
+            userJobColorTypeSummaryReport.Add ("sort_by", ReportField.Username.ToString());
+            userJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             userJobColorTypeSummaryReport.Add ("detailed", false);
             userJobColorTypeSummaryReport.Add ("order", 108);
             userJobColorTypeSummaryReport.Add ("created", DateTime.Now);
@@ -597,9 +597,9 @@ namespace quaravan.DataBase.Mongo.DB {
             userJobColorTypeDetailedReport = new BsonDocument ();
             userJobColorTypeDetailedReport.Add ("name", "user.job.color.detailed");
             userJobColorTypeDetailedReport.Add ("category", ReportCategory.User.ToString ());
-            userJobColorTypeDetailedReport.Add ("groupby1", ReportField.User.ToString());
-            userJobColorTypeDetailedReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            userJobColorTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            userJobColorTypeDetailedReport.Add ("groupby1", ReportField.Username.ToString());
+            userJobColorTypeDetailedReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            userJobColorTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             userJobColorTypeDetailedReport.Add ("detailed", true);
             userJobColorTypeDetailedReport.Add ("order", 109);
             userJobColorTypeDetailedReport.Add ("created", DateTime.Now);
@@ -608,10 +608,10 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentSummaryReport.Add ("name", "department.summary");
             departmentSummaryReport.Add ("category", ReportCategory.Department.ToString());
             departmentSummaryReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentSummaryReport.Add ("groupby2", ReportField.Empty.ToString());
-            departmentSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentSummaryReport.Add ("groupby2", ReportField.Unused.ToString());
+            departmentSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentSummaryReport.Add ("sort_by", ReportField.Department.ToString());
-            departmentSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            departmentSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             departmentSummaryReport.Add ("detailed", false);
             departmentSummaryReport.Add ("order", 200);
             departmentSummaryReport.Add ("created", DateTime.Now);
@@ -620,8 +620,8 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentDetailedReport.Add ("name", "department.detailed");
             departmentDetailedReport.Add ("category", ReportCategory.Department.ToString ());
             departmentDetailedReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentDetailedReport.Add ("groupby2", ReportField.Empty.ToString());
-            departmentDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentDetailedReport.Add ("groupby2", ReportField.Unused.ToString());
+            departmentDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentDetailedReport.Add ("detailed", true);
             departmentDetailedReport.Add ("order", 201);
             departmentDetailedReport.Add ("created", DateTime.Now);
@@ -630,10 +630,10 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentUserSummaryReport.Add ("name", "department.user.summary");
             departmentUserSummaryReport.Add ("category", ReportCategory.Department.ToString());
             departmentUserSummaryReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentUserSummaryReport.Add ("groupby2", ReportField.User.ToString());
-            departmentUserSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentUserSummaryReport.Add ("groupby2", ReportField.Username.ToString());
+            departmentUserSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentUserSummaryReport.Add ("sort_by", ReportField.Department.ToString());
-            departmentUserSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            departmentUserSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             departmentUserSummaryReport.Add ("detailed", false);
             departmentUserSummaryReport.Add ("order", 202);
             departmentUserSummaryReport.Add ("created", DateTime.Now);
@@ -642,8 +642,8 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentUserDetailedReport.Add ("name", "department.user.detailed");
             departmentUserDetailedReport.Add ("category", ReportCategory.Department.ToString ());
             departmentUserDetailedReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentUserDetailedReport.Add ("groupby2", ReportField.User.ToString());
-            departmentUserDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentUserDetailedReport.Add ("groupby2", ReportField.Username.ToString());
+            departmentUserDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentUserDetailedReport.Add ("detailed", true);
             departmentUserDetailedReport.Add ("order", 203);
             departmentUserDetailedReport.Add ("created", DateTime.Now);
@@ -653,9 +653,9 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentDeviceSummaryReport.Add ("category", ReportCategory.Department.ToString ());
             departmentDeviceSummaryReport.Add ("groupby1", ReportField.Department.ToString());
             departmentDeviceSummaryReport.Add ("groupby2", ReportField.Device.ToString());
-            departmentDeviceSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentDeviceSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentDeviceSummaryReport.Add ("sort_by", ReportField.Department.ToString());
-            departmentDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            departmentDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             departmentDeviceSummaryReport.Add ("detailed", false);
             departmentDeviceSummaryReport.Add ("order", 204);
             departmentDeviceSummaryReport.Add ("created", DateTime.Now);
@@ -665,7 +665,7 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentDeviceDetailedReport.Add ("category", ReportCategory.Department.ToString ());
             departmentDeviceDetailedReport.Add ("groupby1", ReportField.Department.ToString());
             departmentDeviceDetailedReport.Add ("groupby2", ReportField.Device.ToString());
-            departmentDeviceDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentDeviceDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentDeviceDetailedReport.Add ("detailed", true);
             departmentDeviceDetailedReport.Add ("order", 205);
             departmentDeviceDetailedReport.Add ("created", DateTime.Now);
@@ -675,9 +675,9 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentProjectSummaryReport.Add ("category", ReportCategory.Department.ToString());
             departmentProjectSummaryReport.Add ("groupby1", ReportField.Department.ToString());
             departmentProjectSummaryReport.Add ("groupby2", ReportField.Project.ToString());
-            departmentProjectSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentProjectSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentProjectSummaryReport.Add ("sort_by", ReportField.Department.ToString());
-            departmentProjectSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            departmentProjectSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             departmentProjectSummaryReport.Add ("detailed", false);
             departmentProjectSummaryReport.Add ("order", 206);
             departmentProjectSummaryReport.Add ("created", DateTime.Now);
@@ -687,7 +687,7 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentProjectDetailedReport.Add ("category", ReportCategory.Department.ToString ());
             departmentProjectDetailedReport.Add ("groupby1", ReportField.Department.ToString());
             departmentProjectDetailedReport.Add ("groupby2", ReportField.Project.ToString());
-            departmentProjectDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentProjectDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentProjectDetailedReport.Add ("detailed", true);
             departmentProjectDetailedReport.Add ("order", 207);
             departmentProjectDetailedReport.Add ("created", DateTime.Now);
@@ -696,10 +696,10 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentRecordTypeSummaryReport.Add ("name", "department.rectype.summary");
             departmentRecordTypeSummaryReport.Add ("category", ReportCategory.Department.ToString());
             departmentRecordTypeSummaryReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentRecordTypeSummaryReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            departmentRecordTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentRecordTypeSummaryReport.Add ("groupby2", ReportField.RecordType.ToString());
+            departmentRecordTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentRecordTypeSummaryReport.Add ("sort_by", ReportField.Department.ToString());
-            departmentRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            departmentRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             departmentRecordTypeSummaryReport.Add ("detailed", false);
             departmentRecordTypeSummaryReport.Add ("order", 208);
             departmentRecordTypeSummaryReport.Add ("created", DateTime.Now);
@@ -708,8 +708,8 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentRecordTypeDetailedReport.Add ("name", "department.rectype.detailed");
             departmentRecordTypeDetailedReport.Add ("category", ReportCategory.Department.ToString ());
             departmentRecordTypeDetailedReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentRecordTypeDetailedReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            departmentRecordTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentRecordTypeDetailedReport.Add ("groupby2", ReportField.RecordType.ToString());
+            departmentRecordTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentRecordTypeDetailedReport.Add ("detailed", true);
             departmentRecordTypeDetailedReport.Add ("order", 209);
             departmentRecordTypeDetailedReport.Add ("created", DateTime.Now);
@@ -718,10 +718,10 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentJobColorTypeSummaryReport.Add ("name", "department.job.color.summary");
             departmentJobColorTypeSummaryReport.Add ("category", ReportCategory.Department.ToString());
             departmentJobColorTypeSummaryReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentJobColorTypeSummaryReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            departmentJobColorTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentJobColorTypeSummaryReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            departmentJobColorTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentJobColorTypeSummaryReport.Add ("sort_by", ReportField.Department.ToString());
-            departmentJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            departmentJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             departmentJobColorTypeSummaryReport.Add ("detailed", false);
             departmentJobColorTypeSummaryReport.Add ("order", 210);
             departmentJobColorTypeSummaryReport.Add ("created", DateTime.Now);
@@ -730,8 +730,8 @@ namespace quaravan.DataBase.Mongo.DB {
             departmentJobColorTypeDetailedReport.Add ("name", "department.job.color.detailed");
             departmentJobColorTypeDetailedReport.Add ("category", ReportCategory.Department.ToString ());
             departmentJobColorTypeDetailedReport.Add ("groupby1", ReportField.Department.ToString());
-            departmentJobColorTypeDetailedReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            departmentJobColorTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            departmentJobColorTypeDetailedReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            departmentJobColorTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             departmentJobColorTypeDetailedReport.Add ("detailed", true);
             departmentJobColorTypeDetailedReport.Add ("order", 211);
             departmentJobColorTypeDetailedReport.Add ("created", DateTime.Now);
@@ -740,10 +740,10 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceSummaryReport.Add ("name", "device.summary");
             deviceSummaryReport.Add ("category", ReportCategory.Device.ToString());
             deviceSummaryReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceSummaryReport.Add ("groupby2", ReportField.Empty.ToString());
-            deviceSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceSummaryReport.Add ("groupby2", ReportField.Unused.ToString());
+            deviceSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceSummaryReport.Add ("sort_by", ReportField.Device.ToString());
-            deviceSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            deviceSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             deviceSummaryReport.Add ("detailed", false);
             deviceSummaryReport.Add ("order", 300);
             deviceSummaryReport.Add ("created", DateTime.Now);
@@ -752,8 +752,8 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceDetailedReport.Add ("name", "device.detailed");
             deviceDetailedReport.Add ("category", ReportCategory.Device.ToString ());
             deviceDetailedReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceDetailedReport.Add ("groupby2", ReportField.Empty.ToString());
-            deviceDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceDetailedReport.Add ("groupby2", ReportField.Unused.ToString());
+            deviceDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceDetailedReport.Add ("detailed", true);
             deviceDetailedReport.Add ("order", 301);
             deviceDetailedReport.Add ("created", DateTime.Now);
@@ -762,10 +762,10 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceUserSummaryReport.Add ("name", "device.user.summary");
             deviceUserSummaryReport.Add ("category", ReportCategory.Device.ToString ());
             deviceUserSummaryReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceUserSummaryReport.Add ("groupby2", ReportField.User.ToString());
-            deviceUserSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceUserSummaryReport.Add ("groupby2", ReportField.Username.ToString());
+            deviceUserSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceUserSummaryReport.Add ("sort_by", ReportField.Device.ToString());
-            deviceUserSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            deviceUserSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             deviceUserSummaryReport.Add ("detailed", false);
             deviceUserSummaryReport.Add ("order", 302);
             deviceUserSummaryReport.Add ("created", DateTime.Now);
@@ -774,8 +774,8 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceUserDetailedReport.Add ("name", "device.user.detailed");
             deviceUserDetailedReport.Add ("category", ReportCategory.Device.ToString ());
             deviceUserDetailedReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceUserDetailedReport.Add ("groupby2", ReportField.User.ToString());
-            deviceUserDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceUserDetailedReport.Add ("groupby2", ReportField.Username.ToString());
+            deviceUserDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceUserDetailedReport.Add ("detailed", true);
             deviceUserDetailedReport.Add ("order", 303);
             deviceUserDetailedReport.Add ("created", DateTime.Now);
@@ -787,9 +787,9 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceDeviceSummaryReport.Add ("category", ReportCategory.Device.ToString ());
             deviceDeviceSummaryReport.Add ("groupby1", ReportField.Device.ToString());
             deviceDeviceSummaryReport.Add ("groupby2", ReportField.Department.ToString());
-            deviceDeviceSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceDeviceSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceDeviceSummaryReport.Add ("sort_by", ReportField.Device.ToString());
-            deviceDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            deviceDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             deviceDeviceSummaryReport.Add ("detailed", false);
             deviceDeviceSummaryReport.Add ("order", 304);
             deviceDeviceSummaryReport.Add ("created", DateTime.Now);
@@ -799,7 +799,7 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceDeviceDetailedReport.Add ("category", ReportCategory.Device.ToString ());
             deviceDeviceDetailedReport.Add ("groupby1", ReportField.Device.ToString());
             deviceDeviceDetailedReport.Add ("groupby2", ReportField.Department.ToString());
-            deviceDeviceDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceDeviceDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceDeviceDetailedReport.Add ("detailed", true);
             deviceDeviceDetailedReport.Add ("order", 305);
             deviceDeviceDetailedReport.Add ("created", DateTime.Now);
@@ -809,9 +809,9 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceProjectSummaryReport.Add ("category", ReportCategory.Device.ToString ());
             deviceProjectSummaryReport.Add ("groupby1", ReportField.Device.ToString());
             deviceProjectSummaryReport.Add ("groupby2", ReportField.Project.ToString());
-            deviceProjectSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceProjectSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceProjectSummaryReport.Add ("sort_by", ReportField.Device.ToString());
-            deviceProjectSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            deviceProjectSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             deviceProjectSummaryReport.Add ("detailed", false);
             deviceProjectSummaryReport.Add ("order", 306);
             deviceProjectSummaryReport.Add ("created", DateTime.Now);
@@ -821,7 +821,7 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceProjectDetailedReport.Add ("category", ReportCategory.Device.ToString ());
             deviceProjectDetailedReport.Add ("groupby1", ReportField.Device.ToString());
             deviceProjectDetailedReport.Add ("groupby2", ReportField.Project.ToString());
-            deviceProjectDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceProjectDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceProjectDetailedReport.Add ("detailed", true);
             deviceProjectDetailedReport.Add ("order", 307);
             deviceProjectDetailedReport.Add ("created", DateTime.Now);
@@ -830,10 +830,10 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceRecordTypeSummaryReport.Add ("name", "device.rectype.summary");
             deviceRecordTypeSummaryReport.Add ("category", ReportCategory.Device.ToString ());
             deviceRecordTypeSummaryReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceRecordTypeSummaryReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            deviceRecordTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceRecordTypeSummaryReport.Add ("groupby2", ReportField.RecordType.ToString());
+            deviceRecordTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceRecordTypeSummaryReport.Add ("sort_by", ReportField.Device.ToString());
-            deviceRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            deviceRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             deviceRecordTypeSummaryReport.Add ("detailed", false);
             deviceRecordTypeSummaryReport.Add ("order", 308);
             deviceRecordTypeSummaryReport.Add ("created", DateTime.Now);
@@ -842,8 +842,8 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceRecordTypeDetailedReport.Add ("name", "device.rectype.detailed");
             deviceRecordTypeDetailedReport.Add ("category", ReportCategory.Device.ToString ());
             deviceRecordTypeDetailedReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceRecordTypeDetailedReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            deviceRecordTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceRecordTypeDetailedReport.Add ("groupby2", ReportField.RecordType.ToString());
+            deviceRecordTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceRecordTypeDetailedReport.Add ("detailed", true);
             deviceRecordTypeDetailedReport.Add ("order", 309);
             deviceRecordTypeDetailedReport.Add ("created", DateTime.Now);
@@ -852,10 +852,10 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceJobColorTypeSummaryReport.Add ("name", "device.job.color.summary");
             deviceJobColorTypeSummaryReport.Add ("category", ReportCategory.Device.ToString ());
             deviceJobColorTypeSummaryReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceJobColorTypeSummaryReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            deviceJobColorTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceJobColorTypeSummaryReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            deviceJobColorTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceJobColorTypeSummaryReport.Add ("sort_by", ReportField.Device.ToString());
-            deviceJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            deviceJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             deviceJobColorTypeSummaryReport.Add ("detailed", false);
             deviceJobColorTypeSummaryReport.Add ("order", 310);
             deviceJobColorTypeSummaryReport.Add ("created", DateTime.Now);
@@ -864,8 +864,8 @@ namespace quaravan.DataBase.Mongo.DB {
             deviceJobColorTypeDetailedReport.Add ("name", "device.job.color.detailed");
             deviceJobColorTypeDetailedReport.Add ("category", ReportCategory.Device.ToString ());
             deviceJobColorTypeDetailedReport.Add ("groupby1", ReportField.Device.ToString());
-            deviceJobColorTypeDetailedReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            deviceJobColorTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            deviceJobColorTypeDetailedReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            deviceJobColorTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             deviceJobColorTypeDetailedReport.Add ("detailed", true);
             deviceJobColorTypeDetailedReport.Add ("order", 311);
             deviceJobColorTypeDetailedReport.Add ("created", DateTime.Now);
@@ -874,10 +874,10 @@ namespace quaravan.DataBase.Mongo.DB {
             projectSummaryReport.Add ("name", "project.summary");
             projectSummaryReport.Add ("category", ReportCategory.Project.ToString());
             projectSummaryReport.Add ("groupby1", ReportField.Project.ToString());
-            projectSummaryReport.Add ("groupby2", ReportField.Empty.ToString());
-            projectSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectSummaryReport.Add ("groupby2", ReportField.Unused.ToString());
+            projectSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             projectSummaryReport.Add ("sort_by", ReportField.Project.ToString());
-            projectSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            projectSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             projectSummaryReport.Add ("detailed", false);
             projectSummaryReport.Add ("order", 400);
             projectSummaryReport.Add ("created", DateTime.Now);
@@ -886,8 +886,8 @@ namespace quaravan.DataBase.Mongo.DB {
             projectDetailedReport.Add ("name", "project.detailed");
             projectDetailedReport.Add ("category", ReportCategory.Project.ToString ());
             projectDetailedReport.Add ("groupby1", ReportField.Project.ToString());
-            projectDetailedReport.Add ("groupby2", ReportField.Empty.ToString());
-            projectDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectDetailedReport.Add ("groupby2", ReportField.Unused.ToString());
+            projectDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             projectDetailedReport.Add ("detailed", true);
             projectDetailedReport.Add ("order", 401);
             projectDetailedReport.Add ("created", DateTime.Now);
@@ -896,10 +896,10 @@ namespace quaravan.DataBase.Mongo.DB {
             projectUserSummaryReport.Add ("name", "project.user.summary");
             projectUserSummaryReport.Add ("category", ReportCategory.Project.ToString ());
             projectUserSummaryReport.Add ("groupby1", ReportField.Project.ToString());
-            projectUserSummaryReport.Add ("groupby2", ReportField.User.ToString());
-            projectUserSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectUserSummaryReport.Add ("groupby2", ReportField.Username.ToString());
+            projectUserSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             projectUserSummaryReport.Add ("sort_by", ReportField.Project.ToString());
-            projectUserSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            projectUserSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             projectUserSummaryReport.Add ("detailed", false);
             projectUserSummaryReport.Add ("order", 402);
             projectUserSummaryReport.Add ("created", DateTime.Now);
@@ -908,8 +908,8 @@ namespace quaravan.DataBase.Mongo.DB {
             projectUserDetailedReport.Add ("name", "project.user.detailed");
             projectUserDetailedReport.Add ("category", ReportCategory.Project.ToString ());
             projectUserDetailedReport.Add ("groupby1", ReportField.Project.ToString());
-            projectUserDetailedReport.Add ("groupby2", ReportField.User.ToString());
-            projectUserDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectUserDetailedReport.Add ("groupby2", ReportField.Username.ToString());
+            projectUserDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             projectUserDetailedReport.Add ("detailed", true);
             projectUserDetailedReport.Add ("order", 403);
             projectUserDetailedReport.Add ("created", DateTime.Now);
@@ -920,9 +920,9 @@ namespace quaravan.DataBase.Mongo.DB {
             projectDeviceSummaryReport.Add ("category", ReportCategory.Project.ToString ());
             projectDeviceSummaryReport.Add ("groupby1", ReportField.Project.ToString());
             projectDeviceSummaryReport.Add ("groupby2", ReportField.Department.ToString());
-            projectDeviceSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectDeviceSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             projectDeviceSummaryReport.Add ("sort_by", ReportField.Project.ToString());
-            projectDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            projectDeviceSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             projectDeviceSummaryReport.Add ("detailed", false);
             projectDeviceSummaryReport.Add ("order", 404);
             projectDeviceSummaryReport.Add ("created", DateTime.Now);
@@ -932,7 +932,7 @@ namespace quaravan.DataBase.Mongo.DB {
             projectDeviceDetailedReport.Add ("category", ReportCategory.Project.ToString ());
             projectDeviceDetailedReport.Add ("groupby1", ReportField.Project.ToString());
             projectDeviceDetailedReport.Add ("groupby2", ReportField.Department.ToString());
-            projectDeviceDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectDeviceDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             projectDeviceDetailedReport.Add ("detailed", true);
             projectDeviceDetailedReport.Add ("order", 405);
             projectDeviceDetailedReport.Add ("created", DateTime.Now);
@@ -943,9 +943,9 @@ namespace quaravan.DataBase.Mongo.DB {
             projectProjectSummaryReport.Add ("category", ReportCategory.Project.ToString ());
             projectProjectSummaryReport.Add ("groupby1", ReportField.Project.ToString());
             projectProjectSummaryReport.Add ("groupby2", ReportField.Device.ToString());
-            projectProjectSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectProjectSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             projectProjectSummaryReport.Add ("sort_by", ReportField.Project.ToString());
-            projectProjectSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            projectProjectSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             projectProjectSummaryReport.Add ("detailed", false);
             projectProjectSummaryReport.Add ("order", 406);
             projectProjectSummaryReport.Add ("created", DateTime.Now);
@@ -955,7 +955,7 @@ namespace quaravan.DataBase.Mongo.DB {
             projectProjectDetailedReport.Add ("category", ReportCategory.Project.ToString ());
             projectProjectDetailedReport.Add ("groupby1", ReportField.Project.ToString());
             projectProjectDetailedReport.Add ("groupby2", ReportField.Device.ToString());
-            projectProjectDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectProjectDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             projectProjectDetailedReport.Add ("detailed", true);
             projectProjectDetailedReport.Add ("order", 407);
             projectProjectDetailedReport.Add ("created", DateTime.Now);
@@ -964,10 +964,10 @@ namespace quaravan.DataBase.Mongo.DB {
             projectRecordTypeSummaryReport.Add ("name", "project.rectype.summary");
             projectRecordTypeSummaryReport.Add ("category", ReportCategory.Project.ToString ());
             projectRecordTypeSummaryReport.Add ("groupby1", ReportField.Project.ToString());
-            projectRecordTypeSummaryReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            projectRecordTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectRecordTypeSummaryReport.Add ("groupby2", ReportField.RecordType.ToString());
+            projectRecordTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             projectRecordTypeSummaryReport.Add ("sort_by", ReportField.Project.ToString());
-            projectRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            projectRecordTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             projectRecordTypeSummaryReport.Add ("detailed", false);
             projectRecordTypeSummaryReport.Add ("order", 408);
             projectRecordTypeSummaryReport.Add ("created", DateTime.Now);
@@ -976,8 +976,8 @@ namespace quaravan.DataBase.Mongo.DB {
             projectRecordTypeDetailedReport.Add ("name", "project.rectype.detailed");
             projectRecordTypeDetailedReport.Add ("category", ReportCategory.Project.ToString ());
             projectRecordTypeDetailedReport.Add ("groupby1", ReportField.Project.ToString());
-            projectRecordTypeDetailedReport.Add ("groupby2", ReportField.Recordtype.ToString());
-            projectRecordTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectRecordTypeDetailedReport.Add ("groupby2", ReportField.RecordType.ToString());
+            projectRecordTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             projectRecordTypeDetailedReport.Add ("detailed", true);
             projectRecordTypeDetailedReport.Add ("order", 409);
             projectRecordTypeDetailedReport.Add ("created", DateTime.Now);
@@ -986,10 +986,10 @@ namespace quaravan.DataBase.Mongo.DB {
             projectJobColorTypeSummaryReport.Add ("name", "project.job.color.summary");
             projectJobColorTypeSummaryReport.Add ("category", ReportCategory.Project.ToString ());
             projectJobColorTypeSummaryReport.Add ("groupby1", ReportField.Project.ToString());
-            projectJobColorTypeSummaryReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            projectJobColorTypeSummaryReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectJobColorTypeSummaryReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            projectJobColorTypeSummaryReport.Add ("groupby3", ReportField.Unused.ToString());
             projectJobColorTypeSummaryReport.Add ("sort_by", ReportField.Project.ToString());
-            projectJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Ascending.ToString());
+            projectJobColorTypeSummaryReport.Add ("sort_type", ReportSortDirection.Asc.ToString());
             projectJobColorTypeSummaryReport.Add ("detailed", false);
             projectJobColorTypeSummaryReport.Add ("order", 410);
             projectJobColorTypeSummaryReport.Add ("created", DateTime.Now);
@@ -998,8 +998,8 @@ namespace quaravan.DataBase.Mongo.DB {
             projectJobColorTypeDetailedReport.Add ("name", "project.job.color.detailed");
             projectJobColorTypeDetailedReport.Add ("category", ReportCategory.Project.ToString ());
             projectJobColorTypeDetailedReport.Add ("groupby1", ReportField.Project.ToString());
-            projectJobColorTypeDetailedReport.Add ("groupby2", ReportField.FarbigOderSW.ToString());
-            projectJobColorTypeDetailedReport.Add ("groupby3", ReportField.Empty.ToString());
+            projectJobColorTypeDetailedReport.Add ("groupby2", ReportField.JobColorType.ToString());
+            projectJobColorTypeDetailedReport.Add ("groupby3", ReportField.Unused.ToString());
             projectJobColorTypeDetailedReport.Add ("detailed", true);
             projectJobColorTypeDetailedReport.Add ("order", 411);
             projectJobColorTypeDetailedReport.Add ("created", DateTime.Now);
@@ -1007,9 +1007,9 @@ namespace quaravan.DataBase.Mongo.DB {
             protocolDetailedReport = new BsonDocument ();
             protocolDetailedReport.Add ("name", "protocol.detailed");
             protocolDetailedReport.Add ("category", ReportCategory.Protocol.ToString ());
-            protocolDetailedReport.Add ("groupby1", ReportField.Empty.ToString ());
-            protocolDetailedReport.Add ("groupby2", ReportField.Empty.ToString ());
-            protocolDetailedReport.Add ("groupby3", ReportField.Empty.ToString ());
+            protocolDetailedReport.Add ("groupby1", ReportField.Unused.ToString ());
+            protocolDetailedReport.Add ("groupby2", ReportField.Unused.ToString ());
+            protocolDetailedReport.Add ("groupby3", ReportField.Unused.ToString ());
             protocolDetailedReport.Add ("detailed", true);
             protocolDetailedReport.Add ("order", 500);
             protocolDetailedReport.Add ("created", DateTime.Now);
@@ -1017,9 +1017,9 @@ namespace quaravan.DataBase.Mongo.DB {
             ecoSummaryReport = new BsonDocument ();
             ecoSummaryReport.Add ("name", "eco.summary");
             ecoSummaryReport.Add ("category", ReportCategory.Eco.ToString ());
-            ecoSummaryReport.Add ("groupby1", ReportField.Empty.ToString ());
-            ecoSummaryReport.Add ("groupby2", ReportField.Empty.ToString ());
-            ecoSummaryReport.Add ("groupby3", ReportField.Empty.ToString ());
+            ecoSummaryReport.Add ("groupby1", ReportField.Unused.ToString ());
+            ecoSummaryReport.Add ("groupby2", ReportField.Unused.ToString ());
+            ecoSummaryReport.Add ("groupby3", ReportField.Unused.ToString ());
             ecoSummaryReport.Add ("detailed", false);
             ecoSummaryReport.Add ("is_eco", true);
             ecoSummaryReport.Add ("order", 600);
@@ -1028,9 +1028,9 @@ namespace quaravan.DataBase.Mongo.DB {
             transactionReport = new BsonDocument ();
             transactionReport.Add ("name", "transaction.summary");
             transactionReport.Add ("category", ReportCategory.Transaction.ToString ());
-            transactionReport.Add ("groupby1", ReportField.Empty.ToString ());
-            transactionReport.Add ("groupby2", ReportField.Empty.ToString ());
-            transactionReport.Add ("groupby3", ReportField.Empty.ToString ());
+            transactionReport.Add ("groupby1", ReportField.Unused.ToString ());
+            transactionReport.Add ("groupby2", ReportField.Unused.ToString ());
+            transactionReport.Add ("groupby3", ReportField.Unused.ToString ());
             transactionReport.Add ("detailed", false);
             transactionReport.Add ("order", 700);
             transactionReport.Add ("created", DateTime.Now);
@@ -1039,10 +1039,10 @@ namespace quaravan.DataBase.Mongo.DB {
             balanceReport = new BsonDocument ();
             balanceReport.Add ("name", "balance.summary");
             balanceReport.Add ("category", ReportCategory.Balance.ToString ());
-            balanceReport.Add ("groupby1", ReportField.User.ToString ());
+            balanceReport.Add ("groupby1", ReportField.Username.ToString ());
             balanceReport.Add ("groupby2", ReportField.Department.ToString ());
-            balanceReport.Add ("groupby3", ReportField.Empty.ToString ());
-            balanceReport.Add ("sort_by", ReportField.User.ToString ());
+            balanceReport.Add ("groupby3", ReportField.Unused.ToString ());
+            balanceReport.Add ("sort_by", ReportField.Username.ToString ());
             balanceReport.Add ("detailed", false);
             balanceReport.Add ("is_balance", true);
             balanceReport.Add ("order", 800);

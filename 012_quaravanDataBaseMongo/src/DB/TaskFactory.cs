@@ -94,7 +94,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         taskClass = taskClass.Substring(i + 1);
                     }
-                    return EnumUtil.Parse<TaskType>(taskClass, TaskType.Undefined);
+                    return EnumUtil.Parse<TaskType>(taskClass, TaskType.Unknown);
                 }
                 set { SetString(Keys.CLASS, value.ToString()); }
             }
@@ -370,7 +370,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             // An undefined class is never stored. Callers that chain on the result, such as
             // CreateDefaults, must not pass Undefined.
-            if (clazz == TaskType.Undefined)
+            if (clazz == TaskType.Unknown)
             {
                 return null;
             }
@@ -449,7 +449,7 @@ namespace quaravan.DataBase.Mongo.DB
             Create("PrintJobCleaner", System.DateTime.Now.Date.AddDays(1).AddMinutes(5), TaskType.PrintJobCleanerTask, new Map<string, object>()).ScheduleInterval.Days = 1;
             Create("LogDirCleaner", System.DateTime.Now.Date.AddDays(1).AddMinutes(15), TaskType.LogDirCleanerTask, new Map<string, object>()).ScheduleInterval.Days = 1;
             Create("EventLogCleaner", System.DateTime.Now.Date.AddDays(1).AddMinutes(20), TaskType.EventLogCleanerTask, new Map<string, object>()).ScheduleInterval.Days = 1;
-            Create("EmailAuthenticationCleander", System.DateTime.Now.Date.AddDays(1).AddMinutes(25), TaskType.EmailAuthenticationCleanerTask, new Map<string, object>()).ScheduleInterval.Days = 1;
+            Create("EmailAuthenticationCleander", System.DateTime.Now.Date.AddDays(1).AddMinutes(25), TaskType.EmailAuthenticationCleanderTask, new Map<string, object>()).ScheduleInterval.Days = 1;
             Create("AdminNotification", System.DateTime.Now.Date.AddDays(1).AddMinutes(30), TaskType.AdminNotificationTask, new Map<string, object>()).ScheduleInterval.Days = 1;
             Create("MongoDbLogRotate", System.DateTime.Now.Date.AddDays(1), TaskType.MongoDbLogRotateTask, new Map<string, object>()).ScheduleInterval.Days = 1;
 
@@ -604,7 +604,7 @@ namespace quaravan.DataBase.Mongo.DB
                 throw new MongoException(result.ErrorMessage);
             }
 
-            Log.Logger.General().Info("scheduler task '{0}' deleted", task.Name);
+            Log.Logger.General().Info(null, "scheduler task '{0}' deleted", task.Name);
 
             return result.DocumentsAffected;
         }

@@ -301,6 +301,31 @@ namespace quaravan.DataBase.Mongo.DB
 			return reserved;
 		}
 
+		/// <summary>
+		/// The terminals on which the user has a session with a budget above 0, each once.
+		/// </summary>
+		public List<Terminal.IDalvoVia> GetDalvoViasWithReservedBudget(IUser user)
+		{
+			List<Terminal.IDalvoVia> dalvoVias = new List<Terminal.IDalvoVia>();
+
+			MongoDatabase mdb = new MongoDbClient().GetDatabase();
+			MongoCollection<BsonDocument> collection = mdb.GetCollection(CollectionName);
+
+			IMongoQuery query = Query.And(Query.EQ(TerminalSession.Keys.USER_ID, user.Oid.ToBoid()), Query.GT(TerminalSession.Keys.BUDGET, 0));
+
+			HashSet<string> terminalIds = new HashSet<string>();
+			foreach (BsonDocument bson in collection.FindAs<BsonDocument>(query))
+			{
+				if (!bson.Contains(TerminalSession.Keys.TERMINAL_ID) || !bson[TerminalSession.Keys.TERMINAL_ID].IsObjectId) continue;
+				ObjectId terminalId = bson[TerminalSession.Keys.TERMINAL_ID].AsObjectId;
+				if (!terminalIds.Add(terminalId.ToString())) continue;
+				Terminal.IDalvoVia dalvoVia = Core.DB.DataBase.DalvoViaFactory.FindByOID(new BOID(terminalId));
+				if (dalvoVia != null) dalvoVias.Add(dalvoVia);
+			}
+
+			return dalvoVias;
+		}
+
 
 
 

@@ -191,9 +191,9 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				get
 				{
-					PopupType popup = EnumUtil.Parse<PopupType>( GetAsString( "popup_type" ), PopupType.Off );
-					if ( popup != PopupType.Off && !Installation.ProVersion && ApplicationInfo.Product.Name != "MOPS" )
-						return PopupType.Off;
+					PopupType popup = EnumUtil.Parse<PopupType>( GetAsString( "popup_type" ), PopupType.None );
+					if ( popup != PopupType.None && !Installation.ProVersion && ApplicationInfo.Product.Name != "MOPS" )
+						return PopupType.None;
 					return popup;
 				}
 				set
@@ -201,7 +201,7 @@ namespace quaravan.DataBase.Mongo.DB
 					// Only a value of Off is mapped to Off here; any other value is stored as
 					// given, and the getter is what reports Off without the pro version or the
 					// MOPS product.
-					PopupType newPopup = value == PopupType.Off && !Installation.ProVersion && ApplicationInfo.Product.Name != "MOPS" ? PopupType.Off : value;
+					PopupType newPopup = value == PopupType.None && !Installation.ProVersion && ApplicationInfo.Product.Name != "MOPS" ? PopupType.None : value;
 					SetString( "popup_type", newPopup.ToString() );
 				}
 			}
@@ -209,7 +209,7 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				get
 				{
-					if ( PopupType == PopupType.Off )
+					if ( PopupType == PopupType.None )
 					{
 						// Reading with popups off also writes popup_mandatory = false to the
 						// record, so a getter call can cause a database update.
@@ -251,16 +251,16 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				get
 				{
-					ReduceBalanceType reduceBalance = EnumUtil.Parse<ReduceBalanceType>( GetAsString( "reducing_balance_type" ), ReduceBalanceType.Config );
-					if ( reduceBalance != ReduceBalanceType.Config && !Installation.ProVersion )
-						return ReduceBalanceType.Config;
+					ReduceBalanceType reduceBalance = EnumUtil.Parse<ReduceBalanceType>( GetAsString( "reducing_balance_type" ), ReduceBalanceType.None );
+					if ( reduceBalance != ReduceBalanceType.None && !Installation.ProVersion )
+						return ReduceBalanceType.None;
 					return reduceBalance;
 				}
 				set
 				{
-					// Only Config is mapped to Config here; other values are stored as given, and
-					// the getter reports Config for them without the pro version.
-					ReduceBalanceType newReduceType = value == ReduceBalanceType.Config && !Installation.ProVersion ? ReduceBalanceType.Config : value;
+					// Only None is mapped to None here; other values are stored as given, and
+					// the getter reports None for them without the pro version.
+					ReduceBalanceType newReduceType = value == ReduceBalanceType.None && !Installation.ProVersion ? ReduceBalanceType.None : value;
 					SetString( "reducing_balance_type", newReduceType.ToString() );
 				}
 			}
@@ -501,7 +501,7 @@ namespace quaravan.DataBase.Mongo.DB
 				get
 				{
 					return EnumUtil.Parse<UserCreatorType>( GetAsString( "creator_type" ),
-															UserCreatorType.Unknown );
+															UserCreatorType.UNKNOWN );
 				}
 			}
 
@@ -560,7 +560,7 @@ namespace quaravan.DataBase.Mongo.DB
 				// With simple login and no address at all, the first given address becomes the
 				// primary one and the rest become aliases. Example: ["a", "b"] gives primary "a",
 				// alias "b".
-				if ( Login.Type == LoginType.Simple && EmailAddresses.Count == 0 ) //set email if not existing
+				if ( Login.Type == LoginType.Internal && EmailAddresses.Count == 0 ) //set email if not existing
 				{
 					PrimaryEmail = emails[ 0 ];
 					emails.RemoveAt( 0 );
@@ -628,7 +628,7 @@ namespace quaravan.DataBase.Mongo.DB
 				}
 
 				//set other email as main email
-				if ( Login.Type == LoginType.Simple )
+				if ( Login.Type == LoginType.Internal )
 				{
 					string mainEmail = PrimaryEmail;
 					foreach ( string email in emails )

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 using quaravan.Core.DB;
-using quaravan.Core.DB.Factory;
-using quaravan.Core.DB.Misc;
 using quaravan.Core.DB.UserDeviceStat;
 using quaravan.Core.Report;
 using quaravan.Core.Web;
@@ -267,7 +265,7 @@ namespace quaravan.DataBase.Mongo.DB {
             // to the last six months.
             ReportFilterTimespan filterTimespan = ReportFilterTimespan.RecalculateTimespanFrom(
                 EnumUtil.Parse(args.Filters.GetStringValue("filterTimespan").ToString(),
-                ReportFilterTimespanTemplate.LastSixMonths), DateTime.MinValue, DateTime.MaxValue);
+                ReportFilterTimespanTemplate.Month6), DateTime.MinValue, DateTime.MaxValue);
 
             var timeRangeQuery = BuildTimeRangeQuery(filterTimespan);
 

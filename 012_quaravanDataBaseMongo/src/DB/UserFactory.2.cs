@@ -169,7 +169,7 @@ namespace quaravan.DataBase.Mongo.DB
             }
             // Falls back to sorting by name when there is no direction or no sort key. Any key
             // other than "department" also ends up sorting by name.
-            sortBy = ((sort == ReportSortDirection.None || string.IsNullOrEmpty(sortBy)) ? "name_sort" : sortBy);
+            sortBy = ((sort == ReportSortDirection.Off || string.IsNullOrEmpty(sortBy)) ? "name_sort" : sortBy);
             SortByBuilder sortByBuilder = new SortByBuilder();
             string[] sortNames = new string[]
             {

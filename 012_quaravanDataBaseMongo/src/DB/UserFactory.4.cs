@@ -13,18 +13,15 @@ namespace quaravan.DataBase.Mongo.DB
     using quaravan.Core;
     using quaravan.Core.Auth;
     using quaravan.Core.DB;
-    using quaravan.Core.Licensing;
     using quaravan.Core.Misc;
     using quaravan.Core.Sync;
     using quaravan.Core.Util;
     using quaravan.DataBase.Mongo.DB.NestedBson;
-    using quaravan.DataBase.Mongo.DB.WindowQueue;
     using quaravan.DataBase.Mongo.Log;
     using quaravan.DataBase.Mongo.Misc.ComplexList;
     using quaravan.DataBase.Mongo.Misc.PaginatedList;
     using quaravan.DataBase.Mongo.Misc.SelectionBox;
     using quaravan.ToolBox.Misc;
-    using quaravan.ToolBox.Security;
 
     /// <summary>
     /// Mongo factory of users

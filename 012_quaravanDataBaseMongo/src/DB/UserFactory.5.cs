@@ -44,7 +44,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 			.Add("department_id", (BOID)user.DepartmentOid)
 			.Add("department_name", user.DepartmentName)
 			.Add("department_name_sort", user.DepartmentName.ToLower())
-			.Add("creator_type", UserCreatorType.AD_SYNC.ToString());
+			.Add("creator_type", UserCreatorType.IMPORT.ToString());
 
 		var login = new BsonDocument()
 			.Add("type", user.Login.Type.ToString())
@@ -92,7 +92,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 
 		// Only the block for the user's accounting type is written; a user with any other type
 		// gets neither balance nor quota.
-		if (user.AccountingType == UserAccType.BALANCE)
+		if (user.AccountingType == UserAccType.Balance)
 		{
 			var balance = new BsonDocument()
 				.Add("value", user.Balance.Value)
@@ -118,7 +118,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 			userBson.Add("balance", balance);
 		}
 
-		if (user.AccountingType == UserAccType.QUOTA)
+		if (user.AccountingType == UserAccType.Quota)
 		{
 			var quota = new BsonDocument()
 				.Add("total", user.Quota.Total)
@@ -301,7 +301,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 		{
 			// An unknown login type string falls back to STANDARD_USER, and an unknown accounting
 			// type to NONE, so a bad value narrows the result rather than throwing.
-			var parsedLoginType = EnumUtil.Parse(filterLoginType, LoginType.STANDARD_USER);
+			var parsedLoginType = EnumUtil.Parse(filterLoginType, LoginType.Internal);
 			queryAndCombiner.Add(Query.EQ("login.type", parsedLoginType.ToString()));
 		}
 
@@ -361,10 +361,10 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 		var filterAliases = filter.GetStringValue("filterAliases");
 		if (!string.IsNullOrEmpty(filterAliases))
 		{
-			// $where runs JavaScript per document, so it checks for a non-empty array whether the
-			// field is missing or not; the "false" branch matches null or an empty array.
+			// "aliases.0" exists only for a non-empty array, whether the field is missing or not;
+			// the "false" branch matches null or an empty array.
 			if (filterAliases == "true")
-				queryAndCombiner.Add(Query.Where(new BsonJavaScript("this.aliases && this.aliases.length > 0")));
+				queryAndCombiner.Add(Query.Exists("aliases.0"));
 			else
 				queryAndCombiner.Add(Query.Or(Query.EQ("aliases", BsonNull.Value), Query.Size("aliases", 0)));
 		}
@@ -373,7 +373,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 		if (!string.IsNullOrEmpty(filterCards))
 		{
 			if (filterCards == "true")
-				queryAndCombiner.Add(Query.Where(new BsonJavaScript("this.cards && this.cards.length > 0")));
+				queryAndCombiner.Add(Query.Exists("cards.0"));
 			else
 				queryAndCombiner.Add(Query.Or(Query.EQ("cards", BsonNull.Value), Query.Size("cards", 0)));
 		}
@@ -392,13 +392,13 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 		var filterAccType = filter.GetStringValue("filterAccType");
 		if (!string.IsNullOrEmpty(filterAccType))
 		{
-			var parsedFilterAccType = EnumUtil.Parse(filterAccType, UserAccType.NONE);
+			var parsedFilterAccType = EnumUtil.Parse(filterAccType, UserAccType.None);
 			queryAndCombiner.Add(Query.EQ("acc_type", parsedFilterAccType.ToString()));
 
 			// Balance and quota sub-filters apply only when the account type filter names that
 			// type, since FromSyncUser writes the balance or quota document only for the matching
 			// type.
-			if (parsedFilterAccType == UserAccType.BALANCE)
+			if (parsedFilterAccType == UserAccType.Balance)
 			{
 				var filterBalanceOp = filter.GetStringValue("filterBalanceOp");
 				var filterBalance = filter.GetStringValue("filterBalance");
@@ -478,7 +478,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 						queryAndCombiner.Add(Query.EQ("balance.ebx_limit_prices", true));
 				}
 			}
-			else if (parsedFilterAccType == UserAccType.QUOTA)
+			else if (parsedFilterAccType == UserAccType.Quota)
 			{
 				string[] quotaFields = { "total", "color", "print", "copy", "scan", "fax" };
 

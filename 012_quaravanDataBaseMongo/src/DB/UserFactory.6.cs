@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using MongoDB.Driver.Linq;
 using MongoDB.Driver.Builders;
 using quaravan.Core.DB;
 using quaravan.Core.Misc.Currency;
@@ -15,7 +14,6 @@ using quaravan.DataBase.Mongo.Misc;
 
 namespace quaravan.DataBase.Mongo.DB
 {
-    using quaravan.DataBase.Mongo.Misc.ConstantData;
 
     using static DBBson;
 

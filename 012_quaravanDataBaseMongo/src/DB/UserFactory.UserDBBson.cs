@@ -11,18 +11,12 @@ namespace quaravan.DataBase.Mongo.DB
     using quaravan.Core.App.SecurityGroups;
     using quaravan.Core.Auth;
     using static quaravan.Core.Auth.AzureAdAuthentication;
-    using quaravan.Core.CountingsAndValidations.ProductCheck.Contracts.Domain;
-    using quaravan.Core.CountingsAndValidations.ProductCheck.Contracts.Domain.DemoMode;
     using quaravan.Core.DB;
-    using quaravan.Core.Knox5;
     using quaravan.Core.Misc;
     using quaravan.Core.Sync;
-    using quaravan.Core.UserPopUp;
-    using quaravan.Core.WebPrintExtension;
     using quaravan.DataBase.Mongo;
     using quaravan.DataBase.Mongo.DB.NestedBson;
     using quaravan.DataBase.Mongo.Misc.PaginatedList;
-    using quaravan.DataBase.Mongo.Migrations;
     using quaravan.ToolBox.Misc;
 
     public sealed partial class UserFactory : IUserFactory
@@ -733,8 +727,8 @@ namespace quaravan.DataBase.Mongo.DB
 
                 public AdminRole RoleName
                 {
-                    // An unparseable or missing role name reads as AdminRole.Undefined.
-                    get { return EnumUtil.Parse(GetAsString("role_name"), AdminRole.Undefined); }
+                    // An unparseable or missing role name reads as AdminRole.INVALID.
+                    get { return EnumUtil.Parse(GetAsString("role_name"), AdminRole.INVALID); }
                     set { SetString("role_name", "" + value); }
                 }
             }

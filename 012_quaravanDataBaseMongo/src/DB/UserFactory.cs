@@ -1,14 +1,11 @@
 using MongoDB.Bson;
 using MongoDB.Driver;
 using MongoDB.Driver.Builders;
-using MongoDB.Driver.GridFS;
 using quaravan.Core.DB;
 using quaravan.DataBase.Mongo.Log;
 using quaravan.DataBase.Mongo.Misc.ComplexList;
 using quaravan.DataBase.Mongo.Misc.PaginatedList;
 using quaravan.DataBase.Mongo.Misc.SelectionBox;
-using quaravan.DataBase.Mongo.Server;
-using quaravan.ToolBox.Json;
 using quaravan.ToolBox.Misc;
 using System;
 using System.Collections.Generic;
@@ -32,8 +29,8 @@ namespace quaravan.DataBase.Mongo.DB
             for (int i = 0; i < 50000; i++)
             {
                 var name = i.ToString("D5");
-                var user = this.Create(name, UserCreatorType.First);
-                user.Login.Type = LoginType.Base;
+                var user = this.Create(name, UserCreatorType.INTERNAL);
+                user.Login.Type = LoginType.Internal;
                 user.Login.Password = "123";
                 // ToString on an int never returns null, so the empty-string fallback is never
                 // used.
@@ -137,13 +134,13 @@ namespace quaravan.DataBase.Mongo.DB
         public IUser GetUnknownCard()
         {
             var card = FindByName(Common.UnknownCard, false);
-            return card == null ? Create(Common.UnknownCard, UserCreatorType.First) : card;
+            return card == null ? Create(Common.UnknownCard, UserCreatorType.INTERNAL) : card;
         }
 
         public IUser GetNoUser()
         {
             var user = FindByName(Common.NoUser, false);
-            return user == null ? Create(Common.NoUser, UserCreatorType.First) : user;
+            return user == null ? Create(Common.NoUser, UserCreatorType.INTERNAL) : user;
         }
 
         public IUser FindByAuthenticationData(string email, string authCode)

@@ -1,6 +1,5 @@
 using MongoDB.Bson;
 using quaravan.Core.DB.NestedBson;
-using quaravan.Core.Misc.CostumBsonSerializer;
 using quaravan.Core.Misc.Currency;
 
 namespace quaravan.DataBase.Mongo.DB.NestedBson

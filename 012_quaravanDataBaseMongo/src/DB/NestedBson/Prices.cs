@@ -1,16 +1,8 @@
 using MongoDB.Bson;
 using quaravan.Core;
-using quaravan.Core.DB.Factory;
 using quaravan.Core.DB.NestedBson;
-using quaravan.Core.Extensions;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Extensions;
-using quaravan.ToolBox.Globals;
-using quaravan.ToolBox.Logger.Tools;
-using quaravan.ToolBox.MongoDB;
-using quaravan.ToolBox.Values.JSON;
-using quaravan.ToolBox.XML;
 using System.Security;
 
 namespace quaravan.DataBase.Mongo.DB.NestedBson {

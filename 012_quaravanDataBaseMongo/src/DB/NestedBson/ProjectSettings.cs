@@ -2,18 +2,12 @@ using MongoDB.Bson;
 using MongoDB.Driver;
 using quaravan.Core;
 using quaravan.Core.DB;
-using quaravan.Core.DB.Factory;
 using quaravan.Core.DB.NestedBson;
 using quaravan.ToolBox;
-using quaravan.ToolBox.Extensions;
-using quaravan.ToolBox.MongoDB;
-using quaravan.ToolBox.Values.JSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Globals;
-using quaravan.ToolBox.Logger.Tools;
 
 namespace quaravan.DataBase.Mongo.DB.NestedBson {
 

@@ -1,11 +1,7 @@
 using MongoDB.Bson;
 using quaravan.Core.DB.NestedBson;
-using quaravan.ToolBox.Globals;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Extensions;
-using quaravan.ToolBox.Logger.Tools;
-using quaravan.ToolBox.MongoDB;
 
 namespace quaravan.DataBase.Mongo.DB.NestedBson {
 	/// <summary>

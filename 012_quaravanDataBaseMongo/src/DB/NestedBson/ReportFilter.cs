@@ -102,7 +102,7 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
 
         public ReportFilterTimespanTemplate PeriodTemplate {
             // A missing or unparsable template falls back to THIS_MONTH.
-            get { return EnumUtil.Parse(GetAsString(BaseKeys.PERIOD_TEMPLATE), ReportFilterTimespanTemplate.THIS_MONTH); }
+            get { return EnumUtil.Parse(GetAsString(BaseKeys.PERIOD_TEMPLATE), ReportFilterTimespanTemplate.ThisMonth); }
             set { SetString(BaseKeys.PERIOD_TEMPLATE, value.ToString()); }
         }
 
@@ -347,19 +347,19 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
         public ReportFilterRecordTypes JobTypes
         {
             // Missing values fall back to JOBS; colour and duplex below fall back to EITHER.
-            get { return EnumUtil.Parse(GetAsString(BaseKeys.JOBTYPES), ReportFilterRecordTypes.JOBS); }
+            get { return EnumUtil.Parse(GetAsString(BaseKeys.JOBTYPES), (ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy)); }
             set { SetString(BaseKeys.JOBTYPES, value.ToString()); }
         }
 
         public ReportFilterColor ColorUsage
         {
-            get { return EnumUtil.Parse(GetAsString(BaseKeys.COLOR_USAGE), ReportFilterColor.EITHER); }
+            get { return EnumUtil.Parse(GetAsString(BaseKeys.COLOR_USAGE), ReportFilterColor.None); }
             set { SetString(BaseKeys.COLOR_USAGE, value.ToString()); }
         }
 
         public ReportFilterDuplex Duplex
         {
-            get { return EnumUtil.Parse(GetAsString(BaseKeys.DUPLEX), ReportFilterDuplex.EITHER); }
+            get { return EnumUtil.Parse(GetAsString(BaseKeys.DUPLEX), ReportFilterDuplex.None); }
             set { SetString(BaseKeys.DUPLEX, value.ToString()); }
         }
 

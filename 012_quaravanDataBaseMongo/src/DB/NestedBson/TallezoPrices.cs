@@ -1,5 +1,4 @@
 using quaravan.Core.DB.NestedBson;
-using quaravan.Core.Misc.CostumBsonSerializer;
 using quaravan.ToolBox.Misc;
 
 namespace quaravan.DataBase.Mongo.DB.NestedBson

@@ -33,7 +33,7 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
 
         public EwbJoblistSort JoblistSort
         {
-            get { return EnumUtil.Parse<EwbJoblistSort>(GetAsString(BaseKeys.JOBLIST_SORT), EwbJoblistSort.TIME_UPLOADED_DESC); }
+            get { return EnumUtil.Parse<EwbJoblistSort>(GetAsString(BaseKeys.JOBLIST_SORT), EwbJoblistSort.DateTimeDesc); }
             set { SetString(BaseKeys.JOBLIST_SORT, value.ToString()); }
         }
 

@@ -30,7 +30,7 @@ namespace quaravan.DataBase.Mongo.DB.Permission
             {
                 // Every slot starts undefined, so a source that never sets a value falls through
                 // to the next level in Combine.
-                permissions[i] = PermissionState.undefined;
+                permissions[i] = PermissionState.Inherited;
             }
         }
 
@@ -65,11 +65,11 @@ namespace quaravan.DataBase.Mongo.DB.Permission
         {
             switch (type)
             {
-                case PermContentType.DEFAULT: SetDefault(value, withDevice); break;
-                case PermContentType.USER: SetUser(value, withDevice); break;
-                case PermContentType.DEPARTMENT: SetDepartment(value, withDevice); break;
-                case PermContentType.SECURITY_GROUP: SetSecurityGroup(value, withDevice); break;
-                case PermContentType.SECURITY_GROUP_ENTRA_ID: SetSecurityGroupEntraId(value, withDevice); break;
+                case PermContentType.Default: SetDefault(value, withDevice); break;
+                case PermContentType.User: SetUser(value, withDevice); break;
+                case PermContentType.Department: SetDepartment(value, withDevice); break;
+                case PermContentType.Group: SetSecurityGroup(value, withDevice); break;
+                case PermContentType.Group_Entra_Id: SetSecurityGroupEntraId(value, withDevice); break;
             }
         }
         #endregion
@@ -87,7 +87,7 @@ namespace quaravan.DataBase.Mongo.DB.Permission
             // Once one group has forbidden access, later groups cannot change it back, so a single
             // deny among several groups wins. A later null can still reset an authorized state to
             // undefined.
-            if (currentValue == PermissionState.undefined || currentValue == PermissionState.authorized)
+            if (currentValue == PermissionState.Inherited || currentValue == PermissionState.Permitted)
             {
                 SetValue(value, SECURITY_GROUP_INDEX, withDevice);
             }
@@ -95,7 +95,7 @@ namespace quaravan.DataBase.Mongo.DB.Permission
         void SetSecurityGroupEntraId(bool? value, bool withDevice)
         {
             PermissionState currentValue = GetSecurityGroupEntraId(withDevice);
-            if (currentValue == PermissionState.undefined || currentValue == PermissionState.authorized)
+            if (currentValue == PermissionState.Inherited || currentValue == PermissionState.Permitted)
             {
                 SetValue(value, SECURITY_GROUP_ENTRA_ID_INDEX, withDevice);
             }
@@ -109,7 +109,7 @@ namespace quaravan.DataBase.Mongo.DB.Permission
             int realOffset = (withDevice ? UNITS : 0);
             // true maps to authorized, false to forbidden, and null to undefined, which clears the
             // level.
-            PermissionState realValue = value.HasValue ? (value.Value ? PermissionState.authorized : PermissionState.forbidden) : PermissionState.undefined;
+            PermissionState realValue = value.HasValue ? (value.Value ? PermissionState.Permitted : PermissionState.Prohibited) : PermissionState.Inherited;
             permissions[realOffset + offset] = realValue;
         }
 
@@ -121,30 +121,30 @@ namespace quaravan.DataBase.Mongo.DB.Permission
         /// </summary>
         PermissionState Combine(bool withDevice)
         {
-            PermissionState result = PermissionState.undefined;
+            PermissionState result = PermissionState.Inherited;
             result = GetUser(withDevice);
-            if (result != PermissionState.undefined)
+            if (result != PermissionState.Inherited)
             {
                 return result;
             }
             result = GetDepartment(withDevice);
-            if (result != PermissionState.undefined)
+            if (result != PermissionState.Inherited)
             {
                 return result;
             }
             // The Entra Id group slot is never read here, so values set for it do not affect the
             // combined result.
             result = GetSecurityGroup(withDevice);
-            if (result != PermissionState.undefined)
+            if (result != PermissionState.Inherited)
             {
                 return result;
             }
             result = GetDefault(withDevice);
-            if (result != PermissionState.undefined)
+            if (result != PermissionState.Inherited)
             {
                 return result;
             }
-            return PermissionState.authorized;
+            return PermissionState.Permitted;
         }
     }
 }
