@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 
 public class PdfPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type => PjlHeaderType.Pdf;   
+    public PjlHeaderType Type => PjlHeaderType.PDF;   
     public string Duplex { get; set; }
     public string UserName { get; set; }
 
@@ -30,7 +30,7 @@ public class PdfPjlHeader : IPjlHeader
 
 public class XpsPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type => PjlHeaderType.Xps;
+    public PjlHeaderType Type => PjlHeaderType.XPS;
     public string Duplex { get; set; }
     public string UserName { get; set; }
 
@@ -54,7 +54,7 @@ public class XpsPjlHeader : IPjlHeader
 
 public class UnknownPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type => PjlHeaderType.None;
+    public PjlHeaderType Type => PjlHeaderType.UNKNOWN;
 
     public static string PjlDuplex => "@PJL SET DUPLEX=";
     public string Duplex { get; set; }
@@ -67,7 +67,7 @@ public class UnknownPjlHeader : IPjlHeader
     {
         get
         {
-            return PrintJobLanguage.Unknown.ToString();
+            return PrintJobLanguage.UNKNOWN.ToString();
         }
         set
         {
@@ -83,7 +83,7 @@ public class UnknownPjlHeader : IPjlHeader
 
 public class SolvimexGenericPjlHeader : IPjlHeader
 {
-	public PjlHeaderType Type => PjlHeaderType.SOLVIMEX;
+	public PjlHeaderType Type => PjlHeaderType.SolvimexGeneric;
 	public string Duplex { get; set; }
 
     public static string PjlUserName => "@PJL SET USERNAME=";
@@ -144,7 +144,7 @@ public class LexmarkUniversalPjlHeader : IPjlHeader
 
 public class SharpPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type => PjlHeaderType.SHARP;
+    public PjlHeaderType Type => PjlHeaderType.Sharp;
 
     public static string PjlDuplex => "@PJL SET DUPLEX=";
     public string Duplex { get; set; }
@@ -168,7 +168,7 @@ public class SharpPjlHeader : IPjlHeader
 
 public class KonicaMinoltaPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type => PjlHeaderType.KONICA_MINOLTA;
+    public PjlHeaderType Type => PjlHeaderType.KonicaMinolta;
 
     public static string PjlDuplex => "@PJL SET DUPLEX = ";
     public string Duplex { get; set; }
@@ -192,7 +192,7 @@ public class KonicaMinoltaPjlHeader : IPjlHeader
 
 public class EbxPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type { get; set; } = PjlHeaderType.Xerox;
+    public PjlHeaderType Type { get; set; } = PjlHeaderType.SolvimexEbx;
 
     public static string PjlJobName => "@PJL JOB NAME=";
     public static string PjlJobNameMac => "DSSC JOB NAME=";
@@ -255,7 +255,7 @@ public class EbxPjlHeader : IPjlHeader
 }
 public class HpPjlHeader : IPjlHeader
 {
-    public PjlHeaderType Type => PjlHeaderType.HP;
+    public PjlHeaderType Type => PjlHeaderType.Hp;
     public string Duplex { get; set; }
 
     public static string PjlUserName => "@PJL SET USERNAME=";

@@ -40,13 +40,13 @@ namespace quaravan.PrinterManager
             releaseJobInfo.NewJobName = "Test_12345678";
             releaseJobInfo.NewLdapName = "bririTo.1000";
             releaseJobInfo.NewUserLogin = "h.test";
-            releaseJobInfo.OriginalDuplex = EbxDuplexMode.OFF;
+            releaseJobInfo.OriginalDuplex = EbxDuplexMode.Simplex;
             releaseJobInfo.Pjl = PrintJobLanguage.PCLXL;
-            releaseJobInfo.PjlHeaderType = PjlHeaderType.HP;
+            releaseJobInfo.PjlHeaderType = PjlHeaderType.Hp;
             releaseJobInfo.RawPort = 9100;
             releaseJobInfo.SetColor = "";
             releaseJobInfo.SetCopies = "";
-            releaseJobInfo.SetDuplex = EbxDuplexMode.OFF;
+            releaseJobInfo.SetDuplex = EbxDuplexMode.Simplex;
             releaseJobInfo.Hp = new ToolBox.Misc.ReleaseJobInfo.HpPrintParameters();
             releaseJobInfo.Hp.HpAdminPass = "<HP_ADMIN_PASSWORD>";
             releaseJobInfo.Hp.HpOxpPort = 80;

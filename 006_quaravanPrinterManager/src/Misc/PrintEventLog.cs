@@ -17,7 +17,7 @@ namespace quaravan.PrinterManager.Misc
 
         public static void Warn(string jobID, string description)
         {
-            new DataManagerConnector().MonitorEventLogThread(EventType.Warn, jobID, description);
+            new DataManagerConnector().MonitorEventLogThread(EventType.Warning, jobID, description);
         }
 
         public static void Error(string jobID, string description)

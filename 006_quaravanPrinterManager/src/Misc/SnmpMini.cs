@@ -38,11 +38,11 @@ namespace quaravan.PrinterManager.Misc
 
 			if (name.StartsWith(SYSTEM_SOLVIMEX))
 			{
-				return SnmpDeviceBrand.SolvimexMfp;
+				return SnmpDeviceBrand.SOLVIMEX;
 			}
 			else if (name.StartsWith(SYSTEM_SOLVIMEX_ESF))
 			{
-				return SnmpDeviceBrand.Esf;
+				return SnmpDeviceBrand.SOLVIMEX_ESF;
 			}
 
 			return SnmpDeviceBrand.Unknown;

@@ -212,19 +212,19 @@ namespace quaravan.PrinterManager.Monitor
                                                 // than keeping an earlier value.
                                                 if (s.ToLower().Contains("onesided"))
                                                 {
-                                                    pjAnalysis.DuplexMode = EbxDuplexMode.SIMPLEX;
+                                                    pjAnalysis.DuplexMode = EbxDuplexMode.Simplex;
                                                 }
                                                 else if (s.ToLower().Contains("twosidedlongedge"))
                                                 {
-                                                    pjAnalysis.DuplexMode = EbxDuplexMode.LONGEDGE;
+                                                    pjAnalysis.DuplexMode = EbxDuplexMode.DuplexBook;
                                                 }
                                                 else if (s.ToLower().Contains("twosidedshortedge"))
                                                 {
-                                                    pjAnalysis.DuplexMode = EbxDuplexMode.SHORTEDGE;
+                                                    pjAnalysis.DuplexMode = EbxDuplexMode.DuplexCalendar;
                                                 }
                                                 else
                                                 {
-                                                    pjAnalysis.DuplexMode = EbxDuplexMode.UNKNOWN;
+                                                    pjAnalysis.DuplexMode = EbxDuplexMode.None;
                                                 }
                                                 if (debug) Logger.General().Info(logName, "plex=" + s + " DuplexMode=" + pjAnalysis.DuplexMode);
                                             }

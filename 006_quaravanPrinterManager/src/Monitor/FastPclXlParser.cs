@@ -170,17 +170,17 @@ namespace quaravan.PrinterManager.Monitor
         {
             if (SearchFirstBytes(bytes, simplexBytes) != null)
             {
-                pjAnalysis.DuplexMode = EbxDuplexMode.TumbleVertical;
+                pjAnalysis.DuplexMode = EbxDuplexMode.Simplex;
                 Logger.General(nameof(AnalyzePclXlDuplex)).Info(jobIdForLog, "AnalyzePclXlDuplex-->DuplexMode=" + pjAnalysis.DuplexMode);
             }
             else if (SearchFirstBytes(bytes, duplexBookBytes) != null)
             {
-                pjAnalysis.DuplexMode = EbxDuplexMode.Twin;
+                pjAnalysis.DuplexMode = EbxDuplexMode.DuplexBook;
                 Logger.General(nameof(AnalyzePclXlDuplex)).Info(jobIdForLog, "AnalyzePclXlDuplex-->DuplexMode=" + pjAnalysis.DuplexMode);
             }
             else if (SearchFirstBytes(bytes, duplexCalendarBytes) != null)
             {
-                pjAnalysis.DuplexMode = EbxDuplexMode.Duplex;
+                pjAnalysis.DuplexMode = EbxDuplexMode.DuplexCalendar;
                 Logger.General(nameof(AnalyzePclXlDuplex)).Info(jobIdForLog, "AnalyzePclXlDuplex-->DuplexMode=" + pjAnalysis.DuplexMode);
             }
 

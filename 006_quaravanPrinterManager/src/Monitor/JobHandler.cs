@@ -1,5 +1,6 @@
 using quaravan.PmBridge.GetFromDM.Data;
 using quaravan.PmBridge.Misc;
+using Config = quaravan.PrinterManager.Misc.Config;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.PrinterManager.Net;
@@ -280,7 +281,7 @@ namespace quaravan.PrinterManager.Monitor
                 if (!string.IsNullOrEmpty(response.MoveToVirtualJobId)) log += "MoveToVirtualJobId=" + response.MoveToVirtualJobId + " ";
                 if (!string.IsNullOrEmpty(response.MoveToDirectQueue)) log += "MoveToDirectQueue=" + response.MoveToDirectQueue + " ";
                 if (!string.IsNullOrEmpty(response.EbxDirectPopupJobID)) log += "EbxDirectPopupJobID=" + response.EbxDirectPopupJobID + " ";
-                if (response.ErrorCode != BridgeErrorCode.NoError) log += "ErrorCode=" + response.ErrorCode + " ";
+                if (response.ErrorCode != BridgeErrorCode.None) log += "ErrorCode=" + response.ErrorCode + " ";
                 if (!string.IsNullOrEmpty(response.ErrorDescription)) log += "ErrorDescription=" + response.ErrorDescription + " ";
                 if (response.SnmpAccounting == true) log += "SnmpAccounting=" + response.SnmpAccounting + " ";
                 if (response.RemoveHidden == true) log += "RemoveHidden=" + response.RemoveHidden + " ";

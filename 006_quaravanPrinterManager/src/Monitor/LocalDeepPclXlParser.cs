@@ -533,7 +533,7 @@ namespace quaravan.PrinterManager.Monitor
                             // Long-edge duplex is set by the attribute id alone, without looking
                             // at its value.
                             case 0x34:  // 0x34 InputFeed Long Edge Bind 
-                                retVal.DuplexMode = ToolBox.Misc.EbxDuplexMode.LongSide;
+                                retVal.DuplexMode = ToolBox.Misc.EbxDuplexMode.DuplexBook;
                                 if (parsingParameters.DebugAll || parsingParameters.DebugImportant) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} Duplex={retVal.DuplexMode.ToString()}");
                                 break;
                             case 0x35:  // 0x35 Duplex
@@ -546,7 +546,7 @@ namespace quaravan.PrinterManager.Monitor
                                         case 0:
                                             retVal.DuplexMode = ToolBox.Misc.EbxDuplexMode.None; break;
                                         default:
-                                            retVal.DuplexMode = ToolBox.Misc.EbxDuplexMode.ShortSide; break;
+                                            retVal.DuplexMode = ToolBox.Misc.EbxDuplexMode.DuplexCalendar; break;
                                     }
                                     if (parsingParameters.DebugAll || parsingParameters.DebugImportant) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} Duplex={retVal.DuplexMode.ToString()}");
                                 }

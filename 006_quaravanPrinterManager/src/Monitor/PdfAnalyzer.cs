@@ -160,12 +160,12 @@ namespace quaravan.PrinterManager.Monitor
                     { PaperFormat.DL_Envelope, new [] { (539, 718), (521, 755) } },
 
                     { PaperFormat.Legal, new [] { (610, 1006) } },
-                    { PaperFormat.Statement, new [] { (282, 418) } },
+                    { PaperFormat.Postcard, new [] { (282, 418) } },
 
-                    { PaperFormat.Ledger, new [] { (1223, 1583) } },
-                    { PaperFormat.B, new [] { (1583, 2448) } },
-                    { PaperFormat.C, new [] { (2448, 3169) } },
-                    { PaperFormat.HalfLetter, new [] { (395, 611) } }
+                    { PaperFormat.AnsiC, new [] { (1223, 1583) } },
+                    { PaperFormat.AnsiD, new [] { (1583, 2448) } },
+                    { PaperFormat.AnsiE, new [] { (2448, 3169) } },
+                    { PaperFormat.Invoice, new [] { (395, 611) } }
                 };
 
             // Loop through to get the exact given paper format

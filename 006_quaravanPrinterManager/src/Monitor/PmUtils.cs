@@ -172,7 +172,7 @@ namespace quaravan.PrinterManager.Monitor
 						analysis = AnalyzePostscript(jobInfo.JobIdForLog, byteString);
 					}
 				}
-				if (!analysis.Copies.HasValue || analysis.DuplexMode == EbxDuplexMode.Undefined) {
+				if (!analysis.Copies.HasValue || analysis.DuplexMode == EbxDuplexMode.None) {
 					if (streamLength > readFull) {
 						Logger.General().Info(jobInfo.JobIdForLog, "Could not analyse (copies=" + analysis.Copies + ", duplexMode="+analysis.DuplexMode + "). Trying again from end of file.");
 						if (jobInfo.IsIpp) { //Encrypted
@@ -271,11 +271,11 @@ namespace quaravan.PrinterManager.Monitor
 
 					// Tumble true means short-edge binding. Tumble false means long-edge binding.
 					if (operatorValue.Contains("true", StringComparison.OrdinalIgnoreCase)) {
-						analysis.DuplexMode = EbxDuplexMode.DuplexShortEdge;
+						analysis.DuplexMode = EbxDuplexMode.DuplexCalendar;
 						Logger.General().Info(jobIdForLog, "AnalyzePostscript-->DuplexMode=" + analysis.DuplexMode);
 					}
 					else if (operatorValue.Contains("false", StringComparison.OrdinalIgnoreCase)) {
-						analysis.DuplexMode = EbxDuplexMode.DuplexLongEdge;
+						analysis.DuplexMode = EbxDuplexMode.DuplexBook;
 						Logger.General().Info(jobIdForLog, "AnalyzePostscript-->DuplexMode=" + analysis.DuplexMode);
 					}
 				}

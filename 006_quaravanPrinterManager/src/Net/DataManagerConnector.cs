@@ -1,6 +1,7 @@
 using quaravan.PmBridge.GetFromDM;
 using quaravan.PmBridge.GetFromDM.Data;
 using quaravan.PmBridge.Misc;
+using Config = quaravan.PrinterManager.Misc.Config;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.ToolBox;
@@ -43,13 +44,13 @@ namespace quaravan.PrinterManager.Net
         /// </summary>
         private void ThrowIfException(IResponse response)
         {
-            if (response.ErrorCode == BridgeErrorCode.SoketException) {
+            if (response.ErrorCode == BridgeErrorCode.SocketException) {
                 int code = 0;
                 int.TryParse(response.ErrorDescription, out code);
                 throw new System.Net.Sockets.SocketException(code);
             }
 
-            if (response.ErrorCode != BridgeErrorCode.OK) {
+            if (response.ErrorCode != BridgeErrorCode.None) {
                 throw new Exception("Error@DataManager > " + response.GetType().Name + " throws '" + response.ErrorCode +"' " + response.ErrorDescription);
             }
         }
@@ -255,17 +256,17 @@ namespace quaravan.PrinterManager.Net
                     if (ippJob.Duplex.ToLower() == "one-sided")
                     {
                         newJob.IsDuplex = false;
-                        newJob.Pjl.Duplex = EbxDuplexMode.OFF + "";
+                        newJob.Pjl.Duplex = EbxDuplexMode.Simplex + "";
                     }
                     if (ippJob.Duplex.ToLower() == "two-sided-short-edge")
                     {
                         newJob.IsDuplex = true;
-                        newJob.Pjl.Duplex = EbxDuplexMode.SHORTEDGE + "";
+                        newJob.Pjl.Duplex = EbxDuplexMode.DuplexCalendar + "";
                     }
                     if (ippJob.Duplex.ToLower() == "two-sided-long-edge")
                     {
                         newJob.IsDuplex = true;
-                        newJob.Pjl.Duplex = EbxDuplexMode.LONGEDGE + "";
+                        newJob.Pjl.Duplex = EbxDuplexMode.DuplexBook + "";
                     }
                 }
 
@@ -273,11 +274,11 @@ namespace quaravan.PrinterManager.Net
                 {
                     if (ippJob.PageSize.ToLower() == "letter")
                     {
-                        newJob.Format = PaperFormat.LETTER;
+                        newJob.Format = PaperFormat.Letter;
                     }
                     else if (ippJob.PageSize.ToLower() == "legal")
                     {
-                        newJob.Format = PaperFormat.LEGAL;
+                        newJob.Format = PaperFormat.Legal;
                     }
                     else if (ippJob.PageSize.ToLower() == "a3")
                     {
@@ -297,13 +298,13 @@ namespace quaravan.PrinterManager.Net
                     }
                     else if (ippJob.PageSize.ToLower() == "executive")
                     {
-                        newJob.Format = PaperFormat.EXECUTIVE;
+                        newJob.Format = PaperFormat.Executive;
                     }
                     else
                     {
                         // Sizes not listed are parsed by enum name, with NONE as the result when
                         // no name matches.
-                        newJob.Format = EnumUtil.Parse<PaperFormat>(ippJob.PageSize, PaperFormat.NONE);
+                        newJob.Format = EnumUtil.Parse<PaperFormat>(ippJob.PageSize, PaperFormat.Unknown);
                     }
                 }
 
@@ -422,7 +423,7 @@ namespace quaravan.PrinterManager.Net
                         }
 
                         String paperSzie = obj["PaperSize"] == null ? "" : obj["PaperSize"].ToString();
-                        newJob.Format = EnumUtil.Parse<PaperFormat>(paperSzie, PaperFormat.NONE);
+                        newJob.Format = EnumUtil.Parse<PaperFormat>(paperSzie, PaperFormat.Unknown);
 
                         int pMM = 0;
                         int.TryParse((obj["PaperLength"] == null ? "" : obj["PaperLength"].ToString()), out pMM);
@@ -452,7 +453,7 @@ namespace quaravan.PrinterManager.Net
 
             // For any header other than RAW, these values replace what the IPP branch set. That
             // includes Duplex, which may be set to null here.
-            if(iPjlHeader.Type != PjlHeaderType.RAW) {
+            if(iPjlHeader.Type != PjlHeaderType.PDF) {
                 newJob.Pjl.UserName = iPjlHeader.UserName;
                 newJob.Pjl.Duplex = iPjlHeader.Duplex;
                 newJob.Pjl.Project = iPjlHeader.Project;
@@ -481,7 +482,7 @@ namespace quaravan.PrinterManager.Net
                 else if (lang == PrintJobLanguage.PDF.ToString())
                 {
                     newJob.Pjl.Language = PrintJobLanguage.PDF;
-                    newJob.Pjl.PjlHeaderType = PjlHeaderType.RAW;
+                    newJob.Pjl.PjlHeaderType = PjlHeaderType.PDF;
                 }
                 else if (lang == PrintJobLanguage.XPS.ToString())
                 {
@@ -490,12 +491,12 @@ namespace quaravan.PrinterManager.Net
                 }
                 else
                 {
-                    newJob.Pjl.Language = PrintJobLanguage.UNKOWN;
+                    newJob.Pjl.Language = PrintJobLanguage.UNKNOWN;
                 }
             }
             else
             {
-                newJob.Pjl.Language = PrintJobLanguage.UNKOWN;
+                newJob.Pjl.Language = PrintJobLanguage.UNKNOWN;
             }
 
             if (iPjlHeader is EbxPjlHeader)
@@ -577,7 +578,7 @@ namespace quaravan.PrinterManager.Net
 
                 if (!String.IsNullOrEmpty(ebxPjlHeader.PageSize))
                 {
-                    newJob.Format = EnumUtil.Parse<PaperFormat>(ebxPjlHeader.PageSize, PaperFormat.NONE);
+                    newJob.Format = EnumUtil.Parse<PaperFormat>(ebxPjlHeader.PageSize, PaperFormat.Unknown);
                     infomsg += "Using PjlPageSize=" + newJob.Format + ". ";
                 }
 
@@ -681,10 +682,10 @@ namespace quaravan.PrinterManager.Net
                         }
                     }
 
-                    if (analysisPs.DuplexMode != EbxDuplexMode.NONE)
+                    if (analysisPs.DuplexMode != EbxDuplexMode.None)
                     {
                         newJob.Pjl.Duplex = analysisPs.DuplexMode +"";
-                        if (analysisPs.DuplexMode != EbxDuplexMode.OFF && analysisPs.DuplexMode != EbxDuplexMode.NONE)
+                        if (analysisPs.DuplexMode != EbxDuplexMode.Simplex && analysisPs.DuplexMode != EbxDuplexMode.None)
                         {
                             newJob.IsDuplex = true;
                         }
@@ -711,10 +712,10 @@ namespace quaravan.PrinterManager.Net
                         }
                     }
 
-                    if (String.IsNullOrEmpty(newJob.Pjl.Duplex) && analysisFpp.DuplexMode != EbxDuplexMode.NONE)
+                    if (String.IsNullOrEmpty(newJob.Pjl.Duplex) && analysisFpp.DuplexMode != EbxDuplexMode.None)
                     {
                         newJob.Pjl.Duplex = analysisFpp.DuplexMode + "";
-                        if (analysisFpp.DuplexMode != EbxDuplexMode.OFF && analysisFpp.DuplexMode != EbxDuplexMode.NONE)
+                        if (analysisFpp.DuplexMode != EbxDuplexMode.Simplex && analysisFpp.DuplexMode != EbxDuplexMode.None)
                         {
                             newJob.IsDuplex = true;
                         }
@@ -806,12 +807,12 @@ namespace quaravan.PrinterManager.Net
 
                         // Deep analysis fills in duplex only when no header or earlier analysis
                         // set it.
-                        if (String.IsNullOrEmpty(newJob.Pjl.Duplex) && analysis.DuplexMode != EbxDuplexMode.NONE)
+                        if (String.IsNullOrEmpty(newJob.Pjl.Duplex) && analysis.DuplexMode != EbxDuplexMode.None)
                         {
                             newJob.Pjl.Duplex = analysis.DuplexMode + "";
                             logMsg += " Plex=" + newJob.Pjl.Duplex;
 
-                            if (analysis.DuplexMode != EbxDuplexMode.OFF && analysis.DuplexMode != EbxDuplexMode.NONE)
+                            if (analysis.DuplexMode != EbxDuplexMode.Simplex && analysis.DuplexMode != EbxDuplexMode.None)
                             {
                                 newJob.IsDuplex = true;
                             }
@@ -840,11 +841,11 @@ namespace quaravan.PrinterManager.Net
 
             // A raw job with no duplex information and no duplex flag is reported explicitly as
             // OFF, so the server never receives an empty duplex value for raw jobs.
-            if (newJob.Pjl.PjlHeaderType == PjlHeaderType.RAW)
+            if (newJob.Pjl.PjlHeaderType == PjlHeaderType.PDF)
             {
                 if (String.IsNullOrEmpty(newJob.Pjl.Duplex) && !newJob.IsDuplex)
                 {
-                    newJob.Pjl.Duplex = EbxDuplexMode.OFF + "";
+                    newJob.Pjl.Duplex = EbxDuplexMode.Simplex + "";
                 }
             }
 
@@ -880,11 +881,11 @@ namespace quaravan.PrinterManager.Net
 
                         // XPS analysis overwrites duplex whenever it found a mode, even if a
                         // header set one earlier.
-                        if (analysisXps.DuplexMode != EbxDuplexMode.NONE) {
+                        if (analysisXps.DuplexMode != EbxDuplexMode.None) {
                             newJob.Pjl.Duplex = analysisXps.DuplexMode + "";
                             logMsg += " Plex=" + newJob.Pjl.Duplex;
 
-                            if (analysisXps.DuplexMode != EbxDuplexMode.OFF && analysisXps.DuplexMode != EbxDuplexMode.NONE)
+                            if (analysisXps.DuplexMode != EbxDuplexMode.Simplex && analysisXps.DuplexMode != EbxDuplexMode.None)
                             {
                                 newJob.IsDuplex = true;
                             }
@@ -925,7 +926,7 @@ namespace quaravan.PrinterManager.Net
                         long pdfSize;
                         PJAnalysis analysis = Monitor.AnalyseXps.ConvertAndAnalyzeXps(spoolFile, newJob.IsIpp, jobId, out pdfSize);
                         newJob.Pjl.Language = PrintJobLanguage.PDF;
-                        newJob.Pjl.PjlHeaderType = PjlHeaderType.RAW;
+                        newJob.Pjl.PjlHeaderType = PjlHeaderType.PDF;
                         if (newJob.IsIpp)
                         {
                             // Only IPP jobs take the converted PDF size. Spooler jobs keep the
@@ -1026,12 +1027,12 @@ namespace quaravan.PrinterManager.Net
                     // retries. Any other non-OK code from the data server is logged and then
                     // accepted as done, so it is never resent. The same pattern is used by the
                     // other Set/Ready/Remove senders below.
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "NewJobDone (jobIdentifier=" + jobIdentifier + ") Error@DataManager--> " + res.ErrorCode + "(" + res.ErrorDescription + ") @" + startTime);
                     }
@@ -1074,12 +1075,12 @@ namespace quaravan.PrinterManager.Net
                     req.MoneyMode = moneyMode;
                     SetHpJobIdResponse res = (new DataManagerBridge(ip, port, oid)).SetHpJobId(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "SetHpJobId (hpJobId=" + hpJobId + ") Error@DataManager--> " + res.ErrorCode + "(" + res.ErrorDescription + ") @" + startTime);
                     }
@@ -1118,12 +1119,12 @@ namespace quaravan.PrinterManager.Net
                     req.MoneyMode = moneyMode;
                     SetHpGuidResponse res = (new DataManagerBridge(ip, port, oid)).SetHpGuid(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "SetHpGuid (hpGuid=" + hpGuid + ") Error@DataManager--> " + res.ErrorCode + "(" + res.ErrorDescription + ") @" + startTime);
                     }
@@ -1160,12 +1161,12 @@ namespace quaravan.PrinterManager.Net
                     req.PrintEbxDirect = printEbxDirect;
                     RemoveHiddenAndPrintEbxDirectResponse res = (new DataManagerBridge(ip, port, oid)).RemoveHiddenAndPrintEbxDirect(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "RemoveHiddenAndPrintEbxDirect (printEbxDirect=" + printEbxDirect + ") Error@DataManager--> " + res.ErrorCode + "(" + res.ErrorDescription + ") @" + startTime);
                     }
@@ -1202,12 +1203,12 @@ namespace quaravan.PrinterManager.Net
 
                     ReadyToPrintEbxDirectResponse res = (new DataManagerBridge(ip, port, oid)).ReadyToPrintEbxDirect(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "ReadyToPrintEbxDirect Error@DataManager--> " + res.ErrorCode + "(" + res.ErrorDescription + ") @" + startTime);
                     }
@@ -1253,12 +1254,12 @@ namespace quaravan.PrinterManager.Net
 
                     ReadyToPrintInstantResponse res = (new DataManagerBridge(ip, port, oid)).ReadyToPrintInstant(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "ReadyToPrintInstant Error@DataManager--> " + res.ErrorCode + "(" + res.ErrorDescription + ") @" + startTime);
                     }
@@ -1286,7 +1287,7 @@ namespace quaravan.PrinterManager.Net
             SendHeartbeatResponse res = (new DataManagerBridge(ip, port, oid)).SendHeartbeat(req);
             // Unlike the other senders, the heartbeat has no retry loop. Any non-OK code, socket
             // errors included, is thrown to the caller.
-            if (res.ErrorCode != BridgeErrorCode.OK)
+            if (res.ErrorCode != BridgeErrorCode.None)
             {
                 throw new Exception("Error@DataManager--> " + res.ErrorDescription);
             }
@@ -1340,12 +1341,12 @@ namespace quaravan.PrinterManager.Net
                     req.LastError = lastError;
                     SetJobStatusResponse res = (new DataManagerBridge(ip, port, oid)).SetJobStatus(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
 
-                    if (res.ErrorCode != BridgeErrorCode.OK)
+                    if (res.ErrorCode != BridgeErrorCode.None)
                     {
                         Log.Logger.General().Error(jobId, "SetJobStatus (status=" + status + " lastError=" + lastError + ") Error@DataManager-->" + res.ErrorCode + " @" + startTime);
                     }
@@ -1429,7 +1430,7 @@ namespace quaravan.PrinterManager.Net
 
                     // Here only socket failures are retried. Any other error code is neither
                     // logged nor retried, so the event counts as sent.
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }
@@ -1487,7 +1488,7 @@ namespace quaravan.PrinterManager.Net
                     req.Reason = reason;
                     PrintErrorResponse res = (new DataManagerBridge(ip, port, oid)).PrintError(req);
 
-                    if (res.ErrorCode == BridgeErrorCode.SoketException)
+                    if (res.ErrorCode == BridgeErrorCode.SocketException)
                     {
                         throw new Exception(res.ErrorCode + "(" + res.ErrorDescription + ")");
                     }

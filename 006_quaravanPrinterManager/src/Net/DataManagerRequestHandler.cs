@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using quaravan.PmBridge.GetFromPM.Data;
 using quaravan.PmBridge.Misc;
+using Config = quaravan.PrinterManager.Misc.Config;
 using quaravan.PrinterManager.Log;
 using quaravan.PrinterManager.Misc;
 using quaravan.PrinterManager.Monitor;
@@ -47,7 +48,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnGetQueueList)).Error(null, e);
-        return new GetQueueListResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new GetQueueListResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override TestIppResponse OnTestIpp(TestIppRequest request)
@@ -59,7 +60,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnTestIpp)).Error(null, e);
-        return new TestIppResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new TestIppResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override IppServerHealthStatusResponse OnIppServerHealthStatus(IppServerHealthStatusRequest request)
@@ -71,7 +72,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnIppServerHealthStatus)).Error(null, e);
-        return new IppServerHealthStatusResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new IppServerHealthStatusResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override ChangeMonitoringResponse OnChangeMonitoring(ChangeMonitoringRequest request)
@@ -90,7 +91,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnChangeMonitoring)).Error(null, e);
-        return new ChangeMonitoringResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new ChangeMonitoringResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override StopMonitoringResponse OnStopMonitoring(StopMonitoringRequest request)
@@ -109,7 +110,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnStopMonitoring)).Error(null, e);
-        return new StopMonitoringResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new StopMonitoringResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override ChangePortResponse OnChangePort(ChangePortRequest request)
@@ -128,7 +129,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnChangePort)).Error(null, e);
-        return new ChangePortResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new ChangePortResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override ChangeIppSettingResponse OnChangeIppSetting(ChangeIppSettingRequest request)
@@ -160,7 +161,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnChangeIppSetting)).Error(null, e);
-        return new ChangeIppSettingResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new ChangeIppSettingResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override UpdateTimeZoneResponse OnUpdateTimeZone(UpdateTimeZoneRequest request)
@@ -173,7 +174,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnUpdateTimeZone)).Error(null, e);
-        return new UpdateTimeZoneResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new UpdateTimeZoneResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     static void UpdateTimeZone()
@@ -200,7 +201,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnRestartPM)).Error(null, e);
-        return new RestartPMResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new RestartPMResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override SetDataManagerAddressResponse OnSetDataManagerAddress(SetDataManagerAddressRequest request)
@@ -219,7 +220,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnSetDataManagerAddress)).Error(null, e);
-        return new SetDataManagerAddressResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new SetDataManagerAddressResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override ReleaseJobsResponse OnReleaseJobs(ReleaseJobsRequest request)
@@ -239,7 +240,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnReleaseJobs)).Error(null, e);
-        return new ReleaseJobsResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new ReleaseJobsResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request)
@@ -259,7 +260,7 @@ namespace quaravan.PrinterManager.Net
         {
           log.Add("   " + job.ToString());
           urls.Add(RawPrint.ChangeHeaderAndSend(job.DeviceSerial, job));
-          job.Process.Status = PrintJobStatus.LOADED;
+          job.Process.Status = PrintJobStatus.Ready;
           job.Process.LastError = string.Empty;
           new DataManagerConnector().SetJobStatus(job.JobID, job.Process.Status, job.Process.LastError);
           if (!job.Keep)
@@ -306,7 +307,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnPrepareJobsForCloudPrint)).Error(null, e);
-        return new PrepareJobsForCloudPrintResponse { Urls = null, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new PrepareJobsForCloudPrintResponse { Urls = null, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request)
@@ -341,7 +342,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnDeleteJobs)).Error(null, e);
-        return new DeleteJobsResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new DeleteJobsResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     private static string GetSpoolFilePath(string spoolDir, string fileName)
@@ -371,7 +372,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnCopyJobsToDirectQueue)).Error(null, e);
-        return new CopyJobsToDirectQueueResponse { Result = false, ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new CopyJobsToDirectQueueResponse { Result = false, ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override GetIpsForQueuesResponse OnGetIpsForQueues(GetIpsForQueuesRequest request)
@@ -414,7 +415,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnGetIpsForQueues)).Error(null, e);
-        return new GetIpsForQueuesResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new GetIpsForQueuesResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override ResumeDirectJobResponse OnResumeDirectJob(ResumeDirectJobRequest request)
@@ -428,7 +429,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnResumeDirectJob)).Error(null, e);
-        return new ResumeDirectJobResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new ResumeDirectJobResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override MoveDirectJobToVirualQueueResponse OnMoveDirectJobToVirualQueue(MoveDirectJobToVirualQueueRequest request)
@@ -442,7 +443,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnMoveDirectJobToVirualQueue)).Error(null, e);
-        return new MoveDirectJobToVirualQueueResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new MoveDirectJobToVirualQueueResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override CancelDirectJobResponse OnCancelDirectJob(CancelDirectJobRequest request)
@@ -456,7 +457,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnCancelDirectJob)).Error(null, e);
-        return new CancelDirectJobResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new CancelDirectJobResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override UpdateIppQueuesResponse OnUpdateIppQueues(UpdateIppQueuesRequest request)
@@ -469,7 +470,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnUpdateIppQueues)).Error(null, e);
-        return new UpdateIppQueuesResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new UpdateIppQueuesResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override GetParameterResponse OnGetParameter(GetParameterRequest request)
@@ -483,7 +484,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnGetParameter)).Error(null, e);
-        return new GetParameterResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new GetParameterResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override GetAllParametersResponse OnGetAllParameters(GetAllParametersRequest request)
@@ -567,7 +568,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnGetAllParameters)).Error(null, e);
-        return new GetAllParametersResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new GetAllParametersResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override SetParameterResponse OnSetParameter(SetParameterRequest request)
@@ -611,7 +612,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnSetParameter)).Error(null, e);
-        return new SetParameterResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new SetParameterResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override SearchIppDevicesResponse OnSearchIppDevices(SearchIppDevicesRequest request)
@@ -669,7 +670,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnSearchIppDevices)).Error(null, e);
-        return new SearchIppDevicesResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new SearchIppDevicesResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override GetServerAnalyserStringsResponse OnGetServerAnalyserStrings(GetServerAnalyserStringsRequest request)
@@ -696,7 +697,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnGetServerAnalyserStrings)).Error(null, e);
-        return new GetServerAnalyserStringsResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new GetServerAnalyserStringsResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override ShutdownResponse OnShutdown(ShutdownRequest request)
@@ -704,7 +705,7 @@ namespace quaravan.PrinterManager.Net
       try
       {
         if (!Config.CloudMode)
-          return new ShutdownResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = "Shutdown is only possible in CloudMode" };
+          return new ShutdownResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = "Shutdown is only possible in CloudMode" };
         Logger.General(nameof(OnShutdown)).Info(null, "Shutdown");
         Logger.System(nameof(OnShutdown)).Error("Shutdown! Reason=" + request.Reason + " ExitCode=" + request.ExitCode.ToString());
         try
@@ -752,13 +753,13 @@ namespace quaravan.PrinterManager.Net
         catch (Exception e)
         {
           Logger.General(nameof(OnShutdown)).Error(null, e);
-          return new ShutdownResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+          return new ShutdownResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
         }
       }
       catch (Exception e)
       {
         Logger.General(nameof(OnShutdown)).Error(null, e);
-        return new ShutdownResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new ShutdownResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override GetIppCertificateResponse OnGetIppCertificate(GetIppCertificateRequest request)
@@ -787,7 +788,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnGetIppCertificate)).Error(null, e);
-        return new GetIppCertificateResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new GetIppCertificateResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override SetStartupInfoResponse OnSetStartupInfo(SetStartupInfoRequest request)
@@ -795,7 +796,7 @@ namespace quaravan.PrinterManager.Net
       try
       {
         if (!Config.CloudMode)
-          return new SetStartupInfoResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = "StartupInfo update is only possible in CloudMode" };
+          return new SetStartupInfoResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = "StartupInfo update is only possible in CloudMode" };
         CloudManager.StartupInfo.UseSsl = request.StartupInfoData.UseSsl;
         CloudManager.StartupInfo.BaseUrl = request.StartupInfoData.BaseUrl;
         if (CloudManager.StartupInfo.IsSmallBusinessHost)
@@ -837,7 +838,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnSetStartupInfo)).Error(null, e);
-        return new SetStartupInfoResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new SetStartupInfoResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
     public override PatchMoveToSmallBusinessResponse OnPatchMoveToSmallBusiness(PatchMoveToSmallBusinessRequest request)
@@ -850,7 +851,7 @@ namespace quaravan.PrinterManager.Net
       catch (Exception e)
       {
         Logger.General(nameof(OnPatchMoveToSmallBusiness)).Error(null, e);
-        return new PatchMoveToSmallBusinessResponse { ErrorCode = BridgeErrorCode.InternalPmError, ErrorDescription = e.Message };
+        return new PatchMoveToSmallBusinessResponse { ErrorCode = BridgeErrorCode.Exception, ErrorDescription = e.Message };
       }
     }
 

@@ -162,7 +162,7 @@ namespace quaravan.PrinterManager.Printing
 			// decide, and anything other than long or short edge means simplex.
 			if (!releaseJob.Hp.duplex.HasValue)
 			{
-				if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_LONG || releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_SHORT)
+				if (releaseJob.SetDuplex == EbxDuplexMode.DuplexBook || releaseJob.SetDuplex == EbxDuplexMode.DuplexCalendar)
 				{
 					releaseJob.Hp.duplex = true;
 				}
@@ -321,7 +321,7 @@ namespace quaravan.PrinterManager.Printing
 
 			if (!releaseJob.Hp.duplex.HasValue)
 			{
-				if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_LONG || releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_SHORT)
+				if (releaseJob.SetDuplex == EbxDuplexMode.DuplexBook || releaseJob.SetDuplex == EbxDuplexMode.DuplexCalendar)
 				{
 					releaseJob.Hp.duplex = true;
 				}

@@ -375,49 +375,49 @@ namespace quaravan.PrinterManager.Printing
             string st = Encoding.Default.GetString(bytes);
             PjlHeaderType type = GetType(st);
 
-            if (type == PjlHeaderType.EbxPjlHeader || type == PjlHeaderType.EbxPjlHeaderV4 || type == PjlHeaderType.EbxPjlHeaderMacOsx)
+            if (type == PjlHeaderType.SolvimexEbx || type == PjlHeaderType.SolvimexEbxV4 || type == PjlHeaderType.SolvimexEbxMac)
             {
                 pjlHeader = ParseEbxPjlHeader(st, type);
             }
-            else if (type == PjlHeaderType.SharpPjlHeader)
+            else if (type == PjlHeaderType.Sharp)
             {
                 pjlHeader = ParseSharpPjlHeader(st);
             }
-            else if (type == PjlHeaderType.KonicaMinoltaPjlHeader)
+            else if (type == PjlHeaderType.KonicaMinolta)
             {
                 pjlHeader = ParseKonicaMinoltaPjlHeader(st);
             }
-            else if (type == PjlHeaderType.SolvimexGenericPjlHeader)
+            else if (type == PjlHeaderType.SolvimexGeneric)
             {
                 pjlHeader = ParseSolvimexGenericPjlHeader(st);
             }
-            else if (type == PjlHeaderType.LexmarkUniversalPjlHeader)
+            else if (type == PjlHeaderType.LexmarkUniversal)
             {
                 pjlHeader = ParseLexmarkUniversalPjlHeader(st);
             }
-            else if (type == PjlHeaderType.HpPjlHeader)
+            else if (type == PjlHeaderType.Hp)
             {
                 pjlHeader = ParseHpPjlHeader(st);
             }
-            else if (type == PjlHeaderType.UnknownPjlHeader)
+            else if (type == PjlHeaderType.UNKNOWN)
             {
                 pjlHeader = ParseUnknwonPjlHeader(st);
             }
-            else if (type == PjlHeaderType.Pdf)
+            else if (type == PjlHeaderType.PDF)
             {
                 pjlHeader = new PdfPjlHeader();
             }
-            else if (type == PjlHeaderType.Xps)
+            else if (type == PjlHeaderType.XPS)
             {
                 pjlHeader = new XpsPjlHeader();
             }
-            else if (type == PjlHeaderType.PostScript)
+            else if (type == PjlHeaderType.RawPostscript)
             {
                 // Raw PostScript, PCL XL and unmatched data all get an empty UnknownPjlHeader.
                 // Unlike the UnknownPjlHeader type, no attributes are parsed for them.
                 pjlHeader = new UnknownPjlHeader();
             }
-            else if (type == PjlHeaderType.PclXl)
+            else if (type == PjlHeaderType.UnknownPclXl)
             {
                 pjlHeader = new UnknownPjlHeader();
             }
@@ -456,38 +456,38 @@ namespace quaravan.PrinterManager.Printing
             // checked inside it.
             if (pjlHeader.Contains(TYPE_EBX_MAC) && pjlHeader.Contains(TYPE_EBX_MAC2))
             {
-                return PjlHeaderType.EbxPjlHeaderMacOsx;
+                return PjlHeaderType.SolvimexEbxMac;
             }
             else if (pjlHeader.Contains(TYPE_EBX))
             {
                 if (pjlHeader.Contains(TYPE_EBX_V4))
                 {
-                    return PjlHeaderType.EbxPjlHeaderV4;
+                    return PjlHeaderType.SolvimexEbxV4;
                 }
                 else
                 {
-                    return PjlHeaderType.EbxPjlHeader;
+                    return PjlHeaderType.SolvimexEbx;
                 }
             }
             else if (pjlHeader.Contains(TYPE_TOSH_GENERIC))
             {
-                return PjlHeaderType.SolvimexGenericPjlHeader;
+                return PjlHeaderType.SolvimexGeneric;
             }
             else if (pjlHeader.Contains(TYPE_LEXMARK))
             {
-                return PjlHeaderType.LexmarkUniversalPjlHeader;
+                return PjlHeaderType.LexmarkUniversal;
             }
             else if (pjlHeader.Contains(TYPE_SHARP))
             {
-                return PjlHeaderType.SharpPjlHeader;
+                return PjlHeaderType.Sharp;
             }
             else if (pjlHeader.Contains(TYPE_KM))
             {
-                return PjlHeaderType.KonicaMinoltaPjlHeader;
+                return PjlHeaderType.KonicaMinolta;
             }
             else if (pjlHeader.Contains(TYPE_HP3))
             {
-                return PjlHeaderType.HpPjlHeader;
+                return PjlHeaderType.Hp;
             }
             else if (pjlHeader.IndexOf(TYPE_HP1) > 0)
             {
@@ -497,13 +497,13 @@ namespace quaravan.PrinterManager.Printing
                 {
                     if (item.StartsWith(TYPE_HP2) && item.Contains(TYPE_HP1))
                     {
-                        return PjlHeaderType.HpPjlHeader;
+                        return PjlHeaderType.Hp;
                     }
                 }
             }
             else if (pjlHeader.Contains(TYPE_HP4))
             {
-                return PjlHeaderType.HpPjlHeader;
+                return PjlHeaderType.Hp;
             }
 
             // Format detection runs only when no driver marker matched. PDF, PostScript and XPS
@@ -511,21 +511,21 @@ namespace quaravan.PrinterManager.Printing
             // in it.
             if (pjlHeader.StartsWith(TYPE_PDF))
             {
-                return PjlHeaderType.Pdf;
+                return PjlHeaderType.PDF;
             }
             else if (pjlHeader.StartsWith(TYPE_RAW_POSTSCRIPT))
             {
-                return PjlHeaderType.PostScript;
+                return PjlHeaderType.RawPostscript;
             }
             else if (pjlHeader.StartsWith(TYPE_XPS))
             {
-                return PjlHeaderType.Xps;
+                return PjlHeaderType.XPS;
             }
             else if (pjlHeader.Contains(TYPE_PCLXL) || pjlHeader.Contains(TYPE_PCLXL2))
             {
-                return PjlHeaderType.PclXl;
+                return PjlHeaderType.UnknownPclXl;
             }
-            return PjlHeaderType.UnknownPjlHeader;
+            return PjlHeaderType.UNKNOWN;
         }
 
         private string ParseHelperEbx(string s, string key)
@@ -581,7 +581,7 @@ namespace quaravan.PrinterManager.Printing
                 // attributes.
                 string st = item.Replace(" = ", "=");
 
-                if (headerType == PjlHeaderType.EbxPjlHeaderMacOsx)
+                if (headerType == PjlHeaderType.SolvimexEbxMac)
                 {
                     pjlAttrValue = ParseHelperEbx(st, EbxPjlHeader.PjlJobNameMac);
                     if (!string.IsNullOrEmpty(pjlAttrValue))
@@ -693,7 +693,7 @@ namespace quaravan.PrinterManager.Printing
                     ebxPjlHeader.UserName = pjlAttrValue;
                 }
 
-                if (headerType == PjlHeaderType.EbxPjlHeaderMacOsx)
+                if (headerType == PjlHeaderType.SolvimexEbxMac)
                 {
                     pjlAttrValue = ParseHelperEbx(st, EbxPjlHeader.PjlCopiesMac);
                     if (!string.IsNullOrEmpty(pjlAttrValue))

@@ -294,14 +294,14 @@ namespace quaravan.PrinterManager.Printing
         
         // For HP, IPP and CLOUD the rewritten job is not streamed. It is written encrypted into
         // the spool directory, and that file is handed on after the loop.
-        if (releaseJob.ConnectionType == DeviceConnectionType.IPP) // IPP
+        if (releaseJob.ConnectionType == DeviceConnectionType.Ipps) // IPP
         {
           virtualPath = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), releaseJob.JobID + "_" + releaseJob.DeviceIP + ".IPP");
 
           //encrypt in temp directory
           cryptoEncrypt = Tools.GetCsEncrypt(virtualPath, out outputStream);
         }
-        else if (releaseJob.ConnectionType == DeviceConnectionType.HP) // HP
+        else if (releaseJob.ConnectionType == DeviceConnectionType.Hp) // HP
         {
           // 16 GUID bytes give 24 Base64 characters. Removing '/', '+' and '=' keeps the name
           // usable as both a file name and a URL segment, leaving at most 22 characters.
@@ -312,7 +312,7 @@ namespace quaravan.PrinterManager.Printing
           //encrypt in temp directory
           cryptoEncrypt = Tools.GetCsEncrypt(virtualPath, out outputStream);
         }
-        else if ((releaseJob.ConnectionType == DeviceConnectionType.CLOUD))
+        else if ((releaseJob.ConnectionType == DeviceConnectionType.Cloud))
         {
           string guid           = System.Text.RegularExpressions.Regex.Replace(Convert.ToBase64String(Guid.NewGuid().ToByteArray()), "[/+=]", "");
 
@@ -327,7 +327,7 @@ namespace quaravan.PrinterManager.Printing
 
         
         // Connect
-        if (releaseJob.ConnectionType == DeviceConnectionType.RAW)
+        if (releaseJob.ConnectionType == DeviceConnectionType.Raw)
         {
           // Only RAW opens a socket. For the other connection types s stays null, and the send
           // branch below never touches it.
@@ -370,7 +370,7 @@ namespace quaravan.PrinterManager.Printing
         // Copies are patched in the binary stream only for PCL XL jobs with an HPHEADER_4_MAC(_NO)
         // header and a non-empty copies value. Int32.Parse below throws if that value is not
         // numeric.
-        Boolean setCopies = ((releaseJob.PjlHeaderType == PjlHeaderType.HPHEADER_4_MAC || releaseJob.PjlHeaderType == PjlHeaderType.HPHEADER_4_MAC_NO) && releaseJob.Pjl == PrintJobLanguage.PCL_XL && releaseJob.SetCopies != "" && releaseJob.SetCopies != null);
+        Boolean setCopies = ((releaseJob.PjlHeaderType == PjlHeaderType.Hp || releaseJob.PjlHeaderType == PjlHeaderType.Hp) && releaseJob.Pjl == PrintJobLanguage.PCLXL && releaseJob.SetCopies != "" && releaseJob.SetCopies != null);
         
         
 
@@ -499,11 +499,11 @@ namespace quaravan.PrinterManager.Printing
             
             // HEADER_3_MAC jobs are edited as text. Solvimex generic devices are the exception and
             // use the line-based byte editor.
-            if (releaseJob.PjlHeaderType == PjlHeaderType.HEADER_3_MAC && (releaseJob.DeviceType != DeviceType.SOLVIMEXGENERIC))
+            if (releaseJob.PjlHeaderType == PjlHeaderType.SolvimexEbxMac && (releaseJob.DeviceType != DeviceType.SOLVIMEXGENERIC))
             {
               readerBuffer = ChangeHeaderMac2(ipOrSerial, readerBuffer, pjlStringList, pjlReplaceList);
             }
-            else if (releaseJob.PjlHeaderType == PjlHeaderType.MINI_PJL || releaseJob.PjlHeaderType == PjlHeaderType.PDF)
+            else if (releaseJob.PjlHeaderType == PjlHeaderType.PDF || releaseJob.PjlHeaderType == PjlHeaderType.PDF)
             {
               readerBuffer = AddMiniPjlHeader(ipOrSerial, readerBuffer, pjlStringList, pjlReplaceList);
             }
@@ -518,19 +518,19 @@ namespace quaravan.PrinterManager.Printing
             // being indexed by an unknown mode.
             if (releaseJob.OriginalDuplex != releaseJob.SetDuplex)
             {
-              if (releaseJob.OriginalDuplex == EbxDuplexMode.DUPLEX_NONE || 
-                  releaseJob.OriginalDuplex == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE || 
-                  releaseJob.OriginalDuplex == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+              if (releaseJob.OriginalDuplex == EbxDuplexMode.Simplex || 
+                  releaseJob.OriginalDuplex == EbxDuplexMode.DuplexBook || 
+                  releaseJob.OriginalDuplex == EbxDuplexMode.DuplexCalendar)
               {
-                if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_NONE || 
-                    releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE || 
-                    releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+                if (releaseJob.SetDuplex == EbxDuplexMode.Simplex || 
+                    releaseJob.SetDuplex == EbxDuplexMode.DuplexBook || 
+                    releaseJob.SetDuplex == EbxDuplexMode.DuplexCalendar)
                 {
-                  if (releaseJob.Pjl == PrintJobLanguage.PCL || releaseJob.Pjl == PrintJobLanguage.PCL_XL)
+                  if (releaseJob.Pjl == PrintJobLanguage.PCL || releaseJob.Pjl == PrintJobLanguage.PCLXL)
                   {
                     readerBuffer = changeDuplexModePjl(readerBuffer, releaseJob.PjlHeaderType, releaseJob.OriginalDuplex, releaseJob.SetDuplex);
                   }
-                  else if (releaseJob.Pjl == PrintJobLanguage.Postscript)
+                  else if (releaseJob.Pjl == PrintJobLanguage.POSTSCRIPT)
                   {
                     readerBuffer = changeDuplexModePS(readerBuffer, releaseJob.OriginalDuplex, releaseJob.SetDuplex);
                   }
@@ -543,10 +543,10 @@ namespace quaravan.PrinterManager.Printing
             // through their PJL header entry instead.
             if (releaseJob.SetCopies != null && 
                 releaseJob.SetCopies != String.Empty && 
-                releaseJob.Pjl == PrintJobLanguage.Postscript &&
-                releaseJob.DeviceType != DeviceType.HP_HEAD)
+                releaseJob.Pjl == PrintJobLanguage.POSTSCRIPT &&
+                releaseJob.DeviceType != DeviceType.Hp)
             {
-              if (releaseJob.PjlHeaderType == PjlHeaderType.HEADER_3_MAC)
+              if (releaseJob.PjlHeaderType == PjlHeaderType.SolvimexEbxMac)
               {
                 readerBuffer = ChangeCopiesMac(ipOrSerial, readerBuffer, releaseJob.SetCopies);
               }
@@ -566,23 +566,23 @@ namespace quaravan.PrinterManager.Printing
             // job, so it is written exactly once.
             if (lastReadOfJob == true) //add end of pjl
             {
-              if (releaseJob.PjlHeaderType == PjlHeaderType.MINI_PJL || releaseJob.PjlHeaderType == PjlHeaderType.PDF)
+              if (releaseJob.PjlHeaderType == PjlHeaderType.PDF || releaseJob.PjlHeaderType == PjlHeaderType.PDF)
               {
                 readerBuffer = AddMiniPjlFooter(ipOrSerial, readerBuffer);
               }
             }
 
             int send = 0;
-            if (releaseJob.ConnectionType == DeviceConnectionType.HP || 
-                releaseJob.ConnectionType == DeviceConnectionType.IPP || 
-                releaseJob.ConnectionType == DeviceConnectionType.CLOUD) //IPP
+            if (releaseJob.ConnectionType == DeviceConnectionType.Hp || 
+                releaseJob.ConnectionType == DeviceConnectionType.Ipps || 
+                releaseJob.ConnectionType == DeviceConnectionType.Cloud) //IPP
             {
               // Encrypted output is written in full, so "send" is the buffer length. For RAW,
               // "send" is the count Socket.Send reports.
               cryptoEncrypt.Write(readerBuffer, 0, readerBuffer.Length);
               send = readerBuffer.Length;
             }
-            else if (releaseJob.ConnectionType == DeviceConnectionType.RAW) //RAW
+            else if (releaseJob.ConnectionType == DeviceConnectionType.Raw) //RAW
             { 
               send = s.Send(readerBuffer);
             }
@@ -613,7 +613,7 @@ namespace quaravan.PrinterManager.Printing
             //add end of pjl
             if (lastReadOfJob == true)
             {
-              if (releaseJob.PjlHeaderType == PjlHeaderType.MINI_PJL || releaseJob.PjlHeaderType == PjlHeaderType.PDF)
+              if (releaseJob.PjlHeaderType == PjlHeaderType.PDF || releaseJob.PjlHeaderType == PjlHeaderType.PDF)
               {
                 readerBuffer = AddMiniPjlFooter(ipOrSerial, readerBuffer);
               }
@@ -623,14 +623,14 @@ namespace quaravan.PrinterManager.Printing
 
 
             Int32 send = 0;
-            if (releaseJob.ConnectionType == DeviceConnectionType.HP || 
-                releaseJob.ConnectionType == DeviceConnectionType.IPP || 
-                releaseJob.ConnectionType == DeviceConnectionType.CLOUD) //IPP
+            if (releaseJob.ConnectionType == DeviceConnectionType.Hp || 
+                releaseJob.ConnectionType == DeviceConnectionType.Ipps || 
+                releaseJob.ConnectionType == DeviceConnectionType.Cloud) //IPP
             {
               cryptoEncrypt.Write(readerBuffer, 0, readerBuffer.Length);
               send = readerBuffer.Length;
             }
-            else if (releaseJob.ConnectionType == DeviceConnectionType.RAW) //RAW
+            else if (releaseJob.ConnectionType == DeviceConnectionType.Raw) //RAW
             {
               send = s.Send(readerBuffer);
             }
@@ -718,7 +718,7 @@ namespace quaravan.PrinterManager.Printing
             }
 
             
-            if (releaseJob.ConnectionType == DeviceConnectionType.RAW) //RAW
+            if (releaseJob.ConnectionType == DeviceConnectionType.Raw) //RAW
             {
               // Count bytes per second
               TimeSpan durationBytes = DateTime.Now - lastReadDate;
@@ -830,11 +830,11 @@ namespace quaravan.PrinterManager.Printing
       // and complete before another component reads it.
       String PrintUriId = ""; 
 
-      if (releaseJob.ConnectionType == DeviceConnectionType.HP || 
-          releaseJob.ConnectionType == DeviceConnectionType.IPP || 
-          releaseJob.ConnectionType == DeviceConnectionType.CLOUD)
+      if (releaseJob.ConnectionType == DeviceConnectionType.Hp || 
+          releaseJob.ConnectionType == DeviceConnectionType.Ipps || 
+          releaseJob.ConnectionType == DeviceConnectionType.Cloud)
       {
-        if (releaseJob.ConnectionType == DeviceConnectionType.HP)
+        if (releaseJob.ConnectionType == DeviceConnectionType.Hp)
         {
           // HP fetches the job itself from this server's printUri endpoint. The URL ends with the
           // file name written above.
@@ -850,20 +850,20 @@ namespace quaravan.PrinterManager.Printing
 
           
         }
-        else if (releaseJob.ConnectionType == DeviceConnectionType.IPP)
+        else if (releaseJob.ConnectionType == DeviceConnectionType.Ipps)
         {
           
           IppsPrinting.Print(ipOrSerial, releaseJob.IppUrl, virtualPath, releaseJob.NewUserLogin);
 
         }
-        else if (releaseJob.ConnectionType == DeviceConnectionType.CLOUD)
+        else if (releaseJob.ConnectionType == DeviceConnectionType.Cloud)
         {
           // CLOUD does not print here. The returned URL is where the encrypted job can be fetched,
           // and the other connection types return null.
           PrintUriId = GetPrintUriCloud(releaseJob) + Path.GetFileName(virtualPath);
         }
       }
-      else if (releaseJob.ConnectionType == DeviceConnectionType.RAW)
+      else if (releaseJob.ConnectionType == DeviceConnectionType.Raw)
       {
         TimeSpan duration = DateTime.Now - durationRead;
         
@@ -886,7 +886,7 @@ namespace quaravan.PrinterManager.Printing
       }
 
       
-      if (releaseJob.ConnectionType == DeviceConnectionType.CLOUD)
+      if (releaseJob.ConnectionType == DeviceConnectionType.Cloud)
         return PrintUriId;
       else
         return null;
@@ -938,16 +938,16 @@ namespace quaravan.PrinterManager.Printing
       string PJL_COMMENT_HEADER = string.Empty;
       // HEADER_3_MAC headers carry the fields without the "@PJL COMMENT " prefix, so the search
       // strings must omit it.
-      if (releaseJob.PjlHeaderType != PjlHeaderType.HEADER_3_MAC)
+      if (releaseJob.PjlHeaderType != PjlHeaderType.SolvimexEbxMac)
       {
         PJL_COMMENT_HEADER = "@PJL COMMENT ";
       }
 
 
-      if (releaseJob.PjlHeaderType == PjlHeaderType.MINI_PJL)
+      if (releaseJob.PjlHeaderType == PjlHeaderType.PDF)
       {
         pjlStringList.Add(PdfPjlHeader.PjlLanguage);
-        pjlReplaceList.Add(PjlHeaderType.MINI_PJL.ToString());
+        pjlReplaceList.Add(PjlHeaderType.PDF.ToString());
       }
 
       if (releaseJob.DeviceType == DeviceType.SOLVIMEXGENERIC)
@@ -989,7 +989,7 @@ namespace quaravan.PrinterManager.Printing
 
       if (releaseJob.DeviceType == DeviceType.MINOLTA2 || releaseJob.DeviceType == DeviceType.MINOLTA1 || releaseJob.DeviceType == DeviceType.EFI)      
       {
-        if (releaseJob.PjlHeaderType == PjlHeaderType.HEADER_3_MAC)
+        if (releaseJob.PjlHeaderType == PjlHeaderType.SolvimexEbxMac)
         {
           pjlStringList.Add(EbxPjlHeader.PjlJobNameMac);
           // The Mac header holds the job name twice: once without quotes and once with them.
@@ -1017,27 +1017,27 @@ namespace quaravan.PrinterManager.Printing
         }
 
 
-        if (releaseJob.PjlHeaderType != PjlHeaderType.HEADER_3_MAC)
+        if (releaseJob.PjlHeaderType != PjlHeaderType.SolvimexEbxMac)
         {
           // Duplex values 0, 1 and 2 stand for none, no-tumble and tumble. The fourth branch
           // repeats a mode already handled above, so it is never reached.
-          if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_NONE)
+          if (releaseJob.SetDuplex == EbxDuplexMode.Simplex)
           {
             pjlStringList.Add(PJL_COMMENT_HEADER + EbxPjlHeader.PjlDuplex);
             pjlReplaceList.Add("0");
           }
-          else if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE)
+          else if (releaseJob.SetDuplex == EbxDuplexMode.DuplexBook)
           {
             pjlStringList.Add(PJL_COMMENT_HEADER + EbxPjlHeader.PjlDuplex);
             pjlReplaceList.Add("1");
           }
-          else if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+          else if (releaseJob.SetDuplex == EbxDuplexMode.DuplexCalendar)
           {
             pjlStringList.Add(PJL_COMMENT_HEADER + EbxPjlHeader.PjlDuplex);
             pjlReplaceList.Add("2");
           }
 
-          else if (releaseJob.SetDuplex == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE)
+          else if (releaseJob.SetDuplex == EbxDuplexMode.DuplexBook)
           {
             pjlStringList.Add(PJL_COMMENT_HEADER + EbxPjlHeader.PjlDuplex);
             pjlReplaceList.Add("2");
@@ -1050,7 +1050,7 @@ namespace quaravan.PrinterManager.Printing
           pjlReplaceList.Add("1");
         }
 
-        if (releaseJob.SetStaple != EbxStapleMode.STAPLE_NONE)
+        if (releaseJob.SetStaple != EbxStapleMode.None)
         {
           pjlStringList.Add(PJL_COMMENT_HEADER + EbxPjlHeader.PjlStaple);
           pjlReplaceList.Add(releaseJob.SetStaple.ToString());
@@ -1063,7 +1063,7 @@ namespace quaravan.PrinterManager.Printing
 
       // HP_HEAD gets its own set of header fields. Copies go through PjlCopies2 here and through
       // PjlCopies for every other device type.
-      if (releaseJob.DeviceType == DeviceType.HP_HEAD)
+      if (releaseJob.DeviceType == DeviceType.Hp)
       {
         pjlStringList.Add(HpPjlHeader.PjlJobName);
         pjlReplaceList.Add(releaseJob.NewJobName);
@@ -1098,7 +1098,7 @@ namespace quaravan.PrinterManager.Printing
 
 
       // Copies are added for every device type except HP_HEAD whenever a value is given.
-      if (releaseJob.DeviceType != DeviceType.HP_HEAD)
+      if (releaseJob.DeviceType != DeviceType.Hp)
       {
         if (!String.IsNullOrEmpty(releaseJob.SetCopies))
         {
@@ -1175,7 +1175,7 @@ namespace quaravan.PrinterManager.Printing
           startMessage += " Input=SPL";
         }
         
-        if (releaseJob.ConnectionType == DeviceConnectionType.IPP)
+        if (releaseJob.ConnectionType == DeviceConnectionType.Ipps)
         {
           startMessage = startMessage + " Output=" + releaseJob.ConnectionType + "-->IPP-URL=" + releaseJob.IppUrl;
         }
@@ -1219,7 +1219,7 @@ namespace quaravan.PrinterManager.Printing
 
         virtualPath = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), releaseJob.JobID + "_" + releaseJob.DeviceIP + ".IPP");
         
-        if (releaseJob.ConnectionType == DeviceConnectionType.IPP) // IPP
+        if (releaseJob.ConnectionType == DeviceConnectionType.Ipps) // IPP
         {
           //encrypt in temp directory
           cryptoEncrypt = Tools.GetCsEncrypt(virtualPath, out outputStream);
@@ -1227,7 +1227,7 @@ namespace quaravan.PrinterManager.Printing
         
         
         // Connect
-        if (releaseJob.ConnectionType == DeviceConnectionType.RAW)
+        if (releaseJob.ConnectionType == DeviceConnectionType.Raw)
         {
           s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
@@ -1305,7 +1305,7 @@ namespace quaravan.PrinterManager.Printing
 
 
           int send = 0;
-          if (releaseJob.ConnectionType == DeviceConnectionType.IPP) //IPP
+          if (releaseJob.ConnectionType == DeviceConnectionType.Ipps) //IPP
           {
             cryptoEncrypt.Write(readerBuffer, 0, readerBuffer.Length);
             send = readerBuffer.Length;
@@ -1352,7 +1352,7 @@ namespace quaravan.PrinterManager.Printing
             }
 
             
-            if (releaseJob.ConnectionType == DeviceConnectionType.RAW) //RAW
+            if (releaseJob.ConnectionType == DeviceConnectionType.Raw) //RAW
             {
               // Count bytes per second
               TimeSpan durationBytes = DateTime.Now - lastReadDate;
@@ -1436,7 +1436,7 @@ namespace quaravan.PrinterManager.Printing
       }
 
 
-      if (releaseJob.ConnectionType == DeviceConnectionType.IPP)
+      if (releaseJob.ConnectionType == DeviceConnectionType.Ipps)
       {
         IppsPrinting.Print(ip, releaseJob.IppUrl, virtualPath, releaseJob.NewUserLogin);
         return;
@@ -2287,7 +2287,7 @@ namespace quaravan.PrinterManager.Printing
       byte[] DUPLEX_DUPLEXTUMBLE;
 
 
-      if (pjlHeaderType == PjlHeaderType.HPHEADER_4_MAC || pjlHeaderType == PjlHeaderType.HPHEADER_4_MAC_NO)
+      if (pjlHeaderType == PjlHeaderType.Hp || pjlHeaderType == PjlHeaderType.Hp)
       {
         DUPLEX_NONE        = new byte[] { 0xc0, 0x00, 0xf8, 0x34 };
         DUPLEX_DUPLEXNOTUMBLE     = new byte[] { 0xc0, 0x00, 0xf8, 0x35 };
@@ -2305,28 +2305,28 @@ namespace quaravan.PrinterManager.Printing
       byte[] REPLACE = null;
       
       
-      if (originalMode == EbxDuplexMode.DUPLEX_NONE)
+      if (originalMode == EbxDuplexMode.Simplex)
       {
         FIND = DUPLEX_NONE;
       }
-      else if (originalMode == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE)
+      else if (originalMode == EbxDuplexMode.DuplexBook)
       {
         FIND = DUPLEX_DUPLEXNOTUMBLE;
       }
-      else if (originalMode == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+      else if (originalMode == EbxDuplexMode.DuplexCalendar)
       {
         FIND = DUPLEX_DUPLEXTUMBLE;
       }
 
-      if (newMode == EbxDuplexMode.DUPLEX_NONE)
+      if (newMode == EbxDuplexMode.Simplex)
       {
         REPLACE = DUPLEX_NONE;
       }
-      else if (newMode == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE)
+      else if (newMode == EbxDuplexMode.DuplexBook)
       {
         REPLACE = DUPLEX_DUPLEXNOTUMBLE;
       }
-      else if (newMode == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+      else if (newMode == EbxDuplexMode.DuplexCalendar)
       {
         REPLACE = DUPLEX_DUPLEXTUMBLE;
       }
@@ -2366,21 +2366,21 @@ namespace quaravan.PrinterManager.Printing
 
 
 
-      if (originalMode == EbxDuplexMode.DUPLEX_NONE)
+      if (originalMode == EbxDuplexMode.Simplex)
       {
         foreach (byte[] b in DUPLEX_NONE)
         {
           FIND.Add(b);
         }
       }
-      else if (originalMode == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE)
+      else if (originalMode == EbxDuplexMode.DuplexBook)
       {
         foreach (byte[] b in DUPLEX_DUPLEXNOTUMBLE)
         {
           FIND.Add(b);
         }
       }
-      else if (originalMode == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+      else if (originalMode == EbxDuplexMode.DuplexCalendar)
       {
         foreach (byte[] b in DUPLEX_DUPLEXTUMBLE)
         {
@@ -2389,21 +2389,21 @@ namespace quaravan.PrinterManager.Printing
       }
 
 
-      if (newMode == EbxDuplexMode.DUPLEX_NONE)
+      if (newMode == EbxDuplexMode.Simplex)
       {
         foreach (byte[] b in DUPLEX_NONE)
         {
           REPLACE.Add(b);
         }
       }
-      else if (newMode == EbxDuplexMode.DUPLEX_DUPLEXNOTUMBLE)
+      else if (newMode == EbxDuplexMode.DuplexBook)
       {
         foreach (byte[] b in DUPLEX_DUPLEXNOTUMBLE)
         {
           REPLACE.Add(b);
         }
       }
-      else if (newMode == EbxDuplexMode.DUPLEX_DUPLEXTUMBLE)
+      else if (newMode == EbxDuplexMode.DuplexCalendar)
       {
         foreach (byte[] b in DUPLEX_DUPLEXTUMBLE)
         {

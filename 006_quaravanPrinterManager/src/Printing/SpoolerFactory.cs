@@ -114,7 +114,7 @@ namespace quaravan.PrinterManager.Printing
                                     info.Process.Start = DateTime.Now;
                                 // Each attempt first reports the job as new to the data service,
                                 // then as sent or error afterwards.
-                                info.Process.Status = PrintJobStatus.PrinterJobNew;
+                                info.Process.Status = PrintJobStatus.Transfer;
                                 info.Process.LastError = string.Empty;
                                 new DataManagerConnector().SetJobStatus(info.JobID,
                                     info.Process.Status, info.Process.LastError);
@@ -122,7 +122,7 @@ namespace quaravan.PrinterManager.Printing
                                 // IPP is detected either by a ".IPP" file name ending, compared
                                 // case-insensitively, or by the connection type.
                                 if (info.FileName.ToUpper().EndsWith(".IPP")
-                                    || info.ConnectionType == DeviceConnectionType.IPP)
+                                    || info.ConnectionType == DeviceConnectionType.Ipps)
                                     if (!quaravan.PrinterManager.Misc.Config.ProVersion
                                         && ApplicationInfo.Product.Name != "MOPS")
                                     {
@@ -145,7 +145,7 @@ namespace quaravan.PrinterManager.Printing
                                     RawPrint.ChangeHeaderAndSend(ip, info);
                                 }
 
-                                info.Process.Status = PrintJobStatus.PrinterJobSent;
+                                info.Process.Status = PrintJobStatus.Printed;
                                 info.Process.LastError = string.Empty;
                                 new DataManagerConnector().SetJobStatus(info.JobID, info.Process.Status, info.Process.LastError);
                                 DebugJob(info.JobID, "Status=" + info.Process.Status);
@@ -170,7 +170,7 @@ namespace quaravan.PrinterManager.Printing
                                 quaravan.PrinterManager.Log.Logger.General().Error(ip, exFile);
                                 PrintEventLog.Error(info.JobID, exFile.Message);
 
-                                info.Process.Status = PrintJobStatus.PrinterJobError;
+                                info.Process.Status = PrintJobStatus.Error;
                                 info.Process.LastError = exFile.Message;
                                 new DataManagerConnector().SetJobStatus(info.JobID, info.Process.Status, info.Process.LastError);
                                 DebugJob(info.JobID, "Status=" + info.Process.Status + " lastError=" + info.Process.LastError);
@@ -180,7 +180,7 @@ namespace quaravan.PrinterManager.Printing
                                 quaravan.PrinterManager.Log.Logger.General().Error(ip, e);
                                 PrintEventLog.Error(info.JobID, e.Message);
 
-                                info.Process.Status = PrintJobStatus.PrinterJobError;
+                                info.Process.Status = PrintJobStatus.Error;
                                 info.Process.LastError = e.Message;
                                 new DataManagerConnector().SetJobStatus(info.JobID, info.Process.Status, info.Process.LastError);
                                 DebugJob(info.JobID, "Status=" + info.Process.Status + " lastError=" + info.Process.LastError);
@@ -194,7 +194,7 @@ namespace quaravan.PrinterManager.Printing
                                     string message = "SpoolerTimeout (" +
                                                      (quaravan.PrinterManager.Misc.Config.SpoolerTimeout / 1000).ToString() +
                                                      " s) reached. Printer IP address: " + ip;
-                                    info.Process.Status = PrintJobStatus.PrinterJobError;
+                                    info.Process.Status = PrintJobStatus.Error;
                                     info.Process.LastError = message;
                                     new DataManagerConnector().SetJobStatus(info.JobID, info.Process.Status,
                                         info.Process.LastError);
