@@ -6,6 +6,7 @@ using Xunit;
 
 namespace ToolBox.Tests
 {
+    [Collection("ToolBox process state")]
     public class LogTests
     {
         [Fact]

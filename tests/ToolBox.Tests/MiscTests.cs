@@ -16,6 +16,15 @@ namespace ToolBox.Tests
         }
 
         [Fact]
+        public void CompressedBridgeTextComesBackWhole()
+        {
+            var text = "{\"jobs\":[" + string.Join(",", new string[200]).Replace(",", "{\"name\":\"Überweisung.pdf\"},") + "{}]}";
+            var packed = StringCompressor.CompressString(text);
+            Assert.True(packed.Length < text.Length);
+            Assert.Equal(text, StringCompressor.DecompressString(packed));
+        }
+
+        [Fact]
         public void MapReadsMissingKeysAsDefaultAndPutReplaces()
         {
             var map = new Map<string, object>();
