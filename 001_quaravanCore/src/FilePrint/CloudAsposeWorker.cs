@@ -10,12 +10,10 @@ using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.MailPrint;
-using quaravan.Core.FilePrint.Connectors;
 using quaravan.Core.Misc;
-using quaravan.Core.Authentication;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.AsposeCloudProtocol;
+using static quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using quaravan.ToolBox.Misc;
 using Logger = quaravan.Core.Log.Logger;
 
@@ -200,7 +198,7 @@ namespace quaravan.Core.FilePrint
                                 {
                                     EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
                                     MailPrintName = mailPrint.Name,
-                                    Type = CloudHeaderType.MailPrint,
+                                    Type = CloudHeaderType.GetEmailAndConvert,
                                     AsposeMailProtocol = GetAsposeMailProtocol(mailPrint)
                                 };
 
@@ -336,7 +334,7 @@ namespace quaravan.Core.FilePrint
                 var hdr = new AsposeConvertMailsRequest()
                 {
                     EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
-                    Type = CloudHeaderType.MailPrint,
+                    Type = CloudHeaderType.GetEmailAndConvert,
                     ConvertFormat = format,
                     MinImageSize = mailPrint.MinImageSize,
                     MailPrintDeleteMail = Config.MailPrintDeleteMail,
@@ -425,7 +423,7 @@ namespace quaravan.Core.FilePrint
                 {
                     EndCustomerId = CloudManager.StartupInfo.Uid ?? Config.IpAddress,
                     MailPrintName = mailPrint.Name,
-                    Type = CloudHeaderType.MailPrint,
+                    Type = CloudHeaderType.GetEmailAndConvert,
                     AsposeMailProtocol = GetAsposeMailProtocol(mailPrint),
                 };
 
@@ -517,9 +515,9 @@ namespace quaravan.Core.FilePrint
                         user = DataBase.UserFactory.FindByMailAddress(mailAddress);
                         if (user == null)
                         {
-                            user = DataBase.UserFactory.Create(mailAddress, UserCreatorType.MailPrint);
+                            user = DataBase.UserFactory.Create(mailAddress, UserCreatorType.MAIL_PRINT);
                             user.Fullname = mailAddress;
-                            user.Login.Type = LoginType.Manual;
+                            user.Login.Type = LoginType.Internal;
                             user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
                             user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
                             user.PrimaryEmail = mailAddress;
@@ -543,7 +541,7 @@ namespace quaravan.Core.FilePrint
                 }
 
                 var createdJob = SimplePrint.CreatePrintJob(user, queue, printJobInfo, fileStream,
-                    quaravan.ToolBox.Misc.CreatorType.MailPrint, convertionTime, convTime, mailPrint.Name, analyzeData);
+                    quaravan.ToolBox.Misc.CreatorType.EMAIL, convertionTime, convTime, mailPrint.Name, analyzeData);
 
                 var doc = jobName + Common.SplitterBetweenNameAndJobId + createdJob.JobId;
 
@@ -574,12 +572,12 @@ namespace quaravan.Core.FilePrint
                 var connector = new ImapConnector(mailPrint);
                 isMailPrinting = connector.CheckMail(mailInfo.From, mailInfo.Subject, mailInfo.Size, mailPrint);
             }
-            else if (mailPrint.Protocol == MailPrintProtocol.EWS && mailPrint.Exchange != null)
+            else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE && mailPrint.Exchange != null)
             {
                 var connector = new ExchangeConnector(mailPrint);
                 isMailPrinting = connector.CheckMail(mailInfo.From, mailInfo.Subject, mailInfo.Size, mailPrint);
             }
-            else if (mailPrint.Protocol == MailPrintProtocol.ExchangeOnline && mailPrint.ExchangeOnline != null)
+            else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE_ONLINE && mailPrint.ExchangeOnline != null)
             {
                 var connector = new ExchangeOnlineConnector(mailPrint);
                 isMailPrinting = connector.CheckMail(mailInfo.From, mailInfo.Subject, mailInfo.Size, mailPrint);
@@ -629,7 +627,7 @@ namespace quaravan.Core.FilePrint
                     ClientTimeout = Config.MailPrintImapTimeout
                 };
             }
-            else if (resultProtocol.Protocol == MailPrintProtocol.EWS && mailPrint.Exchange != null)
+            else if (resultProtocol.Protocol == MailPrintProtocol.EXCHANGE && mailPrint.Exchange != null)
             {
                 resultProtocol.ExchangeProtocol = new AsposeMailProtocol.Exchange()
                 {
@@ -640,7 +638,7 @@ namespace quaravan.Core.FilePrint
                     ClientTimeout = Config.MailPrintExchangeTimeout
                 };
             }
-            else if (resultProtocol.Protocol == MailPrintProtocol.ExchangeOnline && mailPrint.ExchangeOnline != null)
+            else if (resultProtocol.Protocol == MailPrintProtocol.EXCHANGE_ONLINE && mailPrint.ExchangeOnline != null)
             {
                 resultProtocol.ExchangeOnlineProtocol = new AsposeMailProtocol.ExchangeOnline()
                 {

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.App.SecurityGroups;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.ToolBox.Misc;
 using quaravan.Core.Log;
 
@@ -30,7 +30,7 @@ namespace quaravan.Core.Hp
                 List<SecurityGroup> securityGroups = ad.GetSecurityGroupsForUser(user, true);
 
                 PermissionCheckerResult permissionCheckerResult = PermissionFactory.CheckUserHpPermission(user, securityGroups, device, property.Key);
-                if (PermissionCheckerResult.Ok == permissionCheckerResult)
+                if (PermissionCheckerResult.OK == permissionCheckerResult)
                     permissions[property.Key] = true;
                 else
                     permissions[property.Key] = false;
