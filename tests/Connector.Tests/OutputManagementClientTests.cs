@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ServiceModel;
 using quaravan.Solvimex.Connector.OpenPlatform;
 using Xunit;
@@ -15,6 +17,12 @@ namespace Connector.Tests
         {
             public Client(int port) : base("127.0.0.1", port, false) { }
             public override int CurrencyDigitsAfterDecimal() { return 2; }
+        }
+
+        // What the device holds, read back through the product's generated client.
+        static OutputManagementServicePortTypeClient Reader(int port)
+        {
+            return new OutputManagementServicePortTypeClient(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:" + port + "/OutputManagementService/"));
         }
 
         readonly OpenPlatformDevice.OpenPlatformDevice device = new OpenPlatformDevice.OpenPlatformDevice();
@@ -62,6 +70,79 @@ namespace Connector.Tests
             FaultException fault = Assert.Throws<FaultException>(() => client.endWorkflow(token, "42"));
 
             Assert.Equal("Workflow does not exist", fault.Message);
+        }
+
+        [Fact]
+        public void JobLogsOfTheWorkflowsArriveAsPrintAndScanEntries()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+            device.AddPrintLog("7", "alice", "report.pdf", 3, "FullColor", "A4", true);
+            device.AddScanLog("8", "alice", 2, "Black");
+            device.AddPrintLog("9", "bob", "other.pdf", 1, "Black", "A3", false);
+
+            operationLogType log = client.GetLogsForWorkflows(token, new List<string> { "7", "8" });
+
+            printLogEntryType print = Assert.Single(log.JobLog.PrintLog.PrintLogEntry);
+            Assert.Equal("7", print.WorkflowId);
+            Assert.Equal("report.pdf", print.DocumentName);
+            Assert.Equal("alice", print.BasicInfo.UserName);
+            Assert.Equal(3, print.OriginalPages);
+            printCountType count = Assert.Single(print.PrintCountList.PrintCount);
+            Assert.Equal("FullColor", count.PrintInfo.ColorMode);
+            Assert.Equal("Duplex", count.PrintInfo.Duplex);
+            Assert.Equal("8", Assert.Single(log.JobLog.ScanLog.ScanLogEntry).WorkflowId);
+        }
+
+        [Fact]
+        public void DirectoryServiceOfTheSameNameIsOverwrittenInPlace()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.SetDirectoryService(token, "bririTo", 1, "127.0.0.1", 389, 636, false, "dc=example", "reader", "secret", false);
+            client.SetDirectoryService(token, "bririTo", 5, "127.0.0.2", 389, 636, true, "dc=example", "reader", "secret", false);
+
+            directoryServiceType[] services = ((directoryServiceListType)Reader(device.Port).getNetworkSetting(token, new getNetworkSetting { NameList = new[] { "DirectoryServiceList" } })[0]).DirectoryService;
+            Assert.Equal(new[] { "LDAP1", "bririTo" }, services.Select(d => d.Name));
+            Assert.Equal("127.0.0.2", services[1].IPAddress);
+            Assert.Equal(sSLCertType.Client, services[1].EnableSSL);
+        }
+
+        [Fact]
+        public void HomeScreenIconIsUploadedOnceAndTheButtonPointsToTheEwbServer()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.SetHomeScreen(token, "127.0.0.1", 8080, "/tmp", "bririTo", "Print", false, false, false);
+            client.SetHomeScreen(token, "127.0.0.1", 8080, "/tmp", "bririTo", "Print", false, false, false);
+
+            Assert.Equal(1, device.Received.Count(o => o == "importHomeScreenFile"));
+            uRLHomeButtonType button = Assert.IsType<uRLHomeButtonType>(Assert.Single(Reader(device.Port).getHomeButton(token, new getHomeButton { Target = "Public" }).HomeButtonList));
+            Assert.Equal("http://127.0.0.1:8080/ewb", button.URL);
+            Assert.Equal(1, button.IconID);
+        }
+
+        [Fact]
+        public void RolesAreCreatedPerPermissionWithoutColorOnBlackAndWhiteDevices()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            Assert.True(client.UpdateRoles(token, new[] { "CopyJob", "ColorPrint", "PrintJob" }, true));
+
+            Assert.Equal(new[] { "eF_CopyJob", "eF_PrintJob" }, device.Roles);
+            Assert.True(device.Settings.ContainsKey("importRoleInfoFile"));
+        }
+
+        [Fact]
+        public void EventSubscriptionsAreListedUntilUnsubscribed()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+            string[] address = { "http://127.0.0.1:1/EventService" };
+
+            client.SubscribeWorkflowEvents(token, address);
+            Assert.Equal(address, client.GetWorkflowEventsSubscription(token));
+
+            client.UnsubscribeWorkflowEvents(token, address);
+            Assert.Empty(client.GetWorkflowEventsSubscription(token));
         }
     }
 }
