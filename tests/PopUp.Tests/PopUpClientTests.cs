@@ -151,6 +151,29 @@ namespace PopUp.Tests
         }
 
         [Fact]
+        public void JobCheck_ClosesTheDialog_WhenTheJobIsHandledElsewhere()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J3" }, { "doc_name", "slides.pdf" }, { "pages", 5 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "Confirmation" },
+            };
+            bool handledElsewhere = false;
+            ServeJobOnce(job, r => (string)r["op"] == "job_check" && handledElsewhere ? "The job was printed at another device." : "ok");
+
+            Status.StatusAbfragen();
+            Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J3"));
+            Assert.NotNull(dialog);
+            Assert.Equal("J3", (string)server.Next("job_check")["job_id"]);
+
+            handledElsewhere = true;
+
+            Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+            Assert.Equal("The job was printed at another device.", f.OnUi(() => Program.notiIco.BalloonTipText));
+            Assert.Null(server.Next("job_cancel", 1000));
+        }
+
+        [Fact]
         public void SavedChoice_AnswersTheNextJobWithoutTheDialog_AndCountsDown()
         {
             Program.user.SaveJobs = 2;
