@@ -218,12 +218,12 @@ namespace quaravan.Core.FilePrint
 				ImapConnector imapConnector = new ImapConnector(mailPrint);
 				list = imapConnector.GetMessages(mailPrint, maxAttachmentCount);
 			}
-			else if (mailPrint.Protocol == MailPrintProtocol.Exchange && mailPrint.Exchange != null)
+			else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE && mailPrint.Exchange != null)
 			{
 				ExchangeConnector exchangeConnector = new ExchangeConnector(mailPrint);
 				list = exchangeConnector.GetMessages(mailPrint, maxAttachmentCount);
 			}
-			else if (mailPrint.Protocol == MailPrintProtocol.ExchangeOnline && mailPrint.ExchangeOnline != null)
+			else if (mailPrint.Protocol == MailPrintProtocol.EXCHANGE_ONLINE && mailPrint.ExchangeOnline != null)
 			{
 				ExchangeOnlineConnector exchangeOnlineConnector = new ExchangeOnlineConnector(mailPrint);
 				list = exchangeOnlineConnector.GetMessages(mailPrint, maxAttachmentCount);

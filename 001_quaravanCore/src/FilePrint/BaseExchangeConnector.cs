@@ -147,9 +147,9 @@ namespace quaravan.Core.FilePrint
 
                         if (user == null)
                         {
-                            user = DataBase.UserFactory.Create(from, UserCreatorType.AUTOUSER);
+                            user = DataBase.UserFactory.Create(from, UserCreatorType.MAIL_PRINT);
                             user.Fullname = from;
-                            user.Login.Type = LoginType.NormalLogin;
+                            user.Login.Type = LoginType.Internal;
                             user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
                             user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
                             user.PrimaryEmail = from;
@@ -157,21 +157,21 @@ namespace quaravan.Core.FilePrint
 
                             if (mailPrint.AnonymUserAccType == "Balance")
                             {
-                                user.AccountingType = UserAccType.PREPAID;
+                                user.AccountingType = UserAccType.Balance;
                                 user.Balance.Value = mailPrint.StartBalance;
                             }
                             else if (mailPrint.AnonymUserAccType == "Quota")
                             {
-                                user.AccountingType = UserAccType.QUOTA;
+                                user.AccountingType = UserAccType.Quota;
                                 user.Quota.Total = mailPrint.QuotaPages;
                             }
                             else if (mailPrint.AnonymUserAccType == "Protocol")
                             {
-                                user.AccountingType = UserAccType.PROTOCOL;
+                                user.AccountingType = UserAccType.Protocol;
                             }
                             else
                             {
-                                user.AccountingType = UserAccType.NON;
+                                user.AccountingType = UserAccType.None;
                             }
 
                             if (mailPrint.AutoDeleteUser)

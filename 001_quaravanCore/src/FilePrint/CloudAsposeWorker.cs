@@ -151,7 +151,7 @@ namespace quaravan.Core.FilePrint
             try
             {
 #pragma warning disable IDE0059 // Unnecessary assignment of a value
-                var _ = AsposeLicense.Init();
+                AsposeLicense.Init();
 #pragma warning restore IDE0059 // Unnecessary assignment of a value
 
                 var tuple = (Tuple<IMailPrint, RunThread>)tupleObject;

@@ -4,6 +4,7 @@ using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Common;
 using quaravan.ToolBox.Misc;
+using static quaravan.ToolBox.Cloud.AsposeCloudProtocol;
 using System;
 using System.IO;
 using System.Linq;

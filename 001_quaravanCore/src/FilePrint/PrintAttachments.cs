@@ -99,9 +99,9 @@ namespace quaravan.Core.FilePrint
 						user = DataBase.UserFactory.FindByMailAddress(text);
 						if (user == null)
 						{
-							user = DataBase.UserFactory.Create(text, UserCreatorType.MailPrint);
+							user = DataBase.UserFactory.Create(text, UserCreatorType.MAIL_PRINT);
 							user.Fullname = text;
-							user.Login.Type = LoginType.MailAddressAndPassword;
+							user.Login.Type = LoginType.Internal;
 							user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
 							user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
 							user.PrimaryEmail = text;
@@ -153,7 +153,7 @@ namespace quaravan.Core.FilePrint
 							printJobInfo.SubmissionTime = DateTime.Now;
 							printJobInfo.JobOwner = user.Name;
 							printJobInfo.SendingHost = text;
-							IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInfo, CreatorType.MailPrint);
+							IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInfo, CreatorType.EMAIL);
 							string documentName = printJobInfo.DocumentName + Common.SplitterBetweenNameAndJobId + job.JobId;
 							PrintPdf.Print(queue, memoryStream2, documentName);
 							Log.Logger.General().Info(mailPrint.Name, "Convert and print body done. User:" + user.Name + " From:" + text + " Subject:" + text2);
@@ -229,7 +229,7 @@ namespace quaravan.Core.FilePrint
 					JobOwner = user.Name,
 					SendingHost = message.From.Address
 				};
-				IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInformation, CreatorType.MailPrint);
+				IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInformation, CreatorType.EMAIL);
 				string fileName_ = attachment.Name + Common.SplitterBetweenNameAndJobId + job.JobId;
 				bool dontRecordDocumentNames = App.Config.DontRecordDocumentNames;
 				string text = (dontRecordDocumentNames ? "***" : fileName_);
@@ -314,7 +314,7 @@ namespace quaravan.Core.FilePrint
 							if (queue.Type == QueueType.MirrorPrinter && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp)
 							{
 								AsposeCloudProtocol.DocumentAnalyzeData documentMetaData = SimplePrint.GetDocumentMetaData(stream2);
-								IJob job2 = SimplePrint.CreatePrintJob(user, queue, printJobInformation, stream2, CreatorType.MailPrint, -1L, -1L, mailPrint.Name, documentMetaData);
+								IJob job2 = SimplePrint.CreatePrintJob(user, queue, printJobInformation, stream2, CreatorType.EMAIL, -1L, -1L, mailPrint.Name, documentMetaData);
 								fileName_ = fileName_ + Common.SplitterBetweenNameAndJobId + job2.JobId;
 								dontRecordDocumentNames = App.Config.DontRecordDocumentNames;
 								text = (dontRecordDocumentNames ? "***" : fileName_);

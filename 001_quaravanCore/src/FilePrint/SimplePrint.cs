@@ -65,13 +65,13 @@ namespace quaravan.Core.FilePrint
             Core.DB.IJob job;
             // The creator is always stored as MailServer. Only the web-upload flag tells Cups_Web
             // and Upload apart.
-            if (creatorType == CreatorType.Cups_Web || creatorType == CreatorType.Upload)
+            if (creatorType == CreatorType.Cups_Web || creatorType == CreatorType.WEB_UPLOAD)
             {
                 bool isWebUpload = true;
-                job = Core.DB.DataBase.JobFactory.Create(user, queue, jobInfo, CreatorType.MailServer, isWebUpload);
+                job = Core.DB.DataBase.JobFactory.Create(user, queue, jobInfo, CreatorType.EMAIL, isWebUpload);
             }
             else
-                job = Core.DB.DataBase.JobFactory.Create(user, queue, jobInfo, CreatorType.MailServer, false);
+                job = Core.DB.DataBase.JobFactory.Create(user, queue, jobInfo, CreatorType.EMAIL, false);
 
             if (Core.App.Installation.ProVersion && Core.App.Config.RulesActivated && job != null && queue != null)
             {
@@ -248,16 +248,16 @@ namespace quaravan.Core.FilePrint
             {
                 switch (pdfDocument.Pages[i].ColorType)
                 {
-                    case ColorType.BlackAndWhite:
+                    case Aspose.Pdf.ColorType.BlackAndWhite:
                         bwPageCount++;
                         break;
-                    case ColorType.Grayscale:
+                    case Aspose.Pdf.ColorType.Grayscale:
                         bwPageCount++;
                         break;
-                    case ColorType.Rgb:
+                    case Aspose.Pdf.ColorType.Rgb:
                         colorPageCount++;
                         break;
-                    case ColorType.Undefined:
+                    case Aspose.Pdf.ColorType.Undefined:
                         System.Console.WriteLine("Page # -" + i + " Color is undefined..");
                         break;
                 }

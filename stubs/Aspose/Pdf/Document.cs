@@ -63,6 +63,9 @@ namespace Aspose.Pdf
         }
 
         public ColorType ColorType { get { return document.PageColor(number); } }
+
+        /// <summary>The turn the page is shown and printed with.</summary>
+        public Rotation Rotate { get; set; }
     }
 
     public class PageCollection
@@ -101,6 +104,10 @@ namespace Aspose.Pdf
         }
 
         public PageCollection Pages { get; private set; }
+
+        public PageInfo PageInfo { get; } = new PageInfo();
+
+        internal byte[] Data { get { return data; } }
 
         internal ColorType PageColor(int number)
         {
