@@ -14,6 +14,13 @@ namespace MongoDB.Driver
     {
         private static int registered;
 
+        /// <summary>
+        /// Registered as soon as this assembly loads: MongoDB.Bson keeps the serializer it first finds for a type,
+        /// so the provider must be in place before any BOID is written (MongoClient's static constructor calls it too).
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void RegisterOnLoad() { Register(); }
+
         public static void Register()
         {
             if (Interlocked.Exchange(ref registered, 1) == 0)
@@ -66,4 +73,11 @@ namespace MongoDB.Driver
             }
         }
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>The compiler's marker for a module initializer; .NET Framework 4.8 does not declare it.</summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }
