@@ -868,9 +868,9 @@ namespace quaravan.LdapProxy.Ldap {
 						{
 							if (keysAvailable)
 							{
-								var copyOK = HasPermissionAndQuota(user, device, EbxPermission.Copy, ebxSession);
-								var printOK = HasPermissionAndQuota(user, device, EbxPermission.Print, ebxSession);
-								var scanOK = HasPermissionAndQuota(user, device, EbxPermission.Scan, ebxSession);
+								var copyOK = HasPermissionAndQuota(user, device, EbxPermission.CopyJob, ebxSession);
+								var printOK = HasPermissionAndQuota(user, device, EbxPermission.PrintJob, ebxSession);
+								var scanOK = HasPermissionAndQuota(user, device, EbxPermission.RemoteScan, ebxSession);
 								var externalAccessOK = HasPermissionAndQuota(user, device, EbxPermission.ExternalAccess, ebxSession);
 								var privateJobsAccessOK = HasPermissionAndQuota(user, device, EbxPermission.PrivateJobsAccess, ebxSession);
 								val = (copyOK ? "1" : "0") + (printOK ? "1" : "0") + (scanOK ? "1" : "0") +
@@ -1186,7 +1186,7 @@ namespace quaravan.LdapProxy.Ldap {
 
 				}
 
-				if (user.AccountingType == UserAccType.CREDIT)
+				if (user.AccountingType == UserAccType.Balance)
 				{
 					if (isUserLogin)
 					{
@@ -1333,14 +1333,14 @@ namespace quaravan.LdapProxy.Ldap {
 				{
 					switch (permission)
 					{	 
-						case EbxPermission.Copy:
+						case EbxPermission.CopyJob:
 							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Copy));
 							break;
-						case EbxPermission.Scan:
+						case EbxPermission.RemoteScan:
 							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Scan));
 							break;
-						case EbxPermission.Print:
-						case EbxPermission.DirectPrint:
+						case EbxPermission.PrintJob:
+						case EbxPermission.USBDirectPrint:
 							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Print));
 							break;
 						case EbxPermission.ExternalAccess:
@@ -1348,12 +1348,12 @@ namespace quaravan.LdapProxy.Ldap {
 						case EbxPermission.ScanToUser:
 						case EbxPermission.ScanToDepartment:
 						case EbxPermission.ScanToMyself:
-						case EbxPermission.Fax:
-							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.USER_DEPARTMENT_TYPE_EXTERNAL));
+						case EbxPermission.FaxTransmission:
+							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.External));
 							break;
 						case EbxPermission.PrivateJobsAccess:
 						case EbxPermission.OwnerJobsChange:
-							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.USER_DEPARTMENT_TYPE_JOBS));
+							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Jobs));
 							break;
 						case EbxPermission.AdministratorSettings:
 							ebxStatus = 0; //Right AdministratorSettings doesn't have quotas

@@ -25,6 +25,15 @@ namespace quaravan.ToolBox.Misc
         WSScanPush = 12,
         eFilingAccess = 13,
         EWBAccess = 14,
-        USBDirectPrint = 15
+        USBDirectPrint = 15,
+        AllowLogin = 16,
+        ExternalAccess = 17,
+        PrivateJobsAccess = 18,
+        OwnerJobsChange = 19,
+        ScanToNetwork = 20,
+        ScanToUser = 21,
+        ScanToDepartment = 22,
+        ScanToMyself = 23,
+        AdministratorSettings = 24
     }
 }

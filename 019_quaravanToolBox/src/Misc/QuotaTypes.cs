@@ -5,6 +5,6 @@ namespace quaravan.ToolBox.Misc
     /// </summary>
     public enum QuotaTypes
     {
-        Total, Color, Print, Copy, Scan, Fax, 
+        Total, Color, Print, Copy, Scan, Fax, External, Jobs,
     }
 }
