@@ -11,5 +11,9 @@ namespace quaravan.ToolBox.Misc
         Esf = 3,
         Hp = 4,
         EbCloud = 5,
+        SOLVIMEXGENERIC = 6,
+        MINOLTA1 = 7,
+        MINOLTA2 = 8,
+        EFI = 9,
     }
 }

@@ -20,6 +20,9 @@ namespace quaravan.ToolBox.Misc
         Tabloid = 12,
         AnsiC = 13,
         AnsiD = 14,
-        AnsiE = 15
+        AnsiE = 15,
+        SRA3 = 16,
+        SRA4 = 17,
+        DL_Envelope = 18
     }
 }
