@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing.Printing;
+using System.Printing;
 using System.IO;
 using System.Management;
 using System.Security.Cryptography;
@@ -111,6 +112,15 @@ namespace quaravan.PrinterManager.Monitor
 					}
 					else if (printerName.IndexOf("\\") == -1) {
 						list2.Add(printerName);
+					}
+				}
+				// The spooler's own queue list; where neither WMI nor the installed-printer list reaches
+				// the spooler (Mono), it is the only source.
+				using (var server = new LocalPrintServer()) {
+					foreach (var queue in server.GetPrintQueues()) {
+						if (!list2.Contains(queue.Name)) {
+							list2.Add(queue.Name);
+						}
 					}
 				}
 				list2.Sort();

@@ -200,7 +200,8 @@ namespace quaravan.PrinterManager.Monitor
             processInfo.UseShellExecute = false;
             processInfo.RedirectStandardOutput = true;
             processInfo.RedirectStandardError = true;
-            processInfo.FileName = exe;
+            // Windows finds the helper in the program folder first; Mono looks only in the current one.
+            processInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + exe;
             processInfo.Arguments = "";
             var process = new Process { StartInfo = processInfo };
             process.Start();
