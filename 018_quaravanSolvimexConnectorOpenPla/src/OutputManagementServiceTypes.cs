@@ -126,8 +126,10 @@ namespace quaravan.Solvimex.Connector.OpenPlatform {
         [XmlElementAttribute("RetrievalFilter", Order=1)] public searchKeyType[] RetrievalFilter { get; set; }
     }
 
+    // Also read on its own (quaravan.WebServer's Ewb2Account parses the answer the device's browser posts).
     [System.SerializableAttribute()]
     [XmlTypeAttribute(AnonymousType=true, Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration")]
+    [XmlRootAttribute(Namespace="http://www.solvimextec.co.jp/e-STUDIO/DeviceService/DeviceConfiguration", IsNullable=false)]
     public partial class getLogResponse {
         [XmlElementAttribute(Order=0)] public getLogResponseLog Log { get; set; }
     }
