@@ -253,12 +253,12 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     get
                     {
-                        UserAccType type = EnumUtil.Parse<UserAccType>(GetAsString(BaseKeys.ACC_TYPE), UserAccType.USER);
+                        UserAccType type = EnumUtil.Parse<UserAccType>(GetAsString(BaseKeys.ACC_TYPE), UserAccType.Balance);
                         // A stored PROPERTY_CENTER value is reported as USER when ProVersion is
                         // false, but the stored value stays unchanged.
                         if (type == UserAccType.PROPERTY_CENTER && !Core.App.Installation.ProVersion)
                         {
-                            return UserAccType.USER;
+                            return UserAccType.Balance;
                         }
                         return type;
                     }
@@ -266,7 +266,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         // Without ProVersion, PROPERTY_CENTER is stored as USER, so it stays USER
                         // even after a later upgrade.
-                        var type = value == UserAccType.PROPERTY_CENTER && !Core.App.Installation.ProVersion ? UserAccType.USER : value;
+                        var type = value == UserAccType.PROPERTY_CENTER && !Core.App.Installation.ProVersion ? UserAccType.Balance : value;
                         SetString(BaseKeys.ACC_TYPE, type.ToString());
                     }
                 }

@@ -163,7 +163,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             if (oid != null && !oid.IsNull)
             {
-                return FindOne(Query.EQ(Core.DB.NVPKeys.IdKey, oid.ToBoid()));
+                return FindOne(Query.EQ(DBBson._ID, oid.ToBoid()));
             }
             return null;
         }
@@ -241,7 +241,7 @@ namespace quaravan.DataBase.Mongo.DB
             // Ids that match nothing are skipped without an error, so the returned count can be
             // lower than the list size.
             result = mongoCollection.Update(
-                Query.In(Core.DB.NVPKeys.IdKey, new BsonArray(oids)),
+                Query.In(DBBson._ID, new BsonArray(oids)),
                 Update.Set(Netcard.Keys.CARD_PROFILE_ID, profile.ToBoid()),
                 UpdateFlags.Multi,
                 WriteConcern.Acknowledged);
@@ -330,7 +330,7 @@ namespace quaravan.DataBase.Mongo.DB
             // Only the addresses are fetched, and only for the log line, before the documents are
             // removed.
             var cursor = mongoCollection
-                .FindAs<BsonDocument>(Query.In(Core.DB.NVPKeys.IdKey, new BsonArray(oids)))
+                .FindAs<BsonDocument>(Query.In(DBBson._ID, new BsonArray(oids)))
                 .SetFields(Fields.Include(new string[] { "ip" }));
             foreach (var complexBson in cursor)
             {
@@ -340,7 +340,7 @@ namespace quaravan.DataBase.Mongo.DB
                 }
             }
 
-            var result = mongoCollection.Remove(Query.In(Core.DB.NVPKeys.IdKey, new BsonArray(oids)), WriteConcern.Acknowledged);
+            var result = mongoCollection.Remove(Query.In(DBBson._ID, new BsonArray(oids)), WriteConcern.Acknowledged);
             if (!result.Ok)
             {
                 Log.Logger.General().Error("Error: " + result.ErrorMessage);
@@ -370,7 +370,7 @@ namespace quaravan.DataBase.Mongo.DB
                 // Except also removes duplicate entries from the remaining array and keeps the
                 // first occurrence of each.
                 IEnumerable<BsonValue> newArray = complexBson.GetValue(Netcard.Keys.VIRTUALQUEUES).AsBsonArray.Except(idsToDelete);
-                result = mongoCollection.Update(Query.EQ(Core.DB.NVPKeys.IdKey, complexBson.GetValue(Core.DB.NVPKeys.IdKey)),
+                result = mongoCollection.Update(Query.EQ(DBBson._ID, complexBson.GetValue(DBBson._ID)),
                                             Update.Set(Netcard.Keys.VIRTUALQUEUES, new BsonArray(newArray)));
                 // Failures are only logged, and the loop goes on with the next reader.
                 if (!result.Ok)

@@ -132,7 +132,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             if (oid != null && !oid.IsNull)
             {
-                return FindOne(Query.EQ(Core.DB.NVPKeys.IdKey, oid.ToBoid()));
+                return FindOne(Query.EQ(DBBson._ID, oid.ToBoid()));
             }
             return null;
         }
@@ -314,7 +314,7 @@ namespace quaravan.DataBase.Mongo.DB
             mongoCollection = mongoDatabase.GetCollection(CollectionName);
 
             WriteConcernResult result;
-            result = mongoCollection.Remove(Query.In(Core.DB.NVPKeys.IdKey, new BsonArray(oids)), WriteConcern.Acknowledged);
+            result = mongoCollection.Remove(Query.In(DBBson._ID, new BsonArray(oids)), WriteConcern.Acknowledged);
             if (!result.Ok)
             {
                 Log.Logger.General().Error("Error: " + result.ErrorMessage);

@@ -381,7 +381,7 @@ namespace quaravan.DataBase.Mongo.DB
                 HashSet<string> names = new HashSet<string>();
                 foreach (AdminRole role in filter.Roles)
                 {
-                    foreach (IUser user in new UserFactory().GetAllForRoles(role))
+                    foreach (IUser user in Core.DB.DataBase.UserFactory.GetAllForRoles(role))
                     {
                         names.Add(user.Name);
                     }
@@ -438,7 +438,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 foreach (OID projectOid in filter.Projects)
                 {
-                    IProject project = new ProjectFactory().FindByOID(projectOid);
+                    IProject project = Core.DB.DataBase.ProjectFactory.FindByOID(projectOid);
                     if (project != null) projectNames.Add(project.Name);
                 }
             }

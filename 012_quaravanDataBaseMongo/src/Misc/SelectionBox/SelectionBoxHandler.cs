@@ -91,8 +91,8 @@ namespace quaravan.DataBase.Mongo.Misc.SelectionBox
                 // classes silently disables them.
                 if (strategy.GetType().Name.Equals(@"UserFactory"))
                 {
-                    // An unparsable filter falls back to UserAccType.User.
-                    var accType = EnumUtil.Parse(filter, UserAccType.User);
+                    // An unparsable filter falls back to UserAccType.Balance.
+                    var accType = EnumUtil.Parse(filter, UserAccType.Balance);
                     queryCombiner.Add(Query.EQ("acc_type", accType.ToString()));
                 }
                 else if (strategy.GetType().Name.Equals(@"DepartmentFactory"))
