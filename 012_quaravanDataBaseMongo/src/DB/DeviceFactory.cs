@@ -447,11 +447,12 @@ namespace quaravan.DataBase.Mongo.DB
         public long DeleteQueuesIds(List<OID> queuesOids)
         {
             BsonArray ids = new BsonArray(queuesOids.Select(oid => oid.ToBoid()));
+            HashSet<ObjectId> removed = new HashSet<ObjectId>(queuesOids.Select(oid => oid.ToObjectId()));
             MongoCollection<BsonDocument> collection = Collection();
             long changed = 0;
             foreach (BsonDocument bson in collection.FindAs<BsonDocument>(Query.In(Device.Keys.QUEUES, ids)))
             {
-                BsonArray remaining = new BsonArray(bson[Device.Keys.QUEUES].AsBsonArray.Where(value => !ids.Contains(value)));
+                BsonArray remaining = new BsonArray(bson[Device.Keys.QUEUES].AsBsonArray.Where(value => !(value.IsObjectId && removed.Contains(value.AsObjectId))));
                 WriteConcernResult result = collection.Update(Query.EQ(DBBson._ID, bson[DBBson._ID]), Update.Set(Device.Keys.QUEUES, remaining));
                 if (!result.Ok)
                 {

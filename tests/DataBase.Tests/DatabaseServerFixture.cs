@@ -1,0 +1,112 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using quaravan.DataBase.Mongo;
+using quaravan.DataBase.Mongo.DB;
+using Xunit;
+
+namespace DataBase.Tests
+{
+    /// <summary>
+    /// The database server program (the MongoDB stand-in the DataManager starts) on a free loopback port
+    /// with its own data folder; the product's client is pointed at it and its config factory registered,
+    /// as the DataManager does at start.
+    /// </summary>
+    public sealed class DatabaseServerFixture : IDisposable
+    {
+        public readonly string DbPath = Path.Combine(Path.GetTempPath(), "database-tests-" + Guid.NewGuid().ToString("N"));
+        public readonly int Port;
+        private Process server;
+
+        public DatabaseServerFixture()
+        {
+            Directory.CreateDirectory(DbPath);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            Start();
+            MongoDbClient.SetServerAddress("127.0.0.1", Port);
+            MongoDbClient.IsAccessible = true;
+            quaravan.Core.DB.DataBase.RegisterConfigFactory(new ConfigFactory());
+        }
+
+        private static string ServerExe()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string exe = Path.Combine(dir.FullName, "out", "bin", "briritodb64.exe");
+                if (File.Exists(exe)) return exe;
+            }
+            throw new FileNotFoundException("out/bin/briritodb64.exe not found above " + AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        public void Start()
+        {
+            var info = new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --dbpath \"" + DbPath + "\" --port " + Port + " --bind_ip 127.0.0.1")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            server = Process.Start(info);
+            server.OutputDataReceived += (s, e) => { };
+            server.ErrorDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+
+            var deadline = DateTime.Now.AddSeconds(30);
+            while (DateTime.Now < deadline)
+            {
+                Assert.False(server.HasExited, "the database server exited with code " + (server.HasExited ? server.ExitCode : 0));
+                try
+                {
+                    using (var client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, Port);
+                        return;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+            throw new TimeoutException("the database server did not listen on port " + Port);
+        }
+
+        /// <summary>
+        /// Shuts the server down with the product's own shutdown command and starts it again on the same
+        /// data folder and port.
+        /// </summary>
+        public void Restart()
+        {
+            MongoDbClient.ShutDownServer();
+            Assert.True(server.WaitForExit(30000), "the database server did not stop on shutdown");
+            Start();
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!server.HasExited)
+                {
+                    MongoDbClient.ShutDownServer();
+                    if (!server.WaitForExit(15000)) server.Kill();
+                }
+            }
+            catch (Exception) { }
+            try { Directory.Delete(DbPath, true); } catch (Exception) { }
+        }
+    }
+
+    [CollectionDefinition("database")]
+    public sealed class DatabaseCollection : ICollectionFixture<DatabaseServerFixture>
+    {
+    }
+}
