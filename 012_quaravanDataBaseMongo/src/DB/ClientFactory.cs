@@ -248,7 +248,7 @@ namespace quaravan.DataBase.Mongo.DB
                 if (this.AvailableDevices.Exists((Predicate<IAvailableDevice>)(c => c.SerialNumber == serialNumber)))
                     return false;
                 BsonDocument bsonDocument = new BsonDocument();
-                bsonDocument.Add("serial_number", (BsonValue)serialNumber);
+                bsonDocument.Add("serial_number", (BsonValue)serialNumber, serialNumber != null);
                 // The local copy and the stored array are both updated so later reads in this
                 // object match the database without reloading.
                 this.bson["available_devices"].AsBsonArray.Add((BsonValue)bsonDocument);
@@ -267,7 +267,7 @@ namespace quaravan.DataBase.Mongo.DB
                 // Builds a document with only the serial number, so the removal matches only
                 // entries holding exactly that single field.
                 BsonDocument bsonDocument = new BsonDocument();
-                bsonDocument.Add("serial_number", (BsonValue)availableDevice.SerialNumber);
+                bsonDocument.Add("serial_number", (BsonValue)availableDevice.SerialNumber, availableDevice.SerialNumber != null);
                 BsonDocument element = bsonDocument;
                 this.bson["available_devices"].AsBsonArray.Remove((BsonValue)element);
                 this.PullElement("available_devices", element);
