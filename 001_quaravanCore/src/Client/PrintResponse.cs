@@ -38,7 +38,7 @@ namespace quaravan.Core.Client
 					// single print reset need it.
 					IDevice device = DataBase.DeviceFactory.FindByOID( job.PrintOrNull.DeviceID );
 
-					if ( r.Status == PrintJobStatus.AfterPrint )
+					if ( r.Status == PrintJobStatus.Printed )
 					{
 						Logger.General().Info( r.JobId, "Job successfully printed." );
 

@@ -159,7 +159,7 @@ namespace quaravan.Core.Hp
         case MediaSizeId.ANSI_A_Rotated_8point5x11in:
           return PaperFormat.LETTER_ROTATED;
         case MediaSizeId.Custom:
-        case MediaSizeId.NaIndexed:
+        case MediaSizeId.General_4x6in:
           return PaperFormat.CUSTOM;
         case MediaSizeId.JIS_B0_1030x1456mm:
           return PaperFormat.B0;
