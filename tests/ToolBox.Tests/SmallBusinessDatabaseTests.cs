@@ -11,6 +11,7 @@ using Xunit;
 
 namespace ToolBox.Tests
 {
+    [Collection("ToolBox process state")]
     public class SmallBusinessDatabaseTests
     {
         /// <summary>The database server of out/bin, started as its own process on a free loopback port.</summary>
