@@ -4,7 +4,7 @@ using System.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.PriceCalculator;
+using static quaravan.Core.Util.PriceCalculator;
 using quaravan.Solvimex.Connector.OpenPlatform;
 using quaravan.Solvimex.EventHandler.Log;
 using quaravan.ToolBox.Misc;

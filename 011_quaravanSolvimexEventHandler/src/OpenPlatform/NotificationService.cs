@@ -1,7 +1,5 @@
 using quaravan.Core;
 using quaravan.Core.App;
-using quaravan.Core.AppPool;
-using quaravan.Core.Const;
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
 using quaravan.Core.Solvimex;
@@ -203,7 +201,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 						{
 							Logger.General().Info(device.IpAddress, "User event '{0}' for {1}", userEvent.Name, user.Name);
 
-							if (userEvent.Name == quaravan.Solvimex.Connector.OpenPlatform.userEventNameType.Logout.ToString())
+							if (userEvent.Name == quaravan.Solvimex.Connector.OpenPlatform.userEventNameType.LogOut.ToString())
 							{
 								// find all workflows which are not completed for this user including current one
 								List<IEbxWorkflow> workflowList = DataBase.EbxWorkflowFactory.GetAllNotCompleted(device, user);

@@ -272,10 +272,10 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                                     // used for the later release checks and log types.
                                     if (accounting.User.Name.ToLower() != rd.Username.ToLower())
                                     {
-                                        accounting = new Accounting(DataBase.UserFactory.FindByNameOrAlias(rd.Username));
+                                        accounting = new Accounting(DataBase.UserFactory.FindByNameOrAlias(rd.Username, true));
                                     }
                                 }
-                                accounting.RecordPrint(rd, device);
+                                accounting.RecordPrint(rd, device, true);
                             }
                             wfIds.Add(entry.WorkflowId);
                         }
@@ -337,7 +337,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         RecordData rd = converter.CreateDataFromCopyLogEntry(entry, prices, wf_cop == null ? string.Empty : wf_cop.Project, wf_cop == null ? string.Empty : wf_cop.Subproject, wf_cop.WorkflowId);
                         if (rd != null)
                         {
-                            accounting.RecordCopy(rd, device);
+                            accounting.RecordCopy(rd, device, true);
                         }
                     }
                 }
@@ -350,7 +350,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         RecordData rd = converter.CreateDataFromScanLogEntry(entry, prices, wf_scn == null ? string.Empty : wf_scn.Project, wf_scn == null ? string.Empty : wf_scn.Subproject, wf_scn.WorkflowId);
                         if (rd != null)
                         {
-                            accounting.RecordScan(rd, device);
+                            accounting.RecordScan(rd, device, true);
                         }
                     }
                 }
@@ -365,7 +365,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                             RecordData rd = converter.CreateDataFromFaxLogEntry(entry, wf_fax == null ? string.Empty : wf_fax.Project, wf_fax == null ? string.Empty : wf_fax.Subproject, wf_fax.WorkflowId);
                             if (rd != null)
                             {
-                                accounting.RecordFaxSent(rd, device);
+                                accounting.RecordFaxSent(rd, device, true);
                             }
                         }
                     }
