@@ -88,6 +88,20 @@ namespace DataBase.Tests
         }
 
         [Fact]
+        public void License_NotGrantedWithoutPrinterLicences()
+        {
+            var factory = new DeviceFactory();
+            IDevice device = factory.Create("127.0.0.10", DeviceType.Hp);
+
+            device.License = true;
+
+            Assert.False(factory.FindByOID(device.Oid).License);
+            Assert.False(factory.IsLicensed(device.Oid));
+            Assert.Equal(0, factory.LicensesAssigned);
+            factory.Delete(new[] { device.Oid });
+        }
+
+        [Fact]
         public void Levels_LowEmptyAndMissingToner()
         {
             var factory = new DeviceFactory();
