@@ -120,15 +120,15 @@ namespace quaravan.DataBase.Mongo.DB
                 doc.Add("type", type.ToString());
                 doc.Add("user_id", user.Oid.ToBoid());
                 doc.Add("username", user.Name);
-                doc.Add("department", user.DepartmentName);
-                doc.Add("domain", domain);
+                doc.Add("department", user.DepartmentName, user.DepartmentName != null);
+                doc.Add("domain", domain, domain != null);
                 // The lower-cased copy supports case-insensitive sorting by name. Every create
                 // method must write it, or those records drop out of the name ordering.
                 doc.Add("username_sort", user.Name.ToLower());
                 doc.Add("value", delta);
                 doc.Add("amount", newBalance);
                 doc.Add("old_balance", oldBalance);
-                doc.Add("exec_user", execUser);
+                doc.Add("exec_user", execUser, execUser != null);
                 // This is local server time, not UTC. The period filters compare against
                 // DateTime.Now in the same way.
                 doc.Add("created", DateTime.Now);
@@ -164,13 +164,13 @@ namespace quaravan.DataBase.Mongo.DB
                 doc.Add("user_id", user.Oid.ToBoid());
                 doc.Add("username", user.Name);
                 doc.Add("username_sort", user.Name.ToLower());
-                doc.Add("department_sort", user.DepartmentName);
-                doc.Add("domain", domain);
+                doc.Add("department_sort", user.DepartmentName, user.DepartmentName != null);
+                doc.Add("domain", domain, domain != null);
                 doc.Add("value", delta);
                 doc.Add("amount", newBalance);
                 doc.Add("braintree_created", braintreeCreated);
-                doc.Add("braintree_paypal_email", paypalEmail);
-                doc.Add("braintree_paypal_name", paypalName);
+                doc.Add("braintree_paypal_email", paypalEmail, paypalEmail != null);
+                doc.Add("braintree_paypal_name", paypalName, paypalName != null);
                 doc.Add("exec_user", ActivityFactory.Braintree);
                 doc.Add("created", DateTime.Now);
 
@@ -199,15 +199,15 @@ namespace quaravan.DataBase.Mongo.DB
                 doc.Add("user_id", user.Oid.ToBoid());
                 doc.Add("username", user.Name);
                 doc.Add("username_sort", user.Name.ToLower());
-                doc.Add("department_sort", user.DepartmentName);
+                doc.Add("department_sort", user.DepartmentName, user.DepartmentName != null);
                 doc.Add("value", delta);
                 doc.Add("amount", newBalance);
                 doc.Add("braintree_created", braintreeCreated);
-                doc.Add("braintree_card_type", cardType);
-                doc.Add("braintree_card_expire", cardExpire);
+                doc.Add("braintree_card_type", cardType, cardType != null);
+                doc.Add("braintree_card_expire", cardExpire, cardExpire != null);
                 // This stores whatever card number string the caller passes, and the listing shows
                 // it in the hint text.
-                doc.Add("braintree_card_number", cardNumber);
+                doc.Add("braintree_card_number", cardNumber, cardNumber != null);
                 doc.Add("exec_user", ActivityFactory.Braintree);
                 doc.Add("created", DateTime.Now);
 
@@ -242,13 +242,13 @@ namespace quaravan.DataBase.Mongo.DB
                 doc.Add("user_id", user.Oid.ToBoid());
                 doc.Add("username", user.Name);
                 doc.Add("username_sort", user.Name.ToLower());
-                doc.Add("department_sort", user.DepartmentName);
-                doc.Add("domain", domain);
+                doc.Add("department_sort", user.DepartmentName, user.DepartmentName != null);
+                doc.Add("domain", domain, domain != null);
                 doc.Add("value", delta);
                 doc.Add("amount", newBalance);
                 doc.Add("paypal_created", paypalCreated);
-                doc.Add("paypal_payer_email", paypalEmail);
-                doc.Add("paypal_payer_name", paypalName);
+                doc.Add("paypal_payer_email", paypalEmail, paypalEmail != null);
+                doc.Add("paypal_payer_name", paypalName, paypalName != null);
                 doc.Add("exec_user", ActivityFactory.PayPal);
                 doc.Add("created", DateTime.Now);
 

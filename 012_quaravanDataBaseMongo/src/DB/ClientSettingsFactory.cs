@@ -81,7 +81,7 @@ namespace quaravan.DataBase.Mongo.DB
                     queueBson.Add(Keys.NAME, queueName);
                     // The local printer name starts out equal to the queue name.
                     queueBson.Add(Keys.LOCAL_PRINTER_NAME, queueName);
-                    queueBson.Add(Keys.PRINTER_DRIVER, printerDriver);
+                    queueBson.Add(Keys.PRINTER_DRIVER, printerDriver, printerDriver != null);
                     queueBson.Add(Keys.LOCAL_PRINT_PORT, port);
 
                     // The in-memory array is updated first so Queues reflects the new entry at

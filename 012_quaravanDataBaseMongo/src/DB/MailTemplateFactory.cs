@@ -67,8 +67,8 @@ namespace quaravan.DataBase.Mongo.DB {
                     BsonDocument bson = new BsonDocument();
                     bson.Add(MailTemplate.Keys.CONTEXT, mailTemplate.Context.ToString());
                     bson.Add(MailTemplate.Keys.ENABLED, mailTemplate.IsEnabled);
-                    bson.Add(MailTemplate.Keys.SUBJECT, mailTemplate.Subject);
-                    bson.Add(MailTemplate.Keys.HTML_DATA, mailTemplate.HtmlData);
+                    bson.Add(MailTemplate.Keys.SUBJECT, mailTemplate.Subject, mailTemplate.Subject != null);
+                    bson.Add(MailTemplate.Keys.HTML_DATA, mailTemplate.HtmlData, mailTemplate.HtmlData != null);
                     collection.Insert(bson, WriteConcern.Acknowledged);
                     return true;
                 }

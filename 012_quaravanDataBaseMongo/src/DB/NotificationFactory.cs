@@ -221,9 +221,9 @@ namespace quaravan.DataBase.Mongo.DB
                 BsonDocument newCase = new BsonDocument();
                 newCase.Add(Notification.Keys.USER_ID, user.Oid.ToBoid());
                 newCase.Add(Notification.Keys.USERNAME, user.Name);
-                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead);
-                newCase.Add(Notification.Keys.MESSAGE, message);
-                newCase.Add(Notification.Keys.OK_BUTTON, okButton);
+                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead, messageHead != null);
+                newCase.Add(Notification.Keys.MESSAGE, message, message != null);
+                newCase.Add(Notification.Keys.OK_BUTTON, okButton, okButton != null);
                 newCase.Add(Notification.Keys.CREATED, System.DateTime.Now);
 
                 WriteConcernResult dbResult;
@@ -254,10 +254,10 @@ namespace quaravan.DataBase.Mongo.DB
                 BsonDocument newCase = new BsonDocument();
                 newCase.Add(Notification.Keys.USER_ID, user.Oid.ToBoid());
                 newCase.Add(Notification.Keys.USERNAME, user.Name);
-                newCase.Add(Notification.Keys.CLIENT, client);
-                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead);
-                newCase.Add(Notification.Keys.MESSAGE, message);
-                newCase.Add(Notification.Keys.OK_BUTTON, okButton);
+                newCase.Add(Notification.Keys.CLIENT, client, client != null);
+                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead, messageHead != null);
+                newCase.Add(Notification.Keys.MESSAGE, message, message != null);
+                newCase.Add(Notification.Keys.OK_BUTTON, okButton, okButton != null);
                 newCase.Add(Notification.Keys.CREATED, System.DateTime.Now);
 
                 WriteConcernResult dbResult;
@@ -286,10 +286,10 @@ namespace quaravan.DataBase.Mongo.DB
                 MongoCollection mongoCollection = mongoDatabase.GetCollection(CollectionName);
 
                 BsonDocument newCase = new BsonDocument();
-                newCase.Add(Notification.Keys.CLIENT, client);
-                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead);
-                newCase.Add(Notification.Keys.MESSAGE, message);
-                newCase.Add(Notification.Keys.OK_BUTTON, okButton);
+                newCase.Add(Notification.Keys.CLIENT, client, client != null);
+                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead, messageHead != null);
+                newCase.Add(Notification.Keys.MESSAGE, message, message != null);
+                newCase.Add(Notification.Keys.OK_BUTTON, okButton, okButton != null);
                 newCase.Add(Notification.Keys.CREATED, System.DateTime.Now);
 
                 WriteConcernResult dbResult;

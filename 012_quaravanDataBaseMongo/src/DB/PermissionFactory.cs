@@ -1308,7 +1308,7 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                     else if (contentType == PermContentType.Group)
                     {
-                        permBson.Add("group", securityGroup.Name);
+                        permBson.Add("group", securityGroup.Name, securityGroup.Name != null);
                         permBson.Add("group_domain_guid", securityGroup.DomainGuid.ToString());
                         permBson.Add("group_guid", securityGroup.Guid.ToString());
                         permBson.Add("group_domain",    securityGroup.Domain.Oid.ToBoid());
@@ -1318,8 +1318,8 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                     else if (contentType == PermContentType.Group_Entra_Id)
                     {
-                        permBson.Add("group_entra_id_display_name", azureAdGroup.DisplayName);
-                        permBson.Add("group_entra_id_object_id", azureAdGroup.ObjectId);
+                        permBson.Add("group_entra_id_display_name", azureAdGroup.DisplayName, azureAdGroup.DisplayName != null);
+                        permBson.Add("group_entra_id_object_id", azureAdGroup.ObjectId, azureAdGroup.ObjectId != null);
                         permBson.Add("group_entra_id_domain", azureAdGroup.Domain.Oid.ToBoid());
                         permBson.Add("group_entra_id_hrn", azureAdGroup.Domain.Name + "@" + azureAdGroup.Domain.Host);
                     }

@@ -187,7 +187,7 @@ namespace quaravan.DataBase.Mongo.DB {
                     if (type == UserDeviceStatType.User) {
                         MonthlyUserStatData userData = userDeviceStat as MonthlyUserStatData;
                         userstatsBson.Add(UserDeviceStat.Keys.USERNAME, userData.Username);
-                        userstatsBson.Add(UserDeviceStat.Keys.USERFULLNAME, userData.UserFullname);
+                        userstatsBson.Add(UserDeviceStat.Keys.USERFULLNAME, userData.UserFullname, userData.UserFullname != null);
                     }
                     else if (type == UserDeviceStatType.Device) {
                         MonthlyDeviceStatData deviceData = userDeviceStat as MonthlyDeviceStatData;

@@ -49,7 +49,7 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 		var login = new BsonDocument()
 			.Add("type", user.Login.Type.ToString())
 			.Add("domain_id", (BOID)user.Login.DomainId)
-			.Add("domain_name", user.Login.DomainName)
+			.Add("domain_name", user.Login.DomainName, user.Login.DomainName != null)
 			.Add("password", (String.IsNullOrEmpty(user.Login.Password)) ? "" : user.Login.Password)
 			.Add("guid", (String.IsNullOrEmpty(user.Login.Guid)) ? "" : user.Login.Guid);
 		userBson.Add("login", login);
