@@ -66,9 +66,9 @@ namespace quaravan.DataBase.Mongo.DB
 
             public WorkflowEventNameType Status
             {
-                // Unknown or missing status strings fall back to Operator_WF_Initiated rather than
+                // Unknown or missing status strings fall back to Ready rather than
                 // throwing, so a corrupt status reads as a freshly started workflow.
-                get { return EnumUtil.Parse(GetAsString(Keys.STATUS), WorkflowEventNameType.Operator_WF_Initiated); }
+                get { return EnumUtil.Parse(GetAsString(Keys.STATUS), WorkflowEventNameType.Ready); }
                 set { SetString(Keys.STATUS, value.ToString()); }
             }
 
@@ -174,14 +174,14 @@ namespace quaravan.DataBase.Mongo.DB
             if ((user != null) && (device != null))
             {
                 // "Not completed" means every non-logout workflow for this user and device whose
-                // status is anything other than Device_SafetyCheck_Passed. Deletion-marked
+                // status is anything other than Complete. Deletion-marked
                 // documents are not filtered out here, unlike in the active-job queries.
                 var bsons = collection.FindAs<BsonDocument>(
                     Query.And(
                         Query.EQ(Keys.USER_ID, user.Oid.ToBoid()),
                         Query.EQ(Keys.DEVICE_ID, device.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
-                        Query.NE(Keys.STATUS, WorkflowEventNameType.Device_SafetyCheck_Passed.ToString())));
+                        Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString())));
                 // This is sorted by workflow id rather than creation time, unlike the other list
                 // queries.
                 bsons.SetSortOrder(SortBy.Ascending(Keys.WORKFLOW_ID));
@@ -212,14 +212,14 @@ namespace quaravan.DataBase.Mongo.DB
         public List<IEbxWorkflow> GetAllToHandle()
         {
             var workflows = new List<IEbxWorkflow>();
-            // Picks up finished non-logout workflows, meaning status Device_SafetyCheck_Passed,
+            // Picks up finished non-logout workflows, meaning status Complete,
             // across all users and devices.
             var bsons = new MongoDbClient().GetDatabase()
                 .GetCollection(CollectionName)
                 .FindAs<BsonDocument>(
                     Query.And(
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
-                        Query.EQ(Keys.STATUS, WorkflowEventNameType.Device_SafetyCheck_Passed.ToString()))
+                        Query.EQ(Keys.STATUS, WorkflowEventNameType.Complete.ToString()))
                         );
             // The device order groups each device's workflows together.
             bsons.SetSortOrder(SortBy.Ascending(Keys.DEVICE_ID));
@@ -261,7 +261,7 @@ namespace quaravan.DataBase.Mongo.DB
                     Query.And(
                         Query.EQ(Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
-                        Query.NE(Keys.STATUS, WorkflowEventNameType.Device_SafetyCheck_Passed.ToString()),
+                        Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString()),
                         Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value)
                         )
                     ).Count();
@@ -279,7 +279,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NE(Keys.DEVICE_ID, device.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
-                        Query.NE(Keys.STATUS, WorkflowEventNameType.Device_SafetyCheck_Passed.ToString()),
+                        Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString()),
                         Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value)
                         )
                     ).Count();
@@ -296,7 +296,7 @@ namespace quaravan.DataBase.Mongo.DB
                     Query.And(
                         Query.EQ(Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
-                        Query.NE(Keys.STATUS, WorkflowEventNameType.Device_SafetyCheck_Passed.ToString()),
+                        Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString()),
                         Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value)
                         )
                     );
@@ -362,9 +362,9 @@ namespace quaravan.DataBase.Mongo.DB
                 wfBson[Keys.DEVICE_ID] = device.Oid.ToBoid();
                 wfBson["device_id_hrn"] = device.UniqueIdentifier;
                 wfBson[Keys.TYPE] = type.ToString();
-                // Every new workflow starts as Operator_WF_Initiated, the same value the Status
+                // Every new workflow starts as Ready, the same value the Status
                 // getter falls back to.
-                wfBson[Keys.STATUS] = WorkflowEventNameType.Operator_WF_Initiated.ToString();
+                wfBson[Keys.STATUS] = WorkflowEventNameType.Ready.ToString();
                 wfBson[Keys.CREATED] = createdDateTime;
 
                 // Nothing here prevents a second document with the same workflow id, user and

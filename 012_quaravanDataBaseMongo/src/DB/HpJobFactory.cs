@@ -218,7 +218,7 @@ namespace quaravan.DataBase.Mongo.DB
 				{
 					// A missing or unparsable duplex mode reads as one-sided; setting it does not
 					// touch LastActive.
-					return EnumUtil.Parse(GetAsString("duplex_mode"), EbxDuplexMode.OneSided);
+					return EnumUtil.Parse(GetAsString("duplex_mode"), EbxDuplexMode.Simplex);
 				}
 				set
 				{

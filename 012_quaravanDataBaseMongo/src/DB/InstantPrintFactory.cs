@@ -73,9 +73,9 @@ namespace quaravan.DataBase.Mongo.DB
                         entries.Add(new BsonDocument()
                         {
                             {QueueDeviceRelationBson.BaseKeys.QUEUE_ID, relation.QueueId.ToBoid()},
-                            {"queue_id_hrn", queueId_Hrn},
+                            {"queue_id_hrn", queueId_Hrn, queueId_Hrn != null},
                             {QueueDeviceRelationBson.BaseKeys.DEVICE_ID, relation.DeviceId.ToBoid()},
-                            {"device_id_hrn", deviceId_Hrn},
+                            {"device_id_hrn", deviceId_Hrn, deviceId_Hrn != null},
                             {QueueDeviceRelationBson.BaseKeys.DURATION, relation.Duration},
                             {QueueDeviceRelationBson.BaseKeys.END_TIME, relation.EndTime}
                         });
@@ -283,9 +283,9 @@ namespace quaravan.DataBase.Mongo.DB
                     bsonQueueDeviceRelations.Add(new BsonDocument()
                     {
                         {InstantPrint.QueueDeviceRelationBson.BaseKeys.QUEUE_ID, queueDeviceRelation.QueueId.ToBoid()},
-                        {"queue_id_hrn", queueId_Hrn},
+                        {"queue_id_hrn", queueId_Hrn, queueId_Hrn != null},
                         {InstantPrint.QueueDeviceRelationBson.BaseKeys.DEVICE_ID, queueDeviceRelation.DeviceId.ToBoid()},
-                        {"device_id_hrn", deviceId_Hrn},
+                        {"device_id_hrn", deviceId_Hrn, deviceId_Hrn != null},
                         {InstantPrint.QueueDeviceRelationBson.BaseKeys.DURATION, queueDeviceRelation.Duration},
                         {InstantPrint.QueueDeviceRelationBson.BaseKeys.END_TIME, queueDeviceRelation.EndTime}
                     });
@@ -293,7 +293,7 @@ namespace quaravan.DataBase.Mongo.DB
                     BsonDocument bsonDocument = new BsonDocument()
                     {
                         {InstantPrint.Keys.USER_ID, userId.ToBoid()},
-                        {"user_id_hrn", user.Fullname},
+                        {"user_id_hrn", user.Fullname, user.Fullname != null},
                         {InstantPrint.Keys.QUEUE_DEVICE_RELATIONS, bsonQueueDeviceRelations}
                     };
 
