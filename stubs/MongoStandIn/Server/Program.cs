@@ -22,6 +22,11 @@ namespace MongoStandIn.Server
         private static Storage storage;
         private static string logPath;
         private static TextWriter logWriter;
+        private static TcpListener listener;
+        private static volatile bool stopping;
+
+        [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "_exit")]
+        private static extern void UnixExit(int status);
 
         private static int Main(string[] args)
         {
@@ -44,7 +49,7 @@ namespace MongoStandIn.Server
                 return 100;
             }
 
-            var listener = new TcpListener(address, port);
+            listener = new TcpListener(address, port);
             try
             {
                 // As mongod: a port left in TIME_WAIT by the last run can be bound again, a port in use cannot.
@@ -60,13 +65,32 @@ namespace MongoStandIn.Server
                 return 48;
             }
             Log("waiting for connections on port " + port);
-            while (true)
+            while (!stopping)
             {
                 TcpClient client;
                 try { client = listener.AcceptTcpClient(); }
-                catch (SocketException) { continue; }
+                catch (Exception) when (!stopping) { continue; }
+                catch (Exception) { break; }
                 new Thread(() => Serve(client)) { IsBackground = true, Name = "conn" }.Start();
             }
+            return 0;
+        }
+
+        /// <summary>
+        /// Ends the process after shutdown, the data being on disk: the listener is closed so Main returns. Mono's
+        /// Environment.Exit from a connection thread can hang while the main thread waits in accept, so the
+        /// process is ended by the system call when it has not gone after a few seconds.
+        /// </summary>
+        private static void Stop()
+        {
+            stopping = true;
+            new Thread(() =>
+            {
+                Thread.Sleep(3000);
+                try { UnixExit(0); }
+                catch (Exception) { Environment.Exit(0); }
+            }) { IsBackground = true, Name = "exit" }.Start();
+            listener.Stop();
         }
 
         private static bool Listening(IPAddress address, int port)
@@ -159,6 +183,8 @@ namespace MongoStandIn.Server
                         {
                             reply = new BsonDocument { { "ok", 0 }, { "errmsg", ex.GetType().Name + ": " + ex.Message }, { "code", 1 } };
                         }
+                        // The shutdown command is not answered: the client sees its connection close.
+                        if (reply == null) return;
                         var answer = reply.ToBson();
                         stream.Write(answer, 0, answer.Length);
                     }
@@ -194,6 +220,7 @@ namespace MongoStandIn.Server
             string db = command.GetValue("$db", "test").AsString;
             lock (sync)
             {
+                if (stopping) throw new ServerException("interrupted at shutdown", 11600);
                 switch (name)
                 {
                     case "find": return Find(db, command);
@@ -228,7 +255,7 @@ namespace MongoStandIn.Server
                         Log("shutdown: going to close listening sockets and flush data files");
                         storage.Close();
                         Log("dbexit: rc: 0");
-                        Environment.Exit(0);
+                        Stop();
                         return null;
                     default:
                         throw new ServerException("no such command: '" + name + "'", 59);
