@@ -1,5 +1,4 @@
 using quaravan.Core.App;
-using quaravan.Core.App.Plugins;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
 using quaravan.Core.Hp;
@@ -125,7 +124,7 @@ namespace quaravan.Hp.EventHandler
                     else
                     {
                         userByHpCredentialSet = new Authentication().AuthenticateByCard(cardId);
-                        session = HpLoginLogout.LoginEmbedded(device, userByHpCredentialSet, true, HpLoginCaller.AccessoriesServiceCallback);
+                        session = HpLoginLogout.LoginEmbedded(device, userByHpCredentialSet, true, HpLoginCaller.Card);
                     }
                 }
                 catch (AuthException ex)
@@ -310,7 +309,7 @@ namespace quaravan.Hp.EventHandler
                 {
                     // Once the reader has opened, it is explicitly opened and put into reading,
                     // which makes later keystroke reports arrive.
-                    if (ownedAccessoryEventData.eventCode == OwnedAccessoryEventCode.AccessoryOpenedSuccessfully)
+                    if (ownedAccessoryEventData.eventCode == OwnedAccessoryEventCode.ContextCreated)
                     {
                         new HpConnector(device).AccessoryHidOpen(accessoryContextId);
                         new HpConnector(device).AccessoryHidStartReading(accessoryContextId, serverContextId);

@@ -30,7 +30,7 @@ namespace quaravan.Hp.EventHandler
                 if (device == null)
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.unknown_device"), serverContextId);
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
 
                     Log.Logger.General().Error(serverContextId, postPromptResult.failureMessage);
                     EventLogger.Error("hp.event.user.login.fail", new string[] { serverContextId, postPromptResult.failureMessage });
@@ -40,7 +40,7 @@ namespace quaravan.Hp.EventHandler
                 if (device.HpOrNull == null)
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.hp_device"), serverContextId);
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
 
                     Log.Logger.General().Error(serverContextId, postPromptResult.failureMessage);
                     EventLogger.Error("hp.event.user.login.fail", new string[] { serverContextId, postPromptResult.failureMessage });
@@ -52,9 +52,9 @@ namespace quaravan.Hp.EventHandler
                 if (!device.IsLicensedOrTrial())
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.no_license"), serverContextId);
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
-                    device.HpOrNull.LastPage = HpPage.Unknown;
-                    Core.Hp.HpLoginLogout.Logout(device, HpLogoutCaller.HpEvent, "!device.IsLicensedOrTrial");
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
+                    device.HpOrNull.LastPage = HpPage.UNKNOWN;
+                    Core.Hp.HpLoginLogout.Logout(device, HpLogoutCaller.SignoutNotification, "!device.IsLicensedOrTrial");
 
                     Log.Logger.General().Error(serverContextId, postPromptResult.failureMessage);
                     EventLogger.Error("hp.event.user.login.fail", new string[] { serverContextId, postPromptResult.failureMessage });
@@ -66,12 +66,12 @@ namespace quaravan.Hp.EventHandler
 
                 // A session still in the Unknown state means the card was not recognized. Its jobs
                 // and the session itself are removed so the next tap starts clean.
-                var userSessionTmp = DataBase.EbxSessionFactory.FindSession(device, EbxSessionStatus.Unknown);
+                var userSessionTmp = DataBase.EbxSessionFactory.FindSession(device, EbxSessionStatus.HpUnknownCard);
                 if (userSessionTmp != null)
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + Text.GetText("hp.login.unknown_card");
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
-                    device.HpOrNull.LastPage = HpPage.Unknown;
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
+                    device.HpOrNull.LastPage = HpPage.UNKNOWN;
                     DataBase.HpJobFactory.RemoveAllHpJobs(userSessionTmp);
                     DataBase.EbxSessionFactory.DeleteHpSession(userSessionTmp);
 
@@ -83,8 +83,8 @@ namespace quaravan.Hp.EventHandler
                 if (session == null)
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.no_session"), serverContextId);
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
-                    device.HpOrNull.LastPage = HpPage.Unknown;
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
+                    device.HpOrNull.LastPage = HpPage.UNKNOWN;
 
                     Log.Logger.General().Error(serverContextId, postPromptResult.failureMessage);
                     EventLogger.Error("hp.event.user.login.fail", new string[] { serverContextId, postPromptResult.failureMessage });
@@ -96,8 +96,8 @@ namespace quaravan.Hp.EventHandler
                 if (user == null)
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.unknown_user"), serverContextId);
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
-                    device.HpOrNull.LastPage = HpPage.Unknown;
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
+                    device.HpOrNull.LastPage = HpPage.UNKNOWN;
 
                     EventLogger.Error("hp.event.user.login.fail", new string[] { serverContextId, postPromptResult.failureMessage });
                     return postPromptResult;
@@ -119,7 +119,7 @@ namespace quaravan.Hp.EventHandler
 
                 postPromptResult.authenticationInfo.userPreferences.languageCode = Core.Hp.HpTools.GetLanguageCodeFromLang(user.Language);
 
-                postPromptResult.resultCode = PostPromptResultCode.Success;
+                postPromptResult.resultCode = PostPromptResultCode.Succeeded;
 
                 return postPromptResult;
             }
@@ -131,12 +131,12 @@ namespace quaravan.Hp.EventHandler
                 {
                     PostPromptResult postPromptResult = new PostPromptResult();
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.login.error"), e.Message);
-                    postPromptResult.resultCode = PostPromptResultCode.Cancel;
+                    postPromptResult.resultCode = PostPromptResultCode.Canceled;
 
                     try
                     {
                         var device = DataBase.DeviceFactory.FindByIpOrResolvedIp(serverContextId);
-                        device.HpOrNull.LastPage = HpPage.Unknown;
+                        device.HpOrNull.LastPage = HpPage.UNKNOWN;
                     }
                     catch (Exception) { }
                     EventLogger.Error("hp.login.error", new string[] { serverContextId, postPromptResult.failureMessage });
@@ -160,7 +160,7 @@ namespace quaravan.Hp.EventHandler
                 Log.Logger.General().Info(serverContextId, "GetPrePromptResult for " + authenticationContextId);
 
                 OXPd.Service.AuthenticationAgent.PrePromptResult prePromptResult = new OXPd.Service.AuthenticationAgent.PrePromptResult();
-                prePromptResult.resultCode = PrePromptResultCode.Success;
+                prePromptResult.resultCode = PrePromptResultCode.Succeeded;
 
                 return prePromptResult;
             }
@@ -187,9 +187,9 @@ namespace quaravan.Hp.EventHandler
 
                 // The page is reset before the session lookup, so it is cleared even when no
                 // session is found.
-                device.HpOrNull.LastPage = HpPage.Unknown;
+                device.HpOrNull.LastPage = HpPage.UNKNOWN;
 
-                var session = DataBase.EbxSessionFactory.FindSession(device, EbxSessionStatus.Ok);
+                var session = DataBase.EbxSessionFactory.FindSession(device, EbxSessionStatus.OK);
                 if (session == null)
                 {
                     Log.Logger.General().Error(device.IpAddress, "Can't find session for device");
@@ -197,7 +197,7 @@ namespace quaravan.Hp.EventHandler
                 }
 
                 // Logout runs only when an OK session exists on the device.
-                Core.Hp.HpLoginLogout.Logout(device, HpLogoutCaller.HpEvent, "SignOutNotification");
+                Core.Hp.HpLoginLogout.Logout(device, HpLogoutCaller.SignoutNotification, "SignOutNotification");
             }
             catch (Exception ex)
             {

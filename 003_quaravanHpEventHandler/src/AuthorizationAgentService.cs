@@ -1,5 +1,4 @@
 using quaravan.Core.App;
-using quaravan.Core.App.Plugins;
 using quaravan.Core.App.SecurityGroups;
 using quaravan.Core.DB;
 using quaravan.Core.Hp;
@@ -133,7 +132,7 @@ namespace quaravan.Hp.EventHandler
                     {
                         string permisisonNameInTuiTables = Core.DB.Device.HpPermission.GetKeyFromName(validName);
                         permisisonNameInTuiTables = Core.DB.Device.HpPermission.HandleTopLevelButtonPermission(devicepermission, device, permisisonNameInTuiTables);
-                        if (Core.DB.DataBase.PermissionFactory.CheckUserHpPermission(user, userSecurityGroups, device, permisisonNameInTuiTables) == PermissionCheckerResult.Approved)
+                        if (Core.DB.DataBase.PermissionFactory.CheckUserHpPermission(user, userSecurityGroups, device, permisisonNameInTuiTables) == PermissionCheckerResult.OK)
                         {
                             userPermissionsArray.Add(devicepermission.Guid);
                         }
@@ -141,7 +140,7 @@ namespace quaravan.Hp.EventHandler
                 }
                 userAuthorizationResult.userPermissionSet = userPermissionsArray.ToArray();
                 // Marks the home page as reached only after a successful authorization.
-                device.HpOrNull.LastPage = HpPage.Home;
+                device.HpOrNull.LastPage = HpPage.MFP;
                 return userAuthorizationResult;
 
             }

@@ -27,18 +27,17 @@ namespace quaravan.Hp.EventHandler
                 {
                     switch (copyJobEventData.status.resultCode)
                     {
-                        case JobResultCode.JOB_COMPLETED:
-                        case JobResultCode.JOB_COMPLETED_WITH_WARNING:
-                            hpJob.Status = HpJobStatus.Completed;
+                        case JobResultCode.Succeeded:
+                            hpJob.Status = HpJobStatus.Printed;
                             break;
-                        case JobResultCode.JOB_CANCELED:
-                            hpJob.Status = HpJobStatus.Deleted;
+                        case JobResultCode.Canceled:
+                            hpJob.Status = HpJobStatus.Cancelled;
                             break;
-                        case JobResultCode.JOB_FAILED:
-                            hpJob.Status = HpJobStatus.Failed;
+                        case JobResultCode.Failed:
+                            hpJob.Status = HpJobStatus.Error;
                             break;
-                        case JobResultCode.LAST_SHEET_COMPLETING:
-                            hpJob.Status = HpJobStatus.InProgress;
+                        case JobResultCode.Active:
+                            hpJob.Status = HpJobStatus.Printing;
                             break;
                         default:
                             throw new ArgumentOutOfRangeException();

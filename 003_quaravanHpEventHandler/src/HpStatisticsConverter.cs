@@ -50,7 +50,7 @@ namespace quaravan.Hp.EventHandler
                 rd.DomainName = domain.Name;
             }
             rd.Device = device.IpAddress;
-            rd.DeviceType = RecordDeviceType.Touchscreen;
+            rd.DeviceType = RecordDeviceType.HP;
             rd.WorkflowID = hpGuid;
             rd.SubmissionTime = jobStatisticsData.jobInfo.jobStartedTimestamp.time;
             rd.FinishTime = jobStatisticsData.jobInfo.jobDoneTimestamp.time;
@@ -176,7 +176,7 @@ namespace quaravan.Hp.EventHandler
                 rd.DomainName = domain.Name;
             }
             rd.Device = device.IpAddress;
-            rd.DeviceType = RecordDeviceType.Touchscreen;
+            rd.DeviceType = RecordDeviceType.HP;
             try
             {
                 rd.WorkflowID = hpGuid;
@@ -197,11 +197,11 @@ namespace quaravan.Hp.EventHandler
 
                 // Scan job types other than Scan4Mail and Scan4Net leave Cost at its initial
                 // value.
-                if (hpJobType == HpJobType.Scan4Mail)
+                if (hpJobType == HpJobType.SCAN_4_MAIL)
                 {
                     rd.Cost += new PriceCalculator().GetScan4MailPriceTallezo(priceTable, rd.ScanPages);
                 }
-                else if (hpJobType == HpJobType.Scan4Net)
+                else if (hpJobType == HpJobType.SCAN_4_NET)
                 {
                     rd.Cost += new PriceCalculator().GetScan4NetPriceTallezo(priceTable, rd.ScanPages);
                 }
@@ -228,7 +228,7 @@ namespace quaravan.Hp.EventHandler
             print.Format = HpTools.ConvertFromHpMediaSize(printedSheetSet.mediaSizeId);
             // An unrecognised media size falls back to the configured default format, so it is
             // still priced.
-            if (print.Format == PaperFormat.PF_ND)
+            if (print.Format == PaperFormat.Unknown)
             {
                 print.Format = Config.DefaultPaperFormat;
             }
@@ -240,17 +240,17 @@ namespace quaravan.Hp.EventHandler
                 // mono front is priced as black and white.
                 if (printedSheetSet.frontImpressionClassification == ImpressionClassification.Color)
                 {
-                    print.ColorMode = quaravan.ToolBox.Misc.RecordColorMode.AutoRgb;
+                    print.ColorMode = quaravan.ToolBox.Misc.RecordColorMode.FullColor;
                     print.Color = true;
                 }
                 else
                 {
-                    print.ColorMode = quaravan.ToolBox.Misc.RecordColorMode.Bw;
+                    print.ColorMode = quaravan.ToolBox.Misc.RecordColorMode.Monochrome;
                 }
             }
             else
             {
-                print.ColorMode = quaravan.ToolBox.Misc.RecordColorMode.Bw;
+                print.ColorMode = quaravan.ToolBox.Misc.RecordColorMode.Monochrome;
             }
             print.Duplex = (printedSheetSet.plex == Plex.Duplex);
 

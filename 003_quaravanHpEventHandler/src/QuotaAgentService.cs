@@ -122,7 +122,7 @@ namespace quaravan.Hp.EventHandler
                 //service production blocked
                 if (ebxSession.BudgetTotal < device.HpOrNull.OverrunBalance)
                 {
-                    result.prePromptAction = PrePromptAction.Abort;
+                    result.prePromptAction = PrePromptAction.Stop;
                     result.message = new DialogMessage(Text.GetTextEwb("hp.message.page.title_warning"), string.Format(Text.GetTextEwb("hp.general.no_balance"), new CurrencyBuilder().Create(ebxSession.BudgetTotal, true), new CurrencyBuilder().Create(device.HpOrNull.OverrunBalance, true)));
                     return result;
                 }
@@ -150,7 +150,7 @@ namespace quaravan.Hp.EventHandler
                     // This holds a single entry, so A3 is the only size priced separately. Every
                     // other size falls back to the scaled A4 defaults.
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes = new ImpressionCostsByMediaSize[] { new ImpressionCostsByMediaSize() };
-                    result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].mediaSize = MediaSizeId.ISOA3;
+                    result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].mediaSize = MediaSizeId.ISO_A3_297x420mm;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].blankDuplexSideCost = priceTable.CopyA3;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].blankSimplexSideCost = priceTable.CopyA3;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].colorDuplexImpressionCost = priceTable.CopyA3Color;
@@ -170,7 +170,7 @@ namespace quaravan.Hp.EventHandler
                     result.jobProcessingLimits.impressionCosts.defaultMonoSimplexImpressionCost = priceTable.PrintA4;
                     result.jobProcessingLimits.impressionCosts.multiplyDefaultsByA4EquivalentFactor = true;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes = new ImpressionCostsByMediaSize[] { new ImpressionCostsByMediaSize() };
-                    result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].mediaSize = MediaSizeId.ISOA3;
+                    result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].mediaSize = MediaSizeId.ISO_A3_297x420mm;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].blankDuplexSideCost = priceTable.PrintA3;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].blankSimplexSideCost = priceTable.PrintA3;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].colorDuplexImpressionCost = priceTable.PrintA3Color;
@@ -178,7 +178,7 @@ namespace quaravan.Hp.EventHandler
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].monoDuplexImpressionCost = priceTable.PrintA3;
                     result.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].monoSimplexImpressionCost = priceTable.PrintA3;
                 }
-                else if (hpJobType == HpJobType.SCAN_MAIL)
+                else if (hpJobType == HpJobType.SCAN_4_MAIL)
                 {
                     result.jobProcessingLimits = new JobProcessingLimits();
                     result.jobProcessingLimits.impressionCosts = new ImpressionCosts();
@@ -191,7 +191,7 @@ namespace quaravan.Hp.EventHandler
                     result.jobProcessingLimits.impressionCosts.defaultMonoDuplexImpressionCost = priceTable.Scan4Mail;
                     result.jobProcessingLimits.impressionCosts.defaultMonoSimplexImpressionCost = priceTable.Scan4Mail;
                 }
-                else if (hpJobType == HpJobType.SCAN_NETWORK)
+                else if (hpJobType == HpJobType.SCAN_4_NET)
                 {
                     result.jobProcessingLimits = new JobProcessingLimits();
                     result.jobProcessingLimits.impressionCosts = new ImpressionCosts();
@@ -231,7 +231,7 @@ namespace quaravan.Hp.EventHandler
                 result.creditsDisplayCriteria.scalingFactor = (float)(1.0 / Math.Pow(10, Config.CurrencyDigitsAfterDecimal));
                 // When the running cost reaches totalCredits, the device cancels the job and shows
                 // this warning. No later prompt is consulted.
-                result.jobProcessingLimits.limitReachedAction = LimitReachedAction.LimitReachedCancel;
+                result.jobProcessingLimits.limitReachedAction = LimitReachedAction.Stop;
                 result.jobProcessingLimits.limitReachedMessage = new DialogMessage();
                 result.jobProcessingLimits.limitReachedMessage.header = Text.GetTextEwb("hp.message.page.title_warning");
                 result.jobProcessingLimits.limitReachedMessage.body = Text.GetTextEwb("hp.general.no_balance_limit");
@@ -252,7 +252,7 @@ namespace quaravan.Hp.EventHandler
             {
                 Logger.General("GetStartJobPostPromptResult", "C:\\workspace_vs\\Projects\\bririTo\\Hp.EventHandler\\QuotaAgentService.cs").Error(serverContextId, "GetStartJobPrePromptResult -> not used");
                 // This prompt is always answered with Abort.
-                return new StartJobPostPromptResult() { postPromptAction = PostPromptAction.Abort };
+                return new StartJobPostPromptResult() { postPromptAction = PostPromptAction.Stop };
             }
             catch (Exception ex)
             {
@@ -268,7 +268,7 @@ namespace quaravan.Hp.EventHandler
             {
                 Logger.General("GetLimitReachedPostPromptResult", "C:\\workspace_vs\\Projects\\bririTo\\Hp.EventHandler\\QuotaAgentService.cs").Error(serverContextId, "GetLimitReachedPostPromptResult -> not used");
                 // This prompt is always answered with Abort.
-                return new LimitReachedPostPromptResult() { postPromptAction = PostPromptAction.Abort };
+                return new LimitReachedPostPromptResult() { postPromptAction = PostPromptAction.Stop };
             }
             catch (Exception ex)
             {
@@ -378,15 +378,15 @@ namespace quaravan.Hp.EventHandler
 
             // A scan is a mail scan only when its destinations convert to the mail type. Every
             // other scan destination is priced as a network scan.
-            if (jobData.jobCategory == JobCategory.Scan)
+            if (jobData.jobCategory == JobCategory.DigitalSend)
             {
-                if (HpTools.ConvertScanJobType(jobData.destinations) == HpJobType.SCAN_MAIL)
+                if (HpTools.ConvertScanJobType(jobData.destinations) == HpJobType.SCAN_4_MAIL)
                 {
-                    return HpJobType.SCAN_MAIL;
+                    return HpJobType.SCAN_4_MAIL;
                 }
-                return HpJobType.SCAN_NETWORK;
+                return HpJobType.SCAN_4_NET;
             }
-            else if (jobData.jobCategory == JobCategory.Copy && jobData.dataSource == JobDataSource.Tallezo)
+            else if (jobData.jobCategory == JobCategory.Print && jobData.dataSource == JobDataSource.Scanner)
             {
                 return HpJobType.COPY;
             }

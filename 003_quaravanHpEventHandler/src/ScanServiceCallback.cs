@@ -50,10 +50,10 @@ namespace quaravan.Hp.EventHandler
                     switch (scanJobEventData.status.resultCode)
                     {
                         case ResultCode.SUCCESS:
-                            hpJob.Status = HpJobStatus.PROCESSED;
+                            hpJob.Status = HpJobStatus.Printed;
                             break;
                         case ResultCode.CANCEL:
-                            hpJob.Status = HpJobStatus.PROCESSING_CANCELED;
+                            hpJob.Status = HpJobStatus.Cancelled;
                             Logger.General("ScanJobEvent", "C:\\workspace_vs\\Projects\\bririTo\\Hp.EventHandler\\ScanServiceCallback.cs").Info(device.IpAddress, "Scan cancelled. Will remove HpJob (" + scanJobEventData.jobId + ") in " + Config.HpScanCanceledWaitDeleteHpJob + " ms.");
                             // The cancelled job is removed on a separate named thread after the
                             // configured number of milliseconds, so the callback returns straight
@@ -83,7 +83,7 @@ namespace quaravan.Hp.EventHandler
                         // leave the status unchanged but are still logged below.
                         case ResultCode.ERROR:
                         case ResultCode.JOB_ERROR:
-                            hpJob.Status = HpJobStatus.PROCESSING_STOPPED;
+                            hpJob.Status = HpJobStatus.Error;
                             break;
                     }
 

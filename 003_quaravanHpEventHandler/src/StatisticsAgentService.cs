@@ -85,7 +85,7 @@ namespace quaravan.Hp.EventHandler
 
                     if (!string.IsNullOrEmpty(usernameAuth))
                     {
-                        user = DataBase.UserFactory.FindByNameOrAlias(usernameAuth);
+                        user = DataBase.UserFactory.FindByNameOrAlias(usernameAuth, true);
                     }
                 }
                 else
@@ -121,7 +121,7 @@ namespace quaravan.Hp.EventHandler
                 var priceTable = DataBase.PriceTableFactory.GetForDeviceOrDefault(device);
                 var accounting = new Accounting(user);
 
-                if (jobstat.jobInfo.jobCategory == JobCategory.Scan)
+                if (jobstat.jobInfo.jobCategory == JobCategory.DigitalSend)
                 {
                     var scanData = converter.CreateDataFromScanOperationLog(jobstat, hpGuid, priceTable, (hpJob == null) ? HpTools.ConvertScanJobType(jobstat.jobInfo.jobDestinations) : hpJob.Type);
 
@@ -135,7 +135,7 @@ namespace quaravan.Hp.EventHandler
                         Logger.General(nameof(EndJobNotification)).Info(serverContextId, "scanData == null. No accounting.");
                     }
                 }
-                else if (jobstat.jobInfo.jobCategory == JobCategory.Print && jobstat.jobInfo.jobDataSource == JobDataSource.Copy)
+                else if (jobstat.jobInfo.jobCategory == JobCategory.Print && jobstat.jobInfo.jobDataSource == JobDataSource.Scanner)
                 {
                     var copyData = converter.CreateDataFromPrintOperationLog(jobstat, hpGuid, priceTable, RecordType.Copy, out _);
 
@@ -364,7 +364,7 @@ namespace quaravan.Hp.EventHandler
 
                     if (HpTools.IsMoneyModeEnabled(device, user))
                     {
-                        DataBase.EbxSessionFactory.ReduceBudgetAndBalance(session, user, device, price, (hpJob != null) ? hpJob.Type : HpJobType.RemoteImage, Config.AccountingPriority);
+                        DataBase.EbxSessionFactory.ReduceBudgetAndBalance(session, user, device, price, (hpJob != null) ? hpJob.Type : HpJobType.UNKNOWN, Config.AccountingPriority);
 
                         if (session.BudgetTotal - overrunPrice <= 0)
                         {
@@ -460,7 +460,7 @@ namespace quaravan.Hp.EventHandler
 
                         int price;
 
-                        if (hpJob.Type == HpJobType.Email)
+                        if (hpJob.Type == HpJobType.SCAN_4_MAIL)
                         {
                             price = priceCalculator.GetScan4MailPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), duplex: 1);
                         }
