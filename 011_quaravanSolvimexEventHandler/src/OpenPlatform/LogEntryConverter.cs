@@ -53,7 +53,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
 
             data.Device = device.UniqueIdentifier;
-            data.DeviceType = RecordDeviceType.MainDevice;
+            data.DeviceType = RecordDeviceType.Ebx;
 
             data.WorkflowID = printLog.WorkflowId;
 
@@ -206,7 +206,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
 
             data.Device = device.UniqueIdentifier;
-            data.DeviceType = RecordDeviceType.MainDevice;
+            data.DeviceType = RecordDeviceType.Ebx;
 
             data.Project = project;
             data.Subproject = subproject;
@@ -237,7 +237,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
             catch (Exception ex)
             {
-                Logger.General().Error(device.UniqueIdentifier, "Error while parsing copylog for workflowID: " + workflowId + " for user " + user.Name + ". CopyLog=" + copyLog.ObjectToJson() + Environment.NewLine + " Exception =" + ex);
+                Logger.General().Error(device.UniqueIdentifier, "Error while parsing copylog for workflowID: " + workflowId + " for user " + user.Name + ". CopyLog=" + Tools.ObjectToJson(copyLog) + Environment.NewLine + " Exception =" + ex);
 
                 return null;
             }
@@ -267,7 +267,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
 
             data.Device = device.UniqueIdentifier;
-            data.DeviceType = RecordDeviceType.MainDevice;
+            data.DeviceType = RecordDeviceType.Ebx;
             try
             {
                 data.WorkflowID = scanLog.WorkflowId;
@@ -307,7 +307,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
             catch (Exception ex)
             {
-                Logger.General().Error(device.UniqueIdentifier, "Error while parsing scanlog for workflowID: " + workflowId + " for user " + user.Name + ". ScanLog=" + scanLog.ObjectToJson() + Environment.NewLine + " Exception =" + ex);
+                Logger.General().Error(device.UniqueIdentifier, "Error while parsing scanlog for workflowID: " + workflowId + " for user " + user.Name + ". ScanLog=" + Tools.ObjectToJson(scanLog) + Environment.NewLine + " Exception =" + ex);
 
                 return null;
             }
@@ -339,7 +339,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
 
             data.Device = device.UniqueIdentifier;
-            data.DeviceType = RecordDeviceType.MainDevice;
+            data.DeviceType = RecordDeviceType.Ebx;
             try
             {
                 data.WorkflowID = faxLog.WorkflowId;
@@ -353,7 +353,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
             catch (Exception ex)
             {
-                Logger.General().Error(device.UniqueIdentifier, "Error while parsing faxlog for workflowID: " + workflowId + " for user " + user.Name + ". FaxLog=" + faxLog.ObjectToJson() + Environment.NewLine + " Exception =" + ex);
+                Logger.General().Error(device.UniqueIdentifier, "Error while parsing faxlog for workflowID: " + workflowId + " for user " + user.Name + ". FaxLog=" + Tools.ObjectToJson(faxLog) + Environment.NewLine + " Exception =" + ex);
 
                 return null;
             }
@@ -387,7 +387,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
 
             data.Device = device.UniqueIdentifier;
-            data.DeviceType = RecordDeviceType.MainDevice;
+            data.DeviceType = RecordDeviceType.Ebx;
             try
             {
                 data.WorkflowID = eraseLog.WorkflowId;
@@ -400,7 +400,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             }
             catch (Exception ex)
             {
-                Logger.General().Error(device.UniqueIdentifier, "Error while parsing eraseLog for workflowID: " + workflowId + " for user " + user.Name + ". EraseLog=" + eraseLog.ObjectToJson() + Environment.NewLine + " Exception =" + ex);
+                Logger.General().Error(device.UniqueIdentifier, "Error while parsing eraseLog for workflowID: " + workflowId + " for user " + user.Name + ". EraseLog=" + Tools.ObjectToJson(eraseLog) + Environment.NewLine + " Exception =" + ex);
 
                 return null;
             }
@@ -434,8 +434,8 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 
             // An unknown paper size falls back to the configured default. The large-format check
             // below uses this resolved format.
-            data.Format = EnumUtil.Parse(printCount.PrintInfo.PaperSize, PaperFormat.NONE);
-            if (data.Format == PaperFormat.NONE)
+            data.Format = EnumUtil.Parse(printCount.PrintInfo.PaperSize, PaperFormat.Unknown);
+            if (data.Format == PaperFormat.Unknown)
             {
                 data.Format = Core.App.Config.DefaultPaperFormat;
             }
@@ -461,16 +461,15 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             // as full color, which matches the mode stored at line 413.
             switch (EnumUtil.Parse(printCount.PrintInfo.ColorMode, RecordColorMode.FullColor))
             {
-                case RecordColorMode.Mono:
-                case RecordColorMode.MonoHalfTone:
-                case RecordColorMode.MonoFourColor:
+                case RecordColorMode.Monochrome:
+                case RecordColorMode.GrayScale4bit:
+                case RecordColorMode.GrayScale8bit:
                     cost += printCount.Pages * (isLargeFormat ? prices.BlackLarge : prices.BlackSmall);
                     break;
                 case RecordColorMode.ErasableBlue:
                     cost += printCount.Pages * (isLargeFormat ? prices.ErasableBlueLarge : prices.ErasableBlueSmall);
                     break;
-                case RecordColorMode.Twin:
-                case RecordColorMode.TwinHilight:
+                case RecordColorMode.TwinColor:
                     cost += printCount.Pages * (isLargeFormat ? prices.TwinColorLarge : prices.TwinColorSmall);
                     break;
                 default:

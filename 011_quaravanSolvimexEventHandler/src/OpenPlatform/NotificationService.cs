@@ -157,7 +157,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 					{
 						var deviceIp = DataBase.DeviceFactory.FindBySerialNumber(
 								userEvent.DeviceID,
-								ToolBox.Misc.DeviceType.MFP
+								ToolBox.Misc.DeviceType.Ebx
 							)
 							.IpAddress;
 
@@ -176,9 +176,9 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 
 				if (userEvent.UserName != null && userEvent.UserName.ToLower() != "admin")
 				{
-					IDevice? device = DataBase.DeviceFactory.FindBySerialNumber(userEvent.DeviceID, ToolBox.Misc.DeviceType.MFP);
+					IDevice? device = DataBase.DeviceFactory.FindBySerialNumber(userEvent.DeviceID, ToolBox.Misc.DeviceType.Ebx);
 
-					if ((device != null) && (device.Type == ToolBox.Misc.DeviceType.MFP))
+					if ((device != null) && (device.Type == ToolBox.Misc.DeviceType.Ebx))
 					{
 						var outputMgr = OutputManager.GetInstance(device, "NotificationService.userEventNotification");
 
@@ -214,7 +214,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 									{
 										// abort session
 										var session = DataBase.EbxSessionFactory.GetOrCreateSession(device, user);
-										session.Status = ToolBox.Misc.EbxSessionStatus.CancelWorkflows;
+										session.Status = ToolBox.Misc.EbxSessionStatus.DeleteWorkflows;
 										Logger.General().Info(device.IpAddress, "set EbxSessionStatus=" + session.Status.ToString() + " for " + user.Name);
 
 										// delete (CTRL+X) all workflows from last to first
@@ -277,7 +277,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 					{
 						var deviceIp = DataBase.DeviceFactory.FindBySerialNumber(
 								myEvent.DeviceID,
-								ToolBox.Misc.DeviceType.MFP
+								ToolBox.Misc.DeviceType.Ebx
 							)
 							.IpAddress;
 
@@ -301,9 +301,9 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 
 				if (myEvent.UserName != null && myEvent.UserName.ToLower() != "admin")
 				{
-					IDevice? device = DataBase.DeviceFactory.FindBySerialNumber(myEvent.DeviceID, ToolBox.Misc.DeviceType.MFP);
+					IDevice? device = DataBase.DeviceFactory.FindBySerialNumber(myEvent.DeviceID, ToolBox.Misc.DeviceType.Ebx);
 
-					if ((device != null) && (device.Type == ToolBox.Misc.DeviceType.MFP))
+					if ((device != null) && (device.Type == ToolBox.Misc.DeviceType.Ebx))
 					{
 						if (Config.EbxOnlyPrintDirectly)
 						{
@@ -318,7 +318,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 							catch (Exception) { /* do nothing */ }
 							#endregion
 
-							if (workflowEventName == Acc::WorkflowEventNameType.Completed)
+							if (workflowEventName == Acc::WorkflowEventNameType.Complete)
 							{
 								IUser? user = DataBase.UserFactory.FindByNameOrAliasOrUpn(myEvent.UserName, true);
 
@@ -451,7 +451,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 								}
 
 								// update the status unless the workflow is already completed
-								if (workflow.Status != Acc::WorkflowEventNameType.Completed)
+								if (workflow.Status != Acc::WorkflowEventNameType.Complete)
 								{
 									try
 									{
@@ -467,12 +467,12 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 								// remove events after logout - needed for MFP bug
 								var ebxSession = DataBase.EbxSessionFactory.GetOrCreateSession(device, user);
 
-								if (ebxSession.Status == ToolBox.Misc.EbxSessionStatus.CancelWorkflows)
+								if (ebxSession.Status == ToolBox.Misc.EbxSessionStatus.DeleteWorkflows)
 								{
 									if ((myEvent.Name.ToLower() == "ready") || (myEvent.Name.ToLower() == "running"))
 									{
 										Logger.General().Info(device.IpAddress,
-											"EbxSessionStatus = " + ToolBox.Misc.EbxSessionStatus.CancelWorkflows.ToString() + ". Deleting workflow " + myEvent.WorkflowID + " (" + myEvent.Name + ")");
+											"EbxSessionStatus = " + ToolBox.Misc.EbxSessionStatus.DeleteWorkflows.ToString() + ". Deleting workflow " + myEvent.WorkflowID + " (" + myEvent.Name + ")");
 
 										OutputManager.GetInstance(device, "NotificationService.workflowEventNotification").EndWorkflow(workflow, "EbxSessionStatus = DeleteWorkflows");
 									}
@@ -589,7 +589,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 			OutputManager outputMngr = OutputManager.GetInstance(device, "LogoutProcess");
 
 			// reset session balance if account is used
-			if (user.AccountingType == ToolBox.Misc.UserAccType.Account)
+			if (user.AccountingType == ToolBox.Misc.UserAccType.Balance)
 			{
 				int userId = outputMngr.GetUserIdOnDevice(user.Name);
 

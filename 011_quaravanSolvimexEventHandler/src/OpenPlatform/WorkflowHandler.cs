@@ -40,7 +40,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
         private WorkflowHandler()
         {
             // only legacy mode
-            if (!App.Config.CloudMode)
+            if (!Core.App.Config.CloudMode)
             {
                 new Thread(new ThreadStart(Run)) { Name = SmallBusiness.GetNameForThread() }.Start();
             }
@@ -58,7 +58,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 {
                     // Read on every round so the debug flag can be switched without restarting the
                     // thread.
-                    debug = App.Config.DebugProcessWorkflows;
+                    debug = Core.App.Config.DebugProcessWorkflows;
 
                     // Get List of all Workflows
                     var workflows = DataBase.EbxWorkflowFactory.GetAllToHandle();
@@ -136,7 +136,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
         {
             try
             {
-                bool debug = App.Config.DebugProcessWorkflows;
+                bool debug = Core.App.Config.DebugProcessWorkflows;
 
                 var accounting = new Accounting(user);
                 var converter = new LogEntryConverter(user, device);
@@ -145,7 +145,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 List<string> workflowsToGet;
                 operationLogType opLog;
                 int skipNumber = 0;
-                int takeNumber = App.Config.ProcessWorkflowsNumberAtOnce;
+                int takeNumber = Core.App.Config.ProcessWorkflowsNumberAtOnce;
                 int numberOfWorkflowsToGo = workflows.Count;
                 // Fetches logs in batches of ProcessWorkflowsNumberAtOnce. For example, with 25
                 // jobs and a batch size of 10 the loop requests items 0-9, 10-19 and 20-24. A
@@ -264,7 +264,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                             RecordData rd = converter.CreateDataFromPrintLogEntry(entry, prices);
                             if (rd != null)
                             {
-                                if (App.Config.AccountPrintOpe)
+                                if (Core.App.Config.AccountPrintOpe)
                                 {
                                     // With AccountPrintOpe on, the user named in the log entry is
                                     // charged instead of the polled user, compared without regard
