@@ -1,3 +1,6 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -22,6 +25,17 @@ namespace ToolBox.Tests
             var packed = StringCompressor.CompressString(text);
             Assert.True(packed.Length < text.Length);
             Assert.Equal(text, StringCompressor.DecompressString(packed));
+        }
+
+        [Fact]
+        public void StartupInfoKeepsItsLanguageThroughTheBridgeJson()
+        {
+            var sent = new StartupInfoData { Uid = "abc-99", Lang = "DE" };
+            var json = JObject.FromObject(sent);
+            Assert.Equal("DE", (string)json["Lang"]);
+            var received = JsonConvert.DeserializeObject<StartupInfoData>(json.ToString());
+            Assert.True(received.Lang == Languages.Deutsch);
+            Assert.Equal("de", ((string)received.Lang).ToLowerInvariant());
         }
 
         [Fact]

@@ -1,11 +1,14 @@
+using Newtonsoft.Json;
 using System;
 
 namespace quaravan.ToolBox.Misc
 {
     /// <summary>
     /// A language, held as its two-letter code ("de", "en", ...) or "auto". Converts to and from the
-    /// code string; two languages are equal when their codes are equal, ignoring case.
+    /// code string; two languages are equal when their codes are equal, ignoring case. In JSON (the
+    /// bridge, stored settings) a language is its code string.
     /// </summary>
+    [JsonConverter(typeof(Lang.CodeConverter))]
     public sealed class Lang : IEquatable<Lang>
     {
         private readonly string code;
@@ -53,6 +56,24 @@ namespace quaravan.ToolBox.Misc
         public override string ToString()
         {
             return code;
+        }
+
+        private sealed class CodeConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType)
+            {
+                return objectType == typeof(Lang);
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                return reader.TokenType == JsonToken.Null ? null : (Lang)reader.Value?.ToString();
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                writer.WriteValue(((Lang)value).code);
+            }
         }
     }
 
