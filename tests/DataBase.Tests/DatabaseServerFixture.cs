@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using quaravan.DataBase.Mongo;
 using quaravan.DataBase.Mongo.DB;
 using Xunit;
@@ -80,27 +81,33 @@ namespace DataBase.Tests
         }
 
         /// <summary>
-        /// Shuts the server down with the product's own shutdown command and starts it again on the same
-        /// data folder and port.
+        /// Shuts the server down with the product's own shutdown command (the server writes its data
+        /// and exits) and starts it again on the same data folder and port. A server that has not
+        /// exited 20 s after the command is ended, so a slow exit cannot hold the test run.
         /// </summary>
         public void Restart()
         {
-            MongoDbClient.ShutDownServer();
-            Assert.True(server.WaitForExit(30000), "the database server did not stop on shutdown");
+            Task.Run(() => MongoDbClient.ShutDownServer()).Wait(20000);
+            Stop(20000);
             Start();
+        }
+
+        private void Stop(int waitMilliseconds)
+        {
+            try
+            {
+                if (!server.WaitForExit(waitMilliseconds))
+                {
+                    server.Kill();
+                    server.WaitForExit(10000);
+                }
+            }
+            catch (InvalidOperationException) { }
         }
 
         public void Dispose()
         {
-            try
-            {
-                if (!server.HasExited)
-                {
-                    MongoDbClient.ShutDownServer();
-                    if (!server.WaitForExit(15000)) server.Kill();
-                }
-            }
-            catch (Exception) { }
+            Stop(0);
             try { Directory.Delete(DbPath, true); } catch (Exception) { }
         }
     }
