@@ -132,7 +132,7 @@ namespace quaravan.DataBase.Mongo.DB
         {
             if (oid != null && !oid.IsNull)
             {
-                return FindOne(Query.EQ(Core.DB.NVPKeys.IdKey, oid.ToBoid()));
+                return FindOne(Query.EQ(DBBson._ID, oid.ToBoid()));
             }
             return null;
         }
@@ -221,9 +221,9 @@ namespace quaravan.DataBase.Mongo.DB
                 BsonDocument newCase = new BsonDocument();
                 newCase.Add(Notification.Keys.USER_ID, user.Oid.ToBoid());
                 newCase.Add(Notification.Keys.USERNAME, user.Name);
-                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead);
-                newCase.Add(Notification.Keys.MESSAGE, message);
-                newCase.Add(Notification.Keys.OK_BUTTON, okButton);
+                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead, messageHead != null);
+                newCase.Add(Notification.Keys.MESSAGE, message, message != null);
+                newCase.Add(Notification.Keys.OK_BUTTON, okButton, okButton != null);
                 newCase.Add(Notification.Keys.CREATED, System.DateTime.Now);
 
                 WriteConcernResult dbResult;
@@ -254,10 +254,10 @@ namespace quaravan.DataBase.Mongo.DB
                 BsonDocument newCase = new BsonDocument();
                 newCase.Add(Notification.Keys.USER_ID, user.Oid.ToBoid());
                 newCase.Add(Notification.Keys.USERNAME, user.Name);
-                newCase.Add(Notification.Keys.CLIENT, client);
-                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead);
-                newCase.Add(Notification.Keys.MESSAGE, message);
-                newCase.Add(Notification.Keys.OK_BUTTON, okButton);
+                newCase.Add(Notification.Keys.CLIENT, client, client != null);
+                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead, messageHead != null);
+                newCase.Add(Notification.Keys.MESSAGE, message, message != null);
+                newCase.Add(Notification.Keys.OK_BUTTON, okButton, okButton != null);
                 newCase.Add(Notification.Keys.CREATED, System.DateTime.Now);
 
                 WriteConcernResult dbResult;
@@ -286,10 +286,10 @@ namespace quaravan.DataBase.Mongo.DB
                 MongoCollection mongoCollection = mongoDatabase.GetCollection(CollectionName);
 
                 BsonDocument newCase = new BsonDocument();
-                newCase.Add(Notification.Keys.CLIENT, client);
-                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead);
-                newCase.Add(Notification.Keys.MESSAGE, message);
-                newCase.Add(Notification.Keys.OK_BUTTON, okButton);
+                newCase.Add(Notification.Keys.CLIENT, client, client != null);
+                newCase.Add(Notification.Keys.MESSAGE_HEAD, messageHead, messageHead != null);
+                newCase.Add(Notification.Keys.MESSAGE, message, message != null);
+                newCase.Add(Notification.Keys.OK_BUTTON, okButton, okButton != null);
                 newCase.Add(Notification.Keys.CREATED, System.DateTime.Now);
 
                 WriteConcernResult dbResult;
@@ -314,7 +314,7 @@ namespace quaravan.DataBase.Mongo.DB
             mongoCollection = mongoDatabase.GetCollection(CollectionName);
 
             WriteConcernResult result;
-            result = mongoCollection.Remove(Query.In(Core.DB.NVPKeys.IdKey, new BsonArray(oids)), WriteConcern.Acknowledged);
+            result = mongoCollection.Remove(Query.In(DBBson._ID, new BsonArray(oids)), WriteConcern.Acknowledged);
             if (!result.Ok)
             {
                 Log.Logger.General().Error("Error: " + result.ErrorMessage);
