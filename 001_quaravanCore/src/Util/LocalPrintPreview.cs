@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.util;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.FilePrint;
