@@ -15,7 +15,7 @@ namespace PrinterManager.Tests
         /// A PCL XL job as a Windows driver spools it: PJL, the XL stream header, a session with one
         /// grey page and one red page, simplex, 3 copies set at the last EndPage.
         /// </summary>
-        static byte[] PclXlJob()
+        internal static byte[] PclXlJob()
         {
             var b = new List<byte>();
             b.AddRange(Encoding.ASCII.GetBytes("\u001B%-12345X@PJL JOB NAME=\"test\"\r\n@PJL ENTER LANGUAGE=PCLXL\r\n) HP-PCL XL;2;0;Comment\r\n"));
