@@ -4,6 +4,10 @@ using System.IO;
 using System.Text;
 using quaravan.PrinterManager.Monitor;
 using quaravan.ToolBox.Misc;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Writer;
 using Xunit;
 
 namespace PrinterManager.Tests
@@ -60,6 +64,28 @@ namespace PrinterManager.Tests
             finally
             {
                 File.Delete(file);
+            }
+        }
+    
+        [Fact]
+        public void PdfJobGivesPagesFormatAndColour()
+        {
+            var builder = new PdfDocumentBuilder();
+            var font = builder.AddStandard14Font(Standard14Font.Helvetica);
+            var text = builder.AddPage(PageSize.A4);
+            text.AddText("black text", 12, new PdfPoint(50, 700), font);
+            var colour = builder.AddPage(PageSize.A4);
+            colour.SetTextAndFillColor(255, 0, 0);
+            colour.DrawRectangle(new PdfPoint(50, 50), 300, 300, 1, true);
+
+            using (var pdf = new MemoryStream(builder.Build()))
+            {
+                var analysis = PdfAnalyzer.GetPdfAnalysisData(pdf);
+
+                Assert.Equal(2, analysis.TotalPages);
+                Assert.Equal("A4", analysis.Format);
+                Assert.Equal(1, analysis.BwPages);
+                Assert.Equal(1, analysis.ColorPages);
             }
         }
     }
