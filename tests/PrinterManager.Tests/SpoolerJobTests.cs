@@ -17,11 +17,12 @@ namespace PrinterManager.Tests
     sealed class DataManagerSide : PrinterManagerRequestHandlerBase
     {
         public NewJobEventRequest NewJob;
+        public string MoveTo;
 
         public override NewJobEventResponse OnNewJobEvent(NewJobEventRequest request)
         {
             NewJob = request;
-            return new NewJobEventResponse { MoveToVirtualJobId = "V" + request.JobInfo.WinSpoolerID };
+            return new NewJobEventResponse { MoveToVirtualJobId = MoveTo };
         }
 
         public override void TryUpdateMonitorIpAddressAndHostname(string monitorOid, string ipAddress, string hostName) { }
@@ -39,6 +40,7 @@ namespace PrinterManager.Tests
     }
 
     /// <summary>Jobs printed to a watched spooler queue (job 1).</summary>
+    [Collection("DataManager")] // the DataManager address is one setting of the process
     public class SpoolerJobTests
     {
         [Fact]
@@ -53,7 +55,7 @@ namespace PrinterManager.Tests
             FolderSpooler.SetStatus(id, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
 
             int port = Spool.FreePort();
-            var dataManager = new DataManagerSide();
+            var dataManager = new DataManagerSide { MoveTo = "V" + id };
             dataManager.Start(port);
             try
             {
