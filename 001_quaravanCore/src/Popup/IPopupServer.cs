@@ -1,5 +1,3 @@
-using System.ServiceModel;
-using quaravan.Core.Server.Log;
 
 namespace quaravan.Core.Popup
 {

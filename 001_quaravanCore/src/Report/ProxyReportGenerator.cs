@@ -3,7 +3,7 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.ReportGeneratorCloudProtocol;
+using static quaravan.ToolBox.Cloud.ReportGeneratorCloudProtocol;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
 using System;

@@ -10,7 +10,6 @@ using quaravan.Core.Misc;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Report.Pdf;
 
 namespace quaravan.Core.Report
 {

@@ -2,7 +2,6 @@ using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
 using System;
 using quaravan.Core.DB;
-using quaravan.Core.App.Management;
 using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
 using quaravan.Core.Util.Snmp;

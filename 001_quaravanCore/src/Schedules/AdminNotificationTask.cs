@@ -4,11 +4,9 @@ using System.Globalization;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using static quaravan.Core.DB.DataBase;
-using quaravan.Core.DB.DataBase.factory;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.App.Management;
 
 namespace quaravan.Core.Schedules
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using quaravan.Core.App;
 using quaravan.Core.Log;
+using quaravan.Core.DB;
 using quaravan.ToolBox.Misc;
 
 namespace quaravan.Core.Schedules

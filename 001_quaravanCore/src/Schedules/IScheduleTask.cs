@@ -1,6 +1,5 @@
 using quaravan.Core;
 using quaravan.Core.DB;
-using quaravan.Core.Server.Helper;
 using quaravan.ToolBox.Misc;
 
 namespace quaravan.Core.Schedules {

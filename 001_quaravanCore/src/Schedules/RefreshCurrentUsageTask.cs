@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using ILogger = quaravan.ToolBox.Logger.SystemLogWriter;
 using quaravan.Core.Log;
+using quaravan.Core.DB;
 using quaravan.Core.App;
 
 namespace quaravan.Core.Schedules

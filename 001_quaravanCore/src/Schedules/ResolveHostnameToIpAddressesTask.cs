@@ -1,7 +1,6 @@
 using quaravan.Core.DB;
 using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Log;
-using quaravan.Core.Log.Devices;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using ILogger = quaravan.ToolBox.Logger.SystemLogWriter;

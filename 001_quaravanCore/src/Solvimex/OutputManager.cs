@@ -11,7 +11,7 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.PriceCalculator;
+using static quaravan.Core.Util.PriceCalculator;
 using quaravan.Core.Util.Snmp;
 using quaravan.Solvimex.Connector.Misc;
 using quaravan.Solvimex.Connector.OpenPlatform;

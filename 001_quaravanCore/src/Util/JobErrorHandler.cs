@@ -1,8 +1,6 @@
-using quaravan.Core.Checker.Job;
 using quaravan.Core.DB;
 using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailTemplate;
-using quaravan.Core.Envoirement;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.PrinterManager;

@@ -8,7 +8,7 @@ using System;
 using System.IO;
 using System.Net.Http;
 using quaravan.Core.DB;
-using quaravan.ToolBox.Cloud.IppPrintPreviewCloudProtocol;
+using static quaravan.ToolBox.Cloud.IppPrintPreviewCloudProtocol;
 
 namespace quaravan.Core.Util
 {

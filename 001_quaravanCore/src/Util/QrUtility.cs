@@ -9,6 +9,7 @@ using quaravan.Core.Log;
 using quaravan.Core.DB;
 namespace quaravan.Core.Util
 {
+    using QrCode = Gma.QrCodeNet.Encoding.QrCode;
 
     /// <summary>
     /// Renders and removes QR code PNG files for stored items. Each file is named after the item's

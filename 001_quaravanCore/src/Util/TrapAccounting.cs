@@ -12,6 +12,7 @@ using quaravan.TrapServer.Server;
 
 namespace quaravan.Core.Util
 {
+    using Trap = quaravan.TrapServer.Server.Trap;
     /// <summary>
     /// Books job notifications from one device. Each instance is bound to the sending address,
     /// which serves both as the log context and as the key for the device lookup.

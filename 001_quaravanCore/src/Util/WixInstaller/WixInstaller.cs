@@ -16,7 +16,6 @@ using System.IO.Compression;
 using System.Linq;
 using quaravan.Core.Client;
 using Newtonsoft.Json;
-using quaravan.ToolBox.AutoIni;
 
 namespace quaravan.Core.Util.WixInstaller
 {
