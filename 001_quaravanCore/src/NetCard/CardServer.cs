@@ -256,12 +256,12 @@ namespace quaravan.Core.NetCard
 
                             // When the check reports an error, no job is released. The jobs are
                             // either all deleted or all moved to result.MoveToQueue.
-                            if (result.Reason != quaravan.ToolBox.Misc.JobErrorReason.NoError)
+                            if (result.Reason != quaravan.ToolBox.Misc.JobErrorReason.Ok)
                             {
                                 if (result.Delete)
                                 {
                                     JobRemover jobRemover = new JobRemover();
-                                    jobRemover.DeleteJobsNoSourceLog(jobs, quaravan.ToolBox.Misc.EcoReason.CardServer);
+                                    jobRemover.DeleteJobsNoSourceLog(jobs, quaravan.ToolBox.Misc.EcoReason.DeletedByPolicy);
                                 }
                                 else
                                 {

@@ -14,7 +14,7 @@ namespace quaravan.Core.QrCode
     /// </summary>
     internal class QrCodesPdfCreator : QrCodesPrintCreator
     {
-        private readonly Font cellFont = new Font(Font.FontFamily.HELVETICA, 13, Font.NORMAL);
+        private readonly Font cellFont = new Font(Font.HELVETICA, 13, Font.NORMAL);
 
         private static readonly float imageWidth = 70;
         private static readonly float imageHeight = 70;

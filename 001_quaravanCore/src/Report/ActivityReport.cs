@@ -33,35 +33,35 @@ namespace quaravan.Core.Report
             {
                 var CurrencyFormatUsage = App.Config.CurrencyFormatUsage;
                 var starFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 14
                     , iTextSharp.text.Font.BOLDITALIC
                 );
 
                 var pageFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.ITALIC
                 );
 
                 var hFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 12
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.WHITE
+                    , BaseColor.White
                  );
 
                 var cFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
                 );
 
                 var rFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.RED
+                    , BaseColor.Red
                 );
 
                 List<float> w;
@@ -102,7 +102,7 @@ namespace quaravan.Core.Report
                         table.AddCell(
                             new PdfPCell
                             {
-                                BackgroundColor = BaseColor.DARK_GRAY,
+                                BackgroundColor = BaseColor.DarkGray,
                                 VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
                                 Padding = 5f,
                                 Phrase = new Phrase(
@@ -241,35 +241,35 @@ namespace quaravan.Core.Report
             {
                 var CurrencyFormatUsage = App.Config.CurrencyFormatUsage;
                 var starFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 14
                     , iTextSharp.text.Font.BOLDITALIC
                 );
 
                 var pageFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.ITALIC
                 );
 
                 var hFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 12
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.WHITE
+                    , BaseColor.White
                  );
 
                 var cFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
                 );
 
                 var rFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.RED
+                    , BaseColor.Red
                 );
 
                 List<float> w;
@@ -326,7 +326,7 @@ namespace quaravan.Core.Report
                         table.AddCell(
                             new PdfPCell
                             {
-                                BackgroundColor = BaseColor.DARK_GRAY,
+                                BackgroundColor = BaseColor.DarkGray,
                                 VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
                                 Padding = 5f,
                                 Phrase = new Phrase(

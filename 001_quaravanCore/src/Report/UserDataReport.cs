@@ -184,10 +184,10 @@ namespace quaravan.Core.Report
             var doc = new Document(PageSize.A4.Rotate(), margin, margin, margin, margin);
             try
             {
-                Font fHeader = new Font(Font.FontFamily.HELVETICA, 14, Font.BOLDITALIC);
-                Font fFooter = new Font(Font.FontFamily.HELVETICA, 10, Font.ITALIC);
-                Font fHeaderTable = new Font(Font.FontFamily.HELVETICA, 12, Font.NORMAL, BaseColor.WHITE);
-                Font fTable = new Font(Font.FontFamily.HELVETICA, 10, Font.NORMAL);
+                Font fHeader = new Font(Font.HELVETICA, 14, Font.BOLDITALIC);
+                Font fFooter = new Font(Font.HELVETICA, 10, Font.ITALIC);
+                Font fHeaderTable = new Font(Font.HELVETICA, 12, Font.NORMAL, BaseColor.White);
+                Font fTable = new Font(Font.HELVETICA, 10, Font.NORMAL);
 
                 List<float> colWidths;
                 List<string> columns;
@@ -241,7 +241,7 @@ namespace quaravan.Core.Report
                     {
                         PdfPCell cell = new PdfPCell
                         {
-                            BackgroundColor = BaseColor.DARK_GRAY,
+                            BackgroundColor = BaseColor.DarkGray,
                             VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
                             Padding = 5.0f,
                             Phrase = new Phrase(column, fHeaderTable)

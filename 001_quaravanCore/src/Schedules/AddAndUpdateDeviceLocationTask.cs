@@ -35,7 +35,7 @@ namespace quaravan.Core.Schedules
 
                                 // These two types use the plain location query. All other types
                                 // use the Esf query, and only when a serial number is known.
-                                if (device.Type == DeviceType.EBR || device.Type == DeviceType.CSM)
+                                if (device.Type == DeviceType.Ebx || device.Type == DeviceType.Eb3)
                                 {
                                     device.Location = snmp.GetDeviceLocation();
                                 }

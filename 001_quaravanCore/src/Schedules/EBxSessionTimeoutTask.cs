@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
@@ -16,7 +17,7 @@ namespace quaravan.Core.Schedules
             long TIMEOUT_MS = Config.EbxSessionTimeout;
 
             // Called outside any try, so a failure fetching sessions reaches the caller.
-            EbxSessions ebxs = DataBase.EbxSessionFactory.GetNoHpSessionsWithReservedBudgetInternal();
+            List<IEbxSession> ebxs = DataBase.EbxSessionFactory.GetNoHpSessionsWithReservedBudgetInternal();
 
             foreach (IEbxSession ebx in ebxs)
             {

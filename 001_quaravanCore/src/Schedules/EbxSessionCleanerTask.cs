@@ -1,7 +1,7 @@
 using System;
 
 using quaravan.Core.App;
-using static quaravan.Core.DB.DataBase;
+using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;
 

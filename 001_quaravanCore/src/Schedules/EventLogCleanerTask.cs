@@ -1,6 +1,6 @@
 using System;
 
-using static quaravan.Core.DB.DataBase;
+using quaravan.Core.DB;
 using quaravan.Core.App;
 using quaravan.Core.Log;
 using quaravan.ToolBox.Misc;

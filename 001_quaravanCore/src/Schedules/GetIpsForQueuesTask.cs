@@ -22,7 +22,7 @@ namespace quaravan.Core.Schedules
                 // First pass: a direct queue with an SNMP address gets it as its IP, the SNMP
                 // field is cleared and auto-detection is switched off. If this pass fails, the
                 // error is logged and the per-monitor pass still runs.
-                foreach (IQueue queue in DataBase.QueueFactory.GetAllForType(QueueType.DIRECT))
+                foreach (IQueue queue in DataBase.QueueFactory.GetAllForType(QueueType.Direct))
                 {
                     if (!string.IsNullOrEmpty(queue.DirectOrNull.SnmpIpAddress))
                     {

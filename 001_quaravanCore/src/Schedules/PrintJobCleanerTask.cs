@@ -29,7 +29,7 @@ namespace quaravan.Core.Schedules
                     foreach (IJob job in DataBase.JobFactory.GetAll())
                     {
                         // The timeout is in milliseconds: 86,400,000 means one day.
-                        if (job.PrintOrNull != null && job.PrintOrNull.Status == PrintJobStatus.PRINTED &&
+                        if (job.PrintOrNull != null && job.PrintOrNull.Status == PrintJobStatus.Printed &&
                             (DateTime.Now - job.PrintOrNull.StartTime).TotalMilliseconds > printedJobsTimeout)
                         {
                             // The log and event entries need the device. If it is not found, the

@@ -35,7 +35,7 @@ namespace quaravan.Core.Schedules
                         });
                         if (allToDelete.Count > 0)
                         {
-                            new JobRemover().DeleteJobsNoSourceLog(allToDelete, EcoReason.AUTO_DELETED);
+                            new JobRemover().DeleteJobsNoSourceLog(allToDelete, EcoReason.DeletedByPolicy);
                             Logger.System().Info("{0} jobs deleted for virtual queue '{1}'", allToDelete.Count, queue.Name);
                         }
                     }

@@ -108,7 +108,7 @@ namespace quaravan.Core.Schedules
             string text = args.GetStringValue("text");
             string oidStr = args.GetStringValue("oid");
             // Excel is passed as the fallback when "type" is missing or not a file type.
-            ReportFileType fileType = EnumUtil.Parse<ReportFileType>(args.GetStringValue("type"), ReportFileType.Excel);
+            ReportFileType fileType = EnumUtil.Parse<ReportFileType>(args.GetStringValue("type"), ReportFileType.Html);
 
             IReport report = null;
 
@@ -140,7 +140,7 @@ namespace quaravan.Core.Schedules
             try
             {
                 string oidStr = args.GetStringValue("oid");
-                ReportFileType fileType = EnumUtil.Parse(args.GetStringValue("type"), ReportFileType.Excel);
+                ReportFileType fileType = EnumUtil.Parse(args.GetStringValue("type"), ReportFileType.Html);
 
                 IReport report = null;
 
@@ -157,8 +157,8 @@ namespace quaravan.Core.Schedules
                         }
                         // The proxy generator is used only in cloud mode with the report generator
                         // service enabled. Otherwise the report is generated locally.
-                        FileInfo fi = (App.Config.CloudMode && App.Config.UseReportGeneratorMsvc) ? new ProxyReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, (object)report.Filter, proVersion: Installation.ProVersion)
-                                                                                                  : new LocalReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, (object)report.Filter, proVersion: Installation.ProVersion);
+                        FileInfo fi = (App.Config.CloudMode && App.Config.UseReportGeneratorMsvc) ? new ProxyReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, (object)report.Filter, encryptPassword: null, proVersion: Installation.ProVersion)
+                                                                                                  : new LocalReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, (object)report.Filter, encryptPassword: null, proVersion: Installation.ProVersion);
 
                         if (fi != null && fi.Exists)
                         {
@@ -298,8 +298,8 @@ namespace quaravan.Core.Schedules
                         // rest of this thread's range and is logged below.
                         try
                         {
-                            file = (App.Config.CloudMode && App.Config.UseReportGeneratorMsvc) ? new ProxyReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, filter, proVersion: Installation.ProVersion)
-                                                                                               : new LocalReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, filter, proVersion: Installation.ProVersion);
+                            file = (App.Config.CloudMode && App.Config.UseReportGeneratorMsvc) ? new ProxyReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, filter, encryptPassword: null, proVersion: Installation.ProVersion)
+                                                                                               : new LocalReportGenerator(report, fileType).Generate(report.SortBy, report.SortType, filter, encryptPassword: null, proVersion: Installation.ProVersion);
                         }
                         catch (IOException ex)
                         {

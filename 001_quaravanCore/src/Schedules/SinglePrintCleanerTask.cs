@@ -78,7 +78,7 @@ namespace quaravan.Core.Schedules
                         // are never cancelled. SinglePrintTimeout applies only to jobs waiting on
                         // operator action. Both timeouts are milliseconds after LastOk, for
                         // example LastOk 10:00:00 with 300000 is due from 10:05:00.
-                        if (job.PrintOrNull != null && job.PrintOrNull.LastOk != DateTime.MinValue && job.PrintOrNull.Status == PrintJobStatus.OPERATOR_ACTION)
+                        if (job.PrintOrNull != null && job.PrintOrNull.LastOk != DateTime.MinValue && job.PrintOrNull.Status == PrintJobStatus.Error)
                         {
                             if (job.PrintOrNull.LastOk.AddMilliseconds(Config.SinglePrintTimeout) <= DateTime.Now)
                             {
@@ -114,7 +114,7 @@ namespace quaravan.Core.Schedules
                     {
                         Logger.General().Error(device.UniqueIdentifier, "User: " + user.Name + ".  Will reset EwbSinglePrint now. Running job (JobID: " + jobToCancel.JobId + ", Name: " + jobToCancel.DocumentName + ") will be deleted.");
                         JobFactory.ResetEwbSinglePrint(device, user, this.GetType().Name);
-                        new JobRemover().DeleteJobs(device, new List<IJob> { jobToCancel }, EcoReason.Delayed);
+                        new JobRemover().DeleteJobs(device, new List<IJob> { jobToCancel }, EcoReason.DeletedByPolicy);
                     }
                 }
             }

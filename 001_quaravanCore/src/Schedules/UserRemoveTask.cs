@@ -34,8 +34,8 @@ namespace quaravan.Core.Schedules
                         // creators use their own settings. All other expired users are deleted
                         // even if they have jobs.
                         if (user.IsMultiUserCopy && !Config.ChromeMultiUsersAutoDeleteWithJobs ||
-                            (!user.IsMultiUserCopy && user.CreatorType == UserCreatorType.ChromeOS && !Config.ChromeUserAutoCreationAutoDeleteWithJobs) ||
-                            (!user.IsMultiUserCopy && user.CreatorType == UserCreatorType.ChromeOS_Extern && !Config.ChromeUserAutoCreationExternAutoDeleteWithJobs))
+                            (!user.IsMultiUserCopy && user.CreatorType == UserCreatorType.CHROME_INTERNAL && !Config.ChromeUserAutoCreationAutoDeleteWithJobs) ||
+                            (!user.IsMultiUserCopy && user.CreatorType == UserCreatorType.CHROME_EXTERNAL && !Config.ChromeUserAutoCreationExternAutoDeleteWithJobs))
                         {
                             if (JobFactory.FindAllForUser(user,0,1).Any())
                             {

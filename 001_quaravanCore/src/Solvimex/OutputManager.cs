@@ -74,7 +74,7 @@ namespace quaravan.Core.Solvimex
         {
             // Only e-Bridge X devices carry the admin credentials and ports the constructor reads
             // from EbxOrNull.
-            if (device.Type != DeviceType.E_BRIDGE_X || device.EbxOrNull == null)
+            if (device.Type != DeviceType.Ebx || device.EbxOrNull == null)
             {
                 throw new Exception("device is not e-Bridge X");
             }

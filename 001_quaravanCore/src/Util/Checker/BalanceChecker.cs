@@ -17,12 +17,12 @@ namespace quaravan.Core.Util.Checker
         {
             // A credit user needs a balance strictly above zero to log in, so a balance of exactly
             // 0 blocks the login.
-            return ((user.AccountingType != UserAccType.Credit && user.AccountingType != UserAccType.CreditDirektWhenEmptyBudget) || GetBalance(user, device) > 0);
+            return ((user.AccountingType != UserAccType.Balance && user.AccountingType != UserAccType.QuotaAndBalance) || GetBalance(user, device) > 0);
         }
 
         public bool HasUserEnoughBalanceForMobileEbxJob(IUser user, IDevice device, int price)
         {
-            if (user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if ( GetBalance(user, device) < price)
                     return false;
@@ -34,7 +34,7 @@ namespace quaravan.Core.Util.Checker
         {
             message = string.Empty;
 
-            if (user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 int price = new PriceCalculator().CalcPrice(user, device, dbJob);
                 int userBalance = GetBalance(user, device);
@@ -60,7 +60,7 @@ namespace quaravan.Core.Util.Checker
         {
             message = string.Empty;
 
-            if (user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 int reservedBudget = DataBase.EbxSessionFactory.GetReservedBudgetInternal(user);
                 // The session budget is not added here. Example: Value 500, Limit 100, reserved 50

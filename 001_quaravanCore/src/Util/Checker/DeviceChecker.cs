@@ -84,7 +84,7 @@ namespace quaravan.Core.Util.Checker
                 case PrinterStatus.Offline:
                     message = message + string.Format(Text.GetText("printer_checker.offline", lang));
                     break;
-                case PrinterStatus.WarmUp:
+                case PrinterStatus.Warmup:
                     message = message + string.Format(Text.GetText("printer_checker.warm_up", lang));
                     break;
                 case PrinterStatus.Printing:

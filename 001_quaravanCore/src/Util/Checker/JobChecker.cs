@@ -65,16 +65,16 @@ namespace quaravan.Core.Util.Checker
                 }
                 pages = pages + (job.Pages * ((job.Copies > 0) ? job.Copies : 1));
 
-                if (queue.Type == QueueType.Direct || queue.Type == QueueType.WebDirect)
+                if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
                 {
                     // For direct queues under any other product, no price is added, so the balance
                     // check sees a cost of 0.
-                    if (quaravan.Core.App.Application.CSProduct == CSProduct.DocuCenterQueueManagerGateway)
+                    if (quaravan.Core.App.Application.CSProduct == CSProduct.TALLEZO)
                     {
                         var priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                         cost = cost + new PriceCalculator().GetPrintPriceTallezo(priceTable, job);
                     }
-                    else if (quaravan.Core.App.Application.CSProduct == CSProduct.DirectPrintGateway)
+                    else if (quaravan.Core.App.Application.CSProduct == CSProduct.MOPS)
                     {
                         cost = cost + new PriceCalculator().GetDirectPrintPrice(queue, job);
                     }
@@ -105,7 +105,7 @@ namespace quaravan.Core.Util.Checker
 
             var groups = (new ActiveDirectoryGroups()).GetSecurityGroupsForUser(user, true);
 
-            if (queue.Type == QueueType.Direct || queue.Type == QueueType.WebDirect)
+            if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
             {
                 string quotaMessage = string.Empty;
                 string balanceMessage = string.Empty;
@@ -123,7 +123,7 @@ namespace quaravan.Core.Util.Checker
                     result.Reason = JobErrorReason.NoPermissions;
                     result.Message = message;
                 }
-                else if (user.AccountingType == UserAccType.Debit)
+                else if (user.AccountingType == UserAccType.Quota)
                 {
                     if (!hasQuota)
                     {
@@ -131,7 +131,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = quotaMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.Credit)
+                else if (user.AccountingType == UserAccType.Balance)
                 {
                     if (!hasBalance)
                     {
@@ -139,7 +139,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = balanceMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+                else if (user.AccountingType == UserAccType.QuotaAndBalance)
                 {
                     // Quota is tried first. If quota is enough, the balance is not reduced.
                     // Otherwise the balance is charged. Only when both fail is the job rejected,
@@ -173,7 +173,7 @@ namespace quaravan.Core.Util.Checker
                     result.Reason = JobErrorReason.NoPermissions;
                     result.Message = message;
                 }
-                else if (user.AccountingType == UserAccType.Debit)
+                else if (user.AccountingType == UserAccType.Quota)
                 {
                     if (!hasQuota)
                     {
@@ -181,7 +181,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = quotaMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.Credit)
+                else if (user.AccountingType == UserAccType.Balance)
                 {
                     if (!hasBalance)
                     {
@@ -189,7 +189,7 @@ namespace quaravan.Core.Util.Checker
                         result.Message = balanceMessage;
                     }
                 }
-                else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+                else if (user.AccountingType == UserAccType.QuotaAndBalance)
                 {
                     if (hasQuota)
                     {
@@ -236,12 +236,12 @@ namespace quaravan.Core.Util.Checker
 
             //TalleZo: here only one job is expected
             int price = 0;
-            if (quaravan.Core.App.Application.CSProduct == CSProduct.DocuCenterQueueManagerGateway)
+            if (quaravan.Core.App.Application.CSProduct == CSProduct.TALLEZO)
             {
                 quaravan.Core.DB.PriceTable.IPriceTable priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                 price = new PriceCalculator().GetPrintPriceTallezo(priceTable, job.Pages, job.PagesBw, job.PagesColor, job.Copies, job.Color, job.Format);
             }
-            else if (quaravan.Core.App.Application.CSProduct == CSProduct.DirectPrintGateway)
+            else if (quaravan.Core.App.Application.CSProduct == CSProduct.MOPS)
             {
                 price = new PriceCalculator().GetDirectPrintPrice(queue, job);
             }
@@ -266,7 +266,7 @@ namespace quaravan.Core.Util.Checker
                 result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Debit)
+            else if (user.AccountingType == UserAccType.Quota)
             {
                 if (!hasQuota)
                 {
@@ -274,7 +274,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Credit)
+            else if (user.AccountingType == UserAccType.Balance)
             {
                 if (!hasBalance)
                 {
@@ -282,7 +282,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if (hasQuota)
                 {
@@ -350,7 +350,7 @@ namespace quaravan.Core.Util.Checker
             result.Reason = JobErrorReason.Ok;
 
             // Only Print and PrintAndFax devices get the SNMP and error-code checks.
-            bool isDirectDeviceType = device.Type == DeviceType.Print || device.Type == DeviceType.PrintAndFax;
+            bool isDirectDeviceType = device.Type == DeviceType.SOLVIMEXGENERIC;
             var groups = (new ActiveDirectoryGroups()).GetSecurityGroupsForUser(user, true);
             string quotaMessage = string.Empty;
             string balanceMessage = string.Empty;
@@ -363,7 +363,7 @@ namespace quaravan.Core.Util.Checker
                 result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Debit)
+            else if (user.AccountingType == UserAccType.Quota)
             {
                 if (!hasQuota)
                 {
@@ -371,7 +371,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Credit)
+            else if (user.AccountingType == UserAccType.Balance)
             {
                 if (!hasBalance)
                 {
@@ -379,7 +379,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if (hasQuota)
                 {
@@ -404,7 +404,7 @@ namespace quaravan.Core.Util.Checker
                 // Readiness is decided by IsDeviceReady, while the detail text comes from the
                 // separately fetched deviceStatus. A status not listed in the switch yields a
                 // message without detail.
-                if (!snmp.IsDeviceReady(SnmpDeviceBrand.Solvimex, false, false))
+                if (!snmp.IsDeviceReady(SnmpDeviceBrand.SOLVIMEX, false, false))
                 {
                     string msg = string.Empty;
                     switch (deviceStatus)
@@ -504,7 +504,7 @@ namespace quaravan.Core.Util.Checker
             result.Message = message;
             result.Reason = JobErrorReason.Ok;
 
-            bool isDirectDeviceType = device.Type == DeviceType.Print || device.Type == DeviceType.PrintAndFax;
+            bool isDirectDeviceType = device.Type == DeviceType.SOLVIMEXGENERIC;
             var groups = (new ActiveDirectoryGroups()).GetSecurityGroupsForUser(user, true);
             string quotaMessage = string.Empty;
             string balanceMessage = string.Empty;
@@ -517,7 +517,7 @@ namespace quaravan.Core.Util.Checker
                 result.Reason = JobErrorReason.NoPermissions;
                 result.Message = message;
             }
-            else if (user.AccountingType == UserAccType.Debit)
+            else if (user.AccountingType == UserAccType.Quota)
             {
                 if (!hasQuota)
                 {
@@ -525,7 +525,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = quotaMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.Credit)
+            else if (user.AccountingType == UserAccType.Balance)
             {
                 if (!hasBalance)
                 {
@@ -533,7 +533,7 @@ namespace quaravan.Core.Util.Checker
                     result.Message = balanceMessage;
                 }
             }
-            else if (user.AccountingType == UserAccType.CreditDirektWhenEmptyBudget)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 if (hasQuota)
                 {

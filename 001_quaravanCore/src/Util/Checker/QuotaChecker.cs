@@ -56,7 +56,7 @@ namespace quaravan.Core.Util.Checker
 
             // Credit users are held to Total, Color and Print. Balance users are held only to
             // Total, and other accounting types skip the user checks.
-            if (user.AccountingType == UserAccType.Credit)
+            if (user.AccountingType == UserAccType.Quota)
             {
                 // Comparing with a null limit is false for lifted nullable operators; HasValue
                 // makes the unlimited case explicit.
@@ -254,7 +254,7 @@ namespace quaravan.Core.Util.Checker
 
             // User limits count only for Credit and Balance users. For other accounting types only
             // device and department take part.
-            if (user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.Balance)
+            if (user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.Balance)
             {
                 if (user.Quota.Total.HasValue) res.Total = user.Quota.Total;
                 if (user.Quota.Color.HasValue) res.Color = user.Quota.Color;
@@ -414,7 +414,7 @@ namespace quaravan.Core.Util.Checker
             var presum = SumUpCosts(jobs, false);
 
             bool anyIsOk = true;
-            if (user.AccountingType == UserAccType.Credit)
+            if (user.AccountingType == UserAccType.Quota)
             {
                 // A limit of exactly 0 refuses even when the batch has no pages at all. Comparing
                 // with null is false in C#, so an unset limit never triggers this.
@@ -540,7 +540,7 @@ namespace quaravan.Core.Util.Checker
 
             var lang = App.Config.Language;
 
-            if (user.AccountingType == UserAccType.Credit)
+            if (user.AccountingType == UserAccType.Quota)
             {
                 if (user.Quota.Total != null
                     && pages > user.Quota.Total)
@@ -682,7 +682,7 @@ namespace quaravan.Core.Util.Checker
         {
             QuotaCheckerResult ret = QuotaCheckerResult.OK;
 
-            if (user.AccountingType == UserAccType.Credit)
+            if (user.AccountingType == UserAccType.Quota)
             {
                 // Only Credit users have their per-type limit checked. Other accounting types skip
                 // straight to the department.
@@ -947,7 +947,7 @@ namespace quaravan.Core.Util.Checker
             pages = pages * GetQuotaWeight(format) * (copies < 1 ? 1 : copies);
 
             bool enough = true;
-            if (user.AccountingType == UserAccType.Credit)
+            if (user.AccountingType == UserAccType.Quota)
             {
                 if (user.Quota.Total != null
                     && pages > user.Quota.Total)
@@ -1107,7 +1107,7 @@ namespace quaravan.Core.Util.Checker
                     pages = (int)Math.Ceiling(pages / (decimal)2);
                 }
 
-                if (user != null && user.AccountingType == UserAccType.Credit)
+                if (user != null && user.AccountingType == UserAccType.Quota)
                 {
                     var x = ReduceHelper(user.Quota, type, pages, color);
                     if (x.Count > 0)
@@ -1125,7 +1125,7 @@ namespace quaravan.Core.Util.Checker
                                                                      user.Name));
                     }
                 }
-                else if (user != null && user.AccountingType == UserAccType.Balance && user.ReducingBalanceType == ReduceBalanceType.PerPageOrFree)
+                else if (user != null && user.AccountingType == UserAccType.Balance && user.ReducingBalanceType == ReduceBalanceType.Quota)
                 {
                     // Balance users are charged only when ReducingBalanceType is PerPageOrFree.
                     // Passing QuotaTypes.Total means only their Total limit drops, never Color,

@@ -347,12 +347,12 @@ namespace quaravan.Core.Util.Snmp
 
                 if (string.IsNullOrEmpty(deviceStatus))
                 {
-                    return DeviceStatus.NoSupport;
+                    return DeviceStatus.Exception;
                 }
                 // Only state 2 or 3 continues; any other state is reported as Down.
                 if (!(deviceStatus == "02" || deviceStatus == "03"))
                 {
-                    return DeviceStatus.Down;
+                    return DeviceStatus.Error;
                 }
 
                 // The error byte is matched as an exact hex string, so replies of any other length
@@ -367,15 +367,15 @@ namespace quaravan.Core.Util.Snmp
                     case "80":
                         return DeviceStatus.Warning; // Input tray missing - 
                     case "0C":
-                        return DeviceStatus.Testing; // Warm up 
+                        return DeviceStatus.Warning; // Warm up 
 
                     default:
                         // With no matched error, state 3 maps to Unknown and state 2 to Running.
-                        if (deviceStatus == "03") return DeviceStatus.Unknown;
+                        if (deviceStatus == "03") return DeviceStatus.Warning;
                         break;
                 }
 
-                return DeviceStatus.Running;
+                return DeviceStatus.Ok;
             }
             catch
             {
@@ -392,7 +392,7 @@ namespace quaravan.Core.Util.Snmp
 
                 if (string.IsNullOrEmpty(deviceStatus))
                 {
-                    return PrinterStatus.NoSupport;
+                    return PrinterStatus.Unknown;
                 }
 
                 // Codes outside 01 to 05 are reported as Other.
@@ -448,7 +448,7 @@ namespace quaravan.Core.Util.Snmp
             // scan.
             if (device_desc.StartsWith("KONICA MINOLTA"))
             {
-                deviceType = SnmpDeviceBrand.Konica;
+                deviceType = SnmpDeviceBrand.KONICA_MINOLTA;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -456,7 +456,7 @@ namespace quaravan.Core.Util.Snmp
             }
             if (device_desc.StartsWith("RICOH"))
             {
-                deviceType = SnmpDeviceBrand.Ricoh;
+                deviceType = SnmpDeviceBrand.RICOH;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -464,7 +464,7 @@ namespace quaravan.Core.Util.Snmp
             }
             if (device_desc.StartsWith("LEXMARK"))
             {
-                deviceType = SnmpDeviceBrand.Lexmark;
+                deviceType = SnmpDeviceBrand.LEXMARK;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -472,7 +472,7 @@ namespace quaravan.Core.Util.Snmp
             }
             if (device_desc.StartsWith("SHARP"))
             {
-                deviceType = SnmpDeviceBrand.Sharp;
+                deviceType = SnmpDeviceBrand.SHARP;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -481,7 +481,7 @@ namespace quaravan.Core.Util.Snmp
 
             if (device_desc.StartsWith("CANON"))
             {
-                deviceType = SnmpDeviceBrand.Canon;
+                deviceType = SnmpDeviceBrand.CANON;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -502,11 +502,11 @@ namespace quaravan.Core.Util.Snmp
                 {
                     if (voraus.Substring(3).StartsWith("C"))
                     {
-                        deviceType = SnmpDeviceBrand.Solvimex_Old;
+                        deviceType = SnmpDeviceBrand.SOLVIMEX_ESF;
                     }
                     else
                     {
-                        deviceType = SnmpDeviceBrand.Solvimex_ESF; // 641.x
+                        deviceType = SnmpDeviceBrand.SOLVIMEX_ESF_BW; // 641.x
                     }
 
                     if (DoCountersWork(deviceType))
@@ -518,7 +518,7 @@ namespace quaravan.Core.Util.Snmp
 
             if (device_desc.StartsWith("SOLVIMEX"))
             {
-                deviceType = SnmpDeviceBrand.Solvimex;
+                deviceType = SnmpDeviceBrand.SOLVIMEX;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -527,7 +527,7 @@ namespace quaravan.Core.Util.Snmp
             // UTAX is recognized by the model-name string, not by the description.
             if (modelName.StartsWith("UTAX_TA"))
             {
-                deviceType = SnmpDeviceBrand.TA_UTAX;
+                deviceType = SnmpDeviceBrand.UTAX_TA;
                 if (DoCountersWork(deviceType))
                 {
                     return deviceType;
@@ -544,7 +544,7 @@ namespace quaravan.Core.Util.Snmp
                 string typeName = typeNames[i];
                 SnmpDeviceBrand type = (SnmpDeviceBrand)Enum.Parse(typeof(SnmpDeviceBrand), typeName);
 
-                if (type == SnmpDeviceBrand.Invalid)
+                if (type == SnmpDeviceBrand.Unknown)
                     continue;
 
                 if (DoCountersWork(type))
@@ -553,7 +553,7 @@ namespace quaravan.Core.Util.Snmp
                 }
             }
 
-            return SnmpDeviceBrand.Invalid;
+            return SnmpDeviceBrand.Unknown;
         }
 
         public bool IsDeviceReady(SnmpDeviceBrand snmpDeviceType, bool doLog, bool logReady)
@@ -575,36 +575,36 @@ namespace quaravan.Core.Util.Snmp
             // accept printer status 1. Unreadable values become 0 and so count as not ready.
             switch (snmpDeviceType)
             {
-                case SnmpDeviceBrand.Konica:
+                case SnmpDeviceBrand.KONICA_MINOLTA:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3)) isReady = false;
                     break;
-                case SnmpDeviceBrand.Ricoh:
+                case SnmpDeviceBrand.RICOH:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3)) isReady = false;
                     break;
-                case SnmpDeviceBrand.Lexmark:
+                case SnmpDeviceBrand.LEXMARK:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3)) isReady = false;
                     break;
-                case SnmpDeviceBrand.Solvimex_Old:
-                case SnmpDeviceBrand.Solvimex_ESF:
+                case SnmpDeviceBrand.SOLVIMEX_ESF:
+                case SnmpDeviceBrand.SOLVIMEX_ESF_BW:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3)) isReady = false;
                     break;
-                case SnmpDeviceBrand.Sharp:
+                case SnmpDeviceBrand.SHARP:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3 || printerStatus == 1)) isReady = false;
                     break;
-                case SnmpDeviceBrand.Solvimex:
+                case SnmpDeviceBrand.SOLVIMEX:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3)) isReady = false;
                     break;
-                case SnmpDeviceBrand.TA_UTAX:
+                case SnmpDeviceBrand.UTAX_TA:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3)) isReady = false;
                     break;
-                case SnmpDeviceBrand.Canon:
+                case SnmpDeviceBrand.CANON:
                     if (!(deviceStatus == 3 || deviceStatus == 2)) isReady = false;
                     if (!(printerStatus == 3 || printerStatus == 1)) isReady = false;
                     break;
@@ -769,7 +769,7 @@ namespace quaravan.Core.Util.Snmp
             // Brands without a case leave supported false.
             switch (brand)
             {
-                case SnmpDeviceBrand.Konica:
+                case SnmpDeviceBrand.KONICA_MINOLTA:
                     
                     raw.BW = snmp.Receive(MIB.Konica.BW).AsInt(-1);
                     raw.COLOR = snmp.Receive(MIB.Konica.COLOR).AsInt(-1);
@@ -791,7 +791,7 @@ namespace quaravan.Core.Util.Snmp
                     }
                     break;
 
-                case SnmpDeviceBrand.Ricoh:
+                case SnmpDeviceBrand.RICOH:
 
                     raw.COLOR = snmp.Receive(MIB.Ricoh.COLOR).AsInt(-1);
                     raw.TOTAL = snmp.Receive(MIB.Ricoh.TOTAL).AsInt(-1);
@@ -807,7 +807,7 @@ namespace quaravan.Core.Util.Snmp
                     }
                     break;
 
-                case SnmpDeviceBrand.Lexmark:
+                case SnmpDeviceBrand.LEXMARK:
 
                     raw.COLOR = snmp.Receive(MIB.Lexmark.COLOR).AsInt(-1);
                     raw.TOTAL = snmp.Receive(MIB.Lexmark.TOTAL).AsInt(-1);
@@ -822,7 +822,7 @@ namespace quaravan.Core.Util.Snmp
                     }
                     break;
 
-                case SnmpDeviceBrand.Solvimex:
+                case SnmpDeviceBrand.SOLVIMEX:
 
                     raw.BW = snmp.Receive(MIB.Solvimex.BW).AsInt(-1);
                     raw.COLOR = snmp.Receive(MIB.Solvimex.COLOR).AsInt(-1);
@@ -844,7 +844,7 @@ namespace quaravan.Core.Util.Snmp
                     }
                     break;
 
-                case SnmpDeviceBrand.Solvimex_Old:
+                case SnmpDeviceBrand.SOLVIMEX_ESF:
 
                     raw.BW = snmp.Receive(MIB.SolvimexEsf.BW).AsInt(-1);
                     raw.COLOR = snmp.Receive(MIB.SolvimexEsf.COLOR).AsInt(-1);
@@ -857,7 +857,7 @@ namespace quaravan.Core.Util.Snmp
                     }
                     break;
 
-                case SnmpDeviceBrand.Solvimex_ESF:
+                case SnmpDeviceBrand.SOLVIMEX_ESF_BW:
 
                     raw.BW = snmp.Receive(MIB.SolvimexEsf.BW).AsInt(-1);
 
@@ -870,7 +870,7 @@ namespace quaravan.Core.Util.Snmp
                     }
                     break;
 
-                case SnmpDeviceBrand.Sharp:
+                case SnmpDeviceBrand.SHARP:
 
                     raw.BW = snmp.Receive(MIB.Sharp.BW).AsInt(-1);
                     raw.COLOR = snmp.Receive(MIB.Sharp.COLOR).AsInt(-1);
@@ -882,7 +882,7 @@ namespace quaravan.Core.Util.Snmp
                         supported = true;
                     }
                     break;
-                case SnmpDeviceBrand.TA_UTAX:
+                case SnmpDeviceBrand.UTAX_TA:
 
                     raw.COLOR = snmp.Receive(MIB.Utax_TA.COLOR).AsInt(-1);
                     raw.TOTAL = snmp.Receive(MIB.Utax_TA.TOTAL).AsInt(-1);
@@ -902,8 +902,8 @@ namespace quaravan.Core.Util.Snmp
                     raw.LOW_COLOR = snmp.Receive(MIB.DEVICE_STATE).AsInt(-1);
                     break;
 
-                case SnmpDeviceBrand.Canon:
-                case SnmpDeviceBrand.Invalid:
+                case SnmpDeviceBrand.CANON:
+                case SnmpDeviceBrand.Unknown:
 
                     raw.TOTAL = snmp.Receive(MIB.General.TOTAL).AsInt(-1);
 
