@@ -24,6 +24,7 @@ using quaravan.PmBridge.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
+using Config = quaravan.Core.App.Config;
 
 namespace quaravan.Core.PrinterManager
 {
@@ -64,11 +65,11 @@ namespace quaravan.Core.PrinterManager
         {
             switch (errorCode)
             {
-                case BridgeErrorCode.E0101BridgeException: return "event.pm.listener.exception";
-                case BridgeErrorCode.E0104BridgeQueryIdIsWrong: return "event.pm.listener.wrong.query";
-                case BridgeErrorCode.E0110BridgeResponseParseError: return "event.pm.listener.parse.error";
-                case BridgeErrorCode.E0120BridgeNoHandlerForRequest: return "event.pm.listener.no.handler";
-                case BridgeErrorCode.E0130BridgeRequestedFromWrongPort: return "event.pm.listener.wrong.port";
+                case BridgeErrorCode.Exception: return "event.pm.listener.exception";
+                case BridgeErrorCode.UnkonwnRequest: return "event.pm.listener.wrong.query";
+                case BridgeErrorCode.UnknownResponse: return "event.pm.listener.parse.error";
+                case BridgeErrorCode.NoEventHandler: return "event.pm.listener.no.handler";
+                case BridgeErrorCode.WrongPort: return "event.pm.listener.wrong.port";
             }
             return "event.pm.listener.unknown.error";
         }
@@ -81,13 +82,13 @@ namespace quaravan.Core.PrinterManager
         /// </summary>
         private void ThrowIfException(IResponse response)
         {
-            if (response.ErrorCode == BridgeErrorCode.E0102BridgeExceptionCode)
+            if (response.ErrorCode == BridgeErrorCode.SocketException)
             {
                 int w32ETC;
                 int.TryParse(response.ErrorDescription, out w32ETC);
                 throw new SocketException(w32ETC);
             }
-            else if (response.ErrorCode != BridgeErrorCode.E0000NoError)
+            else if (response.ErrorCode != BridgeErrorCode.None)
                 throw new Exception("Error@PrinterManager > " + response.GetType().Name + " throws '" +
                     response.ErrorCode.ToString() + "' " + response.ErrorDescription);
         }
@@ -336,7 +337,7 @@ namespace quaravan.Core.PrinterManager
                 Logger.System().Info("monitor '{0}': new DataManager address '{1}:{2}'", ip, newIp, newPort);
 
                 SetDataManagerAddressResponse response = pmb.SetDataManagerAddress(request);
-                if (response.ErrorCode != BridgeErrorCode.E0000NoError)
+                if (response.ErrorCode != BridgeErrorCode.None)
                 {
                     Logger.System().Error("monitor '{0}': change DataManager address failed: {1} > {2}", ip, response.ErrorCode, response.ErrorDescription);
                     EventLogger.Error("event.pm.change.dm.address", ip, response.ErrorCode.ToString() + " " + response.ErrorDescription);
@@ -392,7 +393,7 @@ namespace quaravan.Core.PrinterManager
                         if (queue.DirectOrNull.IppPrint)
                         {
                             //Ipp
-                            info.ConnectionType = DeviceConnectionType.Ipp;
+                            info.ConnectionType = DeviceConnectionType.Ipps;
                             info.IppUrl = queue.DirectOrNull.IppPrinterUrl;
                             // If job carries print-user-name credential use this instead of original user
                             if (job.PrintOrNull != null && !String.IsNullOrEmpty(job.PrintOrNull.PrintUserName))
@@ -421,7 +422,7 @@ namespace quaravan.Core.PrinterManager
                         }
 
                         // If this job is SNMP accounted we have to keep it in the database to compare it later
-                        if (job.SnmpAccountingStatus == SnmpAccountingStatus.NotAccounted)
+                        if (job.SnmpAccountingStatus == SnmpAccountingStatus.None)
                         {
                             Core.DB.DataBase.JobFactory.Delete(job);
                         }
@@ -476,13 +477,13 @@ namespace quaravan.Core.PrinterManager
                         var job = Core.DB.DataBase.JobFactory.FindByJobId(jobInfo.JobID);
                         if (job != null && job.PrintOrNull != null)
                         {
-                            job.PrintOrNull.Status = PrintJobStatus.PRINT_OK;
+                            job.PrintOrNull.Status = PrintJobStatus.Printed;
                             job.PrintOrNull.LastOk = DateTime.Now;
                         }
                     }
                     catch (Exception ex)
                     {
-                        Logger.General().Error(jobInfo.JobID, "Error while setting print status to " + PrintJobStatus.PRINT_OK + " Execption: " + ex);
+                        Logger.General().Error(jobInfo.JobID, "Error while setting print status to " + PrintJobStatus.Printed + " Execption: " + ex);
                     }
                 }
             }
@@ -634,12 +635,12 @@ namespace quaravan.Core.PrinterManager
                     // add in any case the original job to the copies job list
                     jobListCopies.Add(job);
 
-                    // if snmp accounted, create job with SnmpAccountingStatus.QUEUED and start SnmpAccounting thread for queue
+                    // if snmp accounted, create job with SnmpAccountingStatus.Received and start SnmpAccounting thread for queue
                     if (targetQueue.DirectOrNull.IsSnmpAccounted)
                     {
                         foreach (var jobItemCopy in jobListCopies)
                         {
-                            jobItemCopy.SnmpAccountingStatus = SnmpAccountingStatus.QUEUED;
+                            jobItemCopy.SnmpAccountingStatus = SnmpAccountingStatus.Received;
                             jobItemCopy.Created = DateTime.Now;
                             Logger.General().Info(jobItemCopy.JobId, "New DirectPrint job for SNMP accounting created");
                         }
@@ -867,8 +868,8 @@ namespace quaravan.Core.PrinterManager
             UpdateIppQueuesRequest request = new UpdateIppQueuesRequest();
 
             // Direct and IppClientOnly queues, plus only those Ebx queues that have an IPP URL.
-            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppClientOnly);
-            var ebxQueues = DataBase.QueueFactory.GetAllForType(QueueType.Ebx);
+            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect);
+            var ebxQueues = DataBase.QueueFactory.GetAllForType(QueueType.EbxDirect);
             var ebxAccountedQueues = ebxQueues.Where(ebxQueue => !String.IsNullOrEmpty(ebxQueue.IppQueue)).ToList();
             queues.AddRange(ebxAccountedQueues);
 

@@ -21,6 +21,8 @@ using quaravan.PmBridge.GetFromDM.Data;
 using quaravan.PmBridge.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
+using Config = quaravan.Core.App.Config;
+using Crypter = quaravan.ToolBox.Misc.Crypter;
 
 namespace quaravan.Core.PrinterManager
 {
@@ -225,7 +227,7 @@ namespace quaravan.Core.PrinterManager
                                 Logger.System().Error(bridgeErrorDescription);
                                 return new GetMonitoringPrinterListResponse()
                                 {
-                                    ErrorCode = BridgeErrorCode.ErrorUnknown,
+                                    ErrorCode = BridgeErrorCode.Exception,
                                     ErrorDescription = bridgeErrorDescription
                                 };
                             }
@@ -238,7 +240,7 @@ namespace quaravan.Core.PrinterManager
                             Logger.System().Error(bridgeErrorDescription);
                             return new GetMonitoringPrinterListResponse()
                             {
-                                ErrorCode = BridgeErrorCode.ErrorUnknown,
+                                ErrorCode = BridgeErrorCode.Exception,
                                 ErrorDescription = bridgeErrorDescription
                             };
                         }
@@ -293,7 +295,7 @@ namespace quaravan.Core.PrinterManager
                         Logger.System().Error("Unknown monitor");
                         return new GetMonitoringPrinterListResponse()
                         {
-                            ErrorCode = BridgeErrorCode.ErrorUnknown,
+                            ErrorCode = BridgeErrorCode.Exception,
                             ErrorDescription = "Unknown monitor"
                         };
                     }
@@ -303,7 +305,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new GetMonitoringPrinterListResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -321,7 +323,7 @@ namespace quaravan.Core.PrinterManager
                         Logger.System().Error("Can't find Queue for Monitor: monitorOid {0} and queue name '{1}' for DocumentName: '{2}' SubmissionTime '{3}' SendingHost '{4}'", request.MonitorOid, pi.QueueName, pi.DocumentName, pi.SubmissionTime, pi.SendingHost);
                         return new NewJobEventResponse()
                         {
-                            ErrorCode = BridgeErrorCode.ErrorUnknownQueue,
+                            ErrorCode = BridgeErrorCode.QueueNotFound,
                             ErrorDescription = String.Format("Can't find Queue for oid {0} and queue name '{1}'", request.MonitorOid, pi.QueueName)
                         };
                     }
@@ -597,7 +599,7 @@ namespace quaravan.Core.PrinterManager
                                 Logger.General().Error(pi.JobIdForLog, "Demo Mode. Direct printing not allowed.");
                                 return new NewJobEventResponse()
                                 {
-                                    ErrorCode = BridgeErrorCode.ErrorUnknown,
+                                    ErrorCode = BridgeErrorCode.Exception,
                                 };
                             }
 
@@ -727,7 +729,7 @@ namespace quaravan.Core.PrinterManager
                                         rt.JobId = directJob.JobId;
                                         if (snmpAccounting)
                                         {
-                                            directJob.SnmpAccountingStatus = SnmpAccountingStatus.New;
+                                            directJob.SnmpAccountingStatus = SnmpAccountingStatus.Receiving;
                                         }
                                         else
                                         {
@@ -738,7 +740,7 @@ namespace quaravan.Core.PrinterManager
                                     else if (snmpAccounting)
                                     {
                                         // SNMP
-                                        directJob.SnmpAccountingStatus = SnmpAccountingStatus.Todo;
+                                        directJob.SnmpAccountingStatus = SnmpAccountingStatus.Received;
                                         Logger.General().Info(pi.JobIdForLog, "New DirectPrint job for SNMP accounting created");
                                         result.JobID = directJob.JobId;
                                         result.SnmpAccounting = true;
@@ -861,7 +863,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.System().Error(ex);
                     return new NewJobEventResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -937,9 +939,9 @@ namespace quaravan.Core.PrinterManager
                         }
                         if (job.DirectRawPrint)
                         {
-                            if (job.SnmpAccountingStatus == SnmpAccountingStatus.New)
+                            if (job.SnmpAccountingStatus == SnmpAccountingStatus.Receiving)
                             {
-                                job.SnmpAccountingStatus = SnmpAccountingStatus.Todo;
+                                job.SnmpAccountingStatus = SnmpAccountingStatus.Received;
                                 Logger.General().Info(job.JobId, "New DirectRawPrint job for SNMP accounting created");
                                 if ((ApplicationInfo.Product.Name == "bririTo") && (SnmpAccounting.IsSnmpAccountingRunning(queue.Oid) == false))
                                 {
@@ -966,7 +968,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new NewJobDoneResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1024,7 +1026,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new SetHpJobIdResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1082,7 +1084,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new SetHpGuidResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1145,7 +1147,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new RemoveHiddenAndPrintEbxDirectResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1242,7 +1244,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new ReadyToPrintEbxDirectResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1312,7 +1314,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new ReadyToPrintInstantResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1400,7 +1402,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new SetJobStatusResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1467,7 +1469,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.System().Error("Couldn't find jobID {0} in DB.", request.JobID);
                     return new PrintErrorResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = string.Format("Couldn't find jobID {0} in DB.", request.JobID)
                     };
                 }

@@ -189,7 +189,7 @@ namespace quaravan.Core.Report
                                 Phrase = new Phrase(
                                     CurrencyBuilder.Create((long)entry.Delta, CurrencyFormatUsage, false),
                                                                              
-                                    entry.Type == ActivityType.Reduce
+                                    entry.Type == ActivityType.ReduceBalance
                                         ? rFont
                                         : cFont
                                 )
@@ -447,7 +447,7 @@ namespace quaravan.Core.Report
                                     Phrase = new Phrase(
                                         CurrencyBuilder.Create((long)entry.Delta, CurrencyFormatUsage, false),
 
-                                        entry.Type == ActivityType.Reduce
+                                        entry.Type == ActivityType.ReduceBalance
                                             ? rFont
                                             : cFont
                                     )
@@ -685,18 +685,18 @@ namespace quaravan.Core.Report
         {
             switch (type)
             {
-                case ActivityType.Set: return Text.GetText("activity.export.table.type.set", this.language);
-                case ActivityType.Add: return Text.GetText("activity.export.table.type.add", this.language);
-                case ActivityType.Reduce: return Text.GetText("activity.export.table.type.reduce", this.language);
+                case ActivityType.SetBalance: return Text.GetText("activity.export.table.type.set", this.language);
+                case ActivityType.AddBalance: return Text.GetText("activity.export.table.type.add", this.language);
+                case ActivityType.ReduceBalance: return Text.GetText("activity.export.table.type.reduce", this.language);
                 /**
                  * new payment methods
                  */
-                case ActivityType.Print: return Text.GetText("activity.export.table.type.card", this.language);
+                case ActivityType.BuyCard: return Text.GetText("activity.export.table.type.card", this.language);
                 case ActivityType.BraintreeCreditCard: return Text.GetText("activity.export.table.type.braintree.creditcard", this.language);
-                case ActivityType.BraintreePaypal: return Text.GetText("activity.export.table.type.braintree.paypal", this.language);
-                case ActivityType.PaypalCreditCard: return Text.GetText("activity.export.table.type.paypal.creditcard", this.language);
-                case ActivityType.PaypalPaypal: return Text.GetText("activity.export.table.type.paypal", this.language);
-                case ActivityType.PaypalOtherPayment: return Text.GetText("activity.export.table.type.paypal.other_payment", this.language);
+                case ActivityType.BraintreePayPal: return Text.GetText("activity.export.table.type.braintree.paypal", this.language);
+                case ActivityType.PayPalCreditCard: return Text.GetText("activity.export.table.type.paypal.creditcard", this.language);
+                case ActivityType.PayPal: return Text.GetText("activity.export.table.type.paypal", this.language);
+                case ActivityType.PayPalOtherPayment: return Text.GetText("activity.export.table.type.paypal.other_payment", this.language);
                 default: return String.Empty;
             }
         }
@@ -718,16 +718,16 @@ namespace quaravan.Core.Report
 
             switch (entry.Type)
             {
-                case ActivityType.Add:
-                case ActivityType.PaypalCreditCard:
-                case ActivityType.PaypalPaypal:
-                case ActivityType.PaypalOtherPayment:
-                case ActivityType.BraintreePaypal:
+                case ActivityType.AddBalance:
+                case ActivityType.PayPalCreditCard:
+                case ActivityType.PayPal:
+                case ActivityType.PayPalOtherPayment:
+                case ActivityType.BraintreePayPal:
                 case ActivityType.BraintreeCreditCard:
                     return entry.NewBalance - entry.Delta;
-                case ActivityType.Reduce:
+                case ActivityType.ReduceBalance:
                     return entry.NewBalance + entry.Delta;
-                case ActivityType.Set:
+                case ActivityType.SetBalance:
                     return 0;
                 default:
                     return 0;

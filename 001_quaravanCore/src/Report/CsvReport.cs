@@ -43,12 +43,12 @@ namespace quaravan.Core.Report
 
             switch (report.Category)
             {
-                case ReportCategory.EcoSummarized:
+                case ReportCategory.Eco:
                     {
                         content = CreateEcoSummarized(caption, infoLine);
                         break;
                     }
-                case ReportCategory.Activities:
+                case ReportCategory.Transaction:
                     {
                         ActivityReport activityReport = new ActivityReport();
                         var activities = ActivityFactory.GetActivitiesForExport("off", "created", report.Filter);
@@ -68,7 +68,7 @@ namespace quaravan.Core.Report
                         content = activityReport.CreateCsv(activities, names, true);
                         break;
                     }
-                case ReportCategory.BalanceReport:
+                case ReportCategory.Balance:
                     {
                         content = CreateBalanceReport(caption, infoLine);
                         break;
@@ -77,7 +77,7 @@ namespace quaravan.Core.Report
                     {
                         // An Invalid category falls back to the eco and balance flags on the
                         // report, and only after those to the detailed or summarized layout.
-                        if (report.Category == ReportCategory.Invalid)
+                        if (report.Category == ReportCategory.Custom)
                         {
                             if (report.isEco)
                             {

@@ -176,19 +176,19 @@ namespace quaravan.Core.Report
 
             // Either the category or the isBalance flag makes this a balance report. Those reports
             // are built from users, so the timespan query and decryption do not run for them.
-            if (pReport.Category == ReportCategory.balance || pReport.isBalance)
+            if (pReport.Category == ReportCategory.Balance || pReport.isBalance)
             {
                 List<IUser> users = DataBase.UserFactory.GetUsersForBalanceReport(reportFilter, pReport.SortBy, pReport.SortType);
                 switch (Type)
                 {
                     default:
-                        report = new HtmlReport(pReport, users, sortedField, sort == ReportSortDirection.down);
+                        report = new HtmlReport(pReport, users, sortedField, sort == ReportSortDirection.Desc);
                         break;
-                    case ReportFileType.PDF:
-                        report = new PdfReport(pReport, users, sortedField, sort == ReportSortDirection.down, null);
+                    case ReportFileType.Pdf:
+                        report = new PdfReport(pReport, users, sortedField, sort == ReportSortDirection.Desc, null);
                         break;
-                    case ReportFileType.CSV:
-                        report = new CsvReport(pReport, users, sortedField, sort == ReportSortDirection.down);
+                    case ReportFileType.Csv:
+                        report = new CsvReport(pReport, users, sortedField, sort == ReportSortDirection.Desc);
                         break;
                 }
             }
@@ -231,18 +231,18 @@ namespace quaravan.Core.Report
                 switch (Type)
                 {
                     default:
-                        report = new HtmlReport(pReport, records, sortedField, sort == ReportSortDirection.down);
+                        report = new HtmlReport(pReport, records, sortedField, sort == ReportSortDirection.Desc);
                         break;
-                    case ReportFileType.PDF:
-                        report = new PdfReport(pReport, records, sortedField, sort == ReportSortDirection.down, null);
+                    case ReportFileType.Pdf:
+                        report = new PdfReport(pReport, records, sortedField, sort == ReportSortDirection.Desc, null);
                         break;
-                    case ReportFileType.CSV:
-                        report = new CsvReport(pReport, records, sortedField, sort == ReportSortDirection.down);
+                    case ReportFileType.Csv:
+                        report = new CsvReport(pReport, records, sortedField, sort == ReportSortDirection.Desc);
                         break;
                 }
             }
 
-            if (pReport.Category == ReportCategory.balance || pReport.isBalance)
+            if (pReport.Category == ReportCategory.Balance || pReport.isBalance)
             {
                 captionSummary = string.Format(Text.GetText("report.caption.info.balance", Config.Language), DateTimeTools.ToDateString(DateTime.Now));
             }
@@ -274,11 +274,11 @@ namespace quaravan.Core.Report
             IReport pReport = Report as IReport;
             List<ReportField> groupedFields = new List<ReportField>();
             List<ReportField> noFields = new List<ReportField> { pReport.GroupByFirst, pReport.GroupBySecond, pReport.GroupByThird };
-            if (pReport.Category == ReportCategory.eco || pReport.isEco)
+            if (pReport.Category == ReportCategory.Eco || pReport.isEco)
             {
                 return Text.GetText("report.reports.category.eco", Config.Language);
             }
-            if (pReport.Category == ReportCategory.balance || pReport.isBalance)
+            if (pReport.Category == ReportCategory.Balance || pReport.isBalance)
             {
                 return Text.GetText("report.reports.category.balance", Config.Language);
             }
@@ -358,11 +358,11 @@ namespace quaravan.Core.Report
             {
                 loggingDetails.Add(String.Format("         formats: '{0}';", String.Join("', '", filter.Formats)));
             }
-            if (filter.ColorUsage != ReportFilterColor.none)
+            if (filter.ColorUsage != ReportFilterColor.None)
             {
                 loggingDetails.Add(String.Format("         color: '{0}';", filter.ColorUsage));
             }
-            if (filter.Duplex != ReportFilterDuplex.none)
+            if (filter.Duplex != ReportFilterDuplex.None)
             {
                 loggingDetails.Add(String.Format("         duplex: '{0}';", filter.Duplex));
             }

@@ -190,10 +190,10 @@ namespace quaravan.Core.Report
             string fileInfoExtension;
             switch (Type)
             {
-                case ReportFileType.PDF:
+                case ReportFileType.Pdf:
                     fileInfoExtension = "pdf";
                     break;
-                case ReportFileType.CSV:
+                case ReportFileType.Csv:
                     fileInfoExtension = "csv";
                     break;
                 default:

@@ -38,7 +38,7 @@ namespace quaravan.Core.Report
         /// </summary>
         public ReportFilter()
         {
-            this.timeTemplate = ReportFilterTimespanTemplate.currentQuarter;
+            this.timeTemplate = ReportFilterTimespanTemplate.ThisQuarter;
             this.timeFrom = DateTime.MinValue;
             this.timeTo = DateTime.MaxValue;
             this.users = new List<OID>();
@@ -54,11 +54,11 @@ namespace quaravan.Core.Report
             this.activityTypes = new List<ActivityType>();
             this.reportFields = new List<ReportField>();
             this.formats = new List<PaperFormat>();
-            this.jobTypes = ReportFilterRecordTypes.print | ReportFilterRecordTypes.copy | ReportFilterRecordTypes.scan | ReportFilterRecordTypes.report;
+            this.jobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax;
             // none for colour and duplex counts as unset; LoggingFilter leaves both out in that
             // case.
-            this.colorUsage = ReportFilterColor.none;
-            this.duplex = ReportFilterDuplex.none;
+            this.colorUsage = ReportFilterColor.None;
+            this.duplex = ReportFilterDuplex.None;
         }
 
         /// <summary>

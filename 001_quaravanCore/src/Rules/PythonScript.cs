@@ -78,52 +78,52 @@ namespace quaravan.Core.Rules
 
             switch (rule.Condition.Type)
             {
-                case ToolBox.Misc.RuleConditionType.JobNameWildcard:
+                case ToolBox.Misc.RuleConditionType.DocumentName:
                     // A plain substring test; the value gets no wildcard handling.
                     data += "if \"" + ToLowerAndEscape(rule.Condition.Value) + "\" in job.DocumentName.lower()";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.JobNameEndsWith:
+                case ToolBox.Misc.RuleConditionType.DocumentNameEndsWith:
                     data += "if job.DocumentName.lower().endswith(\"" + ToLowerAndEscape(rule.Condition.Value) + "\")";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.JobNameStartsWith:
+                case ToolBox.Misc.RuleConditionType.DocumentNameStartsWith:
                     data += "if job.DocumentName.lower().startswith(\"" + ToLowerAndEscape(rule.Condition.Value) + "\")";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.SizeGreaterThan:
+                case ToolBox.Misc.RuleConditionType.FileSizeLarger:
                     data += "if job.FileSize > " + ToNumber(rule.Condition.Value) + "";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.SizeLessThan:
+                case ToolBox.Misc.RuleConditionType.FileSizeSmaller:
                     data += "if job.FileSize < " + ToNumber(rule.Condition.Value) + "";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.PagesGreaterThan:
+                case ToolBox.Misc.RuleConditionType.PagesLarger:
                     data += "if job.Pages > " + ToNumber(rule.Condition.Value) + "";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.PagesLessThan:
+                case ToolBox.Misc.RuleConditionType.PagesSmaller:
                     data += "if job.Pages < " + ToNumber(rule.Condition.Value) + "";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.ReceiveTimeLessThan:
+                case ToolBox.Misc.RuleConditionType.DateBefore:
                     data += "#datetime not implemented yet";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.ReceiveTimeGreaterThan:
+                case ToolBox.Misc.RuleConditionType.DateAfter:
                     data += "#datetime not implemented yet";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.MachineNameExactly:
+                case ToolBox.Misc.RuleConditionType.Client:
                     data += "if job.Client.lower() == \"" + ToLowerAndEscape(rule.Condition.Value) + "\"";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.AppNameExactly:
+                case ToolBox.Misc.RuleConditionType.AppName:
                     data += "if job.AppName.lower() == \"" + ToLowerAndEscape(rule.Condition.Value) + "\"";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.ColorMode:
+                case ToolBox.Misc.RuleConditionType.Color:
                     bool cm = false;
                     // If parsing fails, cm stays false, so any value other than "true" produces
                     // "if not job.Color".
@@ -151,7 +151,7 @@ namespace quaravan.Core.Rules
                     data += "if job.PaperFormat.lower() == \"" + ToLowerAndEscape(rule.Condition.Value) + "\"";
                     break;
 
-                case ToolBox.Misc.RuleConditionType.PDL:
+                case ToolBox.Misc.RuleConditionType.PrinterLanguage:
                     data += "if job.PrinterLanguage.lower() == \"" + ToLowerAndEscape(rule.Condition.Value) + "\"";
                     break;
             }
@@ -308,23 +308,23 @@ namespace quaravan.Core.Rules
                     data += "job.ConvertToDuplex(" + t;
                     break;
 
-                case ToolBox.Misc.RuleActionType.ConvertToBlackAndWhite:
+                case ToolBox.Misc.RuleActionType.ConvertToBW:
                     data += "job.ConvertToBW(" + t;
                     break;
 
-                case ToolBox.Misc.RuleActionType.ConvertToDuplexBlackAndWhite:
+                case ToolBox.Misc.RuleActionType.ConvertToDuplexBW:
                     data += "job.ConvertToDuplexBW(" + t;
                     break;
 
-                case ToolBox.Misc.RuleActionType.ConvertToEconomode:
+                case ToolBox.Misc.RuleActionType.ConvertToEB:
                     data += "job.ConvertToEB(" + t;
                     break;
 
-                case ToolBox.Misc.RuleActionType.ConvertToDuplexEconomode:
+                case ToolBox.Misc.RuleActionType.ConvertToDuplexEB:
                     data += "job.ConvertToDuplexEB(" + t;
                     break;
 
-                case ToolBox.Misc.RuleActionType.RemoveJob:
+                case ToolBox.Misc.RuleActionType.Delete:
                     data += "job.Delete(" + t;
                     break;
 

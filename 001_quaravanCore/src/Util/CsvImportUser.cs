@@ -180,8 +180,8 @@ namespace quaravan.Core.Util
                         IUser user = UserFactory.FindByName(name, true);
                         if (user == null)
                         {
-                            user = UserFactory.Create(name, UserCreatorType.CsvImport);
-                            user.Login.Type = LoginType.Password;
+                            user = UserFactory.Create(name, UserCreatorType.IMPORT);
+                            user.Login.Type = LoginType.Internal;
                         }
 
                         if (string.IsNullOrEmpty(fullname) == false)
@@ -193,7 +193,7 @@ namespace quaravan.Core.Util
                         {
                             // A password for a user with another login type is rejected and
                             // logged. The rest of the line is still applied.
-                            if (user.Login.Type == LoginType.Password)
+                            if (user.Login.Type == LoginType.Internal)
                             {
                                 user.Login.Password = password;
                             }
@@ -348,11 +348,11 @@ namespace quaravan.Core.Util
                         {
                             // Departments are matched ignoring case and created on first use, so a
                             // later line naming "dept" reuses "Dept".
-                            IDepartment departmentObject = DepartmentFactory.FindByName(department, ignore_case: true);
+                            IDepartment departmentObject = DepartmentFactory.FindByName(department, true);
                             if (departmentObject == null)
                             {
                                 // If department doesn't exist then create it
-                                departmentObject = DepartmentFactory.Create(department, DepartmentType.undefined, "CSV Import");
+                                departmentObject = DepartmentFactory.Create(department, DepartmentType.Internal, "CSV Import");
                             }
 
                             user.SetDepartment(departmentObject);
@@ -365,9 +365,9 @@ namespace quaravan.Core.Util
 
                         if (string.IsNullOrEmpty(accType) == false)
                         {
-                            // UserAccType.Undefined is the fallback passed for text that does not
+                            // UserAccType.None is the fallback passed for text that does not
                             // parse.
-                            user.AccountingType = EnumUtil.Parse<UserAccType>(accType, UserAccType.Undefined);
+                            user.AccountingType = EnumUtil.Parse<UserAccType>(accType, UserAccType.None);
                         }
 
                         // Counts every line that has a name, including lines where some fields

@@ -87,7 +87,7 @@ namespace quaravan.Core.Util
                 // For Direct and Exchange targets, each batch goes to the owning print manager. A
                 // Printer target with a device releases locally on that device. Any other case
                 // releases nothing.
-                if (issuedQueue.Type == QueueType.Direct || issuedQueue.Type == QueueType.Exchange)
+                if (issuedQueue.Type == QueueType.Direct || issuedQueue.Type == QueueType.IppDirect)
                 {
 
 
@@ -103,7 +103,7 @@ namespace quaravan.Core.Util
                     printManagerConnector.PrintAndAccountVirtualJobsToDirectQueue(printJobs, issuedQueue);
                 }
 
-                else if (issuedQueue.Type == QueueType.Printer && issuedQueue.TargetDeviceID != null)
+                else if (issuedQueue.Type == QueueType.LocalDirect && issuedQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(issuedQueue.TargetDeviceID);
 

@@ -125,7 +125,7 @@ namespace quaravan.Core.Util
 							job.ChangeQueue(fallbackQueue);
 							// After moving to a virtual or copy queue, SNMP accounting is marked
 							// as not started.
-							job.SnmpAccountingStatus = SnmpAccountingStatus.accountingNotStarted;
+							job.SnmpAccountingStatus = SnmpAccountingStatus.None;
 							break;
 
 						case QueueType.EbxDirect:
@@ -334,7 +334,7 @@ namespace quaravan.Core.Util
 									.Info(job.JobId, $"MoveTo virtual queue '{fallbackQueue.Name}'", new object[] { });
 								job.ChangeQueue(fallbackQueue);
 
-								job.SnmpAccountingStatus = SnmpAccountingStatus.accountingNotStarted;
+								job.SnmpAccountingStatus = SnmpAccountingStatus.None;
 								break;
 							case QueueType.EbxDirect:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 249)

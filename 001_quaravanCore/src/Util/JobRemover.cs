@@ -31,7 +31,7 @@ namespace quaravan.Core.Util
 
             foreach (IJob job in jobs)
             {
-                if (job.Creator == CreatorType.Client)
+                if (job.Creator == CreatorType.CLIENT_SERVICE)
                     jobsToDeleteClient.Add(job);
                 else
                     jobsToDeleteRemote.Add(job);
@@ -73,7 +73,7 @@ namespace quaravan.Core.Util
                             }
                         }
 
-                        DataBase.RecordFactory.Create(user, recordData, RecordType.DeleteJob);
+                        DataBase.RecordFactory.Create(user, recordData, RecordType.Eco);
                     }
                 }
             }
@@ -125,7 +125,7 @@ namespace quaravan.Core.Util
                             }
                         }
 
-                        record = DataBase.RecordFactory.Create(user, recordData, RecordType.DeleteJob);
+                        record = DataBase.RecordFactory.Create(user, recordData, RecordType.Eco);
                         // In cloud mode the job size is stored on the record, but only when it is
                         // non-zero.
                         if (Config.CloudMode && job.Size != 0)

@@ -85,7 +85,7 @@ namespace quaravan.Core.Util
             {
                 try
                 {
-                    if (device.Type == DeviceType.EBX)
+                    if (device.Type == DeviceType.Ebx)
                     {
                         (new EbxChecker(device)).RefreshSerialNumberAndModel();
                         EbxChecker.UpdateStaple(device);
@@ -102,7 +102,7 @@ namespace quaravan.Core.Util
         {
             // Only EBX devices with an EBX object, or EBX3 devices, are processed; any other
             // device is only logged.
-            if ((device.Type == DeviceType.EBX && device.EbxOrNull != null) || device.Type == DeviceType.EBX3)
+            if ((device.Type == DeviceType.Ebx && device.EbxOrNull != null) || device.Type == DeviceType.Eb3)
             {
                 if (runAsThread)
                 {
@@ -135,7 +135,7 @@ namespace quaravan.Core.Util
             {
                 // Device work needs an EBX device with a serial number. EBX3 devices and EBX
                 // devices without a serial only get quick print.
-                if (device.Type == DeviceType.EBX && !string.IsNullOrEmpty(device.SerialNumber))
+                if (device.Type == DeviceType.Ebx && !string.IsNullOrEmpty(device.SerialNumber))
                 {
                     if (!processes.Contains(device.SerialNumber))
                     {
@@ -203,7 +203,7 @@ namespace quaravan.Core.Util
                                 // Quota users get the same budget calculation only when the total
                                 // quota check is not NotEnough. Otherwise neither prices nor
                                 // budget are sent, and the balance is not disabled.
-                                if (quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Total) != QuotaCheckResult.NotEnough)
+                                if (quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Total) == QuotaChecker.QuotaCheckerResult.OK)
                                 {
                                     int reservedBudgetInternal = DataBase.EbxSessionFactory.GetReservedBudgetInternal(user);
                                     IEbxSession session = DataBase.EbxSessionFactory.GetOrCreateSession(device, user);

@@ -75,7 +75,7 @@ namespace quaravan.Core.Util
                 // Direct and follow targets are handed to the PrinterManager of the jobs' source
                 // monitor. Local targets with a device are released through Printing. Any other
                 // target type releases nothing.
-                if (targetQueue.Type == QueueType.Direct || targetQueue.Type == QueueType.Follow)
+                if (targetQueue.Type == QueueType.Direct || targetQueue.Type == QueueType.IppDirect)
                 {
                     string[] array = address.Split('\u0004');
                     string server = array[0];
@@ -87,7 +87,7 @@ namespace quaravan.Core.Util
                     });
                     printerManager.PrintAndAccountVirtualJobsToDirectQueue(jobList, targetQueue);
                 }
-                else if (targetQueue.Type == QueueType.Local && targetQueue.TargetDeviceID != null)
+                else if (targetQueue.Type == QueueType.LocalDirect && targetQueue.TargetDeviceID != null)
                 {
                     IDevice dbDevice = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
                     // Every job's print object is pointed at the local target device before

@@ -73,7 +73,7 @@ namespace quaravan.Core.Util
                 // Direct and follow targets are handed to the source monitor's PrinterManager.
                 // Local targets with a device are released through Printing. Other types release
                 // nothing.
-                if (targetQueue.Type == QueueType.Direct || targetQueue.Type == QueueType.Follow)
+                if (targetQueue.Type == QueueType.Direct || targetQueue.Type == QueueType.IppDirect)
                 {
                     string[] array = address.Split('\u0004');
                     string server = array[0];
@@ -85,7 +85,7 @@ namespace quaravan.Core.Util
                     });
                     printerManager.PrintAndAccountVirtualJobsToDirectQueue(jobList, targetQueue);
                 }
-                else if (targetQueue.Type == QueueType.Local && targetQueue.TargetDeviceID != null)
+                else if (targetQueue.Type == QueueType.LocalDirect && targetQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
                     jobList.ForEach(job => job.PrintOrNull.SetDevice(device));

@@ -39,7 +39,7 @@ namespace quaravan.Core.Util.Snmp
 
         public static void StartForAllQueues()
         {            
-            foreach ( IQueue queue in DataBase.QueueFactory.GetAllForTypes(QueueType.DirectPrint, QueueType.IppPrint) )
+            foreach ( IQueue queue in DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect) )
             {
                 if ( queue.DirectOrNull != null        &&
                      queue.DirectOrNull.IsSnmpAccounted &&
@@ -232,7 +232,7 @@ namespace quaravan.Core.Util.Snmp
                                 IQueue moveToQueue = null;
                                 // A true result deletes the job. Otherwise the job goes to
                                 // moveToQueue.
-                                if ( new JobErrorHandler().HandleErrorDirectPrint(queue, user, job, JobErrorReason.SNMPTimeout, string.Format(Text.GetText("notification.snmp.before_start"), queueIp), out moveToQueue) )
+                                if ( new JobErrorHandler().HandleErrorDirectPrint(queue, user, job, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueIp), out moveToQueue) )
                                 {
                                     Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will be deleted." + jobNameString);
                                     EventLogger.Error("event.snmp_accounting.before_job_start", eventLogInfo);
@@ -244,7 +244,7 @@ namespace quaravan.Core.Util.Snmp
                                     Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will be moved to queue " + moveToQueue.Name + jobNameString);
 
                                     // job kiratasa normal sorba
-                                    job.SnmpAccountingStatus = SnmpAccountingStatus.NONE;
+                                    job.SnmpAccountingStatus = SnmpAccountingStatus.None;
 
                                     job.RemovePrintObject();
                                     pmConnector.MoveDirectJobToVirualQueue(job, moveToQueue);
@@ -261,7 +261,7 @@ namespace quaravan.Core.Util.Snmp
                                         if ( otherJob.Created.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now )
                                         {
                                             moveToQueue = null;
-                                            if ( new JobErrorHandler().HandleErrorDirectPrint(queue, user, otherJob, JobErrorReason.SNMPTimeout, string.Format(Text.GetText("notification.snmp.before_start"), queueIp), out moveToQueue) )
+                                            if ( new JobErrorHandler().HandleErrorDirectPrint(queue, user, otherJob, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueIp), out moveToQueue) )
                                             {
                                                 Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be deleted." + jobNameString);
                                                 EventLogger.Error("event.snmp_accounting.before_job_start", eventLogInfo);
@@ -271,7 +271,7 @@ namespace quaravan.Core.Util.Snmp
                                             else
                                             {
                                                 Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be moved to queue " + moveToQueue.Name + jobNameString);
-                                                otherJob.SnmpAccountingStatus = SnmpAccountingStatus.NONE;
+                                                otherJob.SnmpAccountingStatus = SnmpAccountingStatus.None;
                                                 otherJob.RemovePrintObject();
                                                 pmConnector.MoveDirectJobToVirualQueue(otherJob, moveToQueue);
                                             }
@@ -300,7 +300,7 @@ namespace quaravan.Core.Util.Snmp
                             {
                                 if ( jobCheckerResult.MoveToQueue != null )
                                 {
-                                    job.SnmpAccountingStatus = SnmpAccountingStatus.NONE;
+                                    job.SnmpAccountingStatus = SnmpAccountingStatus.None;
                                     Logger.General().Error(queue.Name, "jobCheckerResult.MoveToQueue -> Job will be moved to " + jobCheckerResult.MoveToQueue.Name + jobNameString);
                                     job.RemovePrintObject();
                                     pmConnector.MoveDirectJobToVirualQueue(job, jobCheckerResult.MoveToQueue);

@@ -292,7 +292,7 @@ namespace quaravan.Core.Util.WixInstaller
             // code.
             if (installerFromDB == null)
             {
-                WixInstallerFactory.Create(WixInstallerType.ipp, installerFileName, ippServerUrl, printerName, wixConfig.UpgradeCode, "2.0.2", language);
+                WixInstallerFactory.Create(WixInstallerType.IppInstallerSilentVQueue, installerFileName, ippServerUrl, printerName, wixConfig.UpgradeCode, "2.0.2", language);
             }
             else
             {
