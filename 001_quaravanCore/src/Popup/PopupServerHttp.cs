@@ -672,7 +672,7 @@ namespace quaravan.Core.Popup
                         string jobId4 = (string)productJson["job_id"];
                         IJob bJob = DataBase.JobFactory.FindByJobId(jobId4);
                         if(bJob != null)
-                            new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { bJob }, EcoReason.Cancel);
+                            new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { bJob }, EcoReason.DeletedByUser);
 
                         if (productJson["favorites"] != null)
                         {

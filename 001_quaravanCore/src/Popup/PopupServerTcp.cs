@@ -904,7 +904,7 @@ namespace quaravan.Core.Popup
 
                 // Account if direct
                 IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
-                if (queue.Type == QueueType.Direct || queue.Type == QueueType.IPPDirect)
+                if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
                 {
                     // hier kein Acounting wenn raw oder ipp printing ist denn dann loggt der printermanager ein wenn der direct port noch nicht ausgelastet ist       
                     if (!queue.DirectOrNull.RawPrint && !queue.DirectOrNull.IppPrint)
@@ -966,7 +966,7 @@ namespace quaravan.Core.Popup
                 return;
             }
 
-            if (queue.Type == QueueType.Direct || queue.Type == QueueType.IPPDirect)
+            if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
             {
                 IJob jobRelease = null;
                 if (job.PrintOrNull == null)
@@ -1003,7 +1003,7 @@ namespace quaravan.Core.Popup
                 Logger.General().Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
                 pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { job }, queue);
             }
-            else if (queue.Type == QueueType.EBX && queue.TargetDeviceID != null)
+            else if (queue.Type == QueueType.EbxDirect && queue.TargetDeviceID != null)
             {
                 IDevice device = DataBase.DeviceFactory.FindByOID(queue.TargetDeviceID);
 

@@ -390,7 +390,7 @@ namespace quaravan.Core.PrinterManager
 
                     if (hiddenJobFound == false)
                     {
-                        if ((queue.Type == QueueType.Local) ||
+                        if ((queue.Type == QueueType.LocalDirect) ||
                             (queue.Type == QueueType.ControlServer) ||
                             (queue.Type == QueueType.ControlServerStandard))
                         {// WIN-Queue
@@ -531,10 +531,10 @@ namespace quaravan.Core.PrinterManager
                         {
                             if (hiddenJobFound == false && ebxJob == null)
                             {
-                                IUser tmpUnknownUser = DataBase.UserFactory.Create(CreatorType.PopupUnknownUser + "_" + Guid.NewGuid().ToString(), UserCreatorType.System);
-                                job2 = DataBase.JobFactory.Create(tmpUnknownUser, queue, pi, CreatorType.PopupUnknownUser, false);
+                                IUser tmpUnknownUser = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + Guid.NewGuid().ToString(), UserCreatorType.INTERNAL);
+                                job2 = DataBase.JobFactory.Create(tmpUnknownUser, queue, pi, CreatorType.POPUP_UNKNOWN_USER, false);
 
-                                user = DataBase.UserFactory.Create(CreatorType.PopupUnknownUser + "_" + pi.SendingHost + "_" + job2.JobId, UserCreatorType.System);
+                                user = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + pi.SendingHost + "_" + job2.JobId, UserCreatorType.INTERNAL);
                                 user.PopupUnknownUserJobId = job2.JobId;
                                 user.PopupType = App.Config.UnknownUserPopupType;
                                 user.Login.Type = LoginType.Shortname;
@@ -545,7 +545,7 @@ namespace quaravan.Core.PrinterManager
                                 job2.ChangeUser(user);
 
                                 job2.PopupType = App.Config.UnknownUserPopupType;
-                                Logger.General().Info(pi.JobIdForLog, CreatorType.PopupUnknownUser + " Created job for " + job2.UserName);
+                                Logger.General().Info(pi.JobIdForLog, CreatorType.POPUP_UNKNOWN_USER + " Created job for " + job2.UserName);
                                 DataBase.UserFactory.Delete(new List<OID> { tmpUnknownUser.Oid });
                             }
                             else
@@ -589,7 +589,7 @@ namespace quaravan.Core.PrinterManager
 
                     switch (queue.Type)
                     {
-                        case QueueType.Local:
+                        case QueueType.LocalDirect:
                         case QueueType.ControlServerStandard:
 
                             if (Installation.LicenseMode == Installation.Mode.Demo &&
@@ -648,7 +648,7 @@ namespace quaravan.Core.PrinterManager
                                 IQueue ruleQueue = DataBase.QueueFactory.FindByOID(ruleJob.QueueId);
                                 if (ruleQueue != null && (ruleQueue.Oid.Equals(queue.Oid) == false))
                                 {
-                                    if ((ruleQueue.Type == QueueType.Local) ||
+                                    if ((ruleQueue.Type == QueueType.LocalDirect) ||
                                         (ruleQueue.Type == QueueType.ControlServerStandard))
                                     {
                                         result.MoveToDirectQueue = ruleQueue.Name;
@@ -687,7 +687,7 @@ namespace quaravan.Core.PrinterManager
                             Logger.General().Info(pi.JobIdForLog, "user " + user.Name + ", pages " + pages_cost + ", pagesBw " + pagesBw_cost + ", pagesColor " + pagesColor_cost + ", copies " + num_copies_cost + ", color " + col_cost + ", duplex " + dup_cost + ", format " + format_cost);
                             Logger.General().Info(pi.JobIdForLog, "user.AccountingType " + user.AccountingType);
 
-                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.Driver)))
+                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 IJob job;
                                 if (job2 != null)
@@ -719,7 +719,7 @@ namespace quaravan.Core.PrinterManager
                                 sendingHostForSnmp = sendingHostForSnmp.StartsWith(@"\\") ? sendingHostForSnmp : @"\\" + sendingHostForSnmp;
 
                                 JobCheckerResult jobCheckerResult = new JobChecker().CheckDirektJobAndHandleError(user, queue, directJob);
-                                if (jobCheckerResult.Reason == JobErrorReason.None)
+                                if (jobCheckerResult.Reason == JobErrorReason.Ok)
                                 {
                                     if (directRawPrintOrIppPrint)
                                     {
@@ -780,7 +780,7 @@ namespace quaravan.Core.PrinterManager
                                         result.MoveToVirtualJobId = directJob.JobId;
                                     }
                                 }
-                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.Local) ||
+                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.LocalDirect) ||
                                          (jobCheckerResult.MoveToQueue.Type == QueueType.ControlServerStandard))
                                 {
                                     if (directRawPrintOrIppPrint)
@@ -823,7 +823,7 @@ namespace quaravan.Core.PrinterManager
                                 job4.RuleCounter = ebxJob.RuleCounter;
                             }
                             // popup
-                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.Driver)))
+                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 job4.PopupDirect = true;
                                 Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + job4.JobId + ") created (Popup)");
@@ -1209,7 +1209,7 @@ namespace quaravan.Core.PrinterManager
 
                         IUser user2 = DataBase.UserFactory.FindByOID(job2.UserOid);
                         jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user2, device, job2, queue);
-                        if (jobCheckerResult.Reason == JobErrorReason.None)
+                        if (jobCheckerResult.Reason == JobErrorReason.Ok)
                         {
                             if (device.Type != DeviceType.MobilePhone)
                             {
@@ -1225,7 +1225,7 @@ namespace quaravan.Core.PrinterManager
                     }
 
                     jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device, job, queue);
-                    if (jobCheckerResult.Reason == JobErrorReason.None)
+                    if (jobCheckerResult.Reason == JobErrorReason.Ok)
                     {
                         if (device.Type != DeviceType.MobilePhone)
                         {
@@ -1286,7 +1286,7 @@ namespace quaravan.Core.PrinterManager
 
                     IUser user3 = DataBase.UserFactory.FindByOID(job3.UserOid);
                     JobCheckerResult jobCheckerResult3 = new JobChecker().CheckInstantPrintJobAndHandleError(user3, device, job3, queue);
-                    if (jobCheckerResult3.Reason == JobErrorReason.None)
+                    if (jobCheckerResult3.Reason == JobErrorReason.Ok)
                     {
                         if (device.Type != DeviceType.MobilePhone)
                         {
@@ -1358,7 +1358,7 @@ namespace quaravan.Core.PrinterManager
                             IDevice device = DataBase.DeviceFactory.FindByOID(job.PrintOrNull.DeviceID);
                             if (device != null)
                             {
-                                if (device.Type == DeviceType.HpMfp)
+                                if (device.Type == DeviceType.Hp)
                                 {
                                     IEbxSession session = DataBase.EbxSessionFactory.FindHpOkSession(device);
                                     if (session != null)
@@ -1453,14 +1453,14 @@ namespace quaravan.Core.PrinterManager
 
             public override PrintErrorResponse OnPrintError(PrintErrorRequest request)
             {
-                JobErrorReason jobErrorReason = JobErrorReason.HardwareError;
+                JobErrorReason jobErrorReason = JobErrorReason.DeviceError;
                 if (request.Reason == "spooler_timeout")
                 {
-                    jobErrorReason = JobErrorReason.WinSpoolerError;
+                    jobErrorReason = JobErrorReason.SpoolerTimeout;
                 }
                 else
                 {
-                    jobErrorReason = JobErrorReason.HardwareError;
+                    jobErrorReason = JobErrorReason.DeviceError;
                 }
 
                 IJob job = DataBase.JobFactory.FindByJobId(request.JobID);

@@ -61,7 +61,7 @@ namespace quaravan.Core.Rules
                     // The job is removed before the notice is built. The document name and owner
                     // come from the object already loaded. An error in the queue lookup or the
                     // notice is logged by the catch but does not bring the job back.
-                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { JOB }, EcoReason.PrintJobDeletionByRule);
+                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { JOB }, EcoReason.DeletedByRule);
                     // The queue is only read for the email. A missing queue makes that call throw
                     // after the job is already gone.
                     IQueue queue = DataBase.QueueFactory.FindByOID(JOB.QueueId);
@@ -281,7 +281,7 @@ namespace quaravan.Core.Rules
                                             // job is released to the target device at once.
                                             if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.ApiDirect) //Job was not released (for example via quick copy)
                                             {
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     Job.ChangeQueue(queue);
                                                 }
@@ -293,7 +293,7 @@ namespace quaravan.Core.Rules
                                                     // switch, not just this block.
                                                     if (result.Delete)
                                                     {
-                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.PrintJobDeletionByRule);
+                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.DeletedByRule);
                                                         break;
                                                     }
                                                     else if (result.MoveToQueue != null)
@@ -308,7 +308,7 @@ namespace quaravan.Core.Rules
                                                 // After a release only a clean result does anything
                                                 // here. A failing one leaves the job as it is, with
                                                 // no delete and no redirect.
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     //Job was already released: release it...
                                                     if (targetDevice.Type != DeviceType.ShadowTerminalClient)
@@ -365,7 +365,7 @@ namespace quaravan.Core.Rules
                                             JobCheckerResult result = new JobChecker().CheckDirektJobAndHandleError(jobUser, queue, Job);
                                             if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.ApiDirect) //Job was not released (for example via quick copy)
                                             {
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     Job.ChangeQueue(queue);
                                                 }
@@ -373,7 +373,7 @@ namespace quaravan.Core.Rules
                                                 {
                                                     if (result.Delete)
                                                     {
-                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.PrintJobDeletionByRule);
+                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.DeletedByRule);
                                                         break;
                                                     }
                                                     else if (result.MoveToQueue != null)
@@ -385,7 +385,7 @@ namespace quaravan.Core.Rules
                                             }
                                             else
                                             {
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     //Job was already released: release it...
                                                     Job.QueueId = queue.Oid;
@@ -423,7 +423,7 @@ namespace quaravan.Core.Rules
                                                 }
                                                 else if (result.Delete)
                                                 {
-                                                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.PrintJobDeletionByRule);
+                                                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.DeletedByRule);
                                                 }
                                                 else if (result.MoveToQueue != null)
                                                 {

@@ -180,18 +180,18 @@ namespace quaravan.Core.Schedules
 
 
             // ebx
-            List<IDevice> deviceList = DeviceFactory.GetAllForTypes(new List<DeviceType>() { DeviceType.EBX, DeviceType.HP_EWB, DeviceType.ESF, DeviceType.MFP });
+            List<IDevice> deviceList = DeviceFactory.GetAllForTypes(new List<DeviceType>() { DeviceType.Ebx, DeviceType.Hp, DeviceType.Esf, DeviceType.MFP });
             try
             {
                 // The first figure counts EBX, HP_EWB, ESF and MFP devices together, so it already
                 // includes the ESF count given second.
-                dv[2] = string.Format("ebx/esf/assigned/available {0}/{1}/{2}/{3};", deviceList.Count, DeviceFactory.GetAllForType(DeviceType.ESF).Count, DeviceFactory.LicensesAssigned, DeviceFactory.LicensesAvailable);
+                dv[2] = string.Format("ebx/esf/assigned/available {0}/{1}/{2}/{3};", deviceList.Count, DeviceFactory.GetAllForType(DeviceType.Esf).Count, DeviceFactory.LicensesAssigned, DeviceFactory.LicensesAvailable);
             }
             catch { }
             // mfp
             try
             {
-                dv[3] = string.Format("mfp winspool pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.Winspool), Config.GetJobsCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.Winspool), Config.GetJobSize(FeedbackDeviceType.MFP, FeedbackCreatorType.Winspool));
+                dv[3] = string.Format("mfp winspool pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool), Config.GetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool), Config.GetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool));
             }
             catch
             {
@@ -200,7 +200,7 @@ namespace quaravan.Core.Schedules
             // mfp sftp
             try
             {
-                dv[4] = string.Format("mfp upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.SFTP), Config.GetJobsCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.SFTP), Config.GetJobSize(FeedbackDeviceType.MFP, FeedbackCreatorType.SFTP));
+                dv[4] = string.Format("mfp upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP), Config.GetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP), Config.GetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP));
             }
             catch
             {
@@ -210,7 +210,7 @@ namespace quaravan.Core.Schedules
             // scan copy
             try
             {
-                dv[5] = string.Format("mfp copy/scan {0}/{1}", Config.GetPagesCounter(FeedbackJobType.COPY), Config.GetPagesCounter(FeedbackJobType.SCAN));
+                dv[5] = string.Format("mfp copy/scan {0}/{1}", Config.GetPagesCounter(FeedbackJobType.Copy), Config.GetPagesCounter(FeedbackJobType.Scan));
             }
             catch
             {
@@ -221,7 +221,7 @@ namespace quaravan.Core.Schedules
             List<IQueue> queueList = QueueFactory.GetAllForType(QueueType.TCPIP);
             try
             {
-                dv[6] = string.Format("printers/virtual/ebxdirect {0}/{1}/{2};", queueList.Count, QueueFactory.GetAllForType(QueueType.VIRTUAL).Count, QueueFactory.GetAllForType(QueueType.EPC).Count);
+                dv[6] = string.Format("printers/virtual/ebxdirect {0}/{1}/{2};", queueList.Count, QueueFactory.GetAllForType(QueueType.Virtual).Count, QueueFactory.GetAllForType(QueueType.EPC).Count);
             }
             catch
             {
@@ -232,7 +232,7 @@ namespace quaravan.Core.Schedules
             // winspool printer
             try
             {
-                dv[7] = string.Format("printers winspool pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.Winspool), Config.GetJobsCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.Winspool), Config.GetJobSize(FeedbackDeviceType.PRINTER, FeedbackCreatorType.Winspool));
+                dv[7] = string.Format("printers winspool pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool), Config.GetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool), Config.GetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool));
             }
             catch
             {
@@ -241,7 +241,7 @@ namespace quaravan.Core.Schedules
             // printer sftp
             try
             {
-                dv[8] = string.Format("printers upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.SFTP), Config.GetJobsCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.SFTP), Config.GetJobSize(FeedbackDeviceType.PRINTER, FeedbackCreatorType.SFTP));
+                dv[8] = string.Format("printers upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP), Config.GetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP), Config.GetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP));
             }
             catch
             {
@@ -358,23 +358,23 @@ namespace quaravan.Core.Schedules
         /// </summary>
         private void ResetAllCounters()
         {
-            Config.ResetPagesCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.Winspool);
-            Config.ResetPagesCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.SFTP);
-            Config.ResetPagesCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.Winspool);
-            Config.ResetPagesCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.SFTP);
+            Config.ResetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool);
+            Config.ResetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP);
+            Config.ResetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool);
+            Config.ResetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP);
 
-            Config.SetPagesCounter(0, FeedbackJobType.COPY);
-            Config.SetPagesCounter(0, FeedbackJobType.SCAN);
+            Config.SetPagesCounter(0, FeedbackJobType.Copy);
+            Config.SetPagesCounter(0, FeedbackJobType.Scan);
 
-            Config.ResetJobsCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.Winspool);
-            Config.ResetJobsCounter(FeedbackDeviceType.MFP, FeedbackCreatorType.SFTP);
-            Config.ResetJobsCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.Winspool);
-            Config.ResetJobsCounter(FeedbackDeviceType.PRINTER, FeedbackCreatorType.SFTP);
+            Config.ResetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool);
+            Config.ResetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP);
+            Config.ResetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool);
+            Config.ResetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP);
 
-            Config.ResetJobSize(FeedbackDeviceType.MFP, FeedbackCreatorType.Winspool);
-            Config.ResetJobSize(FeedbackDeviceType.MFP, FeedbackCreatorType.SFTP);
-            Config.ResetJobSize(FeedbackDeviceType.PRINTER, FeedbackCreatorType.Winspool);
-            Config.ResetJobSize(FeedbackDeviceType.PRINTER, FeedbackCreatorType.SFTP);
+            Config.ResetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool);
+            Config.ResetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP);
+            Config.ResetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool);
+            Config.ResetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP);
         }
 
         public void UpdateAfterExecute(ITask task)

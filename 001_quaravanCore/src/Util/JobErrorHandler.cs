@@ -159,20 +159,20 @@ namespace quaravan.Core.Util
 								if (((parentQueue.Type == QueueType.PmDirect ||
 									 parentQueue.Type == QueueType.Unknown)))
 								{
-									if (jobCheckerResult.Reason == JobErrorReason.None)
+									if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
 										job.ChangeQueue(fallbackQueue);
 									}
 									else if (jobCheckerResult.Delete)
 									{
-										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 									}
 									else if (jobCheckerResult.MoveToQueue != null)
 									{
 										job.ChangeQueue(jobCheckerResult.MoveToQueue);
 									}
 								}
-								else if (jobCheckerResult.Reason == JobErrorReason.None)
+								else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 								{
 									// Initialize device if necessary
 									if (device2.Type != DeviceType.EbxServerQueue)
@@ -207,20 +207,20 @@ namespace quaravan.Core.Util
 							if ((parentQueue.Type == QueueType.PmDirect ||
 								 parentQueue.Type == QueueType.Unknown))
 							{
-								if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+								if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 								{
 									job.ChangeQueue(fallbackQueue);
 								}
 								else if (jobCheckerResultForDirectQueue.Delete)
 								{
-									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 								}
 								else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 								{
 									job.ChangeQueue(jobCheckerResultForDirectQueue.MoveToQueue);
 								}
 							}
-							else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+							else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 							{
 								// On success the queue id is set directly, and the job is handed
 								// to the PrinterManager of the fallback queue's monitor rather
@@ -262,7 +262,7 @@ namespace quaravan.Core.Util
 							}
 							else if (jobCheckerResultForDirectQueue.Delete)
 							{
-								new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+								new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 							}
 							else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 							{
@@ -285,7 +285,7 @@ namespace quaravan.Core.Util
 				{ // delete jobs
 					// Without a fallback queue the job is always deleted here, before the event is
 					// logged.
-					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 					EventLogger.Info("event.pm.job_action.delete", new List<string> { user.Name, job.DocumentName, job.JobId, message });
 					message += String.Format(Text.GetText("notification.print_job.deleted", lang), WebUtility.HtmlEncode(job.DocumentName));
 					context = MailTemplateHelper.EMailTemplateContext.template_error_directprint_job_deleted;
@@ -362,20 +362,20 @@ namespace quaravan.Core.Util
 									if (queue.Type == QueueType.PmDirect ||
 										queue.Type == QueueType.Unknown)
 									{
-										if (jobCheckerResult.Reason == JobErrorReason.None)
+										if (jobCheckerResult.Reason == JobErrorReason.Ok)
 										{
 											job.ChangeQueue(fallbackQueue);
 										}
 										else if (jobCheckerResult.Delete)
 										{
-											new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+											new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 										}
 										else if (jobCheckerResult.MoveToQueue != null)
 										{
 											job.ChangeQueue(jobCheckerResult.MoveToQueue);
 										}
 									}
-									else if (jobCheckerResult.Reason == JobErrorReason.None)
+									else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
 										// Initialize device if necessary
 										if (device2.Type != DeviceType.EbxServerQueue)
@@ -407,20 +407,20 @@ namespace quaravan.Core.Util
 								if (queue.Type == QueueType.PmDirect ||
 									queue.Type == QueueType.Unknown)
 								{
-									if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+									if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 									{
 										job.ChangeQueue(fallbackQueue);
 									}
 									else if (jobCheckerResultForDirectQueue.Delete)
 									{
-										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 									}
 									else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 									{
 										job.ChangeQueue(jobCheckerResultForDirectQueue.MoveToQueue);
 									}
 								}
-								else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+								else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 								{
 									job.QueueId = fallbackQueue.Oid;
 
@@ -453,7 +453,7 @@ namespace quaravan.Core.Util
 								}
 								else if (jobCheckerResultForDirectQueue.Delete)
 								{
-									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 								}
 								else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 								{
@@ -468,7 +468,7 @@ namespace quaravan.Core.Util
 					}
 					else
 					{ // delete jobs
-						new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+						new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 						deleteJob = true;
 						EventLogger.Info("event.pm.job_action.delete", new List<string> { user.Name, job.DocumentName, job.JobId, message });
 						// This message is distinct from the plain deletion text, so the user can
@@ -478,7 +478,7 @@ namespace quaravan.Core.Util
 				}
 				else
 				{ // delete jobs
-					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 					deleteJob = true;
 					EventLogger.Info("event.pm.job_action.delete", new List<string> { user.Name, job.DocumentName, job.JobId, message });
 					message += String.Format(Text.GetText("notification.print_job.deleted", lang), WebUtility.HtmlEncode(job.DocumentName));
@@ -547,11 +547,11 @@ namespace quaravan.Core.Util
 		{
 			String message = "";
 
-			if (reason == JobErrorReason.WrongDeviceStatus)
+			if (reason == JobErrorReason.DeviceError)
 			{
 				message = String.Format(Text.GetText("notification.reason.no_connection", lang), deviceOrQueueName);
 			}
-			else if (reason == JobErrorReason.NoPermission)
+			else if (reason == JobErrorReason.NoPermissions)
 			{
 				message = Text.GetText("notification.reason.no_permissions", lang);
 			}
@@ -567,11 +567,11 @@ namespace quaravan.Core.Util
 			{
 				message = Text.GetText("notification.reason.snmp_error", lang);
 			}
-			else if (reason == JobErrorReason.QuotaAndBalanceViolation)
+			else if (reason == JobErrorReason.NoQuotaAndBalance)
 			{
 				message = Text.GetText("notification.reason.no_quota_balance", lang);
 			}
-			else if (reason == JobErrorReason.PrinterError)
+			else if (reason == JobErrorReason.DeviceError)
 			{
 				message = String.Format(Text.GetText("notification.reason.device_error", lang), deviceOrQueueName);
 			}
@@ -591,9 +591,9 @@ namespace quaravan.Core.Util
 		{
 			switch (reason)
 			{
-				case JobErrorReason.WrongDeviceStatus:
+				case JobErrorReason.DeviceError:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_connection;
-				case JobErrorReason.NoPermission:
+				case JobErrorReason.NoPermissions:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_permissions;
 				case JobErrorReason.NoQuota:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_quota;
@@ -601,7 +601,7 @@ namespace quaravan.Core.Util
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_balance;
 				case JobErrorReason.SnmpError:
 					return MailTemplateHelper.EMailTemplateContext.template_error_snmp;
-				case JobErrorReason.QuotaAndBalanceViolation:
+				case JobErrorReason.NoQuotaAndBalance:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_quota_balance;
 				default:
 					return MailTemplateHelper.EMailTemplateContext.template_error_other;

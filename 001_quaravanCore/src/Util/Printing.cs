@@ -348,7 +348,7 @@ namespace quaravan.Core.Util
             // HP devices need an existing OK session, or nothing is released. Solvimex devices use
             // no session. Other devices get or create one; if that fails, the user is created on
             // the device and release continues without a session.
-            if (device.Type == DeviceType.HP)
+            if (device.Type == DeviceType.Hp)
             {
                 ebxSession = EbxSessionFactory.FindHpOkSession(device);
                 if (ebxSession == null)
@@ -357,7 +357,7 @@ namespace quaravan.Core.Util
                     return cloudPrintJobInfo;
                 }
             }
-            else if (device.Type != DeviceType.Solvimex &&
+            else if (device.Type != DeviceType.Ebx &&
                 (ebxSession = EbxSessionFactory.GetOrCreateSession(device, user)) == null) {
                 try
                 {
@@ -382,14 +382,14 @@ namespace quaravan.Core.Util
             bool flag = this.user.Ewb.WorkflowDeleteOnLogout || this.user.Ewb.WorkflowDeleteOnError;
             bool isUserPrinting = false;
             bool flag2 = false;
-            if (device.Type == DeviceType.HP && HpTools.IsMoneyModeEnabled(device, user))
+            if (device.Type == DeviceType.Hp && HpTools.IsMoneyModeEnabled(device, user))
             {
                 flag = true;
                 flag2 = true;
             }
             // On a Solvimex device set not to store log data, one ClientService job disables
             // queueing for the whole batch.
-            if (flag && device.Type == DeviceType.Solvimex && device.EbxOrNull.LogDataPrivacySetting == LogDataPrivacy.NotToStore && jobs.Any((IJob j) => j.Creator == CreatorType.ClientService))
+            if (flag && device.Type == DeviceType.Ebx && device.EbxOrNull.LogDataPrivacySetting == LogDataPrivacy.NotToStore && jobs.Any((IJob j) => j.Creator == CreatorType.CLIENT_SERVICE))
             {
                 flag = false;
                 Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 327).Warning(device.UniqueIdentifier, "LogDataPrivacy.NotToStore is set for this device and ClientService job found. EwbSinglePrint is disabled.", Array.Empty<object>());
@@ -451,7 +451,7 @@ namespace quaravan.Core.Util
                                 else
                                 {
                                     job.PrintOrNull.QueuePosition = lastQueuePosition.Value + 1;
-                                    job.PrintOrNull.Status = PrintJobStatus.Done;
+                                    job.PrintOrNull.Status = PrintJobStatus.Printed;
                                     List<IJob> ewbSinglePrintJobs = JobFactory.GetEwbSinglePrintJobs(device, user);
                                     string text2 = string.Empty;
                                     if (ewbSinglePrintJobs != null && ewbSinglePrintJobs.Count > 0)
@@ -478,7 +478,7 @@ namespace quaravan.Core.Util
                             }                            
                             // Status and start time are set before routing. A job dropped later
                             // for an unknown client is not reset here.
-                            job.PrintOrNull.Status = PrintJobStatus.InProgress;
+                            job.PrintOrNull.Status = PrintJobStatus.Transfer;
                             job.PrintOrNull.StartTime = DateTime.Now;
                             ReleaseJobInfo releaseJobInfo = new ReleaseJobInfo();
                             releaseJobInfo.DeviceType = device.Type;
@@ -521,7 +521,7 @@ namespace quaravan.Core.Util
                             }
                             // Windows GDI jobs with no colour chosen fall back to the spooled
                             // job's colour flag, so their SetColor is never left empty.
-                            if (job.PjlHeaderType == PjlHeaderType.WindowsGdi && string.IsNullOrEmpty(releaseJobInfo.SetColor))
+                            if (job.PjlHeaderType == PjlHeaderType.UNKNOWN && string.IsNullOrEmpty(releaseJobInfo.SetColor))
                             {
                                 releaseJobInfo.SetColor = (job.Color ? EbxRenderModes.COLOR : EbxRenderModes.GRAYSCALE);
                             }
@@ -529,7 +529,7 @@ namespace quaravan.Core.Util
                             {
                                 // Script duplex only sets DuplexBook when the job is neither
                                 // long-edge nor short-edge. Otherwise SetDuplex is not assigned.
-                                if (job.DuplexMode != EbxDuplexMode.LongEdge && job.DuplexMode != EbxDuplexMode.ShortEdge)
+                                if (job.DuplexMode != EbxDuplexMode.DuplexBook && job.DuplexMode != EbxDuplexMode.DuplexCalendar)
                                 {
                                     releaseJobInfo.SetDuplex = EbxDuplexMode.DuplexBook;
                                 }
@@ -540,7 +540,7 @@ namespace quaravan.Core.Util
                             }
                             // For GDI jobs, a SetDuplex of None would otherwise drop the duplex
                             // mode the document was spooled with.
-                            if (job.PjlHeaderType == PjlHeaderType.WindowsGdi && releaseJobInfo.SetDuplex == EbxDuplexMode.None && job.DuplexMode != EbxDuplexMode.None)
+                            if (job.PjlHeaderType == PjlHeaderType.UNKNOWN && releaseJobInfo.SetDuplex == EbxDuplexMode.None && job.DuplexMode != EbxDuplexMode.None)
                             {
                                 releaseJobInfo.SetDuplex = job.DuplexMode;
                             }
@@ -554,7 +554,7 @@ namespace quaravan.Core.Util
                             {
                                 releaseJobInfo.SetCopies = ((job.PrintOrNull.SetCopies < 1) ? 1 : job.PrintOrNull.SetCopies).ToString() ?? "";
                             }
-                            else if (job.PjlHeaderType == PjlHeaderType.WindowsGdi)
+                            else if (job.PjlHeaderType == PjlHeaderType.UNKNOWN)
                             {
                                 releaseJobInfo.SetCopies = releaseJobInfo.Copies;
                             }
@@ -573,7 +573,7 @@ namespace quaravan.Core.Util
                             releaseJobInfo.SetPaperSize = queue.SetPaperSize;
                             releaseJobInfo.SetPaperType = queue.SetPaperType;
                             releaseJobInfo.SetScalingType = queue.SetScalingType;
-                            if (device2.ConnectionType == DeviceConnectionType.OpenPrintingApi)
+                            if (device2.ConnectionType == DeviceConnectionType.Cloud)
                             {
                                 releaseJobInfo.Hp = new ReleaseJobInfo.HpPrintParameters();
                                 releaseJobInfo.Hp.HpAdminPass = device2.HpOrNull.AdminPass;
@@ -598,7 +598,7 @@ namespace quaravan.Core.Util
                             // Client-service jobs go to the client PC that spooled them, grouped
                             // by client id. All other jobs go to their print server, grouped by
                             // address and port. Each group is sent once.
-                            if (ojob.Creator == CreatorType.ClientService)
+                            if (ojob.Creator == CreatorType.CLIENT_SERVICE)
                             {
                                 releaseJobInfo.LocalIpAddress = device2.LocalIpAddress;
                                 releaseJobInfo.LocalHostName = device2.LocalHostname;
@@ -718,12 +718,12 @@ namespace quaravan.Core.Util
                         try
                         {
                             IJob job3 = JobFactory.FindByJobId(releaseJob.JobID);
-                            job3.PrintOrNull.Status = PrintJobStatus.PrintingOnDevice;
+                            job3.PrintOrNull.Status = PrintJobStatus.PrinterManager;
                             job3.PrintOrNull.LastOk = DateTime.Now;
                         }
                         catch (Exception ex)
                         {
-                            Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 551).Error(devId, "Error while setting print status to " + PrintJobStatus.PrintingOnDevice.ToString() + " for job ID " + releaseJob.JobID + " Execption: " + ex, Array.Empty<object>());
+                            Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 551).Error(devId, "Error while setting print status to " + PrintJobStatus.PrinterManager.ToString() + " for job ID " + releaseJob.JobID + " Execption: " + ex, Array.Empty<object>());
                         }
                     }
                 }
@@ -796,7 +796,7 @@ namespace quaravan.Core.Util
                                     // status becomes Done.
                                     if (job4.PrintOrNull.Status != PrintJobStatus.LocalJobApi && job4.PrintOrNull.Status != PrintJobStatus.Tested)
                                     {
-                                        job4.PrintOrNull.Status = PrintJobStatus.Done;
+                                        job4.PrintOrNull.Status = PrintJobStatus.Printed;
                                         Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 588).Info(devId2, "Job " + job4.JobId + " was ok. Status set to " + job4.PrintOrNull.Status.ToString(), Array.Empty<object>());
                                     }
                                     else
@@ -860,7 +860,7 @@ namespace quaravan.Core.Util
             string uniqueIdentifier = this.device.UniqueIdentifier;
             bool hideColor = false;
             IEbxSession ebxSession = null;
-            JobErrorReason errorReason = JobErrorReason.Error;
+            JobErrorReason errorReason = JobErrorReason.OtherError;
             if (this.device.IsLicensedOrTrial())
             {
                 ebxSession = EbxSessionFactory.GetOrCreateSession(this.device, this.user);
@@ -868,34 +868,34 @@ namespace quaravan.Core.Util
                 {
                     // Colour jobs are left out of the list when the device hides them from users
                     // without the colour right.
-                    if (this.device.HideColorPrintIfNoRights && ebxSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.Ok)
+                    if (this.device.HideColorPrintIfNoRights && ebxSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
                     {
                         hideColor = true;
                     }
-                    if (ebxSession.Rights[EbxPermission.Print] != EbxRightStatus.Ok)
+                    if (ebxSession.Rights[EbxPermission.PrintJob] != EbxRightStatus.OK)
                     {
-                        Logger.General("QuickPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 643).Info(uniqueIdentifier, "Quick print not possible. RightStatus for printing is " + ebxSession.Rights[EbxPermission.Print].ToString(), Array.Empty<object>());
+                        Logger.General("QuickPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 643).Info(uniqueIdentifier, "Quick print not possible. RightStatus for printing is " + ebxSession.Rights[EbxPermission.PrintJob].ToString(), Array.Empty<object>());
                         // Locked accounts and too little money map to NoQuota. Credential problems
                         // map to NoPermissions. Every other status maps to PrinterTimeout.
-                        if (ebxSession.Rights[EbxPermission.Print] == EbxRightStatus.UserAccountLocked || ebxSession.Rights[EbxPermission.Print] == EbxRightStatus.MoneyModeDebitNotEnough || ebxSession.Rights[EbxPermission.Print] == EbxRightStatus.MoneyModeCreditNotEnough)
+                        if (ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoQuotaUser || ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoQuotaDepartment || ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoQuotaDevice)
                         {
                             EventLogger.Warning("event.printing.notification.reason.no_quota", new string[]
                             {
-                        "(" + ebxSession.Rights[EbxPermission.Print].ToString() + ")"
+                        "(" + ebxSession.Rights[EbxPermission.PrintJob].ToString() + ")"
                             });
                             errorReason = JobErrorReason.NoQuota;
                         }
-                        else if (ebxSession.Rights[EbxPermission.Print] == EbxRightStatus.UserIdIncorrect || ebxSession.Rights[EbxPermission.Print] == EbxRightStatus.PasswordIncorrect || ebxSession.Rights[EbxPermission.Print] == EbxRightStatus.UserIdMissing)
+                        else if (ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoPermUser || ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoPermGroup || ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoPermGroupEntraId || ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoPermDepartment || ebxSession.Rights[EbxPermission.PrintJob] == EbxRightStatus.NoPermDevice)
                         {
                             EventLogger.Warning("event.printing.notification.reason.no_permissions", new string[]
                             {
-                        " (" + ebxSession.Rights[EbxPermission.Print].ToString() + ")"
+                        " (" + ebxSession.Rights[EbxPermission.PrintJob].ToString() + ")"
                             });
                             errorReason = JobErrorReason.NoPermissions;
                         }
                         else
                         {
-                            errorReason = JobErrorReason.PrinterTimeout;
+                            errorReason = JobErrorReason.DeviceError;
                         }
                         new JobErrorHandler().HandleErrorQuickPrint(this.device, this.user, errorReason);
                         return;
@@ -910,7 +910,7 @@ namespace quaravan.Core.Util
             List<IJob> list = new List<IJob>();
             List<IJob> jobs = this.GetJobs(hideColor);
             // For usage accounting, the list is replaced by what BalanceChecker returns.
-            if (this.user.AccountingType == UserAccType.usage || this.user.AccountingType == UserAccType.usage_per_page)
+            if (this.user.AccountingType == UserAccType.Balance || this.user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 jobs = new BalanceChecker().GetJobsForBalance(this.user, this.device, jobs);
             }
@@ -918,7 +918,7 @@ namespace quaravan.Core.Util
             {
                 // ReleaseJobs needs a print object on each job, so one is created here.
                 IPrint print = job.CreatePrintObject(this.device, this.user);
-                print.Status = PrintJobStatus.InProgress;
+                print.Status = PrintJobStatus.Transfer;
                 print.StartTime = DateTime.Now;
                 print.LastError = "";
                 string text = string.Empty;
@@ -970,7 +970,7 @@ namespace quaravan.Core.Util
                     }
                 }
                 // A missing colour right overrides the colour choices above.
-                if (ebxSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.Ok)
+                if (ebxSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
                 {
                     print.SetColor = EbxRenderModes.GRAYSCALE;
                     text = "No color rights. Changed to GRAYSCALE";
@@ -1005,7 +1005,7 @@ namespace quaravan.Core.Util
                     Logger.General("QuickPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 744).Info(uniqueIdentifier, job.JobId + " " + text3, Array.Empty<object>());
                 }
                 // Without a popup, project and subproject come from the session.
-                if (ebxSession != null && job.PopupType == PopupType.Disable)
+                if (ebxSession != null && job.PopupType == PopupType.None)
                 {
                     job.ProjectName = ebxSession.Project;
                     job.SubprojectName = ebxSession.Subproject;
