@@ -1560,7 +1560,7 @@ namespace quaravan.Core.Sync
 		/// </summary>
 		public static void InitSyncProcess()
 		{
-			System.Threading.Thread thread = new System.Threading.Thread(delegate
+			System.Threading.Thread thread = new System.Threading.Thread(() =>
 			{
 				while (true)
 				{

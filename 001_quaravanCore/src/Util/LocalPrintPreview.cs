@@ -18,6 +18,7 @@ using quaravan.ToolBox.Misc;
 
 namespace quaravan.Core.Util
 {
+    using PushbackStream = iTextSharp.text.rtf.parser.PushbackStream;
     /// <summary>
     /// Renders one preview page locally. PCL jobs go through the PCL converter, PostScript jobs
     /// through Ghostscript and PDF jobs through SimplePrint. The output is stored under
@@ -104,7 +105,7 @@ namespace quaravan.Core.Util
             {
                 Logger.System().Info("DbJobPJL=" + parsingParameters.DbJobPJL);
             }
-            if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL3 || parsingParameters.DbJobPJL == PrintJobLanguage.PCL5)
+            if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL || parsingParameters.DbJobPJL == PrintJobLanguage.PCL)
             {
                 // Once set here, the name below gets ".enc" and the converter call further down
                 // takes the stdout branch that writes through PreviewFileWriter.
@@ -125,7 +126,7 @@ namespace quaravan.Core.Util
                     return previewFilename;
                 }
             }
-            else if (parsingParameters.DbJobPJL == PrintJobLanguage.PS)
+            else if (parsingParameters.DbJobPJL == PrintJobLanguage.POSTSCRIPT)
             {
                 EncryptPostScript = true;
                 var pageString = page.ToString("0000");
@@ -244,7 +245,7 @@ namespace quaravan.Core.Util
                 {
                     using (var p = new Process())
                     {
-                        if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL3 || parsingParameters.DbJobPJL == PrintJobLanguage.PCL5)
+                        if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL || parsingParameters.DbJobPJL == PrintJobLanguage.PCL)
                         {
                             p.StartInfo.FileName = Application.Pcl6Exe;
                             if (EncryptPCL)
@@ -279,7 +280,7 @@ namespace quaravan.Core.Util
                         p.StartInfo.RedirectStandardOutput = true;
                         p.Start();
 
-                        if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL3 || parsingParameters.DbJobPJL == PrintJobLanguage.PCL5)
+                        if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL || parsingParameters.DbJobPJL == PrintJobLanguage.PCL)
                         {
                             Stream standardOutput = p.StandardOutput.BaseStream;
                             PreviewFileWriter previewFileWriter = null;
@@ -433,11 +434,11 @@ namespace quaravan.Core.Util
 
                 // The result depends on whether the expected file now exists. For PostScript that
                 // is the requested page, not page 1.
-                if ((parsingParameters.DbJobPJL == PrintJobLanguage.PCL3 || parsingParameters.DbJobPJL == PrintJobLanguage.PCL5) && (File.Exists(previewFilePath) || EncryptPCL && File.Exists(previewFilePath + ".enc")))
+                if ((parsingParameters.DbJobPJL == PrintJobLanguage.PCL || parsingParameters.DbJobPJL == PrintJobLanguage.PCL) && (File.Exists(previewFilePath) || EncryptPCL && File.Exists(previewFilePath + ".enc")))
                 {
                     return previewFilename;
                 }
-                if (parsingParameters.DbJobPJL == PrintJobLanguage.PS && File.Exists(previewAbsoluteDir + secondPreviewFilename))
+                if (parsingParameters.DbJobPJL == PrintJobLanguage.POSTSCRIPT && File.Exists(previewAbsoluteDir + secondPreviewFilename))
                 {
                     return secondPreviewFilename;
                 }
