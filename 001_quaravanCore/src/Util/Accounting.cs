@@ -508,7 +508,7 @@ namespace quaravan.Core.Util
             print.Format = job.Format;
 
             // An undefined paper format falls back to the configured default.
-            if (print.Format == PaperFormat.Undefined)
+            if (print.Format == PaperFormat.Unknown)
             {
                 print.Format = Config.DefaultPaperFormat;
             }
@@ -559,7 +559,7 @@ namespace quaravan.Core.Util
                 print.Color = true;
             }
 
-            if (print.Format == PaperFormat.Undefined)
+            if (print.Format == PaperFormat.Unknown)
             {
                 print.Format = Config.DefaultPaperFormat;
             }

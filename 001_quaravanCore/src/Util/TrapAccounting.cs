@@ -82,7 +82,7 @@ namespace quaravan.Core.Util
             if ("5".Equals(trap.JobType) && "10".Equals(trap.JobSubType)) //fax send as scan!            
                 recordType = RecordType.Print; //bug in firmware: send fax as scannig shows up as print
             if ("1".Equals(trap.JobType) && "3".Equals(trap.JobSubType)) //panel scan over printer
-                recordType = RecordType.PanelScan;
+                recordType = RecordType.Scan;
             RecordData trapData = new RecordData();
             trapData.Device = ip;
             trapData.DeviceType = RecordDeviceType.Mfp; //assume it's a mfp from the beginning
@@ -187,7 +187,7 @@ namespace quaravan.Core.Util
 
             // Scan and fax records carry only a page count, and no cost is calculated for them. A
             // missing or non-numeric OriginalPage parses as zero and the trap is skipped.
-            if (recordType == RecordType.PanelScan)
+            if (recordType == RecordType.Scan)
             {
                 int originalPages = 0;
                 int.TryParse(trap.OriginalPage, out originalPages);
@@ -286,8 +286,8 @@ namespace quaravan.Core.Util
                     switch (print.ColorMode)
                     {
                         case RecordColorMode.AutoColor:
-                        case RecordColorMode.GrayScale:
-                        case RecordColorMode.BlackWhite:
+                        case RecordColorMode.GrayScale8bit:
+                        case RecordColorMode.Monochrome:
                             totalCost += print.Pages * (large ? prices.BlackLarge : prices.BlackSmall);
                             break;
 
@@ -329,17 +329,17 @@ namespace quaravan.Core.Util
         {
             switch (jobType)
             {
-                case "0": return RecordType.Undefined; //Print Unknown
+                case "0": return RecordType.Unknown; //Print Unknown
                 case "1": return RecordType.Copy; //Local-Copy (ROR)
                 case "2": return RecordType.Print; //Print ok
-                case "3": return RecordType.PanelScan; //Panel Scan
+                case "3": return RecordType.Scan; //Panel Scan
                 case "4": return RecordType.Print; //NetworkScan
                 case "5": return RecordType.Fax;    //Fax Send
                 case "6": return RecordType.Print;  //Fax Receive and Print
                 case "7": return RecordType.Fax;    //Paperless-fax-receive, save as PDF
                 default:
                     Logger.General().Error(ip, "unknown jobType '{0}'", jobType);
-                    return RecordType.Undefined;
+                    return RecordType.Unknown;
             }
         }
 
@@ -351,57 +351,57 @@ namespace quaravan.Core.Util
         {
             switch (paperSize)
             {
-                case "-2": return PaperFormat.Portrait;  //Unknown non-standard sizes
-                case "1": return PaperFormat.A3Horizontal;
-                case "2": return PaperFormat.A4Horizontal;
-                case "3": return PaperFormat.B4Horizontal;
-                case "4": return PaperFormat.B5Horizontal;
-                case "5": return PaperFormat.LetterHorizontal;
-                case "6": return PaperFormat.LedgerHorizontal;
-                case "7": return PaperFormat.CustomHorizontal; //30.48x43.18  --> medias greater than A3/Ledger
-                case "8": return PaperFormat.BannerHorizontal; //20.32x60.96 / 8x24in
-                case "9": return PaperFormat.LegalHorizontal;  //even if sharp says: Legal.
-                case "10": return PaperFormat.Portrait;
-                case "11": return PaperFormat.Portrait;
-                case "12": return PaperFormat.Portrait;
-                case "13": return PaperFormat.Portrait;
-                case "14": return PaperFormat.Portrait;
-                case "15": return PaperFormat.CustomPortrait; //30.48x43.18 --> medias greater than A3/Ledger
-                case "16": return PaperFormat.Portrait;
-                case "17": return PaperFormat.Portrait;
-                case "18": return PaperFormat.Portrait;
-                case "19": return PaperFormat.Portrait;
-                case "20": return PaperFormat.Portrait;
-                case "21": return PaperFormat.Portrait;
-                case "22": return PaperFormat.Portrait;
-                case "23": return PaperFormat.Portrait;
-                case "24": return PaperFormat.Portrait;
-                case "25": return PaperFormat.Portrait;
-                case "26": return PaperFormat.Portrait;
-                case "27": return PaperFormat.Portrait;
-                case "28": return PaperFormat.A3Horizontal;
-                case "29": return PaperFormat.BannerHorizontal;   // 8x24in --> medias greater than A3/Ledger (8x24")
-                case "30": return PaperFormat.Portrait;
-                case "31": return PaperFormat.Portrait;
-                case "32": return PaperFormat.Portrait;
-                case "33": return PaperFormat.Portrait;
-                case "34": return PaperFormat.Portrait;
-                case "35": return PaperFormat.Portrait;
-                case "36": return PaperFormat.Portrait;
-                case "37": return PaperFormat.Portrait;
-                case "38": return PaperFormat.Portrait;
-                case "39": return PaperFormat.Portrait;
-                case "40": return PaperFormat.Portrait;
-                case "41": return PaperFormat.Portrait;
-                case "42": return PaperFormat.Portrait;
-                case "43": return PaperFormat.Portrait;
-                case "44": return PaperFormat.Portrait;
-                case "45": return PaperFormat.Portrait;
-                case "46": return PaperFormat.Portrait;
-                case "47": return PaperFormat.Portrait;
+                case "-2": return PaperFormat.Unknown;  //Unknown non-standard sizes
+                case "1": return PaperFormat.A3;
+                case "2": return PaperFormat.A4;
+                case "3": return PaperFormat.B4;
+                case "4": return PaperFormat.B5;
+                case "5": return PaperFormat.Letter;
+                case "6": return PaperFormat.Tabloid;
+                case "7": return PaperFormat.Unknown; //30.48x43.18  --> medias greater than A3/Ledger
+                case "8": return PaperFormat.Unknown; //20.32x60.96 / 8x24in
+                case "9": return PaperFormat.Legal;  //even if sharp says: Legal.
+                case "10": return PaperFormat.Unknown;
+                case "11": return PaperFormat.Unknown;
+                case "12": return PaperFormat.Unknown;
+                case "13": return PaperFormat.Unknown;
+                case "14": return PaperFormat.Unknown;
+                case "15": return PaperFormat.Unknown; //30.48x43.18 --> medias greater than A3/Ledger
+                case "16": return PaperFormat.Unknown;
+                case "17": return PaperFormat.Unknown;
+                case "18": return PaperFormat.Unknown;
+                case "19": return PaperFormat.Unknown;
+                case "20": return PaperFormat.Unknown;
+                case "21": return PaperFormat.Unknown;
+                case "22": return PaperFormat.Unknown;
+                case "23": return PaperFormat.Unknown;
+                case "24": return PaperFormat.Unknown;
+                case "25": return PaperFormat.Unknown;
+                case "26": return PaperFormat.Unknown;
+                case "27": return PaperFormat.Unknown;
+                case "28": return PaperFormat.A3;
+                case "29": return PaperFormat.Unknown;   // 8x24in --> medias greater than A3/Ledger (8x24")
+                case "30": return PaperFormat.Unknown;
+                case "31": return PaperFormat.Unknown;
+                case "32": return PaperFormat.Unknown;
+                case "33": return PaperFormat.Unknown;
+                case "34": return PaperFormat.Unknown;
+                case "35": return PaperFormat.Unknown;
+                case "36": return PaperFormat.Unknown;
+                case "37": return PaperFormat.Unknown;
+                case "38": return PaperFormat.Unknown;
+                case "39": return PaperFormat.Unknown;
+                case "40": return PaperFormat.Unknown;
+                case "41": return PaperFormat.Unknown;
+                case "42": return PaperFormat.Unknown;
+                case "43": return PaperFormat.Unknown;
+                case "44": return PaperFormat.Unknown;
+                case "45": return PaperFormat.Unknown;
+                case "46": return PaperFormat.Unknown;
+                case "47": return PaperFormat.Unknown;
                 default:
                     Logger.General().Error(ip, "unknown paperSize '{0}'", paperSize);
-                    return PaperFormat.Portrait;
+                    return PaperFormat.Unknown;
             }
         }
 
@@ -414,27 +414,27 @@ namespace quaravan.Core.Util
             switch (pageCountColorMode)
             {
                 case "0":  //Mono 1Bit
-                    return RecordColorMode.BlackWhite;
+                    return RecordColorMode.Monochrome;
                 case "1":  //Mono 8Bit
-                    return RecordColorMode.GrayScale;
+                    return RecordColorMode.GrayScale8bit;
                 case "2":  //Full Color 24Bit
                 case "3":  //Full Color 32Bit
                 case "4":  //Full Color 48Bit
                 case "5":  //Full Color 64Bit
                 case "6":  //Full Color 
-                    return RecordColorMode.Color;
+                    return RecordColorMode.FullColor;
                 case "7": return RecordColorMode.TwinColor;
-                case "8": return RecordColorMode.Undefined;   //Undetermined 1Bit
-                case "9": return RecordColorMode.Undefined;   //Undetermined 8Bit
-                case "10": return RecordColorMode.Undefined;  //Undetermined 24Bit
-                case "11": return RecordColorMode.Undefined;  //Undetermined 32Bit
-                case "12": return RecordColorMode.GrayScale;  //SpotColor 16Bit
-                case "13": return RecordColorMode.Undefined;  //Undetermined 16Bit
+                case "8": return RecordColorMode.Unknown;   //Undetermined 1Bit
+                case "9": return RecordColorMode.Unknown;   //Undetermined 8Bit
+                case "10": return RecordColorMode.Unknown;  //Undetermined 24Bit
+                case "11": return RecordColorMode.Unknown;  //Undetermined 32Bit
+                case "12": return RecordColorMode.GrayScale8bit;  //SpotColor 16Bit
+                case "13": return RecordColorMode.Unknown;  //Undetermined 16Bit
                 case "15": return RecordColorMode.Erasable; //Erasable 16bit
-                case "20": return RecordColorMode.Undefined;  //undetermined 
+                case "20": return RecordColorMode.Unknown;  //undetermined 
                 default:
                     Logger.General().Error(ip, "unknown colorMode '{0}'", pageCountColorMode);
-                    return RecordColorMode.Undefined;
+                    return RecordColorMode.Unknown;
             }
         }
 
