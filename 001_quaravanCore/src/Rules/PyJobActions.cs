@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
+using MailTemplate = quaravan.Core.DB.MailTemplate;
 
 namespace quaravan.Core.Rules
 {
@@ -194,8 +195,8 @@ namespace quaravan.Core.Rules
                                 // changed or sent, and RuleCounter keeps its value.
                                 switch (queue.Type)
                                 {
-                                    case QueueType.Authentication:
-                                    case QueueType.Temporary:
+                                    case QueueType.Virtual:
+                                    case QueueType.IppVirtual:
                                         // Authentication and Temporary targets only need the queue
                                         // reassigned. No check and no release take place.
                                         Logger.General("MoveTo").Info(Job.JobId, "Rule --> MoveTo virtual queue '" + monitorQueue + "'");
@@ -219,7 +220,7 @@ namespace quaravan.Core.Rules
                                             }
                                         }
                                         break;
-                                    case QueueType.Personal_Direkt:
+                                    case QueueType.EbxDirect:
                                         {
                                             string notificationMessagePersonal = string.Empty;
                                             // TargetDeviceID names the device a Personal_Direkt
@@ -279,7 +280,7 @@ namespace quaravan.Core.Rules
                                             // job has not been released yet, so a clean check only
                                             // changes its queue. From any other source queue the
                                             // job is released to the target device at once.
-                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.ApiDirect) //Job was not released (for example via quick copy)
+                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.IppDirect) //Job was not released (for example via quick copy)
                                             {
                                                 if (result.Reason == JobErrorReason.Ok)
                                                 {
@@ -335,7 +336,7 @@ namespace quaravan.Core.Rules
                                         }
                                         break;
                                     case QueueType.Direct:
-                                    case QueueType.ApiDirect:
+                                    case QueueType.IppDirect:
                                         {
                                             Logger.General("MoveTo").Info(Job.JobId, "Rule --> MoveTo direct queue '" + monitorQueue + "'");
                                             Job.RuleCounter++;
@@ -363,7 +364,7 @@ namespace quaravan.Core.Rules
                                             // This check takes the queue, not a device. No device
                                             // lookup happens for Direct and ApiDirect targets.
                                             JobCheckerResult result = new JobChecker().CheckDirektJobAndHandleError(jobUser, queue, Job);
-                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.ApiDirect) //Job was not released (for example via quick copy)
+                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.IppDirect) //Job was not released (for example via quick copy)
                                             {
                                                 if (result.Reason == JobErrorReason.Ok)
                                                 {

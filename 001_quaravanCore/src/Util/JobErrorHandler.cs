@@ -118,8 +118,8 @@ namespace quaravan.Core.Util
 
 					switch (fallbackQueue.Type)
 					{
-						case QueueType.VirtualPrint:
-						case QueueType.Copy:
+						case QueueType.Virtual:
+						case QueueType.IppVirtual:
 							Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 85)
 								.Info(job.JobId, $"MoveTo virtual queue '{fallbackQueue.Name}'", new object[] { });
 							job.ChangeQueue(fallbackQueue);
@@ -156,7 +156,7 @@ namespace quaravan.Core.Util
 								// result decides the outcome. On success the job changes queue,
 								// otherwise it is deleted or redirected. If none of these applies,
 								// the job is left as it is.
-								if (((parentQueue.Type == QueueType.PmDirect ||
+								if (((parentQueue.Type == QueueType.Direct ||
 									 parentQueue.Type == QueueType.Unknown)))
 								{
 									if (jobCheckerResult.Reason == JobErrorReason.Ok)
@@ -195,7 +195,7 @@ namespace quaravan.Core.Util
 								}
 							}
 							break;
-						case QueueType.PmDirect:
+						case QueueType.Direct:
 						case QueueType.Unknown:
 							Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 141)
 								.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
@@ -204,7 +204,7 @@ namespace quaravan.Core.Util
 							IMonitor pm2 = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
 
 							JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
-							if ((parentQueue.Type == QueueType.PmDirect ||
+							if ((parentQueue.Type == QueueType.Direct ||
 								 parentQueue.Type == QueueType.Unknown))
 							{
 								if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
@@ -328,8 +328,8 @@ namespace quaravan.Core.Util
 					{
 						switch (fallbackQueue.Type)
 						{
-							case QueueType.VirtualPrint:
-							case QueueType.Copy:
+							case QueueType.Virtual:
+							case QueueType.IppVirtual:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 243)
 									.Info(job.JobId, $"MoveTo virtual queue '{fallbackQueue.Name}'", new object[] { });
 								job.ChangeQueue(fallbackQueue);
@@ -359,7 +359,7 @@ namespace quaravan.Core.Util
 								else
 								{
 									JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device2, job, fallbackQueue);
-									if (queue.Type == QueueType.PmDirect ||
+									if (queue.Type == QueueType.Direct ||
 										queue.Type == QueueType.Unknown)
 									{
 										if (jobCheckerResult.Reason == JobErrorReason.Ok)
@@ -397,14 +397,14 @@ namespace quaravan.Core.Util
 									}
 								}
 								break;
-							case QueueType.PmDirect:
+							case QueueType.Direct:
 							case QueueType.Unknown:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 297)
 									.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
 								IMonitor pm = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
 
 								JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
-								if (queue.Type == QueueType.PmDirect ||
+								if (queue.Type == QueueType.Direct ||
 									queue.Type == QueueType.Unknown)
 								{
 									if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
@@ -492,8 +492,8 @@ namespace quaravan.Core.Util
 					notify = true;
 				}
 			}
-			else if (queue.Type == QueueType.VirtualPrint ||
-					 queue.Type == QueueType.Copy)
+			else if (queue.Type == QueueType.Virtual ||
+					 queue.Type == QueueType.IppVirtual)
 			{
 				// Maybe job has to be keeped or deleted
 				if (job.PrintOrNull != null && job.PrintOrNull.Keep)
