@@ -180,7 +180,7 @@ namespace quaravan.Core.Schedules
 
 
             // ebx
-            List<IDevice> deviceList = DeviceFactory.GetAllForTypes(new List<DeviceType>() { DeviceType.Ebx, DeviceType.Hp, DeviceType.Esf, DeviceType.MFP });
+            List<IDevice> deviceList = DeviceFactory.GetAllForTypes(new List<DeviceType>() { DeviceType.Ebx, DeviceType.Hp, DeviceType.Esf, DeviceType.Eb3 });
             try
             {
                 // The first figure counts EBX, HP_EWB, ESF and MFP devices together, so it already
@@ -200,7 +200,7 @@ namespace quaravan.Core.Schedules
             // mfp sftp
             try
             {
-                dv[4] = string.Format("mfp upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP), Config.GetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP), Config.GetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP));
+                dv[4] = string.Format("mfp upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Upload), Config.GetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Upload), Config.GetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.Upload));
             }
             catch
             {
@@ -218,10 +218,10 @@ namespace quaravan.Core.Schedules
             }
 
             // printer
-            List<IQueue> queueList = QueueFactory.GetAllForType(QueueType.TCPIP);
+            List<IQueue> queueList = QueueFactory.GetAllForType(QueueType.Direct);
             try
             {
-                dv[6] = string.Format("printers/virtual/ebxdirect {0}/{1}/{2};", queueList.Count, QueueFactory.GetAllForType(QueueType.Virtual).Count, QueueFactory.GetAllForType(QueueType.EPC).Count);
+                dv[6] = string.Format("printers/virtual/ebxdirect {0}/{1}/{2};", queueList.Count, QueueFactory.GetAllForType(QueueType.Virtual).Count, QueueFactory.GetAllForType(QueueType.EbxDirect).Count);
             }
             catch
             {
@@ -241,7 +241,7 @@ namespace quaravan.Core.Schedules
             // printer sftp
             try
             {
-                dv[8] = string.Format("printers upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP), Config.GetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP), Config.GetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP));
+                dv[8] = string.Format("printers upload pages/jobs/avarage_size {0}/{1}/{2}", Config.GetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Upload), Config.GetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Upload), Config.GetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.Upload));
             }
             catch
             {
@@ -359,22 +359,22 @@ namespace quaravan.Core.Schedules
         private void ResetAllCounters()
         {
             Config.ResetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool);
-            Config.ResetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP);
+            Config.ResetPagesCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Upload);
             Config.ResetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool);
-            Config.ResetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP);
+            Config.ResetPagesCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Upload);
 
             Config.SetPagesCounter(0, FeedbackJobType.Copy);
             Config.SetPagesCounter(0, FeedbackJobType.Scan);
 
             Config.ResetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool);
-            Config.ResetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP);
+            Config.ResetJobsCounter(FeedbackDeviceType.Mfp, FeedbackCreatorType.Upload);
             Config.ResetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool);
-            Config.ResetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP);
+            Config.ResetJobsCounter(FeedbackDeviceType.Printer, FeedbackCreatorType.Upload);
 
             Config.ResetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.Winspool);
-            Config.ResetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.SFTP);
+            Config.ResetJobSize(FeedbackDeviceType.Mfp, FeedbackCreatorType.Upload);
             Config.ResetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.Winspool);
-            Config.ResetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.SFTP);
+            Config.ResetJobSize(FeedbackDeviceType.Printer, FeedbackCreatorType.Upload);
         }
 
         public void UpdateAfterExecute(ITask task)
