@@ -33,35 +33,35 @@ namespace quaravan.Core.Report
             {
                 var CurrencyFormatUsage = App.Config.CurrencyFormatUsage;
                 var starFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 14
                     , iTextSharp.text.Font.BOLDITALIC
                 );
 
                 var pageFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.ITALIC
                 );
 
                 var hFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 12
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.WHITE
+                    , BaseColor.White
                  );
 
                 var cFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
                 );
 
                 var rFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.RED
+                    , BaseColor.Red
                 );
 
                 List<float> w;
@@ -102,7 +102,7 @@ namespace quaravan.Core.Report
                         table.AddCell(
                             new PdfPCell
                             {
-                                BackgroundColor = BaseColor.DARK_GRAY,
+                                BackgroundColor = BaseColor.DarkGray,
                                 VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
                                 Padding = 5f,
                                 Phrase = new Phrase(
@@ -189,7 +189,7 @@ namespace quaravan.Core.Report
                                 Phrase = new Phrase(
                                     CurrencyBuilder.Create((long)entry.Delta, CurrencyFormatUsage, false),
                                                                              
-                                    entry.Type == ActivityType.Reduce
+                                    entry.Type == ActivityType.ReduceBalance
                                         ? rFont
                                         : cFont
                                 )
@@ -241,35 +241,35 @@ namespace quaravan.Core.Report
             {
                 var CurrencyFormatUsage = App.Config.CurrencyFormatUsage;
                 var starFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 14
                     , iTextSharp.text.Font.BOLDITALIC
                 );
 
                 var pageFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.ITALIC
                 );
 
                 var hFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 12
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.WHITE
+                    , BaseColor.White
                  );
 
                 var cFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
                 );
 
                 var rFont = new iTextSharp.text.Font(
-                    iTextSharp.text.Font.FontFamily.HELVETICA
+                    iTextSharp.text.Font.HELVETICA
                     , 10
                     , iTextSharp.text.Font.NORMAL
-                    , BaseColor.RED
+                    , BaseColor.Red
                 );
 
                 List<float> w;
@@ -326,7 +326,7 @@ namespace quaravan.Core.Report
                         table.AddCell(
                             new PdfPCell
                             {
-                                BackgroundColor = BaseColor.DARK_GRAY,
+                                BackgroundColor = BaseColor.DarkGray,
                                 VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
                                 Padding = 5f,
                                 Phrase = new Phrase(
@@ -447,7 +447,7 @@ namespace quaravan.Core.Report
                                     Phrase = new Phrase(
                                         CurrencyBuilder.Create((long)entry.Delta, CurrencyFormatUsage, false),
 
-                                        entry.Type == ActivityType.Reduce
+                                        entry.Type == ActivityType.ReduceBalance
                                             ? rFont
                                             : cFont
                                     )
@@ -685,18 +685,18 @@ namespace quaravan.Core.Report
         {
             switch (type)
             {
-                case ActivityType.Set: return Text.GetText("activity.export.table.type.set", this.language);
-                case ActivityType.Add: return Text.GetText("activity.export.table.type.add", this.language);
-                case ActivityType.Reduce: return Text.GetText("activity.export.table.type.reduce", this.language);
+                case ActivityType.SetBalance: return Text.GetText("activity.export.table.type.set", this.language);
+                case ActivityType.AddBalance: return Text.GetText("activity.export.table.type.add", this.language);
+                case ActivityType.ReduceBalance: return Text.GetText("activity.export.table.type.reduce", this.language);
                 /**
                  * new payment methods
                  */
-                case ActivityType.Print: return Text.GetText("activity.export.table.type.card", this.language);
+                case ActivityType.BuyCard: return Text.GetText("activity.export.table.type.card", this.language);
                 case ActivityType.BraintreeCreditCard: return Text.GetText("activity.export.table.type.braintree.creditcard", this.language);
-                case ActivityType.BraintreePaypal: return Text.GetText("activity.export.table.type.braintree.paypal", this.language);
-                case ActivityType.PaypalCreditCard: return Text.GetText("activity.export.table.type.paypal.creditcard", this.language);
-                case ActivityType.PaypalPaypal: return Text.GetText("activity.export.table.type.paypal", this.language);
-                case ActivityType.PaypalOtherPayment: return Text.GetText("activity.export.table.type.paypal.other_payment", this.language);
+                case ActivityType.BraintreePayPal: return Text.GetText("activity.export.table.type.braintree.paypal", this.language);
+                case ActivityType.PayPalCreditCard: return Text.GetText("activity.export.table.type.paypal.creditcard", this.language);
+                case ActivityType.PayPal: return Text.GetText("activity.export.table.type.paypal", this.language);
+                case ActivityType.PayPalOtherPayment: return Text.GetText("activity.export.table.type.paypal.other_payment", this.language);
                 default: return String.Empty;
             }
         }
@@ -718,16 +718,16 @@ namespace quaravan.Core.Report
 
             switch (entry.Type)
             {
-                case ActivityType.Add:
-                case ActivityType.PaypalCreditCard:
-                case ActivityType.PaypalPaypal:
-                case ActivityType.PaypalOtherPayment:
-                case ActivityType.BraintreePaypal:
+                case ActivityType.AddBalance:
+                case ActivityType.PayPalCreditCard:
+                case ActivityType.PayPal:
+                case ActivityType.PayPalOtherPayment:
+                case ActivityType.BraintreePayPal:
                 case ActivityType.BraintreeCreditCard:
                     return entry.NewBalance - entry.Delta;
-                case ActivityType.Reduce:
+                case ActivityType.ReduceBalance:
                     return entry.NewBalance + entry.Delta;
-                case ActivityType.Set:
+                case ActivityType.SetBalance:
                     return 0;
                 default:
                     return 0;

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
+using MailTemplate = quaravan.Core.DB.MailTemplate;
 
 namespace quaravan.Core.Rules
 {
@@ -61,7 +62,7 @@ namespace quaravan.Core.Rules
                     // The job is removed before the notice is built. The document name and owner
                     // come from the object already loaded. An error in the queue lookup or the
                     // notice is logged by the catch but does not bring the job back.
-                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { JOB }, EcoReason.PrintJobDeletionByRule);
+                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { JOB }, EcoReason.DeletedByRule);
                     // The queue is only read for the email. A missing queue makes that call throw
                     // after the job is already gone.
                     IQueue queue = DataBase.QueueFactory.FindByOID(JOB.QueueId);
@@ -194,8 +195,8 @@ namespace quaravan.Core.Rules
                                 // changed or sent, and RuleCounter keeps its value.
                                 switch (queue.Type)
                                 {
-                                    case QueueType.Authentication:
-                                    case QueueType.Temporary:
+                                    case QueueType.Virtual:
+                                    case QueueType.IppVirtual:
                                         // Authentication and Temporary targets only need the queue
                                         // reassigned. No check and no release take place.
                                         Logger.General("MoveTo").Info(Job.JobId, "Rule --> MoveTo virtual queue '" + monitorQueue + "'");
@@ -219,7 +220,7 @@ namespace quaravan.Core.Rules
                                             }
                                         }
                                         break;
-                                    case QueueType.Personal_Direkt:
+                                    case QueueType.EbxDirect:
                                         {
                                             string notificationMessagePersonal = string.Empty;
                                             // TargetDeviceID names the device a Personal_Direkt
@@ -279,9 +280,9 @@ namespace quaravan.Core.Rules
                                             // job has not been released yet, so a clean check only
                                             // changes its queue. From any other source queue the
                                             // job is released to the target device at once.
-                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.ApiDirect) //Job was not released (for example via quick copy)
+                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.IppDirect) //Job was not released (for example via quick copy)
                                             {
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     Job.ChangeQueue(queue);
                                                 }
@@ -293,7 +294,7 @@ namespace quaravan.Core.Rules
                                                     // switch, not just this block.
                                                     if (result.Delete)
                                                     {
-                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.PrintJobDeletionByRule);
+                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.DeletedByRule);
                                                         break;
                                                     }
                                                     else if (result.MoveToQueue != null)
@@ -308,7 +309,7 @@ namespace quaravan.Core.Rules
                                                 // After a release only a clean result does anything
                                                 // here. A failing one leaves the job as it is, with
                                                 // no delete and no redirect.
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     //Job was already released: release it...
                                                     if (targetDevice.Type != DeviceType.ShadowTerminalClient)
@@ -335,7 +336,7 @@ namespace quaravan.Core.Rules
                                         }
                                         break;
                                     case QueueType.Direct:
-                                    case QueueType.ApiDirect:
+                                    case QueueType.IppDirect:
                                         {
                                             Logger.General("MoveTo").Info(Job.JobId, "Rule --> MoveTo direct queue '" + monitorQueue + "'");
                                             Job.RuleCounter++;
@@ -363,9 +364,9 @@ namespace quaravan.Core.Rules
                                             // This check takes the queue, not a device. No device
                                             // lookup happens for Direct and ApiDirect targets.
                                             JobCheckerResult result = new JobChecker().CheckDirektJobAndHandleError(jobUser, queue, Job);
-                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.ApiDirect) //Job was not released (for example via quick copy)
+                                            if (sourceQueue.Type == QueueType.Direct || sourceQueue.Type == QueueType.IppDirect) //Job was not released (for example via quick copy)
                                             {
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     Job.ChangeQueue(queue);
                                                 }
@@ -373,7 +374,7 @@ namespace quaravan.Core.Rules
                                                 {
                                                     if (result.Delete)
                                                     {
-                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.PrintJobDeletionByRule);
+                                                        new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.DeletedByRule);
                                                         break;
                                                     }
                                                     else if (result.MoveToQueue != null)
@@ -385,7 +386,7 @@ namespace quaravan.Core.Rules
                                             }
                                             else
                                             {
-                                                if (result.Reason == JobErrorReason.NoError)
+                                                if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     //Job was already released: release it...
                                                     Job.QueueId = queue.Oid;
@@ -423,7 +424,7 @@ namespace quaravan.Core.Rules
                                                 }
                                                 else if (result.Delete)
                                                 {
-                                                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.PrintJobDeletionByRule);
+                                                    new JobRemover().DeleteJobsNoSourceLog(new List<IJob> { Job }, EcoReason.DeletedByRule);
                                                 }
                                                 else if (result.MoveToQueue != null)
                                                 {

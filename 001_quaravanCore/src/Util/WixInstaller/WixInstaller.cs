@@ -16,7 +16,6 @@ using System.IO.Compression;
 using System.Linq;
 using quaravan.Core.Client;
 using Newtonsoft.Json;
-using quaravan.ToolBox.AutoIni;
 
 namespace quaravan.Core.Util.WixInstaller
 {
@@ -293,7 +292,7 @@ namespace quaravan.Core.Util.WixInstaller
             // code.
             if (installerFromDB == null)
             {
-                WixInstallerFactory.Create(WixInstallerType.ipp, installerFileName, ippServerUrl, printerName, wixConfig.UpgradeCode, "2.0.2", language);
+                WixInstallerFactory.Create(WixInstallerType.IppInstallerSilentVQueue, installerFileName, ippServerUrl, printerName, wixConfig.UpgradeCode, "2.0.2", language);
             }
             else
             {
