@@ -12,6 +12,20 @@ static class Program
 {
     static int Main(string[] args)
     {
+        // Started as "<out>/bin\ippclient.exe" (IppsPrinting's Windows path), Mono takes the folder
+        // before the last '/' as the program folder: the libraries beside the exe are looked up here.
+        string folder = Path.GetDirectoryName(typeof(Program).Assembly.Location.Replace('\\', '/'));
+        AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+        {
+            string dll = Path.Combine(folder, new System.Reflection.AssemblyName(e.Name).Name + ".dll");
+            return File.Exists(dll) ? System.Reflection.Assembly.LoadFrom(dll) : null;
+        };
+        return Run(args);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static int Run(string[] args)
+    {
         try
         {
             ServicePointManager.ServerCertificateValidationCallback += (s, c, ch, e) => true;

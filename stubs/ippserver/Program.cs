@@ -26,6 +26,20 @@ static class Program
 
     static int Main(string[] args)
     {
+        // Started as "<out>/bin\ippserver.exe" (IppServerStarter's Windows path), Mono takes the folder
+        // before the last '/' as the program folder: the libraries beside the exe are looked up here.
+        string folder = Path.GetDirectoryName(typeof(Program).Assembly.Location.Replace('\\', '/'));
+        AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+        {
+            string dll = Path.Combine(folder, new System.Reflection.AssemblyName(e.Name).Name + ".dll");
+            return File.Exists(dll) ? System.Reflection.Assembly.LoadFrom(dll) : null;
+        };
+        return Serve(args);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static int Serve(string[] args)
+    {
         string product = args.Length > 0 ? args[0] : "bririTo";
         ippKey = @"HKEY_LOCAL_MACHINE\SOFTWARE" + (IntPtr.Size == 8 ? @"\Wow6432Node" : "") + @"\" + product + @"\PrinterManager\IPPServer";
         int port = int.Parse((Registry.GetValue(ippKey, "httpPort", 631) ?? 631).ToString());
