@@ -36,17 +36,6 @@ public static class LanguageEnmReflection {
 
 }
 #region Enums
-/// <summary>
-/// Interface language. DE is 0, the proto3 default, so a missing or zero language field reads as
-/// DE. Values must never be renumbered, because they travel as integers on the wire.
-/// </summary>
-public enum Language {
-  [pbr::OriginalName("Language_DE")] DE = 0,
-  [pbr::OriginalName("Language_EN")] EN = 1,
-  [pbr::OriginalName("Language_ES")] ES = 2,
-  [pbr::OriginalName("Language_FR")] FR = 3,
-  [pbr::OriginalName("Language_IT")] IT = 4,
-}
 
 #endregion
 

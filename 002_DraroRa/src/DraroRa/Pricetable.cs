@@ -249,7 +249,7 @@ namespace DraroRa {
     /// Undefined is the zero value, so a price list with no currency set sends no currency field at
     /// all.
     /// </summary>
-    private global::DraroRa.Currency currency_ = global::DraroRa.Currency.Undefined;
+    private global::DraroRa.Currency currency_ = global::DraroRa.Currency.Euro;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::DraroRa.Currency Currency {
       get { return currency_; }
@@ -264,7 +264,7 @@ namespace DraroRa {
     /// Dontcount is the zero value and the default; it is treated as unset, so it is never
     /// serialised and never overwrites on merge.
     /// </summary>
-    private global::DraroRa.PlotterAccoutingType plotterAccountingType_ = global::DraroRa.PlotterAccoutingType.Dontcount;
+    private global::DraroRa.PlotterAccoutingType plotterAccountingType_ = global::DraroRa.PlotterAccoutingType.NoPlotter;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::DraroRa.PlotterAccoutingType PlotterAccountingType {
       get { return plotterAccountingType_; }
@@ -344,8 +344,8 @@ namespace DraroRa {
       if (Receivefax != 0) hash ^= Receivefax.GetHashCode();
       if (MinimumLoginBalance != 0) hash ^= MinimumLoginBalance.GetHashCode();
       if (DecimalPlaces != 0) hash ^= DecimalPlaces.GetHashCode();
-      if (Currency != global::DraroRa.Currency.Undefined) hash ^= Currency.GetHashCode();
-      if (PlotterAccountingType != global::DraroRa.PlotterAccoutingType.Dontcount) hash ^= PlotterAccountingType.GetHashCode();
+      if (Currency != global::DraroRa.Currency.Euro) hash ^= Currency.GetHashCode();
+      if (PlotterAccountingType != global::DraroRa.PlotterAccoutingType.NoPlotter) hash ^= PlotterAccountingType.GetHashCode();
       if (PlotterUnitPrice != 0) hash ^= PlotterUnitPrice.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
@@ -422,13 +422,13 @@ namespace DraroRa {
         output.WriteRawTag(120);
         output.WriteInt32(DecimalPlaces);
       }
-      if (Currency != global::DraroRa.Currency.Undefined) {
+      if (Currency != global::DraroRa.Currency.Euro) {
         // Field numbers from 16 on need a two-byte varint tag: (16 << 3) | 0 = 128 is written as
         // 128, 1. Fields 17 and 18 give 136, 1 and 144, 1 the same way.
         output.WriteRawTag(128, 1);
         output.WriteEnum((int) Currency);
       }
-      if (PlotterAccountingType != global::DraroRa.PlotterAccoutingType.Dontcount) {
+      if (PlotterAccountingType != global::DraroRa.PlotterAccoutingType.NoPlotter) {
         output.WriteRawTag(136, 1);
         output.WriteEnum((int) PlotterAccountingType);
       }
@@ -492,11 +492,11 @@ namespace DraroRa {
       if (DecimalPlaces != 0) {
         size += 1 + pb::CodedOutputStream.ComputeInt32Size(DecimalPlaces);
       }
-      if (Currency != global::DraroRa.Currency.Undefined) {
+      if (Currency != global::DraroRa.Currency.Euro) {
         // Two bytes here because tags for fields 16 to 18 need two varint bytes, as in WriteTo.
         size += 2 + pb::CodedOutputStream.ComputeEnumSize((int) Currency);
       }
-      if (PlotterAccountingType != global::DraroRa.PlotterAccoutingType.Dontcount) {
+      if (PlotterAccountingType != global::DraroRa.PlotterAccoutingType.NoPlotter) {
         size += 2 + pb::CodedOutputStream.ComputeEnumSize((int) PlotterAccountingType);
       }
       if (PlotterUnitPrice != 0) {
@@ -561,10 +561,10 @@ namespace DraroRa {
       if (other.DecimalPlaces != 0) {
         DecimalPlaces = other.DecimalPlaces;
       }
-      if (other.Currency != global::DraroRa.Currency.Undefined) {
+      if (other.Currency != global::DraroRa.Currency.Euro) {
         Currency = other.Currency;
       }
-      if (other.PlotterAccountingType != global::DraroRa.PlotterAccoutingType.Dontcount) {
+      if (other.PlotterAccountingType != global::DraroRa.PlotterAccoutingType.NoPlotter) {
         PlotterAccountingType = other.PlotterAccountingType;
       }
       if (other.PlotterUnitPrice != 0) {

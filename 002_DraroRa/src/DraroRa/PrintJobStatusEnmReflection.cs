@@ -37,35 +37,6 @@ public static class PrintJobStatusEnmReflection
 }
 
 #region Enums
-/// <summary>
-///列印狀態
-/// </summary>
-public enum PrintJobStatus {
-  /// <summary>
-  ///印表機分析中
-  /// </summary>
-  [pbr::OriginalName("PrintJobStatus_ANALYZE_PENDING")] PrintJobStatusAnalyzePending = 0,
-  /// <summary>
-  ///可以列印
-  /// </summary>
-  [pbr::OriginalName("PrintJobStatus_PRINTABLE")] PrintJobStatusPrintable = 1,
-  /// <summary>
-  ///傳送到印表機
-  /// </summary>
-  [pbr::OriginalName("PrintJobStatus_SENT_TO_MFP")] PrintJobStatusSentToMfp = 2,
-  /// <summary>
-  ///印表機印表中
-  /// </summary>
-  [pbr::OriginalName("PrintJobStatus_PRINTING")] PrintJobStatusPrinting = 3,
-  /// <summary>
-  ///印表機印表完成
-  /// </summary>
-  [pbr::OriginalName("PrintJobStatus_PRINTED")] PrintJobStatusPrinted = 4,
-  /// <summary>
-  ///異常
-  /// </summary>
-  [pbr::OriginalName("PrintJobStatus_ERROR")] PrintJobStatusError = 5,
-}
 
 #endregion
 

@@ -33,19 +33,6 @@ public static class PrintJobTypeEnmReflection
 }
 
 #region Enums
-/// <summary>
-///列印類型
-/// </summary>
-public enum PrintJobType {
-  /// <summary>
-  ///列印
-  /// </summary>
-  [pbr::OriginalName("PrintJobType_PRINT")] PrintJobTypePrint = 0,
-  /// <summary>
-  ///繪圖
-  /// </summary>
-  [pbr::OriginalName("PrintJobType_PLOT")] PrintJobTypePlot = 1,
-}
 
 #endregion
 

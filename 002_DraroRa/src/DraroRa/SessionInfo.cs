@@ -66,7 +66,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
     /// The enum default is SiresNone, which must be the zero value for proto3; it is what a
     /// receiver sees when result is missing.
     /// </summary>
-    private global::DraroRa.SessionInfoResult result_ = global::DraroRa.SessionInfoResult.SiresNone;
+    private global::DraroRa.SessionInfoResult result_ = global::DraroRa.SessionInfoResult.Ok;
 
     /// <summary>Field number for the "sessionId" field.</summary>
     public const int SessionIdFieldNumber = 2;
@@ -124,9 +124,9 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
     /// <summary>Field number for the "userLanguage" field.</summary>
     public const int UserLanguageFieldNumber = 14;
     /// <summary>
-    /// LangEn is the zero value, so English is never sent and is what any reader sees by default.
+    /// De is the zero value, so German is never sent and is what any reader sees by default.
     /// </summary>
-    private global::DraroRa.Language userLanguage_ = global::DraroRa.Language.LangEn;
+    private global::DraroRa.Language userLanguage_ = global::DraroRa.Language.De;
 
     /// <summary>Field number for the "errorCode" field.</summary>
     public const int ErrorCodeFieldNumber = 15;
@@ -348,7 +348,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
       int hash = 1;
       // Defaults add nothing to the hash, keeping it consistent with Equals for unset and default
       // fields.
-      if (Result != global::DraroRa.SessionInfoResult.SiresNone) hash ^= Result.GetHashCode();
+      if (Result != global::DraroRa.SessionInfoResult.Ok) hash ^= Result.GetHashCode();
       if (SessionId.Length != 0) hash ^= SessionId.GetHashCode();
       if (UserDisplayId.Length != 0) hash ^= UserDisplayId.GetHashCode();
       if (UnprintedJobCount != 0) hash ^= UnprintedJobCount.GetHashCode();
@@ -361,7 +361,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
       if (Divisor != 0) hash ^= Divisor.GetHashCode();
       if (UserMsg.Length != 0) hash ^= UserMsg.GetHashCode();
       if (mfpSettings_ != null) hash ^= MfpSettings.GetHashCode();
-      if (UserLanguage != global::DraroRa.Language.LangEn) hash ^= UserLanguage.GetHashCode();
+      if (UserLanguage != global::DraroRa.Language.De) hash ^= UserLanguage.GetHashCode();
       if (ErrorCode != 0) hash ^= ErrorCode.GetHashCode();
       if (ErrorMsg.Length != 0) hash ^= ErrorMsg.GetHashCode();
       if (_unknownFields != null) {
@@ -380,7 +380,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public void WriteTo(pb::CodedOutputStream output) {
-      if (Result != global::DraroRa.SessionInfoResult.SiresNone) {
+      if (Result != global::DraroRa.SessionInfoResult.Ok) {
         // Tag 8 is field 1 as a varint: 1 * 8 = 8. The enum is written as its integer value.
         output.WriteRawTag(8);
         output.WriteEnum((int) Result);
@@ -436,7 +436,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
         output.WriteRawTag(106);
         output.WriteMessage(MfpSettings);
       }
-      if (UserLanguage != global::DraroRa.Language.LangEn) {
+      if (UserLanguage != global::DraroRa.Language.De) {
         // Tag 112 is field 14 as a varint: 14 * 8 = 112.
         output.WriteRawTag(112);
         output.WriteEnum((int) UserLanguage);
@@ -459,7 +459,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     public int CalculateSize() {
       int size = 0;
-      if (Result != global::DraroRa.SessionInfoResult.SiresNone) {
+      if (Result != global::DraroRa.SessionInfoResult.Ok) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) Result);
       }
       if (SessionId.Length != 0) {
@@ -496,7 +496,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
       if (mfpSettings_ != null) {
         size += 1 + pb::CodedOutputStream.ComputeMessageSize(MfpSettings);
       }
-      if (UserLanguage != global::DraroRa.Language.LangEn) {
+      if (UserLanguage != global::DraroRa.Language.De) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) UserLanguage);
       }
       if (ErrorCode != 0) {
@@ -517,7 +517,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
       if (other == null) {
         return;
       }
-      if (other.Result != global::DraroRa.SessionInfoResult.SiresNone) {
+      if (other.Result != global::DraroRa.SessionInfoResult.Ok) {
         Result = other.Result;
       }
       if (other.SessionId.Length != 0) {
@@ -571,7 +571,7 @@ public sealed partial class SessionInfo : pb::IMessage<SessionInfo>
         MfpSettings.MergeFrom(other.MfpSettings);
       }
       // A source language of LangEn is taken as unset and never overwrites another language.
-      if (other.UserLanguage != global::DraroRa.Language.LangEn) {
+      if (other.UserLanguage != global::DraroRa.Language.De) {
         UserLanguage = other.UserLanguage;
       }
       if (other.ErrorCode != 0) {

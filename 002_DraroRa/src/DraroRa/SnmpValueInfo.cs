@@ -96,7 +96,7 @@ public sealed class SnmpValueInfo : pb::IMessage<SnmpValueInfo>
   /// STARTED is enum value 0, the proto3 default, so a message with this state sends no result
   /// field.
   /// </summary>
-  private global::DraroRa.SnmpResult result_ = global::DraroRa.SnmpResult.SnmpResult_STARTED;
+  private global::DraroRa.SnmpResult result_ = global::DraroRa.SnmpResult.Started;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   public global::DraroRa.SnmpResult Result {
     get { return result_; }
@@ -185,7 +185,7 @@ public sealed class SnmpValueInfo : pb::IMessage<SnmpValueInfo>
     int hash = 1;
     // Fields at their default are skipped, the same way they are skipped when writing, so the hash
     // matches the encoded content.
-    if (Result != global::DraroRa.SnmpResult.SnmpResult_STARTED) hash ^= Result.GetHashCode();
+    if (Result != global::DraroRa.SnmpResult.Started) hash ^= Result.GetHashCode();
     if (snmpValues_ != null) hash ^= SnmpValues.GetHashCode();
     if (DeviceBusy != false) hash ^= DeviceBusy.GetHashCode();
     if (ErrorCode != 0) hash ^= ErrorCode.GetHashCode();
@@ -205,7 +205,7 @@ public sealed class SnmpValueInfo : pb::IMessage<SnmpValueInfo>
   public void WriteTo(pb::CodedOutputStream output) {
     // Each tag is (field number << 3) | wire type: result 8 = 1<<3|0, snmpValues 18 = 2<<3|2, busy
     // 24, code 32, msg 42 = 5<<3|2.
-    if (Result != global::DraroRa.SnmpResult.SnmpResult_STARTED) {
+    if (Result != global::DraroRa.SnmpResult.Started) {
       output.WriteRawTag(8);
       output.WriteEnum((int) Result);
     }
@@ -235,7 +235,7 @@ public sealed class SnmpValueInfo : pb::IMessage<SnmpValueInfo>
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
   public int CalculateSize() {
     int size = 0;
-    if (Result != global::DraroRa.SnmpResult.SnmpResult_STARTED) {
+    if (Result != global::DraroRa.SnmpResult.Started) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) Result);
     }
     if (snmpValues_ != null) {
@@ -263,7 +263,7 @@ public sealed class SnmpValueInfo : pb::IMessage<SnmpValueInfo>
     if (other == null) {
       return;
     }
-    if (other.Result != global::DraroRa.SnmpResult.SnmpResult_STARTED) {
+    if (other.Result != global::DraroRa.SnmpResult.Started) {
       Result = other.Result;
     }
     if (other.snmpValues_ != null) {

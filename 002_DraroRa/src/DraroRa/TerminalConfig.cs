@@ -74,10 +74,10 @@ namespace DraroRa {
     /// <summary>Field number for the "defaultLang" field.</summary>
     public const int DefaultLangFieldNumber = 1;
     /// <summary>
-    /// Starts at Language.Default, the enum's zero value, so a freshly built or empty message
+    /// Starts at Language.De, the enum's zero value, so a freshly built or empty message
     /// reports the default language.
     /// </summary>
-    private global::DraroRa.Language defaultLang_ = global::DraroRa.Language.Default;
+    private global::DraroRa.Language defaultLang_ = global::DraroRa.Language.De;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public global::DraroRa.Language DefaultLang {
       get { return defaultLang_; }
@@ -106,9 +106,9 @@ namespace DraroRa {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public override int GetHashCode() {
       int hash = 1;
-      // Language.Default is treated as unset, like zero for the ints, and is left out of the hash,
+      // Language.De is treated as unset, like zero for the ints, and is left out of the hash,
       // the wire form and merges.
-      if (DefaultLang != global::DraroRa.Language.Default) hash ^= DefaultLang.GetHashCode();
+      if (DefaultLang != global::DraroRa.Language.De) hash ^= DefaultLang.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -122,7 +122,7 @@ namespace DraroRa {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public void WriteTo(pb::CodedOutputStream output) {
-      if (DefaultLang != global::DraroRa.Language.Default) {
+      if (DefaultLang != global::DraroRa.Language.De) {
         output.WriteRawTag(8);
         output.WriteEnum((int) DefaultLang);
       }
@@ -134,7 +134,7 @@ namespace DraroRa {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public int CalculateSize() {
       int size = 0;
-      if (DefaultLang != global::DraroRa.Language.Default) {
+      if (DefaultLang != global::DraroRa.Language.De) {
         // Enums are encoded as int32 varints, so a value from 0 to 127 takes one byte after the
         // tag.
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) DefaultLang);
@@ -150,9 +150,9 @@ namespace DraroRa {
       if (other == null) {
         return;
       }
-      // Merging in a config that holds Language.Default leaves this one's language unchanged; a
+      // Merging in a config that holds Language.De leaves this one's language unchanged; a
       // merge cannot reset it to the default.
-      if (other.DefaultLang != global::DraroRa.Language.Default) {
+      if (other.DefaultLang != global::DraroRa.Language.De) {
         DefaultLang = other.DefaultLang;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
