@@ -1,6 +1,6 @@
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Request;

@@ -1,10 +1,9 @@
 using System;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.SmallBusiness;
 using quaravan.ToolBox.Misc;
 using WebRequest = quaravan.WebServer.Web.Request.WebRequest;
 

@@ -1,6 +1,6 @@
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.WebServer.Ewb2;
 using quaravan.WebServer.Web.Request;
 using System;

@@ -7,7 +7,7 @@ using System.Web;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.Core.Util;

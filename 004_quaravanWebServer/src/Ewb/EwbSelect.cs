@@ -10,7 +10,6 @@ using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Request;
 using System;
 using System.Collections.Generic;
-using ApplicationInfo = quaravan.Core.App.Application;
 using Data = quaravan.Core.DB.DataBase;
 using Newtonsoft.Json.Linq;
 
@@ -368,7 +367,7 @@ namespace quaravan.WebServer.Ewb
             }
             header += "  <head>";
             header += "    <meta http-equiv=\"Content-Type\" content=\"text/html; charset=UTF-8\" />";
-            header += "    <title>" + ApplicationInfo.Product.Name + " " + ApplicationInfo.PackageVersion?.ToString() + "</title>";
+            header += "    <title>" + ApplicationInfo.Product.Name + " " + Core.App.Application.PackageVersion?.ToString() + "</title>";
             header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/global.css\" />";
             if (EwbTools.Has800x600Screen(request, dbDevice))
             {

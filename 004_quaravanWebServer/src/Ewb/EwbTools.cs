@@ -1,11 +1,9 @@
-using MongoDB.Bson;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.Core.Util.Checker;
-using quaravan.Core.Util.Extractor;
 using quaravan.Core.Util.Snmp;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Ewb2;

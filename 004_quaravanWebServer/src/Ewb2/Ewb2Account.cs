@@ -39,7 +39,7 @@ namespace quaravan.WebServer.Ewb2
                 IUser user;
                 var data = CreateDataFromPrintLogEntry(device, log, out user);
                 // Built before the null check, because a null data only skips this entry.
-                var accounting = new Util.Accounting(user);
+                var accounting = new Core.Util.Accounting(user);
                 if (data != null)
                 {
                     if (Config.AccountPrintOpe)
@@ -50,7 +50,7 @@ namespace quaravan.WebServer.Ewb2
                         if (!accounting.User.Name.ToLower().Equals(data.Username.ToLower()))
                         {
                             user = DataBase.UserFactory.FindByNameOrAlias(data.Username, true);
-                            accounting = new Util.Accounting(user);
+                            accounting = new Core.Util.Accounting(user);
                         }
                     }
 
@@ -740,7 +740,7 @@ namespace quaravan.WebServer.Ewb2
                 throw;
             }
 
-            var accounting = new Util.Accounting(user);
+            var accounting = new Core.Util.Accounting(user);
             var logEntryConverter = new LogEntryConverter(user, device);
             var prices = new PriceCalculator().GetPrices(user, device);
 
@@ -956,7 +956,7 @@ namespace quaravan.WebServer.Ewb2
             return false;
         }
 
-        private static void AccountScan(IDevice device, scanLogEntryType scanLogEntry, Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices, string project, string subproject)
+        private static void AccountScan(IDevice device, scanLogEntryType scanLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices, string project, string subproject)
         {
             //accounting
             var data = converter.CreateDataFromScanLogEntry(scanLogEntry, prices, project, subproject, int.Parse(scanLogEntry.WorkflowId));
@@ -967,7 +967,7 @@ namespace quaravan.WebServer.Ewb2
             accounting.RecordScan(data, device);
         }
 
-        private static void AccountPrint(IDevice device, printLogEntryType printLogEntry, Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices)
+        private static void AccountPrint(IDevice device, printLogEntryType printLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices)
         {
             //accounting
             var data = converter.CreateDataFromPrintLogEntry(printLogEntry, prices);
@@ -980,7 +980,7 @@ namespace quaravan.WebServer.Ewb2
                 if (!accounting.User.Name.ToLower().Equals(data.Username.ToLower()))
                 {
                     var user = DataBase.UserFactory.FindByNameOrAlias(data.Username, true);
-                    accounting = new Util.Accounting(user);
+                    accounting = new Core.Util.Accounting(user);
                 }
             }            
             accounting.RecordPrint(data, device);
@@ -991,7 +991,7 @@ namespace quaravan.WebServer.Ewb2
         /// types. Either one clears the user's single-print queue and returns null. At most one
         /// queued job is released per call.
         /// </summary>
-        private static JObject GetEwbSinglePrintJob(IDevice device, Util.Accounting accounting)
+        private static JObject GetEwbSinglePrintJob(IDevice device, Core.Util.Accounting accounting)
         {
             string lowDrawerName;
             string lowAccessoryName;
@@ -1029,7 +1029,7 @@ namespace quaravan.WebServer.Ewb2
             return null;
         }
 
-        private static void AccountCopy(IDevice device, copyLogEntryType copyLogEntry, Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices, string project, string subproject)
+        private static void AccountCopy(IDevice device, copyLogEntryType copyLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices, string project, string subproject)
         {
             //accounting
             var data = converter.CreateDataFromCopyLogEntry(copyLogEntry, prices, project, subproject, int.Parse(copyLogEntry.WorkflowId));
@@ -1040,7 +1040,7 @@ namespace quaravan.WebServer.Ewb2
             accounting.RecordCopy(data, device);
         }
 
-        private static void AccountFaxSent(IDevice device, faxSentLogEntryType faxSentLogEntry, Util.Accounting accounting, LogEntryConverter converter, string project, string subproject)
+        private static void AccountFaxSent(IDevice device, faxSentLogEntryType faxSentLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, string project, string subproject)
         {
             //accounting
             var data = converter.CreateDataFromFaxLogEntry(faxSentLogEntry, project, subproject, int.Parse(faxSentLogEntry.WorkflowId));
@@ -1051,7 +1051,7 @@ namespace quaravan.WebServer.Ewb2
             accounting.RecordFaxSent(data, device);
         }
 
-        private static void AccountErase(IDevice device, eraseLogEntryType eraseLogEntry, Util.Accounting accounting, LogEntryConverter converter, string project, string subproject)
+        private static void AccountErase(IDevice device, eraseLogEntryType eraseLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, string project, string subproject)
         {
             //accounting
             var data = converter.CreateDataFromEraseLogEntry(eraseLogEntry, project, subproject, int.Parse(eraseLogEntry.WorkflowId));

@@ -3,8 +3,6 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.WebServer.Log;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.ExternalService.S3;
-using quaravan.WebServer.Ewb2.Print;
 
 namespace quaravan.WebServer.Ewb2
 {

@@ -1,5 +1,4 @@
 using quaravan.Core.DB;
-using quaravan.MultiPrint;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Html;
 using quaravan.WebServer.Html.Permissions;

@@ -2,7 +2,6 @@ using quaravan.Core.DB;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Html;
 using quaravan.WebServer.Web.Request;
-using quaravan.WebServer.Web.Response;
 using quaravan.WebServer.Web.Session;
 using System;
 

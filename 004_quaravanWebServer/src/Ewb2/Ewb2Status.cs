@@ -3,8 +3,7 @@ using quaravan.Core.DB;
 using System;
 using System.Collections.Generic;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.Log;
-using quaravan.Core.ExternalService.S3;
+using quaravan.WebServer.Log;
 
 namespace quaravan.WebServer.Ewb2
 {

@@ -1,8 +1,7 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
-using quaravan.Core.CommonTypes;
 using quaravan.Core.DB;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Util.PriceCalculator;
 using quaravan.ToolBox.Cloud;
@@ -14,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using static quaravan.Core.Util.PriceCalculator;
 
 namespace quaravan.WebServer.Ewb2
 {

@@ -3,7 +3,7 @@ using System.ComponentModel.Design;
 using System.Linq;
 using quaravan.Core.App;
 using quaravan.Core.Auth;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.DB;
 using quaravan.Core.DB.TerminalSession;

@@ -1,8 +1,8 @@
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.HpJob;
 using quaravan.Core.Hp;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Misc;

@@ -1,11 +1,10 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
-using quaravan.Core.Authentification;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.PriceTable;
 using quaravan.Core.Hp;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.Core.Util;

@@ -1,9 +1,9 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.HpJob;
 using quaravan.Core.Hp;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.ToolBox.Misc;

@@ -1,7 +1,6 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
-using quaravan.Core.Hp.HpTools;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
@@ -27,8 +26,8 @@ namespace quaravan.WebServer.Html
 
         internal void AddIndexParam(string key, string value) => indexParams.Add(key, value);
         internal void AddPageParam(string key, string value) => pageParams.Put(key, value);
-        internal void AddImageParam(string key, string path) => pageParams.Put(key, path.ImageFileToBase64());
-        internal void AddIndexImageParam(string key, string path) => indexParams.Put(key, path.ImageFileToBase64());
+        internal void AddImageParam(string key, string path) => pageParams.Put(key, quaravan.Core.Hp.HpTools.Base64Image.ImageFileToBase64(path));
+        internal void AddIndexImageParam(string key, string path) => indexParams.Put(key, quaravan.Core.Hp.HpTools.Base64Image.ImageFileToBase64(path));
         internal void AddTemplate(string key, HtmlTemplate template) => templates.Put(key, template);
 
         internal string GetHtml(string pageName, string htmlFile)

@@ -1,5 +1,5 @@
 using quaravan.Core.App;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using System;
 using System.Diagnostics;

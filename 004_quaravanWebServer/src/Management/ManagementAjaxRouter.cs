@@ -12,6 +12,7 @@ using quaravan.WebServer.Management.Ajax;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Web.Session;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management
 {

@@ -8,7 +8,6 @@ using quaravan.Core.Gateway;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Html.Permissions;
-using quaravan.WebServer.Html.Sessions;
 using quaravan.WebServer.Web.Session;
 
 #endregion

@@ -11,6 +11,7 @@ using quaravan.WebServer.Web.Session;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management
 {

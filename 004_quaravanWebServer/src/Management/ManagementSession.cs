@@ -3,7 +3,7 @@ using System.Threading;
 
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Session;
 using WebSessions = quaravan.WebServer.Web.Session.WebSessions;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using quaravan.ToolBox.Logger;
 using quaravan.WebServer.Ewb;
 using quaravan.WebServer.Html;
-using quaravan.WebServer.Operation;
-using quaravan.WebServer.Operation.Html;
 using quaravan.WebServer.Web;
 using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Web.Session;

@@ -10,8 +10,8 @@ using quaravan.Core.DB;
 using System.Net;
 using quaravan.WebServer.Web.Misc;
 using quaravan.Core.Misc;
-using ApplicationInfo = quaravan.Core.Misc.ApplicationInfo;
 using CSProduct = quaravan.ToolBox.Misc.CSProduct;
+using WebRequest = quaravan.WebServer.Web.Request.WebRequest;
 
 namespace quaravan.WebServer.Userportal
 {
@@ -59,7 +59,7 @@ namespace quaravan.WebServer.Userportal
 						}
 						// Refusal is logged and also returned to the browser as a localized error.
 						Log.Logger.Management().Error("[Userportal] Self registration not active");
-						return WebTools.CreateErrorJson(Misc.Text.GetText("userportal.login.self.registration.inactive"));
+						return WebTools.CreateErrorJson(Core.Misc.Text.GetText("userportal.login.self.registration.inactive"));
 					case "DoUserportalSelfEnrollment":
 						AjaxLoginPage loginPageSelfEnrollment = new AjaxLoginPage();
 						return loginPageSelfEnrollment.DoUserportalSelfEnrollment(sessionBase, args);
@@ -71,10 +71,10 @@ namespace quaravan.WebServer.Userportal
 
 			// Every query below needs the session to name an existing user. Otherwise the error
 			// uses the server language, because the user's language is unknown.
-			IUser user = DataBase.DataBase.UserFactory.FindByOID(session.UserOid);
+			IUser user = DataBase.UserFactory.FindByOID(session.UserOid);
 			if (user == null)
 			{
-				return WebTools.CreateErrorJson(Misc.Text.GetText("userportal.general.error.user_unknown", Config.Language));
+				return WebTools.CreateErrorJson(Core.Misc.Text.GetText("userportal.general.error.user_unknown", Config.Language));
 			}
 
 			// The session language is refreshed from the stored user on every query, so the

@@ -1,7 +1,7 @@
 using quaravan.WebServer.Html;
 using quaravan.WebServer.Html.Permissions;
 using quaravan.ToolBox.Misc;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 
 namespace quaravan.WebServer.Userportal
 {

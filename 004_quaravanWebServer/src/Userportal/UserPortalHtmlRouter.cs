@@ -5,11 +5,10 @@ using quaravan.WebServer.Web.Session;
 using quaravan.WebServer.Web.Request;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Misc;
-using ApplicationInfo = quaravan.Core.Misc.ApplicationInfo;
 
 namespace quaravan.WebServer.Userportal
 {
@@ -27,7 +26,7 @@ namespace quaravan.WebServer.Userportal
 		{
 			// The session language wins; the server language is used when the session has none.
 			html = new UserPortalHtmlPage(session.Language ?? Config.Language, session);
-			user = DataBase.DataBase.UserFactory.FindByOID(session.UserOid);
+			user = DataBase.UserFactory.FindByOID(session.UserOid);
 		}
 		#endregion
 
@@ -130,7 +129,7 @@ namespace quaravan.WebServer.Userportal
 						return;
 					case "ipp_printers":
 						// Needs both the config switch and at least one personalizable IPP queue.
-						if (!Config.UserportalShowPersonalizedIppUrls || !DataBase.DataBase.QueueFactory.HasPersonalizableIppQueues)
+						if (!Config.UserportalShowPersonalizedIppUrls || !DataBase.QueueFactory.HasPersonalizableIppQueues)
 						{
 							response.Status = ResponseStatus.BadRequest;
 							response.Message = "Unknown request";
@@ -235,17 +234,17 @@ namespace quaravan.WebServer.Userportal
 			string error = args.GetString("error");
 			if (!string.IsNullOrEmpty(error))
 			{
-				Core.Log.Logger.System().Error("Error while performing self enrollment: " + error + ". Error description: " + args.GetString("error_description"));
+				Logger.System().Error("Error while performing self enrollment: " + error + ". Error description: " + args.GetString("error_description"));
 				return false;
 			}
 
 			// state carries the OID of the domain the sign-in was started for.
 			OID stateDomain = args.GetOID("state");
-			IDomain domain = DataBase.DataBase.DomainFactory.FindByOID(stateDomain);
+			IDomain domain = DataBase.DomainFactory.FindByOID(stateDomain);
 			if (domain == null)
 			{
 				// Cross-site request forgery, ignore
-				Core.Log.Logger.System().Error("Error while performing self enrollment. State doesn't match domain. Possible cross-site request forgery attack.");
+				Logger.System().Error("Error while performing self enrollment. State doesn't match domain. Possible cross-site request forgery attack.");
 				return false;
 			}
 
@@ -254,31 +253,31 @@ namespace quaravan.WebServer.Userportal
 			AzureAdSelfEnrollment.TokenData tokens = AzureAdSelfEnrollment.RedeemCodeForToken(domain, code, SelfEnrollmentRedirectUri);
 			if (tokens == null)
 			{
-				Core.Log.Logger.System().Error("Token is empty");
+				Logger.System().Error("Token is empty");
 				return false;
 			}
 			if (string.IsNullOrEmpty(tokens.AccessToken) || string.IsNullOrEmpty(tokens.RefreshToken))
 			{
-				Core.Log.Logger.System().Error("One or both tokens are empty");
+				Logger.System().Error("One or both tokens are empty");
 				return false;
 			}
 
 			AzureAdSelfEnrollment.GraphUser graphUser = AzureAdSelfEnrollment.GetGraphUser(tokens.AccessToken);
 			if (graphUser == null)
 			{
-				Core.Log.Logger.System().Error("graphUser is null");
+				Logger.System().Error("graphUser is null");
 				return false;
 			}
 			// Display name and UPN are mandatory. Email is optional and is only logged here.
 			if (string.IsNullOrEmpty(graphUser.DisplayName) || string.IsNullOrEmpty(graphUser.Upn))
 			{
-				Core.Log.Logger.System().Error("Incomplete {0} - Display name: {1}; UPN: {2}; Email: {3}", nameof(graphUser), graphUser.DisplayName, graphUser.Upn, graphUser.Email);
+				Logger.System().Error("Incomplete {0} - Display name: {1}; UPN: {2}; Email: {3}", nameof(graphUser), graphUser.DisplayName, graphUser.Upn, graphUser.Email);
 				return false;
 			}
 
 			// Lookup order is UPN, then email as name, alias or UPN, then email as mail address.
 			// The first match wins.
-			IUser user = DataBase.DataBase.UserFactory.FindByNameOrAliasOrUpn(graphUser.Upn) ?? DataBase.DataBase.UserFactory.FindByNameOrAliasOrUpn(graphUser.Email) ?? DataBase.DataBase.UserFactory.FindByMailAddress(graphUser.Email);
+			IUser user = DataBase.UserFactory.FindByNameOrAliasOrUpn(graphUser.Upn) ?? DataBase.UserFactory.FindByNameOrAliasOrUpn(graphUser.Email) ?? DataBase.UserFactory.FindByMailAddress(graphUser.Email);
 			if (user == null)
 			{
 				string name;
@@ -312,7 +311,7 @@ namespace quaravan.WebServer.Userportal
 			session.DoLogin(username, bool.TrueString.ToLower());
 			if (!session.Authorized)
 			{
-				Core.Log.Logger.General().Error(user.Name, "Internal auth problem (should be fixed)");
+				Logger.General().Error(user.Name, "Internal auth problem (should be fixed)");
 				return false;
 			}
 

@@ -3,7 +3,7 @@ using quaravan.Core.DB;
 using quaravan.WebServer.Web.Session;
 using quaravan.Core.Auth;
 using quaravan.Core.App;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.ToolBox.Misc;
 
 namespace quaravan.WebServer.Userportal

@@ -6,25 +6,19 @@ using System.Threading;
 using System.Net;
 
 using quaravan.Core.App;
-using quaravan.Core.ErrorManagement;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Web.Session;
 using quaravan.WebServer.Web.Misc;
-using quaravan.WebServer.Web.Response;
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
-using quaravan.Core.Backup.Export;
-using quaravan.Core.Backup.Import;
-using quaravan.Core.Dependency;
 using quaravan.Core.Auth;
-using quaravan.Core.Json;
 using quaravan.Core.Popup;
-using quaravan.Core.Billing;
-using quaravan.Core.Billing.Product;
 using quaravan.Core.Util;
 using quaravan.Core.PrinterManager;
 using Newtonsoft.Json.Linq;
+using quaravan.ToolBox.Cloud;
+using WebRequest = quaravan.WebServer.Web.Request.WebRequest;
 
 
 namespace quaravan.WebServer.Userportal
@@ -813,7 +807,7 @@ namespace quaravan.WebServer.Userportal
             }
             catch (Exception ex)
             {
-                quaravan.Core.Log.Logger.System(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(ex);
+                Logger.System(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(ex);
             }
         }
 
@@ -857,17 +851,17 @@ namespace quaravan.WebServer.Userportal
         /// <param name="user"></param>
         private void ReleaseDirectJob(IJob job, IUser user)
         {
-            quaravan.Core.Log.Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Info(job.JobId, "Releasing PopupDirect job.");
+            Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Info(job.JobId, "Releasing PopupDirect job.");
             IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
             if (queue == null)
             {
-                quaravan.Core.Log.Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(job.JobId, "Can't find queue for id " + job.QueueId);
+                Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(job.JobId, "Can't find queue for id " + job.QueueId);
                 return;
             }
             IMonitor monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID);
             if (monitor == null)
             {
-                quaravan.Core.Log.Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(job.JobId, "Can't find monitor for id " + queue.MonitorID);
+                Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(job.JobId, "Can't find monitor for id " + queue.MonitorID);
                 return;
             }
             if (queue.Type == QueueType.Direct || queue.Type == QueueType.VirtualGroup)
@@ -894,7 +888,7 @@ namespace quaravan.WebServer.Userportal
                 PrinterManagerConnector printMan = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
                 // Needed for direct jobs from popup client (Windows).
                 newjob.PrintOrNull.FileName = (newjob.IsIpp) ? newjob.JobId + ".IPP" : newjob.JobId + ".SPL";
-                quaravan.Core.Log.Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
+                Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
                 printMan.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, queue);
             }
             else if (queue.Type == QueueType.Followme && queue.TargetDeviceID != null)

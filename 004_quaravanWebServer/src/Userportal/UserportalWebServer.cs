@@ -3,11 +3,10 @@ using quaravan.WebServer.Html;
 using quaravan.WebServer.Web;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Session;
 using quaravan.WebServer.Web.Request;
-using ApplicationInfo = quaravan.Core.Misc.ApplicationInfo;
 
 namespace quaravan.WebServer.Userportal
 {
@@ -90,7 +89,7 @@ namespace quaravan.WebServer.Userportal
             }
             else if (userSession.UserOid != null && !userSession.UserOid.IsNull)
             {
-                IUser user = DataBase.DataBase.UserFactory.FindByOID(userSession.UserOid);
+                IUser user = DataBase.UserFactory.FindByOID(userSession.UserOid);
                 if (user != null && user.Language == Languages.Auto)
                 {
                     bool languageSet = request.Headers.Cookie.TryGetValue("lang", out string lang);

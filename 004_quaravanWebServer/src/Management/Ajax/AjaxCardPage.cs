@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Log;

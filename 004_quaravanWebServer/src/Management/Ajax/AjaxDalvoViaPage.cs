@@ -1,7 +1,7 @@
 using quaravan.Core;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Terminal;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.Core.Web;
@@ -14,6 +14,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

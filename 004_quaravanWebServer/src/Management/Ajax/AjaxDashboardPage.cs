@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Web;
 using quaravan.Core.DB;
@@ -12,7 +12,6 @@ using quaravan.Core.DB.Stat;
 using quaravan.ToolBox.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.WebServer.Html.Templates;
-using quaravan.WebServer.Management.Session;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 

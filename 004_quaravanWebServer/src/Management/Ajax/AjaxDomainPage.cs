@@ -13,7 +13,6 @@ using quaravan.Core.Misc.Currency;
 using quaravan.Core.Sync;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Session;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 

@@ -8,10 +8,9 @@ using quaravan.Core.PrinterManager;
 using quaravan.Core.Solvimex;
 using quaravan.Core.Util;
 using quaravan.Core.Util.Snmp;
-using quaravan.Core.Util.SearchIppDevices;
+using static quaravan.Core.Util.SearchIppDevices;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Timer;
 using quaravan.WebServer.Html.Templates;
 using quaravan.WebServer.Log;
 using quaravan.WebServer.Management.Ajax;
@@ -24,6 +23,7 @@ using System.Linq;
 using System.Net;
 using System.ServiceModel;
 using System.Threading;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

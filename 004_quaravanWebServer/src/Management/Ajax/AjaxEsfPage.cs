@@ -2,10 +2,8 @@ using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.Client;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
-using quaravan.Core.DB.DataBase.Abstractions;
-using quaravan.Core.DB.DataBase.MongoDB;
-using quaravan.Core.Log;
+using static quaravan.Core.DB.DataBase;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.Core.PrinterManager;
@@ -23,6 +21,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using IppDevice = quaravan.Core.Util.SearchIppDevices.IppDevice;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

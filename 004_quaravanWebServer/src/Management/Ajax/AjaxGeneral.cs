@@ -7,16 +7,11 @@ using System.Drawing.Imaging;
 using quaravan.Core.Auth;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.ECom;
 using quaravan.Core.Misc;
 using quaravan.Core.Web;
-using quaravan.Core.Printing;
-using quaravan.Core.Network;
-using quaravan.Core.Logging;
 using quaravan.Core.App.SecurityGroups;
 
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Network;
 
 using quaravan.WebServer.Misc;
 using quaravan.WebServer.Web;
@@ -25,20 +20,8 @@ using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Html;
 using quaravan.WebServer.Html.Templates;
 using quaravan.WebServer.Management;
-using quaravan.WebServer.Management.UI;
-using quaravan.WebServer.Management.Discount;
-using quaravan.WebServer.Management.System;
-using quaravan.WebServer.License;
-using quaravan.WebServer.Ticket.TicketGroups;
-using quaravan.WebServer.Html.Menu;
 
-using Mobile;
-using quaravan.WebServer.Management.Configuration;
-using quaravan.WebServer.Ticket;
-using quaravan.WebServer.Ticket.FrankingZones;
-using quaravan.WebServer.Ticket.TicketGroups.Content;
 
-using RepresentationPage = quaravan.WebServer.Management.Configuration.RepresentationPage;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -138,7 +121,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 // The search pattern is matched case-insensitively against the enum name, not
                 // against the localized text.
-                if (true == format.ToString().Contains(searchPattern, StringComparison.OrdinalIgnoreCase))
+                if (true == format.ToString().IndexOf(searchPattern, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     toReturn.Add(format);
                 }
@@ -206,7 +189,7 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         continue;
                     }
-                    if (true == group.DisplayName.Contains(pattern, StringComparison.OrdinalIgnoreCase))
+                    if (true == group.DisplayName.IndexOf(pattern, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         count++;
                         // The oid joins the group object id, the domain oid and the display name

@@ -14,7 +14,7 @@ using quaravan.Core.Hp;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.Core.Solvimex;
-using quaravan.Core.Util.SearchIppDevices;
+using static quaravan.Core.Util.SearchIppDevices;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.Terminal.Communication;

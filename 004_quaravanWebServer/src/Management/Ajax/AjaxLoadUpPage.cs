@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.WebServer.Web.Misc;

@@ -9,8 +9,6 @@ using quaravan.Core.QrCode;
 using quaravan.Core.Util;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Session;
-using quaravan.WebServer.Management.Util;
 using quaravan.WebServer.Misc;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;

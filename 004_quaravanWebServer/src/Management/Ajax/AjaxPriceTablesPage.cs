@@ -1,13 +1,11 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.PriceTable;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.ToolBox.Misc;
-using quaravan.WebServer.Management.Html.Box;
 using quaravan.WebServer.Web.Misc;
-using quaravan.WebServer.Web.Qr;
 using quaravan.WebServer.Web.Request;
 using System;
 using System.Collections.Generic;

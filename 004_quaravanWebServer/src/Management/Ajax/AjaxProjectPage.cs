@@ -14,6 +14,7 @@ using quaravan.WebServer.Html.Templates;
 using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

@@ -1,16 +1,12 @@
-using MongoDB.Bson;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
-using quaravan.Core.DB.DataBase.Mongo;
-using quaravan.Core.DB.MongoTools;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.PriceTable;
 using quaravan.Core.DB.SnmpTable;
 using quaravan.Core.Misc.Currency;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Networking;
 using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
@@ -22,6 +18,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

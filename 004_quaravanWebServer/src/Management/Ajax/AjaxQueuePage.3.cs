@@ -2,23 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Windows.Forms;
-using DataBase.Mongo;
 using quaravan.Core;
 using quaravan.Core.Client;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Client;
-using quaravan.Core.Events;
 using quaravan.Core.Misc;
 using quaravan.Core.Util;
 using quaravan.ToolBox.Misc;
-using quaravan.WebServer.Ebx.XmlParser;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Logging;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
-using quaravan.WebServer.XmlTools;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

@@ -11,6 +11,7 @@ using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 using System;
 using System.Collections.Generic;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {
@@ -21,7 +22,7 @@ namespace quaravan.WebServer.Management.Ajax
     public JObject QueueDoDeleteDirectPrice(WebRequestArguments args)
     {
       Lang language = App.Config.Language;
-      CurrencyFormatUsage formatUsage = App.Config.CurrencyFormatUsage;
+      bool formatUsage = App.Config.CurrencyFormatUsage;
       try
       {
         // The Pro check comes first, so non-Pro installations never read the arguments or log

@@ -11,39 +11,21 @@ using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using quaravan.Core;
 using quaravan.Core.App;
-using quaravan.Core.Custom;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
-using quaravan.Core.Page.Admin.Interface.Forms;
-using quaravan.Core.PdfInfo;
 using quaravan.Core.PrinterManager;
-using quaravan.Core.PrintServer;
-using quaravan.Core.PrintServer.Manager.IO;
-using quaravan.Core.Sec;
 using quaravan.Core.Util;
 using quaravan.Core.Web;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Html;
-using quaravan.WebServer.Html.Head;
 using quaravan.WebServer.Html.Templates;
-using quaravan.WebServer.Html.Templates.Forms;
-using quaravan.WebServer.Html.Templates.Print.Section;
-using quaravan.WebServer.Localization;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Ajax.DataBase;
-using quaravan.WebServer.Management.Ajax.DataBase.Queue;
-using quaravan.WebServer.Management.Device;
-using quaravan.WebServer.Management.Job;
-using quaravan.WebServer.Management.Page;
-using quaravan.WebServer.Management.PrintServer;
-using quaravan.WebServer.Management.User;
-using quaravan.WebServer.Ops.Util;
 using quaravan.WebServer.Web;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
-using quaravan.WebServer.Web.Response;
 using quaravan.WebServer.Web.Session;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {
@@ -522,7 +504,7 @@ namespace quaravan.WebServer.Management.Ajax
 			string text = "http://" + monitor.IpAddress + ":" + monitor.IppPort.ToString() + "/isalive";
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)System.Net.WebRequest.Create(text);
 				httpWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
 				using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
 				{

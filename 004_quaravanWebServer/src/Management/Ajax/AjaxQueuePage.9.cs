@@ -8,18 +8,9 @@ using quaravan.WebServer.Web.Misc;
 using quaravan.Core.DB;
 using quaravan.WebServer.Log;
 using quaravan.ToolBox.Misc;
-using quaravan.WebServer.Management.Parts.Tables;
-using quaravan.WebServer.Management.Ajax.State.Selectors;
-using quaravan.WebServer.Management.Ajax.Parts.FilterTable;
-using quaravan.WebServer.Management.Ajax.Parts.FilterTable.Filters;
-using quaravan.Core.Price;
 using quaravan.Core.Misc;
 using quaravan.Core.App;
 using quaravan.Core.PrinterManager;
-using quaravan.ToolBox.EmailHandling;
-using quaravan.Core.SNMP;
-using quaravan.Core.SNMP.Status.Name;
-using quaravan.WebServer.Management.Commons;
 
 namespace quaravan.WebServer.Management.Ajax {
     internal sealed partial class AjaxQueuePage

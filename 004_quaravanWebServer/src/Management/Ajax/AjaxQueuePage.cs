@@ -9,11 +9,11 @@ using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 using quaravan.Core;
 using quaravan.Core.Misc;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Misc.DB;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax;
 

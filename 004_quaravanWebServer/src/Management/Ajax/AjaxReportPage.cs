@@ -4,8 +4,6 @@ using quaravan.Core.Misc;
 using quaravan.Core.Report;
 using quaravan.ToolBox.Common;
 using quaravan.ToolBox.Misc;
-using quaravan.WebServer.Basic;
-using quaravan.WebServer.Html.Misc;
 using quaravan.WebServer.Html.Templates;
 using quaravan.WebServer.Log;
 using quaravan.WebServer.Management;

@@ -9,23 +9,17 @@ using quaravan.Core.DB.Terminal;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Log;
 using quaravan.ToolBox.Misc;
-using quaravan.WebServer.Collections;
 using quaravan.WebServer.Http;
-using quaravan.WebServer.HttpxUpload.MMBase.Server.FormElems;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Ajax.Tools;
-using quaravan.WebServer.Management.Ajax.Workflow;
-using quaravan.WebServer.MobileService;
 using quaravan.WebServer.Userportal;
 using quaravan.WebServer.Web.Misc;
-using quaravan.WebServer.Web.Parameter;
 using quaravan.WebServer.Web.Request;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

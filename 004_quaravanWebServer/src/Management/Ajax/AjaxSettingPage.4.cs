@@ -3,21 +3,11 @@ using quaravan.Core.DB;
 using quaravan.Core.DB.Client;
 using quaravan.Core.DB.HpJob;
 using quaravan.Core.Hp;
-using quaravan.Core.Interfaces;
 using quaravan.Core.Misc;
-using quaravan.Core.SlotSystem.ProtectedOid;
-using quaravan.Core.Xls;
 using quaravan.Core.PrinterManager;
-using quaravan.Core.PrintJob;
-using quaravan.Core.PrintJob.PrintContract;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Smtp;
-using quaravan.Core.ThirdParty;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Merger;
-using quaravan.WebServer.Web.HtmlContext;
-using quaravan.WebServer.Web.HtmlContext.Components;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 using Newtonsoft.Json.Linq;
@@ -29,14 +19,10 @@ using System.Text;
 using System.Threading;
 using System.Web.UI;
 using quaravan.Core.Auth;
-using quaravan.WebServer.Web.RawContext;
-using quaravan.ToolBox.Cloud.DTOs;
-using quaravan.ToolBox.Extensions;
 
 namespace quaravan.WebServer.Management.Ajax {
     internal sealed partial class AjaxSettingPage {
 
-        private string execUser;
 
         /// <summary>
         /// Syncs the client's queues with the "queuesOids" request list. Queues missing from the

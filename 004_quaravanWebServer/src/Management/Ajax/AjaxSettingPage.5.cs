@@ -1,14 +1,11 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
-using quaravan.Core.DB.Type;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Hp;
 using quaravan.Core.Misc;
-using quaravan.Core.MonitorPrinterManagerConnector;
 using quaravan.Core.PrinterManager;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
-using quaravan.WebServer.DataTable;
 using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
@@ -18,15 +15,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Device = quaravan.Core.DB.DataBase.Device;
-using Slot = quaravan.Core.DB.DataBase.Slot;
 using File = System.IO.File;
 
 namespace quaravan.WebServer.Management.Ajax
 {
 	internal sealed partial class AjaxSettingPage
 	{
-        private string execUser;
 
         private static bool IsWithinDirectory(string baseDir, string path)
         {

@@ -11,10 +11,11 @@ using System.IO;
 using quaravan.WebServer.Log;
 using quaravan.Core.DB;
 using quaravan.Core.DB.MailTemplate;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.Terminal;
 using quaravan.Core.Auth;
 using quaravan.ToolBox.Misc;
+using App = quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {
@@ -28,7 +29,6 @@ namespace quaravan.WebServer.Management.Ajax
         /// <summary>
         /// Name placed in brackets at the start of the management log entries written here.
         /// </summary>
-        private string execUser;
 
         #endregion Fields
 

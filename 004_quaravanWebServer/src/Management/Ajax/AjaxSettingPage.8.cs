@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.Terminal;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Cloud;
@@ -19,7 +19,6 @@ using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 
-using quaravan.WebServer.Management.IPPUDP;
 
 namespace quaravan.WebServer.Management.Ajax
 {
@@ -27,7 +26,6 @@ namespace quaravan.WebServer.Management.Ajax
 
     sealed partial class AjaxSettingPage
     {
-        private string execUser;
 
         ////#region LICENSE
 

@@ -1,21 +1,14 @@
 using quaravan.Core.App;
 using quaravan.Core.Client;
 using quaravan.Core.DB;
-using quaravan.Core.DB.Admin;
-using quaravan.Core.DB.Appointment;
 using quaravan.Core.DB.Client;
 using quaravan.Core.DB.Device;
-using quaravan.Core.DB.QueueRoutingRule;
 using quaravan.Core.Misc;
 using quaravan.Core.Util.WixInstaller;
 using quaravan.ToolBox;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Cloud.Response;
-using quaravan.ToolBox.Email;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Network;
 using quaravan.WebServer.Log;
-using quaravan.WebServer.Management.Ajax.Assistence.Saam;
 using quaravan.WebServer.Userportal.Ajax;
 using quaravan.WebServer.Web;
 using quaravan.WebServer.Web.Misc;
@@ -27,7 +20,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ToolBox.Email;
 
 namespace quaravan.WebServer.Management.Ajax
 {

@@ -6,16 +6,17 @@ using quaravan.Core.DB;
 using quaravan.Core.DB.Terminal;
 using quaravan.Core.DB.TerminalSession;
 using quaravan.Core.Hp;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
 using quaravan.Terminal.Communication;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Html.Templates;
-using quaravan.WebServer.Management.Account;
 using quaravan.WebServer.Web;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;
 using Newtonsoft.Json.Linq;
+using App = quaravan.Core.App;
+using quaravan.Core.App;
 
 namespace quaravan.WebServer.Management.Ajax
 {

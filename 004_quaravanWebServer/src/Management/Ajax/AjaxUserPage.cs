@@ -13,7 +13,6 @@ using quaravan.Core.Auth;
 using quaravan.Core.DB;
 using quaravan.Core.DB.NestedBson;
 using quaravan.Core.DB.PriceTable;
-using quaravan.Core.IO;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;
 using quaravan.Core.Report;

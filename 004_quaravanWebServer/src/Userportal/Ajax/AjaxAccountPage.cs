@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.NestedBson;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Misc;

@@ -1,6 +1,6 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;

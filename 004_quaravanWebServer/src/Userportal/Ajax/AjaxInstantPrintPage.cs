@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.DB;
 using quaravan.Core.DB.InstantPrint;
-using quaravan.Core.DB.MongoToLINQ;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Misc;
 using quaravan.WebServer.Web.Request;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net.Mail;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailTemplate;
 using quaravan.Core.Misc;
 using quaravan.Core.Misc.Currency;

@@ -1,9 +1,8 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Hp;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Http;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Log;
 using System;
