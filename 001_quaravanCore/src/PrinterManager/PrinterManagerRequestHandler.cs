@@ -21,6 +21,8 @@ using quaravan.PmBridge.GetFromDM.Data;
 using quaravan.PmBridge.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
+using Config = quaravan.Core.App.Config;
+using Crypter = quaravan.ToolBox.Misc.Crypter;
 
 namespace quaravan.Core.PrinterManager
 {
@@ -225,7 +227,7 @@ namespace quaravan.Core.PrinterManager
                                 Logger.System().Error(bridgeErrorDescription);
                                 return new GetMonitoringPrinterListResponse()
                                 {
-                                    ErrorCode = BridgeErrorCode.ErrorUnknown,
+                                    ErrorCode = BridgeErrorCode.Exception,
                                     ErrorDescription = bridgeErrorDescription
                                 };
                             }
@@ -238,7 +240,7 @@ namespace quaravan.Core.PrinterManager
                             Logger.System().Error(bridgeErrorDescription);
                             return new GetMonitoringPrinterListResponse()
                             {
-                                ErrorCode = BridgeErrorCode.ErrorUnknown,
+                                ErrorCode = BridgeErrorCode.Exception,
                                 ErrorDescription = bridgeErrorDescription
                             };
                         }
@@ -293,7 +295,7 @@ namespace quaravan.Core.PrinterManager
                         Logger.System().Error("Unknown monitor");
                         return new GetMonitoringPrinterListResponse()
                         {
-                            ErrorCode = BridgeErrorCode.ErrorUnknown,
+                            ErrorCode = BridgeErrorCode.Exception,
                             ErrorDescription = "Unknown monitor"
                         };
                     }
@@ -303,7 +305,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new GetMonitoringPrinterListResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -321,7 +323,7 @@ namespace quaravan.Core.PrinterManager
                         Logger.System().Error("Can't find Queue for Monitor: monitorOid {0} and queue name '{1}' for DocumentName: '{2}' SubmissionTime '{3}' SendingHost '{4}'", request.MonitorOid, pi.QueueName, pi.DocumentName, pi.SubmissionTime, pi.SendingHost);
                         return new NewJobEventResponse()
                         {
-                            ErrorCode = BridgeErrorCode.ErrorUnknownQueue,
+                            ErrorCode = BridgeErrorCode.QueueNotFound,
                             ErrorDescription = String.Format("Can't find Queue for oid {0} and queue name '{1}'", request.MonitorOid, pi.QueueName)
                         };
                     }
@@ -388,7 +390,7 @@ namespace quaravan.Core.PrinterManager
 
                     if (hiddenJobFound == false)
                     {
-                        if ((queue.Type == QueueType.Local) ||
+                        if ((queue.Type == QueueType.LocalDirect) ||
                             (queue.Type == QueueType.ControlServer) ||
                             (queue.Type == QueueType.ControlServerStandard))
                         {// WIN-Queue
@@ -529,10 +531,10 @@ namespace quaravan.Core.PrinterManager
                         {
                             if (hiddenJobFound == false && ebxJob == null)
                             {
-                                IUser tmpUnknownUser = DataBase.UserFactory.Create(CreatorType.PopupUnknownUser + "_" + Guid.NewGuid().ToString(), UserCreatorType.System);
-                                job2 = DataBase.JobFactory.Create(tmpUnknownUser, queue, pi, CreatorType.PopupUnknownUser, false);
+                                IUser tmpUnknownUser = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + Guid.NewGuid().ToString(), UserCreatorType.INTERNAL);
+                                job2 = DataBase.JobFactory.Create(tmpUnknownUser, queue, pi, CreatorType.POPUP_UNKNOWN_USER, false);
 
-                                user = DataBase.UserFactory.Create(CreatorType.PopupUnknownUser + "_" + pi.SendingHost + "_" + job2.JobId, UserCreatorType.System);
+                                user = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + pi.SendingHost + "_" + job2.JobId, UserCreatorType.INTERNAL);
                                 user.PopupUnknownUserJobId = job2.JobId;
                                 user.PopupType = App.Config.UnknownUserPopupType;
                                 user.Login.Type = LoginType.Shortname;
@@ -543,7 +545,7 @@ namespace quaravan.Core.PrinterManager
                                 job2.ChangeUser(user);
 
                                 job2.PopupType = App.Config.UnknownUserPopupType;
-                                Logger.General().Info(pi.JobIdForLog, CreatorType.PopupUnknownUser + " Created job for " + job2.UserName);
+                                Logger.General().Info(pi.JobIdForLog, CreatorType.POPUP_UNKNOWN_USER + " Created job for " + job2.UserName);
                                 DataBase.UserFactory.Delete(new List<OID> { tmpUnknownUser.Oid });
                             }
                             else
@@ -587,7 +589,7 @@ namespace quaravan.Core.PrinterManager
 
                     switch (queue.Type)
                     {
-                        case QueueType.Local:
+                        case QueueType.LocalDirect:
                         case QueueType.ControlServerStandard:
 
                             if (Installation.LicenseMode == Installation.Mode.Demo &&
@@ -597,7 +599,7 @@ namespace quaravan.Core.PrinterManager
                                 Logger.General().Error(pi.JobIdForLog, "Demo Mode. Direct printing not allowed.");
                                 return new NewJobEventResponse()
                                 {
-                                    ErrorCode = BridgeErrorCode.ErrorUnknown,
+                                    ErrorCode = BridgeErrorCode.Exception,
                                 };
                             }
 
@@ -646,7 +648,7 @@ namespace quaravan.Core.PrinterManager
                                 IQueue ruleQueue = DataBase.QueueFactory.FindByOID(ruleJob.QueueId);
                                 if (ruleQueue != null && (ruleQueue.Oid.Equals(queue.Oid) == false))
                                 {
-                                    if ((ruleQueue.Type == QueueType.Local) ||
+                                    if ((ruleQueue.Type == QueueType.LocalDirect) ||
                                         (ruleQueue.Type == QueueType.ControlServerStandard))
                                     {
                                         result.MoveToDirectQueue = ruleQueue.Name;
@@ -685,7 +687,7 @@ namespace quaravan.Core.PrinterManager
                             Logger.General().Info(pi.JobIdForLog, "user " + user.Name + ", pages " + pages_cost + ", pagesBw " + pagesBw_cost + ", pagesColor " + pagesColor_cost + ", copies " + num_copies_cost + ", color " + col_cost + ", duplex " + dup_cost + ", format " + format_cost);
                             Logger.General().Info(pi.JobIdForLog, "user.AccountingType " + user.AccountingType);
 
-                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.Driver)))
+                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 IJob job;
                                 if (job2 != null)
@@ -717,7 +719,7 @@ namespace quaravan.Core.PrinterManager
                                 sendingHostForSnmp = sendingHostForSnmp.StartsWith(@"\\") ? sendingHostForSnmp : @"\\" + sendingHostForSnmp;
 
                                 JobCheckerResult jobCheckerResult = new JobChecker().CheckDirektJobAndHandleError(user, queue, directJob);
-                                if (jobCheckerResult.Reason == JobErrorReason.None)
+                                if (jobCheckerResult.Reason == JobErrorReason.Ok)
                                 {
                                     if (directRawPrintOrIppPrint)
                                     {
@@ -727,7 +729,7 @@ namespace quaravan.Core.PrinterManager
                                         rt.JobId = directJob.JobId;
                                         if (snmpAccounting)
                                         {
-                                            directJob.SnmpAccountingStatus = SnmpAccountingStatus.New;
+                                            directJob.SnmpAccountingStatus = SnmpAccountingStatus.Receiving;
                                         }
                                         else
                                         {
@@ -738,7 +740,7 @@ namespace quaravan.Core.PrinterManager
                                     else if (snmpAccounting)
                                     {
                                         // SNMP
-                                        directJob.SnmpAccountingStatus = SnmpAccountingStatus.Todo;
+                                        directJob.SnmpAccountingStatus = SnmpAccountingStatus.Received;
                                         Logger.General().Info(pi.JobIdForLog, "New DirectPrint job for SNMP accounting created");
                                         result.JobID = directJob.JobId;
                                         result.SnmpAccounting = true;
@@ -778,7 +780,7 @@ namespace quaravan.Core.PrinterManager
                                         result.MoveToVirtualJobId = directJob.JobId;
                                     }
                                 }
-                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.Local) ||
+                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.LocalDirect) ||
                                          (jobCheckerResult.MoveToQueue.Type == QueueType.ControlServerStandard))
                                 {
                                     if (directRawPrintOrIppPrint)
@@ -821,7 +823,7 @@ namespace quaravan.Core.PrinterManager
                                 job4.RuleCounter = ebxJob.RuleCounter;
                             }
                             // popup
-                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.Driver)))
+                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 job4.PopupDirect = true;
                                 Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + job4.JobId + ") created (Popup)");
@@ -861,7 +863,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.System().Error(ex);
                     return new NewJobEventResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -937,9 +939,9 @@ namespace quaravan.Core.PrinterManager
                         }
                         if (job.DirectRawPrint)
                         {
-                            if (job.SnmpAccountingStatus == SnmpAccountingStatus.New)
+                            if (job.SnmpAccountingStatus == SnmpAccountingStatus.Receiving)
                             {
-                                job.SnmpAccountingStatus = SnmpAccountingStatus.Todo;
+                                job.SnmpAccountingStatus = SnmpAccountingStatus.Received;
                                 Logger.General().Info(job.JobId, "New DirectRawPrint job for SNMP accounting created");
                                 if ((ApplicationInfo.Product.Name == "bririTo") && (SnmpAccounting.IsSnmpAccountingRunning(queue.Oid) == false))
                                 {
@@ -966,7 +968,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new NewJobDoneResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1024,7 +1026,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new SetHpJobIdResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1082,7 +1084,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new SetHpGuidResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1145,7 +1147,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new RemoveHiddenAndPrintEbxDirectResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1207,7 +1209,7 @@ namespace quaravan.Core.PrinterManager
 
                         IUser user2 = DataBase.UserFactory.FindByOID(job2.UserOid);
                         jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user2, device, job2, queue);
-                        if (jobCheckerResult.Reason == JobErrorReason.None)
+                        if (jobCheckerResult.Reason == JobErrorReason.Ok)
                         {
                             if (device.Type != DeviceType.MobilePhone)
                             {
@@ -1223,7 +1225,7 @@ namespace quaravan.Core.PrinterManager
                     }
 
                     jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device, job, queue);
-                    if (jobCheckerResult.Reason == JobErrorReason.None)
+                    if (jobCheckerResult.Reason == JobErrorReason.Ok)
                     {
                         if (device.Type != DeviceType.MobilePhone)
                         {
@@ -1242,7 +1244,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new ReadyToPrintEbxDirectResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1284,7 +1286,7 @@ namespace quaravan.Core.PrinterManager
 
                     IUser user3 = DataBase.UserFactory.FindByOID(job3.UserOid);
                     JobCheckerResult jobCheckerResult3 = new JobChecker().CheckInstantPrintJobAndHandleError(user3, device, job3, queue);
-                    if (jobCheckerResult3.Reason == JobErrorReason.None)
+                    if (jobCheckerResult3.Reason == JobErrorReason.Ok)
                     {
                         if (device.Type != DeviceType.MobilePhone)
                         {
@@ -1312,7 +1314,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new ReadyToPrintInstantResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1356,7 +1358,7 @@ namespace quaravan.Core.PrinterManager
                             IDevice device = DataBase.DeviceFactory.FindByOID(job.PrintOrNull.DeviceID);
                             if (device != null)
                             {
-                                if (device.Type == DeviceType.HpMfp)
+                                if (device.Type == DeviceType.Hp)
                                 {
                                     IEbxSession session = DataBase.EbxSessionFactory.FindHpOkSession(device);
                                     if (session != null)
@@ -1400,7 +1402,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(null, ex);
                     return new SetJobStatusResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = ex.Message
                     };
                 }
@@ -1451,14 +1453,14 @@ namespace quaravan.Core.PrinterManager
 
             public override PrintErrorResponse OnPrintError(PrintErrorRequest request)
             {
-                JobErrorReason jobErrorReason = JobErrorReason.HardwareError;
+                JobErrorReason jobErrorReason = JobErrorReason.DeviceError;
                 if (request.Reason == "spooler_timeout")
                 {
-                    jobErrorReason = JobErrorReason.WinSpoolerError;
+                    jobErrorReason = JobErrorReason.SpoolerTimeout;
                 }
                 else
                 {
-                    jobErrorReason = JobErrorReason.HardwareError;
+                    jobErrorReason = JobErrorReason.DeviceError;
                 }
 
                 IJob job = DataBase.JobFactory.FindByJobId(request.JobID);
@@ -1467,7 +1469,7 @@ namespace quaravan.Core.PrinterManager
                     Logger.System().Error("Couldn't find jobID {0} in DB.", request.JobID);
                     return new PrintErrorResponse()
                     {
-                        ErrorCode = BridgeErrorCode.ErrorUnknown,
+                        ErrorCode = BridgeErrorCode.Exception,
                         ErrorDescription = string.Format("Couldn't find jobID {0} in DB.", request.JobID)
                     };
                 }

@@ -1,8 +1,6 @@
-using quaravan.Core.Checker.Job;
 using quaravan.Core.DB;
 using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.MailTemplate;
-using quaravan.Core.Envoirement;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.Core.PrinterManager;
@@ -120,14 +118,14 @@ namespace quaravan.Core.Util
 
 					switch (fallbackQueue.Type)
 					{
-						case QueueType.VirtualPrint:
-						case QueueType.Copy:
+						case QueueType.Virtual:
+						case QueueType.IppVirtual:
 							Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 85)
 								.Info(job.JobId, $"MoveTo virtual queue '{fallbackQueue.Name}'", new object[] { });
 							job.ChangeQueue(fallbackQueue);
 							// After moving to a virtual or copy queue, SNMP accounting is marked
 							// as not started.
-							job.SnmpAccountingStatus = SnmpAccountingStatus.accountingNotStarted;
+							job.SnmpAccountingStatus = SnmpAccountingStatus.None;
 							break;
 
 						case QueueType.EbxDirect:
@@ -158,23 +156,23 @@ namespace quaravan.Core.Util
 								// result decides the outcome. On success the job changes queue,
 								// otherwise it is deleted or redirected. If none of these applies,
 								// the job is left as it is.
-								if (((parentQueue.Type == QueueType.PmDirect ||
+								if (((parentQueue.Type == QueueType.Direct ||
 									 parentQueue.Type == QueueType.Unknown)))
 								{
-									if (jobCheckerResult.Reason == JobErrorReason.None)
+									if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
 										job.ChangeQueue(fallbackQueue);
 									}
 									else if (jobCheckerResult.Delete)
 									{
-										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 									}
 									else if (jobCheckerResult.MoveToQueue != null)
 									{
 										job.ChangeQueue(jobCheckerResult.MoveToQueue);
 									}
 								}
-								else if (jobCheckerResult.Reason == JobErrorReason.None)
+								else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 								{
 									// Initialize device if necessary
 									if (device2.Type != DeviceType.EbxServerQueue)
@@ -197,7 +195,7 @@ namespace quaravan.Core.Util
 								}
 							}
 							break;
-						case QueueType.PmDirect:
+						case QueueType.Direct:
 						case QueueType.Unknown:
 							Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 141)
 								.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
@@ -206,23 +204,23 @@ namespace quaravan.Core.Util
 							IMonitor pm2 = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
 
 							JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
-							if ((parentQueue.Type == QueueType.PmDirect ||
+							if ((parentQueue.Type == QueueType.Direct ||
 								 parentQueue.Type == QueueType.Unknown))
 							{
-								if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+								if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 								{
 									job.ChangeQueue(fallbackQueue);
 								}
 								else if (jobCheckerResultForDirectQueue.Delete)
 								{
-									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 								}
 								else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 								{
 									job.ChangeQueue(jobCheckerResultForDirectQueue.MoveToQueue);
 								}
 							}
-							else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+							else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 							{
 								// On success the queue id is set directly, and the job is handed
 								// to the PrinterManager of the fallback queue's monitor rather
@@ -264,7 +262,7 @@ namespace quaravan.Core.Util
 							}
 							else if (jobCheckerResultForDirectQueue.Delete)
 							{
-								new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+								new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 							}
 							else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 							{
@@ -287,7 +285,7 @@ namespace quaravan.Core.Util
 				{ // delete jobs
 					// Without a fallback queue the job is always deleted here, before the event is
 					// logged.
-					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 					EventLogger.Info("event.pm.job_action.delete", new List<string> { user.Name, job.DocumentName, job.JobId, message });
 					message += String.Format(Text.GetText("notification.print_job.deleted", lang), WebUtility.HtmlEncode(job.DocumentName));
 					context = MailTemplateHelper.EMailTemplateContext.template_error_directprint_job_deleted;
@@ -330,13 +328,13 @@ namespace quaravan.Core.Util
 					{
 						switch (fallbackQueue.Type)
 						{
-							case QueueType.VirtualPrint:
-							case QueueType.Copy:
+							case QueueType.Virtual:
+							case QueueType.IppVirtual:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 243)
 									.Info(job.JobId, $"MoveTo virtual queue '{fallbackQueue.Name}'", new object[] { });
 								job.ChangeQueue(fallbackQueue);
 
-								job.SnmpAccountingStatus = SnmpAccountingStatus.accountingNotStarted;
+								job.SnmpAccountingStatus = SnmpAccountingStatus.None;
 								break;
 							case QueueType.EbxDirect:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 249)
@@ -361,23 +359,23 @@ namespace quaravan.Core.Util
 								else
 								{
 									JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device2, job, fallbackQueue);
-									if (queue.Type == QueueType.PmDirect ||
+									if (queue.Type == QueueType.Direct ||
 										queue.Type == QueueType.Unknown)
 									{
-										if (jobCheckerResult.Reason == JobErrorReason.None)
+										if (jobCheckerResult.Reason == JobErrorReason.Ok)
 										{
 											job.ChangeQueue(fallbackQueue);
 										}
 										else if (jobCheckerResult.Delete)
 										{
-											new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+											new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 										}
 										else if (jobCheckerResult.MoveToQueue != null)
 										{
 											job.ChangeQueue(jobCheckerResult.MoveToQueue);
 										}
 									}
-									else if (jobCheckerResult.Reason == JobErrorReason.None)
+									else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
 										// Initialize device if necessary
 										if (device2.Type != DeviceType.EbxServerQueue)
@@ -399,30 +397,30 @@ namespace quaravan.Core.Util
 									}
 								}
 								break;
-							case QueueType.PmDirect:
+							case QueueType.Direct:
 							case QueueType.Unknown:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 297)
 									.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
 								IMonitor pm = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
 
 								JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
-								if (queue.Type == QueueType.PmDirect ||
+								if (queue.Type == QueueType.Direct ||
 									queue.Type == QueueType.Unknown)
 								{
-									if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+									if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 									{
 										job.ChangeQueue(fallbackQueue);
 									}
 									else if (jobCheckerResultForDirectQueue.Delete)
 									{
-										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+										new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 									}
 									else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 									{
 										job.ChangeQueue(jobCheckerResultForDirectQueue.MoveToQueue);
 									}
 								}
-								else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.None)
+								else if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 								{
 									job.QueueId = fallbackQueue.Oid;
 
@@ -455,7 +453,7 @@ namespace quaravan.Core.Util
 								}
 								else if (jobCheckerResultForDirectQueue.Delete)
 								{
-									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+									new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 								}
 								else if (jobCheckerResultForDirectQueue.MoveToQueue != null)
 								{
@@ -470,7 +468,7 @@ namespace quaravan.Core.Util
 					}
 					else
 					{ // delete jobs
-						new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+						new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 						deleteJob = true;
 						EventLogger.Info("event.pm.job_action.delete", new List<string> { user.Name, job.DocumentName, job.JobId, message });
 						// This message is distinct from the plain deletion text, so the user can
@@ -480,7 +478,7 @@ namespace quaravan.Core.Util
 				}
 				else
 				{ // delete jobs
-					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.EcoReasonNone);
+					new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.Empty);
 					deleteJob = true;
 					EventLogger.Info("event.pm.job_action.delete", new List<string> { user.Name, job.DocumentName, job.JobId, message });
 					message += String.Format(Text.GetText("notification.print_job.deleted", lang), WebUtility.HtmlEncode(job.DocumentName));
@@ -494,8 +492,8 @@ namespace quaravan.Core.Util
 					notify = true;
 				}
 			}
-			else if (queue.Type == QueueType.VirtualPrint ||
-					 queue.Type == QueueType.Copy)
+			else if (queue.Type == QueueType.Virtual ||
+					 queue.Type == QueueType.IppVirtual)
 			{
 				// Maybe job has to be keeped or deleted
 				if (job.PrintOrNull != null && job.PrintOrNull.Keep)
@@ -549,11 +547,11 @@ namespace quaravan.Core.Util
 		{
 			String message = "";
 
-			if (reason == JobErrorReason.WrongDeviceStatus)
+			if (reason == JobErrorReason.DeviceError)
 			{
 				message = String.Format(Text.GetText("notification.reason.no_connection", lang), deviceOrQueueName);
 			}
-			else if (reason == JobErrorReason.NoPermission)
+			else if (reason == JobErrorReason.NoPermissions)
 			{
 				message = Text.GetText("notification.reason.no_permissions", lang);
 			}
@@ -569,11 +567,11 @@ namespace quaravan.Core.Util
 			{
 				message = Text.GetText("notification.reason.snmp_error", lang);
 			}
-			else if (reason == JobErrorReason.QuotaAndBalanceViolation)
+			else if (reason == JobErrorReason.NoQuotaAndBalance)
 			{
 				message = Text.GetText("notification.reason.no_quota_balance", lang);
 			}
-			else if (reason == JobErrorReason.PrinterError)
+			else if (reason == JobErrorReason.DeviceError)
 			{
 				message = String.Format(Text.GetText("notification.reason.device_error", lang), deviceOrQueueName);
 			}
@@ -593,9 +591,9 @@ namespace quaravan.Core.Util
 		{
 			switch (reason)
 			{
-				case JobErrorReason.WrongDeviceStatus:
+				case JobErrorReason.DeviceError:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_connection;
-				case JobErrorReason.NoPermission:
+				case JobErrorReason.NoPermissions:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_permissions;
 				case JobErrorReason.NoQuota:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_quota;
@@ -603,7 +601,7 @@ namespace quaravan.Core.Util
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_balance;
 				case JobErrorReason.SnmpError:
 					return MailTemplateHelper.EMailTemplateContext.template_error_snmp;
-				case JobErrorReason.QuotaAndBalanceViolation:
+				case JobErrorReason.NoQuotaAndBalance:
 					return MailTemplateHelper.EMailTemplateContext.template_error_no_quota_balance;
 				default:
 					return MailTemplateHelper.EMailTemplateContext.template_error_other;
