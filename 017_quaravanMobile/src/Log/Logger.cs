@@ -20,9 +20,9 @@ namespace quaravan.Mobile.Log
 
         public string GetLoggerInfoLine()
         {
-            return string.Format(" {0} version {1}{2}", ApplicationInfo.Mobile.Product,
-                                                        ApplicationInfo.Mobile.Version.ToString(),
-                                                        Application.IsBeta ? " beta" : "");
+            return string.Format(" {0} version {1}{2}", ApplicationInfo.Mobile.Name,
+                                                        ApplicationInfo.Product.Version,
+                                                        ApplicationInfo.Product.VersionSuffix);
         }
 
         private Logger()

@@ -63,7 +63,7 @@ namespace quaravan.Mobile.Misc
             return ConvertToX509Certificate2(bouncyCert, password);
         }
 
-        X509Certificate2 ConvertToX509Certificate2(X509Certificate certificate, string password)
+        X509Certificate2 ConvertToX509Certificate2(Org.BouncyCastle.X509.X509Certificate certificate, string password)
         {
             var store = new Pkcs12Store();
             var friendlyName = certificate.SubjectDN.ToString();

@@ -18,10 +18,13 @@ using quaravan.Core;
 using quaravan.Mobile.Service.Release;
 using quaravan.Mobile.Misc;
 using quaravan.Core.App;
+using App = quaravan.Core.App;
 using quaravan.Core.Util.Checker;
 using System.Security.Cryptography.X509Certificates;
 using System.Diagnostics;
 using Newtonsoft.Json;
+using System.ServiceModel.Web;
+using quaravan.Core.DB.PriceTable;
 
 namespace quaravan.Mobile.Service
 {
@@ -77,7 +80,8 @@ namespace quaravan.Mobile.Service
                     listener = null;
                 }
 
-                listener = new ServiceHost(ServiceType, baseUrl);
+                listener = CreateHost(ServiceType, baseUrl);
+                listener.Faulted += new EventHandler(MobileServiceCrashedHandling);
                 listener.Open();
 
                 Log.Logger.System().Info("REGISTER service at '{0}'", baseUrl.ToString());
@@ -87,6 +91,23 @@ namespace quaravan.Mobile.Service
                 Log.Logger.System().Error("Error at DataManager startup (MobileService): " + e, new object[0]);
                 EventLogger.Error("event.dm.startup.error", new[] { "MobileService " + e.Message });
             }
+        }
+
+        /// <summary>
+        /// Hosts the service as JSON over HTTP(S) at the base address, with no configuration file:
+        /// one web endpoint for IMobileService, large enough for document uploads.
+        /// </summary>
+        static ServiceHost CreateHost(Type serviceType, Uri baseUrl)
+        {
+            var host = new WebServiceHost(serviceType, baseUrl);
+            var https = baseUrl.Scheme == Uri.UriSchemeHttps;
+            var binding = new WebHttpBinding(https ? WebHttpSecurityMode.Transport : WebHttpSecurityMode.None)
+            {
+                MaxReceivedMessageSize = int.MaxValue,
+                TransferMode = TransferMode.Streamed
+            };
+            host.AddServiceEndpoint(typeof(IMobileService), binding, "");
+            return host;
         }
 
         public void Stop()
@@ -134,10 +155,7 @@ namespace quaravan.Mobile.Service
                 var port = App.Config.MobileServicePort;
                 Uri baseUrl = new Uri($"https://127.0.0.1:{port}/{nameof(MobileService)}");
 
-                this.listener = new ServiceHost(typeof(MobileService), new Uri[1]
-                {
-                    baseUrl
-                });
+                this.listener = CreateHost(typeof(MobileService), baseUrl);
                 this.listener.Faulted += new EventHandler(MobileServiceCrashedHandling);
                 this.listener.Open();
                 Log.Logger.System().Info("<------------***Mobile service Restarted****------------>", new object[0]);
@@ -255,15 +273,15 @@ namespace quaravan.Mobile.Service
                 userInfo.ProVersion = false;
             }
 
-            userInfo.UseBalance = (user.AccountingType == UserAccType.AccountBasedAccounting || user.AccountingType == UserAccType.All) && quaravan.Core.App.Installation.ProVersion;
-            userInfo.UseQuota = (user.AccountingType == UserAccType.QuotaBasedAccounting || user.AccountingType == UserAccType.All) && quaravan.Core.App.Installation.ProVersion;
+            userInfo.UseBalance = (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) && quaravan.Core.App.Installation.ProVersion;
+            userInfo.UseQuota = (user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.QuotaAndBalance) && quaravan.Core.App.Installation.ProVersion;
             userInfo.LastProject = user.ProjectSettings.LastProject;
             userInfo.LastSubproject = user.ProjectSettings.LastSubproject;
             userInfo.ProjectsEnabled = user.ProjectSettings.Use && quaravan.Core.App.Installation.ProVersion;
             userInfo.ProjectsMandatory = user.ProjectSettings.Required;
             userInfo.UploadingEnabled = App.Config.UserportalAllowUpload;
 
-            if (user.AccountingType == UserAccType.AccountBasedAccounting || user.AccountingType == UserAccType.All)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 MobileUserInfo.CurrencyFormatJson cfj = new MobileUserInfo.CurrencyFormatJson();
                 cfj.Symbol = App.Config.CurrencySymbol;
@@ -303,9 +321,9 @@ namespace quaravan.Mobile.Service
 
                 if (!string.IsNullOrEmpty(username))
                 {
-                    var user = DataBase.UserFactory.FindByName(username);
+                    var user = DataBase.UserFactory.FindByName(username, true);
                     if (user == null)
-                        user = DataBase.UserFactory.FindByAlias(username);
+                        user = DataBase.UserFactory.FindByAlias(username, true);
 
                     long total = 0;
                     var dbProjects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, pattern, true, skip, limit, true, ref total);
@@ -400,7 +418,7 @@ namespace quaravan.Mobile.Service
                     throw new ArgumentException("user '" + username + "' not found in database");
                 }
 
-                List<IMobileRelease> mds = DataBase.MobileReleaseFactory.GetAllForMobileService(pattern, skip, limit, (user.AccountingType == UserAccType.AccountBasedAccounting || user.AccountingType == UserAccType.All));
+                List<IMobileRelease> mds = DataBase.MobileReleaseFactory.GetAllForMobileService(pattern, skip, limit, (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance));
                 result.Total = mds.Count;
                 List<SecurityGroup> secGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
                 foreach (IMobileRelease mobileRelease in mds)
@@ -509,14 +527,14 @@ namespace quaravan.Mobile.Service
                 Name = mobileRelease.Name
             };
 
-            isEbxAssociate = targetQueue.Type == QueueType.Ebx;
+            isEbxAssociate = targetQueue.Type == QueueType.EbxDirect;
             if (isEbxAssociate)
             {
                 if (targetQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
 
-                    printPermission = DataBase.PermissionFactory.HasUserEbxPermission(user, device, securityGroups, EbxPermission.Print);
+                    printPermission = DataBase.PermissionFactory.HasUserEbxPermission(user, device, securityGroups, EbxPermission.PrintJob);
                     forceDuplex = PrintSettingsChecker.CheckForceDuplex(user, device);
                     // ForceMono is true when the EBX does NOT allow color job printing OR when force mono is set
                     bool forceMonoDevice = !DataBase.PermissionFactory.HasUserEbxPermission(user, device, securityGroups, EbxPermission.ColorPrint);
@@ -591,7 +609,7 @@ namespace quaravan.Mobile.Service
                 // For an EBX with account based accounting no device is returned and verified is true
                 if (device.IsEbxAssociate)
                 {
-                    if (user.AccountingType == UserAccType.AccountBasedAccounting || user.AccountingType == UserAccType.All)
+                    if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
                     {
                         return new QrCodeVerification()
                         {
@@ -640,7 +658,7 @@ namespace quaravan.Mobile.Service
                     IDevice targetDevice = null;
                     IQueue targetQueue = null;
 
-                    if (user.AccountingType == UserAccType.AccountBasedAccounting)
+                    if (user.AccountingType == UserAccType.Balance)
                     {
                         targetQueue = DataBase.QueueFactory.FindByOID(mobileRelease.Targetqueue);
                         if (targetQueue == null)
@@ -648,7 +666,7 @@ namespace quaravan.Mobile.Service
                             throw new Exception("No targetQueue found: " + mobileRelease.Targetqueue);
                         }
 
-                        isEbxAssociate = targetQueue.Type == QueueType.Ebx;
+                        isEbxAssociate = targetQueue.Type == QueueType.EbxDirect;
 
                         if (isEbxAssociate)
                         {
@@ -660,7 +678,7 @@ namespace quaravan.Mobile.Service
 
                         result.Balance = (long)user.Balance.Value;
                     }
-                    else if (user.AccountingType == UserAccType.QuotaBasedAccounting)
+                    else if (user.AccountingType == UserAccType.Quota)
                     {
                         targetQueue = DataBase.QueueFactory.FindByOID(mobileRelease.Targetqueue);
                         if (targetQueue == null)
@@ -668,7 +686,7 @@ namespace quaravan.Mobile.Service
                             throw new Exception("No targetQueue found: " + mobileRelease.Targetqueue);
                         }
 
-                        isEbxAssociate = targetQueue.Type == QueueType.Ebx;
+                        isEbxAssociate = targetQueue.Type == QueueType.EbxDirect;
 
                         if (isEbxAssociate)
                         {
@@ -684,7 +702,7 @@ namespace quaravan.Mobile.Service
                         quota.Color = user.Quota.Color;
                         result.Quota = quota;
                     }
-                    else if (user.AccountingType == UserAccType.All)
+                    else if (user.AccountingType == UserAccType.QuotaAndBalance)
                     {
                         targetQueue = DataBase.QueueFactory.FindByOID(mobileRelease.Targetqueue);
                         if (targetQueue == null)
@@ -692,7 +710,7 @@ namespace quaravan.Mobile.Service
                             throw new Exception("No targetQueue found: " + mobileRelease.Targetqueue);
                         }
 
-                        isEbxAssociate = targetQueue.Type == QueueType.Ebx;
+                        isEbxAssociate = targetQueue.Type == QueueType.EbxDirect;
 
                         if (isEbxAssociate)
                         {
@@ -719,13 +737,13 @@ namespace quaravan.Mobile.Service
                         mj.JobId = job.JobId;
                         mj.DocumentName = job.DocumentName;
                         mj.Pages = job.Pages * job.Copies;
-                        mj.HasPrice = user.AccountingType == UserAccType.AccountBasedAccounting || user.AccountingType == UserAccType.All;
+                        mj.HasPrice = user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance;
 
                         mj.Submitted = job.Submitted.ToString();
                         mj.Copies = 1; // The user can define copies and must not multiply ourselves
                         mj.PaperFormat = job.Format;
 
-                        if (user.AccountingType == UserAccType.AccountBasedAccounting || user.AccountingType == UserAccType.All)
+                        if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
                         {
                             if (isEbxAssociate && targetDevice != null)
                             {
@@ -736,7 +754,7 @@ namespace quaravan.Mobile.Service
                             }
                             else if (!isEbxAssociate && targetQueue != null)
                             {
-                                if (Core.App.Application.CSProduct == quaravan.ToolBox.Misc.CSProduct.DocuWare)
+                                if (Core.App.Application.CSProduct == quaravan.ToolBox.Misc.CSProduct.TALLEZO)
                                 {
                                     IPriceTable pt = DataBase.PriceTableFactory.GetForQueueOrDefault(targetQueue);
                                     mj.ColorPrice = new Core.Util.PriceCalculator().GetPrintPriceTallezo(pt, job.Pages, job.PagesBw, job.PagesColor, job.Copies, job.Color, job.Format);
@@ -803,7 +821,7 @@ namespace quaravan.Mobile.Service
                     }
                 }
                 var jobRemover = new quaravan.Core.Util.JobRemover();
-                jobRemover.DeleteJobsMobileService(jobsToDelete, EcoReason.UserDelete);
+                jobRemover.DeleteJobsMobileService(jobsToDelete, EcoReason.DeletedByUser);
                 result.ResponseString = "Ok";
             }
             catch (Exception exc)
@@ -867,23 +885,23 @@ namespace quaravan.Mobile.Service
 
                 if (!App.Config.CloudMode)
                 {
-                    previewFileName = new Core.Util.LocalPrintPreview(job).CreatePreview(page, 96);
+                    previewFileName = new Core.Util.LocalPrintPreview(job, null).CreatePreview(page, 96);
                     scanName = App.Application.PrintPreviewAbsoluteDir + previewFileName;
-                    if (job.PJL == PrintJobLanguage.PCL5 || job.PJL == PrintJobLanguage.PCL6)
+                    if (job.PJL == PrintJobLanguage.PCL || job.PJL == PrintJobLanguage.PCLXL)
                     {
                         if (Core.Util.LocalPrintPreview.EncryptPCL)
                         {
                             scanName = previewFileName;
                         }
                     }
-                    else if (job.PJL == PrintJobLanguage.PostScript)
+                    else if (job.PJL == PrintJobLanguage.POSTSCRIPT)
                     {
                         if (Core.Util.LocalPrintPreview.EncryptPostScript)
                         {
                             scanName = previewFileName;
                         }
                     }
-                    else if (job.PJL == PrintJobLanguage.Pdf)
+                    else if (job.PJL == PrintJobLanguage.PDF)
                     {
                         if (Core.Util.LocalPrintPreview.EncryptPdf)
                         {
@@ -897,7 +915,7 @@ namespace quaravan.Mobile.Service
                 {
                     if (quaravan.Core.App.Config.EnablePrintPreview)
                     {
-                        if (job.Creator == CreatorType.GenericFileUpload)
+                        if (job.Creator == CreatorType.WEB_UPLOAD)
                         {
                             if (Directory.Exists(App.Application.PrintPreviewAbsoluteDir))
                             {
@@ -921,7 +939,7 @@ namespace quaravan.Mobile.Service
                         {
                             if (job.Size <= App.Config.PrintPreviewMaxJobSize)
                             {
-                                previewFileName = new Core.Util.PrintPreviewProxy(job).CreatePreview(page, 96);
+                                previewFileName = new Core.Util.PrintPreviewProxy(job, null).CreatePreview(page, 96);
                             }
 
                             if (!string.IsNullOrEmpty(previewFileName))
@@ -974,7 +992,7 @@ namespace quaravan.Mobile.Service
             try
             {
                 var job = DataBase.JobFactory.FindByJobId(jobID);
-                var printPreview = new Core.Util.LocalPrintPreview(job);
+                var printPreview = new Core.Util.LocalPrintPreview(job, null);
 
                 int nextPage = page + 1;
                 int previousPage = page - 1;
@@ -1028,7 +1046,7 @@ namespace quaravan.Mobile.Service
 
             Log.Logger.System().Info("Received file {0} will be proceeded", fileName);
             string path = UploadJobHandler(fileName, sourceDevice, mobileStream);
-            Core.FilePrint.WebUploadItem ul = new Core.FilePrint.WebUploadItem(fileName, path, user, targetQueue, CreatorType.MobileUpload);
+            Core.FilePrint.WebUploadItem ul = new Core.FilePrint.WebUploadItem(fileName, path, user, targetQueue, CreatorType.MOBILE_UPLOAD);
 
             Core.FilePrint.WebUploadHandler.GetInstance().AddToQueue(ul);
             return "ok";

@@ -13,7 +13,7 @@ namespace quaravan.Mobile.Service
         /// <summary>
         /// Makes this variant build its addresses with the secured scheme.
         /// </summary>
-        protected override UriScheme Scheme { get { return UriScheme.Secured; } }
+        protected override UriScheme Scheme { get { return UriScheme.Https; } }
 
         /// <summary>
         /// Hides the base GetInstance, and both share the same field. Whichever instance is created

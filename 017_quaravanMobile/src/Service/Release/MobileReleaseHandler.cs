@@ -1,7 +1,7 @@
 using quaravan.Core.DB;
 using System;
 using System.Security.Principal;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.PriceTable;
 using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
@@ -66,7 +66,7 @@ namespace quaravan.Mobile.Service.Release
                         IJob job = JobFactory.FindByJobId(jobToRelease.JobId);
                         if (job != null)
                         {
-                            PrepareJobForRelease(job, jobToRelease, UserFactory.FindByNameOrAliasOrUpn(username));
+                            PrepareJobForRelease(job, jobToRelease, UserFactory.FindByNameOrAliasOrUpn(username, true));
 
                             releasejobs.Add(job);
                         }
@@ -79,7 +79,7 @@ namespace quaravan.Mobile.Service.Release
                         throw new SystemErrorException("Not all jobs could be handled -> abort");
                     }
 
-                    if (user.AccountingType == UserAccType.Budget)
+                    if (user.AccountingType == UserAccType.Balance)
                     {
                         if (!CheckBalance(releasejobs))
                         {
@@ -87,7 +87,7 @@ namespace quaravan.Mobile.Service.Release
                                 Text.GetText("notification.reason.no_balance", lang));
                         }
                     }
-                    else if (user.AccountingType == UserAccType.QuotaThenBalance)
+                    else if (user.AccountingType == UserAccType.QuotaAndBalance)
                     {
                         if (CheckQuota(releasejobs))
                         {
@@ -95,7 +95,7 @@ namespace quaravan.Mobile.Service.Release
                         }
                         else if (CheckBalance(releasejobs))
                         {
-                            user.ReducingBalanceType = ReduceBalanceType.Money;
+                            user.ReducingBalanceType = ReduceBalanceType.Balance;
                         }
                         else
                         {
@@ -159,7 +159,7 @@ namespace quaravan.Mobile.Service.Release
 
         void TryGetUser(string username)
         {
-            user = UserFactory.FindByNameOrAliasOrUpn(username);
+            user = UserFactory.FindByNameOrAliasOrUpn(username, true);
 
             if(user == null)
             {
@@ -250,9 +250,9 @@ namespace quaravan.Mobile.Service.Release
         void TryGetEbxAssociate()
         {
             bool hasPermission = false;
-            isEbxAssociate = (targetQueue.Type == QueueType.Ebx);
+            isEbxAssociate = (targetQueue.Type == QueueType.EbxDirect);
 
-            List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user);
+            List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
 
             ebxDevice = null;
 
@@ -261,12 +261,12 @@ namespace quaravan.Mobile.Service.Release
                 if (targetQueue.TargetDeviceID != null)
                 {
                     ebxDevice = DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
-                    hasPermission = PermissionFactory.HasUserEbxPermission(user, ebxDevice, securityGroups, EbxPermission.Release);
+                    hasPermission = PermissionFactory.HasUserEbxPermission(user, ebxDevice, securityGroups, EbxPermission.PrintJob);
                 }
             }
             else
             {
-                hasPermission = PermissionFactory.HasUserDirectPrintPermissions(user, targetQueue, securityGroups);
+                hasPermission = PermissionFactory.HasUserDirectPrintPermissions(user, targetQueue, securityGroups, false);
             }
 
             if (!hasPermission)
@@ -325,11 +325,11 @@ namespace quaravan.Mobile.Service.Release
 
             if (!mrJob.ChangedStatusDuplexMode)
             {
-                print.SetDuplex = EbxDuplexMode.NONE; // no override
+                print.SetDuplex = EbxDuplexMode.None; // no override
             }
             else
             {
-                print.SetDuplex = EnumUtil.Parse<EbxDuplexMode>(mrJob.DuplexMode, EbxDuplexMode.NONE);
+                print.SetDuplex = EnumUtil.Parse<EbxDuplexMode>(mrJob.DuplexMode, EbxDuplexMode.None);
             }
 
             // Set render mode
@@ -369,14 +369,14 @@ namespace quaravan.Mobile.Service.Release
                     user, 
                     ebxDevice, 
                     jobs,
-                    ref reason) == QuotaChecker.QuotaCheckerResult.Ok;
+                    out reason) == QuotaChecker.QuotaCheckerResult.OK;
             }
             else
             {
                 result = quotaChecker.PreDirectPrintReleaseCheck(
                     user,
                     jobs,
-                    ref reason);
+                    out reason);
             }
 
             return result;
@@ -440,7 +440,7 @@ namespace quaravan.Mobile.Service.Release
                         copies *= job.PrintOrNull.SetCopies;
                     }
 
-                    if (Application.CSProduct == CSProduct.DoQ)
+                    if (Application.CSProduct == CSProduct.TALLEZO)
                     {
                         IPriceTable pricetable = PriceTableFactory.GetForQueueOrDefault(targetQueue);
 
