@@ -1,7 +1,7 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.PriceCalculator;
+using static quaravan.Core.Util.PriceCalculator;
 using quaravan.Lexmark.Service;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;

@@ -41,7 +41,7 @@ namespace quaravan.Lexmark.Misc
                 if (Config.LexmarkSslCertificate == null) {
                     Logger.System().Info("Generating new eSF certificate...");
                     certificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
-                    Config.LexmarkSslCertificate = certificate.Export(X509ContentType.Pfx);
+                    Config.LexmarkSslCertificate = certificate.Export(X509ContentType.Pfx, "");
                 }
                 // MachineKeySet and PersistKeySet keep the private key in the machine store. This
                 // lets the HTTP binding made in InstallCertificate use it.
@@ -103,10 +103,12 @@ namespace quaravan.Lexmark.Misc
         public void InstallCertificate(int port, X509Certificate2 certificate) {
 
             // Save it into the certificate store
+            if (System.Environment.OSVersion.Platform != System.PlatformID.Unix) {
             X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadWrite);
             store.Add(certificate);
             store.Close();
+            }
 
             // Take the Thumbprint and insert it into the IP:port store
 
@@ -116,7 +118,13 @@ namespace quaravan.Lexmark.Misc
             httpcfg.RedirectStandardOutput = true;
 
             // http://msdn.microsoft.com/en-us/library/ms733791(v=vs.110).aspx
-            if (System.Environment.OSVersion.Version.Major < 6) {
+            if (System.Environment.OSVersion.Platform == System.PlatformID.Unix) {
+                // Mono's HTTP listener takes the port's certificate from its own store, filled by httpcfg.
+                string pfx = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "esf-" + port + ".pfx");
+                System.IO.File.WriteAllBytes(pfx, certificate.Export(X509ContentType.Pfx, ""));
+                httpcfg.FileName = "httpcfg";
+                httpcfg.Arguments = "-add -port " + port + " -p12 \"" + pfx + "\" -pwd \"\"";
+            } else if (System.Environment.OSVersion.Version.Major < 6) {
                 httpcfg.FileName = "httpcfg.exe";
                 httpcfg.Arguments = "set ssl -i 0.0.0.0:" + port + " -h " + certificate.Thumbprint;
             } else {
@@ -162,7 +170,10 @@ namespace quaravan.Lexmark.Misc
             httpcfg.RedirectStandardOutput = true;
 
             // http://msdn.microsoft.com/en-us/library/ms733791(v=vs.110).aspx
-            if (System.Environment.OSVersion.Version.Major < 6) {
+            if (System.Environment.OSVersion.Platform == System.PlatformID.Unix) {
+                httpcfg.FileName = "httpcfg";
+                httpcfg.Arguments = "-del -port " + port;
+            } else if (System.Environment.OSVersion.Version.Major < 6) {
                 httpcfg.FileName = "httpcfg.exe";
                 httpcfg.Arguments = "delete ssl -i 0.0.0.0:" + port;
             } else {

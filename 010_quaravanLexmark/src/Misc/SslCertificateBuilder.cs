@@ -16,7 +16,6 @@ using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Utilities;
 using Org.BouncyCastle.Asn1;
 using System.IO;
-using quaravan.Toolbox.EsfLogging;
 
 namespace quaravan.Lexmark.Misc {
     class SslCertificateBuilder {

@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using quaravan.Core;
 using quaravan.Core.App;
+using App = quaravan.Core.App;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
 using quaravan.Core.DB.NestedBson;
@@ -13,12 +14,10 @@ using quaravan.Core.Util;
 using quaravan.Core.Util.Checker;
 using quaravan.Lexmark.Misc;
 using quaravan.Lexmark.Service.Release;
-using quaravan.Lexmark.Scanner;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
 using quaravan.ToolBox.Cloud;
 using quaravan.Core.Misc.Currency;
-using quaravan.Lexmark.Job;
 using System.ServiceModel.Channels;
 using quaravan.Core.App.SecurityGroups;
 
@@ -51,7 +50,7 @@ namespace quaravan.Lexmark.Service {
     /// To Differentiate Basic oder SSL Server
     /// </summary>
     protected virtual quaravan.ToolBox.Misc.UriScheme Scheme {
-      get { return quaravan.ToolBox.Misc.UriScheme.HTTP; }
+      get { return quaravan.ToolBox.Misc.UriScheme.Http; }
     }
 
     /// <summary>
@@ -73,7 +72,7 @@ namespace quaravan.Lexmark.Service {
         int lsPort = quaravan.Core.App.Config.LexmarkServicePort;
          
         // if Https Add Certificate
-        if(Scheme.Equals(quaravan.ToolBox.Misc.UriScheme.HTTPS)) {
+        if(Scheme.Equals(quaravan.ToolBox.Misc.UriScheme.Https)) {
           SslCertificate sslCert = new SslCertificate();
           System.Security.Cryptography.X509Certificates.X509Certificate2 cert = sslCert.CreateCertificate();
           sslCert.RemoveCertificate(lsPort);
@@ -87,7 +86,10 @@ namespace quaravan.Lexmark.Service {
           listener = null;
         }
 
-        listener = new ServiceHost(ServiceType, new Uri[] { addr });
+        // JSON over HTTP(S) with no configuration file: one web endpoint for ILexmarkService.
+        var host = new WebServiceHost(ServiceType, addr);
+        host.AddServiceEndpoint(typeof(ILexmarkService), new WebHttpBinding(Scheme.Equals(quaravan.ToolBox.Misc.UriScheme.Https) ? WebHttpSecurityMode.Transport : WebHttpSecurityMode.None), "");
+        listener = host;
         listener.Open();
 
         Logger.System().Info("REGISTER service at '{0}'", addr.ToString());

@@ -7,7 +7,7 @@ namespace quaravan.Lexmark.Service
     {
         protected override Type ServiceType => typeof(LexmarkServiceSecured);
 
-        protected override UriScheme Scheme => UriScheme.HTTPS;
+        protected override UriScheme Scheme => UriScheme.Https;
 
         public static LexmarkService GetInstance()
         {

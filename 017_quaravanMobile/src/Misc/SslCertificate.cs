@@ -35,7 +35,7 @@ namespace quaravan.Mobile.Misc
 
                     serverCertificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
 
-                    Config.MobileSslCertificate = serverCertificate.Export(X509ContentType.Pfx);
+                    Config.MobileSslCertificate = serverCertificate.Export(X509ContentType.Pfx, "");
                 }
 
                 serverCertificate = new X509Certificate2(
@@ -113,17 +113,20 @@ namespace quaravan.Mobile.Misc
         /// <param name="certificate">the certificate to be installed</param>
         public void InstallCertificate(int port, X509Certificate2 certificate)
         {
-            var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(certificate);
-            store.Close();
-
             var startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = false;
             startInfo.CreateNoWindow = true;
             startInfo.RedirectStandardOutput = true;
 
-            if (Environment.OSVersion.Version.Major < 6)
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // Mono's HTTP listener takes the port's certificate from its own store, filled by httpcfg.
+                var pfx = Path.Combine(Path.GetTempPath(), "mobile-" + port.ToString() + ".pfx");
+                System.IO.File.WriteAllBytes(pfx, certificate.Export(X509ContentType.Pfx, ""));
+                startInfo.FileName = "httpcfg";
+                startInfo.Arguments = "-add -port " + port.ToString() + " -p12 \"" + pfx + "\" -pwd \"\"";
+            }
+            else if (Environment.OSVersion.Version.Major < 6)
             {
                 startInfo.FileName = "httpcfg.exe";
                 startInfo.Arguments = "set ssl -i 0.0.0.0:" + port.ToString() + " -h " + certificate.Thumbprint;
@@ -175,7 +178,12 @@ namespace quaravan.Mobile.Misc
             startInfo.CreateNoWindow = true;
             startInfo.RedirectStandardOutput = true;
 
-            if (Environment.OSVersion.Version.Major < 6)
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                startInfo.FileName = "httpcfg";
+                startInfo.Arguments = "-del -port " + port.ToString();
+            }
+            else if (Environment.OSVersion.Version.Major < 6)
             {
                 startInfo.FileName = "httpcfg.exe";
                 startInfo.Arguments = "delete ssl -i 0.0.0.0:" + port.ToString();

@@ -1,5 +1,3 @@
-using quaravan.Toolbox.EsfLogging;
-using quaravan.Toolbox.Serializer;
 
 namespace quaravan.Lexmark.Service.Release
 {
