@@ -187,7 +187,7 @@ namespace quaravan.Lexmark.Service {
       IDevice device = null;
 
       if (App.Config.CloudMode) {
-        device = DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        device = DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
         ip = serialNr;
       } else {
         device = DataBase.DeviceFactory.FindByIpOrResolvedIp(ip);
@@ -209,7 +209,7 @@ namespace quaravan.Lexmark.Service {
             return responseString;
           }
         }
-        new JobRemover().DeleteJobs(device, jobs, EcoReason.Lexmark);
+        new JobRemover().DeleteJobs(device, jobs, EcoReason.DeletedByUser);
 
         responseString.ResponseString = "Ok";
       } catch (Exception e) {
@@ -243,7 +243,7 @@ namespace quaravan.Lexmark.Service {
       quaravan.Core.DB.IDevice device = null;
 
       if (App.Config.CloudMode) {
-        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
         ip = serialNr;
       } else {
         device = quaravan.Core.DB.DataBase.DeviceFactory.FindByIpOrResolvedIp(ip);
@@ -251,13 +251,13 @@ namespace quaravan.Lexmark.Service {
 
       try {
         if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(ip)) {          
-          IUser user = quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn(username);
+          IUser user = quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn(username, true);
           IQuota quota = new quaravan.Core.Util.Checker.QuotaChecker().GetEsfQuota(user, device);
 
           LexmarkQuota webQuota = new LexmarkQuota();
           LexmarkPrices prices = new LexmarkPrices();
 
-          if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Hibrid) {
+          if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
             quaravan.Core.Util.PriceCalculator.Prices userPrices = new quaravan.Core.Util.PriceCalculator().GetPrices(user, device);
 
             prices.BlackLarge = userPrices.BlackLarge;
@@ -270,7 +270,7 @@ namespace quaravan.Lexmark.Service {
             prices.ScanColor = userPrices.ScanColor;
           }
 
-          if (user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.Hibrid) {
+          if (user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.QuotaAndBalance) {
             webQuota.Total = quota.Total;
             webQuota.Print = quota.Print;
             webQuota.Color = quota.Color;
@@ -285,7 +285,7 @@ namespace quaravan.Lexmark.Service {
             job.Prices = prices;
           } else if (user.AccountingType == UserAccType.Quota) {
             job.Quota = webQuota;
-          } else if (user.AccountingType == UserAccType.Hibrid) {
+          } else if (user.AccountingType == UserAccType.QuotaAndBalance) {
             LexmarkQuota newQuota = new LexmarkQuota();
             newQuota.Total = quota.Total;
             job.Balance = new BalanceChecker().GetBalanceEsf(user, device);
@@ -297,9 +297,9 @@ namespace quaravan.Lexmark.Service {
           job.QuickPrint = device.QuickPrint;
 
           bool hideColor = false;
-          List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user);
+          List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
           if (device.HideColorPrintIfNoRights) {
-            if (!HasPermissionAndQuota(user, device, securityGroups, EsfPermission.PrintInColor)) {
+            if (!HasPermissionAndQuota(user, device, securityGroups, EsfPermission.ColorPrint)) {
               hideColor = true;
             }
           }
@@ -310,7 +310,7 @@ namespace quaravan.Lexmark.Service {
             webJob.JobId = dataJob.JobId;
             webJob.DocumentName = dataJob.DocumentName;
             webJob.Pages = dataJob.Pages;
-            webJob.HasPrice = user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Hibrid;
+            webJob.HasPrice = user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance;
             webJob.Submitted = dataJob.Submitted.ToString();
             webJob.Format = dataJob.Format.ToString();
             webJob.User = dataJob.UserName.ToString();
@@ -318,7 +318,7 @@ namespace quaravan.Lexmark.Service {
             webJob.DuplexMode = dataJob.DuplexMode.ToString();
             webJob.Mono = !dataJob.Color || !device.IsColor;
 
-            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Hibrid) {
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
               webJob.ColorPrice = new quaravan.Core.Util.PriceCalculator().CalcPrice(user, device, dataJob.Format.ToString(), dataJob.RenderMode, dataJob.Color, dataJob.Pages, dataJob.PagesBw, dataJob.PagesColor, 1);
               webJob.MonoPrice = new quaravan.Core.Util.PriceCalculator().CalcPrice(user, device, dataJob.Format.ToString(), null, false, dataJob.Pages,0,0,1);
             }
@@ -427,7 +427,7 @@ namespace quaravan.Lexmark.Service {
 
       if (quaravan.Core.App.Config.CloudMode) {
         ip = serialNr;
-        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
         if(device != null) {
           quaravan.Core.DB.DataBase.StatFactory.AddActiveSerialNumberToCurrentMonth(device);
         }
@@ -454,7 +454,7 @@ namespace quaravan.Lexmark.Service {
         return esfUser;
       }
 
-      if(!quaravan.Core.App.Config.IgnoreEsfAppVersionOnLogin && quaravan.Core.DB.DataBase.DeviceFactory.CheckEsfAppVersion(device) < 0) {
+      if(!quaravan.Core.App.Config.IgnoreEsfAppVersionOnLogin && quaravan.Core.DB.DataBase.DeviceFactory.CheckEsfAppVersion(device, false) < 0) {
         Logger.General().Error(ip, "Login failed for user: '" + MaskCredentials(type, credentials1) + ", Device has old App version");
         esfUser.Authenticated = false;
         device.LastLoginAttemptAt = DateTime.Now;
@@ -530,7 +530,7 @@ namespace quaravan.Lexmark.Service {
           esfUser.Reason = "card_assign_success";
         }
 
-        if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Hibrid) {
+        if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
           if (!new quaravan.Core.Util.Checker.BalanceChecker().HasUserEnoughBalanceToLogin(user, device)) {
             List<quaravan.Core.DB.IDevice> reservedDevices = quaravan.Core.DB.DataBase.EbxSessionFactory.GetDevicesWithReservedBudgetInternal(user);
             string reservedDevicesStr = string.Empty;
@@ -586,8 +586,8 @@ namespace quaravan.Lexmark.Service {
           esfUser.ProVersion = false;
         }
 
-        esfUser.UseBalance = (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Hibrid) && App.Installation.ProVersion;
-        esfUser.UseQuota = (user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.Hibrid) && App.Installation.ProVersion;
+        esfUser.UseBalance = (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) && App.Installation.ProVersion;
+        esfUser.UseQuota = (user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.QuotaAndBalance) && App.Installation.ProVersion;
 
         // send project information
         esfUser.LastProject = quaravan.Core.DB.DataBase.ProjectFactory.FindByName(user.ProjectSettings.LastProject, true) != null ? user.ProjectSettings.LastProject : "";
@@ -608,7 +608,7 @@ namespace quaravan.Lexmark.Service {
         esfUser.UploadingEnabled = App.Config.UserportalAllowUpload;
 
         // Add Currency Information to payload
-        if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Hibrid) {
+        if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
 
           LexmarkUserInfo.CurrencyFormatJson currency = new LexmarkUserInfo.CurrencyFormatJson();
           currency.Symbol = App.Config.CurrencySymbol;
@@ -620,7 +620,7 @@ namespace quaravan.Lexmark.Service {
           esfUser.Currency = currency;
         }       
 
-        List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user);
+        List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
 
         esfUser.ReleaseDevice = CreateLexmarkReleaseDevice(user, device, securityGroups);
 
@@ -648,7 +648,7 @@ namespace quaravan.Lexmark.Service {
           }
           session.BudgetInternal = internallyBudget;
 
-        } else if (App.Installation.ProVersion && user.AccountingType == UserAccType.Hibrid) {
+        } else if (App.Installation.ProVersion && user.AccountingType == UserAccType.QuotaAndBalance) {
           if(new quaravan.Core.Util.Checker.QuotaChecker().HasUserEnoughQuota(user, device, QuotaTypes.Total) != Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoQuotaAssigned) {
             int reservedBudgetInternal = quaravan.Core.DB.DataBase.EbxSessionFactory.GetReservedBudgetInternal(user);
             int balanceOverhead = App.Config.BalanceOverhead;
@@ -736,7 +736,7 @@ namespace quaravan.Lexmark.Service {
       quaravan.Core.DB.IDevice device = null;
 
       if (App.Config.CloudMode) {
-        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
         ip = serialNr;
       } else {
         device = quaravan.Core.DB.DataBase.DeviceFactory.FindByIpOrResolvedIp(ip);
@@ -766,33 +766,33 @@ namespace quaravan.Lexmark.Service {
         quaravan.ToolBox.Cloud.SmallBusiness.SetUidFromHost(OperationContext.Current.RequestContext.RequestMessage.Headers.To.ToString());
       }
 
-      EbxRightStatus status = EbxRightStatus.NoStatus;
+      EbxRightStatus status = EbxRightStatus.OK;
       PermissionCheckerResult result = DataBase.PermissionFactory.CheckUserEsfPermission(user, userSecurityGroups, device, permission);
 
-      if (result == PermissionCheckerResult.DeviceNotLicensed) {
+      if (result == PermissionCheckerResult.NoLicense) {
         Logger.General().Error(device.UniqueIdentifier, " this device is not licensed");
         return false;
       }
 
-      if (result == PermissionCheckerResult.UserNoPermission) {
+      if (result == PermissionCheckerResult.NoUserPerm) {
         Logger.General().Info(device.UniqueIdentifier, string.Format(" user '{0}' has no '{1}' permisson on this device", user.Name, permission.ToString()));
-        status = EbxRightStatus.UserDeny;
+        status = EbxRightStatus.NoPermUser;
 
-      } else if (result == PermissionCheckerResult.DepartmentNoPermission) {
+      } else if (result == PermissionCheckerResult.NoDepartmentPerm) {
         Logger.General().Info(device.UniqueIdentifier, string.Format(" department '{0}' has no '{1}' permisson on this device", user.DepartmentName, permission.ToString()));
-        status = EbxRightStatus.DepartmentDeny;
+        status = EbxRightStatus.NoPermDepartment;
 
-      } else if (result == PermissionCheckerResult.SecurityGroupNoPermission) {
+      } else if (result == PermissionCheckerResult.NoGroupPerm) {
         Logger.General().Info(device.UniqueIdentifier, string.Format(" security group of user '{0}' has no '{1}' permisson on this device", user.Name, permission.ToString()));
-        status = EbxRightStatus.SecurityGroupDeny;
+        status = EbxRightStatus.NoPermGroup;
 
-      } else if (result == PermissionCheckerResult.PrimarySecurityGroupNoPermission) {
+      } else if (result == PermissionCheckerResult.NoGroupEntraIdPerm) {
         Logger.General().Info(device.UniqueIdentifier, string.Format(" security group of user '{0}' has no '{1}' permisson on this device", user.Name, permission.ToString()));
-        status = EbxRightStatus.PrimarySecurityGroupDeny;
+        status = EbxRightStatus.NoPermGroupEntraId;
 
-      } else if (result == PermissionCheckerResult.SharedDevice) {
+      } else if (result == PermissionCheckerResult.NoDevicePerm) {
         Logger.General().Info(device.UniqueIdentifier, string.Format(" no '{0}' permisson for this device", permission.ToString()));
-        status = EbxRightStatus.SharedPrinterDeny;
+        status = EbxRightStatus.NoPermDevice;
 
       } else {
         // check quotas
@@ -803,29 +803,29 @@ namespace quaravan.Lexmark.Service {
           // custom quotas
 
           switch (permission) {
-            case EsfPermission.Print:
-            case EsfPermission.DirectPrintPermissionStorage:
+            case EsfPermission.PrintJob:
+            case EsfPermission.UsbPrint:
               status = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Print));
               break;
-            case EsfPermission.Copy:
-            case EsfPermission.CopyInColor:
+            case EsfPermission.CopyJob:
+            case EsfPermission.ColorCopy:
               status = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Copy));
               break;
-            case EsfPermission.Fax:
-            case EsfPermission.Fax2:
+            case EsfPermission.FaxTransmission:
+            case EsfPermission.FaxReceivedPrint:
               status = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Fax));
               break;
-            case EsfPermission.HomeFolder:
-            case EsfPermission.HomeMail:
+            case EsfPermission.UsbScan:
+            case EsfPermission.Email:
             case EsfPermission.Ftp:
               status = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Scan));
               break;
-            case EsfPermission.Workflow:
-            case EsfPermission.PrintInColor:
+            case EsfPermission.UsbColorPrint:
+            case EsfPermission.ColorPrint:
               status = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Color));
               break;
             default:
-              status = EbxRightStatus.NoStatus;
+              status = EbxRightStatus.OK;
               break;
           }
 
@@ -835,22 +835,22 @@ namespace quaravan.Lexmark.Service {
 
       }
 
-      return status == EbxRightStatus.NoStatus;
+      return status == EbxRightStatus.OK;
     }
 
     private EbxRightStatus MatchQuotaCheckerResult(quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult result) {
       switch (result) {
         case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.PageLimitExceeded: {
-          return EbxRightStatus.LimitDeny;
+          return EbxRightStatus.NoQuotaUser;
         }
         case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.QuotaExceeded: {
-          return EbxRightStatus.QuotaDeny;
+          return EbxRightStatus.NoQuotaUser;
         }
         case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NotEnoughQuota: {
-          return EbxRightStatus.NotEnoughQuotaDeny;
+          return EbxRightStatus.NoQuotaUser;
         }
         default: {
-          return EbxRightStatus.NoStatus;
+          return EbxRightStatus.OK;
         }
       }
     }
@@ -863,22 +863,22 @@ namespace quaravan.Lexmark.Service {
       LexmarkReleaseDevice releaseDevice = new LexmarkReleaseDevice() {
         DeviceId = device.Oid.ToString(),
         Name = device.Description,
-        PrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Print),
-        PrintColorPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.PrintInColor),
-        CopyPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Copy),
-        CopyColorPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.CopyInColor),
-        FaxPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Fax),
-        FaxPrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Fax2),
-        UsbPrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.DirectPrintPermissionStorage),
-        UsbColorPrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Workflow),
-        UsbScanPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.HomeFolder),
+        PrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.PrintJob),
+        PrintColorPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.ColorPrint),
+        CopyPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.CopyJob),
+        CopyColorPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.ColorCopy),
+        FaxPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.FaxTransmission),
+        FaxPrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.FaxReceivedPrint),
+        UsbPrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.UsbPrint),
+        UsbColorPrintPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.UsbColorPrint),
+        UsbScanPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.UsbScan),
         FtpPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Ftp),
-        EmailPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.HomeMail),
-        HeldJobsPermission = quaravan.Core.DB.DataBase.PermissionFactory.HasUserEsfPermission(user, device, securityGroups, EsfPermission.DirectPrintPermissionFtp),
+        EmailPermission = HasPermissionAndQuota(user, device, securityGroups, EsfPermission.Email),
+        HeldJobsPermission = quaravan.Core.DB.DataBase.PermissionFactory.HasUserEsfPermission(user, device, securityGroups, EsfPermission.HeldJobs),
         ForceDuplex = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckForceDuplex(user, device)
       };
 
-      bool userControlHasColorPermission = !quaravan.Core.DB.DataBase.PermissionFactory.HasUserEsfPermission(user, device, securityGroups, EsfPermission.PrintInColor);
+      bool userControlHasColorPermission = !quaravan.Core.DB.DataBase.PermissionFactory.HasUserEsfPermission(user, device, securityGroups, EsfPermission.ColorPrint);
       releaseDevice.ForceMono = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckForceMono(user, device) | userControlHasColorPermission;
 
       releaseDevice.KeepJobsAfterPrintingDefault = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckKeepJobAfterPrintingDefault(user, device);
@@ -887,8 +887,8 @@ namespace quaravan.Lexmark.Service {
       releaseDevice.DefaultMono = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckDefaultMono(user, device);
 
       var duplexMode = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckDefaultDuplexMode(user, device);
-      releaseDevice.DefaultDuplex = duplexMode == EbxDuplexMode.DUPLEX;
-      releaseDevice.DefaultSimplex = duplexMode == EbxDuplexMode.SIMPLEX;
+      releaseDevice.DefaultDuplex = duplexMode == EbxDuplexMode.DuplexBook;
+      releaseDevice.DefaultSimplex = duplexMode == EbxDuplexMode.Simplex;
 
       return releaseDevice;
     }
@@ -952,19 +952,19 @@ namespace quaravan.Lexmark.Service {
       quaravan.Core.DB.IDevice device = null;
 
       if (App.Config.CloudMode) {
-        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
         ip = serialNr;
       } else {
         device = quaravan.Core.DB.DataBase.DeviceFactory.FindByIpOrResolvedIp(ip);
       }
 
       quaravan.Core.DB.IUser user = null;
-      if (esfJobType == EsfJobType.RemoteFaxReceived) {
+      if (esfJobType == EsfJobType.FaxReceive) {
         try {        
           user = quaravan.Core.DB.DataBase.UserFactory.FindByOID(App.Config.AccountingUserFaxReceived);
         } catch (Exception) {}
       } else {
-        user = quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn(jobStats.userName);
+        user = quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn(jobStats.userName, true);
       }
 
       
@@ -978,15 +978,15 @@ namespace quaravan.Lexmark.Service {
 
         switch (esfJobType) {
           // print and staple
-          case EsfJobType.PrintFile:
-          case EsfJobType.PrintJob:
+          case EsfJobType.Print:
+          case EsfJobType.HeldJob:
             Logger.General().Info(ip, "Create PrintJob Record Data and account");
             RecordData printRecordData = converter.CreateDataFromPrintOperationLog(jobStats, userPrices);
             acc.RecordPrint(printRecordData, device, true);
 
             if (acc.User.Ewb.WorkflowDeleteOnLogout || acc.User.Ewb.WorkflowDeleteOnError) {
               bool singleprintStop = false;
-              if (acc.User.AccountingType == UserAccType.Balance || acc.User.AccountingType == UserAccType.Hibrid) {
+              if (acc.User.AccountingType == UserAccType.Balance || acc.User.AccountingType == UserAccType.QuotaAndBalance) {
                 int currentBalance = new quaravan.Core.Util.Checker.BalanceChecker().GetBalanceEsf(acc.User, device);
                 if (currentBalance <= 0) {
                   Logger.General().Info(device.UniqueIdentifier, "ResetEwbSinglePrint for user " + acc.User.Name
@@ -1020,31 +1020,31 @@ namespace quaravan.Lexmark.Service {
             break;
 
           // copy or copy and staple
-          case EsfJobType.CopyFile:
+          case EsfJobType.Copy:
             Logger.General().Info(ip, "Create CopyJob Record Data and account");
             RecordData copyRecordData = converter.CreateDataFromCopyOperationLog(jobStats, userPrices);
             acc.RecordCopy(copyRecordData, device, true);
             break;
 
           // scan or scan and staple
-          case EsfJobType.ScanJob:
-          case EsfJobType.ScanJobEmail:
-          case EsfJobType.ScanJobWorkflow:
-          case EsfJobType.ScanJobFtp:
+          case EsfJobType.ScanToPc:
+          case EsfJobType.Email:
+          case EsfJobType.ScanToEsf:
+          case EsfJobType.Ftp:
             Logger.General().Info(ip, "Create ScanToEsf Record Data and account");
             RecordData scanRecordData = converter.CreateDataFromScanOperationLog(jobStats, userPrices);
             acc.RecordScan(scanRecordData, device, true);
             break;
 
           // fax send 
-          case EsfJobType.FaxJob:
+          case EsfJobType.FaxSend:
             Logger.General().Info(ip, "Create FaxToEsf Record Data and account");
             RecordData faxSendRecordData = converter.CreateDataFromFaxOperationLog(jobStats);
             acc.RecordFaxSent(faxSendRecordData, device, true);
             break;
 
           // fax received
-          case EsfJobType.RemoteFaxReceived:
+          case EsfJobType.FaxReceive:
             Logger.General().Info(ip, "Received Fax");
             converter.CreateDataFromFaxReceivedOperationLog(jobStats);
             break;
@@ -1067,7 +1067,7 @@ namespace quaravan.Lexmark.Service {
         } else if (user.AccountingType == UserAccType.Quota) {
           result.Quota = webQuota;
 
-        } else if (user.AccountingType == UserAccType.Hibrid) {
+        } else if (user.AccountingType == UserAccType.QuotaAndBalance) {
           LexmarkQuota newQuota = new LexmarkQuota();
           newQuota.Total = esfQuota.Total;
 
@@ -1094,7 +1094,7 @@ namespace quaravan.Lexmark.Service {
       quaravan.Core.DB.IDevice device = null;
 
       if (App.Config.CloudMode) {
-        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
         ip = serialNr;
       } else {
         device = quaravan.Core.DB.DataBase.DeviceFactory.FindByIpOrResolvedIp(ip);
@@ -1104,10 +1104,10 @@ namespace quaravan.Lexmark.Service {
         switch (type) {
           case "logout":
           case "error":
-            if (device == null || device.Type != DeviceType.LexmarkESF) {
+            if (device == null || device.Type != DeviceType.Esf) {
               break;
             }
-            IUser user = quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn(arg);
+            IUser user = quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn(arg, true);
             if (user == null) {
               break;
             }
@@ -1149,7 +1149,7 @@ namespace quaravan.Lexmark.Service {
       quaravan.Core.DB.IDevice dataDevice = quaravan.Core.DB.DataBase.DeviceFactory.FindByIpOrResolvedIp(GetClientIp());
 
       if (App.Config.CloudMode) {
-        dataDevice = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        dataDevice = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
       }
 
       if (dataDevice != null) {
@@ -1159,7 +1159,7 @@ namespace quaravan.Lexmark.Service {
         if (alertType == 1) {
           dataDevice.DeviceHealthStatus = ToolBox.Misc.DeviceStatus.Error;
         } else if (alertType == 2) {
-          dataDevice.DeviceHealthStatus = ToolBox.Misc.DeviceStatus.RemoteOffline;
+          dataDevice.DeviceHealthStatus = ToolBox.Misc.DeviceStatus.Offline;
         } else {
           dataDevice.DeviceHealthStatus = ToolBox.Misc.DeviceStatus.Ok;
         }
@@ -1181,7 +1181,7 @@ namespace quaravan.Lexmark.Service {
       quaravan.Core.DB.IDevice dataDevice = quaravan.Core.DB.DataBase.DeviceFactory.FindByIpOrResolvedIp(GetClientIp());
 
       if (App.Config.CloudMode) {
-        dataDevice = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.LexmarkESF);
+        dataDevice = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNr, DeviceType.Esf);
       }
 
       if (dataDevice != null) {
@@ -1208,9 +1208,9 @@ namespace quaravan.Lexmark.Service {
 
       //Cloudmode Behaviour
       if (quaravan.Core.App.Config.CloudMode) {
-        quaravan.Core.DB.IDevice device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.LexmarkESF);
+        quaravan.Core.DB.IDevice device = quaravan.Core.DB.DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.Esf);
         if (device == null) {
-          quaravan.Core.DB.IDevice dataDevice = Core.DB.DataBase.DeviceFactory.Create(serialNumber, DeviceType.LexmarkESF);
+          quaravan.Core.DB.IDevice dataDevice = Core.DB.DataBase.DeviceFactory.Create(serialNumber, DeviceType.Esf);
           if (dataDevice != null) {
             dataDevice.CreateEsf();
             dataDevice.CardAssignPinFirst = true;

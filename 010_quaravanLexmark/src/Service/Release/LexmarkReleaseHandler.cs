@@ -87,7 +87,7 @@ namespace quaravan.Lexmark.Service.Release
                     // CHECK QUOTA AND BALANCE (BALANCE IS RESERVED DURING RELEASE)
                     // ------------------------------
                     string nextAction = string.Empty;
-                    if (user.AccountingType == UserAccType.FreePay)
+                    if (user.AccountingType == UserAccType.Balance)
                     {
                         bool balanceOk = CheckBalance(user, device, jobs);
                         if (!balanceOk)
@@ -97,20 +97,20 @@ namespace quaravan.Lexmark.Service.Release
                         }
                     }
 
-                    if (user.AccountingType == UserAccType.FreePayQuota)
+                    if (user.AccountingType == UserAccType.QuotaAndBalance)
                     {
                         bool quotaOk = quotaChecker.CheckTotalQuota(user, device, jobs);
 
                         if (quotaOk)
                         {
-                            user.ReducingBalanceType = ReduceBalanceType.NONE;
+                            user.ReducingBalanceType = ReduceBalanceType.None;
                         }
                         else
                         {
                             bool balanceOk = CheckBalance(user, device, jobs);
                             if (balanceOk)
                             {
-                                user.ReducingBalanceType = ReduceBalanceType.AFTER_QUOTA;
+                                user.ReducingBalanceType = ReduceBalanceType.Balance;
                             }
                             else
                             {
@@ -344,30 +344,30 @@ namespace quaravan.Lexmark.Service.Release
 
             if (PrintSettingsChecker.CheckForceDuplex(job, device))
             {
-                print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                print.SetDuplex = EbxDuplexMode.DuplexBook;
             }
             else if (!esfJob.ChangedStatusDuplexMode)
             {
                 EbxDuplexMode setDuplex = PrintSettingsChecker.CheckDefaultDuplexMode(job, device);
 
-                if (setDuplex == EbxDuplexMode.DUPLEX_BOOK)
+                if (setDuplex == EbxDuplexMode.DuplexBook)
                 {
                     // PrintDuplexByDefault is set
-                    print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                    print.SetDuplex = EbxDuplexMode.DuplexBook;
                 }
-                else if (setDuplex == EbxDuplexMode.SIMPLEX)
+                else if (setDuplex == EbxDuplexMode.Simplex)
                 {
                     // PrintSimplexByDefault is set
-                    print.SetDuplex = EbxDuplexMode.SIMPLEX;
+                    print.SetDuplex = EbxDuplexMode.Simplex;
                 }
                 else
                 {
-                    print.SetDuplex = EbxDuplexMode.NOTSET;
+                    print.SetDuplex = EbxDuplexMode.None;
                 }
             }
             else
             {
-                print.SetDuplex = EnumUtil.Parse(esfJob.DuplexMode, EbxDuplexMode.NOTSET);
+                print.SetDuplex = EnumUtil.Parse(esfJob.DuplexMode, EbxDuplexMode.None);
             }
 
             if (PrintSettingsChecker.CheckForceMono(job, device))
@@ -446,7 +446,7 @@ namespace quaravan.Lexmark.Service.Release
             string ip = device.UniqueIdentifier;
             bool hideColor = false;
             IEbxSession session = null;
-            JobErrorReason reason = JobErrorReason.NONE;
+            JobErrorReason reason = JobErrorReason.Ok;
 
 
             if (device.IsLicensedOrTrial())
@@ -469,7 +469,7 @@ namespace quaravan.Lexmark.Service.Release
 
                         Lang lang = Config.Language;
 
-                        reason = JobErrorReason.NoPrintPermission;
+                        reason = JobErrorReason.NoPermissions;
                         var thread = new Thread((() => {
                             try
                             {
@@ -501,7 +501,7 @@ namespace quaravan.Lexmark.Service.Release
             List<IJob> jobs = GetJobs(hideColor);
 
             // remove jobs for QUOTA_BALANCE accounting types
-            if (user.AccountingType == UserAccType.FreePay || user.AccountingType == UserAccType.FreePayQuota)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 jobs = new BalanceChecker().GetJobsForBalance(user, device, jobs);
             }
@@ -528,29 +528,29 @@ namespace quaravan.Lexmark.Service.Release
                 }
 
                 EbxDuplexMode setDuplex = PrintSettingsChecker.CheckDefaultDuplexMode(job, device);
-                if (setDuplex == EbxDuplexMode.DUPLEX_BOOK)
+                if (setDuplex == EbxDuplexMode.DuplexBook)
                 {
                     // PrintDuplexByDefault is set
-                    print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                    print.SetDuplex = EbxDuplexMode.DuplexBook;
                     duplexChanged = "PrintDuplexByDefault active. Changed to DuplexBook.";
                 }
-                if (setDuplex == EbxDuplexMode.SIMPLEX)
+                if (setDuplex == EbxDuplexMode.Simplex)
                 {
                     // PrintSimplexByDefault is set
-                    print.SetDuplex = EbxDuplexMode.SIMPLEX;
+                    print.SetDuplex = EbxDuplexMode.Simplex;
                     duplexChanged = "PrintSimplexByDefault active. Changed to Simplex.";
                 }
 
-                if (job.DuplexMode == EbxDuplexMode.SIMPLEX)
+                if (job.DuplexMode == EbxDuplexMode.Simplex)
                 {
                     if (PrintSettingsChecker.CheckForceDuplex(job, device))
                     {
-                        print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                        print.SetDuplex = EbxDuplexMode.DuplexBook;
                         duplexChanged = "force_duplex active. Changed to DuplexBook.";
                     }
                     if (job.ScriptConvertToDuplex)
                     {
-                        print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                        print.SetDuplex = EbxDuplexMode.DuplexBook;
                         duplexChanged = "ScriptConvertToDuplex active. Changed to DuplexBook.";
                     }
                 }
@@ -622,7 +622,7 @@ namespace quaravan.Lexmark.Service.Release
             string serial = device.UniqueIdentifier;
             bool hideColor = false;
             IEbxSession session = null;
-            JobErrorReason reason = JobErrorReason.NONE;
+            JobErrorReason reason = JobErrorReason.Ok;
 
             if (device.IsLicensedOrTrial())
             {
@@ -644,7 +644,7 @@ namespace quaravan.Lexmark.Service.Release
 
                         Lang lang = Config.Language;
 
-                        reason = JobErrorReason.NoPrintPermission;
+                        reason = JobErrorReason.NoPermissions;
                         var thread = new Thread((() => {
                             try
                             {
@@ -676,7 +676,7 @@ namespace quaravan.Lexmark.Service.Release
             List<IJob> jobs = GetJobs(hideColor);
 
             // remove jobs for QUOTA_BALANCE accounting types
-            if (user.AccountingType == UserAccType.FreePay || user.AccountingType == UserAccType.FreePayQuota)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 jobs = new BalanceChecker().GetJobsForBalance(user, device, jobs);
             }
@@ -703,29 +703,29 @@ namespace quaravan.Lexmark.Service.Release
                 }
 
                 EbxDuplexMode setDuplex = PrintSettingsChecker.CheckDefaultDuplexMode(job, device);
-                if (setDuplex == EbxDuplexMode.DUPLEX_BOOK)
+                if (setDuplex == EbxDuplexMode.DuplexBook)
                 {
                     // PrintDuplexByDefault is set
-                    print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                    print.SetDuplex = EbxDuplexMode.DuplexBook;
                     duplexChanged = "PrintDuplexByDefault active. Changed to DuplexBook.";
                 }
-                if (setDuplex == EbxDuplexMode.SIMPLEX)
+                if (setDuplex == EbxDuplexMode.Simplex)
                 {
                     // PrintSimplexByDefault is set
-                    print.SetDuplex = EbxDuplexMode.SIMPLEX;
+                    print.SetDuplex = EbxDuplexMode.Simplex;
                     duplexChanged = "PrintSimplexByDefault active. Changed to Simplex.";
                 }
 
-                if (job.DuplexMode == EbxDuplexMode.SIMPLEX)
+                if (job.DuplexMode == EbxDuplexMode.Simplex)
                 {
                     if (PrintSettingsChecker.CheckForceDuplex(job, device))
                     {
-                        print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                        print.SetDuplex = EbxDuplexMode.DuplexBook;
                         duplexChanged = "force_duplex active. Changed to DuplexBook.";
                     }
                     if (job.ScriptConvertToDuplex)
                     {
-                        print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                        print.SetDuplex = EbxDuplexMode.DuplexBook;
                         duplexChanged = "ScriptConvertToDuplex active. Changed to DuplexBook.";
                     }
                 }
