@@ -10,7 +10,6 @@ using quaravan.Core.Misc;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Report.Pdf;
 
 namespace quaravan.Core.Report
 {
@@ -185,10 +184,10 @@ namespace quaravan.Core.Report
             var doc = new Document(PageSize.A4.Rotate(), margin, margin, margin, margin);
             try
             {
-                Font fHeader = new Font(Font.FontFamily.HELVETICA, 14, Font.BOLDITALIC);
-                Font fFooter = new Font(Font.FontFamily.HELVETICA, 10, Font.ITALIC);
-                Font fHeaderTable = new Font(Font.FontFamily.HELVETICA, 12, Font.NORMAL, BaseColor.WHITE);
-                Font fTable = new Font(Font.FontFamily.HELVETICA, 10, Font.NORMAL);
+                Font fHeader = new Font(Font.HELVETICA, 14, Font.BOLDITALIC);
+                Font fFooter = new Font(Font.HELVETICA, 10, Font.ITALIC);
+                Font fHeaderTable = new Font(Font.HELVETICA, 12, Font.NORMAL, BaseColor.White);
+                Font fTable = new Font(Font.HELVETICA, 10, Font.NORMAL);
 
                 List<float> colWidths;
                 List<string> columns;
@@ -242,7 +241,7 @@ namespace quaravan.Core.Report
                     {
                         PdfPCell cell = new PdfPCell
                         {
-                            BackgroundColor = BaseColor.DARK_GRAY,
+                            BackgroundColor = BaseColor.DarkGray,
                             VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
                             Padding = 5.0f,
                             Phrase = new Phrase(column, fHeaderTable)

@@ -11,7 +11,7 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.PriceCalculator;
+using static quaravan.Core.Util.PriceCalculator;
 using quaravan.Core.Util.Snmp;
 using quaravan.Solvimex.Connector.Misc;
 using quaravan.Solvimex.Connector.OpenPlatform;
@@ -74,7 +74,7 @@ namespace quaravan.Core.Solvimex
         {
             // Only e-Bridge X devices carry the admin credentials and ports the constructor reads
             // from EbxOrNull.
-            if (device.Type != DeviceType.E_BRIDGE_X || device.EbxOrNull == null)
+            if (device.Type != DeviceType.Ebx || device.EbxOrNull == null)
             {
                 throw new Exception("device is not e-Bridge X");
             }
