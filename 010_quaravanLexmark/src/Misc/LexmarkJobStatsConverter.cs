@@ -54,7 +54,7 @@ namespace quaravan.Lexmark.Misc
             string deviceId = device.UniqueIdentifier;
 
             accountingData.Device = deviceId;
-            accountingData.DeviceType = RecordDeviceType.eSF;
+            accountingData.DeviceType = RecordDeviceType.Esf;
             accountingData.WorkflowID = jobStats.jobID;
             accountingData.SubmissionTime = FromUnixTime (jobStats.startTime);
             accountingData.FinishTime = FromUnixTime (jobStats.finishTime);
@@ -190,7 +190,7 @@ namespace quaravan.Lexmark.Misc
             }
             string deviceId = device.UniqueIdentifier;
             accountingData.Device = deviceId;
-            accountingData.DeviceType = RecordDeviceType.eSF;
+            accountingData.DeviceType = RecordDeviceType.Esf;
 
             //User project & subproject
             accountingData.Project = user.ProjectSettings.LastProject;
@@ -268,7 +268,7 @@ namespace quaravan.Lexmark.Misc
             }
             string deviceId = device.UniqueIdentifier;
             accountingData.Device = deviceId;
-            accountingData.DeviceType = RecordDeviceType.eSF;
+            accountingData.DeviceType = RecordDeviceType.Esf;
 
             try
             {
@@ -332,7 +332,7 @@ namespace quaravan.Lexmark.Misc
             }
             string deviceId = device.UniqueIdentifier;
             accountingData.Device = deviceId;
-            accountingData.DeviceType = RecordDeviceType.eSF;
+            accountingData.DeviceType = RecordDeviceType.Esf;
 
             try
             {
@@ -397,7 +397,7 @@ namespace quaravan.Lexmark.Misc
 
             string deviceId = device.UniqueIdentifier;
             accountingData.Device = deviceId;
-            accountingData.DeviceType = RecordDeviceType.eSF;
+            accountingData.DeviceType = RecordDeviceType.Esf;
 
             try
             {
@@ -444,14 +444,14 @@ namespace quaravan.Lexmark.Misc
             accountingPrice.Format = ConvertPaperSize (printSide.mediaSize, device.UniqueIdentifier);
             // Unknown media sizes fall back to the configured default format, so they are still
             // priced and merged.
-            if (accountingPrice.Format == PaperFormat.NoFormat) {
+            if (accountingPrice.Format == PaperFormat.Unknown) {
                 accountingPrice.Format = Config.DefaultPaperFormat;
             }
             // Monochrome devices are always charged black, whatever the coverage reports.
             if (device.IsColor) {
                 accountingPrice.ColorMode = ConvertPrintSideColorMode (printSide.coverageInfo);
             } else {
-                accountingPrice.ColorMode = RecordColorMode.Black;
+                accountingPrice.ColorMode = RecordColorMode.Monochrome;
             }
 
             //colormod sometimes Unknown when pages are black, so we force it to fullcolor
@@ -463,13 +463,13 @@ namespace quaravan.Lexmark.Misc
             accountingPrice.Duplex = printSide.isDuplex;
 			bool format180 = Config.EsfLargeFormats.Contains(accountingPrice.Format);
 			switch (accountingPrice.ColorMode) {
-                case RecordColorMode.Black:
-                case RecordColorMode.Grayscale:
-                case RecordColorMode.BlackAndWhite:
+                case RecordColorMode.Monochrome:
+                case RecordColorMode.GrayScale8bit:
+                case RecordColorMode.GrayScale4bit:
 					cost += format180 ? prices.BlackLarge : prices.BlackSmall;
                     break;
-                case RecordColorMode.Highlight:
-                case RecordColorMode.SingleColor:
+                case RecordColorMode.TwinColor:
+                case RecordColorMode.MonoColor:
 					cost += format180 ? prices.TwinColorLarge : prices.TwinColorSmall;
                     break;
                 default:
@@ -495,14 +495,14 @@ namespace quaravan.Lexmark.Misc
                 case "ISO_A5":
                     return PaperFormat.A5;
                 case "LEGAL":
-                    return PaperFormat.US_LEGAL;
+                    return PaperFormat.Legal;
                 case "LETTER":
-                    return PaperFormat.US_LETTER;
+                    return PaperFormat.Letter;
                 case "TABLOID":
-                    return PaperFormat.US_TABLOID;
+                    return PaperFormat.Tabloid;
                 default:
                     Logger.General ().Error (ipOrSerial, "unknown paperSize '{0}'", paperSize);
-                    return PaperFormat.NoFormat;
+                    return PaperFormat.Unknown;
             }
         }
 
@@ -511,7 +511,7 @@ namespace quaravan.Lexmark.Misc
             // A side is black only when cyan, magenta and yellow coverage are all exactly zero.
             // Any colour toner makes it full colour.
             if (coverage.cyan == 0 && coverage.magenta == 0 && coverage.yellow == 0) {
-                return RecordColorMode.Black;
+                return RecordColorMode.Monochrome;
             } else {
                 return RecordColorMode.FullColor;
             }
