@@ -3,7 +3,6 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.PriceCalculator;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Ewb;
