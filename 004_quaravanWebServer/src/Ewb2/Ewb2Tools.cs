@@ -1,10 +1,8 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
-using quaravan.Core.CommonTypes;
 using quaravan.Core.DB;
-using quaravan.Core.Log;
+using quaravan.WebServer.Log;
 using quaravan.Core.Misc;
-using quaravan.Core.Util.PriceCalculator;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Ewb;
@@ -14,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using static quaravan.Core.Util.PriceCalculator;
 
 namespace quaravan.WebServer.Ewb2
 {
