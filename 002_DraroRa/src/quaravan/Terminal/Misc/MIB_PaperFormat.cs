@@ -1,4 +1,3 @@
-using Ktypes;
 
 using quaravan.Terminal.Misc;
 
