@@ -345,7 +345,7 @@ namespace quaravan.Hp.EventHandler
 
                     var tallezoMediaSize = HpTools.ConvertFromHpMediaSize(mediaSizeId);
 
-                    int price = priceCalculator.GetPrintPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), duplex: 1, simplex: 0, overhead: 0, outputJob: 0, isColor: isColor, mediaSize: tallezoMediaSize);
+                    int price = priceCalculator.GetPrintPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), pages: 1, pagesBw: 0, pagesColor: 0, copies: 0, color: isColor, format: tallezoMediaSize);
 
                     int overrunPrice = price * device.HpOrNull.OverrunPages;
 
@@ -462,11 +462,11 @@ namespace quaravan.Hp.EventHandler
 
                         if (hpJob.Type == HpJobType.SCAN_4_MAIL)
                         {
-                            price = priceCalculator.GetScan4MailPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), duplex: 1);
+                            price = priceCalculator.GetScan4MailPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), pages: 1);
                         }
                         else
                         {
-                            price = priceCalculator.GetScan4NetPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), duplex: 1);
+                            price = priceCalculator.GetScan4NetPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), pages: 1);
                         }
 
                         int overrunPrice = price * device.HpOrNull.OverrunPages;
