@@ -11,7 +11,7 @@ namespace HpDeviceStandIn
     public static class Program
     {
         private const string Usage =
-@"HpDeviceStandIn.exe [--ip 127.0.0.1] [--discovery-port 7627] [--service-port N] [--ipps-port N]
+@"HpDeviceStandIn.exe [--ip 127.0.0.1] [--discovery-port 11095] [--service-port N] [--ipps-port N]
 commands: status | signin | authorize | credits | startjob print|copy|scan-mail|scan-net
           | endjob print|copy|scan <pages> [color] [deviceJobName] | sheet mono|color
           | reader <vendorId> <productId> | card <contextId> <number> | signout | quit";
@@ -19,7 +19,7 @@ commands: status | signin | authorize | credits | startjob print|copy|scan-mail|
         public static int Main(string[] args)
         {
             string ip = "127.0.0.1";
-            int discoveryPort = 7627, servicePort = 0, ippsPort = 0;
+            int discoveryPort = 11095, servicePort = 0, ippsPort = 0;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
