@@ -1,27 +1,14 @@
-using EF.DataManager.Misc;
 using EF.DataManager.Service;
 using quaravan.Core.App;
 using quaravan.Core.DB;
-using quaravan.Core.LdapServer;
 using quaravan.Core.Log;
-using quaravan.Core.Managers;
 using quaravan.Core.Misc;
-using quaravan.Core.Mobile;
 using quaravan.Core.PrinterManager;
-using quaravan.DataBase.LdapProxy;
 using quaravan.DataBase.Mongo;
 using quaravan.DataBase.Mongo.DB;
-using quaravan.DataBase.Mongo.Event;
-using quaravan.EventHandlers.Hp;
-using quaravan.EventHandlers.Lexmark;
-using quaravan.EventHandlers.Mobile;
-using quaravan.EventHandlers.Terminal;
-using quaravan.EventHandlers.Solvimex;
-using quaravan.Server;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.Web;
 using System;
 using System.Linq;
 using System.Net;
@@ -425,7 +412,7 @@ namespace EF.DataManager
             // only in console development runs.
             if (Config.DevelopmentMode & noService)
             {
-                Text.CheckLanguages();
+                Text.CheckLanguages(null);
             }
 
             // Add up StartCount.

@@ -7,12 +7,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceProcess;
-using ToolBox.Lang;
 using quaravan.Core.App;
-using quaravan.Core.App.Defaults;
 using quaravan.Core.App.DeviceStates;
 using quaravan.Core.App.SecurityGroups;
-using quaravan.Core.Cdda;
 using quaravan.Core.Client;
 using quaravan.Core.DB.Rules;
 using quaravan.Core.DB.UserDeviceStat;
@@ -32,18 +29,13 @@ using quaravan.Lexmark.Service;
 using quaravan.Mobile.Service;
 using quaravan.Terminal.Communication;
 using quaravan.ToolBox.Cloud;
-using quaravan.ToolBox.Crypt;
-using quaravan.ToolBox.FileSystem;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
-using quaravan.ToolBox.ToolBox;
 using quaravan.Solvimex.EventHandler.OpenPlatform;
 using quaravan.WebServer;
 using quaravan.WebServer.Http;
-using quaravan.WebServer.Interfaces;
 using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Web.Session;
-using quaravan.WebServer.WebSocket;
 
 namespace EF.DataManager.Service
 {
