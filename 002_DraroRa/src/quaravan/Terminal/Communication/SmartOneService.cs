@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
-using quaravan.Core.DB.DataBase;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.DB.Terminal;
 using quaravan.Core.DB.TerminalSession;
 using quaravan.Core.Hp;

@@ -64,7 +64,7 @@ namespace quaravan.Terminal.Misc
                 var serverPort = kv.Key;
                 var printJobs = kv.Value;
 
-                if (targetQueue.Type == quaravan.ToolBox.Misc.QueueType.DIRECT_QUEUE)
+                if (targetQueue.Type == quaravan.ToolBox.Misc.QueueType.Direct)
                 {
                     string[] split = serverPort.Split('\u0004');
                     string server = split[0];
@@ -74,7 +74,7 @@ namespace quaravan.Terminal.Misc
                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Terminal\\Misc\\TerminalPrinting.cs", 74).Info(dalvoVia.TerminalIp, "Sending CopyJobsToDirectQueue with {0} printJobs to PrinterManager {1}:{2}", new object[] { printJobs.Count, server, port });
                     pm.PrintAndAccountVirtualJobsToDirectQueue(printJobs, targetQueue);
                 }
-                else if (targetQueue.Type == quaravan.ToolBox.Misc.QueueType.__1ToN_VIRTUAL_QUEUE && targetQueue.TargetDeviceID != null)
+                else if (targetQueue.Type == quaravan.ToolBox.Misc.QueueType.LocalDirect && targetQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
 

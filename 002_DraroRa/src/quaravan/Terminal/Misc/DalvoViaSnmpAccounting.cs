@@ -54,7 +54,7 @@ namespace quaravan.Terminal.Misc
         public static void StartForAllQueues()
         {
             //start snmp accounting for all queues
-            foreach (IQueue aqueue in DataBase.QueueFactory.GetAllForType(QueueType.DIRECT))
+            foreach (IQueue aqueue in DataBase.QueueFactory.GetAllForType(QueueType.Direct))
             {
                 if (aqueue.DirectOrNull != null && aqueue.DirectOrNull.IsSnmpAccounted && !IsSnmpAccountingRunning(aqueue.Oid))
                 {
@@ -182,10 +182,10 @@ namespace quaravan.Terminal.Misc
                 }
 
                 // A brand read from the device wins over the stored one and is written back to the
-                // queue. The stored brand is only a fallback when the device answers NONE.
+                // queue. The stored brand is only a fallback when the device answers Unknown.
                 Snmp snmp = new Snmp(queueip);
                 SnmpDeviceBrand deviceType = snmp.GetDeviceBrand();
-                if (deviceType == SnmpDeviceBrand.NONE)
+                if (deviceType == SnmpDeviceBrand.Unknown)
                 {
                     deviceType = queue.DirectOrNull.SnmpDeviceType;
                     Logger.General().Warning(queue.Name, "Can't read SnmpDeviceType. Reading from DB: " + deviceType.ToString());
@@ -235,9 +235,9 @@ namespace quaravan.Terminal.Misc
                             string jobDebug = " User: '" + u.Name + "' Docname: '" + job.DocumentName + "'";
                             string eventText = "User: '" + u.Name + "' Docname: '" + job.DocumentName + "' Queue: '" + queue.Name + "' (" + queueip + ")";
 
-                            // The job is marked HOLD while the device is polled. A move to another
-                            // queue resets this to NONE.
-                            job.SnmpAccountingStatus = SnmpAccountingStatus.HOLD;
+                            // The job is marked Started while the device is polled. A move to another
+                            // queue resets this to None.
+                            job.SnmpAccountingStatus = SnmpAccountingStatus.Started;
                             DateTime deviceNotReadyStart = DateTime.Now;
                             int counter2 = count;
                             bool deleteJob = false;
@@ -267,7 +267,7 @@ namespace quaravan.Terminal.Misc
                                 if (deviceNotReadyStart.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now)
                                 {
                                     IQueue newQueue = null;
-                                    if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, job, JobErrorReason.DEVICE_STATUS_ERROR, string.Format(Text.GetText("notification.snmp.before_start"), queueip), ref newQueue))
+                                    if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, job, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), ref newQueue))
                                     {
                                         Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will be deleted." + jobDebug);
                                         EventLogger.Error("event.snmp_accounting.before_job_start", eventText);
@@ -280,7 +280,7 @@ namespace quaravan.Terminal.Misc
                                         // The status is reset and the print object dropped before
                                         // the move, so the job no longer counts as held for SNMP
                                         // accounting on this queue.
-                                        job.SnmpAccountingStatus = SnmpAccountingStatus.NONE;
+                                        job.SnmpAccountingStatus = SnmpAccountingStatus.None;
                                         job.RemovePrintObject();
                                         pmc.MoveDirectJobToVirualQueue(job, newQueue);
                                     }
@@ -294,7 +294,7 @@ namespace quaravan.Terminal.Misc
                                             if (j.Created.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now)
                                             {
                                                 newQueue = null;
-                                                if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, j, JobErrorReason.DEVICE_STATUS_ERROR, string.Format(Text.GetText("notification.snmp.before_start"), queueip), ref newQueue))
+                                                if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, j, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), ref newQueue))
                                                 {
                                                     Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be deleted." + jobDebug);
                                                     EventLogger.Error("event.snmp_accounting.before_job_start", eventText);
@@ -304,7 +304,7 @@ namespace quaravan.Terminal.Misc
                                                 else
                                                 {
                                                     Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be moved to queue " + newQueue.Name + jobDebug);
-                                                    j.SnmpAccountingStatus = SnmpAccountingStatus.NONE;
+                                                    j.SnmpAccountingStatus = SnmpAccountingStatus.None;
                                                     j.RemovePrintObject();
                                                     pmc.MoveDirectJobToVirualQueue(j, newQueue);
                                                 }
@@ -333,7 +333,7 @@ namespace quaravan.Terminal.Misc
                                 }
                                 if (jobCheckerResult.MoveToQueue != null)
                                 {
-                                    job.SnmpAccountingStatus = SnmpAccountingStatus.NONE;
+                                    job.SnmpAccountingStatus = SnmpAccountingStatus.None;
                                     Logger.General().Error(queue.Name, "jobCheckerResult.MoveToQueue -> Job will be moved to " + jobCheckerResult.MoveToQueue.Name + jobDebug);
                                     job.RemovePrintObject();
                                     pmc.MoveDirectJobToVirualQueue(job, jobCheckerResult.MoveToQueue);
@@ -648,10 +648,10 @@ namespace quaravan.Terminal.Misc
                                             // counters are compared.
                                             int bw = countersAfter2.BW - countersAfter.BW;
                                             int color = countersAfter2.COLOR - countersAfter.COLOR;
-                                            // With brand NONE, the whole change is taken from the
+                                            // With brand Unknown, the whole change is taken from the
                                             // BW counter. For a colour job it is booked as colour
                                             // instead.
-                                            if (deviceType == SnmpDeviceBrand.NONE && job.Color)
+                                            if (deviceType == SnmpDeviceBrand.Unknown && job.Color)
                                             {
                                                 color = bw;
                                                 bw = 0;
@@ -984,7 +984,7 @@ namespace quaravan.Terminal.Misc
                     {
                         // After the session ends, the final counters are sent only once the
                         // printer reports IDLE. It is polled every 5 seconds with no limit.
-                        if (snmp.GetPrinterStatus() == PrinterStatus.IDLE) //Warten bis der Drucker nicht mehr am Drucken ist
+                        if (snmp.GetPrinterStatus() == PrinterStatus.Idle) //Warten bis der Drucker nicht mehr am Drucken ist
                         {
                             try
                             {

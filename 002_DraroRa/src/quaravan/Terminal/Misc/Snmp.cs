@@ -141,7 +141,7 @@ namespace quaravan.Terminal.Misc
         /// Takes port, timeout and community from the application configuration. Socket exceptions
         /// are not thrown.
         /// </summary>
-        public Snmp(string ip) : this(ip, App.Config.SnmpPort, App.Config.SnmpTimeout, App.Config.SnmpCommunity, false)
+        public Snmp(string ip) : this(ip, Core.App.Config.SnmpPort, Core.App.Config.SnmpTimeout, Core.App.Config.SnmpCommunity, false)
         {
         }
 
@@ -220,18 +220,18 @@ namespace quaravan.Terminal.Misc
             {
                 string deviceState = snmp.Receive(MIB.DEVICE_STATE).AsHex();
 
-                // An empty answer means the device did not respond. Exceptions are reported as
-                // Unknown instead.
+                // An empty answer means the device did not respond; like an exception, it is
+                // reported as Exception.
                 if (string.IsNullOrEmpty(deviceState))
                 {
-                    return DeviceStatus.NotResponding;
+                    return DeviceStatus.Exception;
                 }
 
                 // hrDeviceStatus values 2 (running) and 3 (warning) are the only ones treated as
-                // operational. Every other value is reported as Testing, not just 4.
+                // operational. Every other value is reported as Error.
                 if (deviceState != "02" && deviceState != "03")
                 {
-                    return DeviceStatus.Testing;
+                    return DeviceStatus.Error;
                 }
 
                 string printerType = snmp.Receive(MIB.S_ERROR).AsHex();
@@ -243,27 +243,27 @@ namespace quaravan.Terminal.Misc
                 {
                     case "40":
                     case "48":
-                        return DeviceStatus.ServiceRequested;
+                        return DeviceStatus.Offline;
                     case "80":
                         return DeviceStatus.Warning;
                     case "0C":
-                        return DeviceStatus.Down;
+                        return DeviceStatus.Warning;
                 }
 
-                // A device whose hrDeviceStatus is warning (3) is reported as Ready, while running
-                // (2) is reported as NotReady.
+                // A device whose hrDeviceStatus is warning (3) is reported as Warning, running (2)
+                // as Ok.
                 if (deviceState == "03")
                 {
-                    return DeviceStatus.Ready;
+                    return DeviceStatus.Warning;
                 }
                 else
                 {
-                    return DeviceStatus.NotReady;
+                    return DeviceStatus.Ok;
                 }
             }
             catch
             {
-                return DeviceStatus.Unknown;
+                return DeviceStatus.Exception;
             }
         }
 
@@ -276,7 +276,7 @@ namespace quaravan.Terminal.Misc
                 string printerStatus = snmp.Receive(MIB.PRINTER_STATUS).AsHex();
                 if (String.IsNullOrEmpty(printerStatus))
                 {
-                    return PrinterStatus.NotResponding;
+                    return PrinterStatus.Unknown;
                 }
 
                 switch (printerStatus)
@@ -297,7 +297,7 @@ namespace quaravan.Terminal.Misc
             }
             catch
             {
-                return PrinterStatus.Error;
+                return PrinterStatus.Exception;
             }
         }
 
@@ -330,12 +330,12 @@ namespace quaravan.Terminal.Misc
             modelName = modelName == null ? string.Empty : modelName.ToUpper();
 
             // Prefix matching runs in a fixed order, and a brand is accepted only if its counters
-            // can actually be read. If all prefixes fail, every enum value except UNKOWN is tried
+            // can actually be read. If all prefixes fail, every enum value except Unknown is tried
             // in declaration order, so the first brand whose OIDs answer wins. Each trial costs
             // several SNMP round trips.
             if (deviceDescription.StartsWith("KONICA MINOLTA"))
             {
-                SnmpDeviceBrand brand = SnmpDeviceBrand.KONICA;
+                SnmpDeviceBrand brand = SnmpDeviceBrand.KONICA_MINOLTA;
                 if (this.DoCountersWork(brand)) return brand;
             }
             if (deviceDescription.StartsWith("RICOH"))
@@ -371,11 +371,11 @@ namespace quaravan.Terminal.Misc
             foreach(string brandName in System.Enum.GetNames(typeof(SnmpDeviceBrand)))
             {
                 SnmpDeviceBrand brand = (SnmpDeviceBrand)System.Enum.Parse(typeof(SnmpDeviceBrand),brandName);
-                if (brand == SnmpDeviceBrand.UNKOWN) continue;
+                if (brand == SnmpDeviceBrand.Unknown) continue;
                 if (this.DoCountersWork(brand)) return brand;
             }
 
-            return SnmpDeviceBrand.UNKOWN;
+            return SnmpDeviceBrand.Unknown;
         }
 
         public bool IsDeviceReady(SnmpDeviceBrand snmpDeviceType, bool doLog, bool logReady)
@@ -393,7 +393,7 @@ namespace quaravan.Terminal.Misc
 
             switch (snmpDeviceType)
             {
-                case SnmpDeviceBrand.KONICA:
+                case SnmpDeviceBrand.KONICA_MINOLTA:
                     {
                         if (deviceStatus != 2 && deviceStatus != 3) { ready = false; }
                         if (printerStatus != 3) { ready = false; }
@@ -413,7 +413,7 @@ namespace quaravan.Terminal.Misc
                     }
                 case SnmpDeviceBrand.UTAX_TA:
                 case SnmpDeviceBrand.SOLVIMEX:
-                case SnmpDeviceBrand.DEVCON_TASK4_HTTPS_MANAGE:
+                case SnmpDeviceBrand.SOLVIMEX_ESF_BW:
                     {
                         if (deviceStatus != 2 && deviceStatus != 3) { ready = false; }
                         if (printerStatus != 3) { ready = false; }
@@ -427,7 +427,7 @@ namespace quaravan.Terminal.Misc
                         break;
                     }
 
-                case SnmpDeviceBrand.SOLVIMEXESF:
+                case SnmpDeviceBrand.SOLVIMEX_ESF:
                     {
                         if (deviceStatus != 2 && deviceStatus != 3) { ready = false; }
                         if (printerStatus != 3) { ready = false; }
@@ -571,7 +571,7 @@ namespace quaravan.Terminal.Misc
 
             switch (brand)
             {
-                case SnmpDeviceBrand.KONICA:
+                case SnmpDeviceBrand.KONICA_MINOLTA:
                     {
                         raw.BW =        snmp.Receive(MIB.Konica.BW).AsInt(-1);
                         raw.COLOR =     snmp.Receive(MIB.Konica.COLOR).AsInt(-1);
@@ -661,7 +661,7 @@ namespace quaravan.Terminal.Misc
                         break;
                     }
 
-                case SnmpDeviceBrand.DEVCON_TASK4_HTTPS_MANAGE:
+                case SnmpDeviceBrand.SOLVIMEX_ESF_BW:
                     {
                         // This brand reads the SolvimexEsf black-and-white OID and reports color as
                         // 0.
@@ -690,7 +690,7 @@ namespace quaravan.Terminal.Misc
                         break;
                     }
 
-                case SnmpDeviceBrand.SOLVIMEXESF:
+                case SnmpDeviceBrand.SOLVIMEX_ESF:
                     {
                         raw.BW =    snmp.Receive(MIB.SolvimexEsf.BW).AsInt(-1);
                         raw.COLOR = snmp.Receive(MIB.SolvimexEsf.COLOR).AsInt(-1);
@@ -704,7 +704,7 @@ namespace quaravan.Terminal.Misc
                         break;
                     }
 
-                case SnmpDeviceBrand.UNKOWN:
+                case SnmpDeviceBrand.Unknown:
                     {
                         raw.TOTAL = snmp.Receive(MIB.General.TOTAL).AsInt(-1);
 
