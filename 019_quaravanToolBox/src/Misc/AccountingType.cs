@@ -8,5 +8,6 @@ namespace quaravan.ToolBox.Misc
         Off = 0,
         Snmp = 1,
         Click = 2,
+        Print = 3,
     }
 }

@@ -19,6 +19,8 @@ namespace quaravan.ToolBox.Misc
         ASPOSE_MODULE = 7,
 
         /// <summary>ClientService.</summary>
-        CLIENT_SERVICE = 8
+        CLIENT_SERVICE = 8,
+        ESCL = 9,
+        Mopria = 10
     }
 }

@@ -5,6 +5,6 @@ namespace quaravan.ToolBox.Misc
     /// </summary>
     public enum DalvoViaFunctions
     {
-        Copy, Print, CopyPrint
+        Copy, Print, CopyPrint, HIDE
     }
 }

@@ -7,6 +7,7 @@ namespace quaravan.ToolBox.Misc
     {
         ActiveDirectory = 0,
         Ldap = 1,
-        AzureAd = 2
+        AzureAd = 2,
+        UNKNOWN = 3
     }
 }

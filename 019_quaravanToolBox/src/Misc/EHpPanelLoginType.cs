@@ -6,6 +6,7 @@ namespace quaravan.ToolBox.Misc
     public enum EHpPanelLoginType
     {
         Embedded = 0,
-        Smartone = 1
+        Smartone = 1,
+        NFCPassiveAuthentication = 2
     }
 }

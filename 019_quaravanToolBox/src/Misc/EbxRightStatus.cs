@@ -14,6 +14,7 @@ namespace quaravan.ToolBox.Misc
         NoPermUser = 5,
         NoQuotaDevice = 6,
         NoQuotaDepartment = 7,
-        NoQuotaUser = 8
+        NoQuotaUser = 8,
+        NOT_CONFIGURED = 9
     }
 }

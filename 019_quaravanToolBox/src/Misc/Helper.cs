@@ -53,9 +53,10 @@ namespace quaravan.ToolBox.Misc
         }
 
         /// <summary>
-        /// The size in bytes of all files in the folder and its subfolders (0 for a missing folder).
+        /// The size in bytes of the files in the folder, with its subfolders when recursive, that
+        /// the filter accepts (every file when it is null); 0 for a missing folder.
         /// </summary>
-        public static long GetDirectorySize(string path)
+        public static long GetDirectorySize(string path, bool recursive, Func<FileInfo, bool> filter)
         {
             var directory = new DirectoryInfo(path);
             if (!directory.Exists)
@@ -63,9 +64,12 @@ namespace quaravan.ToolBox.Misc
                 return 0;
             }
             long size = 0;
-            foreach (var file in directory.GetFiles("*", SearchOption.AllDirectories))
+            foreach (var file in directory.GetFiles("*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
             {
-                size += file.Length;
+                if (filter == null || filter(file))
+                {
+                    size += file.Length;
+                }
             }
             return size;
         }

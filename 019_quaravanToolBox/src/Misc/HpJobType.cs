@@ -10,5 +10,6 @@ namespace quaravan.ToolBox.Misc
         COPY = 2,
         SCAN_4_MAIL = 3,
         SCAN_4_NET = 4,
+        IpFax = 5,
     }
 }

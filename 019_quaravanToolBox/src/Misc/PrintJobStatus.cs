@@ -10,6 +10,12 @@ namespace quaravan.ToolBox.Misc
         PrinterManager = 2,
         Transfer = 3,
         Printed = 4,
-        Error = 5
+        Error = 5,
+        CountingRunning = 6,
+        CountingJobCalculation = 7,
+        OutputManagerFinished = 8,
+        LocalJobApi = 9,
+        Tested = 10,
+        Warning = 11
     }
 }

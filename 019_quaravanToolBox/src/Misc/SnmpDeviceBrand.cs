@@ -16,5 +16,6 @@ namespace quaravan.ToolBox.Misc
         HP = 8,
         SOLVIMEX_ESF_BW = 9,
         CANON = 10,
+        Plockmatic = 11,
     }
 }

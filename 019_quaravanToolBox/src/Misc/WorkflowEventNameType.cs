@@ -11,6 +11,7 @@ namespace quaravan.ToolBox.Misc
         Pause,
         Suspend,
         Processing,
-        Complete
+        Complete,
+        _StringInvalid_
     }
 }
