@@ -2267,10 +2267,10 @@ namespace quaravan.Core.App
             set { SetDb("LexmarkServicePort", value); }
         }
 
-        public static string LexmarkSslCertificate
+        public static byte[] LexmarkSslCertificate
         {
-            get { return GetDb("LexmarkSslCertificate", string.Empty); }
-            set { SetDb("LexmarkSslCertificate", value ?? string.Empty); }
+            get { return GetDb<byte[]>("LexmarkSslCertificate", null); }
+            set { SetDb("LexmarkSslCertificate", value); }
         }
 
         public static string License
@@ -2441,10 +2441,10 @@ namespace quaravan.Core.App
             set { SetDb("MobileServicePort", value); }
         }
 
-        public static string MobileSslCertificate
+        public static byte[] MobileSslCertificate
         {
-            get { return GetDb("MobileSslCertificate", string.Empty); }
-            set { SetDb("MobileSslCertificate", value ?? string.Empty); }
+            get { return GetDb<byte[]>("MobileSslCertificate", null); }
+            set { SetDb("MobileSslCertificate", value); }
         }
 
         public static bool MoneyMode
@@ -2743,7 +2743,7 @@ namespace quaravan.Core.App
 
         public static string RecordCollectionName
         {
-            get { return GetDb("RecordCollectionName", string.Empty); }
+            get { return GetDb("RecordCollectionName", "record"); }
             set { SetDb("RecordCollectionName", value ?? string.Empty); }
         }
 

@@ -123,7 +123,7 @@ namespace quaravan.Core.App
                 Rules.PythonScript.GenerateScript();
             }
 
-            // UserImport and UserExport tasks keep user oids as comma-joined strings in their
+            // BalanceTask and QuotaTask tasks keep user oids as comma-joined strings in their
             // args.
             DeleteUsersFromTask(userOids);
 
@@ -264,12 +264,12 @@ namespace quaravan.Core.App
         }
 
         /// <summary>
-        /// Only SecurityGroupSync tasks are checked. Their "oid" arg holds the domain oid as a
+        /// Only SyncTask tasks are checked. Their "oid" arg holds the domain oid as a
         /// string, and a matching task is deleted entirely.
         /// </summary>
         public static void DeleteDomainFromTask(DB.IDomain domain)
         {
-            var tasks = DB.DataBase.TaskFactory.GetAllForTypes(new List<ToolBox.Misc.TaskType> { ToolBox.Misc.TaskType.SecurityGroupSync });
+            var tasks = DB.DataBase.TaskFactory.GetAllForTypes(new List<ToolBox.Misc.TaskType> { ToolBox.Misc.TaskType.SyncTask });
 
             foreach(var task in tasks)
             {
@@ -281,12 +281,12 @@ namespace quaravan.Core.App
         }
 
         /// <summary>
-        /// Removes the given user oids from the "users" arg of UserImport tasks and from the "oids"
-        /// arg of UserExport tasks. Example: "a,b,c" minus {b} gives "a,c".
+        /// Removes the given user oids from the "users" arg of BalanceTask tasks and from the "oids"
+        /// arg of QuotaTask tasks. Example: "a,b,c" minus {b} gives "a,c".
         /// </summary>
         static void DeleteUsersFromTask(List<DB.OID> userOids)
         {
-            var tasks = DB.DataBase.TaskFactory.GetAllForTypes(new List<ToolBox.Misc.TaskType> { ToolBox.Misc.TaskType.UserImport, ToolBox.Misc.TaskType.UserExport });
+            var tasks = DB.DataBase.TaskFactory.GetAllForTypes(new List<ToolBox.Misc.TaskType> { ToolBox.Misc.TaskType.BalanceTask, ToolBox.Misc.TaskType.QuotaTask });
 
             string[] userOidsStrings = new string[userOids.Count];
 
@@ -300,7 +300,7 @@ namespace quaravan.Core.App
 
             foreach (var task in tasks)
             {
-                if( task.Class == ToolBox.Misc.TaskType.UserImport)
+                if( task.Class == ToolBox.Misc.TaskType.BalanceTask)
                 {
                     ToolBox.Misc.Map<string, object> args = task.Args;
                     // Entries are compared as exact strings, so "a, b" keeps " b" even when b is
@@ -310,7 +310,7 @@ namespace quaravan.Core.App
                     args.Put("users", string.Join(",", newUsersNames));
                     // Args is assigned back so the edited map goes through the task's setter.
                     task.Args = args;
-                }else if(task.Class == ToolBox.Misc.TaskType.UserExport)
+                }else if(task.Class == ToolBox.Misc.TaskType.QuotaTask)
                 {
                     ToolBox.Misc.Map<string, object> args = task.Args;
                     string[] oidsStrings = args.GetStringValue("oids").Split(',').Except(userOidsStrings).ToArray();
@@ -323,11 +323,11 @@ namespace quaravan.Core.App
 
         /// <summary>
         /// Same filtering as DeleteUsersFromTask, applied to the "departments" arg of UserImport
-        /// tasks. For UserExport tasks the "oids" arg is filtered by the department oids.
+        /// tasks. For QuotaTask tasks the "oids" arg is filtered by the department oids.
         /// </summary>
         private static void DeleteDepartmentsFromTask(List<DB.OID> departmentOids)
         {
-            var tasks = DB.DataBase.TaskFactory.GetAllForTypes(new List<ToolBox.Misc.TaskType> { ToolBox.Misc.TaskType.UserImport, ToolBox.Misc.TaskType.UserExport });
+            var tasks = DB.DataBase.TaskFactory.GetAllForTypes(new List<ToolBox.Misc.TaskType> { ToolBox.Misc.TaskType.BalanceTask, ToolBox.Misc.TaskType.QuotaTask });
 
             string[] OidsStrings = new string[departmentOids.Count];
 
@@ -340,14 +340,14 @@ namespace quaravan.Core.App
 
             foreach (var task in tasks)
             {
-                if (task.Class == ToolBox.Misc.TaskType.UserImport)
+                if (task.Class == ToolBox.Misc.TaskType.BalanceTask)
                 {
                     ToolBox.Misc.Map<string, object> args = task.Args;
                     string[] newDepartmentsNames = args.GetStringValue("departments").Split(',').Except(OidsStrings).ToArray();
                     args.Put("departments", string.Join(",", newDepartmentsNames));
                     task.Args = args;
                 }
-                else if (task.Class == ToolBox.Misc.TaskType.UserExport)
+                else if (task.Class == ToolBox.Misc.TaskType.QuotaTask)
                 {
                     ToolBox.Misc.Map<string, object> args = task.Args;
                     string[] oidsStrings = args.GetStringValue("oids").Split(',').Except(OidsStrings).ToArray();

@@ -138,12 +138,12 @@ namespace quaravan.Core.Client
 				}
 
 				// Create job now, virtual job if login by external server is supported
-				CreatorType creator = CreatorType.VirtualClient;
+				CreatorType creator = CreatorType.CLIENT_SERVICE;
 
 				IJob job = popupUnknownUserJob != null ? popupUnknownUserJob : DataBase.JobFactory.Create( user, queue, printJobData, creator, false );
 				if ( Installation.ProVersion && Config.RulesActivated && job != null && queue != null )
 				{
-					if ( queue.Type == QueueType.Follow_Me || queue.Type == QueueType.Client )
+					if ( queue.Type == QueueType.Virtual || queue.Type == QueueType.Client )
 					{
 						if ( job.RuleCounter == 0 )
 						{

@@ -141,7 +141,7 @@ namespace quaravan.Core.FilePrint
 					deviceName = device.IpAddress;
 					if (!string.IsNullOrEmpty(device.Description)) deviceName += " (" + device.Description + ")";
 
-					if (device.Type == DeviceType.Ebx || device.Type == DeviceType.EBX1)
+					if (device.Type == DeviceType.Ebx || device.Type == DeviceType.Eb3)
 					{
 						body += string.Format(Text.GetText("notification.aspose.mail.success.ebx"), htmlSubject, htmlFrom, htmlUserName, deviceName);
 
@@ -254,7 +254,7 @@ namespace quaravan.Core.FilePrint
 					deviceName = device.IpAddress;
 					if (!string.IsNullOrEmpty(device.Description)) deviceName += " (" + device.Description + ")";
 
-					if (device.Type == DeviceType.Ebx || device.Type == DeviceType.EBX1)
+					if (device.Type == DeviceType.Ebx || device.Type == DeviceType.Eb3)
 					{
 						if (existingUser)
 						{

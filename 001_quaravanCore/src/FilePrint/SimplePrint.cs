@@ -75,7 +75,7 @@ namespace quaravan.Core.FilePrint
 
             if (Core.App.Installation.ProVersion && Core.App.Config.RulesActivated && job != null && queue != null)
             {
-                if (queue.Type == QueueType.V_WORKFLOW || queue.Type == QueueType.V_SAFE)
+                if (queue.Type == QueueType.Virtual || queue.Type == QueueType.V_SAFE)
                 {
                     // The job is reloaded by OID, so the script works on the stored record.
                     if (job.RuleCounter == 0) // Job has not been parsed yet
@@ -274,7 +274,7 @@ namespace quaravan.Core.FilePrint
             var paperRealSizes = new Dictionary<PaperFormat, (int Width, int Height)[]>()
             {
                 { PaperFormat.Letter,    new[] {(611, 791) } }, //letter     612  792
-                { PaperFormat.Ledger,    new[] {(791, 1223) } },//ledger     792  1224
+                { PaperFormat.Tabloid,   new[] {(791, 1223) } },//ledger     792  1224
                 { PaperFormat.A0,        new[] { (841, 1189) } }, // A0       841   1189
                 { PaperFormat.A1,        new[] { (594, 840) } },  // A1       594   841
                 { PaperFormat.A2,        new[] { (419, 594) } },  // A2       420   594
@@ -282,11 +282,11 @@ namespace quaravan.Core.FilePrint
                 { PaperFormat.A4,        new[] { (707, 999), (727, 1030) } },
                 { PaperFormat.A5,        new[] { (497, 707), (514, 727) } },
                 { PaperFormat.A6,        new[] { (539, 718), (521, 755) } },
-                { PaperFormat.ANSIExecA, new[] { (610, 1006) } },            //ANSI Exec A 610  1006
+                { PaperFormat.Legal,     new[] { (610, 1006) } },            //ANSI Exec A 610  1006
                 { PaperFormat.A7,        new[] { (282, 418) } },
-                { PaperFormat.ANSIExecB, new[] { (1223,1583) } },             //ANSI Exec B  1224  1584  
-                { PaperFormat.ANSIExecC, new[] { (1583,2448) } },             //ANSI Exec C  1584  2449
-                { PaperFormat.ANSIExecD, new[] { (2448,3169) } },             //ANSI Exec D  2448  3168
+                { PaperFormat.AnsiC,     new[] { (1223,1583) } },             //ANSI Exec B  1224  1584  
+                { PaperFormat.AnsiD,     new[] { (1583,2448) } },             //ANSI Exec C  1584  2449
+                { PaperFormat.AnsiE,     new[] { (2448,3169) } },             //ANSI Exec D  2448  3168
                 { PaperFormat.A8,        new[] { (395,611) } }
             };
             foreach (var keyValuePair in paperRealSizes)

@@ -2216,12 +2216,12 @@ namespace quaravan.Core.Hp
         #region AuthenticationSection
         /// <summary>
         /// Ends any current UI session first. LastPage is set before the reservation, so it stays
-        /// RemoteLoginStart if all five reservation attempts fail.
+        /// LOGIN_STARTED if all five reservation attempts fail.
         /// </summary>
         public void RemoteLogin()
         {
             UiEndSession();
-            device.HpOrNull.LastPage = ToolBox.Misc.HpPage.RemoteLoginStart;
+            device.HpOrNull.LastPage = ToolBox.Misc.HpPage.LOGIN_STARTED;
 
             new Authentication(device).ReserveAuthenticationContext();
             Core.Log.Logger.General().Info(device.IpAddress, "RemoteLogin done");

@@ -28,7 +28,7 @@ namespace quaravan.Core.Hp
                 return null;
             }
 
-            if (caller == HpLoginCaller.UI)
+            if (caller == HpLoginCaller.AjaxLogin)
             {
                 // The connector is built only to probe the device. Any HpConnectionException whose
                 // message lacks "is not pingable" is swallowed, and login continues.
@@ -198,7 +198,7 @@ namespace quaravan.Core.Hp
 
                 //Do actions what we want in case of Logout and not in case of ServerRestart - Logout gets called indirectly at the beginning of each workflow step
                 if (caller != HpLogoutCaller.QuaravanServerRestart && App.Config.HpWaitForJobsToFinish && hpOkSession != null &&
-                    caller == HpLogoutCaller.HardwareUi && CheckAndWaitWhileHpJobsAvailable(hpOkSession))
+                    caller == HpLogoutCaller.SignoutNotification && CheckAndWaitWhileHpJobsAvailable(hpOkSession))
                 {                    
                     // Polls once a second. It ends only when CheckAndWaitWhileHpJobsAvailable
                     // returns false. The device is reloaded each round so the page check sees its
@@ -295,7 +295,7 @@ namespace quaravan.Core.Hp
                     if (hpJobs.Count > 0)
                     {
                         // The last entry is treated as the most recently started job.
-                        if (hpJobs[hpJobs.Count - 1].Type == HpJobType.Scan || hpJobs[hpJobs.Count - 1].Type == HpJobType.ScanShow)
+                        if (hpJobs[hpJobs.Count - 1].Type == HpJobType.SCAN_4_MAIL || hpJobs[hpJobs.Count - 1].Type == HpJobType.SCAN_4_NET)
                         {
                             scanJobActive = true;
                         }

@@ -110,8 +110,8 @@ namespace quaravan.Core.Hp
     }
 
     /// <summary>
-    /// Only the first destination decides: CLOUD maps to Fax and anything else to Scan. A null or
-    /// empty array also gives Scan.
+    /// Only the first destination decides: CLOUD maps to Fax, Email to scan-to-mail and anything else
+    /// to scan-to-folder. A null or empty array also gives scan-to-folder.
     /// </summary>
     public static HpJobType ConvertScanJobType(JobDestination[] jobDestinations)
     {
@@ -121,10 +121,10 @@ namespace quaravan.Core.Hp
         {
           if (jobDestination == JobDestination.WebService)
             return HpJobType.Fax;
-          return HpJobType.Scan;
+          return jobDestination == JobDestination.Email ? HpJobType.SCAN_4_MAIL : HpJobType.SCAN_4_NET;
         }
       }
-      return HpJobType.Scan;
+      return HpJobType.SCAN_4_NET;
     }
 
     /// <summary>
@@ -150,9 +150,9 @@ namespace quaravan.Core.Hp
         case MediaSizeId.ISO_A5_148x210mm:
           return PaperFormat.A5;
         case MediaSizeId.IsoA5Extra:
-          return PaperFormat.A5_EXTRA;
+          return PaperFormat.A5;
         case MediaSizeId.Envelope_Comm10_4point125x9point5in:
-          return PaperFormat.ENVELOPE;
+          return PaperFormat.DL_Envelope;
         case MediaSizeId.ANSI_A_8point5x11in:
         case MediaSizeId.NaLetterPlus:
           return PaperFormat.Letter;
@@ -204,7 +204,7 @@ namespace quaravan.Core.Hp
           // Sessions on other device types are left untouched. A session whose device no longer
           // exists cannot go through HpLoginLogout, so its jobs and the session row are removed
           // directly.
-          if (ofId == null || ofId.Type == DeviceType.NFD)
+          if (ofId == null || ofId.Type == DeviceType.Hp)
           {
             if (ofId != null)
             {
@@ -266,7 +266,7 @@ namespace quaravan.Core.Hp
               new HpConnector(ofId).UiEndSession();
             return true;
           }
-          if (ofId.HpOrNull != null && ofId.HpOrNull.LoginType == EHpPanelLoginType.DEVICE)
+          if (ofId.HpOrNull != null && ofId.HpOrNull.LoginType == EHpPanelLoginType.Embedded)
           {
             if (!IsLicensedOrTrial(device))
             {
@@ -311,7 +311,7 @@ namespace quaravan.Core.Hp
     {
       // DEVICE login deactivates the smart.ONE targeting this device. SMARTONE login activates it
       // and starts its thread. Any other login type changes nothing.
-      if (device.HpOrNull.LoginType == EHpPanelLoginType.DEVICE)
+      if (device.HpOrNull.LoginType == EHpPanelLoginType.Embedded)
       {
         ISmartOne ofTargetDevice = DataBase.SmartOneFactory.FindOneByTargetDevice(device.Oid);
         if (ofTargetDevice != null)
@@ -494,14 +494,14 @@ namespace quaravan.Core.Hp
     }
 
     /// <summary>
-    /// SMARTONE login always uses money mode. Otherwise only a user whose AccountingType is USER
+    /// SMARTONE login always uses money mode. Otherwise only a user whose AccountingType is Balance
     /// does, and a null user does not.
     /// </summary>
     public static bool IsMoneyModeEnabled(IDevice device, IUser user)
     {
       if (device.HpOrNull.LoginType == EHpPanelLoginType.Smartone)
         return true;
-      if (user != null && user.AccountingType == UserAccType.USER)
+      if (user != null && user.AccountingType == UserAccType.Balance)
         return true;
       return false;
 
