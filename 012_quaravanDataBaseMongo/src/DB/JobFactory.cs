@@ -201,7 +201,7 @@ namespace quaravan.DataBase.Mongo.DB
             IMongoQuery query =
                 Query.And(
                     Query.EQ(Job.Keys.QUEUE_ID, queueOid.ToBoid()),
-                    Query.EQ(Job.Keys.SNMP_ACCOUNTING_STATUS, SnmpAccountingStatus.waiting.ToString())
+                    Query.EQ(Job.Keys.SNMP_ACCOUNTING_STATUS, SnmpAccountingStatus.Received.ToString())
                 );
             MongoCollection col = 
             new MongoDbClient()
@@ -295,7 +295,7 @@ namespace quaravan.DataBase.Mongo.DB
             IMongoQuery query =
                 Query.And(
                     Query.EQ(Job.Keys.QUEUE_ID, queueOid.ToBoid()),
-                    Query.EQ(Job.Keys.SNMP_ACCOUNTING_STATUS, SnmpAccountingStatus.waiting.ToString())
+                    Query.EQ(Job.Keys.SNMP_ACCOUNTING_STATUS, SnmpAccountingStatus.Received.ToString())
                 );
             MongoCollection col = 
             new MongoDbClient()

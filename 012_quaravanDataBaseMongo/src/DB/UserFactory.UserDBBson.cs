@@ -186,9 +186,9 @@ namespace quaravan.DataBase.Mongo.DB
 
                 public LoginType Type
                 {
-                    // An unknown or missing type falls back to USERPORTAL, which also brings in
+                    // An unknown or missing type falls back to Internal, which also brings in
                     // the reset-token clearing rule in the Password setter.
-                    get { return EnumUtil.Parse(GetAsString("type"), LoginType.USERPORTAL); }
+                    get { return EnumUtil.Parse(GetAsString("type"), LoginType.Internal); }
                     // The enum is stored by name, so renaming an enum member stops existing
                     // records from matching it.
                     set { SetString("type", "" + value); }
@@ -200,7 +200,7 @@ namespace quaravan.DataBase.Mongo.DB
                     get { return new ToolBox.Misc.Crypter().Decrypt(GetAsString("password")); }
                     set
                     {
-                        if (Type == LoginType.USERPORTAL)
+                        if (Type == LoginType.Internal)
                         {
                             CurrentResetPasswordRequestToken = null; //=> invalidate reset password request token
                         }
