@@ -649,7 +649,7 @@ namespace quaravan.Lexmark.Service {
           session.BudgetInternal = internallyBudget;
 
         } else if (App.Installation.ProVersion && user.AccountingType == UserAccType.QuotaAndBalance) {
-          if(new quaravan.Core.Util.Checker.QuotaChecker().HasUserEnoughQuota(user, device, QuotaTypes.Total) != Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoQuotaAssigned) {
+          if(new quaravan.Core.Util.Checker.QuotaChecker().HasUserEnoughQuota(user, device, QuotaTypes.Total) != Core.Util.Checker.QuotaChecker.QuotaCheckerResult.OK) {
             int reservedBudgetInternal = quaravan.Core.DB.DataBase.EbxSessionFactory.GetReservedBudgetInternal(user);
             int balanceOverhead = App.Config.BalanceOverhead;
             int internallyBudget = user.Balance.Value - user.Balance.Limit - reservedBudgetInternal + session.BudgetInternal - balanceOverhead;
@@ -799,7 +799,7 @@ namespace quaravan.Lexmark.Service {
         QuotaChecker quotaChecker = new QuotaChecker();
         QuotaChecker.QuotaCheckerResult checkerResult = quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Total);
 
-        if (checkerResult == QuotaChecker.QuotaCheckerResult.NoQuotaAssigned) {
+        if (checkerResult == QuotaChecker.QuotaCheckerResult.OK) {
           // custom quotas
 
           switch (permission) {
@@ -840,13 +840,13 @@ namespace quaravan.Lexmark.Service {
 
     private EbxRightStatus MatchQuotaCheckerResult(quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult result) {
       switch (result) {
-        case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.PageLimitExceeded: {
+        case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoUserQuota: {
           return EbxRightStatus.NoQuotaUser;
         }
-        case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.QuotaExceeded: {
+        case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoDepartmentQuota: {
           return EbxRightStatus.NoQuotaUser;
         }
-        case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NotEnoughQuota: {
+        case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoDeviceQuota: {
           return EbxRightStatus.NoQuotaUser;
         }
         default: {
