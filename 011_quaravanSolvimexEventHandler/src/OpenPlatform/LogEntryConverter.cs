@@ -405,7 +405,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 return null;
             }
 
-            data.Reason = EcoReason.Unknown;
+            data.Reason = EcoReason.Empty;
             data.Project = project;
             data.Subproject = subproject;
             // Erase records carry zero cost and an unknown reason.

@@ -515,7 +515,7 @@ namespace quaravan.Lexmark.Service.Release
 
                 // Create print and set SetColor & SetDuplex
                 IPrint print = job.CreatePrintObject(device, user);
-                print.Status = PrintJobStatus.RELEASED;
+                print.Status = PrintJobStatus.Transfer;
                 print.StartTime = System.DateTime.Now;
                 print.LastError = "";
 
@@ -690,7 +690,7 @@ namespace quaravan.Lexmark.Service.Release
 
                 // Create print and set SetColor & SetDuplex
                 IPrint print = job.CreatePrintObject(device, user);
-                print.Status = PrintJobStatus.RELEASED;
+                print.Status = PrintJobStatus.Transfer;
                 print.StartTime = System.DateTime.Now;
                 print.LastError = "";
 
