@@ -44,7 +44,7 @@ namespace quaravan.WebServer.Ewb
             {
                 var balanceString = "";
                 var balance = 0;
-                if (user.AccountingType == UserAccType.Budget || user.AccountingType == UserAccType.BudgetOrQuota)
+                if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
                 {
                     balance = new BalanceChecker().GetBalanceEwb(user, device);
                     balanceString = Text.GetTextEwb("ewb.balance", lang) + " " + new CurrencyBuilder().Create(balance, true);
@@ -100,7 +100,7 @@ namespace quaravan.WebServer.Ewb
 
             IEbxSession ebxSession = DataBase.EbxSessionFactory.GetOrCreateSession(device, user);
             var rights = ebxSession.Rights;
-            if (ebxSession.Status != EbxSessionStatus.Successful)
+            if (ebxSession.Status != EbxSessionStatus.OK)
             {
                 info += "<div id='div_info_status'>";
                 switch (ebxSession.Status)
@@ -187,7 +187,7 @@ namespace quaravan.WebServer.Ewb
                 {
                     info += "<tr>";
                     info += "<td>" + Text.GetTextEwb("ewb.info.permission.store_to_usb_device", lang) + "</td>";
-                    info += "<td>" + ConvertRightStatus(rights[EbxPermission.StoreToUsbDevice], lang) + "</td>";
+                    info += "<td>" + ConvertRightStatus(rights[EbxPermission.StoreToUSBDevice], lang) + "</td>";
                     info += "</tr>";
                 }
                 if (!isEB3)
@@ -223,7 +223,7 @@ namespace quaravan.WebServer.Ewb
                 {
                     info += "<tr>";
                     info += "<td>" + Text.GetTextEwb("ewb.info.permission.efiling_access", lang) + "</td>";
-                    info += "<td>" + ConvertRightStatus(rights[EbxPermission.EFilingAccess], lang) + "</td>";
+                    info += "<td>" + ConvertRightStatus(rights[EbxPermission.eFilingAccess], lang) + "</td>";
                     info += "</tr>";
                 }
                 info += "</table>";
@@ -260,7 +260,7 @@ namespace quaravan.WebServer.Ewb
                     }
                     info += "</td></tr>";
                 }
-                else if (user.AccountingType == UserAccType.BudgetOrQuota)
+                else if (user.AccountingType == UserAccType.QuotaAndBalance)
                 {
                     info += "<tr><td><b>" + Text.GetTextEwb("ewb.info.quota.user", lang) + "</b></td>";
                     info += "<td>";
@@ -350,15 +350,15 @@ namespace quaravan.WebServer.Ewb
 
             switch (rightStatus)
             {
-                case EbxRightStatus.Ok: text += "_ok'>" + Text.GetTextEwb("ewb.info.ok", lang); break;
-                case EbxRightStatus.UserNotAllowed: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_user", lang); break;
-                case EbxRightStatus.DepartmentNotAllowed: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_department", lang); break;
-                case EbxRightStatus.GroupNotAllowed: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_group", lang); break;
-                case EbxRightStatus.GroupNotAllowedEntraID: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_group_entra_id", lang); break;
-                case EbxRightStatus.DeviceNotAllowed: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_device", lang); break;
-                case EbxRightStatus.UserQuota: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_quota_user", lang); break;
-                case EbxRightStatus.DepartmentQuota: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_quota_department", lang); break;
-                case EbxRightStatus.DeviceQuota: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_quota_device", lang); break;
+                case EbxRightStatus.OK: text += "_ok'>" + Text.GetTextEwb("ewb.info.ok", lang); break;
+                case EbxRightStatus.NoPermUser: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_user", lang); break;
+                case EbxRightStatus.NoPermDepartment: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_department", lang); break;
+                case EbxRightStatus.NoPermGroup: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_group", lang); break;
+                case EbxRightStatus.NoPermGroupEntraId: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_group_entra_id", lang); break;
+                case EbxRightStatus.NoPermDevice: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_perm_device", lang); break;
+                case EbxRightStatus.NoQuotaUser: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_quota_user", lang); break;
+                case EbxRightStatus.NoQuotaDepartment: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_quota_department", lang); break;
+                case EbxRightStatus.NoQuotaDevice: text += "_nok'>" + Text.GetTextEwb("ewb.info.no_quota_device", lang); break;
             }
 
             text += "</div>";
@@ -434,7 +434,7 @@ namespace quaravan.WebServer.Ewb
 
             html += "<div id='div_bson_id_user' class='hidden'>" + userBsonId + "</div>";
             html += "<div id='div_refresh_interval' class='hidden'>" + device.RefreshInterval.ToString() + "</div>";
-            html += "<div id='div_use_balance' class='hidden'>" + (user.AccountingType == UserAccType.Budget || user.AccountingType == UserAccType.BudgetOrQuota).ToString() + "</div>";
+            html += "<div id='div_use_balance' class='hidden'>" + (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance).ToString() + "</div>";
             if (EwbTools.isEBN(request, device))
             {
                 html += "<div id='div_is_ebn' class='hidden'></div>";
@@ -518,7 +518,7 @@ namespace quaravan.WebServer.Ewb
 
             var textBalance = "";
             var balance = 0;
-            if (user.AccountingType == UserAccType.Budget || user.AccountingType == UserAccType.BudgetOrQuota)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 balance = new BalanceChecker().GetBalanceEwb(user, device);
                 textBalance = Text.GetTextEwb("ewb.balance", lang) + " " + new CurrencyBuilder().Create(balance, true);

@@ -15,7 +15,7 @@ namespace quaravan.WebServer.Ewb
         /// Builds a complete panel page with a headline, a message, the hidden nextOp value and an
         /// optional OK button.
         /// </summary>
-        public string GetPage(WebRequest request, string headline, string message, string nextOp, bool okButton, string okButtonText)
+        public string GetPage(WebRequest request, string headline, string message, string nextOp, bool okButton = true, string okButtonText = null)
         {
             var lang = EwbTools.GetLanguage(request);
 

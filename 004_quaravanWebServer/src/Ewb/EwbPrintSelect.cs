@@ -69,7 +69,7 @@ namespace quaravan.WebServer.Ewb
             bool hideColorJobs = false;
 
             if (dbDevice.HideColorPrintIfNoRights &&
-                dbSession.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED)
+                dbSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
             {
                 hideColorJobs = true;
             }
@@ -168,11 +168,11 @@ namespace quaravan.WebServer.Ewb
                         default: details += "unknown"; break;
                     }
 
-                    if (job.DuplexMode == EbxDuplexMode.SIMPLEX)
+                    if (job.DuplexMode == EbxDuplexMode.Simplex)
                     {
                         if (PrintSettingsChecker.CheckForceDuplex(job, dbDevice) ||
                             job.ScriptConvertToDuplex ||
-                            PrintSettingsChecker.CheckDefaultDuplexMode(job, dbDevice) == EbxDuplexMode.DUPLEX_BOOK)
+                            PrintSettingsChecker.CheckDefaultDuplexMode(job, dbDevice) == EbxDuplexMode.DuplexBook)
                         {
                             details += "_duplex";
                         }
@@ -183,12 +183,12 @@ namespace quaravan.WebServer.Ewb
                     }
                     else
                     {
-                        if (job.DuplexMode == EbxDuplexMode.DUPLEX_BOOK ||
-                            job.DuplexMode == EbxDuplexMode.DUPLEX_CALENDAR ||
-                            job.DuplexMode == EbxDuplexMode.DUPLEX_AUTOMATIC)
+                        if (job.DuplexMode == EbxDuplexMode.DuplexBook ||
+                            job.DuplexMode == EbxDuplexMode.DuplexCalendar ||
+                            job.DuplexMode == EbxDuplexMode.DuplexBook)
                         {
                             if (!PrintSettingsChecker.CheckForceDuplex(job, dbDevice) &&
-                                PrintSettingsChecker.CheckDefaultDuplexMode(job, dbDevice) == EbxDuplexMode.SIMPLEX)
+                                PrintSettingsChecker.CheckDefaultDuplexMode(job, dbDevice) == EbxDuplexMode.Simplex)
                             {
                                 details = details ?? "";
                             }
@@ -396,7 +396,7 @@ namespace quaravan.WebServer.Ewb
 
             bool hideColorJobs = false;
             if (dbDevice.HideColorPrintIfNoRights &&
-                dbSession.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED)
+                dbSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
             {
                 hideColorJobs = true;
             }
@@ -418,7 +418,7 @@ namespace quaravan.WebServer.Ewb
                     bool color = true;
 
                     if (PrintSettingsChecker.CheckForceMono(job, dbDevice) ||
-                        dbSession.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED ||
+                        dbSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK ||
                         jobDetail.printBW ||
                         jobDetail.printEB ||
                         job.ScriptConvertToBW ||
@@ -537,7 +537,7 @@ namespace quaravan.WebServer.Ewb
             html += "<div class='hidden' id='calc_format_negPattern'>" + CurrencyBuilder.GetNegativePattern(Config.CurrencyFormatUsage) + "</div>";
             html += "<div class='hidden' id='calc_format_posPattern'>" + CurrencyBuilder.GetPositivePattern(Config.CurrencyFormatUsage) + "</div>";
 
-            if (dbSession.Rights[EbxPermission.BW_PRINT] != EbxRightStatus.ALLOWED)
+            if (dbSession.Rights[EbxPermission.PrintJob] != EbxRightStatus.OK)
             {
                 html += "<div class='hidden' id='div_no_print_permissions'></div>";
             }
@@ -550,11 +550,11 @@ namespace quaravan.WebServer.Ewb
 
             if (EwbTools.Has800x600Screen(request, dbDevice) || EwbTools.Has1024x600Screen(request, dbDevice))
             {
-                html += GetJobTable(9, ((dbUser.AccountingType == UserAccType.BALANCE) || (dbUser.AccountingType == UserAccType.DEPARTMENT)), dbUser.Teamprint.IsTeamPrintActive, lang);
+                html += GetJobTable(9, ((dbUser.AccountingType == UserAccType.Balance) || (dbUser.AccountingType == UserAccType.QuotaAndBalance)), dbUser.Teamprint.IsTeamPrintActive, lang);
             }
             else
             {
-                html += GetJobTable(6, ((dbUser.AccountingType == UserAccType.BALANCE) || (dbUser.AccountingType == UserAccType.DEPARTMENT)), dbUser.Teamprint.IsTeamPrintActive, lang);
+                html += GetJobTable(6, ((dbUser.AccountingType == UserAccType.Balance) || (dbUser.AccountingType == UserAccType.QuotaAndBalance)), dbUser.Teamprint.IsTeamPrintActive, lang);
             }
 
             html += "        </td></tr>";
@@ -585,7 +585,7 @@ namespace quaravan.WebServer.Ewb
             html += "<div id='div_job_details'>";
             html += "   <div id='div_preview_img'><img class='img_preview' src='' /></div>";
             html += "   <div id='div_no_preview_available'></div>";
-            if (dbDevice.Type == DeviceType.SOLVIMEX)
+            if (dbDevice.Type == DeviceType.Ebx)
             {
                 html += "   <button id='btn_print_preview_prev' style='display: none'></button>";
                 html += "   <button id='btn_print_preview_next' style='display: none'></button>";
@@ -686,7 +686,7 @@ namespace quaravan.WebServer.Ewb
             bool colorJob = true;
 
             if (PrintSettingsChecker.CheckForceMono(dbUser, dbDevice) ||
-                dbSession.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED ||
+                dbSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK ||
                 PrintSettingsChecker.CheckForceErasableBlue(dbUser, dbDevice) ||
                 PrintSettingsChecker.CheckDefaultMono(dbUser, dbDevice)) // is mono we don't need 'printed: color' we need 'printed: eb' 
             {
@@ -796,32 +796,32 @@ namespace quaravan.WebServer.Ewb
             // duplex
             EbxDuplexMode duplexMode = dbJob.DuplexMode;
 
-            if (dbJob.DuplexMode == EbxDuplexMode.SIMPLEX)
+            if (dbJob.DuplexMode == EbxDuplexMode.Simplex)
             {
                 if (PrintSettingsChecker.CheckForceDuplex(dbJob, dbDevice) ||
                     dbJob.ScriptConvertToDuplex ||
-                    PrintSettingsChecker.CheckDefaultDuplexMode(dbJob, dbDevice) == EbxDuplexMode.DUPLEX_BOOK)
+                    PrintSettingsChecker.CheckDefaultDuplexMode(dbJob, dbDevice) == EbxDuplexMode.DuplexBook)
                 {
-                    duplexMode = EbxDuplexMode.DUPLEX_BOOK;
+                    duplexMode = EbxDuplexMode.DuplexBook;
                 }
             }
             else
             {
-                if (dbJob.DuplexMode == EbxDuplexMode.DUPLEX_BOOK ||
-                    dbJob.DuplexMode == EbxDuplexMode.DUPLEX_CALENDAR ||
-                    dbJob.DuplexMode == EbxDuplexMode.DUPLEX_AUTOMATIC)
+                if (dbJob.DuplexMode == EbxDuplexMode.DuplexBook ||
+                    dbJob.DuplexMode == EbxDuplexMode.DuplexCalendar ||
+                    dbJob.DuplexMode == EbxDuplexMode.DuplexBook)
                 {
                     if (!PrintSettingsChecker.CheckForceDuplex(dbJob, dbDevice) &&
-                        PrintSettingsChecker.CheckDefaultDuplexMode(dbJob, dbDevice) == EbxDuplexMode.SIMPLEX)
+                        PrintSettingsChecker.CheckDefaultDuplexMode(dbJob, dbDevice) == EbxDuplexMode.Simplex)
                     {
-                        duplexMode = EbxDuplexMode.SIMPLEX;
+                        duplexMode = EbxDuplexMode.Simplex;
                     }
                 }
             }
 
-            if ((duplexMode == EbxDuplexMode.SIMPLEX) ||
-                (duplexMode == EbxDuplexMode.DUPLEX_BOOK) ||
-                (duplexMode == EbxDuplexMode.DUPLEX_CALENDAR))
+            if ((duplexMode == EbxDuplexMode.Simplex) ||
+                (duplexMode == EbxDuplexMode.DuplexBook) ||
+                (duplexMode == EbxDuplexMode.DuplexCalendar))
             {
                 html += "<div id='div_detail_duplex'>" + Text.GetTextEwb("ewb.print.details.duplex", lang);
                 html += "  <span id='span_simplex'>" + Text.GetTextEwb("ewb.print.details.simplex", lang) + "</span>";
@@ -853,13 +853,13 @@ namespace quaravan.WebServer.Ewb
                 color = true;
             }
 
-            if (string.IsNullOrEmpty(dbJob.RenderMode) && (dbJob.PjlHeaderType == PjlHeaderType.WINDOWS))
+            if (string.IsNullOrEmpty(dbJob.RenderMode) && (dbJob.PjlHeaderType == PjlHeaderType.UNKNOWN))
             {
                 color = true;
             }
 
             if (PrintSettingsChecker.CheckForceMono(dbJob, dbDevice) ||
-                dbSession.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED ||
+                dbSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK ||
                 dbJob.ScriptConvertToBW ||
                 dbJob.ScriptConvertToEB ||
                 PrintSettingsChecker.CheckForceErasableBlue(dbJob, dbDevice) ||
@@ -875,7 +875,7 @@ namespace quaravan.WebServer.Ewb
             }
 
             bool makePreviewGrayscale = false;
-            if ((dbJob.PjlHeaderType == PjlHeaderType.WINDOWS) && !color)
+            if ((dbJob.PjlHeaderType == PjlHeaderType.UNKNOWN) && !color)
             {
                 makePreviewGrayscale = true;
             }
@@ -989,7 +989,7 @@ namespace quaravan.WebServer.Ewb
                     "dbJob == null");
             }
 
-            if (job == null || job.Creator == CreatorType.DEVICE)
+            if (job == null || job.Creator == CreatorType.UNKNOWN)
             {
                 retObj.Add("error", Text.GetTextEwb("ewb.print.details.error.preview", lang));
                 return retObj;
@@ -1030,7 +1030,7 @@ namespace quaravan.WebServer.Ewb
             {
                 if (Config.EnablePrintPreview)
                 {
-                    if (job.Creator == CreatorType.EWB)
+                    if (job.Creator == CreatorType.WEB_UPLOAD)
                     {
                         // BM-162: preview already created when job was uploaded
                         if (Directory.Exists(Application.PrintPreviewAbsoluteDir))

@@ -31,7 +31,7 @@ namespace quaravan.WebServer.Ewb
             string jobDetails = request.GetParam("jobDetails");
             bool printAndKeep;
             bool.TryParse(request.GetParam("printAndKeep"), out printAndKeep);
-            EwbJoblistSort sortOrder = EnumUtil.Parse(request.GetParam("sort_order"), EwbJoblistSort.DesDocumentName);
+            EwbJoblistSort sortOrder = EnumUtil.Parse(request.GetParam("sort_order"), EwbJoblistSort.DocumentNameDesc);
 
             Dictionary<string, JobDetails> jobDetailList = ParseJobDetails(ip, jobDetails);
 
@@ -184,7 +184,7 @@ namespace quaravan.WebServer.Ewb
                                 }
                             }
 
-                            if (session.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED)
+                            if (session.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
                             {
                                 print.SetColor = EbxRenderModes.GRAYSCALE;
                                 manualOverrideColor = "No color rights. Changed to GRAYSCALE.";                                
@@ -302,19 +302,19 @@ namespace quaravan.WebServer.Ewb
         {
             switch (sortOrder)
             {
-                case EwbJoblistSort.AscDocumentName:
+                case EwbJoblistSort.DocumentNameAsc:
                     printJobs = printJobs.OrderBy(x => x.DocumentName).ToList();
                     break;
 
-                case EwbJoblistSort.DesDocumentName:
+                case EwbJoblistSort.DocumentNameDesc:
                     printJobs = printJobs.OrderByDescending(x => x.DocumentName).ToList();
                     break;
 
-                case EwbJoblistSort.AscOrderDate:
+                case EwbJoblistSort.DateTimeAsc:
                     printJobs = printJobs.OrderBy(x => x.Created).ToList();
                     break;
 
-                case EwbJoblistSort.DesOrderDate:
+                case EwbJoblistSort.DateTimeDesc:
                     printJobs = printJobs.OrderByDescending(x => x.Created).ToList();
                     break;
 
@@ -336,7 +336,7 @@ namespace quaravan.WebServer.Ewb
             string userBsonId = request.GetParam("userBsonId");
             string keep = request.GetParam("keep");
             string jobDetails = request.GetParam("jobDetails");
-            EwbJoblistSort sortOrder = EnumUtil.Parse(request.GetParam("sort_order"), EwbJoblistSort.DesOrderDate);
+            EwbJoblistSort sortOrder = EnumUtil.Parse(request.GetParam("sort_order"), EwbJoblistSort.DateTimeDesc);
             Dictionary<string, JobDetails> jobDetailList = ParseJobDetails(ip, jobDetails);
 
             string error = string.Empty;
@@ -376,7 +376,7 @@ namespace quaravan.WebServer.Ewb
 
                 // if the user has no color rights, we pull only BW jobs
                 bool pullOnlyBWJobs = false;
-                if (device.HideColorPrintIfNoRights && session.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED)
+                if (device.HideColorPrintIfNoRights && session.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
                 {
                     pullOnlyBWJobs = true;
                 }
@@ -483,7 +483,7 @@ namespace quaravan.WebServer.Ewb
                             manualOverrideColor = "ScriptConvertToBW active. Changed to GRAYSCALE.";
                         }
                     }
-                    if (session.Rights[EbxPermission.COLOR_PRINT] != EbxRightStatus.ALLOWED)
+                    if (session.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
                     {
                         print.SetColor = EbxRenderModes.GRAYSCALE;
                         manualOverrideColor = "No color rights. Changed to GRAYSCALE";
@@ -614,7 +614,7 @@ namespace quaravan.WebServer.Ewb
                     }
                 }
 
-                new quaravan.Core.Util.JobRemover().DeleteJobs(device, deleteJobs, EcoReason.EwbDeleteJob);
+                new quaravan.Core.Util.JobRemover().DeleteJobs(device, deleteJobs, EcoReason.DeletedByUser);
             }
             if (error.Length == 0)
             {
@@ -661,7 +661,7 @@ namespace quaravan.WebServer.Ewb
                         }
                         else if (value[0] == "duplexMode")
                         {
-                            jobDetail.ebxDuplexMode = EnumUtil.Parse(value[1], EbxDuplexMode.Undefined);
+                            jobDetail.ebxDuplexMode = EnumUtil.Parse(value[1], EbxDuplexMode.None);
                         }
                         else if (value[0] == "stapleMode")
                         {

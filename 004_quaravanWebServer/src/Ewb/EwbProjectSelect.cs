@@ -64,18 +64,18 @@ namespace quaravan.WebServer.Ewb
       string op = request.GetParam("op");
       string projectObjectId = request.GetParam("projectObjectId");
       string objectId = request.GetParam("objectId");
-      ProjectSearchMode searchMode = ProjectSearchMode.NotSet;
-      if (request.GetParam("searchMode") == string.Empty) { searchMode = ProjectSearchMode.NotSet; }
+      ProjectSearchMode searchMode = ProjectSearchMode.None;
+      if (request.GetParam("searchMode") == string.Empty) { searchMode = ProjectSearchMode.None; }
       else { searchMode = EnumUtil.Parse<ProjectSearchMode>(request.GetParam("searchMode")); }
 
       //project count and search mode
       long projectCount = 0;
       string bottom;
-      if (searchMode == ProjectSearchMode.NotSet)
+      if (searchMode == ProjectSearchMode.None)
       {
         //check count of visible projects
         projectCount = DataBase.ProjectFactory.GetUserAndGlobalCount(user.ProjectSettings.ProjectIds);
-        searchMode = ProjectSearchMode.UserAndGlobalProject;
+        searchMode = ProjectSearchMode.Project;
         if (projectCount == 0)
         {
           if (user.ProjectSettings.Required)
@@ -88,13 +88,13 @@ namespace quaravan.WebServer.Ewb
           }
         }
       }
-      else if (searchMode == ProjectSearchMode.UserAndGlobalProject || searchMode == ProjectSearchMode.UserAndGlobalProjectBySort)
+      else if (searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.Project)
       {
         IProject project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(objectId));
         projectCount = project.SubprojectCount();
         projectObjectId = objectId;
         //search mode
-        searchMode = ProjectSearchMode.UserAndGlobalSubproject;
+        searchMode = ProjectSearchMode.Subproject;
         if (projectCount == 0)
         {
           //save the last seletions
@@ -106,7 +106,7 @@ namespace quaravan.WebServer.Ewb
           return new EwbSelect().GetPage(request);
         }
       }
-      else if (searchMode == ProjectSearchMode.UserAndGlobalSubproject || searchMode == ProjectSearchMode.UserAndGlobalSubprojectBySort)
+      else if (searchMode == ProjectSearchMode.Subproject || searchMode == ProjectSearchMode.Subproject)
       {
         //save the last seletions
         session.Project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(projectObjectId)).Name;
@@ -119,7 +119,7 @@ namespace quaravan.WebServer.Ewb
 
       //draw the page
       bottom = "";
-      if (session.Status == EbxSessionStatus.WaitingForProjectSelect && op == string.Empty)
+      if (session.Status == EbxSessionStatus.NeedProject && op == string.Empty)
       {
         bottom = GetHeader(request) + "<body>" + new EwbHead().GetPage(request, false, true, false, true, false);
       }
@@ -206,14 +206,14 @@ namespace quaravan.WebServer.Ewb
       //prepare JSon with result
       JObject result = new JObject();
 
-      if (searchMode == ProjectSearchMode.UserAndGlobalProject || searchMode == ProjectSearchMode.UserAndGlobalProjectBySort)
+      if (searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.Project)
       {
         //get logged user
         IUser user = DataBase.UserFactory.FindByOID(DataBase.Oid.Parse(userBsonId));
 
         //find projects
         long projectsTotal = 0;
-        List<IProject> projects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, search, true, page * perPage, perPage, searchMode == ProjectSearchMode.UserAndGlobalProjectBySort, out projectsTotal);
+        List<IProject> projects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, search, true, page * perPage, perPage, searchMode == ProjectSearchMode.Project, out projectsTotal);
 
         if (page == 0)
         {
@@ -264,13 +264,13 @@ namespace quaravan.WebServer.Ewb
           }
         }
       }
-      else if (searchMode == ProjectSearchMode.UserAndGlobalSubproject || searchMode == ProjectSearchMode.UserAndGlobalSubprojectBySort)
+      else if (searchMode == ProjectSearchMode.Subproject || searchMode == ProjectSearchMode.Subproject)
       {
         //find project
         List<ISubproject> subprojects = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(projectObjectId)).Subprojects;
 
         //sort by description
-        if (searchMode == ProjectSearchMode.UserAndGlobalSubprojectBySort)
+        if (searchMode == ProjectSearchMode.Subproject)
         {
           subprojects.Sort(delegate (ISubproject x, ISubproject y) {
             string xSort = x.Description == "" ? "zzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzz" : x.Description;
@@ -283,7 +283,7 @@ namespace quaravan.WebServer.Ewb
         int foundIndex = 0;
         foreach (ISubproject found_sb in subprojects)
         {
-          if (searchMode == ProjectSearchMode.UserAndGlobalSubproject)
+          if (searchMode == ProjectSearchMode.Subproject)
           {
             if (found_sb.Name.ToLower().StartsWith(search.ToLower()))
             {
@@ -294,7 +294,7 @@ namespace quaravan.WebServer.Ewb
               }
             }
           }
-          else if (searchMode == ProjectSearchMode.UserAndGlobalSubprojectBySort)
+          else if (searchMode == ProjectSearchMode.Subproject)
           {
             Logger.General().Info(deviceIp, found_sb.Description.ToLower() + " --> " + search.ToLower());
             if (found_sb.Description.ToLower().StartsWith(search.ToLower()))

@@ -51,14 +51,14 @@ namespace quaravan.WebServer.Ewb
             }
 
             IEbxSession dbSession = DataBase.EbxSessionFactory.GetOrCreateSession(dbDevice, dbUser);
-            if (dbSession.Status == EbxSessionStatus.ProjectRequested)
+            if (dbSession.Status == EbxSessionStatus.NeedProject)
             {
                 if(dbSession.Project == String.Empty) return new EwbMessage().GetPage(request, Text.GetTextEwb("ewb.info", language), Text.GetTextEwb("ewb.project.message.need_project", language), "project_select", true);
                 return new EwbMessage().GetPage(request, Text.GetTextEwb("ewb.info", language), Text.GetTextEwb("ewb.project.message.need_relogin", language), "select");
             }
 
             // page for active jobs
-            if (dbSession.Status == EbxSessionStatus.ActiveJob)
+            if (dbSession.Status == EbxSessionStatus.ActiveJobs)
             {
                 List<IEbxWorkflow> activeJobs = DataBase.EbxWorkflowFactory.GetActiveJobs(dbUser);
                 string activeJobsText = Text.GetTextEwb("ewb.info.active_jobs", language) + "<br>";
@@ -89,7 +89,7 @@ namespace quaravan.WebServer.Ewb
             }
             
             // page for no balance
-            if (dbUser.AccountingType == UserAccType.Prepaid || dbUser.AccountingType == UserAccType.CreditCard)
+            if (dbUser.AccountingType == UserAccType.Balance || dbUser.AccountingType == UserAccType.Balance)
             {
                 BalanceChecker balanceChecker = new BalanceChecker();
                 if(!balanceChecker.HasUserEnoughBalanceToLogin(dbUser, dbDevice))
@@ -127,7 +127,7 @@ namespace quaravan.WebServer.Ewb
             }
 
             bool hideColorPrint = false;
-            if (dbDevice.HideColorPrintIfNoRights && dbSession.Rights[EbxPermission.DoPrintColour] != EbxRightStatus.Ok)
+            if (dbDevice.HideColorPrintIfNoRights && dbSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
             {
                 hideColorPrint = true;
             }
@@ -137,14 +137,14 @@ namespace quaravan.WebServer.Ewb
 
             string disabledPrintAll = "";
             Dictionary<EbxPermission, EbxRightStatus> rights = dbSession.Rights;
-            if (jobCount == 0 || rights[EbxPermission.AccessLock] != EbxRightStatus.Ok) disabledPrintAll = "disabled";
+            if (jobCount == 0 || rights[EbxPermission.AllowLogin] != EbxRightStatus.OK) disabledPrintAll = "disabled";
 
             Logger.General().Info(dbDevice.UniqueIdentifier, "jobCount=" + jobCount.ToString() + " disabledPrint=" + disabledPrint + " dbDevice=" + dbDevice.UniqueIdentifier + " dbUser=" + dbUser.Name + " hideColor=" + hideColorPrint.ToString());
 
             bool back = false;
             bool.TryParse(request.GetParam("back"), out back);
 
-            if (dbUser.Ewb.DirectlyToJoblist && !dbUser.ProjectSettings.Use && rights[EbxPermission.AccessLock] == EbxRightStatus.Ok && back == false) return new EwbPrintSelect().GetPage(request);
+            if (dbUser.Ewb.DirectlyToJoblist && !dbUser.ProjectSettings.Use && rights[EbxPermission.AllowLogin] == EbxRightStatus.OK && back == false) return new EwbPrintSelect().GetPage(request);
 
             string projectString = dbSession.Project == string.Empty ? string.Empty : dbSession.Project;
             projectString += dbSession.Subproject == string.Empty ? string.Empty : " - " + dbSession.Subproject;
@@ -196,34 +196,34 @@ namespace quaravan.WebServer.Ewb
             }
 
             // red message
-            if (rights[EbxPermission.AccessLock] != EbxRightStatus.Ok)
+            if (rights[EbxPermission.AllowLogin] != EbxRightStatus.OK)
             {
                 page += "<div id='div_message_print_disabled'>";
                 page += Text.GetTextEwb("ewb.select.no_printing", language) + " ";
-                switch (rights[EbxPermission.AccessLock])
+                switch (rights[EbxPermission.AllowLogin])
                 {
-                    case EbxRightStatus.NotOkExplicitUser:
+                    case EbxRightStatus.NoPermUser:
                         page += Text.GetTextEwb("ewb.select.no_perm_user", language);
                         break;
-                    case EbxRightStatus.NotOkExplicitDepartment:
+                    case EbxRightStatus.NoPermDepartment:
                         page += string.Format(Text.GetTextEwb("ewb.select.no_perm_department", language), dbUser.DepartmentName);
                         break;
-                    case EbxRightStatus.NotOkExplicitAD:
+                    case EbxRightStatus.NoPermGroup:
                         page += Text.GetTextEwb("ewb.select.no_perm_group", language);
                         break;
-                    case EbxRightStatus.NotOkExplicit:
+                    case EbxRightStatus.NoPermUser:
                         page += Text.GetTextEwb("ewb.select.no_perm_group_entra_id", language);
                         break;
-                    case EbxRightStatus.NotOkExplicitDevice:
+                    case EbxRightStatus.NoPermDevice:
                         page += Text.GetTextEwb("ewb.select.no_perm_device", language);
                         break;
-                    case EbxRightStatus.NotOkExplicitNoQuotaUser:
+                    case EbxRightStatus.NoQuotaUser:
                         page += Text.GetTextEwb("ewb.select.no_quota_user", language);
                         break;
-                    case EbxRightStatus.NotOkExplicitNoQuotaDepartment:
+                    case EbxRightStatus.NoQuotaDepartment:
                         page += string.Format(Text.GetTextEwb("ewb.select.no_quota_department", language), dbUser.DepartmentName);
                         break;
-                    case EbxRightStatus.NotOkExplicitNoQuotaDevice:
+                    case EbxRightStatus.NoQuotaDevice:
                         page += Text.GetTextEwb("ewb.select.no_quota_device", language);
                         break;
                 }

@@ -709,7 +709,7 @@ namespace quaravan.WebServer.Ewb
 					{
 						deviceState += Text.GetTextEwb("ewb.snmp.warning", lang);
 					}
-					else if (deviceStatus == DeviceStatus.Low)
+					else if (deviceStatus == DeviceStatus.LowPaper)
 					{
 						deviceState += Text.GetTextEwb("ewb.snmp.low_paper", lang);
 					}
@@ -760,7 +760,7 @@ namespace quaravan.WebServer.Ewb
 
 						statusLine += "<td><div class='div_paper_level' style='background-position: 0px " + y + "px;'></div></td>";
 
-						string paperFormat = drawer.PaperFormat == PaperFormat.None ? "??" : drawer.PaperFormat.ToString();
+						string paperFormat = drawer.PaperFormat == PaperFormat.Unknown ? "??" : drawer.PaperFormat.ToString();
 
 						if (drawer.Level > 25)
 						{
@@ -834,7 +834,7 @@ namespace quaravan.WebServer.Ewb
 					{
 						deviceState += Text.GetTextEwb("ewb.snmp.warning", lang);
 					}
-					else if (deviceStatus == DeviceStatus.Low)
+					else if (deviceStatus == DeviceStatus.LowPaper)
 					{
 						deviceState += Text.GetTextEwb("ewb.snmp.low_paper", lang);
 					}

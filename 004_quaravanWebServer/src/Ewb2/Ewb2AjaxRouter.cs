@@ -39,6 +39,14 @@ namespace quaravan.WebServer.Ewb2
 		/// </summary>
 		private static readonly string[] nonLoggedQueries = { "EwbUpdateHeadAndStatus", "EwbGetBalance", "EwbRefreshEwbSinglePrintStatus", "EwbSaveDebugLogs" };
 
+		/// <summary>
+		/// EWB2 requests never carry a session; AjaxRouterBase sends them to the two-argument form.
+		/// </summary>
+		internal override JObject GetResponseForQuery(string query, WebSessionBase session, WebRequestArguments args, WebRequest request)
+		{
+			return null;
+		}
+
 		internal override JObject GetResponseForQuery(string query, WebRequest request)
 		{
 			var device = Ewb2Tools.GetDevice(request);

@@ -49,7 +49,7 @@ namespace quaravan.WebServer.Ewb2
                     {
                         DataBase.JobFactory.ResetEwbSinglePrint(device, user, "WorkflowDeleteOnLogout");
 
-                        if(user.AccountingType == UserAccType.EbxAccount)
+                        if(user.AccountingType == UserAccType.Protocol)
                             session.BudgetInternal = 0;
 
                         // This setting is only reached when WorkflowDeleteOnLogout is on.
@@ -68,7 +68,7 @@ namespace quaravan.WebServer.Ewb2
                     {
                         // The user can Quit the eWB app. In cookie control there is a switch that can be enabled if the user
                         // want to keep requests on the device after he gets logout.
-                        if(user.AccountingType == UserAccType.EbxAccount)
+                        if(user.AccountingType == UserAccType.Protocol)
                             session.BudgetInternal = 0;
                     }
                 }

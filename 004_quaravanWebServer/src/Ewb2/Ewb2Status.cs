@@ -40,10 +40,10 @@ namespace quaravan.WebServer.Ewb2
                         {
                             int remainingPaperQuantity = (int)drawerJObject["remaining_paper_quantity"];
                             // A missing size or an unparsable value falls back to Other.
-                            PaperFormat paperFormat = PaperFormat.Other;
+                            PaperFormat paperFormat = PaperFormat.Unknown;
                             if (drawerJObject.ContainsKey("oriented_paper_size") && (drawerJObject["oriented_paper_size"] as JObject).ContainsKey("paper_size"))
                             {
-                                paperFormat = EnumUtil.Parse((string)drawerJObject["oriented_paper_size"]["paper_size"], PaperFormat.Other);
+                                paperFormat = EnumUtil.Parse((string)drawerJObject["oriented_paper_size"]["paper_size"], PaperFormat.Unknown);
                             }
 
                             device.SetDrawer(drawerNumber, remainingPaperQuantity, paperFormat);

@@ -29,7 +29,7 @@ namespace quaravan.WebServer.Ewb2
             {
                 isEbCloud = true;
                 identifier = serialNumber;
-                device = DataBase.DeviceFactory.FindBySerialNumber(identifier, DeviceType.Ewb2);
+                device = DataBase.DeviceFactory.FindBySerialNumber(identifier, DeviceType.EbCloud);
                 return;
             }
             else
@@ -104,14 +104,14 @@ namespace quaravan.WebServer.Ewb2
                     return null;
                 }
 
-                var device = DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.Ewb2);
+                var device = DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.EbCloud);
                 if (device == null)
                 {
                     // Automatically create the device when the ldap password matches
                     var ldapPass = request.GetParam(LdapPass);
                     if (!string.IsNullOrEmpty(ldapPass) && Config.LdapAdminPass.Equals(ldapPass))
                     {
-                        device = DataBase.DeviceFactory.Create(serialNumber, DeviceType.Ewb2);
+                        device = DataBase.DeviceFactory.Create(serialNumber, DeviceType.EbCloud);
                         device.License = true;
                         device.CreateEbx();
                         if (device.License)
@@ -212,7 +212,7 @@ namespace quaravan.WebServer.Ewb2
 
         internal static JObject ChangeJobStatus(string jsonString, IDevice device)
         {
-            string statusPrinting = PrintJobStatus.Printing.ToString().ToLower();
+            string statusPrinting = PrintJobStatus.Transfer.ToString().ToLower();
             string statusError = PrintJobStatus.Error.ToString().ToLower();
             JObject json = JObject.Parse(jsonString);
 
@@ -237,7 +237,7 @@ namespace quaravan.WebServer.Ewb2
                 if (jobStatus.ToLower() == statusPrinting)
                 {
                     if (job.PrintOrNull.Status != PrintJobStatus.Error || new Version(device.AppVersion) < new Version(2, 3, 8)) // old clients does not support error as starting point for jobs
-                        job.PrintOrNull.Status = PrintJobStatus.Printing;
+                        job.PrintOrNull.Status = PrintJobStatus.Transfer;
                 }
                 else if (jobStatus.ToLower() == statusError)
                 {
@@ -247,7 +247,7 @@ namespace quaravan.WebServer.Ewb2
                 }
                 else if (jobStatus.ToLower() == FIXED)
                 {
-                    job.PrintOrNull.Status = PrintJobStatus.Printing;
+                    job.PrintOrNull.Status = PrintJobStatus.Transfer;
                 }
                 else
                     Logger.General().Error(jobId, "Could not set unknown status for job: {0}", jobStatus);

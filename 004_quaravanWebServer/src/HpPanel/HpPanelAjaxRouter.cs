@@ -20,6 +20,13 @@ using quaravan.WebServer.Web.Session;
 
 namespace quaravan.WebServer.HpPanel {
 	internal sealed class HpPanelAjaxRouter : AjaxRouterBase {
+		/// <summary>
+		/// Panel requests never carry a session; AjaxRouterBase sends them to the two-argument form.
+		/// </summary>
+		internal override JObject GetResponseForQuery(string query, WebSessionBase session, WebRequestArguments args, Web.Request.WebRequest request) {
+			return null;
+		}
+
 	    internal override JObject GetResponseForQuery(string query, Web.Request.WebRequest request) {
 	 
 			var ip = HpPanelTools.GetIp(request);
@@ -162,7 +169,7 @@ namespace quaravan.WebServer.HpPanel {
 				user = ProcessLogin(request, device);
 				if (user != null) {
 					device.FailedAttemptsCount = 0;
-					HpLoginLogout.LoginEmbedded(device, user, remoteLogin, HpLoginCaller.HPPanelAjax);					
+					HpLoginLogout.LoginEmbedded(device, user, remoteLogin, HpLoginCaller.AjaxLogin);					
 					return WebTools.CreateSuccessJson(Text.GetText("hp.panel.credentials.login.success"));
 				}
 			} catch (AuthException aexc) {
@@ -249,10 +256,10 @@ namespace quaravan.WebServer.HpPanel {
 
 						switch (device.HpOrNull.LoginType) {
 							case EHpPanelLoginType.Embedded:
-								HpLoginLogout.LoginEmbedded(device, user, true, HpLoginCaller.HPPanelAjaxCardSelfAssign);
+								HpLoginLogout.LoginEmbedded(device, user, true, HpLoginCaller.CardSelfAssignment);
 								break;
 							case EHpPanelLoginType.Internal:
-								HpLoginLogout.Login(device, user, (ITerminalSession) null, HpLoginCaller.HPPanelAjaxCardSelfAssign);
+								HpLoginLogout.Login(device, user, (ITerminalSession) null, HpLoginCaller.CardSelfAssignment);
 								break;
 						}
 

@@ -67,7 +67,7 @@ namespace quaravan.WebServer.HpPanel
             {
                 // Each copy job of this session is stopped before its record is removed. If
                 // stopping throws, that job and the rest stay recorded and an error is returned.
-                foreach (IHpJob Job in HpJobFactory.FindBySession(Session, HpJobType.Copy))
+                foreach (IHpJob Job in HpJobFactory.FindBySession(Session, HpJobType.COPY))
                 {
                     HpJobStopper.CancelCopyJob(Session, Job);
                     HpJobFactory.RemoveHpJob(Job);

@@ -72,7 +72,7 @@ namespace quaravan.WebServer.HpPanel
                 pageName = "welcome";
             }
 
-            if (device.HpOrNull.LastPage == HpPage.USER_COLLECTION)
+            if (device.HpOrNull.LastPage == HpPage.CREDENTIALS)
             {
                 pageName = "login";
             }
@@ -262,7 +262,7 @@ namespace quaravan.WebServer.HpPanel
                         html.AddImageParam("edit.png", Application.HpPanelDirectory + "/images/assets/edit.png");
 
                         response.Message = html.GetHtml(pageName, "printjobs.html");
-                        device.HpOrNull.LastPage = HpPage.PRINTJOBS;
+                        device.HpOrNull.LastPage = HpPage.PRINT;
                         break;
                     }
                 case "project_selection":
@@ -370,13 +370,13 @@ namespace quaravan.WebServer.HpPanel
 
                         response.Message = html.GetHtml(pageName, "welcome.html");
 
-                        if (device.HpOrNull.LastPage == HpPage.MANUAL ||
+                        if (device.HpOrNull.LastPage == HpPage.LOGIN ||
                             device.HpOrNull.LastPage == HpPage.CARD_SELF_ASSIGNMENT)
                         {
                             // Logout the user, when the welcome mask will be displayed.
                             // This is normaly the case when the mask is coming from a
                             // Cancel Button Action.
-                            HpLoginLogout.Logout(device, HpLogoutCaller.WELCOME, pageName);
+                            HpLoginLogout.Logout(device, HpLogoutCaller.SignoutNotification, pageName);
                         }
 
                         device.HpOrNull.LastPage = HpPage.WELCOME;

@@ -101,16 +101,16 @@ namespace quaravan.WebServer.HpPanel {
                     }
 
                     //force_duplex, two-sided output forced by the administrator
-                    if (job.DuplexMode == EbxDuplexMode.DUPLEX_NORMAL)
+                    if (job.DuplexMode == EbxDuplexMode.DuplexBook)
                     {
                         if (PrintSettingsChecker.CheckForceDuplex(job, device))
                         {
-                            print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                            print.SetDuplex = EbxDuplexMode.DuplexBook;
                             reasonInfoDuplex = "force_duplex active. Changed to DuplexBook.";
                         }
                         if (job.ScriptConvertToDuplex)
                         {
-                            print.SetDuplex = EbxDuplexMode.DUPLEX_BOOK;
+                            print.SetDuplex = EbxDuplexMode.DuplexBook;
                             reasonInfoDuplex = "ScriptConvertToDuplex active. Changed to DuplexBook.";
                         }
                     }
@@ -165,15 +165,15 @@ namespace quaravan.WebServer.HpPanel {
                     jobsForRelease.Add(job);
                 }
 
-                if (user.AccountingType==UserAccType.TOTAL)
+                if (user.AccountingType==UserAccType.Quota)
 				{
 					QuotaChecker quotaChecker = new QuotaChecker();
                     if (quotaChecker.CheckTotalQuota(user, device, jobsForRelease))
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.UNLIMITED;
+                        user.ReducingBalanceType = ReduceBalanceType.None;
                     } else if (CheckBalance(user, device, jobsForRelease))
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.LIMITED;
+                        user.ReducingBalanceType = ReduceBalanceType.Balance;
                     } else 
                     {
                         errorMessage += Text.GetText("notification.reason.no_quota_balance");
@@ -299,16 +299,16 @@ namespace quaravan.WebServer.HpPanel {
                     }
 
                     //force_duplex, two-sided output forced by the administrator
-                    if (job.HpDuplexMode == HpDuplexMode.DUPLEX_NORMAL)
+                    if (job.HpDuplexMode == HpDuplexMode.DuplexBook)
                     {
                         if (PrintSettingsChecker.CheckForceDuplex(job, device))
                         {
-                            print.SetHpDuplex = HpDuplexMode.DUPLEX_BOOK;
+                            print.SetHpDuplex = HpDuplexMode.DuplexBook;
                             reasonInfoDuplex = "force_duplex active. Changed to DuplexBook.";
                         }                        
                         if (job.ScriptConvertToDuplex)
                         {
-                            print.SetHpDuplex = HpDuplexMode.DUPLEX_BOOK;
+                            print.SetHpDuplex = HpDuplexMode.DuplexBook;
                             reasonInfoDuplex = "ScriptConvertToDuplex active. Changed to DuplexBook.";
                         }
                     }
@@ -362,16 +362,16 @@ namespace quaravan.WebServer.HpPanel {
 
                     jobsForPrint.Add(job);
 				}
-                if (user.AccountingType == UserAccType.TOTAL)
+                if (user.AccountingType == UserAccType.Quota)
                 {
                     QuotaChecker quotaChecker = new QuotaChecker();
                     if (quotaChecker.CheckTotalQuota(user, device, jobsForPrint))
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.UNLIMITED;
+                        user.ReducingBalanceType = ReduceBalanceType.None;
                     }
                     else if (CheckBalance(user, device, jobsForPrint))
                     {
-                        user.ReducingBalanceType = ReduceBalanceType.LIMITED;
+                        user.ReducingBalanceType = ReduceBalanceType.Balance;
                     }
                     else
                     {
@@ -471,7 +471,7 @@ namespace quaravan.WebServer.HpPanel {
                     }
 
                 JobRemover remover = new JobRemover();
-                remover.DeleteJobs(device, jobs, EcoReason.UNDEFINED);
+                remover.DeleteJobs(device, jobs, EcoReason.Empty);
                 
             }
             else
@@ -715,7 +715,7 @@ namespace quaravan.WebServer.HpPanel {
 
             string filename = Application.HpPrintPreviewRelativeDir + filenameJustPage;
 
-            if (job.PJL == PrintJobLanguage.PCL_XL || job.PJL == PrintJobLanguage.PCL_XL_COLOR)
+            if (job.PJL == PrintJobLanguage.PCLXL || job.PJL == PrintJobLanguage.PCLXL)
             {
                 if (LocalPrintPreview.EncryptPCL == true)
                 {

@@ -34,7 +34,7 @@ namespace quaravan.WebServer.HpPanel {
 			var favoritesOnly = request.Parameters.GetBool("favorites_only", false);
 
 			return ProjectHelper.SearchProjectByUser(
-			    searchQuery, user, favoritesOnly, page, lines,  ProjectSearchMode.StartsWith);
+			    searchQuery, user, favoritesOnly, page, lines,  ProjectSearchMode.Project);
 		}
 
 		public JObject DoSelectProject(WebRequest request, IUser user, IEbxSession session) {

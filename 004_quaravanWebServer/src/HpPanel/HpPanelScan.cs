@@ -40,7 +40,7 @@ namespace quaravan.WebServer.HpPanel
 
                 // Any scanType other than exactly "Email", including a missing one, starts a
                 // network scan.
-                HpJobType JobType = (request.GetParam("scanType") == "Email") ? HpJobType.Email : HpJobType.Network;
+                HpJobType JobType = (request.GetParam("scanType") == "Email") ? HpJobType.SCAN_4_MAIL : HpJobType.SCAN_4_NET;
                 string ScanOptions = request.GetParam("scanOptions");
                 if (Device.IsLicensedOrTrial())
                 {
@@ -73,13 +73,13 @@ namespace quaravan.WebServer.HpPanel
                 // Email jobs of this session are cancelled first, then network jobs. Each job is
                 // stopped before its record is removed. If stopping throws, that job and all later
                 // ones stay recorded.
-                foreach (IHpJob Job in HpJobFactory.FindBySession(Session2, HpJobType.Email))
+                foreach (IHpJob Job in HpJobFactory.FindBySession(Session2, HpJobType.SCAN_4_MAIL))
                 {
                     HpJobStopper.CancelScanJob(Session, Job);
                     HpJobFactory.RemoveHpJob(Job);
                 }
 
-                foreach (IHpJob Job in HpJobFactory.FindBySession(Session2, HpJobType.Network))
+                foreach (IHpJob Job in HpJobFactory.FindBySession(Session2, HpJobType.SCAN_4_NET))
                 {
                     HpJobStopper.CancelScanJob(Session, Job);
                     HpJobFactory.RemoveHpJob(Job);

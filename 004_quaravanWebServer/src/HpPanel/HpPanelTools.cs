@@ -112,51 +112,51 @@ namespace quaravan.WebServer.HpPanel
           jobJson.Add( "job_id", job.JobId );
           jobJson.Add( "type", job.Type.ToString() );
           switch( job.Type ) {
-            case HpJobType.PrintJob:
+            case HpJobType.PRINT:
               copyJob = DataBase.JobFactory.FindByJobId( job.JobId );
               if( copyJob != null ) {
                 string? documentName = copyJob.DocumentName;
                 jobJson.Add( "type_message", String.Format( Text.GetTextEwb( "hp.panel.process_screen.print" ), documentName ) );
               }
               break;
-            case HpJobType.CopyJob:
+            case HpJobType.COPY:
               jobJson.Add( "type_message", Text.GetTextEwb( "hp.panel.process_screen.copy" ) );
               break;
-            case HpJobType.SendToEmail:
-            case HpJobType.SendToFolder:
+            case HpJobType.SCAN_4_MAIL:
+            case HpJobType.SCAN_4_NET:
               jobJson.Add( "type_message", Text.GetTextEwb( "hp.panel.process_screen.scan" ) );
               break;
           }
           switch( job.Status ) {
-            case HpJobStatus.JobCreated:
-            case HpJobStatus.JobPrepared:
-              if( job.Type == HpJobType.PrintJob ) {
-                jobJson.Add( "status", HpJobStatus.JobPrepared.ToString() );
+            case HpJobStatus.Ready:
+            case HpJobStatus.Ready:
+              if( job.Type == HpJobType.PRINT ) {
+                jobJson.Add( "status", HpJobStatus.Ready.ToString() );
                 jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_transfer" ) );
               } else {
-                jobJson.Add( "status", HpJobStatus.JobRunning.ToString() );
+                jobJson.Add( "status", HpJobStatus.Printing.ToString() );
                 jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_printing" ) );
               }
               break;
-            case HpJobStatus.JobRunning:
-              jobJson.Add( "status", HpJobStatus.JobRunning.ToString() );
+            case HpJobStatus.Printing:
+              jobJson.Add( "status", HpJobStatus.Printing.ToString() );
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_printing" ) );
               break;
-            case HpJobStatus.JobError:
-              jobJson.Add( "status", HpJobStatus.JobError.ToString() );
+            case HpJobStatus.Error:
+              jobJson.Add( "status", HpJobStatus.Error.ToString() );
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_error" ) );
               break;
-            case HpJobStatus.JobCanceling:
-              jobJson.Add( "status", HpJobStatus.JobCanceling.ToString() );
+            case HpJobStatus.CancelStarted:
+              jobJson.Add( "status", HpJobStatus.CancelStarted.ToString() );
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_cancel_started" ) );
               break;
-            case HpJobStatus.JobCanceled:
-              jobJson.Add( "status", HpJobStatus.JobCanceled.ToString() );
+            case HpJobStatus.Cancelled:
+              jobJson.Add( "status", HpJobStatus.Cancelled.ToString() );
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_canceled" ) );
               break;
-            case HpJobStatus.JobEnded:
-            case HpJobStatus.JobEndedWithError:
-              jobJson.Add( "status", HpJobStatus.JobEnded.ToString() );
+            case HpJobStatus.Printed:
+            case HpJobStatus.Error:
+              jobJson.Add( "status", HpJobStatus.Printed.ToString() );
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_finished" ) );
               break;
           }
@@ -171,7 +171,7 @@ namespace quaravan.WebServer.HpPanel
           jobsJSON.Add( jobJson );
         }
         json.Add( "jobs", jobsJSON );
-        if( jobs.Exists( hpJob => hpJob.Status == HpJobStatus.JobCanceling || hpJob.Status == HpJobStatus.JobCanceled ) ) {
+        if( jobs.Exists( hpJob => hpJob.Status == HpJobStatus.CancelStarted || hpJob.Status == HpJobStatus.Cancelled ) ) {
           json.Add( "jobs_cancelled", true );
         }
         return json;

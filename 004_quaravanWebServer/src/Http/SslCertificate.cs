@@ -76,7 +76,7 @@ namespace quaravan.WebServer.Http
         {
           Logger.System().Info("Generating new WebServer certificate...");
           certificate = SslCertificateBuilder.Build(Config.IpAddress, "", Config.IpAddressExternal == "" ? (string) null : Config.IpAddressExternal);
-          Config.WebSslCertificate = certificate.Export(X509ContentType.Pfx);
+          Config.WebSslCertificate = certificate.Export(X509ContentType.Pfx, "");
         }
         certificate = new X509Certificate2(Config.WebSslCertificate, "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
       }
@@ -132,6 +132,10 @@ namespace quaravan.WebServer.Http
     }
     public void InstallCertificate(int port, X509Certificate2 certificate)
     {
+      // Port bindings (netsh, httpcfg) exist on Windows only; elsewhere the servers' own SslStream
+      // takes the certificate from GetCertificate.
+      if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+        return;
       X509Store x509Store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
       x509Store.Open(OpenFlags.ReadWrite);
       x509Store.Add(certificate);
@@ -175,6 +179,8 @@ namespace quaravan.WebServer.Http
 
     public void RemoveCertificate(int port)
     {
+      if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+        return;
       ProcessStartInfo startInfo = new ProcessStartInfo();
       startInfo.UseShellExecute = false;
       startInfo.CreateNoWindow = true;

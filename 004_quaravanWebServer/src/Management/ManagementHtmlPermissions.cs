@@ -43,14 +43,14 @@ public class ManagementHtmlPermissions : HtmlPermissionsBase
 		// The product value "both" counts as tallezo here and as mops on the next line. For example,
 		// with mops, Mops_and_BririTo, MopsOnly and Mops_or_Pro are on, while Tallezo_and_BririTo and
 		// bririToOnly are off.
-		Tallezo_and_BririTo = new HtmlPermission ("TALLEZO_bririTo", (Application.CSProduct == CSProduct.both) || (Application.CSProduct == CSProduct.tallezo));
-		Mops_and_BririTo = new HtmlPermission ("MOPS_bririTo", (Application.CSProduct == CSProduct.both) || (Application.CSProduct == CSProduct.mops));
-		MopsOnly = new HtmlPermission ("ONLY_MOPS", Application.CSProduct == CSProduct.mops);
+		Tallezo_and_BririTo = new HtmlPermission ("TALLEZO_bririTo", (Application.CSProduct == CSProduct.BRIRITO) || (Application.CSProduct == CSProduct.TALLEZO));
+		Mops_and_BririTo = new HtmlPermission ("MOPS_bririTo", (Application.CSProduct == CSProduct.BRIRITO) || (Application.CSProduct == CSProduct.MOPS));
+		MopsOnly = new HtmlPermission ("ONLY_MOPS", Application.CSProduct == CSProduct.MOPS);
 		// A pro installation turns this on whatever the product is, tallezo included.
-		Mops_or_Pro = new HtmlPermission ("MOPS_PRO", Application.CSProduct == CSProduct.mops || Installation.ProVersion);
-		TallezoOnly = new HtmlPermission ("ONLY_TALLEZO", Application.CSProduct == CSProduct.tallezo);
+		Mops_or_Pro = new HtmlPermission ("MOPS_PRO", Application.CSProduct == CSProduct.MOPS || Installation.ProVersion);
+		TallezoOnly = new HtmlPermission ("ONLY_TALLEZO", Application.CSProduct == CSProduct.TALLEZO);
 		// On only when the product is "both", not for tallezo or mops alone.
-		bririToOnly = new HtmlPermission ("ONLY_bririTo", Application.CSProduct == CSProduct.both);
+		bririToOnly = new HtmlPermission ("ONLY_bririTo", Application.CSProduct == CSProduct.BRIRITO);
 		DevelopmentMode = new HtmlPermission ("DEVELOPMENT_MODE", Config.DevelopmentMode);
 		NotDevelopmentMode = new HtmlPermission ("NOT_DEVELOPMENT_MODE", !Config.DevelopmentMode);
 		HpRemotePanelExpertSettingEnabled = new HtmlPermission ("HP_REMOTE_PANEL_EXPERT_SETTING_ENABLED", Config.HpRemotePanelEnabled);
@@ -81,45 +81,45 @@ public class ManagementHtmlPermissions : HtmlPermissionsBase
 			OperatorOnly = new HtmlPermission ("ONLY_OPERATOR", false);
 			// Each name is the role's text, lowercased. Templates look flags up by this name, and
 			// the grant branch produces the same text from role.RoleName.
-			User = new HtmlPermission ($"{AdminRole.user}".ToLower (), false);
-			Department = new HtmlPermission ($"{AdminRole.department}".ToLower (), false);
-			Permissions = new HtmlPermission ($"{AdminRole.permissions}".ToLower (), false);
-			Project = new HtmlPermission ($"{AdminRole.project}".ToLower (), false);
-			Domain = new HtmlPermission ($"{AdminRole.domain}".ToLower (), false);
-			Queue = new HtmlPermission ($"{AdminRole.queue}".ToLower (), false);
-			QueuePrint = new HtmlPermission ($"{AdminRole.queuePrint}".ToLower (), false);
-			QueueChangeUser = new HtmlPermission ($"{AdminRole.queueChangeUser}".ToLower (), false);
-			Solvimex = new HtmlPermission ($"{AdminRole.solvimex}".ToLower (), false);
-			Solvimex_esf = new HtmlPermission ($"{AdminRole.solvimex_esf}".ToLower (), false);
-			Hp = new HtmlPermission ($"{AdminRole.hp}".ToLower (), false);
-			Printers = new HtmlPermission ($"{AdminRole.printers}".ToLower (), false);
-			NetcardReader = new HtmlPermission ($"{AdminRole.netcardReader}".ToLower (), false);
-			MobilePrint = new HtmlPermission ($"{AdminRole.mobilePrint}".ToLower (), false);
-			DalvoVia = new HtmlPermission ($"{AdminRole.dalvoVia}".ToLower (), false);
-			LoadUp = new HtmlPermission ($"{AdminRole.loadUp}".ToLower (), false);
-			SmartOne = new HtmlPermission ($"{AdminRole.smartOne}".ToLower (), false);
-			Reports = new HtmlPermission ($"{AdminRole.reports}".ToLower (), false);
-			Accounting = new HtmlPermission ($"{AdminRole.accounting}".ToLower (), false);
-			General = new HtmlPermission ($"{AdminRole.general}".ToLower (), false);
-			SettingUser = new HtmlPermission ($"{AdminRole.settingUser}".ToLower (), false);
-			Dashboard = new HtmlPermission ($"{AdminRole.dashboard}".ToLower (), false);
-			Schedules = new HtmlPermission ($"{AdminRole.schedules}".ToLower (), false);
-			Rules = new HtmlPermission ($"{AdminRole.rules}".ToLower (), false);
-			ReaderProfiles = new HtmlPermission ($"{AdminRole.readerProfiles}".ToLower (), false);
-			Cashier = new HtmlPermission ($"{AdminRole.cashier}".ToLower (), false);
-			OnlyCashier = new HtmlPermission ($"{AdminRole.cashier}".ToLower (), false);
-			MainManagement = new HtmlPermission ($"{OtherRole.main_management}".ToLower (), false);
-			MainDevices = new HtmlPermission ($"{OtherRole.main_devices}".ToLower (), false);
-			MainReport = new HtmlPermission ($"{OtherRole.main_reports}".ToLower (), false);
-			MainSettings = new HtmlPermission ($"{OtherRole.main_settings}".ToLower (), false);
-			MainUserOrCashier = new HtmlPermission ($"{OtherRole.main_user_or_cashier}".ToLower (), false);
+			User = new HtmlPermission ($"{AdminRole.USER}".ToLower (), false);
+			Department = new HtmlPermission ($"{AdminRole.DEPARTMENT}".ToLower (), false);
+			Permissions = new HtmlPermission ($"{AdminRole.PERMISSIONS}".ToLower (), false);
+			Project = new HtmlPermission ($"{AdminRole.PROJECT}".ToLower (), false);
+			Domain = new HtmlPermission ($"{AdminRole.DOMAIN}".ToLower (), false);
+			Queue = new HtmlPermission ($"{AdminRole.QUEUE}".ToLower (), false);
+			QueuePrint = new HtmlPermission ($"{AdminRole.QUEUE_PRINT}".ToLower (), false);
+			QueueChangeUser = new HtmlPermission ($"{AdminRole.QUEUE_CHANGE_USER}".ToLower (), false);
+			Solvimex = new HtmlPermission ($"{AdminRole.SOLVIMEX}".ToLower (), false);
+			Solvimex_esf = new HtmlPermission ($"{AdminRole.SOLVIMEX_ESF}".ToLower (), false);
+			Hp = new HtmlPermission ($"{AdminRole.HP}".ToLower (), false);
+			Printers = new HtmlPermission ($"{AdminRole.PRINTERS}".ToLower (), false);
+			NetcardReader = new HtmlPermission ($"{AdminRole.NETCARD_READER}".ToLower (), false);
+			MobilePrint = new HtmlPermission ($"{AdminRole.MOBILE_PRINT}".ToLower (), false);
+			DalvoVia = new HtmlPermission ($"{AdminRole.TOUCH_ON}".ToLower (), false);
+			LoadUp = new HtmlPermission ($"{AdminRole.LOAD_UP}".ToLower (), false);
+			SmartOne = new HtmlPermission ($"{AdminRole.SMART_ONE}".ToLower (), false);
+			Reports = new HtmlPermission ($"{AdminRole.REPORTS}".ToLower (), false);
+			Accounting = new HtmlPermission ($"{AdminRole.ACCOUNTING}".ToLower (), false);
+			General = new HtmlPermission ($"{AdminRole.GENERAL}".ToLower (), false);
+			SettingUser = new HtmlPermission ($"{AdminRole.SETTING_USER}".ToLower (), false);
+			Dashboard = new HtmlPermission ($"{AdminRole.DASHBOARD}".ToLower (), false);
+			Schedules = new HtmlPermission ($"{AdminRole.SCHEDULES}".ToLower (), false);
+			Rules = new HtmlPermission ($"{AdminRole.RULES}".ToLower (), false);
+			ReaderProfiles = new HtmlPermission ($"{AdminRole.READER_PROFILES}".ToLower (), false);
+			Cashier = new HtmlPermission ($"{AdminRole.CASHIER}".ToLower (), false);
+			OnlyCashier = new HtmlPermission ($"{AdminRole.CASHIER}".ToLower (), false);
+			MainManagement = new HtmlPermission ($"{OtherRole.MAIN_MANAGEMENT}".ToLower (), false);
+			MainDevices = new HtmlPermission ($"{OtherRole.MAIN_DEVICES}".ToLower (), false);
+			MainReport = new HtmlPermission ($"{OtherRole.MAIN_REPORT}".ToLower (), false);
+			MainSettings = new HtmlPermission ($"{OtherRole.MAIN_SETTINGS}".ToLower (), false);
+			MainUserOrCashier = new HtmlPermission ($"{OtherRole.MAIN_USER_OR_CASHIER}".ToLower (), false);
 			// This replaces the OnlyCashier value assigned a few lines up. The flag is therefore
 			// exposed as ONLY_CASHIER, the same name used when the cashier role is granted.
 			OnlyCashier = new HtmlPermission ("ONLY_CASHIER", false);
-			EncryptRecord = new HtmlPermission ($"{AdminRole.encryptRecord}".ToLower (), false);
-			PriceLines = new HtmlPermission ($"{AdminRole.priceLines}".ToLower (), false);
-			SnmpTable = new HtmlPermission ($"{AdminRole.snmpTable}".ToLower (), false);
-			AdminRoleManager = new HtmlPermission ($"{AdminRole.adminRoleManager}".ToLower (), false);
+			EncryptRecord = new HtmlPermission ($"{AdminRole.ENCRYPT_RECORD}".ToLower (), false);
+			PriceLines = new HtmlPermission ($"{AdminRole.PRICE_LINES}".ToLower (), false);
+			SnmpTable = new HtmlPermission ($"{AdminRole.SNMP_TABLE}".ToLower (), false);
+			AdminRoleManager = new HtmlPermission ($"{AdminRole.ADMIN_ROLE_MANAGER}".ToLower (), false);
 			// The null-forgiving operator is backed by the check above. If no user is found, or
 			// the user has no admin role, every flag set above stays off, including the Main*
 			// group flags.
@@ -135,97 +135,97 @@ public class ManagementHtmlPermissions : HtmlPermissionsBase
 					// never changes its template name.
 					switch (role.RoleName)
 					{
-						case AdminRole.user:
+						case AdminRole.USER:
 							User = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.department:
+						case AdminRole.DEPARTMENT:
 							Department = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.permissions:
+						case AdminRole.PERMISSIONS:
 							Permissions = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.project:
+						case AdminRole.PROJECT:
 							Project = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.domain:
+						case AdminRole.DOMAIN:
 							Domain = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.queue:
+						case AdminRole.QUEUE:
 							Queue = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.queuePrint:
+						case AdminRole.QUEUE_PRINT:
 							QueuePrint = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.queueChangeUser:
+						case AdminRole.QUEUE_CHANGE_USER:
 							QueueChangeUser = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.solvimex:
+						case AdminRole.SOLVIMEX:
 							Solvimex = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.solvimex_esf:
+						case AdminRole.SOLVIMEX_ESF:
 							Solvimex_esf = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.hp:
+						case AdminRole.HP:
 							Hp = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.printers:
+						case AdminRole.PRINTERS:
 							Printers = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.netcardReader:
+						case AdminRole.NETCARD_READER:
 							NetcardReader = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.mobilePrint:
+						case AdminRole.MOBILE_PRINT:
 							MobilePrint = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.dalvoVia:
+						case AdminRole.TOUCH_ON:
 							DalvoVia = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.loadUp:
+						case AdminRole.LOAD_UP:
 							LoadUp = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.smartOne:
+						case AdminRole.SMART_ONE:
 							SmartOne = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.reports:
+						case AdminRole.REPORTS:
 							Reports = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.accounting:
+						case AdminRole.ACCOUNTING:
 							Accounting = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.general:
+						case AdminRole.GENERAL:
 							General = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.settingUser:
+						case AdminRole.SETTING_USER:
 							SettingUser = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.dashboard:
+						case AdminRole.DASHBOARD:
 							Dashboard = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.schedules:
+						case AdminRole.SCHEDULES:
 							Schedules = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.rules:
+						case AdminRole.RULES:
 							Rules = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.readerProfiles:
+						case AdminRole.READER_PROFILES:
 							ReaderProfiles = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.encryptRecord:
+						case AdminRole.ENCRYPT_RECORD:
 							EncryptRecord = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
 						// Any user holding the cashier role gets OnlyCashier on, whatever other
 						// roles they also hold.
-						case AdminRole.cashier:
+						case AdminRole.CASHIER:
 							Cashier = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							OnlyCashier = new HtmlPermission ("ONLY_CASHIER", true);
 							break;
-						case AdminRole.snmpTable:
+						case AdminRole.SNMP_TABLE:
 							SnmpTable = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.priceLines:
+						case AdminRole.PRICE_LINES:
 							PriceLines = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
-						case AdminRole.adminRoleManager:
+						case AdminRole.ADMIN_ROLE_MANAGER:
 							AdminRoleManager = new HtmlPermission ($"{role.RoleName}".ToLower (), true);
 							break;
 					}
@@ -236,30 +236,30 @@ public class ManagementHtmlPermissions : HtmlPermissionsBase
 				// PriceLines, SnmpTable and AdminRoleManager feed none of these groups.
 				if (User.IsPermitted || Department.IsPermitted || Permissions.IsPermitted || Project.IsPermitted || Cashier.IsPermitted)
 				{
-					MainManagement = new HtmlPermission ($"{OtherRole.main_management}".ToLower (), true);
+					MainManagement = new HtmlPermission ($"{OtherRole.MAIN_MANAGEMENT}".ToLower (), true);
 				}
 
 				// Cashier counts toward both this flag and MainManagement.
 				if (User.IsPermitted || Cashier.IsPermitted)
 				{
-					MainUserOrCashier = new HtmlPermission ($"{OtherRole.main_user_or_cashier}".ToLower (), true);
+					MainUserOrCashier = new HtmlPermission ($"{OtherRole.MAIN_USER_OR_CASHIER}".ToLower (), true);
 				}
 
 				// Only the device roles listed here turn on the devices group. QueuePrint or
 				// QueueChangeUser alone leave it off.
 				if (Queue.IsPermitted || Printers.IsPermitted || Solvimex.IsPermitted || Solvimex_esf.IsPermitted || Hp.IsPermitted || NetcardReader.IsPermitted || MobilePrint.IsPermitted || LoadUp.IsPermitted || DalvoVia.IsPermitted || SmartOne.IsPermitted)
 				{
-					MainDevices = new HtmlPermission ($"{OtherRole.main_devices}".ToLower (), true);
+					MainDevices = new HtmlPermission ($"{OtherRole.MAIN_DEVICES}".ToLower (), true);
 				}
 
 				if (Reports.IsPermitted || Accounting.IsPermitted)
 				{
-					MainReport = new HtmlPermission ($"{OtherRole.main_reports}".ToLower (), true);
+					MainReport = new HtmlPermission ($"{OtherRole.MAIN_REPORT}".ToLower (), true);
 				}
 
 				if (General.IsPermitted || SettingUser.IsPermitted || Dashboard.IsPermitted || Schedules.IsPermitted || Rules.IsPermitted || ReaderProfiles.IsPermitted)
 				{
-					MainSettings = new HtmlPermission ($"{OtherRole.main_settings}".ToLower (), true);
+					MainSettings = new HtmlPermission ($"{OtherRole.MAIN_SETTINGS}".ToLower (), true);
 				}
 			}
 		}
@@ -268,42 +268,42 @@ public class ManagementHtmlPermissions : HtmlPermissionsBase
 			// Every flag is on in this branch except OnlyCashier, which stays off even though
 			// Cashier is on.
 			OperatorOnly = new HtmlPermission ("ONLY_OPERATOR", true);
-			User = new HtmlPermission ($"{AdminRole.user}".ToLower (), true);
-			Department = new HtmlPermission ($"{AdminRole.department}".ToLower (), true);
-			Permissions = new HtmlPermission ($"{AdminRole.permissions}".ToLower (), true);
-			Project = new HtmlPermission ($"{AdminRole.project}".ToLower (), true);
-			Domain = new HtmlPermission ($"{AdminRole.domain}".ToLower (), true);
-			Queue = new HtmlPermission ($"{AdminRole.queue}".ToLower (), true);
-			QueuePrint = new HtmlPermission ($"{AdminRole.queuePrint}".ToLower (), true);
-			QueueChangeUser = new HtmlPermission ($"{AdminRole.queueChangeUser}".ToLower (), true);
-			Solvimex = new HtmlPermission ($"{AdminRole.solvimex}".ToLower (), true);
-			Solvimex_esf = new HtmlPermission ($"{AdminRole.solvimex_esf}".ToLower (), true);
-			Hp = new HtmlPermission ($"{AdminRole.hp}".ToLower (), true);
-			Printers = new HtmlPermission ($"{AdminRole.printers}".ToLower (), true);
-			NetcardReader = new HtmlPermission ($"{AdminRole.netcardReader}".ToLower (), true);
-			MobilePrint = new HtmlPermission ($"{AdminRole.mobilePrint}".ToLower (), true);
-			DalvoVia = new HtmlPermission ($"{AdminRole.dalvoVia}".ToLower (), true);
-			LoadUp = new HtmlPermission ($"{AdminRole.loadUp}".ToLower (), true);
-			SmartOne = new HtmlPermission ($"{AdminRole.smartOne}".ToLower (), true);
-			Reports = new HtmlPermission ($"{AdminRole.reports}".ToLower (), true);
-			Accounting = new HtmlPermission ($"{AdminRole.accounting}".ToLower (), true);
-			General = new HtmlPermission ($"{AdminRole.general}".ToLower (), true);
-			SettingUser = new HtmlPermission ($"{AdminRole.settingUser}".ToLower (), true);
-			Dashboard = new HtmlPermission ($"{AdminRole.dashboard}".ToLower (), true);
-			Schedules = new HtmlPermission ($"{AdminRole.schedules}".ToLower (), true);
-			Rules = new HtmlPermission ($"{AdminRole.rules}".ToLower (), true);
-			ReaderProfiles = new HtmlPermission ($"{AdminRole.readerProfiles}".ToLower (), true);
-			Cashier = new HtmlPermission ($"{AdminRole.cashier}".ToLower (), true);
+			User = new HtmlPermission ($"{AdminRole.USER}".ToLower (), true);
+			Department = new HtmlPermission ($"{AdminRole.DEPARTMENT}".ToLower (), true);
+			Permissions = new HtmlPermission ($"{AdminRole.PERMISSIONS}".ToLower (), true);
+			Project = new HtmlPermission ($"{AdminRole.PROJECT}".ToLower (), true);
+			Domain = new HtmlPermission ($"{AdminRole.DOMAIN}".ToLower (), true);
+			Queue = new HtmlPermission ($"{AdminRole.QUEUE}".ToLower (), true);
+			QueuePrint = new HtmlPermission ($"{AdminRole.QUEUE_PRINT}".ToLower (), true);
+			QueueChangeUser = new HtmlPermission ($"{AdminRole.QUEUE_CHANGE_USER}".ToLower (), true);
+			Solvimex = new HtmlPermission ($"{AdminRole.SOLVIMEX}".ToLower (), true);
+			Solvimex_esf = new HtmlPermission ($"{AdminRole.SOLVIMEX_ESF}".ToLower (), true);
+			Hp = new HtmlPermission ($"{AdminRole.HP}".ToLower (), true);
+			Printers = new HtmlPermission ($"{AdminRole.PRINTERS}".ToLower (), true);
+			NetcardReader = new HtmlPermission ($"{AdminRole.NETCARD_READER}".ToLower (), true);
+			MobilePrint = new HtmlPermission ($"{AdminRole.MOBILE_PRINT}".ToLower (), true);
+			DalvoVia = new HtmlPermission ($"{AdminRole.TOUCH_ON}".ToLower (), true);
+			LoadUp = new HtmlPermission ($"{AdminRole.LOAD_UP}".ToLower (), true);
+			SmartOne = new HtmlPermission ($"{AdminRole.SMART_ONE}".ToLower (), true);
+			Reports = new HtmlPermission ($"{AdminRole.REPORTS}".ToLower (), true);
+			Accounting = new HtmlPermission ($"{AdminRole.ACCOUNTING}".ToLower (), true);
+			General = new HtmlPermission ($"{AdminRole.GENERAL}".ToLower (), true);
+			SettingUser = new HtmlPermission ($"{AdminRole.SETTING_USER}".ToLower (), true);
+			Dashboard = new HtmlPermission ($"{AdminRole.DASHBOARD}".ToLower (), true);
+			Schedules = new HtmlPermission ($"{AdminRole.SCHEDULES}".ToLower (), true);
+			Rules = new HtmlPermission ($"{AdminRole.RULES}".ToLower (), true);
+			ReaderProfiles = new HtmlPermission ($"{AdminRole.READER_PROFILES}".ToLower (), true);
+			Cashier = new HtmlPermission ($"{AdminRole.CASHIER}".ToLower (), true);
 			OnlyCashier = new HtmlPermission ("ONLY_CASHIER", false);
-			MainManagement = new HtmlPermission ($"{OtherRole.main_management}".ToLower (), true);
-			MainDevices = new HtmlPermission ($"{OtherRole.main_devices}".ToLower (), true);
-			MainReport = new HtmlPermission ($"{OtherRole.main_reports}".ToLower (), true);
-			MainSettings = new HtmlPermission ($"{OtherRole.main_settings}".ToLower (), true);
-			MainUserOrCashier = new HtmlPermission ($"{OtherRole.main_user_or_cashier}".ToLower (), true);
-			EncryptRecord = new HtmlPermission ($"{AdminRole.encryptRecord}".ToLower (), true);
-			PriceLines = new HtmlPermission ($"{AdminRole.priceLines}".ToLower (), true);
-			SnmpTable = new HtmlPermission ($"{AdminRole.snmpTable}".ToLower (), true);
-			AdminRoleManager = new HtmlPermission ($"{AdminRole.adminRoleManager}".ToLower (), true);
+			MainManagement = new HtmlPermission ($"{OtherRole.MAIN_MANAGEMENT}".ToLower (), true);
+			MainDevices = new HtmlPermission ($"{OtherRole.MAIN_DEVICES}".ToLower (), true);
+			MainReport = new HtmlPermission ($"{OtherRole.MAIN_REPORT}".ToLower (), true);
+			MainSettings = new HtmlPermission ($"{OtherRole.MAIN_SETTINGS}".ToLower (), true);
+			MainUserOrCashier = new HtmlPermission ($"{OtherRole.MAIN_USER_OR_CASHIER}".ToLower (), true);
+			EncryptRecord = new HtmlPermission ($"{AdminRole.ENCRYPT_RECORD}".ToLower (), true);
+			PriceLines = new HtmlPermission ($"{AdminRole.PRICE_LINES}".ToLower (), true);
+			SnmpTable = new HtmlPermission ($"{AdminRole.SNMP_TABLE}".ToLower (), true);
+			AdminRoleManager = new HtmlPermission ($"{AdminRole.ADMIN_ROLE_MANAGER}".ToLower (), true);
 		}
 	}
 

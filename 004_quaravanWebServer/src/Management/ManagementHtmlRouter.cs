@@ -29,75 +29,74 @@ namespace quaravan.WebServer.Management
         /// </summary>
         private List<AdminRole> roleSequence = new List<AdminRole>
         {
-            AdminRole.User,
-            AdminRole.Department,
-            AdminRole.Permission,
-            AdminRole.Project,
-            AdminRole.Domain,
-            AdminRole.Queue,
-            AdminRole.QueuePrint,
-            AdminRole.QueueChangeUser,
-            AdminRole.Printer,
-            AdminRole.Ebx,
-            AdminRole.Esf,
-            AdminRole.Hp,
-            AdminRole.NetCard,
-            AdminRole.MobilePrint,
-            AdminRole.DalvoVia,
-            AdminRole.SmartOne,
-            AdminRole.LoadUp,
-            AdminRole.Report,
-            AdminRole.ActivityData,
-            AdminRole.SettingServer,
-            AdminRole.SettingUser,
-            AdminRole.Dashboard,
-            AdminRole.Schedules,
-            AdminRole.Rules,
-            AdminRole.Card,
-            AdminRole.UserAdmin,
-            AdminRole.Snmp,
-            AdminRole.PriceLine,
-            AdminRole.EncryptRecord
+            AdminRole.USER,
+            AdminRole.DEPARTMENT,
+            AdminRole.PERMISSIONS,
+            AdminRole.PROJECT,
+            AdminRole.DOMAIN,
+            AdminRole.QUEUE,
+            AdminRole.QUEUE_PRINT,
+            AdminRole.QUEUE_CHANGE_USER,
+            AdminRole.PRINTERS,
+            AdminRole.SOLVIMEX,
+            AdminRole.SOLVIMEX_ESF,
+            AdminRole.HP,
+            AdminRole.NETCARD_READER,
+            AdminRole.MOBILE_PRINT,
+            AdminRole.TOUCH_ON,
+            AdminRole.SMART_ONE,
+            AdminRole.LOAD_UP,
+            AdminRole.REPORTS,
+            AdminRole.ACCOUNTING,
+            AdminRole.GENERAL,
+            AdminRole.SETTING_USER,
+            AdminRole.DASHBOARD,
+            AdminRole.SCHEDULES,
+            AdminRole.RULES,
+            AdminRole.READER_PROFILES,
+            AdminRole.USER,
+            AdminRole.SNMP_TABLE,
+            AdminRole.PRICE_LINES,
+            AdminRole.ENCRYPT_RECORD
         };
 
         /// <summary>
         /// Maps each role to the page name it unlocks, and ContainsRole reads it for every role a
-        /// user holds. Both User and UserAdmin unlock "user". Keep the values equal to the
+        /// user holds. Keep the values equal to the
         /// lowercase case labels of the switch in GetHtmlForPage.
         /// </summary>
         private Dictionary<AdminRole, string> rolePageMap = new Dictionary<AdminRole, string>
         {
-            { AdminRole.User, "user" },
-            { AdminRole.Department, "department" },
-            { AdminRole.Permission, "permission" },
-            { AdminRole.Project, "project" },
-            { AdminRole.Domain, "domain" },
-            { AdminRole.Queue, "queue" },
-            { AdminRole.QueuePrint, "queue_print" },
-            { AdminRole.QueueChangeUser, "queue_change_user" },
-            { AdminRole.Printer, "printer" },
-            { AdminRole.Ebx, "ebx" },
-            { AdminRole.Esf, "esf" },
-            { AdminRole.Hp, "hp" },
-            { AdminRole.NetCard, "netcard" },
-            { AdminRole.MobilePrint, "mobile_print" },
-            { AdminRole.DalvoVia, "touch_on" },
-            { AdminRole.SmartOne, "smart_one" },
-            { AdminRole.LoadUp, "load_up" },
-            { AdminRole.Report, "report" },
-            { AdminRole.ActivityData, "activity" },
-            { AdminRole.SettingServer, "setting_server" },
-            { AdminRole.SettingUser, "setting_user" },
-            { AdminRole.Dashboard, "dashboard" },
-            { AdminRole.Schedules, "schedules" },
-            { AdminRole.Rules, "rules" },
-            { AdminRole.Card, "card" },
-            { AdminRole.UserAdmin, "user" },
-            { AdminRole.Other, "invalid" },
-            { AdminRole.Snmp, "snmp_table" },
-            { AdminRole.PriceLine, "price_lines" },
-            { AdminRole.EncryptRecord, "encrypt_record" },
-            { AdminRole.AdminRoleManager, "admin_role_manager" }
+            { AdminRole.USER, "user" },
+            { AdminRole.DEPARTMENT, "department" },
+            { AdminRole.PERMISSIONS, "permission" },
+            { AdminRole.PROJECT, "project" },
+            { AdminRole.DOMAIN, "domain" },
+            { AdminRole.QUEUE, "queue" },
+            { AdminRole.QUEUE_PRINT, "queue_print" },
+            { AdminRole.QUEUE_CHANGE_USER, "queue_change_user" },
+            { AdminRole.PRINTERS, "printer" },
+            { AdminRole.SOLVIMEX, "ebx" },
+            { AdminRole.SOLVIMEX_ESF, "esf" },
+            { AdminRole.HP, "hp" },
+            { AdminRole.NETCARD_READER, "netcard" },
+            { AdminRole.MOBILE_PRINT, "mobile_print" },
+            { AdminRole.TOUCH_ON, "touch_on" },
+            { AdminRole.SMART_ONE, "smart_one" },
+            { AdminRole.LOAD_UP, "load_up" },
+            { AdminRole.REPORTS, "report" },
+            { AdminRole.ACCOUNTING, "activity" },
+            { AdminRole.GENERAL, "setting_server" },
+            { AdminRole.SETTING_USER, "setting_user" },
+            { AdminRole.DASHBOARD, "dashboard" },
+            { AdminRole.SCHEDULES, "schedules" },
+            { AdminRole.RULES, "rules" },
+            { AdminRole.READER_PROFILES, "card" },
+            { AdminRole.INVALID, "invalid" },
+            { AdminRole.SNMP_TABLE, "snmp_table" },
+            { AdminRole.PRICE_LINES, "price_lines" },
+            { AdminRole.ENCRYPT_RECORD, "encrypt_record" },
+            { AdminRole.ADMIN_ROLE_MANAGER, "admin_role_manager" }
         };
 
         public ManagementHtmlRouter(WebSessionBase session) {
@@ -145,7 +144,7 @@ namespace quaravan.WebServer.Management
             }
             // Reached when roles is empty or holds only roles missing from roleSequence, such as
             // Other or AdminRoleManager. Those users land on the dashboard.
-            return rolePageMap[AdminRole.Dashboard];
+            return rolePageMap[AdminRole.DASHBOARD];
         }
 
         public override void GetHtmlForPage(string pageName, WebSessionBase session, WebRequest request, ref WebResponse response)
@@ -394,8 +393,8 @@ namespace quaravan.WebServer.Management
 
                     // At most one option is marked "selected". A default other than Dark or Bright
                     // leaves both unmarked and the browser shows its first option.
-                    html.AddPageParam("DEFAULT.DISPLAY_MODE_DARK", App.Config.EbnDisplayModeDefault == EbnDisplayMode.Dark ? "selected" : "");
-                    html.AddPageParam("DEFAULT.DISPLAY_MODE_BRIGHT", App.Config.EbnDisplayModeDefault == EbnDisplayMode.Bright ? "selected" : "");
+                    html.AddPageParam("DEFAULT.DISPLAY_MODE_DARK", App.Config.EbnDisplayModeDefault == EbnDisplayMode.DARK ? "selected" : "");
+                    html.AddPageParam("DEFAULT.DISPLAY_MODE_BRIGHT", App.Config.EbnDisplayModeDefault == EbnDisplayMode.BRIGHT ? "selected" : "");
 
                     response.Message = html.GetHtml(pageName, "ebx.html");
                     break;

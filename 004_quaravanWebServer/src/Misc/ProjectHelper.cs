@@ -17,7 +17,7 @@ namespace quaravan.WebServer.Misc
         /// 
         /// If user has favorites set, it will return them aswell
         /// </summary>
-        public static JObject SearchProjectByUser(string searchQuery, IUser user, bool favoritesOnly = false, int page = 0, int projectsPerPage = 0, ProjectSearchMode searchMode = ProjectSearchMode.Exact)
+        public static JObject SearchProjectByUser(string searchQuery, IUser user, bool favoritesOnly = false, int page = 0, int projectsPerPage = 0, ProjectSearchMode searchMode = ProjectSearchMode.Project)
         {
             JObject frame = new JObject();
             JArray projectsJson = new JArray();
@@ -34,11 +34,11 @@ namespace quaravan.WebServer.Misc
             {
                 // Get projects by this user aswell as global projects
                 userAndGlobalProjects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, searchQuery, true, skip, projectsPerPage,
-                    searchMode == ProjectSearchMode.Description || searchMode == ProjectSearchMode.DescriptionStrict, out foundProjects);
+                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, out foundProjects);
 
                 // Get favorites
                 favoriteProjects = DataBase.ProjectFactory.GetUserFavorites(user.ProjectSettings.FavoriteProjectIds, searchQuery, true, 0, 0,
-                    searchMode == ProjectSearchMode.Description || searchMode == ProjectSearchMode.DescriptionStrict, out foundFavorites);
+                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, out foundFavorites);
                 
                 // Create JSON
                 foreach (var project in userAndGlobalProjects)
@@ -67,7 +67,7 @@ namespace quaravan.WebServer.Misc
                 foundProjects = 0;
                 // Get favorites 
                 favoriteProjects = DataBase.ProjectFactory.GetUserFavorites(user.ProjectSettings.FavoriteProjectIds, searchQuery, true, skip, projectsPerPage,
-                    searchMode == ProjectSearchMode.Description || searchMode == ProjectSearchMode.DescriptionStrict, out foundProjects);
+                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, out foundProjects);
 
                 // Create JSON
                 if (favoriteProjects.Count > 0)

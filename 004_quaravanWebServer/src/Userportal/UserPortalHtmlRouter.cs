@@ -92,7 +92,7 @@ namespace quaravan.WebServer.Userportal
 						// Needs Braintree or PayPal enabled, and a user whose accounting type
 						// holds a credit: ExternalWithPostWarmUp or InternalCreditSystem.
 						if ((!Config.BraintreeEnabled && !Config.PayPalEnabled) ||
-							user == null || (user.AccountingType != UserAccType.ExternalWithPostWarmUp && user.AccountingType != UserAccType.InternalCreditSystem))
+							user == null || (user.AccountingType != UserAccType.Protocol && user.AccountingType != UserAccType.Balance))
 						{
 							response.Status = ResponseStatus.BadRequest;
 							response.Message = "Unknown request";

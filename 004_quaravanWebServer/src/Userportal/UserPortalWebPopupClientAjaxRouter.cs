@@ -209,11 +209,11 @@ namespace quaravan.WebServer.Userportal
                          && Config.PopupFindPrintJobsByClientOrIpAddress);
 
                     // Check if popup is set and active.
-                    var popupTypeActive = job.PopupType == PopupType.Active
-                                          || job.PopupType == PopupType.PopupUsername
-                                          || job.PopupType == PopupType.PopupUserAndPassword
-                                          || job.PopupType == PopupType.PopupProject
-                                          || job.PopupType == PopupType.PopupProjectWithUsername;
+                    var popupTypeActive = job.PopupType == PopupType.Confirmation
+                                          || job.PopupType == PopupType.Username
+                                          || job.PopupType == PopupType.UsernamePassword
+                                          || job.PopupType == PopupType.Project
+                                          || job.PopupType == PopupType.UsernamePasswordProject;
                     var jobNotHidden = !job.Hidden;
 
                     return (
@@ -350,32 +350,32 @@ namespace quaravan.WebServer.Userportal
             }
 
             string strSearch = "";
-            ProjectSearchMode mode = ProjectSearchMode.all_projects;
+            ProjectSearchMode mode = ProjectSearchMode.None;
             int toSkip = 0;
             if (!String.IsNullOrEmpty(searchProject))
             {
                 strSearch = searchProject;
-                mode = ProjectSearchMode.projects;
+                mode = ProjectSearchMode.Project;
                 toSkip = pageProject;
             }
             else if (!String.IsNullOrEmpty(searchProjectDesc))
             {
                 strSearch = searchProjectDesc;
-                mode = ProjectSearchMode.projects_desc;
+                mode = ProjectSearchMode.ProjectDesc;
                 toSkip = pageProject;
             }
             else
             {
                 strSearch = searchProject;
-                mode = ProjectSearchMode.projects;
+                mode = ProjectSearchMode.Project;
                 toSkip = pageProject;
             }
 
             long count = 0;
-            var projects = DataBase.ProjectFactory.GetUserAndGlobal(popupUser.ProjectSettings.FavoriteProjectIds, popupUser.ProjectSettings.ProjectIds, strSearch, true, (toSkip * nbProjectsPerPage), nbProjectsPerPage, (mode == ProjectSearchMode.projects_desc || mode == ProjectSearchMode.projects_desc_id), out count);
+            var projects = DataBase.ProjectFactory.GetUserAndGlobal(popupUser.ProjectSettings.FavoriteProjectIds, popupUser.ProjectSettings.ProjectIds, strSearch, true, (toSkip * nbProjectsPerPage), nbProjectsPerPage, (mode == ProjectSearchMode.ProjectDesc || mode == ProjectSearchMode.ProjectDesc), out count);
 
             List<IProject> userFavProjects = new List<IProject>();
-            if (mode == ProjectSearchMode.all_projects || mode == ProjectSearchMode.projects || mode == ProjectSearchMode.projects_desc)
+            if (mode == ProjectSearchMode.None || mode == ProjectSearchMode.Project || mode == ProjectSearchMode.ProjectDesc)
             {
                 foreach (OID oid in popupUser.ProjectSettings.FavoriteProjectIds)
                 {
@@ -582,11 +582,11 @@ namespace quaravan.WebServer.Userportal
             {
                 retVal.Add("job_checker", (Config.AzureMode) ? PopupServerHttp.CheckJob(job, popupUser) : PopupServerTcp.CheckJob(job, popupUser));
 
-                if (job.PopupType == PopupType.Active)
+                if (job.PopupType == PopupType.Confirmation)
                 {
                     // All OK. do nothing more, just display job ...
                 }
-                else if (job.PopupType == PopupType.PopupUserAndPassword)
+                else if (job.PopupType == PopupType.UsernamePassword)
                 {
                     if (string.IsNullOrEmpty(popupUsername) || string.IsNullOrEmpty(popupPassword))
                     {
@@ -611,7 +611,7 @@ namespace quaravan.WebServer.Userportal
                         return retVal;
                     }
                 }
-                else if (job.PopupType == PopupType.PopupUsername)
+                else if (job.PopupType == PopupType.Username)
                 {
                     if (!string.IsNullOrEmpty(popupUsername))
                     {
@@ -638,7 +638,7 @@ namespace quaravan.WebServer.Userportal
                         return retVal;
                     }
                 }
-                else if (job.PopupType == PopupType.PopupProject)
+                else if (job.PopupType == PopupType.Project)
                 {
                     if (!DataBase.Oid.IsNull(selectedProjectTemp))
                     {
@@ -673,7 +673,7 @@ namespace quaravan.WebServer.Userportal
                         return retVal;
                     }
                 }
-                else if (job.PopupType == PopupType.PopupProjectWithUsername)
+                else if (job.PopupType == PopupType.UsernamePasswordProject)
                 {
                     if (string.IsNullOrEmpty(popupUsername) || string.IsNullOrEmpty(popupPassword))
                     {
@@ -783,7 +783,7 @@ namespace quaravan.WebServer.Userportal
                 IUser user = (IUser)args[1];
 
                 IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
-                if (queue.Type == QueueType.Direct || queue.Type == QueueType.VirtualGroup)
+                if (queue.Type == QueueType.Direct || queue.Type == QueueType.Virtual)
                 {
                     // Account direct job if special printer options like blocking of print job (lock), blocked number of pages or
                     // virtual printer number of pages exists. The account process will be done in this case.
@@ -864,7 +864,7 @@ namespace quaravan.WebServer.Userportal
                 Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Error(job.JobId, "Can't find monitor for id " + queue.MonitorID);
                 return;
             }
-            if (queue.Type == QueueType.Direct || queue.Type == QueueType.VirtualGroup)
+            if (queue.Type == QueueType.Direct || queue.Type == QueueType.Virtual)
             {
                 IJob newjob = null;
                 if (job.PrintOrNull == null)
@@ -891,7 +891,7 @@ namespace quaravan.WebServer.Userportal
                 Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
                 printMan.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, queue);
             }
-            else if (queue.Type == QueueType.Followme && queue.TargetDeviceID != null)
+            else if (queue.Type == QueueType.Virtual && queue.TargetDeviceID != null)
             {
                 IDevice device = DataBase.DeviceFactory.FindByOID(queue.TargetDeviceID);
                 job.PrintOrNull.SetDevice(device);

@@ -56,7 +56,7 @@ namespace quaravan.WebServer.Userportal
         {
             // Shared accounts count as quota-accounted and also as payable (see the payment flags
             // below).
-            QuotaAccounted = new HtmlPermission("ACCOUNTING_QUOTA", accountingType == UserAccType.Quota || accountingType == UserAccType.Shared);
+            QuotaAccounted = new HtmlPermission("ACCOUNTING_QUOTA", accountingType == UserAccType.Quota || accountingType == UserAccType.QuotaAndBalance);
             ChangePasswordAllowed = new HtmlPermission("CHANGE_PASSWORD", Config.UserportalAllowChangePassword);
             PinSelfAssignment = new HtmlPermission("PIN_SELF_ASSIGN", Config.UserportalPinSelfAssignment);
             EmailSelfAssignment = new HtmlPermission("EMAIL_SELF_ASSIGN", Config.UserportalEmailSelfAssignment);
@@ -71,7 +71,7 @@ namespace quaravan.WebServer.Userportal
                                  || Config.UserportalAliasSelfAssignment
           ||(Config.UserportalEnablePrintJobList && Config.UserportalAllowReassignJobs)
           || accountingType == UserAccType.Quota
-                                 || accountingType == UserAccType.Shared
+                                 || accountingType == UserAccType.QuotaAndBalance
                                 );
 
             UploadAllowed = new HtmlPermission("UPLOAD", Config.UserportalAllowUpload);
@@ -93,9 +93,9 @@ namespace quaravan.WebServer.Userportal
             SelfEnrollment = new HtmlPermission("SELF_ENROLLMENT", DataBase.DomainFactory.GetAzureAdWithAddition().Where(d => d.AzureAd.SelfEnrollment).Any());
             // Payment flags apply only to Prepaid and Shared accounts. BraintreeOrPayPal is always
             // Braintree or PayPal.
-            Braintree = new HtmlPermission("BRAINTREE", Config.BraintreeEnabled && (accountingType == UserAccType.Prepaid || accountingType == UserAccType.Shared));
-            PayPal = new HtmlPermission("PAYPAL", Config.PayPalEnabled && (accountingType == UserAccType.Prepaid || accountingType == UserAccType.Shared));
-            BraintreeOrPayPal = new HtmlPermission("BRAINTREE_OR_PAYPAL", (Config.BraintreeEnabled || Config.PayPalEnabled) && (accountingType == UserAccType.Prepaid || accountingType == UserAccType.Shared));
+            Braintree = new HtmlPermission("BRAINTREE", Config.BraintreeEnabled && (accountingType == UserAccType.Balance || accountingType == UserAccType.QuotaAndBalance));
+            PayPal = new HtmlPermission("PAYPAL", Config.PayPalEnabled && (accountingType == UserAccType.Balance || accountingType == UserAccType.QuotaAndBalance));
+            BraintreeOrPayPal = new HtmlPermission("BRAINTREE_OR_PAYPAL", (Config.BraintreeEnabled || Config.PayPalEnabled) && (accountingType == UserAccType.Balance || accountingType == UserAccType.QuotaAndBalance));
             // Exact, case-sensitive match on the product name. A differently spelled name leaves
             // all three product flags false.
             BririToOnly = new HtmlPermission("bririTo_ONLY", ApplicationInfo.Product.Name == "bririTo");

@@ -52,7 +52,7 @@ namespace quaravan.WebServer.Management.Ajax {
                 // The filter counts as active if any criterion is set. Dates alone with template
                 // None do not count.
                 if (filter.UserNames.Count == 0 && filter.DepartmentNames.Count == 0
-                    && filter.PeriodTemplate == ReportFilterTimespanTemplate.None
+                    && filter.PeriodTemplate == ReportFilterTimespanTemplate.All
                     && filter.Roles.Count == 0
                     && filter.ExecUsers.Count == 0
                     && filter.ActivityTypes.Count == 0) {
@@ -66,9 +66,9 @@ namespace quaravan.WebServer.Management.Ajax {
                 // Hints are keyed by the enum name so the client can look up a tooltip per
                 // activity type.
                 jsonData.Add("typehints", new JObject {
-                    { ActivityType.Set.ToString(), Text.GetText("activity.table.row.hint.type.set", lang) },
-                    { ActivityType.Add.ToString(), Text.GetText("activity.table.row.hint.type.add", lang) },
-                    { ActivityType.Reduce.ToString(), Text.GetText("activity.table.row.hint.type.reduce", lang) },
+                    { ActivityType.SetBalance.ToString(), Text.GetText("activity.table.row.hint.type.set", lang) },
+                    { ActivityType.AddBalance.ToString(), Text.GetText("activity.table.row.hint.type.add", lang) },
+                    { ActivityType.ReduceBalance.ToString(), Text.GetText("activity.table.row.hint.type.reduce", lang) },
                     { ActivityType.UserDeleted.ToString(), Text.GetText("activity.table.row.hint.type.user_deleted", lang) },
                     { ActivityType.BraintreeCreditCard.ToString(), Text.GetText("activity.table.row.hint.type.braintree.credit_card", lang) },
                     { ActivityType.BraintreePayPal.ToString(), Text.GetText("activity.table.row.hint.type.braintree.paypal", lang) },
@@ -114,7 +114,7 @@ namespace quaravan.WebServer.Management.Ajax {
                 observation.Filter.Set(filter);
                 // Same activity rule as in ActivityGetAll, applied to the newly parsed filter.
                 if (filter.UserNames.Count == 0 && filter.DepartmentNames.Count == 0
-                    && filter.PeriodTemplate == ReportFilterTimespanTemplate.None
+                    && filter.PeriodTemplate == ReportFilterTimespanTemplate.All
                     && filter.Roles.Count == 0
                     && filter.ExecUsers.Count == 0
                     && filter.ActivityTypes.Count == 0) {
@@ -127,9 +127,9 @@ namespace quaravan.WebServer.Management.Ajax {
                 // The query uses the parsed filter directly, not the report's copy.
                 JObject jsonData = DataBase.ActivityFactory.GetActivitiesForManagement(start, amount, sort, sortBy, filter);
                 jsonData.Add("typehints", new JObject {
-                    { ActivityType.Set.ToString(), Text.GetText("activity.table.row.hint.type.set", lang) },
-                    { ActivityType.Add.ToString(), Text.GetText("activity.table.row.hint.type.add", lang) },
-                    { ActivityType.Reduce.ToString(), Text.GetText("activity.table.row.hint.type.reduce", lang) },
+                    { ActivityType.SetBalance.ToString(), Text.GetText("activity.table.row.hint.type.set", lang) },
+                    { ActivityType.AddBalance.ToString(), Text.GetText("activity.table.row.hint.type.add", lang) },
+                    { ActivityType.ReduceBalance.ToString(), Text.GetText("activity.table.row.hint.type.reduce", lang) },
                     { ActivityType.UserDeleted.ToString(), Text.GetText("activity.table.row.hint.type.user_deleted", lang) },
                     { ActivityType.BraintreeCreditCard.ToString(), Text.GetText("activity.table.row.hint.type.braintree.credit_card", lang) },
                     { ActivityType.BraintreePayPal.ToString(), Text.GetText("activity.table.row.hint.type.braintree.paypal", lang) },
@@ -240,7 +240,7 @@ namespace quaravan.WebServer.Management.Ajax {
         /// </summary>
         private static IReportFilter ParseFilter(WebRequestArguments args) {
             // An absent or unknown template name falls back to None.
-            ReportFilterTimespanTemplate timespanTemplate = EnumUtil.Parse(args.GetStringValue("filterTimespan"), ReportFilterTimespanTemplate.None);
+            ReportFilterTimespanTemplate timespanTemplate = EnumUtil.Parse(args.GetStringValue("filterTimespan"), ReportFilterTimespanTemplate.All);
 
             DateTime from = DateTime.MinValue;
             DateTime to = DateTime.MaxValue;

@@ -144,7 +144,7 @@ namespace quaravan.WebServer.Management.Ajax
         /// here, not stored.
         /// </summary>
         public static IUser CreateUser(string email, bool isExternal) {
-            IUser user = DataBase.UserFactory.Create(email, isExternal ? UserCreatorType.ChromeApiExternal : UserCreatorType.ChromeApi);
+            IUser user = DataBase.UserFactory.Create(email, isExternal ? UserCreatorType.CHROME_EXTERNAL : UserCreatorType.CHROME_INTERNAL);
 
             user.IsActivated = isExternal ? Config.ChromeUserAutoCreationExternActivated : Config.ChromeUserAutoCreationActivated;
             user.AccountingType = isExternal ? Config.ChromeUserAutoCreationExternAccountingType : Config.ChromeUserAutoCreationAccountingType;
@@ -162,7 +162,7 @@ namespace quaravan.WebServer.Management.Ajax
             user.Ewb.WorkflowErrorTimeout = isExternal ? Config.ChromeUserAutoCreationExternWorkflowErrorTimeout : Config.ChromeUserAutoCreationWorkflowErrorTimeout;
 
             user.Fullname = email;
-            user.Login.Type = LoginType.Database;
+            user.Login.Type = LoginType.Internal;
             user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, isExternal ? Config.ChromeUserAutoCreationExternPinLength : Config.ChromeUserAutoCreationPinLength);
             user.PrimaryEmail = email;
             user.EmailAddresses.Add(email);
@@ -187,10 +187,10 @@ namespace quaravan.WebServer.Management.Ajax
             }
 
             // Cash-accounted users always start with a zero balance.
-            if (user.AccountingType == UserAccType.CashAccounting) {
+            if (user.AccountingType == UserAccType.Balance) {
                 user.Balance.Value = 0;
             }
-            if (user.AccountingType == UserAccType.QuotaAccounting) {
+            if (user.AccountingType == UserAccType.Quota) {
                 user.Quota.Total = isExternal ? Config.ChromeUserAutoCreationExternAccountingTypeQuotaTotal : Config.ChromeUserAutoCreationAccountingTypeQuotaTotal;
                 user.Quota.Color = isExternal ? Config.ChromeUserAutoCreationExternAccountingTypeQuotaColor : Config.ChromeUserAutoCreationAccountingTypeQuotaColor;
                 user.Quota.Print = isExternal ? Config.ChromeUserAutoCreationExternAccountingTypeQuotaPrint : Config.ChromeUserAutoCreationAccountingTypeQuotaPrint;

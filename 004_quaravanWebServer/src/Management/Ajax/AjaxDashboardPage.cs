@@ -145,15 +145,15 @@ namespace quaravan.WebServer.Management.Ajax
         // Device types not listed here are sent with an empty device_type.
         switch (device.Type)
         {
-          case DeviceType.EBX:
-          case DeviceType.EBXv2:
-          case DeviceType.EBXv3:
+          case DeviceType.Ebx:
+          case DeviceType.Ebx:
+          case DeviceType.Eb3:
             deviceType = "ebx";
             break;
-          case DeviceType.HP:
+          case DeviceType.Hp:
             deviceType = "hp";
             break;
-          case DeviceType.ESF:
+          case DeviceType.Esf:
             deviceType = "esf";
             break;
         }
@@ -168,7 +168,7 @@ namespace quaravan.WebServer.Management.Ajax
         // The status checks are exclusive. An uninitialized device reports neither offline nor
         // service mode, and an offline device does not report service mode. If HpOrNull is null,
         // the uninitialized check is skipped and the offline check runs.
-        if (device.Type == DeviceType.HP)
+        if (device.Type == DeviceType.Hp)
         {
           if (device.HpOrNull != null && !device.HpOrNull.IsConfigured)
           {
@@ -225,7 +225,7 @@ namespace quaravan.WebServer.Management.Ajax
         // A toner message is only added when the error state is set. Within it, not installed and
         // empty make the device an error, while low only makes it a warning. The HP branch never
         // reports erasable blue.
-        if (device.Type == DeviceType.HP)
+        if (device.Type == DeviceType.Hp)
         {
           if (yellowErrorState)
           {
@@ -409,7 +409,7 @@ namespace quaravan.WebServer.Management.Ajax
         // single comma-joined message, for example "1,3".
         List<string> emptyDrawersList = new List<string>();
         List<string> lowDrawersList = new List<string>();
-        if (device.Type == DeviceType.HP)
+        if (device.Type == DeviceType.Hp)
         {
           foreach (IDrawer drawer in device.Drawers)
           {

@@ -180,34 +180,34 @@ internal sealed class AjaxDepartmentPage
                         List<IRole> roles = department.Roles;
 
                         adminRole.Add("use", department.HasAdminRole);
-                        adminRole.Add("cashier", ContainsRole(roles, AdminRole.Cashier));
-                        adminRole.Add("user",ContainsRole(roles, AdminRole.User));
-                        adminRole.Add("admin_role_manager",ContainsRole(roles, AdminRole.AdminRoleManager));
-                        adminRole.Add("departments", ContainsRole(roles, AdminRole.Departments));
-                        adminRole.Add("permissions", ContainsRole(roles, AdminRole.Permissions));
-                        adminRole.Add("projects", ContainsRole(roles, AdminRole.Projects));
-                        adminRole.Add("domains", ContainsRole(roles, AdminRole.Domains));
-                        adminRole.Add("queues", ContainsRole(roles, AdminRole.Queues));
-                        adminRole.Add("queues_print", ContainsRole(roles, AdminRole.QueuesPrint));
-                        adminRole.Add("queues_change_user", ContainsRole(roles, AdminRole.QueuesChangeUser));
-                        adminRole.Add("printers", ContainsRole(roles, AdminRole.Printers));
-                        adminRole.Add("solvimex", ContainsRole(roles, AdminRole.Solvimex));
-                        adminRole.Add("solvimex_esf", ContainsRole(roles, AdminRole.SolvimexESF));
-                        adminRole.Add("netCardReader", ContainsRole(roles, AdminRole.NetCardReader));
+                        adminRole.Add("cashier", ContainsRole(roles, AdminRole.CASHIER));
+                        adminRole.Add("user",ContainsRole(roles, AdminRole.USER));
+                        adminRole.Add("admin_role_manager",ContainsRole(roles, AdminRole.ADMIN_ROLE_MANAGER));
+                        adminRole.Add("departments", ContainsRole(roles, AdminRole.DEPARTMENT));
+                        adminRole.Add("permissions", ContainsRole(roles, AdminRole.PERMISSIONS));
+                        adminRole.Add("projects", ContainsRole(roles, AdminRole.PROJECT));
+                        adminRole.Add("domains", ContainsRole(roles, AdminRole.DOMAIN));
+                        adminRole.Add("queues", ContainsRole(roles, AdminRole.QUEUE));
+                        adminRole.Add("queues_print", ContainsRole(roles, AdminRole.QUEUE_PRINT));
+                        adminRole.Add("queues_change_user", ContainsRole(roles, AdminRole.QUEUE_CHANGE_USER));
+                        adminRole.Add("printers", ContainsRole(roles, AdminRole.PRINTERS));
+                        adminRole.Add("solvimex", ContainsRole(roles, AdminRole.SOLVIMEX));
+                        adminRole.Add("solvimex_esf", ContainsRole(roles, AdminRole.SOLVIMEX_ESF));
+                        adminRole.Add("netCardReader", ContainsRole(roles, AdminRole.NETCARD_READER));
                         adminRole.Add("hp", ContainsRole(roles, AdminRole.HP));
-                        adminRole.Add("mobilePrint", ContainsRole(roles, AdminRole.MobilePrint));
-                        adminRole.Add("touch_on", ContainsRole(roles, AdminRole.DalvoVia));
-                        adminRole.Add("smart_one", ContainsRole(roles, AdminRole.SmartOne));
-                        adminRole.Add("reports", ContainsRole(roles, AdminRole.ReportManager));
-                        adminRole.Add("accounting", ContainsRole(roles, AdminRole.AccountingManager));
-                        adminRole.Add("general", ContainsRole(roles, AdminRole.GeneralSettings));
-                        adminRole.Add("setting_user", ContainsRole(roles, AdminRole.UserSettings));
-                        adminRole.Add("dashboard", ContainsRole(roles, AdminRole.DashboardManager));
-                        adminRole.Add("schedules", ContainsRole(roles, AdminRole.Schedules));
-                        adminRole.Add("rules", ContainsRole(roles, AdminRole.Rules));
-                        adminRole.Add("readerProfiles", ContainsRole(roles, AdminRole.ReaderProfiles));
-                        adminRole.Add("encrypt_record", ContainsRole(roles, AdminRole.Encryption));
-                        adminRole.Add("load_up", ContainsRole(roles, AdminRole.ImportExport));
+                        adminRole.Add("mobilePrint", ContainsRole(roles, AdminRole.MOBILE_PRINT));
+                        adminRole.Add("touch_on", ContainsRole(roles, AdminRole.TOUCH_ON));
+                        adminRole.Add("smart_one", ContainsRole(roles, AdminRole.SMART_ONE));
+                        adminRole.Add("reports", ContainsRole(roles, AdminRole.REPORTS));
+                        adminRole.Add("accounting", ContainsRole(roles, AdminRole.ACCOUNTING));
+                        adminRole.Add("general", ContainsRole(roles, AdminRole.GENERAL));
+                        adminRole.Add("setting_user", ContainsRole(roles, AdminRole.SETTING_USER));
+                        adminRole.Add("dashboard", ContainsRole(roles, AdminRole.DASHBOARD));
+                        adminRole.Add("schedules", ContainsRole(roles, AdminRole.SCHEDULES));
+                        adminRole.Add("rules", ContainsRole(roles, AdminRole.RULES));
+                        adminRole.Add("readerProfiles", ContainsRole(roles, AdminRole.READER_PROFILES));
+                        adminRole.Add("encrypt_record", ContainsRole(roles, AdminRole.ENCRYPT_RECORD));
+                        adminRole.Add("load_up", ContainsRole(roles, AdminRole.LOAD_UP));
                     }
                     departmentAsJSON.Add("adminrole", adminRole);
 
@@ -1231,11 +1231,11 @@ internal sealed class AjaxDepartmentPage
                     // User away removes AdminRoleManager first, and this happens even when the
                     // request only named "adminrole_user".
                     if (!enabled)
-                        ChangeAndGetValue(department, department_roles, false, AdminRole.AdminRoleManager, true);
+                        ChangeAndGetValue(department, department_roles, false, AdminRole.ADMIN_ROLE_MANAGER, true);
 
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.User, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.USER, true) }
                     };
                 }
             case "adminrole_admin_role_manager":
@@ -1243,74 +1243,74 @@ internal sealed class AjaxDepartmentPage
                     // The other half of the same rule: granting AdminRoleManager also grants User,
                     // so a manager is never left without the User role.
                     if (enabled)
-                        ChangeAndGetValue(department, department_roles, true, AdminRole.User, true);
+                        ChangeAndGetValue(department, department_roles, true, AdminRole.USER, true);
 
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.AdminRoleManager, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.ADMIN_ROLE_MANAGER, true) }
                     };
                 }
             case "adminrole_cashier":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Cashier, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.CASHIER, true) }
                     };
                 }
             case "adminrole_departments":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Departments, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.DEPARTMENT, true) }
                     };
                 }
             case "adminrole_permissions":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Permissions, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.PERMISSIONS, true) }
                     };
                 }
             case "adminrole_projects":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Projects, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.PROJECT, true) }
                     };
                 }
             case "adminrole_domains":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Domains, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.DOMAIN, true) }
                     };
                 }
             case "adminrole_queues":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Queues, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.QUEUE, true) }
                     };
                 }
             case "adminrole_queues_print":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.QueuesPrint, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.QUEUE_PRINT, true) }
                     };
                 }
             case "adminrole_queues_change_user":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.QueuesChangeUser, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.QUEUE_CHANGE_USER, true) }
                     };
                 }
             case "adminrole_printers":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Printers, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.PRINTERS, true) }
                     };
                 }
             case "adminrole_hp":
@@ -1324,105 +1324,105 @@ internal sealed class AjaxDepartmentPage
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Solvimex, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SOLVIMEX, true) }
                     };
                 }
             case "adminrole_solvimex_esf":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SolvimexESF, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SOLVIMEX_ESF, true) }
                     };
                 }
             case "adminrole_netCardReader":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.NetCardReader, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.NETCARD_READER, true) }
                     };
                 }
             case "adminrole_mobilePrint":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.MobilePrint, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.MOBILE_PRINT, true) }
                     };
                 }
             case "adminrole_smart_one":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SmartOne, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SMART_ONE, true) }
                     };
                 }
             case "adminrole_reports":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.ReportManager, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.REPORTS, true) }
                     };
                 }
             case "adminrole_accounting":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.AccountingManager, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.ACCOUNTING, true) }
                     };
                 }
             case "adminrole_general":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.GeneralSettings, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.GENERAL, true) }
                     };
                 }
             case "adminrole_setting_user":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.UserSettings, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SETTING_USER, true) }
                     };
                 }
             case "adminrole_dashboard":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.DashboardManager, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.DASHBOARD, true) }
                     };
                 }
             case "adminrole_schedules":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Schedules, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.SCHEDULES, true) }
                     };
                 }
             case "adminrole_rules":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Rules, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.RULES, true) }
                     };
                 }
             case "adminrole_readerProfiles":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.ReaderProfiles, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.READER_PROFILES, true) }
                     };
                 }
             case "adminrole_encrypt_record":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.Encryption, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.ENCRYPT_RECORD, true) }
                     };
                 }
             case "adminrole_load_up":
                 {
                     return new JObject
                     {
-                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.ImportExport, true) }
+                        { "value", ChangeAndGetValue(department, department_roles, enabled, AdminRole.LOAD_UP, true) }
                     };
                 }
             default:

@@ -121,9 +121,9 @@ namespace quaravan.WebServer.Management.Ajax
 
                         // show domain type here
                         string domainName = domain.Name;
-                        if (domain.Type == DomainType.LDAP)
+                        if (domain.Type == DomainType.Ldap)
                             domainName += " (LDAP)";
-                        else if (domain.Type == DomainType.AZUREAD)
+                        else if (domain.Type == DomainType.AzureAd)
                         {
                             domainName += " (Microsoft Entra ID";
                             if (domain.AzureAd.SelfEnrollment)
@@ -156,7 +156,7 @@ namespace quaravan.WebServer.Management.Ajax
                         fields.Add("company", domain.Fields.Company);
                         // LDAP-only fields are sent only for LDAP domains, so the page must treat
                         // them as optional.
-                        if (domain.Type == DomainType.LDAP)
+                        if (domain.Type == DomainType.Ldap)
                         {
                             fields.Add("user_filter", domain.Ldap.UserFilter);
                             fields.Add("uid", domain.Ldap.Uid);
@@ -294,14 +294,14 @@ namespace quaravan.WebServer.Management.Ajax
                     };
                 // Name and the type-specific connection data are added only for LDAP and Entra ID.
                 // An AD domain reports just host, user, password marker and type.
-                if (domain.Type == DomainType.LDAP)
+                if (domain.Type == DomainType.Ldap)
                 {
                     json.Add("name", domain.Name);
                     json.Add("port", domain.Ldap.Port);
                     json.Add("ssl", domain.Ldap.Ssl);
                     json.Add("basisDn", domain.Ldap.BaseDn);
                 }
-                else if (domain.Type == DomainType.AZUREAD)
+                else if (domain.Type == DomainType.AzureAd)
                 {
                     json.Add("name", domain.Name);
                     json.Add("tenantId", domain.AzureAd.TenantId);
@@ -380,7 +380,7 @@ namespace quaravan.WebServer.Management.Ajax
                             if (domain == null)
                             {
                                 // create the domain in database
-                                domain = DataBase.DomainFactory.Create(DomainType.AD, name, ldapDomain);
+                                domain = DataBase.DomainFactory.Create(DomainType.ActiveDirectory, name, ldapDomain);
 
                                 // find highest order and append
                                 int order = 0;
@@ -434,7 +434,7 @@ namespace quaravan.WebServer.Management.Ajax
                 var findDomain = DataBase.DomainFactory.FindByName(name);
                 // A duplicate is refused only if the existing domain with this name is also LDAP.
                 // An AD or Entra ID domain with the same name does not block it.
-                if (findDomain != null && findDomain.Type == DomainType.LDAP)
+                if (findDomain != null && findDomain.Type == DomainType.Ldap)
                 {
                     return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("domain.box.add.domain.error.dublicated", this.language));
                 }
@@ -458,7 +458,7 @@ namespace quaravan.WebServer.Management.Ajax
                     // test credentials and connection
                     LdapAuthentication.TryServerIsValid(hostname, int.Parse(port), ssl, username, password);
 
-                    domain = DataBase.DomainFactory.Create(DomainType.LDAP, name, hostname);
+                    domain = DataBase.DomainFactory.Create(DomainType.Ldap, name, hostname);
                     domain.Credential.Username = username;
                     domain.Credential.Password = password;
                     domain.Ldap.Ssl = ssl;
@@ -517,7 +517,7 @@ namespace quaravan.WebServer.Management.Ajax
                 var findDomain = DataBase.DomainFactory.FindByName(name);
                 // As with LDAP, only an existing Entra ID domain of the same name counts as a
                 // duplicate.
-                if (findDomain != null && findDomain.Type == DomainType.AZUREAD)
+                if (findDomain != null && findDomain.Type == DomainType.AzureAd)
                 {
                     return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("domain.box.add.domain.azure_ad.error.dublicated", this.language));
                 }
@@ -553,7 +553,7 @@ namespace quaravan.WebServer.Management.Ajax
                         hostname = AzureAdAuthentication.TryServerIsValid(tenantId, clientId, clientSecret);
                     }
 
-                    domain = DataBase.DomainFactory.Create(DomainType.AZUREAD, name, hostname);
+                    domain = DataBase.DomainFactory.Create(DomainType.AzureAd, name, hostname);
                     domain.AzureAd.TenantId = tenantId;
                     domain.AzureAd.ClientId = clientId;
                     domain.AzureAd.ClientSecret = clientSecret;
@@ -1001,7 +1001,7 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         // Only Entra ID domains without self-enrollment can be queried for groups;
                         // all others get an empty object.
-                        if (domain.Type == DomainType.AZUREAD && !domain.AzureAd.SelfEnrollment)
+                        if (domain.Type == DomainType.AzureAd && !domain.AzureAd.SelfEnrollment)
                         {
                             var groups = new List<string>();
 
@@ -1264,7 +1264,7 @@ namespace quaravan.WebServer.Management.Ajax
                 case "ewb_keep_editable": domain.Ewb.KeepJobsAfterPrintingUserEditable = on; break;
                 case "ewb_show_print_and_keep_button": domain.Ewb.ShowPrintAndKeepButton = on; break;
                 // An unrecognised sort value falls back to DEFAULT instead of failing.
-                case "ewb_joblist_sort": domain.Ewb.JoblistSort = value.Parse<EwbJoblistSort>(EwbJoblistSort.DEFAULT); break;
+                case "ewb_joblist_sort": domain.Ewb.JoblistSort = value.Parse<EwbJoblistSort>(EwbJoblistSort.DateTimeDesc); break;
                 case "workflow_delete_on_logout": domain.Ewb.WorkflowDeleteOnLogout = on; break;
                 case "workflow_cancel_running": domain.Ewb.WorkflowCancelRunning = on; break;
                 case "workflow_delete_on_error": domain.Ewb.WorkflowDeleteOnError = on; break;

@@ -154,7 +154,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     // Only virtual and cloud queues are listed. A queue whose MonitorID matches no
                     // monitor is left out of the answer instead of being sent without a monitor.
-                    if (q.Type == QueueType.Virtual || q.Type == QueueType.Cloud)
+                    if (q.Type == QueueType.Virtual || q.Type == QueueType.IppVirtual)
                     {
                         var assigned = false;
                         JObject monitorjson = new JObject();
@@ -212,7 +212,7 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         // Port and SSL keys are sent only for EBX devices that have an Ebx part.
                         // Other types get none of these keys.
-                        var isEbxDevice = device.Type == DeviceType.EBX && device.EbxOrNull != null;
+                        var isEbxDevice = device.Type == DeviceType.Ebx && device.EbxOrNull != null;
 
                         var devicejson = new JObject();
                         var warningsjson = new JArray();
@@ -312,7 +312,7 @@ namespace quaravan.WebServer.Management.Ajax
                         {
                             // Unlike EbxGetVirtualQueueList, a queue whose monitor is not found is
                             // still listed here, only without a hint.
-                            if (q.Type == QueueType.Virtual || q.Type == QueueType.Cloud)
+                            if (q.Type == QueueType.Virtual || q.Type == QueueType.IppVirtual)
                             {
                                 JObject virtualQueue = new JObject();
 
@@ -335,7 +335,7 @@ namespace quaravan.WebServer.Management.Ajax
                         }
                         devicejson.Add("virtual_queues", virtualQueuesjson);
 
-                        devicejson.Add("ipps", device.ConnectionType == DeviceConnectionType.IPPS);
+                        devicejson.Add("ipps", device.ConnectionType == DeviceConnectionType.Ipps);
                         devicejson.Add("ipp_url", device.IppUrl);
 
                         devicejson.Add("notify", device.NotifyUserAboutFailedJobs);
@@ -954,7 +954,7 @@ namespace quaravan.WebServer.Management.Ajax
                     // null.
                     var type = EnumUtil.Parse<DeviceType>(args.GetStringValue("type"));
                     IDevice device = null;
-                    if (type == DeviceType.EBX)
+                    if (type == DeviceType.Ebx)
                     device = CreateDeviceEbx(args);
                     else if (type == DeviceType.Eb3)
                     device = CreateDeviceEb3(args);
@@ -1221,7 +1221,7 @@ namespace quaravan.WebServer.Management.Ajax
                                             Logger.Management().Info(string.Format("[{0}] delete {1} jobs", execUser, jobsForQueue.Count));
                                             // Jobs of the queue are removed before its monitoring
                                             // stops and the queue is deleted.
-                                            new JobRemover().DeleteJobsNoSourceLog(jobsForQueue, EcoReason.QueueDeleted);
+                                            new JobRemover().DeleteJobsNoSourceLog(jobsForQueue, EcoReason.DeletedByPolicy);
                                         }
 
                                         new PrinterManagerConnector(m.IpAddress, m.Port).StopMonitoring(q);
@@ -1299,7 +1299,7 @@ namespace quaravan.WebServer.Management.Ajax
         /// </summary>
         private static bool InitializeSingleDevice(IDevice device)
         {
-            if (device.Type == DeviceType.EBX)
+            if (device.Type == DeviceType.Ebx)
             {
                 Tuple<string, string> info = new EbxChecker(device).CheckDeviceAndGetModelAndSerialNumber(device, true);
 
@@ -1353,7 +1353,7 @@ namespace quaravan.WebServer.Management.Ajax
             Logger.Management().Info(string.Format("[{0}] subscribe {1} devices", execUser, devices.Count));
 
             int counter = new MultiThreadedPredicate<IDevice>(devices).Start(device => {
-                if (device.Type == DeviceType.EBX)
+                if (device.Type == DeviceType.Ebx)
                 {
                     OutputManager om = OutputManager.GetInstance(device, "RenewSubscriptions");
                     om.RenewOrCreateSubscription();
@@ -1384,7 +1384,7 @@ namespace quaravan.WebServer.Management.Ajax
             Logger.Management().Info(string.Format("[{0}] update roles for {1} devices", execUser, devices.Count));
 
             int counter = new MultiThreadedPredicate<IDevice>(devices).Start(device => {
-                if (device.Type == DeviceType.EBX)
+                if (device.Type == DeviceType.Ebx)
                 {
                     OutputManager.GetInstance(device, "ImportRolesIn1").AutoConfigure();
                     OutputManager.GetInstance(device, "ImportRolesIn2").UpdateRoles();
@@ -1707,7 +1707,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX)
+                        if (device.Type == DeviceType.Ebx)
                         {
                             var info = new EbxChecker(device).CheckDeviceAndGetModelAndSerialNumber(device);
                             device.Model = info.Item1;
@@ -1879,7 +1879,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             if (ssl)
                             {
@@ -1940,7 +1940,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // The OutputManager instance is dropped so the next call connects with
                             // the new SSL setting.
@@ -1987,7 +1987,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // Unlike port and SSL, no OutputManager instance is dropped here.
                             device.EbxOrNull.SslEwb = on;
@@ -2027,7 +2027,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // Like SslEwb, this only stores the flag and leaves any OutputManager
                             // instance in place.
@@ -2074,7 +2074,7 @@ namespace quaravan.WebServer.Management.Ajax
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
                         // Any value other than "true" selects HTTP.
-                        device.ConnectionType = on ? DeviceConnectionType.IPPS : DeviceConnectionType.HTTP;
+                        device.ConnectionType = on ? DeviceConnectionType.Ipps : DeviceConnectionType.HTTP;
 
                         Logger.Management().Info(string.Format("[{0}] device {1}: Connection Type > switched {2}", execUser, device.UniqueIdentifier, device.ConnectionType.ToString()));
 
@@ -2086,7 +2086,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                         return new JObject
                         {
-                            {"on", device.ConnectionType == DeviceConnectionType.IPPS},
+                            {"on", device.ConnectionType == DeviceConnectionType.Ipps},
                             {"value",device.IppUrl}
                         };
                     }
@@ -2301,7 +2301,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // Name and password arrive Base64 encoded and are decoded before the
                             // checks. Both must be non-empty, and the name is checked first. The
@@ -2445,7 +2445,7 @@ namespace quaravan.WebServer.Management.Ajax
             var monitorsjson = DataBase.MonitorFactory.GetAll();
             foreach (IQueue q in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds))
             {
-                if (q.Type == QueueType.Virtual || q.Type == QueueType.Cloud)
+                if (q.Type == QueueType.Virtual || q.Type == QueueType.IppVirtual)
                 {
                     JObject virtualQueue = new JObject();
 
@@ -2483,7 +2483,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             Logger.Management().Info(string.Format("[{0}] device {1} UpdateRoles", execUser, device.IpAddress));
                             // AutoConfigure runs before UpdateRoles, each on an instance from
@@ -2532,7 +2532,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // Three lists of subscribed addresses, one each for device, user and
                             // workflow events.
@@ -2579,7 +2579,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // An empty address or an unknown type does nothing and still gets the
                             // empty success answer.
@@ -2639,7 +2639,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             OutputManager om = OutputManager.GetInstance(device, "EbxUnsubscribeAll");
                             // Unsubscribes every address the three lists return; none is filtered
@@ -2700,7 +2700,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
-                        if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                        if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                         {
                             // Renews the existing subscription of this server or creates one.
                             // Foreign subscriptions are left alone here.
@@ -3479,7 +3479,7 @@ namespace quaravan.WebServer.Management.Ajax
                     IDevice device = null;
                     // The device is created before it is contacted. When a later step throws, this
                     // code does not remove it.
-                    device = DataBase.DeviceFactory.Create(ip, DeviceType.EBX);
+                    device = DataBase.DeviceFactory.Create(ip, DeviceType.Ebx);
 
                     var ebx = device.CreateEbx();
                     ebx.Port = port;
@@ -3603,7 +3603,7 @@ namespace quaravan.WebServer.Management.Ajax
 
             // EBX devices log ports and the SSL flag, and Eb3 devices log their queues. Cloud
             // devices get no log line here.
-            if (newDevice.Type == DeviceType.EBX && newDevice.EbxOrNull != null)
+            if (newDevice.Type == DeviceType.Ebx && newDevice.EbxOrNull != null)
             {
                 var ebx = newDevice.EbxOrNull;
 

@@ -54,7 +54,7 @@ namespace quaravan.WebServer.Management.Ajax
             try {
                 JObject universalData = new JObject {
                     { "currency", App.Config.CurrencyFormatUsage },
-                    { "isTrialVersion", App.Installation.LicenseMode == Installation.Mode.TRIAL }
+                    { "isTrialVersion", App.Installation.LicenseMode == Installation.Mode.Trial }
                 };
 
                 // add cards
@@ -100,7 +100,7 @@ namespace quaravan.WebServer.Management.Ajax
                 foreach (var queue in queues) {
 
                     // Only direct and EBX queues can be assigned to these devices.
-                    if (queue.Type != QueueType.Direct && queue.Type != QueueType.EBX_SOLVIMEX) { continue; }
+                    if (queue.Type != QueueType.Direct && queue.Type != QueueType.EbxDirect) { continue; }
 
                     bool monitorFound = false;
                     var jsonQueue = new JObject();
@@ -427,7 +427,7 @@ namespace quaravan.WebServer.Management.Ajax
                 // Nothing is cloned when the source device has no ESF settings; the message then
                 // reports 0 devices.
                 if (device.EsfOrNull != null) {
-                    var devices = DataBase.DeviceFactory.GetAllForType(DeviceType.ESF);
+                    var devices = DataBase.DeviceFactory.GetAllForType(DeviceType.Esf);
                     foreach (var otherDevice in devices) {
                         if (!otherDevice.Oid.Equals(device.Oid)) {
                             // CreateEsf runs on every target before EsfOrNull is written, so
@@ -462,7 +462,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                 if (!string.IsNullOrEmpty(oid) && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null) {
                     // on=true selects IPPS; anything else selects plain IPP.
-                    device.ConnectionType = switchOn ? DeviceConnectionType.IPPS : DeviceConnectionType.IPP;
+                    device.ConnectionType = switchOn ? DeviceConnectionType.Ipps : DeviceConnectionType.Ipps;
                     Logger.Management().Info("[{0}] device {1}: Connection Type > switched {2}", execUser, device.IpAddress, device.ConnectionType.ToString());
 
                     if (string.IsNullOrEmpty(device.IppUrl)) {
@@ -471,7 +471,7 @@ namespace quaravan.WebServer.Management.Ajax
                     }
 
                     return new JObject {
-                        { "on", device.ConnectionType == DeviceConnectionType.IPPS },
+                        { "on", device.ConnectionType == DeviceConnectionType.Ipps },
                         { "value", device.IppUrl },
                     };
                 } else {
@@ -1050,7 +1050,7 @@ namespace quaravan.WebServer.Management.Ajax
                     ret.Add("lic_mode", licenseMode.ToString());
                     // The missing-license warning is not shown in trial mode, and it is the only
                     // warning flagged as an error here.
-                    if (!device.License && licenseMode != Installation.Mode.TRIAL) {
+                    if (!device.License && licenseMode != Installation.Mode.Trial) {
                         warnings.Add(CreateDeviceWarning("esf.panel.license.warning", true));
                     }
                     #endregion
@@ -1060,7 +1060,7 @@ namespace quaravan.WebServer.Management.Ajax
                     var monitors = DataBase.MonitorFactory.GetAll();
 
                     foreach (var queue in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds)) {
-                        if (queue.Type != QueueType.Direct && queue.Type != QueueType.EBX_SOLVIMEX) { continue; }
+                        if (queue.Type != QueueType.Direct && queue.Type != QueueType.EbxDirect) { continue; }
 
                         var jsonQueue = new JObject();
                         jsonQueue.Add("oid", queue.Oid.ToString());
@@ -1077,7 +1077,7 @@ namespace quaravan.WebServer.Management.Ajax
                     #endregion
 
                     #region ipp
-                    ret.Add("ipps", device.ConnectionType == DeviceConnectionType.IPPS);
+                    ret.Add("ipps", device.ConnectionType == DeviceConnectionType.Ipps);
                     ret.Add("ipp_url", device.IppUrl);
                     #endregion
 
@@ -1501,7 +1501,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                                 EventLogger.Info("esf.box.add.batch.add", new string[] { d.Ip });
 
-                                var device = DataBase.DeviceFactory.Create(d.Ip, DeviceType.ESF);
+                                var device = DataBase.DeviceFactory.Create(d.Ip, DeviceType.Esf);
                                 if (device != null) {
                                     device.CreateEsf();
                                     // Shared settings are read from the same request arguments
@@ -1553,7 +1553,7 @@ namespace quaravan.WebServer.Management.Ajax
                     return WebTools.CreateSuccessJson(string.Format(Text.GetText("esf.box.add.batch"), addDevices.Count));
                 } else {
                     if (App.Config.CloudMode) {
-                        if (DataBase.DeviceFactory.FindBySerialNumber(serial, DeviceType.ESF) != null) {
+                        if (DataBase.DeviceFactory.FindBySerialNumber(serial, DeviceType.Esf) != null) {
                             return WebTools.CreateErrorJson(Text.GetText("ebx.box.add.device.error.already.exists_serial"));
                         }
                     } else {
@@ -1585,9 +1585,9 @@ namespace quaravan.WebServer.Management.Ajax
                     // created from the IP address.
                     IDevice device = null;
                     if (App.Config.CloudMode) {
-                        device = DataBase.DeviceFactory.Create(serial, DeviceType.ESF);
+                        device = DataBase.DeviceFactory.Create(serial, DeviceType.Esf);
                     } else {
-                        device = DataBase.DeviceFactory.Create(ip, DeviceType.ESF);
+                        device = DataBase.DeviceFactory.Create(ip, DeviceType.Esf);
                     }
 
                     if (device != null) {
@@ -1672,7 +1672,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
 
                 if (App.Config.CloudMode) {
-                    if (DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.ESF) != null) {
+                    if (DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.Esf) != null) {
                         return WebTools.CreateErrorJson(Text.GetText("ebx.box.add.device.error.already.exists_serial"));
                     }
                 } else {
@@ -1820,7 +1820,7 @@ namespace quaravan.WebServer.Management.Ajax
                                         var jobs = DataBase.JobFactory.GetAllForQueue(queue);
                                         if (jobs.Count > 0) {
                                             Logger.Management().Info("[{0}] delete {1} jobs", execUser, jobs.Count);
-                                            new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.REASON_FALLBACK);
+                                            new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.DeletedByPolicy);
                                         }
 
                                         new PrinterManagerConnector(monitor.IpAddress, monitor.Port).StopMonitoring(queue);
@@ -1876,10 +1876,10 @@ namespace quaravan.WebServer.Management.Ajax
             // Only WARNING and ERROR add an entry; the device's own status message is used as the
             // text, not translated.
             switch (device.DeviceHealthStatus) {
-                case DeviceStatus.WARNING:
+                case DeviceStatus.Warning:
                     warningsJson.Add(CreateEsfDeviceWarning(device.EsfDeviceStatusMessage, false));
                     break;
-                case DeviceStatus.ERROR:
+                case DeviceStatus.Error:
                     warningsJson.Add(CreateEsfDeviceWarning(device.EsfDeviceStatusMessage, true));
                     break;
             }
@@ -1925,7 +1925,7 @@ namespace quaravan.WebServer.Management.Ajax
             var monitors = DataBase.MonitorFactory.GetAll();
 
             foreach (var queue in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds)) {
-                if (queue.Type != QueueType.Direct && queue.Type != QueueType.EBX_SOLVIMEX) { continue; }
+                if (queue.Type != QueueType.Direct && queue.Type != QueueType.EbxDirect) { continue; }
 
                 var jsonQueue = new JObject();
                 jsonQueue.Add("oid", queue.Oid.ToString());

@@ -176,7 +176,7 @@ namespace quaravan.WebServer.Management.Ajax
             {
                 // Only Entra ID domains without self-enrollment are queried for groups; every
                 // other domain is skipped.
-                if (domain.Type != DomainType.EntraId || domain.AzureAd.SelfEnrollment)
+                if (domain.Type != DomainType.AzureAd || domain.AzureAd.SelfEnrollment)
                 {
                     continue;
                 }

@@ -301,7 +301,7 @@ namespace quaravan.WebServer.Management.Ajax
                 foreach (IQueue queue in allQueues)
                 {
                     if (queue.Type != QueueType.IppQueue &&
-                        queue.Type != QueueType.VirtualPrinter)
+                        queue.Type != QueueType.Virtual)
                     {
                         continue;
                     }
@@ -477,7 +477,7 @@ namespace quaravan.WebServer.Management.Ajax
                             foreach (IQueue queue in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds))
                             {
                                 if (queue.Type == QueueType.IppQueue ||
-                                    queue.Type == QueueType.VirtualPrinter)
+                                    queue.Type == QueueType.Virtual)
                                 {
                                     JObject item = new JObject();
                                     item.Add("oid", queue.Oid.ToString());
@@ -721,7 +721,7 @@ namespace quaravan.WebServer.Management.Ajax
                 string i18nKeyForWarningsJson = string.Empty;
                 switch (device.DeviceHealthStatus)
                 {
-                    case DeviceStatus.WARNING:
+                    case DeviceStatus.Warning:
                         i18nKeyForWarningsJson = "general.device.hp.state.warning";
                         break;
                     case DeviceStatus.CRITICAL:
@@ -1369,7 +1369,7 @@ namespace quaravan.WebServer.Management.Ajax
             int count = new MultiThreadedPredicate<IDevice>(devices).Start(
                 device =>
                 {
-                    if (device.Type == DeviceType.EBX)
+                    if (device.Type == DeviceType.Ebx)
                     {
                         OutputManager outMgr = OutputManager.GetInstance(device, "RenewSubscriptions");
 
@@ -1798,7 +1798,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     // Only EBX devices carry these ports. 'ssl' equal to "true" selects PortSsl;
                     // anything else selects Port.
-                    if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                    if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                     {
                         if (ssl)
                         {
@@ -1859,7 +1859,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         device.HpOrNull.PrintOverHttps = on;
                         Logger.Management("HpDoChangePrintOverHttps").Info(string.Format("[{0}] device {1}: HpOrNull.PrintOverHttps > switched {2}", execUser, device.IpAddress, (on ? "on" : "off")));
@@ -1904,7 +1904,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                    if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                     {
                         device.EbxOrNull.SslEwb = on;
                         Logger.Management("HpDoChangeSslEwb").Info(string.Format("[{0}] device {1}: Ebx.SslEwb > switched {2}", execUser, device.IpAddress, (on ? "on" : "off")));
@@ -1949,7 +1949,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.EBX && device.EbxOrNull != null)
+                    if (device.Type == DeviceType.Ebx && device.EbxOrNull != null)
                     {
                         device.EbxOrNull.SslEwbSpecified = on;
                         Logger.Management("HpDoChangeSslEwbSpecified").Info(string.Format("[{0}] device {1}: Ebx.SslEwbSpecified > switched {2}", execUser, device.IpAddress, (on ? "on" : "off")));
@@ -1996,7 +1996,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     // 'on' equal to "true" selects IPPS; anything else, including a missing value,
                     // selects IPP.
-                    device.ConnectionType = on ? DeviceConnectionType.IPPS : DeviceConnectionType.IPP;
+                    device.ConnectionType = on ? DeviceConnectionType.Ipps : DeviceConnectionType.Ipps;
                     Logger.Management("HpDoChangeIpps").Info(string.Format("[{0}] device {1}: Connection Type > switched {2}", execUser, device.IpAddress, device.ConnectionType.ToString()));
 
                     if (string.IsNullOrEmpty(device.IppUrl))
@@ -2005,7 +2005,7 @@ namespace quaravan.WebServer.Management.Ajax
                         Logger.Management("HpDoChangeIpps").Info(string.Format("[{0}] device {1}: Ipp Url > '{2}'", execUser, device.IpAddress, device.IppUrl));
                     }
 
-                    return new JObject { { "on", device.ConnectionType == DeviceConnectionType.IPPS }, { "value", device.IppUrl } };
+                    return new JObject { { "on", device.ConnectionType == DeviceConnectionType.Ipps }, { "value", device.IppUrl } };
                 }
 
                 Logger.Management("HpDoChangeIpps").Error(string.Format("[{0}] unknown device BsonId '{1}'", execUser, oid));
@@ -2109,7 +2109,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         // The password arrives base64 encoded. An empty decode result is refused,
                         // so the stored admin password is never set to empty here. The password
@@ -2245,7 +2245,7 @@ namespace quaravan.WebServer.Management.Ajax
             foreach (IQueue queue in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds))
             {
                 if (queue.Type == QueueType.IppQueue ||
-                    queue.Type == QueueType.VirtualPrinter)
+                    queue.Type == QueueType.Virtual)
                 {
                     JObject item = new JObject();
 
@@ -2282,7 +2282,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         Logger.Management("HpConfigureAutomatically").Info(string.Format("[{0}] device {1} HpConfigureAutomatically", execUser, device.IpAddress));
                         new HpConnector(device).Install();
@@ -2335,7 +2335,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         List<string> printconfig = new HpConnector(device).GetConfigurationForManagement();
                         // Configuration lines are concatenated with no separator, so any line
@@ -2375,7 +2375,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         new HpConnector(device).RemoveConfiguration(name);
 
@@ -2412,7 +2412,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         new HpConnector(device).AccessoryRegisterOwn();
 
@@ -2450,7 +2450,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         return WebTools.CreateSuccessJson(HpTools.GetSessionAsString(device));
                     }
@@ -2486,7 +2486,7 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oid)
                     && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid))) != null)
                 {
-                    if (device.Type == DeviceType.HP && device.HpOrNull != null)
+                    if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
                         if (device.HpOrNull.LoginType == EHpPanelLoginType.SmartOne)
                         {
@@ -3280,7 +3280,7 @@ namespace quaravan.WebServer.Management.Ajax
                 try
                 {
                     IDevice newDevice = null;
-                    newDevice = DataBase.DeviceFactory.Create(devIP, DeviceType.HP);
+                    newDevice = DataBase.DeviceFactory.Create(devIP, DeviceType.Hp);
                     // New devices start with automatic connection type and an HP part carrying the
                     // admin password.
                     newDevice.ConnectionType = DeviceConnectionType.IPAuto;
@@ -3329,7 +3329,7 @@ namespace quaravan.WebServer.Management.Ajax
             List<string> logQueues = new List<string>();
             queues.ForEach(queue => logQueues.Add(queue.Name));
 
-            if (newDevice.Type == DeviceType.HP && newDevice.HpOrNull != null)
+            if (newDevice.Type == DeviceType.Hp && newDevice.HpOrNull != null)
             {
                 Logger.Management("WriteLogForDeviceCreatedEvent").Info(string.Format("[{0}] create new HP device: '{1}', queues: '{2}'",
                     execUser, newDevice.IpAddress, string.Join("', '", logQueues.ToArray())));

@@ -87,7 +87,7 @@ namespace quaravan.WebServer.Management.Ajax
                             jAvailableVQueue.Add("type", queue.Type.ToString());
                             // The "is_ipp" key exists only for device queues. Other queue types
                             // carry no such key.
-                            if (queue.Type == QueueType.Device)
+                            if (queue.Type == QueueType.Direct)
                             {
                                 jAvailableVQueue.Add("is_ipp", !string.IsNullOrEmpty(queue.IppQueue));
                             }
@@ -150,7 +150,7 @@ namespace quaravan.WebServer.Management.Ajax
                     List<IMonitor> monitors = DataBase.MonitorFactory.GetAll();
                     // Only service and group queues are offered as virtual queues. Device queues
                     // are never in this list.
-                    IEnumerable<IQueue> virtualQueues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Service,  QueueType.Group});
+                    IEnumerable<IQueue> virtualQueues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct,  QueueType.Virtual});
                     foreach (IQueue queue in virtualQueues)
                     {
                         JObject jVirtualQueue = new JObject();
@@ -359,7 +359,7 @@ namespace quaravan.WebServer.Management.Ajax
             {
                 // Only the QuaraVan product is gated. Any other product passes whatever ProVersion
                 // says.
-                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.QuaraVan)
+                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.BRIRITO)
                 {
                     return WebTools.CreateProOnlyError();
                 }
@@ -383,7 +383,7 @@ namespace quaravan.WebServer.Management.Ajax
 
             internal JObject GetOne(WebRequestArguments args)
             {
-                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.QuaraVan)
+                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.BRIRITO)
                 {
                     return WebTools.CreateProOnlyError();
                 }
@@ -501,20 +501,20 @@ namespace quaravan.WebServer.Management.Ajax
             /// </summary>
             internal JObject CreateOne(WebRequestArguments args)
             {
-                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.QuaraVan)
+                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.BRIRITO)
                 {
                     return WebTools.CreateProOnlyError();
                 }
                 string name = args.GetStringValue("name");
                 // A missing or unparsable protocol maps to None and is rejected below.
-                MailPrintProtocol protocol = EnumUtil.Parse(args.GetStringValue("protocol"), MailPrintProtocol.None);
+                MailPrintProtocol protocol = EnumUtil.Parse(args.GetStringValue("protocol"), MailPrintProtocol.UNKNOWN);
                 if (string.IsNullOrEmpty(name))
                 {
                     Logger.Management().Error("[{0}] empty name for new mailprint server configuration", execUser);
                     return WebTools.CreateErrorJson("Name must not be empty");
                 }
 
-                if (protocol == MailPrintProtocol.None)
+                if (protocol == MailPrintProtocol.UNKNOWN)
                 {
                     Logger.Management().Error("[{0}] unknown protocol for new mailprint server configuration", execUser);
                     return WebTools.CreateErrorJson("Protocol must be specified");
@@ -673,7 +673,7 @@ namespace quaravan.WebServer.Management.Ajax
             /// </summary>
             private static JToken ChangeParameter(IMailPrint mailPrint, string parameterName, string strValue)
             {
-                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.QuaraVan)
+                if (!Installation.ProVersion && Application.CSProduct == ToolBox.Misc.CSProduct.BRIRITO)
                 {
                     return WebTools.CreateProOnlyError();
                 }
@@ -686,7 +686,7 @@ namespace quaravan.WebServer.Management.Ajax
                         mailPrint.Enabled = WebRequestArguments.ParseBool(strValue, false);
                         return mailPrint.Enabled;
                     case "protocol":
-                        mailPrint.Protocol = EnumUtil.Parse(strValue, MailPrintProtocol.None);
+                        mailPrint.Protocol = EnumUtil.Parse(strValue, MailPrintProtocol.UNKNOWN);
                         return mailPrint.Protocol.ToString().ToLowerInvariant();
                     case "exchange.username":
                         // The protocol cases dereference their section directly, so they assume it

@@ -61,8 +61,8 @@ namespace quaravan.WebServer.Management.Ajax
 				List<IMonitor> monitors = DataBase.MonitorFactory.GetAll();
 				// Normal and appointment queues come first and virtual queues are appended after
 				// them, so the list stays grouped by kind.
-				List<IQueue> queues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Normal, QueueType.Appointment });
-                queues.AddRange(DataBase.QueueFactory.GetAllForType(QueueType.VQueue));
+				List<IQueue> queues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct, QueueType.Virtual });
+                queues.AddRange(DataBase.QueueFactory.GetAllForType(QueueType.Virtual));
 
 				foreach (IQueue queue in queues)
 				{

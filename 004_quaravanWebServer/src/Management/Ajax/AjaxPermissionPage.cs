@@ -42,12 +42,12 @@ namespace quaravan.WebServer.Management.Ajax
 
 			try
 			{
-				// PermissionType.Queue is passed as the fallback tab type. An unknown type falls
+				// PermissionType.Direct is passed as the fallback tab type. An unknown type falls
 				// through every branch and returns an empty object.
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				var result = new JObject();
 
-				if (type == PermissionType.Queue)
+				if (type == PermissionType.Direct)
 				{
 					var usedOids = DataBase.PermissionFactory.GetUsedQueuesDistinct();
 					// Monitors are loaded once and searched in memory for each queue. The monitor
@@ -80,7 +80,7 @@ namespace quaravan.WebServer.Management.Ajax
 
 					result.Add("queues", queus);
 				}
-				else if (type == PermissionType.Eb)
+				else if (type == PermissionType.Ebx)
 				{
 					var usedOids = DataBase.PermissionFactory.GetUsedDevicesDistinct();
 
@@ -140,16 +140,16 @@ namespace quaravan.WebServer.Management.Ajax
 			try
 			{
 				var leftOID = args.GetStringValue("leftOid");
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				// Stays empty for a tab type matched by no branch, so the response then has empty
 				// arrays and an empty default_oid.
 				var perms = new List<IPermission>();
 
-				if (type == PermissionType.Queue)
+				if (type == PermissionType.Direct)
 				{
 					perms = DataBase.PermissionFactory.GetAllForQueue(DataBase.Oid.Parse(leftOID));
 				}
-				else if (type == PermissionType.Eb)
+				else if (type == PermissionType.Ebx)
 				{
 					perms = DataBase.PermissionFactory.GetAllForEbx(DataBase.Oid.Parse(leftOID));
 				}
@@ -176,7 +176,7 @@ namespace quaravan.WebServer.Management.Ajax
 
 				foreach (var perm in perms)
 				{
-					if (perm.ContentType == PermContentType.All)
+					if (perm.ContentType == PermContentType.Default)
 					{
 						// The "All" entry is the default row. If several exist, the last one in
 						// iteration order wins.
@@ -203,7 +203,7 @@ namespace quaravan.WebServer.Management.Ajax
 							});
 						}
 					}
-					else if (perm.ContentType == PermContentType.EntraIdRoleEntraIdGroup)
+					else if (perm.ContentType == PermContentType.Group_Entra_Id)
 					{
 						// Sorted the same way by lower-cased display name, with the same throw on
 						// a duplicate key.
@@ -292,13 +292,13 @@ namespace quaravan.WebServer.Management.Ajax
 			try
 			{
 				var leftOID = args.GetStringValue("leftOid");
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				var result = new JObject();
 
 				var viewName = string.Empty;
 				var rightHeader = string.Empty;
 
-				if (type == PermissionType.Queue)
+				if (type == PermissionType.Direct)
 				{
 					rightHeader = Text.GetText("permission.caption.all.users", language);
 
@@ -333,7 +333,7 @@ namespace quaravan.WebServer.Management.Ajax
 						{ "color", perm.DirectPermsOrNull.Color }
 					});
 				}
-				else if (type == PermissionType.Eb)
+				else if (type == PermissionType.Ebx)
 				{
 					rightHeader = Text.GetText("permission.caption.all.users", language);
 
@@ -460,7 +460,7 @@ namespace quaravan.WebServer.Management.Ajax
 
 						var viewName = string.Empty;
 
-						if (perm.Type == PermissionType.Queue)
+						if (perm.Type == PermissionType.Direct)
 						{
 							result.Add("perms", new JObject()
 							{
@@ -486,7 +486,7 @@ namespace quaravan.WebServer.Management.Ajax
 								}
 							}
 						}
-						else if (perm.Type == PermissionType.Eb)
+						else if (perm.Type == PermissionType.Ebx)
 						{
 							result.Add("perms", perm.EbxPermsOrNull.AsJson());
 
@@ -585,7 +585,7 @@ namespace quaravan.WebServer.Management.Ajax
 
 								break;
 
-							case PermContentType.All:
+							case PermContentType.Default:
 								contentType = Text.GetText("permission.caption.all.users", language);
 
 								break;
@@ -623,7 +623,7 @@ namespace quaravan.WebServer.Management.Ajax
 				var monitors = DataBase.MonitorFactory.GetAll();
 				var list = new JArray();
 
-				foreach (var queue in DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Queue, QueueType.External }))
+				foreach (var queue in DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct, QueueType.Direct }))
 				{
 					if (usedOids.Contains(queue.Oid))
 						continue;
@@ -721,7 +721,7 @@ namespace quaravan.WebServer.Management.Ajax
 				var usedOids = DataBase.PermissionFactory.GetUsedEsfDevicesDistinct();
 				var list = new JArray();
 
-				foreach (var device in DataBase.DeviceFactory.GetAllForType(DeviceType.ESFramework))
+				foreach (var device in DataBase.DeviceFactory.GetAllForType(DeviceType.Esf))
 				{
 					if (usedOids.Contains(device.Oid))
 						continue;
@@ -947,7 +947,7 @@ namespace quaravan.WebServer.Management.Ajax
 			{
 				string toShow = string.Empty;
 				var leftOID = args.GetStringValue("leftOid");
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				var oids = args.GetOidList("oids");
 				IQueue queue = null;
 				IDevice device = null;
@@ -956,11 +956,11 @@ namespace quaravan.WebServer.Management.Ajax
 
 				if (!string.IsNullOrEmpty(leftOID))
 				{
-					if (type == PermissionType.Queue)
+					if (type == PermissionType.Direct)
 					{
 						queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
-					else if (type == PermissionType.Eb)
+					else if (type == PermissionType.Ebx)
 					{
 						device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
@@ -981,13 +981,13 @@ namespace quaravan.WebServer.Management.Ajax
 					{
 						IPermission perm = null;
 
-						if (type == PermissionType.Queue)
+						if (type == PermissionType.Direct)
 						{
 							perm = queue == null
 								? DataBase.PermissionFactory.CreateAllDirect(execUser, user)
 								: DataBase.PermissionFactory.CreateDirect(execUser, queue, user);
 						}
-						else if (type == PermissionType.Eb)
+						else if (type == PermissionType.Ebx)
 						{
 							perm = device == null
 								? DataBase.PermissionFactory.CreateAllEbx(execUser, user)
@@ -1034,7 +1034,7 @@ namespace quaravan.WebServer.Management.Ajax
 			{
 				string toShow = string.Empty;
 				var leftOID = args.GetStringValue("leftOid");
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				var oids = args.GetOidList("oids");
 				IQueue queue = null;
 				IDevice device = null;
@@ -1043,11 +1043,11 @@ namespace quaravan.WebServer.Management.Ajax
 
 				if (!string.IsNullOrEmpty(leftOID))
 				{
-					if (type == PermissionType.Queue)
+					if (type == PermissionType.Direct)
 					{
 						queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
-					else if (type == PermissionType.Eb)
+					else if (type == PermissionType.Ebx)
 					{
 						device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
@@ -1066,13 +1066,13 @@ namespace quaravan.WebServer.Management.Ajax
 					{
 						IPermission perm = null;
 
-						if (type == PermissionType.Queue)
+						if (type == PermissionType.Direct)
 						{
 							perm = queue == null
 								? DataBase.PermissionFactory.CreateAllDirect(execUser, department)
 								: DataBase.PermissionFactory.CreateDirect(execUser, queue, department);
 						}
-						else if (type == PermissionType.Eb)
+						else if (type == PermissionType.Ebx)
 						{
 							perm = device == null
 								? DataBase.PermissionFactory.CreateAllEbx(execUser, department)
@@ -1118,7 +1118,7 @@ namespace quaravan.WebServer.Management.Ajax
 			{
 				string toShow = string.Empty;
 				var leftOID = args.GetStringValue("leftOid");
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				var oids = DomainGuid.Parse(args.GetStringList("oids"));
 				IQueue queue = null;
 				IDevice device = null;
@@ -1127,11 +1127,11 @@ namespace quaravan.WebServer.Management.Ajax
 
 				if (!string.IsNullOrEmpty(leftOID))
 				{
-					if (type == PermissionType.Queue)
+					if (type == PermissionType.Direct)
 					{
 						queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
-					else if (type == PermissionType.Eb)
+					else if (type == PermissionType.Ebx)
 					{
 						device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
@@ -1160,13 +1160,13 @@ namespace quaravan.WebServer.Management.Ajax
 
 					IPermission perm = null;
 
-					if (type == PermissionType.Queue)
+					if (type == PermissionType.Direct)
 					{
 						perm = queue == null
 							? DataBase.PermissionFactory.CreateAllDirect(execUser, securityGroup)
 							: DataBase.PermissionFactory.CreateDirect(execUser, queue, securityGroup);
 					}
-					else if (type == PermissionType.Eb)
+					else if (type == PermissionType.Ebx)
 					{
 						perm = device == null
 							? DataBase.PermissionFactory.CreateAllEbx(execUser, securityGroup)
@@ -1212,7 +1212,7 @@ namespace quaravan.WebServer.Management.Ajax
 			{
 				string toShow = string.Empty;
 				var leftOID = args.GetStringValue("leftOid");
-				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Queue);
+				var type = EnumUtil.Parse<PermissionType>(args.GetStringValue("tabType"), PermissionType.Direct);
 				var objectIds = args.GetStringList("oids");
 				IQueue queue = null;
 				IDevice device = null;
@@ -1221,11 +1221,11 @@ namespace quaravan.WebServer.Management.Ajax
 
 				if (!string.IsNullOrEmpty(leftOID))
 				{
-					if (type == PermissionType.Queue)
+					if (type == PermissionType.Direct)
 					{
 						queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
-					else if (type == PermissionType.Eb)
+					else if (type == PermissionType.Ebx)
 					{
 						device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(leftOID));
 					}
@@ -1265,13 +1265,13 @@ namespace quaravan.WebServer.Management.Ajax
 
 					IPermission perm = null;
 
-					if (type == PermissionType.Queue)
+					if (type == PermissionType.Direct)
 					{
 						perm = queue == null
 							? DataBase.PermissionFactory.CreateAllDirect(execUser, azureAdGroup)
 							: DataBase.PermissionFactory.CreateDirect(execUser, queue, azureAdGroup);
 					}
-					else if (type == PermissionType.Eb)
+					else if (type == PermissionType.Ebx)
 					{
 						perm = device == null
 							? DataBase.PermissionFactory.CreateAllEbx(execUser, azureAdGroup)

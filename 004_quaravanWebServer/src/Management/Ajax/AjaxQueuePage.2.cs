@@ -176,7 +176,7 @@ namespace quaravan.WebServer.Management.Ajax
 					// read before this update.
 					new Thread(() => { try { UpdateMonitorIppAndIppsPort(monitor); } catch (Exception) { } }) { Name = SmallBusiness.GetNameForThread(nameof(QueueGetQueue)) }.Start();
 
-					if (queueForEdit.Type == QueueType.Direct || queueForEdit.Type == QueueType.Opos)
+					if (queueForEdit.Type == QueueType.Direct || queueForEdit.Type == QueueType.Direct)
 					{
 						if (queueForEdit.DirectOrNull != null)
 						{
@@ -248,10 +248,10 @@ namespace quaravan.WebServer.Management.Ajax
 							// The default replacement format must always exist. It is created here
 							// with all four prices at 0 the first time a queue lacking it is
 							// opened.
-							if (!queueForEdit.DirectOrNull.Prices.ContainsKey(PaperFormat.DEFAULT_REPLACEMENT))
+							if (!queueForEdit.DirectOrNull.Prices.ContainsKey(PaperFormat.A4))
 							{
 								Logger.Management(nameof(QueueGetQueue)).Info($"[{execUser}] queue '{queueForEdit.Name}': create default prices");
-								queueForEdit.DirectOrNull.AddFormat(PaperFormat.DEFAULT_REPLACEMENT, 0, 0, 0, 0);
+								queueForEdit.DirectOrNull.AddFormat(PaperFormat.A4, 0, 0, 0, 0);
 							}
 
 							var prices = new JArray();
@@ -275,7 +275,7 @@ namespace quaravan.WebServer.Management.Ajax
 									// The default replacement entry is shown as not deletable and
 									// labelled with the localized "Unknown" text instead of its
 									// format name.
-									if (p.Key == PaperFormat.DEFAULT_REPLACEMENT)
+									if (p.Key == PaperFormat.A4)
 									{
 										price.Add("deleteable", false);
 										price.Add("format", unknown);
@@ -291,7 +291,7 @@ namespace quaravan.WebServer.Management.Ajax
 							result.Add("prices", prices);
 						}
 					}
-					else if (queueForEdit.Type == QueueType.Mobile || queueForEdit.Type == QueueType.Cloud)
+					else if (queueForEdit.Type == QueueType.Virtual || queueForEdit.Type == QueueType.IppVirtual)
 					{
 						var all_users = new List<JObject>();
 						IUser user = null;

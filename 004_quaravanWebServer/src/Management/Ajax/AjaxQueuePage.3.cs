@@ -56,7 +56,7 @@ namespace quaravan.WebServer.Management.Ajax
 					IQueue queue;
 					if ((queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
 					{
-						if (queue.Type == QueueType.Virtual || queue.Type == QueueType.EWBSinglePrint)
+						if (queue.Type == QueueType.Virtual || queue.Type == QueueType.EbxDirect)
 						{
 							JArray jobs = new JArray();
 							foreach (IJob job in DataBase.JobFactory.GetJobsForManagement(queue, skip, limit, sort, sortBy, oidList, App.Config.ShowPrintedJobsInVQueue))
@@ -117,7 +117,7 @@ namespace quaravan.WebServer.Management.Ajax
 								{ "jobs", jobs }
 							};
 						}
-						if (queue.Type == QueueType.Normal || queue.Type == QueueType.Secure || queue.Type == QueueType.Print)
+						if (queue.Type == QueueType.Direct || queue.Type == QueueType.Virtual || queue.Type == QueueType.Direct)
 						{
 							JArray pullJobs = new JArray();
 							// This branch asks only for pull-print jobs and passes 0 as the limit,
@@ -247,9 +247,9 @@ namespace quaravan.WebServer.Management.Ajax
 						string duplexText = (job.Duplex ? yesText : noText);
 						// Off adds nothing. Pamphlet duplex gets a localized label, and any other
 						// mode appends its enum name.
-						if (job.DuplexMode != EbxDuplexMode.Off)
+						if (job.DuplexMode != EbxDuplexMode.None)
 						{
-							if (job.DuplexMode == EbxDuplexMode.DuplexPamphlet)
+							if (job.DuplexMode == EbxDuplexMode.Pamphlet)
 							{
 								duplexText = duplexText + " (" + Text.GetText("queue.box.job.props.duplex_pamphlet", language) + ")";
 							}
@@ -266,7 +266,7 @@ namespace quaravan.WebServer.Management.Ajax
 						// the job did not come from the client service.
 						if (job.IsIpp)
 						{
-							if (job.Creator == CreatorType.ClientService)
+							if (job.Creator == CreatorType.CLIENT_SERVICE)
 							{
 								props.Add("encrypted", true);
 							}
@@ -276,7 +276,7 @@ namespace quaravan.WebServer.Management.Ajax
 								props.Add("encrypted", true);
 							}
 						}
-						if (job.Creator == CreatorType.ClientService)
+						if (job.Creator == CreatorType.CLIENT_SERVICE)
 						{
 							props.Add("client_id", job.ClientId);
 							IClient client;
@@ -307,7 +307,7 @@ namespace quaravan.WebServer.Management.Ajax
 							{
 								props.Add("popup", Text.GetText("queue.box.job.props.popup.confirmation", language));
 							}
-							else if (job.PopupType == PopupType.UserName)
+							else if (job.PopupType == PopupType.Username)
 							{
 								props.Add("popup", Text.GetText("queue.box.job.props.popup.username", language));
 							}
@@ -329,27 +329,27 @@ namespace quaravan.WebServer.Management.Ajax
 							}
 						}
 						// A creator type not listed below adds no "creator" key.
-						if (job.Creator == CreatorType.Unknown)
+						if (job.Creator == CreatorType.UNKNOWN)
 						{
 							props.Add("creator", Text.GetText("queue.box.job.props.creator.unknown", language));
 						}
-						else if (job.Creator == CreatorType.WindowsSpooler)
+						else if (job.Creator == CreatorType.WIN_SPOOLER)
 						{
 							props.Add("creator", Text.GetText("queue.box.job.props.creator.win_spooler", language));
 						}
-						else if (job.Creator == CreatorType.Web)
+						else if (job.Creator == CreatorType.WEB_UPLOAD)
 						{
 							props.Add("creator", Text.GetText("queue.box.job.props.creator.web_upload", language));
 						}
-						else if (job.Creator == CreatorType.SMTP)
+						else if (job.Creator == CreatorType.EMAIL)
 						{
 							props.Add("creator", Text.GetText("queue.box.job.props.creator.email", language));
 						}
-						else if (job.Creator == CreatorType.Mobile)
+						else if (job.Creator == CreatorType.MOBILE_UPLOAD)
 						{
 							props.Add("creator", Text.GetText("queue.box.job.props.creator.mobile", language));
 						}
-						else if (job.Creator == CreatorType.ClientService)
+						else if (job.Creator == CreatorType.CLIENT_SERVICE)
 						{
 							props.Add("creator", Text.GetText("queue.box.job.props.creator.client_service", language));
 						}
@@ -362,7 +362,7 @@ namespace quaravan.WebServer.Management.Ajax
 							GetStatusAndStatusHintForJob(job.PrintOrNull, isStartTimeAvailable: false, out var status, out var statusHint);
 							props.Add("status", status);
 							props.Add("status_hint", statusHint);
-							if (job.PrintOrNull.Status == PrintJobStatus.ErrorPrinting)
+							if (job.PrintOrNull.Status == PrintJobStatus.Error)
 							{
 								props.Add("print_error", true);
 							}
@@ -450,22 +450,22 @@ namespace quaravan.WebServer.Management.Ajax
 						string pjlType = string.Empty;
 						switch (job.PjlHeaderType)
 						{
-						case PjlHeaderType.EbxV3:
+						case PjlHeaderType.SolvimexEbx:
 							pjlType = Text.GetText("queue.box.job.props.pjl_header_ebx");
 							break;
-						case PjlHeaderType.EbxV4:
+						case PjlHeaderType.SolvimexEbxV4:
 							pjlType = Text.GetText("queue.box.job.props.pjl_header_ebx_v4");
 							break;
-						case PjlHeaderType.EbxMac:
+						case PjlHeaderType.SolvimexEbxMac:
 							pjlType = Text.GetText("queue.box.job.props.pjl_header_ebx_mac");
 							break;
-						case PjlHeaderType.Solvimex:
+						case PjlHeaderType.SolvimexGeneric:
 							pjlType = Text.GetText("queue.box.job.props.pjl_header_solvimex_generic");
 							break;
-						case PjlHeaderType.EbxLexmark:
+						case PjlHeaderType.LexmarkUniversal:
 							pjlType = Text.GetText("queue.box.job.props.pjl_header_lexmark_universal");
 							break;
-						case PjlHeaderType.EbxHP:
+						case PjlHeaderType.Hp:
 							// EbxHP headers get their own label only on the central server
 							// product. Elsewhere they are shown as unknown.
 							if (App.Application.CSProduct == CSProduct.CentralServer)
@@ -598,7 +598,7 @@ namespace quaravan.WebServer.Management.Ajax
 							// An empty job list for a device would throw here and end the whole
 							// request as error JSON. Devices handled before that point stay
 							// deleted and reset.
-							new JobRemover().DeleteJobs(device, new List<IJob> { deviceJobs[0] }, EcoReason.DeletedByAdmin);
+							new JobRemover().DeleteJobs(device, new List<IJob> { deviceJobs[0] }, EcoReason.DeletedByPolicy);
 							DataBase.JobFactory.ResetEwbSinglePrint(device, user);
 							// The reset message names the device and the deleted job,
 							// HTML-encoded, with one paragraph per device.

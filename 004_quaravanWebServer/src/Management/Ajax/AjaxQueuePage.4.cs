@@ -227,14 +227,14 @@ namespace quaravan.WebServer.Management.Ajax
                     if (q != null) {
                         // Only the two virtual direct types qualify. Any other type gets the "not
                         // direct" error even when DirectOrNull is set.
-                        if (q.Type == QueueType.VIRTUAL_DIRECT || q.Type == QueueType.VIRTUAL_DIRECT_SECONDARY) {
+                        if (q.Type == QueueType.Virtual || q.Type == QueueType.Virtual) {
                             if (q.DirectOrNull != null) {
                                 JArray lstFormats = new JArray();
                                 SortedList<PaperFormat, IDirectQueuePrice> lstPrices = q.DirectOrNull.Prices;
                                 // A format is offered when it has no price entry yet. NULL is a
                                 // placeholder value and is never offered.
                                 foreach(PaperFormat it in Enum.GetValues(typeof(PaperFormat))) {
-                                    if (it != PaperFormat.NULL) {
+                                    if (it != PaperFormat.Unknown) {
                                         if (!lstPrices.ContainsKey(it)) {
                                             lstFormats.Add(it.ToString());
                                         }
@@ -357,7 +357,7 @@ namespace quaravan.WebServer.Management.Ajax
                             monitor = DataBase.MonitorFactory.FindByHostName(hostName);
                             // This check runs before any Create call, so in DEMO mode not a single
                             // queue is added.
-                            if (Installation.LicenseMode == Installation.Mode.DEMO) {
+                            if (Installation.LicenseMode == Installation.Mode.Demo) {
                                 Logger.Management().Error(string.Format("[{0}] tried to add queues in DEMO mode", execUser));
 						        return WebTools.CreateErrorJson(Text.GetText("queue.box.add.type.no.more.license", lang) + " (DEMO)");
                             }
@@ -365,8 +365,8 @@ namespace quaravan.WebServer.Management.Ajax
                             // limit is checked again before each creation. Only VIRTUAL_DIRECT and
                             // VIRTUAL_DIRECT_SECONDARY queues count toward it.
                             DataBase.QueueFactory.UpdateLicenses();
-                            int queues = DataBase.QueueFactory.GetAllForTypes(QueueType.VIRTUAL_DIRECT, QueueType.VIRTUAL_DIRECT_SECONDARY).Count();
-                            int licQueues = Installation.LicenseMode == Installation.Mode.FULL ? Installation.Queues : Installation.MaxQueuesInTrial;
+                            int queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Virtual, QueueType.Virtual).Count();
+                            int licQueues = Installation.LicenseMode == Installation.Mode.Licensed ? Installation.Queues : Installation.MaxQueuesInTrial;
             				// For example, 25 licensed and 25 counted gives 0 free slots and the
             				// request is refused. A count above the licence gives a negative
             				// number, which is refused the same way.
@@ -374,7 +374,7 @@ namespace quaravan.WebServer.Management.Ajax
                             if (slotCalc <= 0) {
                                 return WebTools.CreateErrorJson(Text.GetText("queue.box.add.type.no.more.license"));
                             }
-                            IQueue newQ = DataBase.QueueFactory.Create(monitor, queueName, QueueType.VIRTUAL_DIRECT_LIVE);
+                            IQueue newQ = DataBase.QueueFactory.Create(monitor, queueName, QueueType.Virtual);
                             newQueues.Add(newQ);
                             newQ.TargetDeviceID = q.Oid;
                             newQ.DirectOrNull.FallbackQueueID = q.FallbackQueueID;

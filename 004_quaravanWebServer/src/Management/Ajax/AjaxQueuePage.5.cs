@@ -61,7 +61,7 @@ namespace quaravan.WebServer.Management.Ajax
                                     if (jobs.Count > 0)
                                     {
                                         Logger.Management().Info(string.Format("[{0}] delete {1} jobs", execUser, jobs.Count));
-                                        new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.QueueRemove);
+                                        new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.DeletedByPolicy);
                                     }
 
                                     var pmc = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
@@ -142,7 +142,7 @@ namespace quaravan.WebServer.Management.Ajax
                                         if (jobs.Count > 0)
                                         {
                                             Logger.Management().Info(string.Format("[{0}] delete {1} jobs", execUser, jobs.Count));
-                                            new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.QueueRemove);
+                                            new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.DeletedByPolicy);
                                         }
 
                                         oidList.Add(queue.Oid);
@@ -240,7 +240,7 @@ namespace quaravan.WebServer.Management.Ajax
                             // Only these three queue types are checked for mobile release, netcard
                             // and DalvoVia references. Queues of any other type are removed without
                             // the check.
-                            if (queue.Type == QueueType.EbicenterDrucksystem || queue.Type == QueueType.RawPrintingReal || queue.Type == QueueType.EbxDrucksystem)
+                            if (queue.Type == QueueType.EbxDirect || queue.Type == QueueType.Raw || queue.Type == QueueType.EbxDirect)
                             {
                                 mobileRelease = DataBase.MobileReleaseFactory.FindOneByTargetqueue(queue.Oid);
                                 isMobileRelease = mobileRelease != null;
@@ -323,7 +323,7 @@ namespace quaravan.WebServer.Management.Ajax
         /// </summary>
         public JObject QueueEnableSnmpForAll(WebRequestArguments webargs)
         {
-            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.EbicenterDrucksystem || q.Type == QueueType.RawPrintingReal)))
+            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.EbxDirect || q.Type == QueueType.Raw)))
             {
                 queue.DirectOrNull.IsSnmpAccounted = true;
             }
@@ -334,7 +334,7 @@ namespace quaravan.WebServer.Management.Ajax
 
         public JObject QueueDisableSnmpForAll(WebRequestArguments webargs)
         {
-            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.EbicenterDrucksystem || q.Type == QueueType.RawPrintingReal)))
+            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.EbxDirect || q.Type == QueueType.Raw)))
             {
                 queue.DirectOrNull.IsSnmpAccounted = false;
             }

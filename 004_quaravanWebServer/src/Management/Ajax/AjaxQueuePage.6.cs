@@ -41,7 +41,7 @@ namespace quaravan.WebServer.Management.Ajax
 							Logger.Management().Error($"[{execUser}] queue array was empty: {array}", Array.Empty<object>());
 							return WebTools.CreateErrorJson("No valid queue names found");
 						}
-						if (queue_type == QueueType.QUEUE_DIRECT || queue_type == QueueType.MOBILE)
+						if (queue_type == QueueType.Direct || queue_type == QueueType.Virtual)
 						{
 							// Demo installations may not add direct or mobile queues, except for
 							// the online product.
@@ -51,12 +51,12 @@ namespace quaravan.WebServer.Management.Ajax
 								return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license", language) + " (DEMO)");
 							}
 							DataBase.QueueFactory.UpdateLicenses();
-							int num = DataBase.QueueFactory.GetAllForTypes(QueueType.QUEUE_DIRECT, QueueType.MOBILE).Count<IQueue>();
+							int num = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual).Count<IQueue>();
 							// Free slots are the licensed count (or the trial maximum when not
 							// licensed) minus the direct and mobile queues that already exist. The
 							// result is clamped to zero below, because it goes negative when more
 							// queues exist than the limit allows.
-							int num2 = ((quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.License) ? quaravan.Core.App.Installation.Queues : quaravan.Core.App.Installation.MaxQueuesInTrial) - num;
+							int num2 = ((quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.Licensed) ? quaravan.Core.App.Installation.Queues : quaravan.Core.App.Installation.MaxQueuesInTrial) - num;
 							if (num2 < 0)
 							{
 								num2 = 0;
@@ -94,7 +94,7 @@ namespace quaravan.WebServer.Management.Ajax
 						{
 							IQueue nqueue = DataBase.QueueFactory.Create(monitor, text2, queue_type);
 							list.Add(nqueue);
-							if (queue_type == QueueType.QUEUE_DIRECT || queue_type == QueueType.MOBILE)
+							if (queue_type == QueueType.Direct || queue_type == QueueType.Virtual)
 							{
 								string @string = args.GetString("ippUrl");
 								if (!string.IsNullOrEmpty(@string))
@@ -104,10 +104,10 @@ namespace quaravan.WebServer.Management.Ajax
 								// Every direct or mobile queue gets a zero-priced NONE entry. The
 								// price handler only edits formats that already exist and uses
 								// NONE as its fallback format.
-								if (!nqueue.DirectOrNull.Prices.ContainsKey(PaperFormat.NONE))
+								if (!nqueue.DirectOrNull.Prices.ContainsKey(PaperFormat.Unknown))
 								{
 									Logger.Management().Info($"[{execUser}] queue '{nqueue.Name}': create default prices", Array.Empty<object>());
-									nqueue.DirectOrNull.AddFormat(PaperFormat.NONE, 0, 0, 0, 0);
+									nqueue.DirectOrNull.AddFormat(PaperFormat.Unknown, 0, 0, 0, 0);
 								}
 								if (quaravan.Core.App.Config.ReportUseNameForReportQueue)
 								{
@@ -132,7 +132,7 @@ namespace quaravan.WebServer.Management.Ajax
 							// Only the first created queue's oid is returned.
 							return new JObject { { "queue", new JValue(list.First<IQueue>().Oid.ToString()) } };
 						}
-						else if (num3 <= 0 && (queue_type == QueueType.QUEUE_DIRECT || queue_type == QueueType.MOBILE))
+						else if (num3 <= 0 && (queue_type == QueueType.Direct || queue_type == QueueType.Virtual))
 						{
 							Logger.Management().Info($"[{execUser}] not enough licenses", Array.Empty<object>());
 							return new JObject(WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license", language)));
@@ -218,7 +218,7 @@ namespace quaravan.WebServer.Management.Ajax
 						return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.add.name_forbidden"), new object[0]));
 					}
 					// Inserter and follow queues skip the report-name rules.
-					if (queueType != QueueType.QUEUE_INSERTER && queueType != QueueType.QUEUE_FOLLOW && quaravan.Core.App.Config.ReportUseNameForReportQueue)
+					if (queueType != QueueType.Direct && queueType != QueueType.Virtual && quaravan.Core.App.Config.ReportUseNameForReportQueue)
 					{
 						if (string.IsNullOrWhiteSpace(stringValue3))
 						{
@@ -256,7 +256,7 @@ namespace quaravan.WebServer.Management.Ajax
 							return WebTools.CreateErrorJson("Can not resolve IP-Address from monitor's hostname" + ((ex != null) ? ex.ToString() : null));
 						}
 					}
-					if (queueType == QueueType.MOBILE || queueType == QueueType.NETCARD_V2)
+					if (queueType == QueueType.Virtual || queueType == QueueType.Direct)
 					{
 						if (quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.Demo)
 						{
@@ -265,17 +265,17 @@ namespace quaravan.WebServer.Management.Ajax
 						}
 						DataBase.QueueFactory.UpdateLicenses();
 						
-						int num = DataBase.QueueFactory.GetAllForTypes(QueueType.QUEUE_DIRECT, QueueType.MOBILE).Count<IQueue>();
+						int num = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual).Count<IQueue>();
 						
 						// Only direct and mobile queues are counted, yet a free slot is also
 						// required for NETCARD_V2 queues.
-						if (((quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.License) ? quaravan.Core.App.Installation.Queues : quaravan.Core.App.Installation.MaxQueuesInTrial) - num <= 0)
+						if (((quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.Licensed) ? quaravan.Core.App.Installation.Queues : quaravan.Core.App.Installation.MaxQueuesInTrial) - num <= 0)
 						{
 							return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license"));
 						}
 						IDevice device;
 						queue2 = DataBase.QueueFactory.Create(monitor, stringValue2, queueType);
-						if (queueType == QueueType.MOBILE)
+						if (queueType == QueueType.Virtual)
 						{
 							string string2 = args.GetStringValue("ip");
 							string string3 = args.GetStringValue("desc");
@@ -320,7 +320,7 @@ namespace quaravan.WebServer.Management.Ajax
 							return WebTools.CreateErrorJson("unknown device");
 						}
 					}
-					else if (queueType == QueueType.QUEUE_INSERTER)
+					else if (queueType == QueueType.Direct)
 					{
 						queue2 = DataBase.QueueFactory.Create(monitor, stringValue2, queueType);
 						UpdateMonitorIppAndIppsPort(monitor);
@@ -358,7 +358,7 @@ namespace quaravan.WebServer.Management.Ajax
 							IDalvoVia dalvoVia = null;
 							// Only these types are checked for use by a mobile release, a network
 							// card or a terminal.
-							if (queueFactory.Type == QueueType.QUEUE_DIRECT || queueFactory.Type == QueueType.MOBILE || queueFactory.Type == QueueType.NETCARD_V2)
+							if (queueFactory.Type == QueueType.Direct || queueFactory.Type == QueueType.Virtual || queueFactory.Type == QueueType.Direct)
 							{
 								mobileRelease = DataBase.MobileReleaseFactory.FindOneByTargetqueue(queueFactory.Oid);
 								flag2 = (mobileRelease != null);
@@ -382,13 +382,13 @@ namespace quaravan.WebServer.Management.Ajax
 									{
 										Logger.Management().Info($"[{execUser}] delete {allForQueue.Count} jobs", Array.Empty<object>());
 										// Jobs of the queue are deleted before the queue itself.
-										new JobRemover().DeleteJobsNoSourceLog(allForQueue, EcoReason.REMOVE);
+										new JobRemover().DeleteJobsNoSourceLog(allForQueue, EcoReason.DeletedByPolicy);
 									}
 									// Mobile and inserter queues are deleted at once and the
 									// monitor's IPP queue list is refreshed. All other types have
 									// monitoring stopped and are collected for a single delete
 									// after the loop.
-									if (queueFactory.Type == QueueType.MOBILE || queueFactory.Type == QueueType.QUEUE_INSERTER)
+									if (queueFactory.Type == QueueType.Virtual || queueFactory.Type == QueueType.Direct)
 									{
 										DataBase.QueueFactory.Delete(new List<OID> { queueFactory.Oid });
 										new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
@@ -446,7 +446,7 @@ namespace quaravan.WebServer.Management.Ajax
 				}
 				string stringValue = args.GetStringValue("oid");
 				// A missing or unknown format falls back to NONE.
-				PaperFormat paperFormat = EnumUtil.Parse(args.GetStringValue("format"), PaperFormat.NONE);
+				PaperFormat paperFormat = EnumUtil.Parse(args.GetStringValue("format"), PaperFormat.Unknown);
 				string text = args.GetStringValue("type");
 				string stringValue2 = args.GetStringValue("value");
 				IQueue queue = null;
@@ -454,7 +454,7 @@ namespace quaravan.WebServer.Management.Ajax
 				{
 					if ((queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
 					{
-						if (queue.Type == QueueType.QUEUE_DIRECT || queue.Type == QueueType.MOBILE)
+						if (queue.Type == QueueType.Direct || queue.Type == QueueType.Virtual)
 						{
 							// Only formats that already have a price entry can be changed.
 							// Otherwise an empty object is returned without an error.

@@ -107,10 +107,10 @@ namespace quaravan.WebServer.Management.Ajax
         {
           // Only DirectSolvimex queues take a device here, and that device must itself be of type
           // Solvimex.
-          if (queue.Type == QueueType.DirectSolvimex)
+          if (queue.Type == QueueType.EbxDirect)
           {
             IDevice deviceById = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(stringValue2));
-            if (deviceById != null && deviceById.Type == DeviceType.Solvimex)
+            if (deviceById != null && deviceById.Type == DeviceType.Ebx)
             {
               queue.TargetDeviceID = deviceById.Oid;
               Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2023).Info("[" + this.execUser + "] queue '" + queue.Name + "': EbxDevice > '" + deviceById.UniqueIdentifier + "'");
@@ -142,7 +142,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.DirectSolvimex)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.EbxDirect)
           {
             if (queue.DirectOrNull != null)
             {
@@ -158,7 +158,7 @@ namespace quaravan.WebServer.Management.Ajax
                   case QueueType.EbxDirect:
                     queue.DirectOrNull.RemoveFallbackQueue();
                     break;
-                  case QueueType.DirectSolvimex:
+                  case QueueType.EbxDirect:
                     foreach (IQueue ebxForSolvimexDevice in DataBase.QueueFactory.GetAllEbxForSolvimexDevice(queue.Oid))
                       ebxForSolvimexDevice.DirectOrNull.RemoveFallbackQueue();
                     break;
@@ -183,7 +183,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 // Without the flag only VirtualPrinter and SendAndHold queues may receive failed
                 // jobs. For DirectSolvimex the same fallback is written to every related queue.
-                if (vqueue.Type == QueueType.VirtualPrinter || vqueue.Type == QueueType.SendAndHold)
+                if (vqueue.Type == QueueType.Virtual || vqueue.Type == QueueType.Virtual)
                 {
                   queue.DirectOrNull.FallbackQueueID = vqueue.Oid;
                   switch (queue.Type)
@@ -192,7 +192,7 @@ namespace quaravan.WebServer.Management.Ajax
                     case QueueType.EbxDirect:
                       queue.DirectOrNull.FallbackQueueID = vqueue.Oid;
                       break;
-                    case QueueType.DirectSolvimex:
+                    case QueueType.EbxDirect:
                       foreach (IQueue ebxForSolvimexDevice in DataBase.QueueFactory.GetAllEbxForSolvimexDevice(queue.Oid))
                         ebxForSolvimexDevice.DirectOrNull.FallbackQueueID = vqueue.Oid;
                       break;
@@ -234,7 +234,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue1) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue1))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.DirectSolvimex)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.EbxDirect)
           {
             if (queue.DirectOrNull != null)
             {
@@ -338,7 +338,7 @@ namespace quaravan.WebServer.Management.Ajax
             // Unless the config allows direct targets, only VirtualPrinter and SendAndHold queues
             // are accepted. This is checked before allSelected is expanded, so a rejected target
             // never triggers the job lookup.
-            if (!App.Config.AllowRedirectToDirectOrEbx && queue.Type != QueueType.VirtualPrinter && queue.Type != QueueType.SendAndHold)
+            if (!App.Config.AllowRedirectToDirectOrEbx && queue.Type != QueueType.Virtual && queue.Type != QueueType.Virtual)
               return WebTools.CreateErrorJson("Only virtual queues are supported");
             // The expansion receives the already filtered list. The count used in the reply below
             // is taken after this step.
@@ -347,12 +347,12 @@ namespace quaravan.WebServer.Management.Ajax
             long num = 0;
             switch (queue.Type)
             {
-              case QueueType.VirtualPrinter:
-              case QueueType.SendAndHold:
+              case QueueType.Virtual:
+              case QueueType.Virtual:
                 Logger.General(nameof (QueueDoBatchMoveToQueue), SourceFile, 2174).Info(1, " MoveTo virtual queue ");
                 num = DataBase.JobFactory.MultipleJobsMove(this.execUser, jobOidsForBatch, queue);
                 break;
-              case QueueType.DirectSolvimex:
+              case QueueType.EbxDirect:
                 bool keep = args.GetBool("keep", false);
                 // The device comes from the queue's TargetDeviceID. Without it, the whole batch
                 // stops before any job is touched.
@@ -374,9 +374,9 @@ namespace quaravan.WebServer.Management.Ajax
                     return WebTools.CreateErrorJson("Can't move Job with ID '" + jobsOid?.ToString() + "' to queue '" + queue.Name + "' because user from Job (" + jobByOid.UserName + ") was not found in database");
                   }
                   Logger.General(nameof (QueueDoBatchMoveToQueue), SourceFile, 2195).Info(jobByOid.JobId, "MoveTo EbxDirect queue '" + queue + "'");
-                  // Only jobs whose check yields JobErrorReason.None are released. Others are not
+                  // Only jobs whose check yields JobErrorReason.Ok are released. Others are not
                   // released here and the loop continues with the next job.
-                  if (new JobChecker().CheckEbxDirektJobAndHandleError(userByOid, deviceById, jobByOid, queue).Reason == JobErrorReason.None)
+                  if (new JobChecker().CheckEbxDirektJobAndHandleError(userByOid, deviceById, jobByOid, queue).Reason == JobErrorReason.Ok)
                   {
                     // Login initialisation runs for every device type except Terminal.
                     if (deviceById.Type != DeviceType.Terminal)
@@ -414,7 +414,7 @@ namespace quaravan.WebServer.Management.Ajax
                   Logger.General(nameof (QueueDoBatchMoveToQueue), SourceFile, 2229).Info(jobByOid.JobId, "MoveTo direct queue '" + queue.Name + "'");
                   IUser userByOid = DataBase.UserFactory.FindByOID(jobByOid.UserOid);
                   JobCheckerResult jobCheckerResult = new JobChecker().CheckDirektJobAndHandleError(userByOid, queue, jobByOid);
-                  if (jobCheckerResult.Reason == JobErrorReason.None)
+                  if (jobCheckerResult.Reason == JobErrorReason.Ok)
                   {
                     // A print object is created here only when keep is requested and none exists
                     // yet. An existing print object's Keep flag is left unchanged.
@@ -432,7 +432,7 @@ namespace quaravan.WebServer.Management.Ajax
                     new JobRemover().DeleteJobsNoSourceLog(new List<IJob>()
                     {
                       jobByOid
-                    }, EcoReason.NotMatchingJobRules);
+                    }, EcoReason.DeletedByRule);
                   else if (jobCheckerResult.MoveToQueue != null)
                     jobByOid.ChangeQueue(jobCheckerResult.MoveToQueue);
                 }

@@ -248,7 +248,7 @@ namespace quaravan.WebServer.Management.Ajax
 					// some were removed in between.
 					Logger.Management("QueueDoBatchDeleteJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2401).Info(string.Format("[{0}] delete {1} jobs", this.execUser, list.Count), Array.Empty<object>());
 					List<IJob> allForOIDs = DataBase.JobFactory.GetAllForOIDs(list);
-					new JobRemover().DeleteJobsNoSourceLog(allForOIDs, EcoReason.Deleted);
+					new JobRemover().DeleteJobsNoSourceLog(allForOIDs, EcoReason.DeletedByUser);
 					result = new JObject();
 				}
 			}
@@ -312,7 +312,7 @@ namespace quaravan.WebServer.Management.Ajax
 							RecordData recordData = new RecordData();
 							// Removed direct-queue jobs are accounted with reason Completed, not
 							// Deleted.
-							recordData = new Accounting(user).CreateRecordDataForEco(job, queue, EcoReason.Completed);
+							recordData = new Accounting(user).CreateRecordDataForEco(job, queue, EcoReason.Recycled);
 							// Multi-user copies are booked on their template only when the config
 							// flag is on and the template still exists. The record data was
 							// already built from the copy, so only the owning user changes.
@@ -398,9 +398,9 @@ namespace quaravan.WebServer.Management.Ajax
 			// all three types.
 			List<IQueue> list = (from q in (from q in DataBase.QueueFactory.GetAllForTypes(new QueueType[]
 			{
-				QueueType.GlobalDirect,
-				QueueType.UserDirect,
-				QueueType.UserQueue
+				QueueType.Direct,
+				QueueType.Direct,
+				QueueType.Virtual
 			})
 			where !q.DirectOrNull.FallbackQueueID.IsNull
 			select q)
@@ -733,7 +733,7 @@ namespace quaravan.WebServer.Management.Ajax
 					}
 					break;
 				}
-				case PrintJobStatus.Released:
+				case PrintJobStatus.Printed:
 				{
 					bool flag6 = isForJobTable;
 					if (flag6)
@@ -748,7 +748,7 @@ namespace quaravan.WebServer.Management.Ajax
 					}
 					break;
 				}
-				case PrintJobStatus.New:
+				case PrintJobStatus.Queued:
 				{
 					bool flag7 = isForJobTable;
 					if (flag7)

@@ -121,7 +121,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             {
                                 // The IsNull filter runs before Equals, so only queues that have a
                                 // fallback set are compared with this queue's Oid.
-                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.general, QueueType.ticket_machine, QueueType.virtual_queue)
+                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
                                     .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid)).ToList();
 
                                 if (queues.Count > 0)
@@ -139,7 +139,7 @@ namespace quaravan.WebServer.Management.Ajax {
                                         // A virtual queue also has the fallback stored on its
                                         // target device, so the device link is cleared as well. A
                                         // missing device is skipped.
-                                        if (q.Type == QueueType.virtual_queue)
+                                        if (q.Type == QueueType.Virtual)
                                         {
                                             var device = DataBase.DeviceFactory.FindByOID(q.TargetDeviceID);
                                             if (device != null)
@@ -207,7 +207,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             }
                             if (string.IsNullOrEmpty(rawPrinterUrl))
                             {
-                                if (this.queue.Type == QueueType.general)
+                                if (this.queue.Type == QueueType.Direct)
                                 {
                                     queue2.RawPrint = false;
                                 }
@@ -230,7 +230,7 @@ namespace quaravan.WebServer.Management.Ajax {
                         // links.
                         if (!queue2.IppPrint && !queue2.RawPrint && Config.AllowRedirectToDirectOrEbx)
                         {
-                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.general, QueueType.ticket_machine, QueueType.virtual_queue)
+                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
                                 .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid))
                                 .ToList();
                             if (queues.Count > 0)
@@ -274,14 +274,14 @@ namespace quaravan.WebServer.Management.Ajax {
                         {
                             queue2.RawPrint = true;
                         }
-                        if (this.queue.Type == QueueType.ticket_machine && queue2.IppPrint == false)
+                        if (this.queue.Type == QueueType.Virtual && queue2.IppPrint == false)
                         {
                             queue2.RawPrint = true;
                         }
 
                         if (queue2.IppPrint == false && queue2.RawPrint == false && Config.AllowRedirectToDirectOrEbx)
                         {
-                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.general, QueueType.ticket_machine, QueueType.virtual_queue)
+                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
                                 .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(queue.Oid))
                                 .ToList();
                             if (queues.Count > 0)
@@ -391,7 +391,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             // turned off.
                             if (Config.AllowRedirectToDirectOrEbx && useSnmpAccounted)
                             {
-                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.general, QueueType.ticket_machine, QueueType.virtual_queue)
+                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
                                     .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid)).ToList();
 
                                 if (queues.Count > 0)
@@ -402,7 +402,7 @@ namespace quaravan.WebServer.Management.Ajax {
                                     {
                                         q.DirectOrNull.RemoveFallbackQueue();
 
-                                        if (q.Type == QueueType.virtual_queue)
+                                        if (q.Type == QueueType.Virtual)
                                         {
                                             var device = DataBase.DeviceFactory.FindByOID(q.TargetDeviceID);
                                             if (device != null)

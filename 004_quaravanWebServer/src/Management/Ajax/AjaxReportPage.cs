@@ -56,7 +56,7 @@ namespace quaravan.WebServer.Management.Ajax
                 jreport.Add("oid", report.Oid.ToString());
                 // Custom templates show their stored name. Built-in templates use localized text
                 // keyed by their name.
-                if (report.Category == ReportCategory.CUSTOM) {
+                if (report.Category == ReportCategory.Custom) {
                     jreport.Add("name", report.Name);
                     jreport.Add("hint", report.Name);
                 }
@@ -91,23 +91,23 @@ namespace quaravan.WebServer.Management.Ajax
 
             json.Add("calendarConfig", DateTimeTools.GetCalendarConfig());
             JArray aGroupByFields = new JArray();
-            foreach (ReportField f in new List<ReportField>() { ReportField.NONE,
-                                                                ReportField.PRINT_QUEUE,
-                                                                ReportField.RECORD_NOTE,
-                                                                ReportField.STATION_NAME,
+            foreach (ReportField f in new List<ReportField>() { ReportField.Unused,
+                                                                ReportField.Device,
+                                                                ReportField.JobDetails,
+                                                                ReportField.SendingHost,
                                                                 ReportField.JOB_STATUS,
-                                                                ReportField.JOB_NAME,
-                                                                ReportField.USER_DEPARTMENT,
-                                                                ReportField.JOB_TYPE,
-                                                                ReportField.PROJECT,
-                                                                ReportField.COST_CENTER,
+                                                                ReportField.DocName,
+                                                                ReportField.Department,
+                                                                ReportField.RecordType,
+                                                                ReportField.Project,
+                                                                ReportField.Project,
                                                                 ReportField.PAPER_FORMAT,
-                                                                ReportField.FINISH_MONTH
+                                                                ReportField.RecordTime
                                                             }) {
                 // For this product, grouping by project, job status, cost center and paper format
                 // is not offered.
                 if (Core.App.Application.CSProduct == CSProduct.MOPS) {
-                    if (f == ReportField.PROJECT || f == ReportField.JOB_STATUS || f == ReportField.COST_CENTER || f == ReportField.PAPER_FORMAT) {
+                    if (f == ReportField.Project || f == ReportField.JOB_STATUS || f == ReportField.Project || f == ReportField.PAPER_FORMAT) {
                         continue;
                     }
                 }
@@ -118,19 +118,19 @@ namespace quaravan.WebServer.Management.Ajax
             }
             json.Add("groupByFields", aGroupByFields);
             JObject oColorUsages = new JObject();
-            oColorUsages.Add(ReportFilterColor.COLOR.ToString(), Text.GetText("report.filter.job.color.yes", this.language));
-            oColorUsages.Add(ReportFilterColor.NO_COLOR.ToString(), Text.GetText("report.filter.job.color.no", this.language));
+            oColorUsages.Add(ReportFilterColor.Color.ToString(), Text.GetText("report.filter.job.color.yes", this.language));
+            oColorUsages.Add(ReportFilterColor.Mono.ToString(), Text.GetText("report.filter.job.color.no", this.language));
             json.Add("colorUsageFields", oColorUsages);
             JObject oDuplexes = new JObject();
-            oDuplexes.Add(ReportFilterDuplex.DUPLEX.ToString(), Text.GetText("report.filter.job.duplex.only", this.language));
-            oDuplexes.Add(ReportFilterDuplex.SIMPLEX.ToString(), Text.GetText("report.filter.job.simplex", this.language));
-            oDuplexes.Add(ReportFilterDuplex.MIXED.ToString(), Text.GetText("report.filter.job.duplex.mixed", this.language));
+            oDuplexes.Add(ReportFilterDuplex.DuplexOnly.ToString(), Text.GetText("report.filter.job.duplex.only", this.language));
+            oDuplexes.Add(ReportFilterDuplex.SimplexOnly.ToString(), Text.GetText("report.filter.job.simplex", this.language));
+            oDuplexes.Add(ReportFilterDuplex.ContainsDuplex.ToString(), Text.GetText("report.filter.job.duplex.mixed", this.language));
             json.Add("duplexFields", oDuplexes);
             JObject oJobTypes = new JObject();
-            oJobTypes.Add(ReportFilterRecordTypes.PRINT.ToString(), Text.GetText("report.filter.job.type.print", this.language));
-            oJobTypes.Add(ReportFilterRecordTypes.COPY.ToString(), Text.GetText("report.filter.job.type.copy", this.language));
-            oJobTypes.Add(ReportFilterRecordTypes.SCAN.ToString(), Text.GetText("report.filter.job.type.scan", this.language));
-            oJobTypes.Add(ReportFilterRecordTypes.FAX.ToString(), Text.GetText("report.filter.job.type.fax", this.language));
+            oJobTypes.Add(ReportFilterRecordTypes.Print.ToString(), Text.GetText("report.filter.job.type.print", this.language));
+            oJobTypes.Add(ReportFilterRecordTypes.Copy.ToString(), Text.GetText("report.filter.job.type.copy", this.language));
+            oJobTypes.Add(ReportFilterRecordTypes.Scan.ToString(), Text.GetText("report.filter.job.type.scan", this.language));
+            oJobTypes.Add(ReportFilterRecordTypes.Fax.ToString(), Text.GetText("report.filter.job.type.fax", this.language));
             json.Add("jobTypeFields", oJobTypes);
 
             return json;
@@ -141,14 +141,14 @@ namespace quaravan.WebServer.Management.Ajax
             var report = this.GetReportFromDatabase(args.GetStringValue("oid"));
             // Templates of the ECO category are marked as eco on every load, and eco reports
             // always filter on all job types including ECO.
-            if (report.Category == ReportCategory.ECO && !report.isEco) {
+            if (report.Category == ReportCategory.Eco && !report.isEco) {
                 report.isEco = true;
             }
             if (report.isEco) {
                 IReportFilter filter = report.Filter;
                 // The filter is changed and then written back through Set, so the stored template
                 // keeps the eco job types.
-                filter.JobTypes = ReportFilterRecordTypes.PRINT | ReportFilterRecordTypes.COPY | ReportFilterRecordTypes.SCAN | ReportFilterRecordTypes.FAX | ReportFilterRecordTypes.ECO;
+                filter.JobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax | ReportFilterRecordTypes.Eco;
                 report.Filter.Set(filter);
             }
             return this.CreateReportJson(report);
@@ -215,7 +215,7 @@ namespace quaravan.WebServer.Management.Ajax
                     case "sortType":
                         // "true" means ascending and "false" means descending. Any other value,
                         // including empty, clears the sort direction.
-                        report.SortType = value == "true" ? ReportSortDirection.ASC : value == "false" ? ReportSortDirection.DESC : ReportSortDirection.NONE;
+                        report.SortType = value == "true" ? ReportSortDirection.Asc : value == "false" ? ReportSortDirection.Desc : ReportSortDirection.Off;
                         jresponse = report.SortType.ToString();
                         break;
                     default:
@@ -258,7 +258,7 @@ namespace quaravan.WebServer.Management.Ajax
                     jresponse = report.SortBy;
                     break;
                 case "sortType":
-                    report.SortType = value == "true" ? ReportSortDirection.ASC : value == "false" ? ReportSortDirection.DESC : ReportSortDirection.NONE;
+                    report.SortType = value == "true" ? ReportSortDirection.Asc : value == "false" ? ReportSortDirection.Desc : ReportSortDirection.Off;
                     jresponse = report.SortType.ToString();
                     break;
                 default:
@@ -287,7 +287,7 @@ namespace quaravan.WebServer.Management.Ajax
             // The parsed filter is overridden for eco reports so that the request cannot remove
             // the ECO job type.
             if (report.isEco) {
-                filter.JobTypes = ReportFilterRecordTypes.PRINT | ReportFilterRecordTypes.COPY | ReportFilterRecordTypes.SCAN | ReportFilterRecordTypes.FAX | ReportFilterRecordTypes.ECO;
+                filter.JobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax | ReportFilterRecordTypes.Eco;
             }
             report.Filter.Set(filter);
             return this.CreateFilterJson(report);
@@ -324,7 +324,7 @@ namespace quaravan.WebServer.Management.Ajax
             var report = this.GetReportFromDatabase(args.GetStringValue("oid"));
             // Only custom templates may be deleted. Built-in templates always answer with an
             // error.
-            if (report.Category != ReportCategory.CUSTOM) {
+            if (report.Category != ReportCategory.Custom) {
                 Logger.Management().Warning($"[{this.execUser}] tried to remove non-custom report template");
                 return WebTools.CreateErrorJson(Text.GetText("report.box.remove.template.non_custom", this.language));
             }
@@ -332,7 +332,7 @@ namespace quaravan.WebServer.Management.Ajax
             var used = false;
             // A template still referenced by the "oid" argument of any report task cannot be
             // deleted. OIDs are compared as strings.
-            foreach (var t in DataBase.TaskFactory.GetAllForTypes(new List<TaskType>() { TaskType.Type_Report })) {
+            foreach (var t in DataBase.TaskFactory.GetAllForTypes(new List<TaskType>() { TaskType.ReportTask })) {
                 if (t.Args.ContainsKey("oid")) {
                     var oid = t.Args.Get("oid", string.Empty).ToString();
                     if (reportOid == oid) {
@@ -403,16 +403,16 @@ namespace quaravan.WebServer.Management.Ajax
         {
             var report = this.GetReportFromDatabase(args.GetStringValue("oid"));
             var sortBy = report.SortBy.ToString();
-            var sortType = report.SortType.ToString().Parse(ReportSortDirection.NONE);
+            var sortType = report.SortType.ToString().Parse(ReportSortDirection.Off);
             var type = args.GetStringValue("type").Parse(ReportFileType.Pdf);
 
             IReportFilter filter = report.Filter;
             if (report.isEco) {
-                filter.JobTypes = ReportFilterRecordTypes.PRINT | ReportFilterRecordTypes.COPY | ReportFilterRecordTypes.SCAN | ReportFilterRecordTypes.FAX | ReportFilterRecordTypes.ECO;
+                filter.JobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax | ReportFilterRecordTypes.Eco;
             }
             // Built-in templates take the filter from the request, so the caller's current
             // selection is used. Custom templates use the filter stored with the template.
-            if (report.Category != ReportCategory.CUSTOM) {
+            if (report.Category != ReportCategory.Custom) {
                 filter = ParseFilter(args);
             }
             else {
@@ -438,7 +438,7 @@ namespace quaravan.WebServer.Management.Ajax
         {
             JObject json = new JObject();
             json.Add("oid", report.Oid.ToString());
-            var isCustomzied = report.Category == ReportCategory.CUSTOM;
+            var isCustomzied = report.Category == ReportCategory.Custom;
             var isEco = report.isEco;
             json.Add("customized", isCustomzied);
             json.Add("eco", isEco);
@@ -460,11 +460,11 @@ namespace quaravan.WebServer.Management.Ajax
             }
             else {
                 // Eco totals split pages three ways. Color modes in this list count as "_color",
-                // RecordColorMode.Color counts as "_eb", and every other mode counts as
+                // RecordColorMode.FullColor counts as "_eb", and every other mode counts as
                 // "_bw"/"_mono". Example: a print record with a duplex print of 10 pages in an
                 // unlisted, non-Color mode, a simplex Color print of 4 and a simplex Highlight
                 // print of 2 gives printed 16, duplex_bw 10, simplex_eb 4 and simplex_color 2.
-                List<RecordColorMode> ecoColorModes = new List<RecordColorMode>() { RecordColorMode.Bicolor, RecordColorMode.Highlight, RecordColorMode.Mono2Color };
+                List<RecordColorMode> ecoColorModes = new List<RecordColorMode>() { RecordColorMode.TwinColor, RecordColorMode.TwinColor, RecordColorMode.MonoColor };
                 int aAll = 0, aMissing = 0, aRecycled = 0, aDuplex_bw = 0, aDuplex_color = 0, aDuplex_eb = 0, aSimplex_bw = 0, aSimplex_color = 0, aSimplex_eb = 0, aMissing_mono = 0, aMissing_color = 0, aMissing_eb = 0;
                 // The period is recalculated from the stored template, so relative periods move
                 // with the current date each time the report is opened.
@@ -473,7 +473,7 @@ namespace quaravan.WebServer.Management.Ajax
                 // Records are read with the stored filter plus its recalculated timespan, with no
                 // sorting and the sort field of the template. An eco report whose filter matches
                 // nothing returns all totals as zero.
-                foreach (IRecord record in DataBase.RecordFactory.GetRecordsForReport(report.Filter, filter, report.SortBy, ReportSortDirection.NONE, 0))
+                foreach (IRecord record in DataBase.RecordFactory.GetRecordsForReport(report.Filter, filter, report.SortBy, ReportSortDirection.Off, 0))
                 {
                     if (record.Type == RecordType.Eco)
                     {
@@ -488,13 +488,13 @@ namespace quaravan.WebServer.Management.Ajax
                             foreach (IRecordPrint eprint in record.Prints)
                             {
                                 aMissing_color += ecoColorModes.Contains(eprint.ColorMode) ? eprint.Pages : 0;
-                                aMissing_mono += !ecoColorModes.Contains(eprint.ColorMode) && eprint.ColorMode != RecordColorMode.Color ? eprint.Pages : 0;
-                                aMissing_eb += eprint.ColorMode == RecordColorMode.Color ? eprint.Pages : 0;
+                                aMissing_mono += !ecoColorModes.Contains(eprint.ColorMode) && eprint.ColorMode != RecordColorMode.FullColor ? eprint.Pages : 0;
+                                aMissing_eb += eprint.ColorMode == RecordColorMode.FullColor ? eprint.Pages : 0;
                                 aMissing += eprint.Pages;
                             }
                         }
                     }
-                    else if (record.Type == RecordType.Print || record.Type == RecordType.Copier)
+                    else if (record.Type == RecordType.Print || record.Type == RecordType.Copy)
                     {
                         // Only Print and Copier records add to "printed". The duplex and simplex
                         // totals below split the same pages, so together they equal "printed".
@@ -503,15 +503,15 @@ namespace quaravan.WebServer.Management.Ajax
                         {
                             if (rp.Duplex)
                             {
-                                aDuplex_bw += !ecoColorModes.Contains(rp.ColorMode) && rp.ColorMode != RecordColorMode.Color ? rp.Pages : 0;
+                                aDuplex_bw += !ecoColorModes.Contains(rp.ColorMode) && rp.ColorMode != RecordColorMode.FullColor ? rp.Pages : 0;
                                 aDuplex_color += ecoColorModes.Contains(rp.ColorMode) ? rp.Pages : 0;
-                                aDuplex_eb += rp.ColorMode == RecordColorMode.Color ? rp.Pages : 0;
+                                aDuplex_eb += rp.ColorMode == RecordColorMode.FullColor ? rp.Pages : 0;
                             }
                             else
                             {
-                                aSimplex_bw += !ecoColorModes.Contains(rp.ColorMode) && rp.ColorMode != RecordColorMode.Color ? rp.Pages : 0;
+                                aSimplex_bw += !ecoColorModes.Contains(rp.ColorMode) && rp.ColorMode != RecordColorMode.FullColor ? rp.Pages : 0;
                                 aSimplex_color += ecoColorModes.Contains(rp.ColorMode) ? rp.Pages : 0;
-                                aSimplex_eb += rp.ColorMode == RecordColorMode.Color ? rp.Pages : 0;
+                                aSimplex_eb += rp.ColorMode == RecordColorMode.FullColor ? rp.Pages : 0;
                             }
                         }
                     }
@@ -541,7 +541,7 @@ namespace quaravan.WebServer.Management.Ajax
                 json.Add("eb_text", Text.GetText("report.eco.eb", this.language));
                 json.Add("bw_text", Text.GetText("report.eco.bw", this.language));
                 json.Add("color_text", Text.GetText("report.eco.color", this.language));
-                json.Add("is_ef", Core.App.Application.CSProduct == CSProduct.EF);
+                json.Add("is_ef", Core.App.Application.CSProduct == CSProduct.BRIRITO);
             }
             if (isCustomzied) {
                 json.Add("name", report.Name);
@@ -585,22 +585,22 @@ namespace quaravan.WebServer.Management.Ajax
             // Detailed templates offer a fixed set of record columns. Grouped templates offer
             // their group-by fields followed by the extra columns.
             if (report.Detailed) {
-                fields.Add(ReportField.PRINT_QUEUE);
+                fields.Add(ReportField.Device);
                 if (Core.App.Installation.ProVersion || ApplicationInfo.Product.Name == "MOPS") {
-                    fields.Add(ReportField.STATION_NAME);
+                    fields.Add(ReportField.SendingHost);
                 }
-                fields.Add(ReportField.USER_NAME);
-                fields.Add(ReportField.NOTE);
-                fields.Add(ReportField.RECORD_NOTE);
-                fields.Add(ReportField.USER_DEPARTMENT);
-                fields.Add(ReportField.FINISH_DATE);
-                fields.Add(ReportField.FINISH_HOUR);
-                fields.Add(ReportField.JOB_NAME);
+                fields.Add(ReportField.Username);
+                fields.Add(ReportField.JobDetails);
+                fields.Add(ReportField.JobDetails);
+                fields.Add(ReportField.Department);
+                fields.Add(ReportField.RecordTime);
+                fields.Add(ReportField.RecordTime);
+                fields.Add(ReportField.DocName);
                 fields.Add(ReportField.JOB_STATUS);
-                fields.Add(ReportField.JOB_TYPE);
+                fields.Add(ReportField.RecordType);
                 if (Core.App.Installation.ProVersion || ApplicationInfo.Product.Name == "MOPS") {
-                    fields.Add(ReportField.PROJECT);
-                    fields.Add(ReportField.COST_CENTER);
+                    fields.Add(ReportField.Project);
+                    fields.Add(ReportField.Project);
                     if (!Core.App.Config.CloudMode) {
                         if (ApplicationInfo.Product.Name == "bririTo" || ApplicationInfo.Product.Name == "talleZo") {
                             fields.Add(ReportField.CUSTOM1);
@@ -610,11 +610,11 @@ namespace quaravan.WebServer.Management.Ajax
                 fields.Add(ReportField.CUSTOM2);
                 fields.Add(ReportField.CUSTOM3);
                 fields.Add(ReportField.CUSTOM4);
-                if (Core.App.Application.CSProduct == CSProduct.EF) {
+                if (Core.App.Application.CSProduct == CSProduct.BRIRITO) {
                     fields.Add(ReportField.DEVICE_GROUPS);
                 }
                 if (Core.App.Config.CloudMode) {
-                    fields.Add(ReportField.COMPUTER_NAME);
+                    fields.Add(ReportField.SendingHost);
                     fields.Add(ReportField.OPERATING_SYSTEM);
                 }
                 fields.Add(ReportField.BANK_NOTE_PAPER);
@@ -623,39 +623,39 @@ namespace quaravan.WebServer.Management.Ajax
             else {
                 // Without Pro or the named product, a PROJECT group-by is not offered as a column.
                 // The second and third group-by are also skipped when they are NONE.
-                if (isProOrMops || report.GroupByFirst != ReportField.PROJECT) {
+                if (isProOrMops || report.GroupByFirst != ReportField.Project) {
                     fields.Add(report.GroupByFirst);
                 }
-                if (report.GroupBySecond != ReportField.NONE) {
-                    if (isProOrMops || report.GroupBySecond != ReportField.PROJECT) {
+                if (report.GroupBySecond != ReportField.Unused) {
+                    if (isProOrMops || report.GroupBySecond != ReportField.Project) {
                         fields.Add(report.GroupBySecond);
                     }
                 }
-                if (report.GroupByThird != ReportField.NONE) {
-                    if (isProOrMops || report.GroupByThird != ReportField.PROJECT) {
+                if (report.GroupByThird != ReportField.Unused) {
+                    if (isProOrMops || report.GroupByThird != ReportField.Project) {
                         fields.Add(report.GroupByThird);
                     }
                 }
                 // Grouping by print queue adds note, finish date and finish hour columns.
-                if (fields.Contains(ReportField.PRINT_QUEUE)) {
-                    fields.Add(ReportField.NOTE);
-                    fields.Add(ReportField.FINISH_DATE);
-                    fields.Add(ReportField.FINISH_HOUR);
+                if (fields.Contains(ReportField.Device)) {
+                    fields.Add(ReportField.JobDetails);
+                    fields.Add(ReportField.RecordTime);
+                    fields.Add(ReportField.RecordTime);
                 }
                 if (isProOrMops && !Core.App.Config.CloudMode) {
                     if (ApplicationInfo.Product.Name == "bririTo" || ApplicationInfo.Product.Name == "talleZo") {
                         fields.Add(ReportField.CUSTOM1);
                     }
                 }
-                fields.Add(ReportField.PAGE_COUNT);
+                fields.Add(ReportField.PagesTotal);
                 fields.Add(ReportField.CUSTOM2);
                 fields.Add(ReportField.CUSTOM3);
                 fields.Add(ReportField.CUSTOM4);
-                if(Core.App.Application.CSProduct == CSProduct.EF) {
+                if(Core.App.Application.CSProduct == CSProduct.BRIRITO) {
                     fields.Add(ReportField.DEVICE_GROUPS);
                 }
                 if (Core.App.Config.CloudMode) {
-                    fields.Add(ReportField.COMPUTER_NAME);
+                    fields.Add(ReportField.SendingHost);
                     fields.Add(ReportField.OPERATING_SYSTEM);
                 }
             }
@@ -700,13 +700,13 @@ namespace quaravan.WebServer.Management.Ajax
                     }));
             }
             var fields = new List<string>();
-            if (report.GroupByFirst != ReportField.NONE) {
+            if (report.GroupByFirst != ReportField.Unused) {
                 fields.Add(DataBase.RecordFactory.MatchReportFieldToRecordField(report.GroupByFirst));
             }
-            if (report.GroupBySecond != ReportField.NONE) {
+            if (report.GroupBySecond != ReportField.Unused) {
                 fields.Add(DataBase.RecordFactory.MatchReportFieldToRecordField(report.GroupBySecond));
             }
-            if (report.GroupByThird != ReportField.NONE) {
+            if (report.GroupByThird != ReportField.Unused) {
                 fields.Add(DataBase.RecordFactory.MatchReportFieldToRecordField(report.GroupByThird));
             }
             // Group-by fields without a record field mapping give an empty name and are left out.
@@ -840,9 +840,9 @@ namespace quaravan.WebServer.Management.Ajax
             var formats = new JArray();
             var unknownname = Text.GetText("general.unknown", this.language);
             foreach (PaperFormat pf in filter.Formats) {
-                // PaperFormat.None is shown with the localized "unknown" text but keeps its enum
+                // PaperFormat.Unknown is shown with the localized "unknown" text but keeps its enum
                 // name as the oid.
-                string name = (pf == PaperFormat.None) ? unknownname : pf.ToString();
+                string name = (pf == PaperFormat.Unknown) ? unknownname : pf.ToString();
                 formats.Add(new JObject()
                 {
                     { "oid", pf.ToString() },
@@ -861,7 +861,7 @@ namespace quaravan.WebServer.Management.Ajax
 
         private static IReportFilter ParseFilter(WebRequestArguments args)
         {
-            ReportFilterTimespanTemplate period = args.GetStringValue("filter_period_template").Parse(ReportFilterTimespanTemplate.NONE);
+            ReportFilterTimespanTemplate period = args.GetStringValue("filter_period_template").Parse(ReportFilterTimespanTemplate.All);
             // Dates that cannot be parsed fall back to today, so a request without dates selects a
             // single day unless the period template recalculates it.
             DateTime dateFrom = DateTime.MinValue, dateTo = DateTime.MaxValue;
@@ -894,10 +894,10 @@ namespace quaravan.WebServer.Management.Ajax
             var columns = args.GetStringList("filter_columns").Select((str) => str.Parse<ReportField>()).ToList();
             // Job types default to print, copy, scan and fax. ECO is only added by the callers for
             // eco reports.
-            ReportFilterRecordTypes defaultJobTypes = ReportFilterRecordTypes.PRINT | ReportFilterRecordTypes.COPY | ReportFilterRecordTypes.SCAN | ReportFilterRecordTypes.FAX;
+            ReportFilterRecordTypes defaultJobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax;
             var jobtypes = args.GetStringValue("filter_jobtypes").Parse(defaultJobTypes);
-            var color = args.GetStringValue("filter_color_usage").Parse(ReportFilterColor.COLOR_AND_NO_COLOR);
-            var duplex = args.GetStringValue("filter_duplex").Parse(ReportFilterDuplex.DUPLEX_AND_SIMPLEX);
+            var color = args.GetStringValue("filter_color_usage").Parse(ReportFilterColor.None);
+            var duplex = args.GetStringValue("filter_duplex").Parse(ReportFilterDuplex.None);
 
             var filter = new Core.Report.ReportFilter();
             filter.PeriodTemplate = period;

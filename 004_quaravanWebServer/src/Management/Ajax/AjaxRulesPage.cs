@@ -187,7 +187,7 @@ internal sealed class AjaxRulesPage
             return new JObject { { "oid", userOid.ToString() }, { "name", user.Name } };
         }
 
-        if (type == RuleActionType.Move)
+        if (type == RuleActionType.MoveTo)
         {
             OID queueOid = DataBase.Oid.Parse(val);
             IQueue queue = DataBase.QueueFactory.FindByOID(queueOid);
@@ -208,7 +208,7 @@ internal sealed class AjaxRulesPage
             case RuleActionType.Delete:
                 return Text.GetText("rules.action.type.delete.desc", lang);
 
-            case RuleActionType.Move:
+            case RuleActionType.MoveTo:
                 var queueOid = DataBase.Oid.Parse(ruleAction.Value);
                 var queueMove = DataBase.QueueFactory.FindByOID(queueOid);
                 return string.Format(Text.GetText("rules.action.type.move.desc", lang), queueMove.Name);
@@ -225,13 +225,13 @@ internal sealed class AjaxRulesPage
             case RuleActionType.ConvertToBW:
                 return Text.GetText("rules.action.type.convert_bw.desc", lang);
 
-            case RuleActionType.ConvertToBW_Duplex:
+            case RuleActionType.ConvertToDuplexBW:
                 return Text.GetText("rules.action.type.convert_bw_duplex.desc", lang);
 
-            case RuleActionType.ConvertToEcoBW:
+            case RuleActionType.ConvertToEB:
                 return Text.GetText("rules.action.type.convert_eb.desc", lang);
 
-            case RuleActionType.ConvertToEcoBW_Duplex:
+            case RuleActionType.ConvertToDuplexEB:
                 return Text.GetText("rules.action.type.convert_eb_duplex.desc", lang);
 
             default:
@@ -250,40 +250,40 @@ internal sealed class AjaxRulesPage
 
         switch (ruleCondition.Type)
         {
-            case RuleConditionType.DocName_contains:
+            case RuleConditionType.DocumentName:
                 return string.Format(Text.GetText("rules.condition.type.docname.contains.desc", lang), val);
 
-            case RuleConditionType.DocName_endsWith:
+            case RuleConditionType.DocumentNameEndsWith:
                 return string.Format(Text.GetText("rules.condition.type.docname.endswith.desc", lang), val);
 
-            case RuleConditionType.DocName_startsWith:
+            case RuleConditionType.DocumentNameStartsWith:
                 return string.Format(Text.GetText("rules.condition.type.docname.startswith.desc", lang), val);
 
-            case RuleConditionType.FileSizeSmallerThan:
+            case RuleConditionType.FileSizeSmaller:
                 val = BytesSizeToKilobytes(val);
                 return string.Format(Text.GetText("rules.condition.type.filesize.less.desc", lang), val);
 
-            case RuleConditionType.FileSizeBiggerThan:
+            case RuleConditionType.FileSizeLarger:
                 val = BytesSizeToKilobytes(val);
                 return string.Format(Text.GetText("rules.condition.type.filesize.greater.desc", lang), val);
-            case RuleConditionType.PagesSmallerThan:
+            case RuleConditionType.PagesSmaller:
                 return string.Format(Text.GetText("rules.condition.type.pages.less.desc", lang), val);
 
-            case RuleConditionType.PagesBiggerThan:
+            case RuleConditionType.PagesLarger:
                 return string.Format(Text.GetText("rules.condition.type.pages.greater.desc", lang), val);
 
-            case RuleConditionType.SendingHost:
+            case RuleConditionType.Client:
                 return string.Format(Text.GetText("rules.condition.type.sendinghost.desc", lang), val);
 
             case RuleConditionType.AppName:
                 return string.Format(Text.GetText("rules.condition.type.appname.desc", lang), val);
 
-            case RuleConditionType.PrintInColor:
+            case RuleConditionType.Color:
                 // Only the exact lower-case "true" selects the "on" text. New rules store
                 // false.ToString(), which is "False", so they show as "off", and so would "True".
                 return Text.GetText(!string.IsNullOrEmpty(val) && val == "true" ? "rules.condition.type.color.on.desc" : "rules.condition.type.color.off.desc", lang);
 
-            case RuleConditionType.PrintDuplex:
+            case RuleConditionType.Duplex:
                 return Text.GetText(!string.IsNullOrEmpty(val) && val == "true" ? "rules.condition.type.duplex.on.desc" : "rules.condition.type.duplex.off.desc", lang);
             case RuleConditionType.PaperFormat:
                 return string.Format(Text.GetText("rules.condition.type.paperformat.desc", lang), val);
@@ -326,7 +326,7 @@ internal sealed class AjaxRulesPage
         // A new rule starts as "print in color = False → convert to black and white", with an
         // empty action value. Its condition and action are edited afterwards through
         // RulesDoChange.
-        IRule newRule = DataBase.RuleFactory.Create(name, RuleConditionType.PrintInColor, false.ToString(), RuleActionType.ConvertToBW, string.Empty);
+        IRule newRule = DataBase.RuleFactory.Create(name, RuleConditionType.Color, false.ToString(), RuleActionType.ConvertToBW, string.Empty);
         Logger.Management().Info("[" + execUser + "]  New rule " + name + " created.");
         return new JObject { { "oid", newRule.Oid.ToString() } };
     }
@@ -499,7 +499,7 @@ internal sealed class AjaxRulesPage
                 // check below applies to the new type.
                 RuleConditionType type = ParseConditionTypeFrom(args.GetStringValue("conditionType"));
                 rule.Condition.Type = type;
-                if (type == RuleConditionType.FileSizeSmallerThan || type == RuleConditionType.FileSizeBiggerThan)
+                if (type == RuleConditionType.FileSizeSmaller || type == RuleConditionType.FileSizeLarger)
                 {
                     int.TryParse(value, out int valInt);
                     // The client enters file sizes in kilobytes but they are stored in bytes, so 5
@@ -514,7 +514,7 @@ internal sealed class AjaxRulesPage
             var result = new JObject { { "value", Stringify(rule.Condition) } };
             result.Add("conditionType", rule.Condition.Type.ToString());
             var condValue = rule.Condition.Value;
-            if (rule.Condition.Type == RuleConditionType.FileSizeSmallerThan || rule.Condition.Type == RuleConditionType.FileSizeBiggerThan)
+            if (rule.Condition.Type == RuleConditionType.FileSizeSmaller || rule.Condition.Type == RuleConditionType.FileSizeLarger)
             {
                 // This converts back to kilobytes so the client's edit field shows the number the
                 // user typed. 5120 becomes 5, but 1500 stored bytes would come back as 1.
@@ -533,27 +533,27 @@ internal sealed class AjaxRulesPage
             switch (str)
             {
                 case "docname_contains":
-                    return RuleConditionType.DocName_contains;
+                    return RuleConditionType.DocumentName;
                 case "docname_endsWith":
-                    return RuleConditionType.DocName_endsWith;
+                    return RuleConditionType.DocumentNameEndsWith;
                 case "docname_startsWith":
-                    return RuleConditionType.DocName_startsWith;
+                    return RuleConditionType.DocumentNameStartsWith;
                 case "pages_smaller":
-                    return RuleConditionType.PagesSmallerThan;
+                    return RuleConditionType.PagesSmaller;
                 case "pages_larger":
-                    return RuleConditionType.PagesBiggerThan;
+                    return RuleConditionType.PagesLarger;
                 case "filesize_smaller":
-                    return RuleConditionType.FileSizeSmallerThan;
+                    return RuleConditionType.FileSizeSmaller;
                 case "filesize_larger":
-                    return RuleConditionType.FileSizeBiggerThan;
+                    return RuleConditionType.FileSizeLarger;
                 case "paperformat":
                     return RuleConditionType.PaperFormat;
                 case "color":
-                    return RuleConditionType.PrintInColor;
+                    return RuleConditionType.Color;
                 case "duplex":
-                    return RuleConditionType.PrintDuplex;
+                    return RuleConditionType.Duplex;
                 case "sendinghost":
-                    return RuleConditionType.SendingHost;
+                    return RuleConditionType.Client;
                 case "appname":
                     return RuleConditionType.AppName;                   
                 default:
@@ -598,15 +598,15 @@ internal sealed class AjaxRulesPage
                 case "convert_1":
                     return RuleActionType.ConvertToDuplex;
                 case "convert_2":
-                    return RuleActionType.ConvertToBW_Duplex;
+                    return RuleActionType.ConvertToDuplexBW;
                 case "convert_3":
-                    return RuleActionType.ConvertToEcoBW;
+                    return RuleActionType.ConvertToEB;
                 case "convert_4":
-                    return RuleActionType.ConvertToEcoBW_Duplex;
+                    return RuleActionType.ConvertToDuplexEB;
                 case "changeuser":
                     return RuleActionType.ChangeUser;
                 case "move":
-                    return RuleActionType.Move;
+                    return RuleActionType.MoveTo;
                 default:
                     throw new UnsupportedActionWebException("Action type unknown");
             }

@@ -45,18 +45,18 @@ namespace quaravan.WebServer.Management.Ajax
       {
         // These task types are offered on every installation. The ones added below depend on the
         // installation edition or the product name.
-        List<TaskType> arr = new List<TaskType>() { TaskType.SyncAllGroups, TaskType.TaskQuota, TaskType.DbBackup, TaskType.CardIdRemove };
+        List<TaskType> arr = new List<TaskType>() { TaskType.SyncTask, TaskType.QuotaTask, TaskType.DBBackupTask, TaskType.CardIdsRemoveTask };
 
         if (Core.App.Installation.ProVersion || ApplicationInfo.Product.Name == "MOPS")
         {
-          arr.Add(TaskType.SendReport);
-          arr.Add(TaskType.RecordsSync);
+          arr.Add(TaskType.ReportTask);
+          arr.Add(TaskType.RecordsSyncTask);
         }
 
         if (Core.App.Installation.ProVersion)
         {
-          arr.Add(TaskType.QuotaChange);
-          arr.Add(TaskType.ProjectImport);
+          arr.Add(TaskType.QuotaTask);
+          arr.Add(TaskType.ProjectImportTask);
         }
 
         // Only tasks of the types listed above are returned. Stored tasks of other types are not
@@ -126,7 +126,7 @@ namespace quaravan.WebServer.Management.Ajax
             interval.Add("minutes", currTask.ScheduleInterval.Minutes);
             data.Add("interval", interval);
 
-            if (currTask.Class == TaskType.SyncAllGroups)
+            if (currTask.Class == TaskType.SyncTask)
             {
               IEnumerable<JObject> arr_doms = from b in DataBase.DomainFactory.GetAll()
                                               select new JObject()
@@ -185,7 +185,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("sync", JObject.FromObject(synArgs));
             }
-            else if (currTask.Class == TaskType.SendReport)
+            else if (currTask.Class == TaskType.ReportTask)
             {
               IEnumerable<JObject> arr_qry = from b in DataBase.ReportFactory.GetAll()
                                              select new JObject()
@@ -218,7 +218,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("report", JObject.FromObject(repArgs));
             }
-            else if (currTask.Class == TaskType.RecordsSync)
+            else if (currTask.Class == TaskType.RecordsSyncTask)
             {
               // sqlArgs is a new JObject built from the args. Dropping lastSync and masking the
               // password below therefore change only the response, not the task.
@@ -251,7 +251,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("recordsSync", sqlArgs);
             }
-            else if (currTask.Class == TaskType.QuotaChange)
+            else if (currTask.Class == TaskType.QuotaTask)
             {
               Map<string, object> quotaArgs = currTask.Args;
 
@@ -285,7 +285,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("balance", JObject.FromObject(quotaArgs));
             }
-            else if (currTask.Class == TaskType.TaskQuota)
+            else if (currTask.Class == TaskType.QuotaTask)
             {
               Map<string, object> taskQuotaArgs = currTask.Args;
 
@@ -337,7 +337,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("quota", JObject.FromObject(taskQuotaArgs));
             }
-            else if (currTask.Class == TaskType.DbBackup)
+            else if (currTask.Class == TaskType.DBBackupTask)
             {
               Map<string, object> backupArgs = currTask.Args;
               JObject obj = JObject.FromObject(currTask.Args);
@@ -348,7 +348,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("backup", obj);
             }
-            else if (currTask.Class == TaskType.CardIdRemove)
+            else if (currTask.Class == TaskType.CardIdsRemoveTask)
             {
               Map<string, object> cardArgs = currTask.Args;
 
@@ -364,7 +364,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("cards", JObject.FromObject(cardArgs));
             }
-            else if (currTask.Class == TaskType.ProjectImport)
+            else if (currTask.Class == TaskType.ProjectImportTask)
             {
               Map<string, object> impArgs = currTask.Args;
 
@@ -405,7 +405,7 @@ namespace quaravan.WebServer.Management.Ajax
         // string falls through to Unknown and the "wrong data" reply.
         if (type == "sync")
         {
-          schedType = TaskType.SyncAllGroups;
+          schedType = TaskType.SyncTask;
 
           List<IDomain> domains = DataBase.DomainFactory.GetAll();
 
@@ -435,7 +435,7 @@ namespace quaravan.WebServer.Management.Ajax
           if (!Core.App.Installation.ProVersion && ApplicationInfo.Product.Name == "bririTo" && ApplicationInfo.Product.Name != "talleZo")
             return WebTools.CreateErrorJson("only for Pro version");
 
-          schedType = TaskType.SendReport;
+          schedType = TaskType.ReportTask;
 
 
           // First() throws InvalidOperationException when no report exists. The catch below turns
@@ -450,7 +450,7 @@ namespace quaravan.WebServer.Management.Ajax
           if (!Core.App.Installation.ProVersion && ApplicationInfo.Product.Name == "bririTo" && ApplicationInfo.Product.Name != "talleZo")
             return WebTools.CreateErrorJson("only for Pro version");
 
-          schedType = TaskType.RecordsSync;
+          schedType = TaskType.RecordsSyncTask;
 
           // MinValue is the marker that SchedulesGetTaskData shows as an empty last-sync date.
           lArgs.Put("lastSync", DateTime.MinValue);
@@ -472,7 +472,7 @@ namespace quaravan.WebServer.Management.Ajax
           if (!Core.App.Installation.ProVersion && ApplicationInfo.Product.Name == "bririTo" && ApplicationInfo.Product.Name != "talleZo")
             return WebTools.CreateErrorJson("only for Pro version");
 
-          schedType = TaskType.QuotaChange;
+          schedType = TaskType.QuotaTask;
 
           lArgs.Put("action", ActivityType.AddBalance.ToString());
           lArgs.Put("allusers", true);
@@ -480,7 +480,7 @@ namespace quaravan.WebServer.Management.Ajax
         }
         else if (type.StartsWith("quota"))
         {
-          schedType = TaskType.TaskQuota;
+          schedType = TaskType.QuotaTask;
 
           lArgs.Put("action", "add");
           lArgs.Put("quota", "total");
@@ -501,14 +501,14 @@ namespace quaravan.WebServer.Management.Ajax
         }
         else if (type == "db_backup")
         {
-          schedType = TaskType.DbBackup;
+          schedType = TaskType.DBBackupTask;
 
           // Five kept backups is within the limit of 30 enforced by backup.backupFileNr.
           lArgs.Put("backupFileNr", 5);
         }
         else if (type == "card_ids_remove")
         {
-          schedType = TaskType.CardIdRemove;
+          schedType = TaskType.CardIdsRemoveTask;
 
           lArgs.Put("target", "allCards");
         }
@@ -517,7 +517,7 @@ namespace quaravan.WebServer.Management.Ajax
           if (!Core.App.Installation.ProVersion && ApplicationInfo.Product.Name == "bririTo")
             return WebTools.CreateErrorJson("only for Pro version");
 
-          schedType = TaskType.ProjectImport;
+          schedType = TaskType.ProjectImportTask;
 
           lArgs.Put("separator", "Comma");
           lArgs.Put("brackets", "RoundBrackets");

@@ -590,7 +590,7 @@ namespace quaravan.WebServer.Management.Ajax
                         // Serial numbers of cloud boxes, sorted with the default string comparer
                         // so the list is stable.
                         buffer.Add("expert_ewb2_special_serial_numbers", JArray.FromObject(
-                            (from d in DeviceFactory.GetAllForType(DeviceType.eBoxCloud)
+                            (from d in DeviceFactory.GetAllForType(DeviceType.EbCloud)
                              select d.SerialNumber).OrderBy(s => s)));
                         break;
                     #endregion
@@ -1226,7 +1226,7 @@ namespace quaravan.WebServer.Management.Ajax
                             {
                                 // The device types depend on CloudMode: eBox and eBoxJava when it
                                 // is off, eBoxCloud when it is on.
-                                var ebxs = from ebx in DeviceFactory.GetAllForTypes(!App.Config.CloudMode ? new List<DeviceType>() { DeviceType.eBox, DeviceType.eBoxJava } : new List<DeviceType>() { DeviceType.eBoxCloud })
+                                var ebxs = from ebx in DeviceFactory.GetAllForTypes(!App.Config.CloudMode ? new List<DeviceType>() { DeviceType.Ebx, DeviceType.eBoxJava } : new List<DeviceType>() { DeviceType.EbCloud })
                                            select new JObject()
                                            {
                                                { "oid", ebx.Oid.ToString() }, { "name", ebx.UniqueIdentifier + (string.IsNullOrEmpty(ebx.Description) ? "" : "/" + ebx.Description) }, { "license", ebx.License }

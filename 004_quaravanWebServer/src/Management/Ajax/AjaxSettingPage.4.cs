@@ -255,7 +255,7 @@ namespace quaravan.WebServer.Management.Ajax {
             int count = 0;
             foreach (IDomain d in domains) {
                 // Only cloud directories of type AzureAD are counted and listed.
-                if (d.Type == DomainType.AzureAD) {
+                if (d.Type == DomainType.AzureAd) {
                     count++;
                     domainNames += $"{d.Name}, ";
                 }
@@ -482,7 +482,7 @@ namespace quaravan.WebServer.Management.Ajax {
                         // "service_mode_processing_jobs" is only present when the session has
                         // jobs. It counts Running jobs only, so it can be 0.
                         if (jobs.Count > 0) {
-                            List<IHpJob> stillProcessing = jobs.Where(hpJob => hpJob.Status == HpJobStatus.Running).ToList();
+                            List<IHpJob> stillProcessing = jobs.Where(hpJob => hpJob.Status == HpJobStatus.Printing).ToList();
                             deviceItem.Add("service_mode_processing_jobs",
                                            stillProcessing.Count);
                         }
@@ -646,7 +646,7 @@ namespace quaravan.WebServer.Management.Ajax {
 
                 if (hpOkSession != null) {
                     HpLoginLogout.Logout(device,
-                                         HpLogoutCaller.Manual,
+                                         HpLogoutCaller.Management,
                                          "SettingsHpRemoteLogoutUser",
                                          force);
 

@@ -434,7 +434,7 @@ namespace quaravan.WebServer.Management.Ajax
             var result = Installation.GetInstance().TrySaveLicense(license);
             // On Ok, queue and device license data are refreshed first, so that LicensesAvailable
             // below already counts the newly saved license.
-            if (result == Installation.LicensingResult.Ok)
+            if (result == Installation.LicensingResult.Success)
             {
                 // update licenses
                 DataBase.QueueFactory.UpdateLicenses();

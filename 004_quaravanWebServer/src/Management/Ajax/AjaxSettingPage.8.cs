@@ -401,7 +401,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                 // do the test of archive itself
                 PrinterDriverArchiveStatus result = ValidatePrinterDriverArchiveFile(fileUniquePath);
-                if (result == PrinterDriverArchiveStatus.NoInfFile)
+                if (result == PrinterDriverArchiveStatus.HasNoInfFile)
                 {
                     Logger.Management(nameof(SettingPrinterDriverAdd)).Error("Uploaded printer driver has no *.inf file in the root of archive");
                     return WebTools.CreateErrorJson(Text.GetText("setting.box.printer_driver.add.upload.error.file_has_no_inf_file"));
@@ -411,7 +411,7 @@ namespace quaravan.WebServer.Management.Ajax
                     Logger.Management(nameof(SettingPrinterDriverAdd)).Error("Uploaded printer driver is not a zip file (" + uniqueFileInfo.Name + ")");
                     return WebTools.CreateErrorJson(Text.GetText("setting.box.printer_driver.add.upload.error.file_is_not_zip"));
                 }
-                else if (result == PrinterDriverArchiveStatus.UnknownError)
+                else if (result == PrinterDriverArchiveStatus.Unknown)
                 {
                     return WebTools.CreateErrorJson(Text.GetText("setting.box.printer_driver.add.upload.error.unknown_error"));
                 }
@@ -497,7 +497,7 @@ namespace quaravan.WebServer.Management.Ajax
                     }
                 }
 
-                return result ? PrinterDriverArchiveStatus.Success : PrinterDriverArchiveStatus.NoInfFile;
+                return result ? PrinterDriverArchiveStatus.Ok : PrinterDriverArchiveStatus.HasNoInfFile;
             }
             catch (InvalidDataException)
             {
@@ -506,7 +506,7 @@ namespace quaravan.WebServer.Management.Ajax
             catch (Exception ex)
             {
                 Logger.Management(nameof(ValidatePrinterDriverArchiveFile)).Error("Error while analyzing printer driver archive: " + ex.ToString());
-                return PrinterDriverArchiveStatus.UnknownError;
+                return PrinterDriverArchiveStatus.Unknown;
             }
         }
 
@@ -580,7 +580,7 @@ namespace quaravan.WebServer.Management.Ajax
                     driverFile.Delete();
                     continue;
                 }
-                if (ValidatePrinterDriverArchiveFile(driverFile.FullName) != PrinterDriverArchiveStatus.Success)
+                if (ValidatePrinterDriverArchiveFile(driverFile.FullName) != PrinterDriverArchiveStatus.Ok)
                 {
                     driverFile.Delete();
                     continue;

@@ -142,12 +142,12 @@ namespace quaravan.WebServer.Management.Ajax
                         IDomain domainLogin = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
                         strLoginType = string.Format(strLoginType, (domainLogin == null ? "---" : domainLogin.Name));
                     }
-                    else if (user.Login.Type == LoginType.ActiveDirectory)
+                    else if (user.Login.Type == LoginType.Domain)
                     {
                         IDomain domainLogin = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
                         strLoginType = string.Format(strLoginType, (domainLogin == null ? "---" : domainLogin.Name));
                     }
-                    else if (user.Login.Type == LoginType.AzureAD)
+                    else if (user.Login.Type == LoginType.AzureAd)
                     {
                         IDomain domainLogin = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
                         strLoginType = string.Format(
@@ -155,7 +155,7 @@ namespace quaravan.WebServer.Management.Ajax
                             , (domainLogin == null ? "---" : domainLogin.Name)
                         );
                     }
-                    else if (user.CreatorType == UserCreatorType.Chrome)
+                    else if (user.CreatorType == UserCreatorType.CHROME_INTERNAL)
                     {
                         strLoginType = string.Format(
                             "{0} ({1}{2})",
@@ -164,7 +164,7 @@ namespace quaravan.WebServer.Management.Ajax
                             (user.IsMultiUser || user.IsMultiUserCopy ? " " + Text.GetText("setting.application.chrome.multi_user", lang) : "")
                         );
                     }
-                    else if (user.CreatorType == UserCreatorType.ChromeExternal)
+                    else if (user.CreatorType == UserCreatorType.CHROME_EXTERNAL)
                     {
                         strLoginType = string.Format(
                             "{0} ({1}{2})",
@@ -239,7 +239,7 @@ namespace quaravan.WebServer.Management.Ajax
                     }
 
                     JObject adminroleJson = new JObject();
-                    if (App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud)
+                    if (App.Installation.ProVersion || App.Config.CloudMode)
                     {
                         List<IRole> roles = user.Roles;
 
@@ -249,11 +249,11 @@ namespace quaravan.WebServer.Management.Ajax
 
 
 
-                    if (ApplicationInfo.Product.Name == "MOPS") json.Add("logging", user.AccountingType == UserAccType.Logging);
+                    if (ApplicationInfo.Product.Name == "MOPS") json.Add("logging", user.AccountingType == UserAccType.Protocol);
                     json.Add("acc_type", user.AccountingType.ToString());
                     json.Add("acc_type_text", Text.GetText("user.panel.accounting.type." + user.AccountingType, lang));
                     if ((App.Installation.ProVersion && user.AccountingType == UserAccType.Balance) ||
-                        (App.Application.CSProduct == CSProduct.Cloud && user.AccountingType == UserAccType.Balance))
+                        (App.Config.CloudMode && user.AccountingType == UserAccType.Balance))
                     {
                         CurrencyBuilder cb = new CurrencyBuilder();
 
@@ -279,7 +279,7 @@ namespace quaravan.WebServer.Management.Ajax
                         }
                         json.Add("quotas", quotaData);
                     }
-                    else if (user.AccountingType == UserAccType.BalanceQuota)
+                    else if (user.AccountingType == UserAccType.QuotaAndBalance)
                     {
                         CurrencyBuilder cb = new CurrencyBuilder();
 
@@ -324,7 +324,7 @@ namespace quaravan.WebServer.Management.Ajax
                     json.Add("ewbsettings", ewbJson);
 
                     JObject prjJson = new JObject();
-                    if (App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud)
+                    if (App.Installation.ProVersion || App.Config.CloudMode)
                     {
                         JArray prjJsonArray = new JArray(DataBase.ProjectFactory.GetAllForOIDs(user.ProjectSettings.ProjectIds).ConvertAll(p => new JObject { { "oid", p.Oid.ToString() }, { "name", p.Name }, { "description", p.Description } }));
                         prjJson.Add("projects", prjJsonArray);
@@ -342,7 +342,7 @@ namespace quaravan.WebServer.Management.Ajax
                     JArray teamprintDepartmentsJson = new JArray();
                     JArray teamprintGroupsJson = new JArray();
                     JArray teamprintGroupsEntraIdJson = new JArray();
-                    if (App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud)
+                    if (App.Installation.ProVersion || App.Config.CloudMode)
                     {
                         teamprintUsersJson = CreateBsonTeamprintUsers(user);
                         teamprintDepartmentsJson = CreateBsonTeamprintDepartments(user);
@@ -377,34 +377,34 @@ namespace quaravan.WebServer.Management.Ajax
             return new JObject
             {
                 { "use", user.HasAdminRole },
-                { "cashier", ContainsRole(roles, AdminRole.Cashier) },
-                { "user", ContainsRole(roles, AdminRole.User) },
-                { "admin_role_manager", ContainsRole(roles, AdminRole.StaffManager) },
-                { "departments", ContainsRole(roles, AdminRole.Department) },
-                { "permissions", ContainsRole(roles, AdminRole.Permission) },
-                { "projects", ContainsRole(roles, AdminRole.Project) },
-                { "domains", ContainsRole(roles, AdminRole.Domain) },
-                { "queues", ContainsRole(roles, AdminRole.Queue) },
-                { "queues_print", ContainsRole(roles, AdminRole.QueuePrint) },
-                { "queues_change_user", ContainsRole(roles, AdminRole.QueueChangeUser) },
-                { "printers", ContainsRole(roles, AdminRole.PrinterDriver) },
-                { "solvimex", ContainsRole(roles, AdminRole.Solvimex) },
-                { "solvimex_esf", ContainsRole(roles, AdminRole.SolvimexEsf) },
-                { "hp", ContainsRole(roles, AdminRole.HpOxpd) },
-                { "netCardReader", ContainsRole(roles, AdminRole.NetworkCardReader) },
-                { "mobilePrint", ContainsRole(roles, AdminRole.MobilePrint) },
-                { "touch_on", ContainsRole(roles, AdminRole.DalvoVia) },
-                { "smart_one", ContainsRole(roles, AdminRole.SmartOne) },
-                { "reports", ContainsRole(roles, AdminRole.Reports) },
-                { "accounting", ContainsRole(roles, AdminRole.Accounting) },
-                { "general", ContainsRole(roles, AdminRole.General) },
-                { "setting_user", ContainsRole(roles, AdminRole.SettingsUser) },
-                { "dashboard", ContainsRole(roles, AdminRole.Dashboard) },
-                { "schedules", ContainsRole(roles, AdminRole.Schedule) },
-                { "rules", ContainsRole(roles, AdminRole.Rule) },
-                { "readerProfiles", ContainsRole(roles, AdminRole.ReaderProfiles) },
-                { "encrypt_record", ContainsRole(roles, AdminRole.EncryptRecord) },
-                { "load_up", ContainsRole(roles, AdminRole.LoadUp) }
+                { "cashier", ContainsRole(roles, AdminRole.CASHIER) },
+                { "user", ContainsRole(roles, AdminRole.USER) },
+                { "admin_role_manager", ContainsRole(roles, AdminRole.ADMIN_ROLE_MANAGER) },
+                { "departments", ContainsRole(roles, AdminRole.DEPARTMENT) },
+                { "permissions", ContainsRole(roles, AdminRole.PERMISSIONS) },
+                { "projects", ContainsRole(roles, AdminRole.PROJECT) },
+                { "domains", ContainsRole(roles, AdminRole.DOMAIN) },
+                { "queues", ContainsRole(roles, AdminRole.QUEUE) },
+                { "queues_print", ContainsRole(roles, AdminRole.QUEUE_PRINT) },
+                { "queues_change_user", ContainsRole(roles, AdminRole.QUEUE_CHANGE_USER) },
+                { "printers", ContainsRole(roles, AdminRole.PRINTERS) },
+                { "solvimex", ContainsRole(roles, AdminRole.SOLVIMEX) },
+                { "solvimex_esf", ContainsRole(roles, AdminRole.SOLVIMEX_ESF) },
+                { "hp", ContainsRole(roles, AdminRole.HP) },
+                { "netCardReader", ContainsRole(roles, AdminRole.NETCARD_READER) },
+                { "mobilePrint", ContainsRole(roles, AdminRole.MOBILE_PRINT) },
+                { "touch_on", ContainsRole(roles, AdminRole.TOUCH_ON) },
+                { "smart_one", ContainsRole(roles, AdminRole.SMART_ONE) },
+                { "reports", ContainsRole(roles, AdminRole.REPORTS) },
+                { "accounting", ContainsRole(roles, AdminRole.ACCOUNTING) },
+                { "general", ContainsRole(roles, AdminRole.GENERAL) },
+                { "setting_user", ContainsRole(roles, AdminRole.SETTING_USER) },
+                { "dashboard", ContainsRole(roles, AdminRole.DASHBOARD) },
+                { "schedules", ContainsRole(roles, AdminRole.SCHEDULES) },
+                { "rules", ContainsRole(roles, AdminRole.RULES) },
+                { "readerProfiles", ContainsRole(roles, AdminRole.READER_PROFILES) },
+                { "encrypt_record", ContainsRole(roles, AdminRole.ENCRYPT_RECORD) },
+                { "load_up", ContainsRole(roles, AdminRole.LOAD_UP) }
             };
         }
 
@@ -559,7 +559,7 @@ namespace quaravan.WebServer.Management.Ajax
                                     if (!string.IsNullOrEmpty(department)) dep = DataBase.DepartmentFactory.FindByOID(DataBase.Oid.Parse(department));
 
                                     Logger.Management("UserAddUser").Info("[{0}] create new user '{1}'", execUser, name);
-                                    IUser user = DataBase.UserFactory.Create(name, UserCreatorType.Management);
+                                    IUser user = DataBase.UserFactory.Create(name, UserCreatorType.INTERNAL);
                                     user.Fullname = fullname;
                                     user.Login.Type = LoginType.Internal;
                                     user.Login.Password = password;
@@ -679,7 +679,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                         case "accType":
                             UserAccType accType = EnumUtil.Parse<UserAccType>(args.GetStringValue("value"));
-                            if (accType == UserAccType.Balance && !App.Installation.ProVersion) accType = UserAccType.Logging;
+                            if (accType == UserAccType.Balance && !App.Installation.ProVersion) accType = UserAccType.Protocol;
 
                             DataBase.UserFactory.MultipleSetAccType(execUser, bsonIds, accType);
                             break;
@@ -688,7 +688,7 @@ namespace quaravan.WebServer.Management.Ajax
                         case "addBalance":
                         case "setLimit":
                         case "setWarnLimit":
-                            if (!(App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud))
+                            if (!(App.Installation.ProVersion || App.Config.CloudMode))
                             {
                                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", lang));
                             }
@@ -734,14 +734,14 @@ namespace quaravan.WebServer.Management.Ajax
                             }
                             break;
                         case "disableWarning":
-                            if (!(App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud))
+                            if (!(App.Installation.ProVersion || App.Config.CloudMode))
                             {
                                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", lang));
                             }
                             DataBase.UserFactory.MultipleDisableWarning(execUser, bsonIds);
                             break;
                         case "usePrices":
-                            if (!(App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud))
+                            if (!(App.Installation.ProVersion || App.Config.CloudMode))
                             {
                                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", lang));
                             }
@@ -770,7 +770,7 @@ namespace quaravan.WebServer.Management.Ajax
 
             try
             {
-                if (!(App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud))
+                if (!(App.Installation.ProVersion || App.Config.CloudMode))
                 {
                     return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", lang));
                 }
@@ -829,7 +829,7 @@ namespace quaravan.WebServer.Management.Ajax
         {
             try
             {
-                if (App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud)
+                if (App.Installation.ProVersion || App.Config.CloudMode)
                 {
                     List<OID> bsonIds = DataBase.UserFactory.GetOidsForBatchOperation(new PaginatedListParameters(args));
 
@@ -1038,7 +1038,7 @@ namespace quaravan.WebServer.Management.Ajax
                             jsonResponse = DoChangeAdminroles(type, bool.Parse(value), user);
 
                             JObject adminroleJson = new JObject();
-                            if (App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud)
+                            if (App.Installation.ProVersion || App.Config.CloudMode)
                             {
                                 List<IRole> roles = user.Roles;
                                 adminroleJson = CreateRolesJson(user, roles);
@@ -1517,105 +1517,105 @@ namespace quaravan.WebServer.Management.Ajax
                     user.HasAdminRole = enabled;
                     return new JObject { { "value", user.HasAdminRole } };
                 case "adminrole.select_all":
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.StaffManager);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.User);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Department);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Permission);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Project);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Domain);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Queue);
-                    if (App.Config.CloudMode != true) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QueuePrint);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QueueChangeUser);
-                    if (App.Application.CSProduct == CSProduct.MOPS) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Solvimex);
-                    if (App.Application.CSProduct == CSProduct.MOPS) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SolvimexEsf);
-                    if (App.Application.CSProduct == CSProduct.Cloud) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.HpOxpd);
-                    if (App.Config.CloudMode != true) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PrinterDriver);
-                    if (App.Config.CloudMode != true && App.Application.CSProduct == CSProduct.MOPS) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.NetworkCardReader);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.MobilePrint);
-                    if (App.Application.CSProduct == CSProduct.Cloud) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DalvoVia);
-                    if (App.Application.CSProduct == CSProduct.Cloud) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SmartOne);
-                    if (App.Config.CloudMode != true) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.LoadUp);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Reports);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Accounting);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.General);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SettingsUser);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Dashboard);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Schedule);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Rule);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ReaderProfiles);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Cashier);
-                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.EncryptRecord);
-                    if (App.Application.CSProduct == CSProduct.Cloud) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.FairUse);
-                    if (App.Application.CSProduct == CSProduct.Cloud) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Device);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ADMIN_ROLE_MANAGER);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.USER);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DEPARTMENT);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PERMISSIONS);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PROJECT);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DOMAIN);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QUEUE);
+                    if (App.Config.CloudMode != true) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QUEUE_PRINT);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QUEUE_CHANGE_USER);
+                    if (App.Application.CSProduct == CSProduct.MOPS) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SOLVIMEX);
+                    if (App.Application.CSProduct == CSProduct.MOPS) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SOLVIMEX_ESF);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.HP);
+                    if (App.Config.CloudMode != true) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PRINTERS);
+                    if (App.Config.CloudMode != true && App.Application.CSProduct == CSProduct.MOPS) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.NETCARD_READER);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.MOBILE_PRINT);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.TOUCH_ON);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SMART_ONE);
+                    if (App.Config.CloudMode != true) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.LOAD_UP);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.REPORTS);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ACCOUNTING);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.GENERAL);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SETTING_USER);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DASHBOARD);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SCHEDULES);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.RULES);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.READER_PROFILES);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.CASHIER);
+                    ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ENCRYPT_RECORD);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.FairUse);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Device);
                     Logger.Management("DoChangeAdminroles").Info("[{0}] user '{1}': adminrole.select_all > '{2}'", execUser, user.Name, enabled);
                     return new JObject { { "value", true } };
                 case "adminrole.user":
-                    if (!enabled) ChangeAndGetValue(user, roleSettings, false, AdminRole.StaffManager);
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.User) } };
+                    if (!enabled) ChangeAndGetValue(user, roleSettings, false, AdminRole.ADMIN_ROLE_MANAGER);
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.USER) } };
                 case "adminrole.admin_role_manager":
-                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.User);
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.StaffManager) } };
+                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.USER);
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ADMIN_ROLE_MANAGER) } };
                 case "adminrole.cashier":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Cashier) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.CASHIER) } };
                 case "adminrole.departments":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Department) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DEPARTMENT) } };
                 case "adminrole.permissions":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Permission) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PERMISSIONS) } };
                 case "adminrole.projects":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Project) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PROJECT) } };
                 case "adminrole.domains":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Domain) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DOMAIN) } };
                 case "adminrole.queues":
                     if (!enabled)
                     {
-                        ChangeAndGetValue(user, roleSettings, false, AdminRole.QueuePrint);
-                        ChangeAndGetValue(user, roleSettings, false, AdminRole.QueueChangeUser);
+                        ChangeAndGetValue(user, roleSettings, false, AdminRole.QUEUE_PRINT);
+                        ChangeAndGetValue(user, roleSettings, false, AdminRole.QUEUE_CHANGE_USER);
                     }
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Queue) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QUEUE) } };
                 case "adminrole.queues_print":
-                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.Queue);
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QueuePrint) } };
+                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.QUEUE);
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QUEUE_PRINT) } };
                 case "adminrole.queues_change_user":
-                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.Queue);
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QueueChangeUser) } };
+                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.QUEUE);
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.QUEUE_CHANGE_USER) } };
                 case "adminrole.printers":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PrinterDriver) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PRINTERS) } };
                 case "adminrole.solvimex":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Solvimex) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SOLVIMEX) } };
                 case "adminrole.solvimex_esf":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SolvimexEsf) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SOLVIMEX_ESF) } };
                 case "adminrole.hp":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.HpOxpd) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.HP) } };
                 case "adminrole.netCardReader":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.NetworkCardReader) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.NETCARD_READER) } };
                 case "adminrole.mobilePrint":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.MobilePrint) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.MOBILE_PRINT) } };
                 case "adminrole.touch_on":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DalvoVia) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.TOUCH_ON) } };
                 case "adminrole.smart_one":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SmartOne) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SMART_ONE) } };
                 case "adminrole.reports":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Reports) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.REPORTS) } };
                 case "adminrole.accounting":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Accounting) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ACCOUNTING) } };
                 case "adminrole.general":
-                    if (!enabled) ChangeAndGetValue(user, roleSettings, false, AdminRole.EncryptRecord);
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.General) } };
+                    if (!enabled) ChangeAndGetValue(user, roleSettings, false, AdminRole.ENCRYPT_RECORD);
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.GENERAL) } };
                 case "adminrole.setting_user":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SettingsUser) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SETTING_USER) } };
                 case "adminrole.encrypt_record":
-                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.General);
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.EncryptRecord) } };
+                    if (enabled) ChangeAndGetValue(user, roleSettings, true, AdminRole.GENERAL);
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ENCRYPT_RECORD) } };
                 case "adminrole.dashboard":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Dashboard) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.DASHBOARD) } };
                 case "adminrole.schedules":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Schedule) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SCHEDULES) } };
                 case "adminrole.rules":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Rule) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.RULES) } };
                 case "adminrole.readerProfiles":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ReaderProfiles) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.READER_PROFILES) } };
                 case "adminrole.load_up":
-                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.LoadUp) } };
+                    return new JObject { { "value", ChangeAndGetValue(user, roleSettings, enabled, AdminRole.LOAD_UP) } };
                 default:
                     return WebTools.CreateErrorJson("unknown attribute");
             }
@@ -1651,13 +1651,13 @@ namespace quaravan.WebServer.Management.Ajax
         {
             if (value == "true")
             {
-                user.AccountingType = UserAccType.Logging;
+                user.AccountingType = UserAccType.Protocol;
                 Logger.Management("DoChangeLogging").Info("[{0}] user '{1}': AccountingType > '{2}'", execUser, user.Name, user.AccountingType);
                 return new JObject { { "value", true } };
             }
             else
             {
-                user.AccountingType = UserAccType.NoAccounting;
+                user.AccountingType = UserAccType.None;
                 return new JObject { { "value", false } };
             }
         }
@@ -1694,7 +1694,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 res.Add("prices", priceData);
 
-                if (App.Application.CSProduct == CSProduct.Cloud)
+                if (App.Config.CloudMode)
                 {
                     IEnumerable<JObject> pricetables = DataBase.PriceTableFactory.GetAllPriceTables().Select(price_table => new JObject { { "oid", price_table.Oid.ToString() }, { "name", price_table.Name } });
 
@@ -1710,7 +1710,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 res.Add("quotas", quotaData);
             }
-            else if (user.AccountingType == UserAccType.BalanceQuota)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 JArray quotaData = new JArray();
                 quotaData.Add(new JObject { { "name", "total" }, { "enabled", user.Quota.Total.HasValue }, { "text", Text.GetText("user.panel.accounting.quota.total", lang) }, { "value", user.Quota.Total } });
@@ -1779,7 +1779,7 @@ namespace quaravan.WebServer.Management.Ajax
                 string strQuota = isInt ? bsonValue.ToString() : !bsonValue.HasValue ? "off" : "on";
                 Logger.Management("DoChangeQuota").Info("[{0}] user '{1}': Quota '{2}' > {3}", execUser, user.Name, subtype, strQuota);
             }
-            else if (user.AccountingType == UserAccType.BalanceQuota)
+            else if (user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 int intValue = 0;
                 int? bsonValue = !int.TryParse(stringValue, out intValue) ?
@@ -1797,12 +1797,12 @@ namespace quaravan.WebServer.Management.Ajax
             Lang lang = App.Config.Language;
             bool curFormateUsage = App.Config.CurrencyFormatUsage;
 
-            if (!(App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Cloud))
+            if (!(App.Installation.ProVersion || App.Config.CloudMode))
             {
                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", lang));
             }
 
-            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.BalanceQuota)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
                 JObject res = new JObject();
                 bool bWarning = false;
@@ -2031,7 +2031,7 @@ namespace quaravan.WebServer.Management.Ajax
                     user.Ewb.ShowPrintAndKeepButton = WebRequestArguments.ParseBool(value, false);
                     return new JObject { { "on", user.Ewb.ShowPrintAndKeepButton } };
                 case "ewbsettings.ewb_joblist_sort":
-                    user.Ewb.JoblistSort = EnumUtil.Parse<EwbJoblistSort>(value, EwbJoblistSort.Auto);
+                    user.Ewb.JoblistSort = EnumUtil.Parse<EwbJoblistSort>(value, EwbJoblistSort.DateTimeDesc);
                     return new JObject { { "value", user.Ewb.JoblistSort.ToString() } };
                 case "ewbsettings.workflow_delete_on_logout":
                     user.Ewb.WorkflowDeleteOnLogout = WebRequestArguments.ParseBool(value, false);
@@ -2092,7 +2092,7 @@ namespace quaravan.WebServer.Management.Ajax
 
         private JObject DoAddProjects(string strValues, IUser user)
         {
-            if (!App.Installation.ProVersion && App.Application.CSProduct != CSProduct.Cloud)
+            if (!App.Installation.ProVersion && !App.Config.CloudMode)
             {
                 Lang lang = App.Config.Language;
 
@@ -2110,7 +2110,7 @@ namespace quaravan.WebServer.Management.Ajax
 
         private JObject DoRemoveProjects(string strValues, IUser user)
         {
-            if (!App.Installation.ProVersion && App.Application.CSProduct != CSProduct.Cloud)
+            if (!App.Installation.ProVersion && !App.Config.CloudMode)
             {
                 Lang lang = App.Config.Language;
 

@@ -53,7 +53,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 
                 json.Add("quota", quotaValues);
             }
-            else if (this.user.AccountingType == UserAccType.Coin)
+            else if (this.user.AccountingType == UserAccType.Balance)
             {
                 IQuota userQuota = this.user.Quota;
 

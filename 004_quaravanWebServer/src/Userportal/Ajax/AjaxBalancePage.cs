@@ -56,7 +56,7 @@ namespace quaravan.WebServer.Userportal.Ajax
         {
             JObject json = new JObject();
 
-            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Coin)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Balance)
             {
                 string orderId = args.GetString("orderId");
 
@@ -163,7 +163,7 @@ namespace quaravan.WebServer.Userportal.Ajax
         {
             JObject json = new JObject();
 
-            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Coin)
+            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.Balance)
             {
                 BraintreeAction braintree = new BraintreeAction(true);
 

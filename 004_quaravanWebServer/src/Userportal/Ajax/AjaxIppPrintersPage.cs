@@ -81,11 +81,11 @@ namespace quaravan.WebServer.Userportal.Ajax
 
                     switch(App.Config.UserportalIppUrlType)
                     {
-                        case UserportalIppUrlType.AsMonitor:
+                        case UserportalIppUrlType.Internal:
                             entry.Add("url", queue.IppQueue + "/" + protectedUserName);
                             entry.Add("certificate_url", "https://" + ip + ":" + monitor.IppsPort + "/certificate");
                             break;
-                        case UserportalIppUrlType.GlobalFQDN:
+                        case UserportalIppUrlType.External:
                             // With no external host name the entry gets no url keys at all, but it
                             // is still listed with its type.
                             if (string.IsNullOrEmpty(monitor.ExternalHostName))
@@ -122,7 +122,7 @@ namespace quaravan.WebServer.Userportal.Ajax
                         entry.Add("data_hint", Text.GetText("userportal.printers.column.type.hint.virtual", serverLanguage));
                         break;
 
-                    case QueueType.Combined:
+                    case QueueType.Virtual:
                         entry.Add("type", "ebx");
                         entry.Add("data_hint", Text.GetText("userportal.printers.column.type.hint.ebx", serverLanguage));
                         break;
@@ -173,7 +173,7 @@ namespace quaravan.WebServer.Userportal.Ajax
             var includePersonalizedToken = App.Config.UserportalIppInstallerIncludePersonalizedToken;
             // && binds tighter than ||, so GlobalFQDN always builds an external installer, Both
             // does so only when the client sends isExternal=true, and AsMonitor never does.
-            var isExternal = (App.Config.UserportalIppUrlType == UserportalIppUrlType.GlobalFQDN) || App.Config.UserportalIppUrlType == UserportalIppUrlType.Both && args.GetBool("isExternal", false);
+            var isExternal = (App.Config.UserportalIppUrlType == UserportalIppUrlType.External) || App.Config.UserportalIppUrlType == UserportalIppUrlType.Both && args.GetBool("isExternal", false);
             var buttonType = EnumUtil.Parse<IppInstalllerDownloadButtonType>(args.GetString("buttonType"));
 
             Logger.General().Info(user.Name, "Generating IppInstaller package. Args: queueName - '" + queueName + "', queueInstallName - '" + queueInstallName + "', " +
@@ -333,7 +333,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 
             // The MSI file name drops the driver's vendor and "Printer Driver " prefixes and
             // replaces spaces. For example, "Printer Driver Foo Bar" becomes "Foo_Bar".
-            if (buttonType == IppInstalllerDownloadButtonType.Msi)
+            if (buttonType == IppInstalllerDownloadButtonType.msi)
             {
                 //  a name which contains printer driver doesnt work correctly ->> replacing Printer Driver string with nothing
                 var fileName = string.Format("IppInstaller_{0}_{1}_{2}.msi", userName, queueInstallName, printerDriver.Replace("SOLVIMEX ","").Replace("Printer Driver ", "").Replace(" ", "_"));
@@ -348,7 +348,7 @@ namespace quaravan.WebServer.Userportal.Ajax
                         certificateFile.Delete();
                 }
             }
-            else if (buttonType == IppInstalllerDownloadButtonType.Exe)
+            else if (buttonType == IppInstalllerDownloadButtonType.exe)
             {
                 // The EXE carries its settings as a command line stored in the LegalTrademarks
                 // version field of a copy of the template. Driver, certificate and properties are

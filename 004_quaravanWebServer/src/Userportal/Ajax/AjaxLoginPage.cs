@@ -61,10 +61,10 @@ namespace quaravan.WebServer.Userportal.Ajax
 								return WebTools.CreateErrorJson(Text.GetText("userportal.login.account.user.pass.match"));
 							}
 
-							var newUser = UserFactory.Create(name, UserCreatorType.NotSpecified);
+							var newUser = UserFactory.Create(name, UserCreatorType.UNKNOWN);
 
 							newUser.Fullname = fullname;
-							newUser.Login.Type = LoginType.Default;
+							newUser.Login.Type = LoginType.Internal;
 							newUser.Login.Password = pw;
 							newUser.AccountingType = Config.UserportalAccountingType;
 							// The account stays inactive until the emailed code is used. The code
@@ -238,14 +238,14 @@ namespace quaravan.WebServer.Userportal.Ajax
 				{
 					// Known users get the account chooser rather than the consent prompt.
 					prompt = "select_account";
-					if (user.Login.Type == LoginType.AzureActiveDirectory)
+					if (user.Login.Type == LoginType.AzureAd)
 					{
 						domain = DomainFactory.FindByOID(user.Login.DomainId);
 
 						if (!domain.AzureAd.SelfEnrollment)
 							return WebTools.CreateErrorJson(Text.GetText("userportal.login.self_enrollment.not_enabled" ,Config.Language));
 					}
-					else if (user.Login.Type == LoginType.Default)
+					else if (user.Login.Type == LoginType.Internal)
 					{
 						var mailAddress = new MailAddress(email);
 						domain = DomainFactory.GetAzureAdWithAddition()

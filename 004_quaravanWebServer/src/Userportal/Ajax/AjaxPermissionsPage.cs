@@ -32,7 +32,7 @@ namespace quaravan.WebServer.Userportal.Ajax
             foreach (var entry in result)
             {
                 var permission = entry.Key;
-                JArray permissionStates = new JArray(entry.Value.Select(x => x != PermissionState.No));
+                JArray permissionStates = new JArray(entry.Value.Select(x => x != PermissionState.Prohibited));
                 dict.Add(permission.ToString().FirstCharacterToLower(), permissionStates);
             }
 

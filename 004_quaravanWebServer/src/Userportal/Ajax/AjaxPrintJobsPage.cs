@@ -128,7 +128,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 
 			json.Add ("skip", lastIndexInList);
 			json.Add ("moreEntries", moreEntries);
-			json.Add ("has_price", user.AccountingType == UserAccType.AccBillableCreditCnt || user.AccountingType == UserAccType.AccBillableCreditCntFail);
+			json.Add ("has_price", user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance);
 			json.Add ("project_use", user.ProjectSettings.Use);
 			json.Add ("project_required", user.ProjectSettings.Required && string.IsNullOrEmpty (user.ProjectSettings.LastProject));
 
@@ -159,7 +159,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 					var targetQueue = DataBase.QueueFactory.FindByOID (dev.Targetqueue);
 					if (targetQueue != null) {
 						IDevice targetDevice = null;
-						isDeviceQueue = targetQueue.Type == QueueType.Device;
+						isDeviceQueue = targetQueue.Type == QueueType.Direct;
 						if (isDeviceQueue && targetQueue.TargetDeviceID != null) {
 							targetDevice = DataBase.DeviceFactory.FindByOID (targetQueue.TargetDeviceID);
 						}
@@ -168,7 +168,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 						} else {
 							deviceJObject.Add ("has_color", !targetQueue.DirectOrNull.BwPrinter);
 						}
-						if (user.AccountingType == UserAccType.AccBillableCreditCnt || user.AccountingType == UserAccType.AccBillableCreditCntFail) {
+						if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
 							string printPriceString = null;
 							var calcPriceColor = 0;
 							var calcPriceBw = 0;
@@ -177,7 +177,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 								calcPriceColor = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), job.RenderMode, job.Color, job.Pages, job.PagesBw, job.PagesColor);
 								calcPriceBw = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), null, false, job.Pages);
 							} else if (!isDeviceQueue && targetQueue != null) {
-								if (Core.App.Application.CSProduct == CSProduct.Tallezo) {
+								if (Core.App.Application.CSProduct == CSProduct.TALLEZO) {
 									var priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault (targetQueue);
 									calcPriceColor = new PriceCalculator ().GetPrintPriceTallezo (priceTable, job.Pages, job.PagesBw, job.PagesColor, 1, job.Color, job.Format);
 									calcPriceBw = new PriceCalculator ().GetPrintPriceTallezo (priceTable, job.Pages, 0, 0, 1, false, job.Format);
@@ -277,7 +277,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 			int lines = args.GetInteger ("lines", 0);
 			bool searchFavoritesOnly = args.GetBool ("favorites_only", false);
 
-			return ProjectHelper.SearchProjectByUser (queryFromClient, user, searchFavoritesOnly, page, lines, ProjectSearchMode.Userportal);
+			return ProjectHelper.SearchProjectByUser (queryFromClient, user, searchFavoritesOnly, page, lines, ProjectSearchMode.Project);
 		}
 
 		public JObject DoSelectProject (WebRequestArguments args)
@@ -606,15 +606,15 @@ namespace quaravan.WebServer.Userportal.Ajax
 			if (!Config.CloudMode) {
 				pictoFilename = new LocalPrintPreview (job).CreatePreview (jobPage);
 				string previewFile = Core.App.Application.PrintPreviewAbsoluteDir + pictoFilename;
-				if (job.PJL == PrintJobLanguage.Pcl || job.PJL == PrintJobLanguage.PclXl) {
+				if (job.PJL == PrintJobLanguage.PCL || job.PJL == PrintJobLanguage.PCLXL) {
 					if (LocalPrintPreview.EncryptPCL) {
 						previewFile = pictoFilename;
 					}
-				} else if (job.PJL == PrintJobLanguage.PostScript) {
+				} else if (job.PJL == PrintJobLanguage.POSTSCRIPT) {
 					if (LocalPrintPreview.EncryptPostScript) {
 						previewFile = pictoFilename;
 					}
-				} else if (job.PJL == PrintJobLanguage.Pdf && LocalPrintPreview.EncryptPdf) {
+				} else if (job.PJL == PrintJobLanguage.PDF && LocalPrintPreview.EncryptPdf) {
 					previewFile = pictoFilename;
 				}
 				json.Add ("preview_filename", previewFile);

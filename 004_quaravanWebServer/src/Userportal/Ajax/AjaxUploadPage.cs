@@ -56,10 +56,10 @@ namespace quaravan.WebServer.Userportal.Ajax
 
             string recordFilename = Config.DontRecordDocumentNames ? "***" : Path.GetFileName(uniqueFilePath);
             Logger.Management().Info("User[{0}] uploaded {1} => {2}", user.Name, recordFilename, queue.Name);
-            WebUploadItem uploadItem = new WebUploadItem(originalFile, uniqueFilePath, this.user, queue, CreatorType.UserPortal);
+            WebUploadItem uploadItem = new WebUploadItem(originalFile, uniqueFilePath, this.user, queue, CreatorType.WEB_UPLOAD);
             WebUploadHandler.GetInstance().AddToQueue(uploadItem);
 
-            if (queue.Type == QueueType.Virtual || queue.Type == QueueType.Forward)
+            if (queue.Type == QueueType.Virtual || queue.Type == QueueType.Direct)
                 return WebTools.CreateSuccessJson(Text.GetText("userportal.upload.success.virtual"));
             else
                 return WebTools.CreateSuccessJson(Text.GetText("userportal.upload.success.direct"));

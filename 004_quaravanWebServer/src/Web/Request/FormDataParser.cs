@@ -293,11 +293,11 @@ namespace quaravan.WebServer.Web.Request {
 
                 if ((jobType != null) && (jobType is HpJobType typ)) {
                     switch (typ) {
-                        case HpJobType.Scan:
-                            ScanUploadHandler.Send(encFileNames, HpScanMethod.Admin, remoteAddress, CurrentScanJobId);
+                        case HpJobType.SCAN_4_MAIL:
+                            ScanUploadHandler.Send(encFileNames, HpScanMethod.Mail, remoteAddress, CurrentScanJobId);
                             break;
-                        case HpJobType.Copy:
-                            ScanUploadHandler.Send(encFileNames, HpScanMethod.User, remoteAddress, CurrentScanJobId);
+                        case HpJobType.COPY:
+                            ScanUploadHandler.Send(encFileNames, HpScanMethod.Smb, remoteAddress, CurrentScanJobId);
                             break;
                     }
                 }

@@ -139,7 +139,7 @@ namespace quaravan.WebServer.Web.Request
             // The package version is part of the hash, so a new version changes every ETag even
             // for unchanged files. DateTime.ToString() follows the server's current culture. The
             // quotes are part of the value that If-None-Match must echo.
-            return "\"" +(Core.App.Application.PackageVersion + fileLastWriteTimeUtc.ToString()).ConvertToMD5().Replace("-", "") + "\"";
+            return "\"" +Tools.ConvertToMD5(Core.App.Application.PackageVersion + fileLastWriteTimeUtc.ToString()).Replace("-", "") + "\"";
         }
 
         /// <summary>

@@ -165,7 +165,7 @@ namespace quaravan.WebServer.Web.Session
                             IUser presumedUser = DataBase.UserFactory.FindByNameOrAlias(user, true) ?? DataBase.UserFactory.FindByMailAddress(user);
                             if (presumedUser != null)
                             {
-                                if (presumedUser.Login.Type == LoginType.Password)
+                                if (presumedUser.Login.Type == LoginType.Internal)
                                 {
                                     showResetLink = true;
                                 }
