@@ -7,6 +7,11 @@ namespace quaravan.ToolBox.Misc
     {
         BRIRITO = 0,
         MOPS = 1,
-        TALLEZO = 2
+        TALLEZO = 2,
+        Standard = 3,
+        Enterprise = 4,
+        MailPrintForLP = 5,
+        MailPrintForLPWithConnect = 6,
+        Operations = 7
     }
 }

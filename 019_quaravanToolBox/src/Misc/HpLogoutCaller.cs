@@ -9,6 +9,8 @@ namespace quaravan.ToolBox.Misc
         SmartOne,
         SignoutNotification,
         Management,
-        HpSessionCleaner
+        HpSessionCleaner,
+        QuaravanServerRestart,
+        SERVER
     }
 }

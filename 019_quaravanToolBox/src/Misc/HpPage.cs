@@ -24,5 +24,8 @@ namespace quaravan.ToolBox.Misc
         MESSAGE = 12,
         MESSAGE_STARTED = 13,
         PROJECT_SELECTION = 14,
+        NO_LICENSE = 15,
+        NO_SMARTONE_ASSIGNED = 16,
+        PasswordWriteDenied = 17,
     }
 }

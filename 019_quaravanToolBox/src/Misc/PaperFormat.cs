@@ -23,6 +23,16 @@ namespace quaravan.ToolBox.Misc
         AnsiE = 15,
         SRA3 = 16,
         SRA4 = 17,
-        DL_Envelope = 18
+        DL_Envelope = 18,
+        A0 = 19,
+        A1 = 20,
+        A2 = 21,
+        A7 = 22,
+        A8 = 23,
+        B0 = 24,
+        B1 = 25,
+        B2 = 26,
+        B3 = 27,
+        CUSTOM = 28
     }
 }
