@@ -120,7 +120,7 @@ namespace quaravan.Core.Hp
         foreach (JobDestination jobDestination in jobDestinations)
         {
           if (jobDestination == JobDestination.WebService)
-            return HpJobType.Fax;
+            return HpJobType.IpFax;
           return jobDestination == JobDestination.Email ? HpJobType.SCAN_4_MAIL : HpJobType.SCAN_4_NET;
         }
       }

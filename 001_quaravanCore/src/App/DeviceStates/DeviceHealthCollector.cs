@@ -128,7 +128,7 @@ namespace quaravan.Core.App.DeviceStates
         /// </summary>
         private static void SetDevicesHealth(IDevice device)
         {
-            if (device.Type == DeviceType.ANDROID_PHONE)
+            if (device.Type == DeviceType.EbCloud)
             {
                 return;
             }
@@ -150,7 +150,7 @@ namespace quaravan.Core.App.DeviceStates
             {
                 string location = string.Empty;
 
-                if (device.Type == DeviceType.Ebx || device.Type == DeviceType.GP)
+                if (device.Type == DeviceType.Ebx || device.Type == DeviceType.SOLVIMEXGENERIC)
                 {
                     location = snmp.GetDeviceLocation();
                 }
@@ -187,7 +187,7 @@ namespace quaravan.Core.App.DeviceStates
             switch (device.Type)
             {
                 case DeviceType.Ebx:
-                case DeviceType.GP:
+                case DeviceType.SOLVIMEXGENERIC:
                     snmp.GetAndSetDrawerStatus();
                     snmp.SetTonerLevels();
                     device.LastOnline = DateTime.Now;
