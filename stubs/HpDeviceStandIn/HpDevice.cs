@@ -70,7 +70,7 @@ namespace HpDeviceStandIn
         public const string StatisticsRevision = "http://www.hp.com/schemas/imaging/OXPd/service/statistics/2014/06/26";
 
         private readonly List<ServiceHost> hosts = new List<ServiceHost>();
-        private HttpListener discoveryListener;
+        private TcpListener discoveryListener;
         private IppServer ippServer;
 
         public HpDevice(string ip, int discoveryPort, int servicePort, int ippsPort)
@@ -156,10 +156,10 @@ namespace HpDeviceStandIn
             Open<OXPd.Service.Test.ITestService>(new TestService(State), "Test");
             Open<OXPd.Service.CertificateManagement.ICertificateManagementService>(new CertificateManagementService(State), "CertificateManagement");
 
-            discoveryListener = new HttpListener();
-            discoveryListener.Prefixes.Add("http://" + Ip + ":" + DiscoveryPort + "/");
+            discoveryListener = new TcpListener(IPAddress.Parse(Ip), DiscoveryPort);
             discoveryListener.Start();
-            discoveryListener.BeginGetContext(OnDiscovery, null);
+            Thread discovery = new Thread(ServeDiscovery) { IsBackground = true, Name = "discovery " + DiscoveryPort };
+            discovery.Start();
 
             ippServer = new IppServer(Ip, IppsPort);
             ippServer.Start();
@@ -174,37 +174,48 @@ namespace HpDeviceStandIn
             hosts.Add(host);
         }
 
-        private void OnDiscovery(IAsyncResult result)
+        /// <summary>Answers the discovery document's GET on its own thread, one connection after another.</summary>
+        private void ServeDiscovery()
         {
-            HttpListenerContext context;
-            try
+            TcpListener listener = discoveryListener;
+            while (true)
             {
-                context = discoveryListener.EndGetContext(result);
-                discoveryListener.BeginGetContext(OnDiscovery, null);
-            }
-            catch (Exception)
-            {
-                return;
-            }
-            try
-            {
-                if (context.Request.Url.AbsolutePath == OXPd.Helpers.DiscoveryTreeTranslator.DiscoveryPath)
+                TcpClient client;
+                try
                 {
-                    MemoryStream body = new MemoryStream();
-                    new XmlSerializer(typeof(OXPdDiscoveryTree)).Serialize(body, DiscoveryTree());
-                    context.Response.ContentType = "text/xml";
-                    context.Response.ContentLength64 = body.Length;
-                    context.Response.OutputStream.Write(body.ToArray(), 0, (int)body.Length);
+                    client = listener.AcceptTcpClient();
                 }
-                else
+                catch (Exception)
                 {
-                    context.Response.StatusCode = 404;
+                    return;
                 }
-                context.Response.Close();
-            }
-            catch (Exception e)
-            {
-                Console.Error.WriteLine("discovery: " + e.Message);
+                try
+                {
+                    using (client)
+                    {
+                        NetworkStream stream = client.GetStream();
+                        stream.ReadTimeout = 10000;
+                        StreamReader reader = new StreamReader(stream, System.Text.Encoding.ASCII);
+                        string[] request = (reader.ReadLine() ?? string.Empty).Split(' ');
+                        while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                        string status = "404 Not Found";
+                        byte[] body = new byte[0];
+                        if (request.Length > 1 && request[0] == "GET" && request[1] == OXPd.Helpers.DiscoveryTreeTranslator.DiscoveryPath)
+                        {
+                            MemoryStream xml = new MemoryStream();
+                            new XmlSerializer(typeof(OXPdDiscoveryTree)).Serialize(xml, DiscoveryTree());
+                            body = xml.ToArray();
+                            status = "200 OK";
+                        }
+                        byte[] head = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: text/xml\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                        stream.Write(head, 0, head.Length);
+                        stream.Write(body, 0, body.Length);
+                    }
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("discovery: " + e.Message);
+                }
             }
         }
 
@@ -218,7 +229,7 @@ namespace HpDeviceStandIn
             hosts.Clear();
             if (discoveryListener != null)
             {
-                try { discoveryListener.Close(); } catch (Exception) { }
+                try { discoveryListener.Stop(); } catch (Exception) { }
                 discoveryListener = null;
             }
             if (ippServer != null)
