@@ -766,7 +766,7 @@ namespace quaravan.Core.Client
                                     EventLogger.Error("client_service.error.client_missing_files", new[] { client.HostName, client.Id, string.Join(", ", clientOperationState.MissingFiles) });
                                     errorPrinting = clientOperationState.MissingFiles.Count;
                                 }
-                                else if (clientOperationState.ErrorType == ClientOperationErrorType.Printing)
+                                else if (clientOperationState.ErrorType == ClientOperationErrorType.DeviceNotReachable)
                                 {
                                     EventLogger.Error("client_service.error.printing", new[] { clientOperationState.ErrorMessage, GetPrintJobsString(releaseJobInfos) });
                                     errorPrinting = releaseJobInfos.Count;

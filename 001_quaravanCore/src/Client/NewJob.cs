@@ -90,7 +90,7 @@ namespace quaravan.Core.Client
             catch(AuthException e)
             {
                // Some error at user authentification, so maybe display error, delete job
-               if ( Config.StartPopupServer && Config.PopupAssignUnknownJobs && ( Config.UnknownUserPopupType == PopupType.UnknownUserAfterFailedLogin || Config.UnknownUserPopupType == PopupType.UnknownUserBeforeAnyLogin || Config.UnknownUserPopupType == PopupType.MultipleUserAssignment ) )
+               if ( Config.StartPopupServer && Config.PopupAssignUnknownJobs && ( Config.UnknownUserPopupType == PopupType.Username || Config.UnknownUserPopupType == PopupType.UsernamePassword || Config.UnknownUserPopupType == PopupType.UsernamePasswordProject ) )
                   {
                      // Creates a user named after the job for popups like "WithCode" and "No user known"
                      string tempJobHolder = CreatorType.CLIENT_SERVICE.ToString() + "_" + Guid.NewGuid().ToString();
@@ -143,7 +143,7 @@ namespace quaravan.Core.Client
 				IJob job = popupUnknownUserJob != null ? popupUnknownUserJob : DataBase.JobFactory.Create( user, queue, printJobData, creator, false );
 				if ( Installation.ProVersion && Config.RulesActivated && job != null && queue != null )
 				{
-					if ( queue.Type == QueueType.Virtual || queue.Type == QueueType.Client )
+					if ( queue.Type == QueueType.Virtual || queue.Type == QueueType.IppVirtual )
 					{
 						if ( job.RuleCounter == 0 )
 						{

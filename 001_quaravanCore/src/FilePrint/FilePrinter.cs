@@ -100,7 +100,7 @@ namespace quaravan.Core.FilePrint
                         if (fileStream != null && fileStream.Length > 0)
                         {
                             // New method for cloud or client print server
-                            if (Config.CloudMode || (queue.Type == QueueType.ClientPrintQueue && monitor?.IpAddress == MonitorFactory.LocalHostIp))
+                            if (Config.CloudMode || (queue.Type == QueueType.Virtual && monitor?.IpAddress == MonitorFactory.LocalHostIp))
                             {
                                 IJob job;
                                 if (Config.CloudMode)
@@ -141,7 +141,7 @@ namespace quaravan.Core.FilePrint
                 {
                     try
                     {
-                        if (Config.CloudMode || (queue.Type == QueueType.ClientPrintQueue && monitor?.IpAddress == MonitorFactory.LocalHostIp))
+                        if (Config.CloudMode || (queue.Type == QueueType.Virtual && monitor?.IpAddress == MonitorFactory.LocalHostIp))
                             JobFactory.Delete(hiddenjob);
                     }
                     catch (Exception ex)

@@ -95,7 +95,7 @@ namespace quaravan.Core.FilePrint
 
 		/// <summary>
 		/// Sends nothing when the queue of mailPrint is not found. The queue type chooses the text
-		/// and the template. For Unknown queues, the target device's type chooses between the EBX
+		/// and the template. For EbxDirect queues, the target device's type chooses between the EBX
 		/// and ESF variants.
 		/// </summary>
 		public static void Success(string from, string subject, string userName, IMailPrint mailPrint)
@@ -127,15 +127,15 @@ namespace quaravan.Core.FilePrint
 
 					template = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.template_aspose_mail_success_direct);
 				}
-				else if (queue.Type == QueueType.Virtual || queue.Type == QueueType.Release)
+				else if (queue.Type == QueueType.Virtual || queue.Type == QueueType.IppVirtual)
 				{
 					body += string.Format(Text.GetText("notification.aspose.mail.success.virtual"), htmlSubject, htmlFrom, htmlUserName, queue.Name);
 
 					template = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.template_aspose_mail_success_virtual);
 				}
-				else if (queue.Type == QueueType.Unknown)
+				else if (queue.Type == QueueType.EbxDirect)
 				{
-					// For Unknown queues the device names the destination instead of the queue:
+					// For EbxDirect queues the device names the destination instead of the queue:
 					// its IP address, followed by the description in parentheses when one is set.
 					var device = DataBase.DeviceFactory.FindByOID(queue.TargetDeviceID);
 					deviceName = device.IpAddress;
@@ -233,7 +233,7 @@ namespace quaravan.Core.FilePrint
 						template = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.template_aspose_mail_successandpin_direct);
 					}
 				}
-				else if (queue.Type == QueueType.Virtual || queue.Type == QueueType.Release)
+				else if (queue.Type == QueueType.Virtual || queue.Type == QueueType.IppVirtual)
 				{
 					if (existingUser)
 					{
@@ -248,7 +248,7 @@ namespace quaravan.Core.FilePrint
 						template = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.template_aspose_mail_successandpin_virtual);
 					}
 				}
-				else if (queue.Type == QueueType.Unknown)
+				else if (queue.Type == QueueType.EbxDirect)
 				{
 					var device = DataBase.DeviceFactory.FindByOID(queue.TargetDeviceID);
 					deviceName = device.IpAddress;

@@ -311,7 +311,7 @@ namespace quaravan.Core.FilePrint
 					{
 						if (stream2 != null && stream2.Length > 0)
 						{
-							if (queue.Type == QueueType.MirrorPrinter && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp)
+							if (queue.Type == QueueType.Virtual && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp)
 							{
 								AsposeCloudProtocol.DocumentAnalyzeData documentMetaData = SimplePrint.GetDocumentMetaData(stream2);
 								IJob job2 = SimplePrint.CreatePrintJob(user, queue, printJobInformation, stream2, CreatorType.EMAIL, -1L, -1L, mailPrint.Name, documentMetaData);
@@ -338,7 +338,7 @@ namespace quaravan.Core.FilePrint
 				{
 					try
 					{
-						if (App.Config.CloudMode || (queue.Type == QueueType.MirrorPrinter && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp))
+						if (App.Config.CloudMode || (queue.Type == QueueType.Virtual && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp))
 						{
 							DataBase.JobFactory.Delete(job);
 						}

@@ -63,9 +63,9 @@ namespace quaravan.Core.FilePrint
                 jobInfo.Pjl.RenderMode = "AUTO";
             }
             Core.DB.IJob job;
-            // The creator is always stored as MailServer. Only the web-upload flag tells Cups_Web
-            // and Upload apart.
-            if (creatorType == CreatorType.Cups_Web || creatorType == CreatorType.WEB_UPLOAD)
+            // The creator is always stored as MailServer. Only the web-upload flag tells MOBILE_UPLOAD
+            // and WEB_UPLOAD from mail jobs.
+            if (creatorType == CreatorType.MOBILE_UPLOAD || creatorType == CreatorType.WEB_UPLOAD)
             {
                 bool isWebUpload = true;
                 job = Core.DB.DataBase.JobFactory.Create(user, queue, jobInfo, CreatorType.EMAIL, isWebUpload);
@@ -75,7 +75,7 @@ namespace quaravan.Core.FilePrint
 
             if (Core.App.Installation.ProVersion && Core.App.Config.RulesActivated && job != null && queue != null)
             {
-                if (queue.Type == QueueType.Virtual || queue.Type == QueueType.V_SAFE)
+                if (queue.Type == QueueType.Virtual || queue.Type == QueueType.IppVirtual)
                 {
                     // The job is reloaded by OID, so the script works on the stored record.
                     if (job.RuleCounter == 0) // Job has not been parsed yet

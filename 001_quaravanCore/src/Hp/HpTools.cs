@@ -157,7 +157,7 @@ namespace quaravan.Core.Hp
         case MediaSizeId.NaLetterPlus:
           return PaperFormat.Letter;
         case MediaSizeId.ANSI_A_Rotated_8point5x11in:
-          return PaperFormat.LETTER_ROTATED;
+          return PaperFormat.Letter;
         case MediaSizeId.Custom:
         case MediaSizeId.General_4x6in:
           return PaperFormat.CUSTOM;

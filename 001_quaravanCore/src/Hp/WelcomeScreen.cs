@@ -127,14 +127,14 @@ namespace quaravan.Core.Hp
                                 // seconds per pass the page stays up for roughly 21 seconds.
                                 if (device.HpOrNull.LastPage != HpPage.MESSAGE && device.HpOrNull.LastPage != HpPage.PasswordWriteDenied || maxCounter >= 2)
                                 {
-                                    // Badge login shows the welcome page; PIN and any other type
+                                    // Smartone (badge) login shows the welcome page; Embedded and any other type
                                     // go to remote login.
                                     switch (device.HpOrNull.LoginType)
                                     {
-                                        case EHpPanelLoginType.PIN:
+                                        case EHpPanelLoginType.Embedded:
                                             new HpConnector(device).UiReserveContextNoException(HpTools.GetWebServerAddress() + "/?page=credentials&mode=remote_login");
                                             break;
-                                        case EHpPanelLoginType.Badge:
+                                        case EHpPanelLoginType.Smartone:
                                             new HpConnector(device).UiReserveContextNoException(HpTools.GetWebServerAddress() + "/?page=welcome");
                                             break;
                                         default:
