@@ -24,7 +24,7 @@ namespace quaravan.Core.Auth
 
         #region AuthenticateBy[...]
 
-        public IUser AuthenticateByNameAndPass(string userName, string password, bool popup)
+        public IUser AuthenticateByNameAndPass(string userName, string password, bool popup = false)
         {
             IUser user = DataBase.UserFactory.FindByNameOrAliasOrUpn(userName, true);
 
@@ -104,7 +104,7 @@ namespace quaravan.Core.Auth
             throw AuthException.UserNotFound;
         }
 
-        public IUser AuthenticateByName(string userName, bool popup)
+        public IUser AuthenticateByName(string userName, bool popup = false)
         {
             IUser user = DataBase.UserFactory.FindByNameOrAliasOrUpn(userName, true);
 

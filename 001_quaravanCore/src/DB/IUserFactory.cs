@@ -17,7 +17,7 @@ namespace quaravan.Core.DB
         /// ignoreCase decides whether matching on name, alias or principal name ignores letter
         /// case. The other lookups that take the flag follow the same rule.
         /// </summary>
-        IUser FindByNameOrAliasOrUpn(string value, bool ignoreCase);
+        IUser FindByNameOrAliasOrUpn(string value, bool ignoreCase = true);
 
         IUser FindByOID(OID oid);
 

@@ -51,17 +51,17 @@ namespace quaravan.Core.Misc
             get { return string.IsNullOrEmpty(Config.TimePattern) ? "HH:mm:ss" : Config.TimePattern; }
         }
 
-        public static string ToDateString(DateTime dateTime)
+        public static string ToDateString(this DateTime dateTime)
         {
             return dateTime.ToString(DatePattern, CultureInfo.InvariantCulture);
         }
 
-        public static string ToTimeString(DateTime dateTime)
+        public static string ToTimeString(this DateTime dateTime)
         {
             return dateTime.ToString(TimePattern, CultureInfo.InvariantCulture);
         }
 
-        public static string ToDateTimeString(DateTime dateTime)
+        public static string ToDateTimeString(this DateTime dateTime)
         {
             return dateTime.ToString(DatePattern + " " + TimePattern, CultureInfo.InvariantCulture);
         }

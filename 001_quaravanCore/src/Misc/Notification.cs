@@ -39,8 +39,8 @@ internal sealed class Notification
         return userEmail;
     }
 
-    public static void SendEmailNotification(INotification notification, MailTemplateHelper.EMailTemplateContext context, string usernameOld,
-        string usernameNew, IJob? job, string? queuenameDefault, string? popupTypeDefault, string? ruleName)
+    public static void SendEmailNotification(INotification notification, MailTemplateHelper.EMailTemplateContext context, string? username = null,
+        string? newUsername = null, IJob? job = null, string? queueName = null, string? popupType = null, string? ruleName = null)
     {
         var user = DataBase.UserFactory.FindByOID(notification.UserId);
         var userEmail = GetUserEmail(user);
@@ -51,9 +51,9 @@ internal sealed class Notification
         {
             // An enabled template replaces the stored notification text entirely.
             message = template.HtmlData;
-            // queuenameDefault fills both the device-name and queue-name placeholders. The new
-            // queue name is left null.
-            message = ReplaceAllPlaceholders(message, user, usernameOld, usernameNew, job, null, queuenameDefault, null, popupTypeDefault, ruleName);
+            // queueName fills both the device-name and queue-name placeholders. The new queue name
+            // is left null.
+            message = ReplaceAllPlaceholders(message, user, username, newUsername, job, null, queueName, null, popupType, ruleName);
             var smtp = new Smtp();
             smtp.SendEmail(Config.EmailFrom, template.Subject, message, new[]
             {
@@ -106,8 +106,8 @@ internal sealed class Notification
         }
     }
 
-    public static void SendOrCreateNotification(IUser user, string message, MailTemplateHelper.EMailTemplateContext context, IJob? job, IDevice? device,
-        string? deviceOrQueueName, string? newQueueName)
+    public static void SendOrCreateNotification(IUser user, string message, MailTemplateHelper.EMailTemplateContext context, IJob? job = null, IDevice? device = null,
+        string? deviceOrQueueName = null, string? newQueueName = null)
     {
         SendOrCreateNotification(user, null, message, context, job, device, deviceOrQueueName, newQueueName);
     }
@@ -178,8 +178,8 @@ internal sealed class Notification
         }
     }
 
-    public static string ReplaceAllPlaceholders(string message, IUser user, string? usernameOld, string? usernameNew, IJob? job, IDevice? device,
-        string? deviceOrQueueName, string? newQueueName, string? popupTypeDefault, string? ruleName)
+    public static string ReplaceAllPlaceholders(string message, IUser user, string? usernameOld = null, string? usernameNew = null, IJob? job = null, IDevice? device = null,
+        string? deviceOrQueueName = null, string? newQueueName = null, string? popupTypeDefault = null, string? ruleName = null)
     {
         // Default placeholders are replaced first, and each later step works on the result of the
         // one before it.

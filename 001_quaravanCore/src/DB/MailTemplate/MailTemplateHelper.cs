@@ -87,10 +87,12 @@ namespace quaravan.Core.DB.MailTemplate
 			template_error_directprint_job_deleted,
 			template_error_quickprint,
 			/// <summary>
-			/// This is the only member with the "template_warning" prefix, and it is also the last
-			/// entry. A new member goes after it and takes the next ordinal.
+			/// This is the only member with the "template_warning" prefix. A new member goes after
+			/// the last entry and takes the next ordinal.
 			/// </summary>
-			template_warning_balance
+			template_warning_balance,
+			template_rule_teamprint_private_true,
+			template_rule_teamprint_private_false
 		}
 
 		/// <summary>
@@ -172,6 +174,10 @@ namespace quaravan.Core.DB.MailTemplate
 					return new[] { "bririTo" };
 				case EMailTemplateContext.template_rule_convert_to_duplex_eb:
 					return new[] { "bririTo" };
+				case EMailTemplateContext.template_rule_teamprint_private_true:
+					return new[] { "bririTo", "talleZo" };
+				case EMailTemplateContext.template_rule_teamprint_private_false:
+					return new[] { "bririTo", "talleZo" };
 				case EMailTemplateContext.template_error_no_connection:
 					return new[] { "bririTo", "talleZo" };
 				case EMailTemplateContext.template_error_no_permissions:
@@ -280,6 +286,10 @@ namespace quaravan.Core.DB.MailTemplate
 					return Core.Misc.Text.GetText("mail.template.context.description.rule.job_converted_to_eb");
 				case EMailTemplateContext.template_rule_convert_to_duplex_eb:
 					return Core.Misc.Text.GetText("mail.template.context.description.rule.job_converted_to_duplex_eb");
+				case EMailTemplateContext.template_rule_teamprint_private_true:
+					return Core.Misc.Text.GetText("mail.template.context.description.rule.job_teamprint_private_true");
+				case EMailTemplateContext.template_rule_teamprint_private_false:
+					return Core.Misc.Text.GetText("mail.template.context.description.rule.job_teamprint_private_false");
 				case EMailTemplateContext.template_error_no_connection:
 					return Core.Misc.Text.GetText("mail.template.context.description.error.no_connection");
 				case EMailTemplateContext.template_error_no_permissions:
@@ -410,6 +420,10 @@ namespace quaravan.Core.DB.MailTemplate
 					return String.Format(Core.Misc.Text.GetText("notification.rule.convert.eb"), GetSPlaceholderForContext(context));
 				case EMailTemplateContext.template_rule_convert_to_duplex_eb:
 					return String.Format(Core.Misc.Text.GetText("notification.rule.convert.duplex_eb"), GetSPlaceholderForContext(context)) + defaultSignature;
+				case EMailTemplateContext.template_rule_teamprint_private_true:
+					return String.Format(Core.Misc.Text.GetText("notification.rule.teamprint_private.true"), GetSPlaceholderForContext(context)) + defaultSignature;
+				case EMailTemplateContext.template_rule_teamprint_private_false:
+					return String.Format(Core.Misc.Text.GetText("notification.rule.teamprint_private.false"), GetSPlaceholderForContext(context)) + defaultSignature;
 				case EMailTemplateContext.template_error_no_connection:
 					return String.Format(Core.Misc.Text.GetText("notification.reason.no_connection"), GetSPlaceholderForContext(context)) + defaultSignature;
 				case EMailTemplateContext.template_error_no_permissions:
@@ -768,6 +782,8 @@ namespace quaravan.Core.DB.MailTemplate
 							Misc.PlaceholderReplacer.EPlaceholder.DateSubmitted,
 							Misc.PlaceholderReplacer.EPlaceholder.TimeSubmitted
 						};
+				case EMailTemplateContext.template_rule_teamprint_private_true:
+				case EMailTemplateContext.template_rule_teamprint_private_false:
 				case EMailTemplateContext.template_rule_duplex:
 					return new[]
 						{
