@@ -573,39 +573,39 @@ namespace quaravan.Core.App
             set { SetDb("ChromeUserAutoCreationAccountingType", (int)value); }
         }
 
-        public static int ChromeUserAutoCreationAccountingTypeQuotaColor
+        public static int? ChromeUserAutoCreationAccountingTypeQuotaColor
         {
-            get { return GetDb("ChromeUserAutoCreationAccountingTypeQuotaColor", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationAccountingTypeQuotaColor", null); }
             set { SetDb("ChromeUserAutoCreationAccountingTypeQuotaColor", value); }
         }
 
-        public static int ChromeUserAutoCreationAccountingTypeQuotaCopy
+        public static int? ChromeUserAutoCreationAccountingTypeQuotaCopy
         {
-            get { return GetDb("ChromeUserAutoCreationAccountingTypeQuotaCopy", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationAccountingTypeQuotaCopy", null); }
             set { SetDb("ChromeUserAutoCreationAccountingTypeQuotaCopy", value); }
         }
 
-        public static int ChromeUserAutoCreationAccountingTypeQuotaFax
+        public static int? ChromeUserAutoCreationAccountingTypeQuotaFax
         {
-            get { return GetDb("ChromeUserAutoCreationAccountingTypeQuotaFax", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationAccountingTypeQuotaFax", null); }
             set { SetDb("ChromeUserAutoCreationAccountingTypeQuotaFax", value); }
         }
 
-        public static int ChromeUserAutoCreationAccountingTypeQuotaPrint
+        public static int? ChromeUserAutoCreationAccountingTypeQuotaPrint
         {
-            get { return GetDb("ChromeUserAutoCreationAccountingTypeQuotaPrint", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationAccountingTypeQuotaPrint", null); }
             set { SetDb("ChromeUserAutoCreationAccountingTypeQuotaPrint", value); }
         }
 
-        public static int ChromeUserAutoCreationAccountingTypeQuotaScan
+        public static int? ChromeUserAutoCreationAccountingTypeQuotaScan
         {
-            get { return GetDb("ChromeUserAutoCreationAccountingTypeQuotaScan", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationAccountingTypeQuotaScan", null); }
             set { SetDb("ChromeUserAutoCreationAccountingTypeQuotaScan", value); }
         }
 
-        public static int ChromeUserAutoCreationAccountingTypeQuotaTotal
+        public static int? ChromeUserAutoCreationAccountingTypeQuotaTotal
         {
-            get { return GetDb("ChromeUserAutoCreationAccountingTypeQuotaTotal", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationAccountingTypeQuotaTotal", null); }
             set { SetDb("ChromeUserAutoCreationAccountingTypeQuotaTotal", value); }
         }
 
@@ -669,39 +669,39 @@ namespace quaravan.Core.App
             set { SetDb("ChromeUserAutoCreationExternAccountingType", (int)value); }
         }
 
-        public static int ChromeUserAutoCreationExternAccountingTypeQuotaColor
+        public static int? ChromeUserAutoCreationExternAccountingTypeQuotaColor
         {
-            get { return GetDb("ChromeUserAutoCreationExternAccountingTypeQuotaColor", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationExternAccountingTypeQuotaColor", null); }
             set { SetDb("ChromeUserAutoCreationExternAccountingTypeQuotaColor", value); }
         }
 
-        public static int ChromeUserAutoCreationExternAccountingTypeQuotaCopy
+        public static int? ChromeUserAutoCreationExternAccountingTypeQuotaCopy
         {
-            get { return GetDb("ChromeUserAutoCreationExternAccountingTypeQuotaCopy", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationExternAccountingTypeQuotaCopy", null); }
             set { SetDb("ChromeUserAutoCreationExternAccountingTypeQuotaCopy", value); }
         }
 
-        public static int ChromeUserAutoCreationExternAccountingTypeQuotaFax
+        public static int? ChromeUserAutoCreationExternAccountingTypeQuotaFax
         {
-            get { return GetDb("ChromeUserAutoCreationExternAccountingTypeQuotaFax", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationExternAccountingTypeQuotaFax", null); }
             set { SetDb("ChromeUserAutoCreationExternAccountingTypeQuotaFax", value); }
         }
 
-        public static int ChromeUserAutoCreationExternAccountingTypeQuotaPrint
+        public static int? ChromeUserAutoCreationExternAccountingTypeQuotaPrint
         {
-            get { return GetDb("ChromeUserAutoCreationExternAccountingTypeQuotaPrint", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationExternAccountingTypeQuotaPrint", null); }
             set { SetDb("ChromeUserAutoCreationExternAccountingTypeQuotaPrint", value); }
         }
 
-        public static int ChromeUserAutoCreationExternAccountingTypeQuotaScan
+        public static int? ChromeUserAutoCreationExternAccountingTypeQuotaScan
         {
-            get { return GetDb("ChromeUserAutoCreationExternAccountingTypeQuotaScan", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationExternAccountingTypeQuotaScan", null); }
             set { SetDb("ChromeUserAutoCreationExternAccountingTypeQuotaScan", value); }
         }
 
-        public static int ChromeUserAutoCreationExternAccountingTypeQuotaTotal
+        public static int? ChromeUserAutoCreationExternAccountingTypeQuotaTotal
         {
-            get { return GetDb("ChromeUserAutoCreationExternAccountingTypeQuotaTotal", (int)(0)); }
+            get { return GetDb<int?>("ChromeUserAutoCreationExternAccountingTypeQuotaTotal", null); }
             set { SetDb("ChromeUserAutoCreationExternAccountingTypeQuotaTotal", value); }
         }
 
@@ -1772,21 +1772,21 @@ namespace quaravan.Core.App
             set { SetDb("Ewb2Port", value); }
         }
 
-        public static List<string> Ewb2SpecialActions
+        public static List<Ewb2Special> Ewb2SpecialActions
         {
-            get { return GetJson("Ewb2SpecialActions", new List<string>()); }
+            get { return GetJson("Ewb2SpecialActions", new List<Ewb2Special>()); }
             set { SetJson("Ewb2SpecialActions", value); }
         }
 
-        public static List<string> Ewb2SpecialGetSettings
+        public static List<Ewb2Special> Ewb2SpecialGetSettings
         {
-            get { return GetJson("Ewb2SpecialGetSettings", new List<string>()); }
+            get { return GetJson("Ewb2SpecialGetSettings", new List<Ewb2Special>()); }
             set { SetJson("Ewb2SpecialGetSettings", value); }
         }
 
-        public static List<string> Ewb2SpecialSetSettings
+        public static List<Ewb2Special> Ewb2SpecialSetSettings
         {
-            get { return GetJson("Ewb2SpecialSetSettings", new List<string>()); }
+            get { return GetJson("Ewb2SpecialSetSettings", new List<Ewb2Special>()); }
             set { SetJson("Ewb2SpecialSetSettings", value); }
         }
 
@@ -3467,10 +3467,10 @@ namespace quaravan.Core.App
             set { SetDb("UseSSL", value ? 1 : 0); }
         }
 
-        public static string VATValue
+        public static long VATValue
         {
-            get { return GetDb("VATValue", "0"); }
-            set { SetDb("VATValue", value ?? string.Empty); }
+            get { return GetDb("VATValue", 0L); }
+            set { SetDb("VATValue", value); }
         }
 
         public static int VirtualDirClearAfterDays
