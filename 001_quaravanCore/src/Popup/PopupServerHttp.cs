@@ -372,7 +372,7 @@ namespace quaravan.Core.Popup
                             if (finalUser != null)
                             {
                                 JObject checkObject = new JObject();
-                                if (jobDetails.PopupType == PopupType.Job || jobDetails.PopupType == PopupType.PaymentCheck)
+                                if (jobDetails.PopupType == PopupType.Project || jobDetails.PopupType == PopupType.Confirmation)
                                 {
                                     if (jobDetails.PopupDirect)
                                     {
@@ -462,37 +462,37 @@ namespace quaravan.Core.Popup
                         }
 
                         string text_search_some = "";
-                        ProjectSearchMode text_search_mode = ProjectSearchMode.Name;
+                        ProjectSearchMode text_search_mode = ProjectSearchMode.Project;
                         int search_page = 0;
                         if (!string.IsNullOrEmpty(text_search))
                         {
                             text_search_some = text_search;
-                            text_search_mode = ProjectSearchMode.Name;
+                            text_search_mode = ProjectSearchMode.Project;
                             search_page = page;
                         }
                         else if (!string.IsNullOrEmpty(text_search_desc))
                         {
                             text_search_some = text_search_desc;
-                            text_search_mode = ProjectSearchMode.Description;
+                            text_search_mode = ProjectSearchMode.ProjectDesc;
                             search_page = page;
                         }
                         else
                         {
                             text_search_some = text_search;
-                            text_search_mode = ProjectSearchMode.Name;
+                            text_search_mode = ProjectSearchMode.Project;
                             search_page = page;
                         }
                                                                                                                         
                         // handle normal projects
                         long count = 0;
-                        List<IProject> projects_normal = DataBase.ProjectFactory.GetUserAndGlobal(user.ProjectSettings.FavoriteProjectIds, user.ProjectSettings.ProjectIds, text_search_some, search_page * perpage, perpage, text_search_mode == ProjectSearchMode.Description, ref count);
+                        List<IProject> projects_normal = DataBase.ProjectFactory.GetUserAndGlobal(user.ProjectSettings.FavoriteProjectIds, user.ProjectSettings.ProjectIds, text_search_some, search_page * perpage, perpage, text_search_mode == ProjectSearchMode.ProjectDesc, ref count);
 
                         // handle favorite projects
                         List<IProject> projects_fav = new List<IProject>();
                         if (
-                            text_search_mode == ProjectSearchMode.All || 
-                            text_search_mode == ProjectSearchMode.Name || 
-                            text_search_mode == ProjectSearchMode.Description)
+                            text_search_mode == ProjectSearchMode.None || 
+                            text_search_mode == ProjectSearchMode.Project || 
+                            text_search_mode == ProjectSearchMode.ProjectDesc)
                         {
                             foreach (OID id in user.ProjectSettings.FavoriteProjectIds)
                             {
@@ -652,7 +652,7 @@ namespace quaravan.Core.Popup
                             favUser.ProjectSettings.SetFavoriteProjects(projlist);
                         }
                         
-                        answerJob.PopupType = PopupType.Ready;
+                        answerJob.PopupType = PopupType.Done;
                         answerJob.TeamprintPrivate = teamprintPrivate;
                         
                         if (answerJob.PopupDirect)
@@ -697,7 +697,7 @@ namespace quaravan.Core.Popup
                         Lang language = (Lang)(string)productJson["language"];
                         IJob cJob = DataBase.JobFactory.FindByJobId(jobId5);
                         if (cJob == null) { bw.Write(Text.GetText("popup.checker.null", language)); }
-                        else if (cJob.PopupType == PopupType.Ready && !string.IsNullOrEmpty(cJob.ProjectName))
+                        else if (cJob.PopupType == PopupType.Done && !string.IsNullOrEmpty(cJob.ProjectName))
                         {
                             string pTag = cJob.ProjectName;
                             if (!string.IsNullOrEmpty(cJob.SubprojectName))
@@ -754,7 +754,7 @@ namespace quaravan.Core.Popup
                 IUser user3 = (IUser)closureObject[1];
 
                 IQueue queue = DataBase.QueueFactory.FindByOID(answerJob.QueueId);
-                if (queue.Type == QueueType.Direct || queue.Type == QueueType.PrintProvider)
+                if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
                 {
                     if (!queue.DirectOrNull.RawPrint && !queue.DirectOrNull.IppPrint)
                     {
@@ -815,7 +815,7 @@ namespace quaravan.Core.Popup
                 return;
             }
 
-            if (queue.Type == QueueType.Direct || queue.Type == QueueType.PrintProvider)
+            if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
             {
                 IJob jobToPrint = null;
 
@@ -852,7 +852,7 @@ namespace quaravan.Core.Popup
                     printerManagerInterface.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, queue);
                 }
             }
-            else if (queue.Type == QueueType.Hold && queue.TargetDeviceID != null)
+            else if (queue.Type == QueueType.EbxDirect && queue.TargetDeviceID != null)
             {
                 IDevice device = DataBase.DeviceFactory.FindByOID(queue.TargetDeviceID);
                 job.PrintOrNull.SetDevice(device);
@@ -873,7 +873,7 @@ namespace quaravan.Core.Popup
             JObject result = null;
             IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
 
-            if (queue.Type == QueueType.Holdandcheckin || queue.Type == QueueType.Unconfigured)
+            if (queue.Type == QueueType.Virtual || queue.Type == QueueType.IppVirtual)
             {
                 return result;
             }
@@ -885,12 +885,12 @@ namespace quaravan.Core.Popup
                 if (new QuotaChecker().HasUserEnoughDirectPrintQuota(user, job.Pages, job.Copies, job.Color, job.Format, out reason))
                 {
                     int cost = 0;
-                    if (App.Application.CSProduct == CSProduct.Docqservice)
+                    if (App.Application.CSProduct == CSProduct.TALLEZO)
                     {
                         var pt = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                         cost = new PriceCalculator().GetPrintPriceTallezo(pt, job);
                     }
-                    else if (App.Application.CSProduct == CSProduct.Normal)
+                    else if (App.Application.CSProduct == CSProduct.MOPS)
                     {
                         cost = new PriceCalculator().GetDirectPrintPrice(queue, job);
                     }

@@ -427,7 +427,7 @@ namespace quaravan.Core.Popup
                                     if (user != null)
                                     {
                                         JObject jo = new JObject();
-                                        if (job.PopupType == PopupType.Complex || job.PopupType == PopupType.Accounting)
+                                        if (job.PopupType == PopupType.Project || job.PopupType == PopupType.Confirmation)
                                         {
                                             if (job.PopupDirect)
                                             {
@@ -563,28 +563,28 @@ namespace quaravan.Core.Popup
                             if (!String.IsNullOrEmpty(_searchproject))
                         {
                             searchText = _searchproject;
-                            searchMode = ProjectSearchMode.Name;
+                            searchMode = ProjectSearchMode.Project;
                             currentPageProject = page_project;
                         }
                             else if (!String.IsNullOrEmpty(_searchprojectdesc))
                         {
                             searchText = _searchprojectdesc;
-                            searchMode = ProjectSearchMode.Description;
+                            searchMode = ProjectSearchMode.ProjectDesc;
                             currentPageProject = page_project;
                         }
                             else
                         {
                             searchText = _searchproject;
-                            searchMode = ProjectSearchMode.Name;
+                            searchMode = ProjectSearchMode.Project;
                             currentPageProject = page_project;
                         }
 
                             long count = 0;
-                            List<IProject> projects = DataBase.ProjectFactory.GetUserAndGlobal(user.ProjectSettings.FavoriteProjectIds, user.ProjectSettings.ProjectIds, searchText, currentPageProject * resultSize, resultSize, (searchMode == ProjectSearchMode.Description) || (searchMode == ProjectSearchMode.DescriptionAlreadyContains), ref count);
+                            List<IProject> projects = DataBase.ProjectFactory.GetUserAndGlobal(user.ProjectSettings.FavoriteProjectIds, user.ProjectSettings.ProjectIds, searchText, currentPageProject * resultSize, resultSize, (searchMode == ProjectSearchMode.ProjectDesc) || (searchMode == ProjectSearchMode.ProjectDesc), ref count);
 
                             // bei "störender" (standart) Suche noch PL ins Popup
                             List<IProject> favoriteprojs = new List<IProject>();
-                            if (searchMode == ProjectSearchMode.None || searchMode == ProjectSearchMode.Name || searchMode == ProjectSearchMode.Description)
+                            if (searchMode == ProjectSearchMode.None || searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.ProjectDesc)
                         {
                             // spezielle Abfrage, ohne WHERE-Filter
                             foreach (OID favoriteprojectid in user.ProjectSettings.FavoriteProjectIds)
@@ -795,7 +795,7 @@ namespace quaravan.Core.Popup
 
                                 DataBase.UserFactory.FindByOID(job.UserOid).ProjectSettings.SetFavoriteProjects(projects);
                             }
-                            job.PopupType = PopupType.AccountingQuood;
+                            job.PopupType = PopupType.Done;
                             job.TeamprintPrivate = teamprintprivate;
                             
 
@@ -820,7 +820,7 @@ namespace quaravan.Core.Popup
                                 jobRemover.DeleteJobsNoSourceLog(new List<IJob>()
                                 {
                                     job
-                                }, EcoReason.EcoStopped);
+                                }, EcoReason.DeletedByUser);
                             }
                             if ((object)clientJSON["favorites"] != null)
                             {
@@ -849,7 +849,7 @@ namespace quaravan.Core.Popup
                             IJob job = DataBase.JobFactory.FindByJobId(jobid);
                             if (job != null)
                             {
-                                if (job.PopupType == PopupType.AccountingQuood && !String.IsNullOrEmpty(job.ProjectName))
+                                if (job.PopupType == PopupType.Done && !String.IsNullOrEmpty(job.ProjectName))
                                 {
                                     string project = job.ProjectName;
                                     if (!String.IsNullOrEmpty(job.SubprojectName))
@@ -1019,7 +1019,7 @@ namespace quaravan.Core.Popup
             // Check permissions if direct
             IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
 
-            if (queue.Type == QueueType.Clientmanaged || queue.Type == QueueType.BrowserPrint) return result;
+            if (queue.Type == QueueType.Virtual || queue.Type == QueueType.IppVirtual) return result;
 
             List<SecurityGroup> usergroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
             string reason = string.Empty;
@@ -1030,12 +1030,12 @@ namespace quaravan.Core.Popup
                 {
                     // Balance Check
                     int price = 0;
-                    if (Application.CSProduct == CSProduct.ADVENIO)
+                    if (Application.CSProduct == CSProduct.TALLEZO)
                     {
                         IPriceTable priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                         price = new PriceCalculator().GetPrintPriceTallezo(priceTable, job);
                     }
-                    else if (Application.CSProduct == CSProduct.Direct)
+                    else if (Application.CSProduct == CSProduct.MOPS)
                     {
                         price = new PriceCalculator().GetDirectPrintPrice(queue, job);
                     }

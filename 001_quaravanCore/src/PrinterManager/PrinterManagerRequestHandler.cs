@@ -198,7 +198,7 @@ namespace quaravan.Core.PrinterManager
                             request.Port > 0)
                         {
                             if (Installation.ProVersion ||
-                                App.Application.CSProduct == CSProduct.ControlServerStandard)
+                                App.Application.CSProduct == CSProduct.MOPS)
                             {
                                 monitor = DataBase.MonitorFactory.Create(request.Server, ipAddress, request.Port, null);
                                 TryUpdateMonitorIpAddress(monitor, ipAddress);
@@ -391,8 +391,8 @@ namespace quaravan.Core.PrinterManager
                     if (hiddenJobFound == false)
                     {
                         if ((queue.Type == QueueType.LocalDirect) ||
-                            (queue.Type == QueueType.ControlServer) ||
-                            (queue.Type == QueueType.ControlServerStandard))
+                            (queue.Type == QueueType.EbxDirect) ||
+                            (queue.Type == QueueType.Direct))
                         {// WIN-Queue
                             if (pi.DocumentName.Contains(Common.SplitterBetweenNameAndJobId))
                             {
@@ -479,9 +479,9 @@ namespace quaravan.Core.PrinterManager
                         }
                         else if (decryptedUsername == null)
                         {
-                            if (((queue.Type == QueueType.ControlServer) ||
-                                 (queue.Type == QueueType.LocalThirdParty) ||
-                                 (queue.Type == QueueType.ControlServerThirdParty)) &&
+                            if (((queue.Type == QueueType.EbxDirect) ||
+                                 (queue.Type == QueueType.Virtual) ||
+                                 (queue.Type == QueueType.IppVirtual)) &&
                                  App.Config.EbxUseUserNameFromPjlHeaderFirst)
                             {
                                 if (!string.IsNullOrEmpty(pi.Pjl.UserName))
@@ -520,9 +520,9 @@ namespace quaravan.Core.PrinterManager
                     catch (AuthException ex)
                     {
                         if (App.Config.StartPopupServer == false || App.Config.PopupAssignUnknownJobs == false ||
-                            (App.Config.UnknownUserPopupType != PopupType.PopupOnEbx &&
-                             App.Config.UnknownUserPopupType != PopupType.PopupOnPrintUnit &&
-                             App.Config.UnknownUserPopupType != PopupType.PopupOnMobileDevice))
+                            (App.Config.UnknownUserPopupType != PopupType.Username &&
+                             App.Config.UnknownUserPopupType != PopupType.UsernamePassword &&
+                             App.Config.UnknownUserPopupType != PopupType.UsernamePasswordProject))
                         {
                             Logger.General().Info(pi.JobIdForLog, "Can't authenticate username '{0}'. ex: {1}", decryptedUsername, ex);
                             EventLogger.Error("event.new_print_job", string.Format("Username '{0}'. Exception {1}", decryptedUsername, ex.Message));
@@ -537,9 +537,9 @@ namespace quaravan.Core.PrinterManager
                                 user = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + pi.SendingHost + "_" + job2.JobId, UserCreatorType.INTERNAL);
                                 user.PopupUnknownUserJobId = job2.JobId;
                                 user.PopupType = App.Config.UnknownUserPopupType;
-                                user.Login.Type = LoginType.Shortname;
+                                user.Login.Type = LoginType.Internal;
                                 user.Login.Password = Tools.GetUniqueKey(16);
-                                user.AccountingType = UserAccType.SubscriptionOrPAYG;
+                                user.AccountingType = UserAccType.None;
                                 user.IsActivated = false;
 
                                 job2.ChangeUser(user);
@@ -582,7 +582,7 @@ namespace quaravan.Core.PrinterManager
                         }
                         else
                         {
-                            creatorType = CreatorType.EbxEmbedded;
+                            creatorType = CreatorType.UNKNOWN;
                         }
                     }
 
@@ -590,10 +590,10 @@ namespace quaravan.Core.PrinterManager
                     switch (queue.Type)
                     {
                         case QueueType.LocalDirect:
-                        case QueueType.ControlServerStandard:
+                        case QueueType.Direct:
 
                             if (Installation.LicenseMode == Installation.Mode.Demo &&
-                                (App.Application.CSProduct != CSProduct.ControlServerStandard))
+                                (App.Application.CSProduct != CSProduct.MOPS))
                             {
                                 EventLogger.Error("event.license.demo_mode.printing");
                                 Logger.General().Error(pi.JobIdForLog, "Demo Mode. Direct printing not allowed.");
@@ -626,7 +626,7 @@ namespace quaravan.Core.PrinterManager
                             {
                                 rt = new Accounting(user).CreateDirectPrintDataFromDBJob(ebxJob, queue);
                                 // delete hidden job
-                                new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { ebxJob }, EcoReason.EcoOther);
+                                new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { ebxJob }, EcoReason.Empty);
                             }
                             else
                             {
@@ -649,18 +649,18 @@ namespace quaravan.Core.PrinterManager
                                 if (ruleQueue != null && (ruleQueue.Oid.Equals(queue.Oid) == false))
                                 {
                                     if ((ruleQueue.Type == QueueType.LocalDirect) ||
-                                        (ruleQueue.Type == QueueType.ControlServerStandard))
+                                        (ruleQueue.Type == QueueType.Direct))
                                     {
                                         result.MoveToDirectQueue = ruleQueue.Name;
                                         result.JobID = ruleJob.JobId;
                                     }
-                                    else if ((ruleQueue.Type == QueueType.LocalThirdParty) ||
-                                             (ruleQueue.Type == QueueType.ControlServerThirdParty))
+                                    else if ((ruleQueue.Type == QueueType.Virtual) ||
+                                             (ruleQueue.Type == QueueType.IppVirtual))
                                     {
                                         result.MoveToVirtualJobId = ruleJob.JobId;
                                         result.RemoveHidden = true;
                                     }
-                                    else if (ruleQueue.Type == QueueType.ControlServer)
+                                    else if (ruleQueue.Type == QueueType.EbxDirect)
                                     {
                                         result.RemoveHidden = true;
                                         result.MoveToVirtualJobId = ruleJob.JobId;
@@ -687,7 +687,7 @@ namespace quaravan.Core.PrinterManager
                             Logger.General().Info(pi.JobIdForLog, "user " + user.Name + ", pages " + pages_cost + ", pagesBw " + pagesBw_cost + ", pagesColor " + pagesColor_cost + ", copies " + num_copies_cost + ", color " + col_cost + ", duplex " + dup_cost + ", format " + format_cost);
                             Logger.General().Info(pi.JobIdForLog, "user.AccountingType " + user.AccountingType);
 
-                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.WIN_SPOOLER)))
+                            if (user.PopupMandatory && ((creatorType == CreatorType.UNKNOWN) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 IJob job;
                                 if (job2 != null)
@@ -766,8 +766,8 @@ namespace quaravan.Core.PrinterManager
                                 {
                                     result.Delete = true;
                                 }
-                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.LocalThirdParty) ||
-                                         (jobCheckerResult.MoveToQueue.Type == QueueType.ControlServerThirdParty))
+                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.Virtual) ||
+                                         (jobCheckerResult.MoveToQueue.Type == QueueType.IppVirtual))
                                 {
                                     if (directRawPrintOrIppPrint)
                                     {
@@ -781,7 +781,7 @@ namespace quaravan.Core.PrinterManager
                                     }
                                 }
                                 else if ((jobCheckerResult.MoveToQueue.Type == QueueType.LocalDirect) ||
-                                         (jobCheckerResult.MoveToQueue.Type == QueueType.ControlServerStandard))
+                                         (jobCheckerResult.MoveToQueue.Type == QueueType.Direct))
                                 {
                                     if (directRawPrintOrIppPrint)
                                     {
@@ -800,14 +800,14 @@ namespace quaravan.Core.PrinterManager
                             }
                             break;
 
-                        case QueueType.ControlServer:
+                        case QueueType.EbxDirect:
                             //*************
                             // Hidden Jobs
                             //*************
                             if (ebxJob != null)
                             {
                                 JobRemover jr = new JobRemover();
-                                jr.DeleteJobsNoSourceLog(new List<IJob>() { ebxJob }, EcoReason.EcoOther); // hidden job alten löschen. Neuer wird erzeugt im folgenden Code-Abschnitt
+                                jr.DeleteJobsNoSourceLog(new List<IJob>() { ebxJob }, EcoReason.Empty); // hidden job alten löschen. Neuer wird erzeugt im folgenden Code-Abschnitt
                             }
                             IJob job4;
                             if (job2 != null)
@@ -823,7 +823,7 @@ namespace quaravan.Core.PrinterManager
                                 job4.RuleCounter = ebxJob.RuleCounter;
                             }
                             // popup
-                            if (user.PopupMandatory && ((creatorType == CreatorType.EbxEmbedded) || (creatorType == CreatorType.WIN_SPOOLER)))
+                            if (user.PopupMandatory && ((creatorType == CreatorType.UNKNOWN) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 job4.PopupDirect = true;
                                 Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + job4.JobId + ") created (Popup)");
@@ -835,8 +835,8 @@ namespace quaravan.Core.PrinterManager
                                 result.JobID = job4.JobId;
                             }
                             break;
-                        case QueueType.LocalThirdParty:
-                        case QueueType.ControlServerThirdParty:
+                        case QueueType.Virtual:
+                        case QueueType.IppVirtual:
                             IJob job5;
                             if (job2 != null)
                             {
@@ -927,8 +927,8 @@ namespace quaravan.Core.PrinterManager
                         {
                             if (job != null && queue != null)
                             {
-                                if ((queue.Type == QueueType.LocalThirdParty) ||
-                                    (queue.Type == QueueType.ControlServerThirdParty))
+                                if ((queue.Type == QueueType.Virtual) ||
+                                    (queue.Type == QueueType.IppVirtual))
                                 {
                                     if (job.RuleCounter == 0)
                                     {
@@ -1069,7 +1069,7 @@ namespace quaravan.Core.PrinterManager
                     if (hpJob != null)
                     {
                         hpJob.HpGuid = request.HpGuid;
-                        hpJob.Status = HpJobStatus.WaitingForDeviceStatus; // wichtig für hold&print automatische freigabe
+                        hpJob.Status = HpJobStatus.Transfer; // wichtig für hold&print automatische freigabe
                         Logger.General().Info(device.UniqueIdentifier, "Set HpGuid " + hpJob.HpGuid + " for " + job.JobId + " done.");
                     }
                     else
@@ -1115,7 +1115,7 @@ namespace quaravan.Core.PrinterManager
                                 throw new Exception("queue not found");
                             }
 
-                            if (queue.Type != QueueType.ControlServer)
+                            if (queue.Type != QueueType.EbxDirect)
                             {
                                 throw new Exception("queue " + queue.Name + " has wrong type (" + queue.Type + ")");
                             }
@@ -1128,7 +1128,7 @@ namespace quaravan.Core.PrinterManager
 
                             Logger.General().Info(job.JobId, "AndPrintEbxDirect");
 
-                            if (device.Type != DeviceType.MobilePhone)
+                            if (device.Type != DeviceType.None)
                             {
                                 new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);
                             }
@@ -1167,7 +1167,7 @@ namespace quaravan.Core.PrinterManager
                     IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
                     if (queue == null) { throw new Exception("queue not found"); }
 
-                    if (queue.Type != QueueType.ControlServer)
+                    if (queue.Type != QueueType.EbxDirect)
                     {
                         throw new Exception("queue " + queue.Name + " has wrong type (" + queue.Type + ")");
                     }
@@ -1186,7 +1186,7 @@ namespace quaravan.Core.PrinterManager
                     // 2) Regeln werden angewendet und Job wird einem anderen User zugewiesen
                     // 3) Der Hiddenjob ist noch vorhanden (kommt von 1) und wird von diesem Job released.
                     //    Username und SubmitTime sind jedoch vom Hidden Job.
-                    if ((Installation.ProVersion) && (App.Config.RulesActivated) && (job.RuleCounter == 0) && (queue.Type == QueueType.ControlServer))
+                    if ((Installation.ProVersion) && (App.Config.RulesActivated) && (job.RuleCounter == 0) && (queue.Type == QueueType.EbxDirect))
                     {
                         PythonScript.InvokeFor(job);
                         IJob job2 = DataBase.JobFactory.FindByJobId(jobId);
@@ -1211,7 +1211,7 @@ namespace quaravan.Core.PrinterManager
                         jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user2, device, job2, queue);
                         if (jobCheckerResult.Reason == JobErrorReason.Ok)
                         {
-                            if (device.Type != DeviceType.MobilePhone)
+                            if (device.Type != DeviceType.None)
                             {
                                 new LoginInitProcess().ProcessAtNewJob(device, user2, user2.Name);
                             }
@@ -1227,7 +1227,7 @@ namespace quaravan.Core.PrinterManager
                     jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device, job, queue);
                     if (jobCheckerResult.Reason == JobErrorReason.Ok)
                     {
-                        if (device.Type != DeviceType.MobilePhone)
+                        if (device.Type != DeviceType.None)
                         {
                             new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);
                         }
@@ -1288,15 +1288,15 @@ namespace quaravan.Core.PrinterManager
                     JobCheckerResult jobCheckerResult3 = new JobChecker().CheckInstantPrintJobAndHandleError(user3, device, job3, queue);
                     if (jobCheckerResult3.Reason == JobErrorReason.Ok)
                     {
-                        if (device.Type != DeviceType.MobilePhone)
+                        if (device.Type != DeviceType.None)
                         {
                             new LoginInitProcess().ProcessAtNewJob(device, user3, user3.Name);
                         }
                         job3.CreatePrintObject(device, user3);
                         job3.PrintOrNull.Keep = false;
                         // No popup
-                        if (user.PopupType == PopupType.NoPopup ||
-                            user.PopupType == PopupType.PopupOnPersonalMobileDevice)
+                        if (user.PopupType == PopupType.None ||
+                            user.PopupType == PopupType.Done)
                         {
                             Printing printing3 = new Printing(device, user3);
                             printing3.ReleaseJobs(new List<IJob>() { job3 });
@@ -1368,11 +1368,11 @@ namespace quaravan.Core.PrinterManager
                                         {
                                             switch (request.Status)
                                             {
-                                                case PrintJobStatus.Warning:
-                                                    hpJob.Status = HpJobStatus.JobPending;
+                                                case PrintJobStatus.Transfer:
+                                                    hpJob.Status = HpJobStatus.Transfer;
                                                     break;
                                                 case PrintJobStatus.Error:
-                                                    hpJob.Status = HpJobStatus.JobFailed;
+                                                    hpJob.Status = HpJobStatus.Error;
                                                     break;
                                                 default:
                                                     break;

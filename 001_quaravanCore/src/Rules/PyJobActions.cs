@@ -312,7 +312,7 @@ namespace quaravan.Core.Rules
                                                 if (result.Reason == JobErrorReason.Ok)
                                                 {
                                                     //Job was already released: release it...
-                                                    if (targetDevice.Type != DeviceType.ShadowTerminalClient)
+                                                    if (targetDevice.Type != DeviceType.None)
                                                     {
                                                         new LoginInitProcess().ProcessAtNewJob(targetDevice, JobUser, JobUser.Name);
                                                     }

@@ -406,7 +406,7 @@ namespace quaravan.Core.Sync
 						// AD users are matched by object Guid, while LDAP and Azure AD users are
 						// matched by name.
 						IUser existingUser = DataBase.UserFactory.FindByGuid(domain, adUser.Guid.Value);
-						IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(adUser.SamAccountName, withArchive: true);
+						IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(adUser.SamAccountName, ignoreCase: true);
 						if (existingUser != null)
 						{
 							// A different DB user holding this SamAccountName as name or alias
@@ -502,7 +502,7 @@ namespace quaravan.Core.Sync
 						}
 						// An alias is added only if no user, alias or UPN uses it anywhere,
 						// archive included. Otherwise it is dropped without a log entry.
-						if (!string.IsNullOrEmpty(syncUser.TempAlias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(syncUser.TempAlias, withArchive: true) == null)
+						if (!string.IsNullOrEmpty(syncUser.TempAlias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(syncUser.TempAlias, ignoreCase: true) == null)
 						{
 							importedUser.AddAlias(syncUser.TempAlias);
 						}
@@ -516,7 +516,7 @@ namespace quaravan.Core.Sync
 					int processed = 0;
 					foreach (SyncUser syncUser in newUsers)
 					{
-						IUser importedUser = DataBase.UserFactory.FindByName(syncUser.Name, create: false);
+						IUser importedUser = DataBase.UserFactory.FindByName(syncUser.Name, ignoreCase: false);
 						if (importedUser != null)
 						{
 							if (randomPin)
@@ -677,7 +677,7 @@ namespace quaravan.Core.Sync
 					}
 					Logger.System(nameof(RunLdap)).Info("Import user " + ldapUser.Name);
 					IUser existingUser = DataBase.UserFactory.FindByName(domain, ldapUser.Name);
-					IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(ldapUser.Name, withArchive: true);
+					IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(ldapUser.Name, ignoreCase: true);
 					if (existingUser != null)
 					{
 						if (sameNameUser != null && !existingUser.Oid.Equals(sameNameUser.Oid))
@@ -726,7 +726,7 @@ namespace quaravan.Core.Sync
 						{
 							importedUser.RemoveAllAliases();
 						}
-						if (!string.IsNullOrEmpty(syncUser.TempAlias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(syncUser.TempAlias, withArchive: true) == null)
+						if (!string.IsNullOrEmpty(syncUser.TempAlias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(syncUser.TempAlias, ignoreCase: true) == null)
 						{
 							importedUser.AddAlias(syncUser.TempAlias);
 						}
@@ -740,7 +740,7 @@ namespace quaravan.Core.Sync
 					int processed = 0;
 					foreach (SyncUser syncUser in newUsers)
 					{
-						IUser importedUser = DataBase.UserFactory.FindByName(syncUser.Name, create: false);
+						IUser importedUser = DataBase.UserFactory.FindByName(syncUser.Name, ignoreCase: false);
 						if (importedUser != null)
 						{
 							if (randomPin)
@@ -952,7 +952,7 @@ namespace quaravan.Core.Sync
 					}
 					// The UPN serves as the user name within this domain.
 					IUser existingUser = DataBase.UserFactory.FindByName(domain, azureAdUser.UserPrincipalName);
-					IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(azureAdUser.UserPrincipalName, withArchive: true);
+					IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(azureAdUser.UserPrincipalName, ignoreCase: true);
 					if (existingUser != null)
 					{
 						if (sameNameUser != null && !existingUser.Oid.Equals(sameNameUser.Oid))
@@ -1003,7 +1003,7 @@ namespace quaravan.Core.Sync
 						{
 							importedUser.RemoveAllAliases();
 						}
-						if (!string.IsNullOrEmpty(syncUser.TempAlias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(syncUser.TempAlias, withArchive: true) == null)
+						if (!string.IsNullOrEmpty(syncUser.TempAlias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(syncUser.TempAlias, ignoreCase: true) == null)
 						{
 							importedUser.AddAlias(syncUser.TempAlias);
 						}
@@ -1017,7 +1017,7 @@ namespace quaravan.Core.Sync
 					int processed = 0;
 					foreach (SyncUser syncUser in newUsers)
 					{
-						IUser importedUser = DataBase.UserFactory.FindByName(syncUser.Name, create: false);
+						IUser importedUser = DataBase.UserFactory.FindByName(syncUser.Name, ignoreCase: false);
 						if (importedUser != null)
 						{
 							if (randomPin)
@@ -1253,7 +1253,7 @@ namespace quaravan.Core.Sync
 					{
 						Logger.System(nameof(UpdateWhileImport)).Error("Error while reading alias for user " + user.Name + " Exception: " + ex);
 					}
-					if (!string.IsNullOrEmpty(alias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(alias, withArchive: true) == null)
+					if (!string.IsNullOrEmpty(alias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(alias, ignoreCase: true) == null)
 					{
 						user.AddAlias(alias);
 						Logger.System(nameof(UpdateWhileImport)).Info("Added alias " + alias + " for user " + user.Name);
@@ -1375,7 +1375,7 @@ namespace quaravan.Core.Sync
 					{
 						user.RemoveAllAliases();
 					}
-					if (!string.IsNullOrEmpty(ldapUser.Alias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(ldapUser.Alias, withArchive: true) == null)
+					if (!string.IsNullOrEmpty(ldapUser.Alias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(ldapUser.Alias, ignoreCase: true) == null)
 					{
 						user.AddAlias(ldapUser.Alias);
 						Logger.System(nameof(UpdateWhileImport)).Info("Added alias " + ldapUser.Alias + " for user " + user.Name);
@@ -1479,7 +1479,7 @@ namespace quaravan.Core.Sync
 					{
 						user.RemoveAllAliases();
 					}
-					if (!string.IsNullOrEmpty(azureAdUser.Alias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(azureAdUser.Alias, withArchive: true) == null)
+					if (!string.IsNullOrEmpty(azureAdUser.Alias) && DataBase.UserFactory.FindByNameOrAliasOrUpn(azureAdUser.Alias, ignoreCase: true) == null)
 					{
 						user.AddAlias(azureAdUser.Alias);
 						Logger.System(nameof(UpdateWhileImport)).Info("Added alias " + azureAdUser.Alias + " for user " + user.Name);

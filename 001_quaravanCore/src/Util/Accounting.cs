@@ -43,14 +43,14 @@ namespace quaravan.Core.Util
             {
                 // Copy maps to the shared PrintCopy quota. Any record type not listed maps to
                 // None.
-                QuotaTypes quotaType = recordType == RecordType.Copy ? QuotaTypes.PrintCopy : recordType == RecordType.Fax ? 
+                QuotaTypes quotaType = recordType == RecordType.Copy ? QuotaTypes.Copy : recordType == RecordType.Fax ? 
                     QuotaTypes.Fax : recordType == RecordType.Scan ? QuotaTypes.Scan : recordType == RecordType.Print ? QuotaTypes.Print : QuotaTypes.None;
                 
                 new QuotaChecker().ReduceQuota(this.user, device, recordData, quotaType);
 
                 // Trap jobs charge only department budgets. Chargeable users are never charged
                 // here, whatever their reduce type.
-                if (this.user.AccountingType == UserAccType.DepartmentBudget)
+                if (this.user.AccountingType == UserAccType.Balance)
                 {
                     Logger.General().Info(device.UniqueIdentifier, string.Format("record " + recordType.ToString() + " job for user '{0}': reduce balance > -{1}", this.user.Name, recordData.Cost));
                     this.user.ReduceBalance(recordData.Cost);
@@ -59,7 +59,7 @@ namespace quaravan.Core.Util
 
                 // NoAccounting users still have their quota reduced above, but no record is
                 // written and LastAccounted stays unchanged.
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     LogRecord(recordData, recordType.ToString() + "Trap");
                     DataBase.RecordFactory.Create(user, recordData, recordType);
@@ -75,9 +75,9 @@ namespace quaravan.Core.Util
         public void RecordPrintDirect(RecordData recordData, bool reduceBalance)
         {
             // There is no device here, so the installation licence is checked instead. Unclear
-            // mode still accounts, and DoCuPrint accounts in every licence mode.
-            if (Installation.LicenseMode == Installation.Mode.Licensed || Installation.LicenseMode == Installation.Mode.Unclear ||
-                Application.CSProduct == CSProduct.DoCuPrint)
+            // Trial mode still accounts, and TALLEZO accounts in every licence mode.
+            if (Installation.LicenseMode == Installation.Mode.Licensed || Installation.LicenseMode == Installation.Mode.Trial ||
+                Application.CSProduct == CSProduct.TALLEZO)
             {
                 Tools.SetPrintFeedbackStats(recordData);
 
@@ -88,7 +88,7 @@ namespace quaravan.Core.Util
                     // Balance is reduced only for department budgets, or for chargeable users
                     // whose reduce type is Budget. Accounted is set only then; otherwise it keeps
                     // the caller's value.
-                    if (this.user.AccountingType == UserAccType.DepartmentBudget || (this.user.AccountingType == UserAccType.Chargeable && this.user.ReducingBalanceType == ReduceBalanceType.Budget))
+                    if (this.user.AccountingType == UserAccType.Balance || (this.user.AccountingType == UserAccType.QuotaAndBalance && this.user.ReducingBalanceType == ReduceBalanceType.Balance))
                     {
                         Logger.System().Info("record direct print job for user '{0}': reduce balance > -{1}", this.user.Name, recordData.Cost);
                         this.user.ReduceBalance(recordData.Cost);
@@ -96,7 +96,7 @@ namespace quaravan.Core.Util
                     }
                 }
 
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     LogRecord(recordData, "PrintDirect");
                     // The print record is written before EcoPages is computed, so it holds the
@@ -108,7 +108,7 @@ namespace quaravan.Core.Util
                         if (print.Duplex) //calculate eco pages
                         {
                             recordData.EcoPages += print.Pages;
-                            recordData.Reason = EcoReason.Duplex;
+                            recordData.Reason = EcoReason.ConvertToDuplexByUser;
                         }
                     }
 
@@ -144,7 +144,7 @@ namespace quaravan.Core.Util
 
                 if (reduceBalance)
                 {
-                    if (this.user.AccountingType == UserAccType.DepartmentBudget || (this.user.AccountingType == UserAccType.Chargeable && this.user.ReducingBalanceType == ReduceBalanceType.Budget))
+                    if (this.user.AccountingType == UserAccType.Balance || (this.user.AccountingType == UserAccType.QuotaAndBalance && this.user.ReducingBalanceType == ReduceBalanceType.Balance))
                     {
                         Logger.General().Info(device.UniqueIdentifier, string.Format("record print job for user '{0}': reduce balance > -{1}", this.user.Name, recordData.Cost));
                         this.user.ReduceBalance(recordData.Cost);
@@ -152,7 +152,7 @@ namespace quaravan.Core.Util
                     }
                 }
 
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     // Under data privacy the record is written without the user and without
                     // LogRecord, so the user name and document name reach neither the database nor
@@ -204,18 +204,18 @@ namespace quaravan.Core.Util
                             if (Util.Checker.PrintSettingsChecker.CheckForceDuplex(this.User, device))
                             {
                                 recordData.EcoPages += print.Pages;
-                                recordData.Reason = EcoReason.DuplexForced;
+                                recordData.Reason = EcoReason.ConvertToDuplexByPolicy;
                             }
                             else if (print.Duplex) //calculate eco pages
                             {
                                 recordData.EcoPages += print.Pages;
-                                recordData.Reason = EcoReason.Duplex;
+                                recordData.Reason = EcoReason.ConvertToDuplexByUser;
                             }
                         }
                         else
                         {
                             recordData.EcoPages += print.Pages;
-                            recordData.Reason = EcoReason.Simplex;
+                            recordData.Reason = EcoReason.ConvertToDuplexByRule;
                         }
                     }
 
@@ -242,7 +242,7 @@ namespace quaravan.Core.Util
             if (device.IsLicensedOrTrial())
             {
                 DataBase.StatFactory.AddActiveSerialNumberToCurrentMonth(device);
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     // Reason is set before both paths so limited and full erase records both carry
                     // Empty. EcoPages is stored as given, without halving, and no quota or balance
@@ -284,19 +284,19 @@ namespace quaravan.Core.Util
                 // it be charged. The value stays on the user object and is also read by later
                 // RecordPrint and RecordPrintDirect calls on this instance.
                 var totalQuota = new QuotaChecker().HasUserEnoughTotalQuota(user, device);
-                if (totalQuota == UserQuotaValidation.OutOfQuotas)
+                if (totalQuota != QuotaChecker.QuotaCheckerResult.OK)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Copy;
+                    user.ReducingBalanceType = ReduceBalanceType.None;
                 }
                 else
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Budget;
+                    user.ReducingBalanceType = ReduceBalanceType.Balance;
                 }
-                new QuotaChecker().ReduceQuota(this.user, device, recordData, QuotaTypes.PrintCopy);
+                new QuotaChecker().ReduceQuota(this.user, device, recordData, QuotaTypes.Copy);
 
                 if (reduceBalance)
                 {
-                    if (this.user.AccountingType == UserAccType.DepartmentBudget || (this.user.AccountingType == UserAccType.Chargeable && this.user.ReducingBalanceType == ReduceBalanceType.Budget))
+                    if (this.user.AccountingType == UserAccType.Balance || (this.user.AccountingType == UserAccType.QuotaAndBalance && this.user.ReducingBalanceType == ReduceBalanceType.Balance))
                     {
                         Logger.General().Info(device.UniqueIdentifier, string.Format("record copy job for user '{0}': reduce balance > -{1}", this.user.Name, recordData.Cost));
                         this.user.ReduceBalance(recordData.Cost);
@@ -304,7 +304,7 @@ namespace quaravan.Core.Util
                     }
                 }
 
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     // Copies under data privacy get only the limited record. No eco record is
                     // written even for duplex prints.
@@ -324,7 +324,7 @@ namespace quaravan.Core.Util
                         if (print.Duplex)
                         {
                             recordData.EcoPages += print.Pages;
-                            recordData.Reason = EcoReason.Duplex;
+                            recordData.Reason = EcoReason.ConvertToDuplexByUser;
                         }
                     }
 
@@ -355,19 +355,19 @@ namespace quaravan.Core.Util
                 // Same rule as in RecordCopy: it is decided before ReduceQuota so this job's own
                 // deduction cannot switch the user into the out-of-quota branch.
                 var totalQuota = new QuotaChecker().HasUserEnoughTotalQuota(user, device);
-                if (totalQuota == UserQuotaValidation.OutOfQuotas)
+                if (totalQuota != QuotaChecker.QuotaCheckerResult.OK)
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Copy;
+                    user.ReducingBalanceType = ReduceBalanceType.None;
                 }
                 else
                 {
-                    user.ReducingBalanceType = ReduceBalanceType.Budget;
+                    user.ReducingBalanceType = ReduceBalanceType.Balance;
                 }
                 new QuotaChecker().ReduceQuota(this.user, device, recordData, QuotaTypes.Scan);
 
                 if (reduceBalance)
                 {
-                    if (this.user.AccountingType == UserAccType.DepartmentBudget || (this.user.AccountingType == UserAccType.Chargeable && this.user.ReducingBalanceType == ReduceBalanceType.Budget))
+                    if (this.user.AccountingType == UserAccType.Balance || (this.user.AccountingType == UserAccType.QuotaAndBalance && this.user.ReducingBalanceType == ReduceBalanceType.Balance))
                     {
                         Logger.General().Info(device.UniqueIdentifier, string.Format("record scan job for user '{0}': reduce balance > -{1}", this.user.Name, recordData.Cost));
                         this.user.ReduceBalance(recordData.Cost);
@@ -375,7 +375,7 @@ namespace quaravan.Core.Util
                     }
                 }
 
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     if (IsEbxLogDataPrivacySettingAgainstStoring(device, recordData, RecordType.Scan))
                     {
@@ -411,7 +411,7 @@ namespace quaravan.Core.Util
                 recordData.Cost = 0;
                 recordData.Accounted = 0;
 
-                if (this.user.AccountingType != UserAccType.NoAccounting)
+                if (this.user.AccountingType != UserAccType.None)
                 {
                     if (IsEbxLogDataPrivacySettingAgainstStoring(device, recordData, RecordType.Fax))
                     {
@@ -592,12 +592,12 @@ namespace quaravan.Core.Util
             // Only DoCuPrint and ePraxisClient compute a price; any other product leaves cost at
             // 0.
             int cost = 0;
-            if (App.Application.CSProduct == CSProduct.DoCuPrint) //docuprint (no projects)
+            if (App.Application.CSProduct == CSProduct.TALLEZO) //docuprint (no projects)
             {
                 IPriceTable priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                 cost = new Util.PriceCalculator().GetPrintPriceTallezo(priceTable, job); 
             }
-            else if (App.Application.CSProduct == CSProduct.ePraxisClient) //direct print (with projects)
+            else if (App.Application.CSProduct == CSProduct.MOPS) //direct print (with projects)
             {
                 cost = new Util.PriceCalculator().GetDirectPrintPrice(queue, job);
             }
@@ -706,12 +706,12 @@ namespace quaravan.Core.Util
         {
             if (device.Type == DeviceType.Ebx) // account as limited info
             {
-                if (Config.AutoConfigLogDataPrivacy == LogDataPrivacyConfig.On)
+                if (Config.AutoConfigLogDataPrivacy == LogDataPrivacy.NotToStore)
                 {
                     Logger.General().Info(device.UniqueIdentifier, "LIMITED {0} ACCOUNTING >>> LogDataPrivacy (Global)", recordType.ToString().ToUpper());
                     return true;
                 }
-                else if (Config.AutoConfigLogDataPrivacy == LogDataPrivacyConfig.Off && device.EbxOrNull?.LogDataPrivacySetting == LogDataPrivacy.On)
+                else if (Config.AutoConfigLogDataPrivacy == LogDataPrivacy.Store && device.EbxOrNull?.LogDataPrivacySetting == LogDataPrivacy.NotToStore)
                 {
                     Logger.General().Info(device.UniqueIdentifier, "LIMITED {0} ACCOUNTING >>> LogDataPrivacy (MFP setting)", recordType.ToString().ToUpper());
                     return true;

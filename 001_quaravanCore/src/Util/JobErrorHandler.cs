@@ -157,7 +157,7 @@ namespace quaravan.Core.Util
 								// otherwise it is deleted or redirected. If none of these applies,
 								// the job is left as it is.
 								if (((parentQueue.Type == QueueType.Direct ||
-									 parentQueue.Type == QueueType.Unknown)))
+									 parentQueue.Type == QueueType.IppDirect)))
 								{
 									if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
@@ -175,7 +175,7 @@ namespace quaravan.Core.Util
 								else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 								{
 									// Initialize device if necessary
-									if (device2.Type != DeviceType.EbxServerQueue)
+									if (device2.Type != DeviceType.None)
 									{
 										new LoginInitProcess().ProcessAtNewJob(device2, user, user.Name);
 									}
@@ -196,7 +196,7 @@ namespace quaravan.Core.Util
 							}
 							break;
 						case QueueType.Direct:
-						case QueueType.Unknown:
+						case QueueType.IppDirect:
 							Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 141)
 								.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
 							// The monitor is looked up before the checker runs, but only the
@@ -205,7 +205,7 @@ namespace quaravan.Core.Util
 
 							JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
 							if ((parentQueue.Type == QueueType.Direct ||
-								 parentQueue.Type == QueueType.Unknown))
+								 parentQueue.Type == QueueType.IppDirect))
 							{
 								if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 								{
@@ -360,7 +360,7 @@ namespace quaravan.Core.Util
 								{
 									JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device2, job, fallbackQueue);
 									if (queue.Type == QueueType.Direct ||
-										queue.Type == QueueType.Unknown)
+										queue.Type == QueueType.IppDirect)
 									{
 										if (jobCheckerResult.Reason == JobErrorReason.Ok)
 										{
@@ -378,7 +378,7 @@ namespace quaravan.Core.Util
 									else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
 										// Initialize device if necessary
-										if (device2.Type != DeviceType.EbxServerQueue)
+										if (device2.Type != DeviceType.None)
 										{
 											new LoginInitProcess().ProcessAtNewJob(device2, user, user.Name);
 										}
@@ -398,14 +398,14 @@ namespace quaravan.Core.Util
 								}
 								break;
 							case QueueType.Direct:
-							case QueueType.Unknown:
+							case QueueType.IppDirect:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 297)
 									.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
 								IMonitor pm = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
 
 								JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
 								if (queue.Type == QueueType.Direct ||
-									queue.Type == QueueType.Unknown)
+									queue.Type == QueueType.IppDirect)
 								{
 									if (jobCheckerResultForDirectQueue.Reason == JobErrorReason.Ok)
 									{

@@ -85,7 +85,7 @@ namespace quaravan.Core.Util
                 recordType = RecordType.Scan;
             RecordData trapData = new RecordData();
             trapData.Device = ip;
-            trapData.DeviceType = RecordDeviceType.Mfp; //assume it's a mfp from the beginning
+            trapData.DeviceType = RecordDeviceType.Trap; //assume it's a mfp from the beginning
             // The trap address may be stored directly or resolve to a stored device. An unknown
             // device is skipped with a warning event.
             IDevice device = DataBase.DeviceFactory.FindByIpOrResolvedIp(ip);
@@ -96,7 +96,7 @@ namespace quaravan.Core.Util
                 EventLogger.Warning("event.trap_accounting.unknown_device", ip);
                 return;
             }
-            if (device.Type == DeviceType.Mfp)
+            if (device.Type == DeviceType.SOLVIMEXGENERIC)
             {
                 // accept trap accounting for mfp device
                 //do nothing --> go on
@@ -115,7 +115,7 @@ namespace quaravan.Core.Util
 
             // Rejects every other device type, since those passed through both branches above
             // without a check.
-            if (device.Type != DeviceType.Mfp && device.Type != DeviceType.Ebx && device.Type != DeviceType.Sharp)
+            if (device.Type != DeviceType.SOLVIMEXGENERIC && device.Type != DeviceType.Ebx && device.Type != DeviceType.Sharp)
             {
                 Logger.General().Error(ip, "Received trap for device '{0}' with unknown deviceType. Skipping this trap.", ip);
                 return;
@@ -285,13 +285,13 @@ namespace quaravan.Core.Util
                     // is 95.
                     switch (print.ColorMode)
                     {
-                        case RecordColorMode.AutoColor:
+                        case RecordColorMode.GrayScale4bit:
                         case RecordColorMode.GrayScale8bit:
                         case RecordColorMode.Monochrome:
                             totalCost += print.Pages * (large ? prices.BlackLarge : prices.BlackSmall);
                             break;
 
-                        case RecordColorMode.Erasable:
+                        case RecordColorMode.MonoColor:
                         case RecordColorMode.TwinColor:
                             totalCost += print.Pages * (large ? prices.TwinColorLarge : prices.TwinColorSmall);
                             break;
@@ -430,7 +430,7 @@ namespace quaravan.Core.Util
                 case "11": return RecordColorMode.Unknown;  //Undetermined 32Bit
                 case "12": return RecordColorMode.GrayScale8bit;  //SpotColor 16Bit
                 case "13": return RecordColorMode.Unknown;  //Undetermined 16Bit
-                case "15": return RecordColorMode.Erasable; //Erasable 16bit
+                case "15": return RecordColorMode.MonoColor; //Erasable 16bit
                 case "20": return RecordColorMode.Unknown;  //undetermined 
                 default:
                     Logger.General().Error(ip, "unknown colorMode '{0}'", pageCountColorMode);

@@ -326,7 +326,7 @@ namespace quaravan.Core.Util.Snmp
                                     SnmpCounter snmpCountersBefore = null;
 
                                     // Task #24886 Touch zero-cost mono print
-                                    if ( Application.CSProduct == CSProduct.TOUCH
+                                    if ( Application.CSProduct == CSProduct.TALLEZO
                                       && Config.UseDalvoViaCommunicationProtocol
                                     )
                                     {
@@ -395,7 +395,7 @@ namespace quaravan.Core.Util.Snmp
 
                                             bool counterOnlyTest = false;
 
-                                            if ( Application.CSProduct == CSProduct.TOUCH
+                                            if ( Application.CSProduct == CSProduct.TALLEZO
                                               && Config.UseDalvoViaCommunicationProtocol
                                             )
                                             {
@@ -517,7 +517,7 @@ namespace quaravan.Core.Util.Snmp
                                         // used for both reads.
                                         bool counterCountReaded = false;
 
-                                        if ( Application.CSProduct == CSProduct.TOUCH
+                                        if ( Application.CSProduct == CSProduct.TALLEZO
                                           && Config.UseDalvoViaCommunicationProtocol
                                         )
                                         {
@@ -652,7 +652,7 @@ namespace quaravan.Core.Util.Snmp
                                     {
                                         Logger.General().Error(queue.Name, "Can't read SNMP counters. Will do accounting without them." + jobNameString);
 
-                                        if ( Application.CSProduct == CSProduct.TOUCH )
+                                        if ( Application.CSProduct == CSProduct.TALLEZO )
                                         {
                                             IPriceTable priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                                             directRecordData.Cost = new PriceCalculator().GetPrintPriceTallezo(priceTable, job);
