@@ -310,7 +310,7 @@ namespace quaravan.Lexmark.Service.Release
 
         private IJob PrepareJobForRelease(IJob job, LexmarkReleaseJob esfJob, IUser user, IDevice device)
         {
-            if (job.PopupType == PopupType.OPEN)
+            if (job.PopupType == PopupType.None)
             {
                 string projectName = String.Empty;
                 string subprojectName = String.Empty;
@@ -591,7 +591,7 @@ namespace quaravan.Lexmark.Service.Release
 
                 if (session != null)
                 {
-                    if (job.PopupType == PopupType.OPEN)
+                    if (job.PopupType == PopupType.None)
                     {
                         job.ProjectName = session.Project;
                         job.SubprojectName = session.Subproject;
@@ -766,7 +766,7 @@ namespace quaravan.Lexmark.Service.Release
 
                 if (session != null)
                 {
-                    if (job.PopupType == PopupType.OPEN)
+                    if (job.PopupType == PopupType.None)
                     {
                         job.ProjectName = session.Project;
                         job.SubprojectName = session.Subproject;

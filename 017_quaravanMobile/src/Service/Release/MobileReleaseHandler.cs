@@ -287,7 +287,7 @@ namespace quaravan.Mobile.Service.Release
 
         void PrepareJobForRelease(IJob job, MobileReleaseJob mrJob, IUser user)
         {
-            if (job.PopupType == PopupType.Mobile)
+            if (job.PopupType == PopupType.None)
             {
                 string projectName = string.Empty;
                 string subprojectName = string.Empty;
