@@ -88,7 +88,7 @@ namespace quaravan.DataBase.Mongo.DB
                 IUser user = new UserFactory().FindByOID(userOid);
                 if (user != null)
                 {
-                    if (user.AccountingType == UserAccType.Debit || user.AccountingType == UserAccType.Card)
+                    if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
                     {
                         if (user.Balance.Value > 0)
                         {
@@ -326,8 +326,8 @@ namespace quaravan.DataBase.Mongo.DB
                     description += activity.BraintreePayPalEmail + " " + activity.BraintreePayPalName;
                 }
                 else if (activity.Type == ActivityType.PayPalCreditCard ||
-                    activity.Type == ActivityType.PayPalExtern ||
-                    activity.Type == ActivityType.PayPalMoveToAccount)
+                    activity.Type == ActivityType.PayPalOtherPayment ||
+                    activity.Type == ActivityType.PayPal)
                 {
                     description += Text.GetText("activity.table.row.hint.type.paypal") + " ";
                     description += activity.PayPalCreated.ToString(System.Globalization.CultureInfo.InstalledUICulture) + " ";
@@ -346,9 +346,9 @@ namespace quaravan.DataBase.Mongo.DB
                         case ActivityType.AddBalance:
                         case ActivityType.BraintreeCreditCard:
                         case ActivityType.BraintreePayPal:
-                        case ActivityType.PayPalMoveToAccount:
+                        case ActivityType.PayPal:
                         case ActivityType.PayPalCreditCard:
-                        case ActivityType.PayPalExtern:
+                        case ActivityType.PayPalOtherPayment:
                             // Records that lack old_balance get it back-derived from the stored
                             // delta and new balance: a top-up with value 500 and amount 1500 gives
                             // an old balance of 1000. Only the types listed here are derived. Any
@@ -362,7 +362,7 @@ namespace quaravan.DataBase.Mongo.DB
                             // report the wrong figure.
                             oldBalance = activity.NewBalance + activity.Delta;
                             break;
-                        case ActivityType.UserCreated:
+                        case ActivityType.SetBalance:
                             oldBalance = 0;
                             break;
                     }

@@ -256,7 +256,7 @@ namespace quaravan.DataBase.Mongo.DB
                         UserAccType type = EnumUtil.Parse<UserAccType>(GetAsString(BaseKeys.ACC_TYPE), UserAccType.Balance);
                         // A stored PROPERTY_CENTER value is reported as USER when ProVersion is
                         // false, but the stored value stays unchanged.
-                        if (type == UserAccType.PROPERTY_CENTER && !Core.App.Installation.ProVersion)
+                        if (type == UserAccType.QuotaAndBalance && !Core.App.Installation.ProVersion)
                         {
                             return UserAccType.Balance;
                         }
@@ -266,7 +266,7 @@ namespace quaravan.DataBase.Mongo.DB
                     {
                         // Without ProVersion, PROPERTY_CENTER is stored as USER, so it stays USER
                         // even after a later upgrade.
-                        var type = value == UserAccType.PROPERTY_CENTER && !Core.App.Installation.ProVersion ? UserAccType.Balance : value;
+                        var type = value == UserAccType.QuotaAndBalance && !Core.App.Installation.ProVersion ? UserAccType.Balance : value;
                         SetString(BaseKeys.ACC_TYPE, type.ToString());
                     }
                 }

@@ -104,7 +104,7 @@ namespace quaravan.DataBase.Mongo.DB
                         ),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -117,7 +117,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, client.ToUpper()),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -130,7 +130,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, @"\\" + ipAddress),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -142,7 +142,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -157,7 +157,7 @@ namespace quaravan.DataBase.Mongo.DB
                         ),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -169,7 +169,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, client.ToUpper()),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -181,7 +181,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, @"\\" + ipAddress),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -416,7 +416,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Job.Keys.POPUP_TYPE,
                         new BsonValue[] 
                         {
-                            PopupType.External.ToString(),
+                            PopupType.Done.ToString(),
                             PopupType.None.ToString()
                         }
                     )
@@ -503,7 +503,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Job.Keys.POPUP_TYPE,
                         new BsonValue[] 
                         {
-                            PopupType.External.ToString(),
+                            PopupType.Done.ToString(),
                             PopupType.None.ToString()
                         }
                     )
@@ -992,26 +992,26 @@ namespace quaravan.DataBase.Mongo.DB
                             if (jobInfo.Pjl.Orientation == "1") //landscape
                             {
                                 if (jobInfo.Pjl.Duplex == "0" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.unidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Simplex.ToString();
                                 else if (jobInfo.Pjl.Duplex == "1" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.twiddle.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexCalendar.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.bidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexBook.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.diagonal.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Pamphlet.ToString();
                                 else
                                     bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                             }
                             else
                             {
                                 if (jobInfo.Pjl.Duplex == "0" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.unidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Simplex.ToString();
                                 else if (jobInfo.Pjl.Duplex == "1" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.bidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexBook.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.twiddle.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexCalendar.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.diagonal.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Pamphlet.ToString();
                                 else
                                     bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                             }
@@ -1221,7 +1221,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 oids.Add(job.Oid);
                 jobIdList.Add(job.JobId);
-                LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
+//TMPH012                 LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
                 UserFactory.DeleteForPopupUnknownUserStatic(job);
             }
             MongoCollection col = 
@@ -1262,7 +1262,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General().Error(null, "Error: " + res.ErrorMessage);
                 throw new MongoException(res.ErrorMessage);
             }
-            LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
+//TMPH012             LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
             UserFactory.DeleteForPopupUnknownUserStatic(job);
             return res.Ok;
         }

@@ -1002,7 +1002,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     // If no value is stored, the name of UserAccType.Casher is returned as a
                     // string.
-                    return this.GetAsString(Keys.ANONYM_ACC_TYPE, ToolBox.Misc.UserAccType.Casher.ToString());
+                    return this.GetAsString(Keys.ANONYM_ACC_TYPE, ToolBox.Misc.UserAccType.Balance.ToString());
                 }
                 set
                 {

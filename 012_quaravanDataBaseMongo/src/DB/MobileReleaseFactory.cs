@@ -105,13 +105,13 @@ namespace quaravan.DataBase.Mongo.DB
         {
             List<OID> list = (from queue in new QueueFactory().GetAllForTypes(new QueueType[]
             {
-                QueueType.physical,
-                QueueType.combined
+                QueueType.Direct,
+                QueueType.IppDirect
             })
                 select queue.Oid).ToList();
             if (!userUsesBalance)
             {
-                list.AddRange(from queue in new QueueFactory().GetAllForType(QueueType.queue_manager)
+                list.AddRange(from queue in new QueueFactory().GetAllForType(QueueType.EbxDirect)
                     select queue.Oid);
             }
             return list;
@@ -121,8 +121,8 @@ namespace quaravan.DataBase.Mongo.DB
         {
             return (from queue in new QueueFactory().GetAllForTypes(new QueueType[]
             {
-                QueueType.@virtual,
-                QueueType.virtual_for_my_turn
+                QueueType.Virtual,
+                QueueType.IppVirtual
             })
                 select queue.Oid).ToList();
         }

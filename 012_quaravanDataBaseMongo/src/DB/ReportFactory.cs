@@ -299,7 +299,7 @@ namespace quaravan.DataBase.Mongo.DB {
             // The desktop edition hides templates that group by Project or Recordtype in slot two
             // or three, plus every Eco and Transaction template. A template with Project only in
             // "groupby1" still shows, because ContainsInGroup skips that slot.
-            if (Application.CSProduct == CSProduct.DesktopEdition) {
+            if (Application.CSProduct == CSProduct.TALLEZO) {
                 foreach (var doc in cursor) {
                     if (!ContainsInGroup(doc, ReportField.Project.ToString()) &&
                             !ContainsInGroup(doc, ReportField.RecordType.ToString()) &&
@@ -1098,7 +1098,7 @@ namespace quaravan.DataBase.Mongo.DB {
 
             // Templates that group by Project, and the balance template, are only created for Pro
             // installs or the Professional product.
-            if (Installation.ProVersion || Application.CSProduct == CSProduct.Professional) {
+            if (Installation.ProVersion || Application.CSProduct == CSProduct.MOPS) {
                 Save(userProjectSummaryReport);
                 Save(userProjectDetailedReport);
 

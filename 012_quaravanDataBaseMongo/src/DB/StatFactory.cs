@@ -133,7 +133,7 @@ namespace quaravan.DataBase.Mongo.DB
                     if (!quaravan.Core.App.Config.CloudMode)
                         return;
 
-                    if (device.Type != DeviceType.APP_ANDROID && device.Type != DeviceType.BROWSER)
+                    if (device.Type != DeviceType.EbCloud && device.Type != DeviceType.Ebx)
                         return;
 
                     sn = device.SerialNumber;

@@ -534,7 +534,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Create("SinglePrintCleanerTask", System.DateTime.Now, TaskType.SinglePrintCleanerTask, new Map<string, object>()).ScheduleInterval.Minutes = 10;
             }
 
-            if (Core.App.Application.CSProduct == CSProduct.ClientServer && Core.App.Config.UseDalvoViaCommunicationProtocol)
+            if (Core.App.Application.CSProduct == CSProduct.TALLEZO && Core.App.Config.UseDalvoViaCommunicationProtocol)
             {
                 Create("TerminalSessionCheckerTask", System.DateTime.Now, TaskType.TerminalSessionCheckerTask, new Map<string, object>()).ScheduleInterval.Minutes = 1;
             }

@@ -231,19 +231,19 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				get
 				{
-					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.SEP;
+					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.MOPS;
 					UserAccType accType = EnumUtil.Parse<UserAccType>( GetAsString( "acc_type" ), UserAccType.Balance );
-					if ( accType == UserAccType.Rights && !isEnterpriseOrSepPro )
+					if ( accType == UserAccType.QuotaAndBalance && !isEnterpriseOrSepPro )
 						return UserAccType.Balance;
 					return accType;
 				}
 
 				set
 				{
-					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.SEP;
+					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.MOPS;
 					// Rights is stored as Balance unless the installation is pro or the SEP
 					// product; the getter applies the same rule to values already stored.
-					UserAccType newType = value == UserAccType.Rights && !isEnterpriseOrSepPro ? UserAccType.Balance : value;
+					UserAccType newType = value == UserAccType.QuotaAndBalance && !isEnterpriseOrSepPro ? UserAccType.Balance : value;
 					SetString( "acc_type", newType.ToString() );
 				}
 			}
@@ -816,7 +816,7 @@ namespace quaravan.DataBase.Mongo.DB
 				// Unlike SetBalance, this never resets the warning flag; the check after it
 				// decides whether to warn.
 				Balance.Value -= value;
-				BalanceQuotaWarning.BalanceWarning( this );
+//TMPH012 				BalanceQuotaWarning.BalanceWarning( this );
 			}
 
 			public bool AddEmailForAuthentification( string email, string guid, DateTime expireDate )

@@ -180,9 +180,9 @@ namespace quaravan.DataBase.Mongo.DB
                 foreach (BsonDocument document in cursor)
                 {
                     // enforce graceful downgrade to basic if pro version is not installed anymore.
-                    if (document.Contains("acc_type") && document["acc_type"] == UserAccType.admin.ToString())
+                    if (document.Contains("acc_type") && document["acc_type"] == UserAccType.QuotaAndBalance.ToString())
                     {
-                        document["acc_type"] = UserAccType.user.ToString();
+                        document["acc_type"] = UserAccType.Balance.ToString();
                     }
                     list.Add(new ComplexListItem(document));
                 }
@@ -301,7 +301,7 @@ namespace quaravan.DataBase.Mongo.DB
             updates.Add("balance.has_already_warned", false);
             updates.Add("balance.warn_limit", value);
             long changes = this.MultipleUpdate(execUser, oids, updates);
-            BalanceQuotaWarning.BalanceWarning(oids);
+//TMPH012             BalanceQuotaWarning.BalanceWarning(oids);
             return changes;
 
         }
@@ -547,7 +547,7 @@ namespace quaravan.DataBase.Mongo.DB
             // The balance warning is checked after the write so it uses the new balance; the reset
             // flag lets the users be warned again.
             long changes = this.MultipleUpdate(execUser, oids, updates);
-            BalanceQuotaWarning.BalanceWarning(oids);
+//TMPH012             BalanceQuotaWarning.BalanceWarning(oids);
             return changes;
         }
     }

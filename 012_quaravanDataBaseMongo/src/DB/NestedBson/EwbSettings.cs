@@ -26,7 +26,7 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
 
         internal EwbSettings(DBBson parent, string bsonKey) : base(parent, bsonKey) { }
 
-        public EwbJoblistSort JoblistSort { get { return EnumUtil.Parse<EwbJoblistSort>(this.GetAsString(BaseKeys.JOBLIST_SORT), EwbJoblistSort.REMOTE_ORDER); } set { this.SetString(BaseKeys.JOBLIST_SORT, value.ToString()); } }
+        public EwbJoblistSort JoblistSort { get { return EnumUtil.Parse<EwbJoblistSort>(this.GetAsString(BaseKeys.JOBLIST_SORT), EwbJoblistSort.DateTimeDesc); } set { this.SetString(BaseKeys.JOBLIST_SORT, value.ToString()); } }
         /// <summary>
         /// Switching delete-on-logout off also switches cancel-running off, keeping the rule that
         /// cancel-running implies delete-on-logout.
