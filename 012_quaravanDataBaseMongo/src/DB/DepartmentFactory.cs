@@ -426,7 +426,7 @@ namespace quaravan.DataBase.Mongo.DB
 
 			Logger.General().Info(null, string.Format("{0} departments deleted: '{1}'", oids.Count, String.Join("', '", departmentNames.ToArray())));
 
-//TMPH012 			Remover.DeleteDepartments(execUser, oids);
+			Remover.DeleteDepartments(execUser, oids);
 
 			return result.DocumentsAffected;
 		}

@@ -254,7 +254,7 @@ namespace quaravan.DataBase.Mongo.DB
                     get
                     {
                         UserAccType type = EnumUtil.Parse<UserAccType>(GetAsString(BaseKeys.ACC_TYPE), UserAccType.Balance);
-                        // A stored PROPERTY_CENTER value is reported as USER when ProVersion is
+                        // A stored QuotaAndBalance value is reported as Balance when ProVersion is
                         // false, but the stored value stays unchanged.
                         if (type == UserAccType.QuotaAndBalance && !Core.App.Installation.ProVersion)
                         {
@@ -264,7 +264,7 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                     set
                     {
-                        // Without ProVersion, PROPERTY_CENTER is stored as USER, so it stays USER
+                        // Without ProVersion, QuotaAndBalance is stored as Balance, so it stays Balance
                         // even after a later upgrade.
                         var type = value == UserAccType.QuotaAndBalance && !Core.App.Installation.ProVersion ? UserAccType.Balance : value;
                         SetString(BaseKeys.ACC_TYPE, type.ToString());

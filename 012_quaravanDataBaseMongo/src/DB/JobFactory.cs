@@ -84,7 +84,7 @@ namespace quaravan.DataBase.Mongo.DB
 
         /// <summary>
         /// Finds a job still waiting for a popup for this user and/or client. Jobs whose popup type
-        /// is External or None are excluded. Each combination of present and absent user, client
+        /// is Done or None are excluded. Each combination of present and absent user, client
         /// name and IP address gets its own query. An absent part is left out of the filter rather
         /// than matched as empty. When all three are missing the method returns null.
         /// </summary>
@@ -407,7 +407,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Query.In(Job.Keys.QUEUE_ID, new BsonArray(queueIds))
             );
 
-            // When a popup is mandatory, only jobs that need no further popup input (External or
+            // When a popup is mandatory, only jobs that need no further popup input (Done or
             // None) may be listed.
             if (popupMandatory)
             {
@@ -981,8 +981,8 @@ namespace quaravan.DataBase.Mongo.DB
                     // Maps PJL duplex "0"/"1"/"2" together with page orientation and sheet
                     // orientation to a duplex mode. The mode is "off" whenever the sheet
                     // orientation is missing or the pair is not listed. For example, landscape
-                    // (Orientation "1") with duplex "1" and sheet "1" gives twiddle, while
-                    // portrait with duplex "1" and sheet "0" gives bidirectional.
+                    // (Orientation "1") with duplex "1" and sheet "1" gives DuplexCalendar, while
+                    // portrait with duplex "1" and sheet "0" gives DuplexBook.
                     if (string.IsNullOrEmpty(jobInfo.Pjl.Duplex))
                         bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                     else if (jobInfo.Pjl.Duplex == "0" || jobInfo.Pjl.Duplex == "1" || jobInfo.Pjl.Duplex == "2")
@@ -1221,7 +1221,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 oids.Add(job.Oid);
                 jobIdList.Add(job.JobId);
-//TMPH012                 LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
+                LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
                 UserFactory.DeleteForPopupUnknownUserStatic(job);
             }
             MongoCollection col = 
@@ -1262,7 +1262,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General().Error(null, "Error: " + res.ErrorMessage);
                 throw new MongoException(res.ErrorMessage);
             }
-//TMPH012             LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
+            LocalPrintPreview.RemovePreview(printpreviewpath, job.JobId);
             UserFactory.DeleteForPopupUnknownUserStatic(job);
             return res.Ok;
         }

@@ -1000,7 +1000,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 get
                 {
-                    // If no value is stored, the name of UserAccType.Casher is returned as a
+                    // If no value is stored, the name of UserAccType.Balance is returned as a
                     // string.
                     return this.GetAsString(Keys.ANONYM_ACC_TYPE, ToolBox.Misc.UserAccType.Balance.ToString());
                 }

@@ -874,7 +874,7 @@ namespace quaravan.DataBase.Mongo.DB
 
             // Dependent data is removed only after the queue documents were deleted successfully;
             // a failed removal throws first.
-//TMPH012             Core.App.Remover.DeleteQueues(oids);
+            Core.App.Remover.DeleteQueues(oids);
             
             
             return result.DocumentsAffected;
@@ -950,7 +950,7 @@ namespace quaravan.DataBase.Mongo.DB
                         // is logged and the queues are still deleted below.
                         try
                         {
-//TMPH012                             new PrinterManagerConnector(monitor.IpAddress, monitor.Port).StopMonitoring(kvp.Value);
+                            new PrinterManagerConnector(monitor.IpAddress, monitor.Port).StopMonitoring(kvp.Value);
                         }
                         catch (Exception ex)
                         {

@@ -977,6 +977,14 @@ namespace quaravan.DataBase.Mongo.DB
             {
             }
 
+            /// <summary>
+            /// A record over a deep copy of this one's document; nothing is written to the database.
+            /// </summary>
+            public IRecord Copy()
+            {
+                return new Record(bson.DeepClone().AsBsonDocument);
+            }
+
             public RecordType Type { get { return EnumUtil.Parse<RecordType>(GetAsString(Keys.TYPE), RecordType.Unknown); } }
             public string UserName { get { return GetAsString(Keys.USERNAME, string.Empty); } }
             public string UserFullname { get { return GetAsString(Keys.USERFULLNAME, string.Empty); } }

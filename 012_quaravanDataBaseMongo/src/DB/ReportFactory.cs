@@ -1097,7 +1097,7 @@ namespace quaravan.DataBase.Mongo.DB {
             Save(deviceJobColorTypeDetailedReport);
 
             // Templates that group by Project, and the balance template, are only created for Pro
-            // installs or the Professional product.
+            // installs or the MOPS product.
             if (Installation.ProVersion || Application.CSProduct == CSProduct.MOPS) {
                 Save(userProjectSummaryReport);
                 Save(userProjectDetailedReport);

@@ -241,7 +241,7 @@ namespace quaravan.DataBase.Mongo.DB
 				set
 				{
 					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.MOPS;
-					// Rights is stored as Balance unless the installation is pro or the SEP
+					// QuotaAndBalance is stored as Balance unless the installation is pro or the MOPS
 					// product; the getter applies the same rule to values already stored.
 					UserAccType newType = value == UserAccType.QuotaAndBalance && !isEnterpriseOrSepPro ? UserAccType.Balance : value;
 					SetString( "acc_type", newType.ToString() );
@@ -816,7 +816,7 @@ namespace quaravan.DataBase.Mongo.DB
 				// Unlike SetBalance, this never resets the warning flag; the check after it
 				// decides whether to warn.
 				Balance.Value -= value;
-//TMPH012 				BalanceQuotaWarning.BalanceWarning( this );
+				BalanceQuotaWarning.BalanceWarning( this );
 			}
 
 			public bool AddEmailForAuthentification( string email, string guid, DateTime expireDate )

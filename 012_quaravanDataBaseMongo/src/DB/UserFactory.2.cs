@@ -284,7 +284,7 @@ namespace quaravan.DataBase.Mongo.DB
                     // list queries sort on it first and on name second.
                     user["name_sort"] = name.ToLower();
                     user["name_short"] = GenerateNameShort(name);
-                    // Every user made here starts as a Device account.
+                    // Every user made here starts as a Balance account.
                     user["acc_type"] = UserAccType.Balance.ToString();
                     user["created"] = DateTime.Now;
                     user["creator_type"] = creatorType.ToString();
@@ -339,7 +339,7 @@ namespace quaravan.DataBase.Mongo.DB
             Logger.General("Delete", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 713).Info(null, string.Format("{0} users deleted: '{1}'", oids.Count, string.Join("', '", list.ToArray())), Array.Empty<object>());
             // Runs only after a successful remove. The copy cleanup in RemoveMultiUserCopies calls
             // back into Delete, so deleting a template also deletes its copies.
-//TMPH012             Remover.DeleteUsers(execUser, oids);
+            Remover.DeleteUsers(execUser, oids);
             return writeConcernResult.DocumentsAffected;
         }
 

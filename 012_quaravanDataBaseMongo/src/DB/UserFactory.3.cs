@@ -301,7 +301,7 @@ namespace quaravan.DataBase.Mongo.DB
             updates.Add("balance.has_already_warned", false);
             updates.Add("balance.warn_limit", value);
             long changes = this.MultipleUpdate(execUser, oids, updates);
-//TMPH012             BalanceQuotaWarning.BalanceWarning(oids);
+            BalanceQuotaWarning.BalanceWarning(oids);
             return changes;
 
         }
@@ -547,7 +547,7 @@ namespace quaravan.DataBase.Mongo.DB
             // The balance warning is checked after the write so it uses the new balance; the reset
             // flag lets the users be warned again.
             long changes = this.MultipleUpdate(execUser, oids, updates);
-//TMPH012             BalanceQuotaWarning.BalanceWarning(oids);
+            BalanceQuotaWarning.BalanceWarning(oids);
             return changes;
         }
     }

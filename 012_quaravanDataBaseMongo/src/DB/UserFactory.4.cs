@@ -97,7 +97,7 @@ namespace quaravan.DataBase.Mongo.DB
             this.MultipleUpdate(execUser, oids, new Map<string, BsonValue> { { "balance.has_already_warned", false } });
             // Runs after the flag is cleared so users who dropped below the threshold are warned
             // afresh.
-//TMPH012             BalanceQuotaWarning.BalanceWarning(oids);
+            BalanceQuotaWarning.BalanceWarning(oids);
             return result.DocumentsAffected;
         }
 
