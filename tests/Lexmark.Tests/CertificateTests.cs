@@ -1,26 +1,32 @@
-using System.Security.Cryptography.X509Certificates;
+using System.IO;
+using Core.Tests;
+using quaravan.Core.App;
 using quaravan.Lexmark.Misc;
 using Xunit;
 
 namespace Lexmark.Tests
 {
+    [Collection("Config")]
     public class CertificateTests
     {
-        // The secured service makes its own server certificate, keeps it as PFX with an empty
-        // password in the configuration and reloads it from there (SslCertificate.CreateCertificate).
+        // The secured service makes its own server certificate once, keeps it as PFX in the
+        // configuration, reloads it from there on every start and offers the public part for download
+        // in the web directory.
         [Fact]
-        public void SelfSignedServerCertificateSurvivesTheStoredPfxRoundTrip()
+        public void ServerCertificateIsMadeOnceKeptInTheConfigurationAndPublished()
         {
-            var built = SslCertificateBuilder.Build("CN=127.0.0.1", "");
-            Assert.True(built.HasPrivateKey);
-            Assert.Equal("CN=127.0.0.1", built.Subject);
+            TestConfigFactory.Register();
+            Config.IpAddress = "127.0.0.1";
+            Directory.CreateDirectory(Application.WebDirectory);
 
-            var stored = built.Export(X509ContentType.Pfx, "");
-            var reloaded = new X509Certificate2(stored, "", X509KeyStorageFlags.Exportable);
+            var first = new SslCertificate().CreateCertificate();
+            Assert.True(first.HasPrivateKey);
+            Assert.Equal("CN=127.0.0.1", first.Subject);
+            Assert.NotNull(Config.LexmarkSslCertificate);
 
-            Assert.True(reloaded.HasPrivateKey);
-            Assert.Equal(built.Thumbprint, reloaded.Thumbprint);
-            Assert.True(reloaded.NotAfter > System.DateTime.Now);
+            var again = new SslCertificate().CreateCertificate();
+            Assert.Equal(first.Thumbprint, again.Thumbprint);
+            Assert.Contains("BEGIN CERTIFICATE", File.ReadAllText(Path.Combine(Application.WebDirectory, ApplicationInfo.Product.Name + "-lexmark.cer")));
         }
     }
 }

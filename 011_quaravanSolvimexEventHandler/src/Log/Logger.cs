@@ -24,7 +24,7 @@ namespace quaravan.Solvimex.EventHandler.Log
         {
             // Header line that contains the product name and the full version including its
             // extension.
-            return string.Format(" {0} version {1}{2}", "bririTo Solvimex event handler", Application.PackageVersion, Application.PackageVersionSuffix);
+            return string.Format(" {0} version {1}{2}", "bririTo Solvimex event handler", VersionInfo.Version, VersionInfo.VersionExt);
         }
         private Logger()
         {
