@@ -88,7 +88,7 @@ namespace quaravan.WebServer.Ewb
           }
         }
       }
-      else if (searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.Project)
+      else if (searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.ProjectDesc)
       {
         IProject project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(objectId));
         projectCount = project.SubprojectCount();
@@ -106,7 +106,7 @@ namespace quaravan.WebServer.Ewb
           return new EwbSelect().GetPage(request);
         }
       }
-      else if (searchMode == ProjectSearchMode.Subproject || searchMode == ProjectSearchMode.Subproject)
+      else if (searchMode == ProjectSearchMode.Subproject || searchMode == ProjectSearchMode.SubprojectDesc)
       {
         //save the last seletions
         session.Project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(projectObjectId)).Name;
@@ -206,14 +206,14 @@ namespace quaravan.WebServer.Ewb
       //prepare JSon with result
       JObject result = new JObject();
 
-      if (searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.Project)
+      if (searchMode == ProjectSearchMode.Project || searchMode == ProjectSearchMode.ProjectDesc)
       {
         //get logged user
         IUser user = DataBase.UserFactory.FindByOID(DataBase.Oid.Parse(userBsonId));
 
         //find projects
         long projectsTotal = 0;
-        List<IProject> projects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, search, true, page * perPage, perPage, searchMode == ProjectSearchMode.Project, out projectsTotal);
+        List<IProject> projects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, search, true, page * perPage, perPage, searchMode == ProjectSearchMode.ProjectDesc, ref projectsTotal);
 
         if (page == 0)
         {
@@ -264,13 +264,13 @@ namespace quaravan.WebServer.Ewb
           }
         }
       }
-      else if (searchMode == ProjectSearchMode.Subproject || searchMode == ProjectSearchMode.Subproject)
+      else if (searchMode == ProjectSearchMode.Subproject || searchMode == ProjectSearchMode.SubprojectDesc)
       {
         //find project
         List<ISubproject> subprojects = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(projectObjectId)).Subprojects;
 
         //sort by description
-        if (searchMode == ProjectSearchMode.Subproject)
+        if (searchMode == ProjectSearchMode.SubprojectDesc)
         {
           subprojects.Sort(delegate (ISubproject x, ISubproject y) {
             string xSort = x.Description == "" ? "zzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzz" : x.Description;
@@ -294,7 +294,7 @@ namespace quaravan.WebServer.Ewb
               }
             }
           }
-          else if (searchMode == ProjectSearchMode.Subproject)
+          else if (searchMode == ProjectSearchMode.SubprojectDesc)
           {
             Logger.General().Info(deviceIp, found_sb.Description.ToLower() + " --> " + search.ToLower());
             if (found_sb.Description.ToLower().StartsWith(search.ToLower()))

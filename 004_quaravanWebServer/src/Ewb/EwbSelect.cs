@@ -211,7 +211,7 @@ namespace quaravan.WebServer.Ewb
                     case EbxRightStatus.NoPermGroup:
                         page += Text.GetTextEwb("ewb.select.no_perm_group", language);
                         break;
-                    case EbxRightStatus.NoPermUser:
+                    case EbxRightStatus.NoPermGroupEntraId:
                         page += Text.GetTextEwb("ewb.select.no_perm_group_entra_id", language);
                         break;
                     case EbxRightStatus.NoPermDevice:

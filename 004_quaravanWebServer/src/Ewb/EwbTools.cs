@@ -930,7 +930,7 @@ namespace quaravan.WebServer.Ewb
 				ip = Config.DemoDeviceIp;
 			}
 
-			if (Config.DevelopmentModeSpecial.Count > 0 && Config.DevelopmentModeSpecial.Contains(ip))
+			if (Config.DevelopmentModeSpecial.Length > 0 && Config.DevelopmentModeSpecial.Contains(ip))
 			{
 				ip = "192.168.1.103";
 			}

@@ -358,7 +358,7 @@ namespace quaravan.WebServer.Ewb2
 								};
 								switch (setting.SettingType)
 								{
-									case Ewb2SettingType.String:
+									case Ewb2SettingType.Text:
 										commandJObject.Add(SPECIAL_RESPONSE_SETTING_VALUE, setting.SettingValue);
 										break;
 									case Ewb2SettingType.Int:
@@ -387,7 +387,7 @@ namespace quaravan.WebServer.Ewb2
 										}
 										commandJObject.Add(SPECIAL_RESPONSE_SETTING_VALUE, outFloat);
 										break;
-									case Ewb2SettingType.Array:
+									case Ewb2SettingType.List:
 										var arrayStrings = new List<string>();
 										// An empty value sends an extra command whose array is
 										// ["_"].

@@ -74,7 +74,7 @@ namespace quaravan.WebServer.Ewb2
                 ip = Config.DemoDeviceIp;
 
             // List of devices in test environment
-            if (Config.DevelopmentModeSpecial.Count > 0 && Config.DevelopmentModeSpecial.Contains(ip))
+            if (Config.DevelopmentModeSpecial.Length > 0 && Config.DevelopmentModeSpecial.Contains(ip))
                 ip = "192.168.1.103";
 
             if (Config.DevelopmentModeAC && ip == "192.168.1.41")

@@ -39,7 +39,7 @@ namespace quaravan.WebServer.HpPanel
       if( Config.DemoServer && !String.IsNullOrEmpty( Config.DemoDeviceIp ) ) {
         ip = Config.DemoDeviceIp;
       }
-      if( Config.DevelopmentModeSpecial.Count > 0 && Config.DevelopmentModeSpecial.Contains( ip ) ) {
+      if( Config.DevelopmentModeSpecial.Length > 0 && Config.DevelopmentModeSpecial.Contains( ip ) ) {
         ip = "192.168.1.107";
       }
       if( Config.DevelopmentModeAC && ip == "192.168.1.41" ) {
@@ -129,7 +129,6 @@ namespace quaravan.WebServer.HpPanel
           }
           switch( job.Status ) {
             case HpJobStatus.Ready:
-            case HpJobStatus.Ready:
               if( job.Type == HpJobType.PRINT ) {
                 jobJson.Add( "status", HpJobStatus.Ready.ToString() );
                 jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_transfer" ) );
@@ -155,7 +154,6 @@ namespace quaravan.WebServer.HpPanel
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_canceled" ) );
               break;
             case HpJobStatus.Printed:
-            case HpJobStatus.Error:
               jobJson.Add( "status", HpJobStatus.Printed.ToString() );
               jobJson.Add( "status_message", Text.GetTextEwb( "hp.panel.process_screen.status_finished" ) );
               break;

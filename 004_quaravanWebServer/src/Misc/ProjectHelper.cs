@@ -25,7 +25,7 @@ namespace quaravan.WebServer.Misc
             int skip = page * projectsPerPage;
 
             long foundProjects = 0;
-            long foundFavorites;
+            long foundFavorites = 0;
 
             List<IProject> userAndGlobalProjects;
             List<IProject> favoriteProjects;
@@ -34,11 +34,11 @@ namespace quaravan.WebServer.Misc
             {
                 // Get projects by this user aswell as global projects
                 userAndGlobalProjects = DataBase.ProjectFactory.GetUserAndGlobal(new List<OID>(), user.ProjectSettings.ProjectIds, searchQuery, true, skip, projectsPerPage,
-                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, out foundProjects);
+                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, ref foundProjects);
 
                 // Get favorites
                 favoriteProjects = DataBase.ProjectFactory.GetUserFavorites(user.ProjectSettings.FavoriteProjectIds, searchQuery, true, 0, 0,
-                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, out foundFavorites);
+                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, ref foundFavorites);
                 
                 // Create JSON
                 foreach (var project in userAndGlobalProjects)
@@ -67,7 +67,7 @@ namespace quaravan.WebServer.Misc
                 foundProjects = 0;
                 // Get favorites 
                 favoriteProjects = DataBase.ProjectFactory.GetUserFavorites(user.ProjectSettings.FavoriteProjectIds, searchQuery, true, skip, projectsPerPage,
-                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, out foundProjects);
+                    searchMode == ProjectSearchMode.ProjectDesc || searchMode == ProjectSearchMode.ProjectDesc, ref foundProjects);
 
                 // Create JSON
                 if (favoriteProjects.Count > 0)

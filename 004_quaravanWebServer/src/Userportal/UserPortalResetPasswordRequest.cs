@@ -62,14 +62,14 @@ namespace quaravan.WebServer.Userportal
                 {
                     try
                     {
-                        IMailTemplate mailTemplate = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.ResetPassword);
+                        IMailTemplate mailTemplate = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.template_userportal_reset_password);
                         // A template is used only when it exists and is enabled. Otherwise the
                         // localized text is formatted with {0} as full name and {1} as URL.
                         if (!(mailTemplate is null) && mailTemplate.IsEnabled)
                         {
                             message = mailTemplate.HtmlData;
                             message = Notification.ReplaceAllPlaceholders(message, user);
-                            message = PlaceholderReplacer.Replace(message, PlaceholderReplacer.EPlaceholder.Userportal_ResetPasswordUrl, resetUrl);
+                            message = PlaceholderReplacer.Replace(message, PlaceholderReplacer.EPlaceholder.PasswordResetUrl, resetUrl);
                             subject = mailTemplate.Subject;
                         }
                         else

@@ -372,7 +372,7 @@ namespace quaravan.WebServer.Userportal
             }
 
             long count = 0;
-            var projects = DataBase.ProjectFactory.GetUserAndGlobal(popupUser.ProjectSettings.FavoriteProjectIds, popupUser.ProjectSettings.ProjectIds, strSearch, true, (toSkip * nbProjectsPerPage), nbProjectsPerPage, (mode == ProjectSearchMode.ProjectDesc || mode == ProjectSearchMode.ProjectDesc), out count);
+            var projects = DataBase.ProjectFactory.GetUserAndGlobal(popupUser.ProjectSettings.FavoriteProjectIds, popupUser.ProjectSettings.ProjectIds, strSearch, true, (toSkip * nbProjectsPerPage), nbProjectsPerPage, (mode == ProjectSearchMode.ProjectDesc || mode == ProjectSearchMode.ProjectDesc), ref count);
 
             List<IProject> userFavProjects = new List<IProject>();
             if (mode == ProjectSearchMode.None || mode == ProjectSearchMode.Project || mode == ProjectSearchMode.ProjectDesc)
@@ -435,7 +435,7 @@ namespace quaravan.WebServer.Userportal
 
             long count = 0;
             List<ISubproject> subLis =
-                DataBase.ProjectFactory.GetSubprojectsByProjectOid(DataBase.Oid.Parse(projectId), searchSubproject, (page * nbSubprojectsPerPage), nbSubprojectsPerPage, false, out count);
+                DataBase.ProjectFactory.GetSubprojectsByProjectOid(DataBase.Oid.Parse(projectId), searchSubproject, (page * nbSubprojectsPerPage), nbSubprojectsPerPage, false, ref count);
 
             // Build JSON.
             var subArray = new JArray();

@@ -146,7 +146,6 @@ namespace quaravan.WebServer.Management.Ajax
         switch (device.Type)
         {
           case DeviceType.Ebx:
-          case DeviceType.Ebx:
           case DeviceType.Eb3:
             deviceType = "ebx";
             break;

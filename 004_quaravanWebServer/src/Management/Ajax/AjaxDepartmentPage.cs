@@ -357,7 +357,7 @@ internal sealed class AjaxDepartmentPage
                 if (department == null)
                 {
                     Logger.Management(nameof(DepartmentAddDepartment)).Info("[{0}] create new department '{1}'", execUser, name);
-                    department = DataBase.DepartmentFactory.Create(name, ToolBox.Misc.DepartmentType.NoDeptType, desc);
+                    department = DataBase.DepartmentFactory.Create(name, ToolBox.Misc.DepartmentType.Internal, desc);
                 }
                 else
                 {

@@ -251,9 +251,9 @@ namespace quaravan.WebServer.Management.Ajax
             // The blocked list holds every queue that is not instant-print available, so the
             // selection box can only offer instant-print queues.
             preparedArgs.Add("blockedOids", String.Join(",", nonInstantPrintQueueOids.Select(oid => oid.ToString())));
-            // forceOverride replaces any blockedOids the caller sent, and it changes the caller's
+            // overWriteOld replaces any blockedOids the caller sent, and it changes the caller's
             // args object itself.
-            args.Add(preparedArgs, forceOverride: true);
+            args.Add(preparedArgs, overWriteOld: true);
             return DataBase.QueueFactory.GetTemporaryInstantPrintQueuesForSelectionBox(new SelectionBoxParameters(args));
         }
 

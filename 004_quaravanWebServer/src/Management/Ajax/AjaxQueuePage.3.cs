@@ -156,7 +156,7 @@ namespace quaravan.WebServer.Management.Ajax
 								string status = string.Empty;
 								if (pullJob.PrintOrNull != null)
 								{
-									GetStatusAndStatusHintForJob(pullJob.PrintOrNull, isStartTimeAvailable: false, out status, out  _);
+									GetStatusAndStatusHintForJob(pullJob.PrintOrNull, isForJobTable: false, out status, out  _);
 								}
 								// A listed SNMP accounting status replaces the status taken from
 								// the print record. Any other value keeps the print-record status.
@@ -323,7 +323,7 @@ namespace quaravan.WebServer.Management.Ajax
 							{
 								props.Add("popup", Text.GetText("queue.box.job.props.popup.username_password_project", language));
 							}
-							else if (job.PopupType == PopupType.Speedbadge)
+							else if (job.PopupType == PopupType.Done)
 							{
 								props.Add("popup", Text.GetText("queue.box.job.props.popup.done", language));
 							}
@@ -359,7 +359,7 @@ namespace quaravan.WebServer.Management.Ajax
 						}
 						if (job.PrintOrNull != null)
 						{
-							GetStatusAndStatusHintForJob(job.PrintOrNull, isStartTimeAvailable: false, out var status, out var statusHint);
+							GetStatusAndStatusHintForJob(job.PrintOrNull, isForJobTable: false, out var status, out var statusHint);
 							props.Add("status", status);
 							props.Add("status_hint", statusHint);
 							if (job.PrintOrNull.Status == PrintJobStatus.Error)
@@ -542,7 +542,7 @@ namespace quaravan.WebServer.Management.Ajax
 						message += "<hr>";
 						foreach (IJob printJob in allEwbSinglePrintJobsForUser[deviceOid])
 						{
-							GetStatusAndStatusHintForJob(printJob.PrintOrNull, isStartTimeAvailable: false, out var status, out var _);
+							GetStatusAndStatusHintForJob(printJob.PrintOrNull, isForJobTable: false, out var status, out var _);
 							// Each listed job must have a print record. If one has none, the
 							// exception is caught and the whole request returns error JSON.
 							message = message + Text.GetText("queue.box.job.props.queue_position2") + " " + printJob.PrintOrNull.QueuePosition + ":";
@@ -599,7 +599,7 @@ namespace quaravan.WebServer.Management.Ajax
 							// request as error JSON. Devices handled before that point stay
 							// deleted and reset.
 							new JobRemover().DeleteJobs(device, new List<IJob> { deviceJobs[0] }, EcoReason.DeletedByPolicy);
-							DataBase.JobFactory.ResetEwbSinglePrint(device, user);
+							DataBase.JobFactory.ResetEwbSinglePrint(device, user, "management");
 							// The reset message names the device and the deleted job,
 							// HTML-encoded, with one paragraph per device.
 							message += $"{string.Format(Text.GetText("queue.box.job.props.single_print_reset_message"), HttpUtility.HtmlEncode(device.UniqueIdentifier), HttpUtility.HtmlEncode("[" + deviceJobs[0].JobId + "] " + deviceJobs[0].DocumentName))}<br><br>";

@@ -94,14 +94,14 @@ namespace quaravan.WebServer.Management.Ajax
                                     objToAdd.Add("oid", queue.Oid.ToString());
                                     objToAdd.Add("name", queue.Name);
 
-                                    foreach (var monitor in list_of_monitors)
+                                    foreach (var monitorOfList in list_of_monitors)
                                     {
-                                        if (monitor.Oid.Equals(queue.MonitorID))
+                                        if (monitorOfList.Oid.Equals(queue.MonitorID))
                                         {
                                             // Format arguments are {0} queue name, {1} monitor
                                             // host name and {2} monitor IP. If no monitor matches,
                                             // the entry carries only oid and name.
-                                            objToAdd.Add("hint", string.Format(Text.GetText("ebx.panel.queues.hint", Config.Language), queue.Name, monitor.HostName, monitor.IpAddress));
+                                            objToAdd.Add("hint", string.Format(Text.GetText("ebx.panel.queues.hint", Config.Language), queue.Name, monitorOfList.HostName, monitorOfList.IpAddress));
                                             break;
                                         }
                                     }

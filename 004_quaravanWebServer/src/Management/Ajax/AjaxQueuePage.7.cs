@@ -107,7 +107,7 @@ namespace quaravan.WebServer.Management.Ajax
         {
           // Only DirectSolvimex queues take a device here, and that device must itself be of type
           // Solvimex.
-          if (queue.Type == QueueType.EbxDirect)
+          if (queue.Type == QueueType.DirectSolvimex)
           {
             IDevice deviceById = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(stringValue2));
             if (deviceById != null && deviceById.Type == DeviceType.Ebx)
@@ -142,7 +142,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.EbxDirect)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.DirectSolvimex)
           {
             if (queue.DirectOrNull != null)
             {
@@ -158,7 +158,7 @@ namespace quaravan.WebServer.Management.Ajax
                   case QueueType.EbxDirect:
                     queue.DirectOrNull.RemoveFallbackQueue();
                     break;
-                  case QueueType.EbxDirect:
+                  case QueueType.DirectSolvimex:
                     foreach (IQueue ebxForSolvimexDevice in DataBase.QueueFactory.GetAllEbxForSolvimexDevice(queue.Oid))
                       ebxForSolvimexDevice.DirectOrNull.RemoveFallbackQueue();
                     break;
@@ -192,7 +192,7 @@ namespace quaravan.WebServer.Management.Ajax
                     case QueueType.EbxDirect:
                       queue.DirectOrNull.FallbackQueueID = vqueue.Oid;
                       break;
-                    case QueueType.EbxDirect:
+                    case QueueType.DirectSolvimex:
                       foreach (IQueue ebxForSolvimexDevice in DataBase.QueueFactory.GetAllEbxForSolvimexDevice(queue.Oid))
                         ebxForSolvimexDevice.DirectOrNull.FallbackQueueID = vqueue.Oid;
                       break;
@@ -234,7 +234,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue1) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue1))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.EbxDirect)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.DirectSolvimex)
           {
             if (queue.DirectOrNull != null)
             {
@@ -348,11 +348,10 @@ namespace quaravan.WebServer.Management.Ajax
             switch (queue.Type)
             {
               case QueueType.Virtual:
-              case QueueType.Virtual:
                 Logger.General(nameof (QueueDoBatchMoveToQueue), SourceFile, 2174).Info(1, " MoveTo virtual queue ");
                 num = DataBase.JobFactory.MultipleJobsMove(this.execUser, jobOidsForBatch, queue);
                 break;
-              case QueueType.EbxDirect:
+              case QueueType.DirectSolvimex:
                 bool keep = args.GetBool("keep", false);
                 // The device comes from the queue's TargetDeviceID. Without it, the whole batch
                 // stops before any job is touched.

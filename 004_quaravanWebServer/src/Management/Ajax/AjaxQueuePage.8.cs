@@ -327,7 +327,7 @@ namespace quaravan.WebServer.Management.Ajax
 									user = user2;
 								}
 							}
-							DataBase.RecordFactory.Create(user, recordData, RecordType.EternalOwl);
+							DataBase.RecordFactory.Create(user, recordData, RecordType.Eco);
 						}
 						// Cancel and delete happen even when no user was found, so such jobs leave
 						// no accounting record.
@@ -733,7 +733,7 @@ namespace quaravan.WebServer.Management.Ajax
 					}
 					break;
 				}
-				case PrintJobStatus.Printed:
+				case PrintJobStatus.Ready:
 				{
 					bool flag6 = isForJobTable;
 					if (flag6)

@@ -501,7 +501,7 @@ namespace quaravan.WebServer.Management.Ajax
                         // skipped before that check is made.
                         foreach (var pair in MailTemplateHelper.GetAllMailTemplatesForProduct(ApplicationInfo.Product.Name))
                         {
-                            if (pair.Key == MailTemplateHelper.EMailTemplateContext.Invalid) continue;
+                            if (pair.Key == MailTemplateHelper.EMailTemplateContext.Unknown) continue;
                             // check if template context is valid
                             if (!DataBase.MailTemplateFactory.IsValidMailTemplateContext(pair.Key))
                             {
@@ -1181,7 +1181,7 @@ namespace quaravan.WebServer.Management.Ajax
                             {
                                 var mfps = new JArray();
                                 var ics = new JArray();
-                                foreach (var m in DeviceFactory.GetAllForTypes(new List<DeviceType>() { DeviceType.ePeripheral }))
+                                foreach (var m in DeviceFactory.GetAllForTypes(new List<DeviceType>() { DeviceType.Hp }))
                                 {
                                     // Local-login devices are listed as MFP licences. Every other
                                     // login type is listed under the SmartOne it points to. If
@@ -1226,14 +1226,14 @@ namespace quaravan.WebServer.Management.Ajax
                             {
                                 // The device types depend on CloudMode: eBox and eBoxJava when it
                                 // is off, eBoxCloud when it is on.
-                                var ebxs = from ebx in DeviceFactory.GetAllForTypes(!App.Config.CloudMode ? new List<DeviceType>() { DeviceType.Ebx, DeviceType.eBoxJava } : new List<DeviceType>() { DeviceType.EbCloud })
+                                var ebxs = from ebx in DeviceFactory.GetAllForTypes(!App.Config.CloudMode ? new List<DeviceType>() { DeviceType.Ebx, DeviceType.Eb3 } : new List<DeviceType>() { DeviceType.EbCloud })
                                            select new JObject()
                                            {
                                                { "oid", ebx.Oid.ToString() }, { "name", ebx.UniqueIdentifier + (string.IsNullOrEmpty(ebx.Description) ? "" : "/" + ebx.Description) }, { "license", ebx.License }
                                            };
                                 buffer.Add("lic_ebxs", new JArray(ebxs));
 
-                                var esfs = from esf in DeviceFactory.GetAllForType(DeviceType.eControl)
+                                var esfs = from esf in DeviceFactory.GetAllForType(DeviceType.Esf)
                                            select new JObject()
                                            {
                                                { "oid", esf.Oid.ToString() }, { "name", esf.UniqueIdentifier + (string.IsNullOrEmpty(esf.Description) ? "" : "/" + esf.Description) }, { "license", esf.License }

@@ -122,7 +122,7 @@ namespace quaravan.WebServer.Userportal.Ajax
                         entry.Add("data_hint", Text.GetText("userportal.printers.column.type.hint.virtual", serverLanguage));
                         break;
 
-                    case QueueType.Virtual:
+                    case QueueType.EbxDirect:
                         entry.Add("type", "ebx");
                         entry.Add("data_hint", Text.GetText("userportal.printers.column.type.hint.ebx", serverLanguage));
                         break;

@@ -136,7 +136,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 
 								var smtp = new Smtp();
 
-								var template = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.SelfRegistration);
+								var template = DataBase.MailTemplateFactory.FindByContext(MailTemplateHelper.EMailTemplateContext.template_userportal_complete_registration);
 
 								// An enabled template takes precedence, and in that case msg is
 								// not sent.
@@ -145,14 +145,14 @@ namespace quaravan.WebServer.Userportal.Ajax
 									var mailHtml = template.HtmlData;
 
 									mailHtml = PlaceholderReplacer.ReplaceDefaultPlaceholder(mailHtml);
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSenderFullName,System.Net.WebUtility.HtmlEncode(newUser.Fullname));
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSelfRegURLInternal,urlIntern);
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSelfRegURLExternal,urlExtern);
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSenderUserLoginName,System.Net.WebUtility.HtmlEncode(newUser.Name));
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSenderUserAliases,System.Net.WebUtility.HtmlEncode(string.Join(", ",newUser.Aliases)));
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSenderUserDepartmentName,System.Net.WebUtility.HtmlEncode(newUser.DepartmentName));
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSenderUserPrimaryEmail,System.Net.WebUtility.HtmlEncode(newUser.PrimaryEmail));
-									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailSenderUserAccountBalance,new CurrencyBuilder().Create(newUser.Balance.Value,Config.CurrencyFormatUsage, true));
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.FullnameDefault,System.Net.WebUtility.HtmlEncode(newUser.Fullname));
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.InternalLink,urlIntern);
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.ExternalLink,urlExtern);
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.UsernameDefault,System.Net.WebUtility.HtmlEncode(newUser.Name));
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.Aliases,System.Net.WebUtility.HtmlEncode(string.Join(", ",newUser.Aliases)));
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.Department,System.Net.WebUtility.HtmlEncode(newUser.DepartmentName));
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.MailTo,System.Net.WebUtility.HtmlEncode(newUser.PrimaryEmail));
+									mailHtml = PlaceholderReplacer.Replace(mailHtml,PlaceholderReplacer.EPlaceholder.Balance,new CurrencyBuilder().Create(newUser.Balance.Value,Config.CurrencyFormatUsage, true));
 
 
 									smtp.SendEmail(Config.EmailFrom, template.Subject, mailHtml, new []{email});

@@ -174,8 +174,8 @@ namespace quaravan.WebServer.Userportal.Ajax
 							var calcPriceBw = 0;
 							var calcPriceMulti = 0;
 							if (isDeviceQueue && targetDevice != null) {
-								calcPriceColor = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), job.RenderMode, job.Color, job.Pages, job.PagesBw, job.PagesColor);
-								calcPriceBw = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), null, false, job.Pages);
+								calcPriceColor = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), job.RenderMode, job.Color, job.Pages, job.PagesBw, job.PagesColor, job.Copies);
+								calcPriceBw = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), null, false, job.Pages, job.Pages, 0, job.Copies);
 							} else if (!isDeviceQueue && targetQueue != null) {
 								if (Core.App.Application.CSProduct == CSProduct.TALLEZO) {
 									var priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault (targetQueue);
@@ -518,7 +518,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 								if (q != null) {
 									queueName = q.Name;
 								}
-								Notification.SendEmailNotification (notification, MailTemplateHelper.EMailTemplateContext.TeamprintStart, user.Name, newUser.Name, job, queueName, job.PopupType.ToString ());
+								Notification.SendEmailNotification (notification, MailTemplateHelper.EMailTemplateContext.template_userportal_change_user_for_job, user.Name, newUser.Name, job, queueName, job.PopupType.ToString ());
 							}
 						} catch (Exception ex) {
 							// Keine handlingspflichtigen Fehler
