@@ -1128,7 +1128,7 @@ namespace quaravan.Core.PrinterManager
 
                             Logger.General().Info(job.JobId, "AndPrintEbxDirect");
 
-                            if (device.Type != DeviceType.None)
+                            if (device.Type != DeviceType.EbCloud)
                             {
                                 new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);
                             }
@@ -1211,7 +1211,7 @@ namespace quaravan.Core.PrinterManager
                         jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user2, device, job2, queue);
                         if (jobCheckerResult.Reason == JobErrorReason.Ok)
                         {
-                            if (device.Type != DeviceType.None)
+                            if (device.Type != DeviceType.EbCloud)
                             {
                                 new LoginInitProcess().ProcessAtNewJob(device, user2, user2.Name);
                             }
@@ -1227,7 +1227,7 @@ namespace quaravan.Core.PrinterManager
                     jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device, job, queue);
                     if (jobCheckerResult.Reason == JobErrorReason.Ok)
                     {
-                        if (device.Type != DeviceType.None)
+                        if (device.Type != DeviceType.EbCloud)
                         {
                             new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);
                         }
@@ -1288,7 +1288,7 @@ namespace quaravan.Core.PrinterManager
                     JobCheckerResult jobCheckerResult3 = new JobChecker().CheckInstantPrintJobAndHandleError(user3, device, job3, queue);
                     if (jobCheckerResult3.Reason == JobErrorReason.Ok)
                     {
-                        if (device.Type != DeviceType.None)
+                        if (device.Type != DeviceType.EbCloud)
                         {
                             new LoginInitProcess().ProcessAtNewJob(device, user3, user3.Name);
                         }
@@ -1368,7 +1368,7 @@ namespace quaravan.Core.PrinterManager
                                         {
                                             switch (request.Status)
                                             {
-                                                case PrintJobStatus.Transfer:
+                                                case PrintJobStatus.Warning:
                                                     hpJob.Status = HpJobStatus.Transfer;
                                                     break;
                                                 case PrintJobStatus.Error:

@@ -174,7 +174,7 @@ namespace quaravan.Core.Util
                     // This runs for limited and full records alike, because the early return comes
                     // after it. Jobs created by the cloud and jobs of size 0 get no size on the
                     // record.
-                    if (Config.CloudMode && recordData.CreatorType != CreatorType.Cloud && recordData.JobSize != 0)
+                    if (Config.CloudMode && recordData.CreatorType != CreatorType.CLIENT_SERVICE && recordData.JobSize != 0)
                     {
                         record.DownloadJobSize = recordData.JobSize;
                         if (recordData.AddUploadJobSize)

@@ -101,9 +101,9 @@ namespace quaravan.Core.Util
                 // accept trap accounting for mfp device
                 //do nothing --> go on
             }
-            else if (device.Type == DeviceType.Ebx || device.Type == DeviceType.Sharp)
+            else if (device.Type == DeviceType.Ebx || device.Type == DeviceType.Eb3)
             {
-                // Ebx and Sharp devices are only accounted when this option is set; otherwise the
+                // Ebx and Eb3 devices are only accounted when this option is set; otherwise the
                 // trap is dropped with a warning event.
                 if (!Config.TrapAccountingForEbx) 
                 {
@@ -115,7 +115,7 @@ namespace quaravan.Core.Util
 
             // Rejects every other device type, since those passed through both branches above
             // without a check.
-            if (device.Type != DeviceType.SOLVIMEXGENERIC && device.Type != DeviceType.Ebx && device.Type != DeviceType.Sharp)
+            if (device.Type != DeviceType.SOLVIMEXGENERIC && device.Type != DeviceType.Ebx && device.Type != DeviceType.Eb3)
             {
                 Logger.General().Error(ip, "Received trap for device '{0}' with unknown deviceType. Skipping this trap.", ip);
                 return;
