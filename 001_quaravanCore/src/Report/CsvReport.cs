@@ -159,7 +159,7 @@ namespace quaravan.Core.Report
             string userDevice = string.Empty;
             string userProject = string.Empty;
 
-            RecordType type = RecordType.Invalid;
+            RecordType type = RecordType.Unknown;
             bool? hasColorPages = null;
 
             int cost = 0;
@@ -193,9 +193,9 @@ namespace quaravan.Core.Report
                     userProject = (String.IsNullOrEmpty(userProject) || userProject == proj) ? proj : diffVariuousInfo;
                 }
 
-                // RecordType.Invalid stands both for "nothing seen yet" and for "mixed". The Type
+                // RecordType.Unknown stands both for "nothing seen yet" and for "mixed". The Type
                 // column prints the "different" text whenever the value is Invalid.
-                type = (type == RecordType.Invalid || type == record.Type) ? record.Type : RecordType.Invalid;
+                type = (type == RecordType.Unknown || type == record.Type) ? record.Type : RecordType.Unknown;
                 // A null hasColorPages stands both for "unset" and for "mixed". The Color column
                 // prints the "different" text for null.
                 hasColorPages = (hasColorPages == null || hasColorPages == record.HasColorPages) ? (bool?)record.HasColorPages : null;
@@ -203,8 +203,8 @@ namespace quaravan.Core.Report
                 cost += record.Cost;
                 pagesTotal += GetPageCount(record, ColorType.All);
                 pagesColor += GetPageCount(record, ColorType.Color);
-                pagesBW += GetPageCount(record, ColorType.Bw);
-                pagesGray += GetPageCount(record, ColorType.Gray);
+                pagesBW += GetPageCount(record, ColorType.Mono);
+                pagesGray += GetPageCount(record, ColorType.ErasableBlue);
                 downloadJobSize += record.DownloadJobSize;
                 uploadJobSize += record.UploadJobSize;
             }
@@ -215,21 +215,21 @@ namespace quaravan.Core.Report
             {
                 switch (field)
                 {
-                    case ReportField.Fullname:
+                    case ReportField.Username:
                         // The full name is looked up by user name. When userName holds the
                         // "different" text, the lookup fails and that text is printed as it is.
                         result.AppendFormat(FORMAT, EscapeCsvValue(userFullnames.ContainsKey(userName) ? userFullnames[userName] : userName));
                         break;
-                    case ReportField.Username:
+                    case ReportField.LoginName:
                         result.AppendFormat(FORMAT, EscapeCsvValue(userName));
                         break;
-                    case ReportField.UserPrincipalName:
+                    case ReportField.UserLoginName:
                         result.AppendFormat(FORMAT, EscapeCsvValue(userPrincipalName));
                         break;
-                    case ReportField.Email:
+                    case ReportField.UserEmail:
                         result.AppendFormat(FORMAT, EscapeCsvValue(userMail));
                         break;
-                    case ReportField.PIN:
+                    case ReportField.UserPin:
                         result.AppendFormat(FORMAT, EscapeCsvValue(userPin));
                         break;
                     case ReportField.Department:
@@ -241,16 +241,16 @@ namespace quaravan.Core.Report
                     case ReportField.Project:
                         result.AppendFormat(FORMAT, EscapeCsvValue(userProject));
                         break;
-                    case ReportField.Type:
-                        result.AppendFormat(FORMAT, type == RecordType.Invalid ? diffVariuousInfo : Text.GetText("report.group.type." + type.ToString().ToLower(), language));
+                    case ReportField.RecordType:
+                        result.AppendFormat(FORMAT, type == RecordType.Unknown ? diffVariuousInfo : Text.GetText("report.group.type." + type.ToString().ToLower(), language));
                         break;
-                    case ReportField.Color:
+                    case ReportField.JobColorType:
                         result.AppendFormat(FORMAT, !hasColorPages.HasValue ? diffVariuousInfo : Text.GetText("report.group.color." + hasColorPages.ToString().ToLower(), language));
                         break;
                     case ReportField.Cost:
                         result.AppendFormat(FORMAT, new CurrencyBuilder().Create(cost, currencyFormatUsage, false));
                         break;
-                    case ReportField.Prints:
+                    case ReportField.JobsCount:
                         result.AppendFormat(FORMAT, records.Count());
                         break;
                     case ReportField.PagesTotal:
@@ -259,16 +259,16 @@ namespace quaravan.Core.Report
                     case ReportField.PagesColor:
                         result.AppendFormat(FORMAT, pagesColor);
                         break;
-                    case ReportField.PagesBlackwhite:
+                    case ReportField.PagesMono:
                         result.AppendFormat(FORMAT, pagesBW);
                         break;
-                    case ReportField.PagesGray:
+                    case ReportField.ErasableBlue:
                         result.AppendFormat(FORMAT, pagesGray);
                         break;
-                    case ReportField.JobSizeDownload:
+                    case ReportField.DownloadJobSize:
                         result.AppendFormat(FORMAT, downloadJobSize);
                         break;
-                    case ReportField.JobSizeUpload:
+                    case ReportField.UploadJobSize:
                         result.AppendFormat(FORMAT, uploadJobSize);
                         break;
                     default:
@@ -304,26 +304,26 @@ namespace quaravan.Core.Report
 
             var reportFields = new List<EcoReportField>();
 
-            reportFields.Add(EcoReportField.Users);
-            reportFields.Add(EcoReportField.JobsTotal);
-            reportFields.Add(EcoReportField.JobsColor);
-            reportFields.Add(EcoReportField.JobsBlackWhite);
+            reportFields.Add(EcoReportField.JobsCount);
+            reportFields.Add(EcoReportField.PagesTotal);
+            reportFields.Add(EcoReportField.PagesMono);
+            reportFields.Add(EcoReportField.PagesColor);
             // The gray-jobs and color-duplex rows are added only under one specific product name,
             // so the number of rows in this report depends on the product.
             if (ApplicationInfo.Product.Name == "bririTo")
             {
-                reportFields.Add(EcoReportField.JobsGray);
+                reportFields.Add(EcoReportField.ErasableBlue);
             }
-            reportFields.Add(EcoReportField.JobsDuplex);
-            reportFields.Add(EcoReportField.JobsGrayDuplex);
+            reportFields.Add(EcoReportField.SimplexBW);
+            reportFields.Add(EcoReportField.SimplexColor);
             if (ApplicationInfo.Product.Name == "bririTo")
             {
-                reportFields.Add(EcoReportField.JobsColorDuplex);
+                reportFields.Add(EcoReportField.SimplexEB);
             }
-            reportFields.Add(EcoReportField.JobsBlackWhiteDuplex);
-            reportFields.Add(EcoReportField.JobsReprinted);
-            reportFields.Add(EcoReportField.JobsQueue);
-            reportFields.Add(EcoReportField.JobsQueueDuplex);
+            reportFields.Add(EcoReportField.DuplexMono);
+            reportFields.Add(EcoReportField.DuplexColor);
+            reportFields.Add(EcoReportField.Recycled);
+            reportFields.Add(EcoReportField.TotalSaved);
 
             var result = new StringBuilder();
 
@@ -348,7 +348,7 @@ namespace quaravan.Core.Report
         {
             string FORMAT = "\"{0}\"" + GetCsvReportDelimiter();
 
-            var colorModes = new List<RecordColorMode>() { RecordColorMode.CMY, RecordColorMode.CMYK, RecordColorMode.CMYcG};
+            var colorModes = new List<RecordColorMode>() { RecordColorMode.FullColor, RecordColorMode.TwinColor, RecordColorMode.MonoColor};
 
             int pagesColor = 0;
             int pagesBlackWhite = 0;
@@ -377,9 +377,9 @@ namespace quaravan.Core.Report
             {
                 if (record.Type == RecordType.Eco)
                 {
-                    // EcoReason is compared as text against the name of EcoReason.None, so any
+                    // EcoReason is compared as text against the name of EcoReason.Empty, so any
                     // other stored text counts as a page with a reason.
-                    if (record.EcoReason != EcoReason.None.ToString())
+                    if (record.EcoReason != EcoReason.Empty.ToString())
                     {
                         invalidTotal += record.EcoPages;
                     }
@@ -388,11 +388,11 @@ namespace quaravan.Core.Report
                         missingInvalidNoreason += record.EcoPages;
                     }
 
-                    ecoPagesBlackWhite += GetEcoPageCount(record, ColorType.Bw, false);
+                    ecoPagesBlackWhite += GetEcoPageCount(record, ColorType.Mono, false);
                     ecoPagesColor += GetEcoPageCount(record, ColorType.Color, false);
-                    ecoPagesGreyScale += GetEcoPageCount(record, ColorType.Gray, false);
+                    ecoPagesGreyScale += GetEcoPageCount(record, ColorType.ErasableBlue, false);
 
-                    ecoDuplexPagesBlackWhite += GetEcoPageCount(record, ColorType.Bw, true);
+                    ecoDuplexPagesBlackWhite += GetEcoPageCount(record, ColorType.Mono, true);
                     ecoDuplexPagesColor += GetEcoPageCount(record, ColorType.Color, true);
                 }
                 else
@@ -403,8 +403,8 @@ namespace quaravan.Core.Report
                     // Pages in the RGB mode are counted as neither color nor black/white. They go
                     // into pagesMissing on the next line, so color, b/w and missing add up to
                     // pagesTotal.
-                    pagesBlackWhite += record.Prints.Sum(print => (!colorModes.Contains(print.ColorMode) && print.ColorMode != RecordColorMode.RGB ) ? print.Pages : 0);
-                    pagesMissing += record.Prints.Sum(print => (print.ColorMode == RecordColorMode.RGB) ? print.Pages : 0);
+                    pagesBlackWhite += record.Prints.Sum(print => (!colorModes.Contains(print.ColorMode) && print.ColorMode != RecordColorMode.ErasableBlue ) ? print.Pages : 0);
+                    pagesMissing += record.Prints.Sum(print => (print.ColorMode == RecordColorMode.ErasableBlue) ? print.Pages : 0);
                 }
             }
 
@@ -438,51 +438,51 @@ namespace quaravan.Core.Report
 
             switch (field)
             {
-                case EcoReportField.JobsGray:
+                case EcoReportField.ErasableBlue:
                     result.AppendFormat(FORMAT, pagesMissing);
                     result.AppendFormat(FORMAT, percentMissing.ToString() + "%");
                     break;
-                case EcoReportField.JobsTotal:
+                case EcoReportField.PagesTotal:
                     result.AppendFormat(FORMAT, pagesTotal);
                     result.AppendFormat(FORMAT, " ");
                     break;
-                case EcoReportField.JobsGrayDuplex:
+                case EcoReportField.SimplexColor:
                     result.AppendFormat(FORMAT, ecoPagesColor);
                     result.AppendFormat(FORMAT, ecoPercentColor.ToString() + "%");
                     break;
-                case EcoReportField.JobsColorDuplex:
+                case EcoReportField.SimplexEB:
                     result.AppendFormat(FORMAT, ecoPagesGreyScale);
                     result.AppendFormat(FORMAT, ecoPercentGreyScale.ToString() + "%");
                     break;
-                case EcoReportField.Users:
+                case EcoReportField.JobsCount:
                     result.AppendFormat(FORMAT, records.Count());
                     result.AppendFormat(FORMAT, " ");
                     break;
-                case EcoReportField.JobsBlackWhite:
+                case EcoReportField.PagesColor:
                     result.AppendFormat(FORMAT, pagesColor);
                     result.AppendFormat(FORMAT, percentColor.ToString() + "%");
                     break;
-                case EcoReportField.JobsDuplex:
+                case EcoReportField.SimplexBW:
                     result.AppendFormat(FORMAT, ecoPagesBlackWhite);
                     result.AppendFormat(FORMAT, ecoPercentBlackWhite.ToString() + "%");
                     break;
-                case EcoReportField.JobsColor:
+                case EcoReportField.PagesMono:
                     result.AppendFormat(FORMAT, pagesBlackWhite);
                     result.AppendFormat(FORMAT, percentBlackWhite.ToString() + "%");
                     break;
-                case EcoReportField.JobsBlackWhiteDuplex:
+                case EcoReportField.DuplexMono:
                     result.AppendFormat(FORMAT, ecoDuplexPagesBlackWhite);
                     result.AppendFormat(FORMAT, ecoDuplexPercentBlackWhite.ToString() + "%");
                     break;
-                case EcoReportField.JobsReprinted:
+                case EcoReportField.DuplexColor:
                     result.AppendFormat(FORMAT, ecoDuplexPagesColor);
                     result.AppendFormat(FORMAT, ecoDuplexPercentColor.ToString() + "%");
                     break;
-                case EcoReportField.JobsQueue:
+                case EcoReportField.Recycled:
                     result.AppendFormat(FORMAT, missingInvalidNoreason);
                     result.AppendFormat(FORMAT, percentNoreason.ToString() + "%");
                     break;
-                case EcoReportField.JobsQueueDuplex:
+                case EcoReportField.TotalSaved:
                     result.AppendFormat(FORMAT, invalidTotal);
                     result.AppendFormat(FORMAT, percentInvalid.ToString() + "%");
                     break;
@@ -502,21 +502,21 @@ namespace quaravan.Core.Report
 
             List<BalanceReportField> reportFields = new List<BalanceReportField>();
 
-            reportFields.Add(BalanceReportField.Fullname);
+            reportFields.Add(BalanceReportField.Username);
             reportFields.Add(BalanceReportField.Department);
-            reportFields.Add(BalanceReportField.AccountingType);
+            reportFields.Add(BalanceReportField.Balance);
             // The Limit column is left out in cloud mode. Header and rows are both built from this
             // one list, so they stay aligned either way.
             if (!Config.CloudMode)
             {
-                reportFields.Add(BalanceReportField.Limit);
+                reportFields.Add(BalanceReportField.LowBalance);
             }
-            reportFields.Add(BalanceReportField.QuotaTotal);
-            reportFields.Add(BalanceReportField.QuotaColor);
-            reportFields.Add(BalanceReportField.QuotaPrint);
-            reportFields.Add(BalanceReportField.QuotaCopy);
-            reportFields.Add(BalanceReportField.QuotaScan);
-            reportFields.Add(BalanceReportField.QuotaFax);
+            reportFields.Add(BalanceReportField.TotalQuota);
+            reportFields.Add(BalanceReportField.ColorQuota);
+            reportFields.Add(BalanceReportField.PrintQuota);
+            reportFields.Add(BalanceReportField.CopyQuota);
+            reportFields.Add(BalanceReportField.ScanQuota);
+            reportFields.Add(BalanceReportField.FaxQuota);
 
             var result = new StringBuilder();
 
@@ -576,17 +576,17 @@ namespace quaravan.Core.Report
             //Balance and Quota
             switch (user.AccountingType)
             {
-                case UserAccType.Null:
+                case UserAccType.None:
                     {
                         accountingValue = accountingNone;
                         break;
                     }
-                case UserAccType.Default:
+                case UserAccType.Protocol:
                     {
                         accountingValue = accountingDefaultProtocol;
                         break;
                     }
-                case UserAccType.Credit:
+                case UserAccType.Balance:
                     {
                         accountingValue = new CurrencyBuilder().Create(user.Balance.Value, currencyFormatUsage, false);
                         accountingLimit = new CurrencyBuilder().Create(user.Balance.Limit, currencyFormatUsage, false);
@@ -605,7 +605,7 @@ namespace quaravan.Core.Report
                         quotaFax = ConvertToString(user.Quota.Fax);
                         break;
                     }
-                case UserAccType.QuotaCredit:
+                case UserAccType.QuotaAndBalance:
                     {
                         accountingValue = new CurrencyBuilder().Create(user.Balance.Value, currencyFormatUsage, false);
                         accountingLimit = new CurrencyBuilder().Create(user.Balance.Limit, currencyFormatUsage, false);
@@ -620,34 +620,34 @@ namespace quaravan.Core.Report
             {
                 switch (field)
                 {
-                    case BalanceReportField.Fullname:
+                    case BalanceReportField.Username:
                         result.AppendFormat(FORMAT, EscapeCsvValue(fullname));
                         break;
                     case BalanceReportField.Department:
                         result.AppendFormat(FORMAT, EscapeCsvValue(department));
                         break;
-                    case BalanceReportField.AccountingType:
+                    case BalanceReportField.Balance:
                         result.AppendFormat(FORMAT, accountingValue);
                         break;
-                    case BalanceReportField.Limit:
+                    case BalanceReportField.LowBalance:
                         result.AppendFormat(FORMAT, accountingLimit);
                         break;
-                    case BalanceReportField.QuotaTotal:
+                    case BalanceReportField.TotalQuota:
                         result.AppendFormat(FORMAT, quotaTotal);
                         break;
-                    case BalanceReportField.QuotaColor:
+                    case BalanceReportField.ColorQuota:
                         result.AppendFormat(FORMAT, quotaColor);
                         break;
-                    case BalanceReportField.QuotaPrint:
+                    case BalanceReportField.PrintQuota:
                         result.AppendFormat(FORMAT, quotaPrint);
                         break;
-                    case BalanceReportField.QuotaCopy:
+                    case BalanceReportField.CopyQuota:
                         result.AppendFormat(FORMAT, quotaCopy);
                         break;
-                    case BalanceReportField.QuotaScan:
+                    case BalanceReportField.ScanQuota:
                         result.AppendFormat(FORMAT, quotaScan);
                         break;
-                    case BalanceReportField.QuotaFax:
+                    case BalanceReportField.FaxQuota:
                         result.AppendFormat(FORMAT, quotaFax);
                         break;
                     default:
@@ -703,7 +703,7 @@ namespace quaravan.Core.Report
             List<ReportField> gr = new List<ReportField>() { report.GroupByThird, report.GroupBySecond, report.GroupByFirst };
             gr.ForEach(field =>
             {
-                if (field != ReportField.Invalid)
+                if (field != ReportField.Unused)
                     if (proVersion || field != ReportField.Project || ApplicationInfo.Product.Name == "MOPS")
                     {
                         if (reportFields.Contains(field))
@@ -745,19 +745,19 @@ namespace quaravan.Core.Report
                 {
                     switch (field)
                     {
-                        case ReportField.Fullname:
+                        case ReportField.Username:
                             row.AppendFormat(FORMAT, EscapeCsvValue(String.IsNullOrEmpty(record.UserFullname) ? record.UserName : record.UserFullname));
                             break;
-                        case ReportField.Username:
+                        case ReportField.LoginName:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.UserName));
                             break;
-                        case ReportField.UserPrincipalName:
+                        case ReportField.UserLoginName:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.UserPrincipalName));
                             break;
-                        case ReportField.Email:
+                        case ReportField.UserEmail:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.UserEmail));
                             break;
-                        case ReportField.PIN:
+                        case ReportField.UserPin:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.UserPin));
                             break;
                         case ReportField.Department:
@@ -766,7 +766,7 @@ namespace quaravan.Core.Report
                         case ReportField.Domain:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.DomainName));
                             break;
-                        case ReportField.Type:
+                        case ReportField.RecordType:
                             row.AppendFormat(FORMAT, Text.GetText("report.record.type." + record.Type.ToString().ToLower(), language));
                             break;
                         case ReportField.Device:
@@ -775,13 +775,13 @@ namespace quaravan.Core.Report
                         case ReportField.SendingHost:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.SendingHost));
                             break;
-                        case ReportField.DocumentName:
+                        case ReportField.DocName:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.DocumentName));
                             break;
                         case ReportField.Project:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.Project));
                             break;
-                        case ReportField.Projectsub:
+                        case ReportField.Subproject:
                             row.AppendFormat(FORMAT, EscapeCsvValue(record.Subproject));
                             break;
                         case ReportField.Cost:
@@ -796,10 +796,10 @@ namespace quaravan.Core.Report
                         case ReportField.PagesColor:
                             row.AppendFormat(FORMAT, GetPageCount(record, ColorType.Color));
                             break;
-                        case ReportField.PagesBlackwhite:
-                            row.AppendFormat(FORMAT, GetPageCount(record, ColorType.Bw));
+                        case ReportField.PagesMono:
+                            row.AppendFormat(FORMAT, GetPageCount(record, ColorType.Mono));
                             break;
-                        case ReportField.Details:
+                        case ReportField.JobDetails:
                             string details = "";
                             record.Prints.ForEach(print =>
                             {
@@ -810,16 +810,16 @@ namespace quaravan.Core.Report
                             });
                             row.AppendFormat(FORMAT, details);
                             break;
-                        case ReportField.Created:
+                        case ReportField.RecordTime:
                             row.AppendFormat(FORMAT, record.Created.ToString());
                             break;
-                        case ReportField.PagesGray:
-                            row.AppendFormat(FORMAT, GetPageCount(record, ColorType.Gray));
+                        case ReportField.ErasableBlue:
+                            row.AppendFormat(FORMAT, GetPageCount(record, ColorType.ErasableBlue));
                             break;
-                        case ReportField.JobSizeDownload:
+                        case ReportField.DownloadJobSize:
                             row.AppendFormat(FORMAT, record.DownloadJobSize);
                             break;
-                        case ReportField.JobSizeUpload:
+                        case ReportField.UploadJobSize:
                             row.AppendFormat(FORMAT, record.UploadJobSize);
                             break;
 

@@ -152,9 +152,9 @@ namespace quaravan.Core.Report
             // A sort name with no matching field sorts the output by start time. The raw sortBy is
             // still what the record query receives.
             ReportField sortedField = DataBase.RecordFactory.MatchRecordFieldToReportField(sortBy);
-            if (sortedField == ReportField.Nothing)
+            if (sortedField == ReportField.Unused)
             {
-                sortedField = ReportField.StartTime;
+                sortedField = ReportField.RecordTime;
             }
             messageLoggingSummary.Add(string.Format(" sorted by '{0}' > '{1}'", sortedField.ToString(), sort.ToString().ToLower()));
 
@@ -202,7 +202,7 @@ namespace quaravan.Core.Report
                 {
                     Logger.System("Generate").Info("ReportExtraLogging. GetRecordsForReport start");
                 }
-                List<IRecord> records = DataBase.RecordFactory.GetRecordsForReport(reportFilter, timespan, sortBy, sort);
+                List<IRecord> records = DataBase.RecordFactory.GetRecordsForReport(reportFilter, timespan, sortBy, sort, 0);
                 if (extraLogging)
                 {
                     Logger.System("Generate").Info("ReportExtraLogging. " + records.Count + " records found. GetRecordsForReport finished in " + stopwatch.ElapsedMilliseconds + " ms");
@@ -260,7 +260,7 @@ namespace quaravan.Core.Report
             adminFields = new List<ReportField>();
             if (reportFilter.ReportFields != null)
             {
-                adminFields = reportFilter.ReportFields.Where(x => !x.Equals(ReportField.Contract)).ToList();
+                adminFields = reportFilter.ReportFields.Where(x => !x.Equals(ReportField.Subproject)).ToList();
             }
             return report.CreateFile(title, captionSummary, App.Config.CloudMode ? adminFields : reportFilter.ReportFields, proVersion);
         }
@@ -284,7 +284,7 @@ namespace quaravan.Core.Report
             }
             foreach(var noField in noFields)
             {
-                if (noField == ReportField.Nothing)
+                if (noField == ReportField.Unused)
                 {
                     continue;
                 }

@@ -1,5 +1,6 @@
 using quaravan.Core.App;
 using quaravan.Core.DB;
+using quaravan.Core.Log;
 using quaravan.Core.Misc;
 using quaravan.ToolBox.Logger;
 using quaravan.ToolBox.Misc;
@@ -25,7 +26,7 @@ namespace quaravan.Core.Report
         private List<IRecord> records;
         private List<IUser> users;
         protected IReport report;
-        private ReportField sortBy = ReportField.Date;
+        private ReportField sortBy = ReportField.RecordTime;
         private bool desc;
         protected Lang language = Config.Language;
         protected bool currencyFormatUsage = Config.CurrencyFormatUsage;
@@ -147,17 +148,17 @@ namespace quaravan.Core.Report
         /// </summary>
         protected int GetPageCount(IRecord record, ColorType color)
         {
-            var colorModes = new List<RecordColorMode> { RecordColorMode.FullColor, RecordColorMode.IntelligentColorMode, RecordColorMode.HighlightColorMode };
+            var colorModes = new List<RecordColorMode> { RecordColorMode.FullColor, RecordColorMode.TwinColor, RecordColorMode.MonoColor };
 
             if (record.Type == RecordType.Scan)
             {
-                return (color == ColorType.ForceGrayscalePages || color == ColorType.ColorPages) ? 0 : record.ScanPages;
+                return (color == ColorType.ErasableBlue || color == ColorType.Color) ? 0 : record.ScanPages;
             }
             else if (record.Type == RecordType.Fax)
             {
-                return (color == ColorType.ForceGrayscalePages || color == ColorType.ColorPages) ? 0 : record.FaxPages;
+                return (color == ColorType.ErasableBlue || color == ColorType.Color) ? 0 : record.FaxPages;
             }
-            else if (record.Type == RecordType.Copying)
+            else if (record.Type == RecordType.Copy)
             {
                 return 0;
             }
@@ -166,17 +167,17 @@ namespace quaravan.Core.Report
             {
                 return record.Prints.Sum(print => print.Pages);
             }
-            else if (color == ColorType.ColorPages)
+            else if (color == ColorType.Color)
             {
                 return record.Prints.Sum(print => colorModes.Contains(print.ColorMode) ? print.Pages : 0);
             }
-            else if (color == ColorType.GrayscalePages)
+            else if (color == ColorType.Mono)
             {
-                return record.Prints.Sum(print => colorModes.Contains(print.ColorMode) || print.ColorMode == RecordColorMode.TrueGrayscale ? 0 : print.Pages);
+                return record.Prints.Sum(print => colorModes.Contains(print.ColorMode) || print.ColorMode == RecordColorMode.ErasableBlue ? 0 : print.Pages);
             }
-            else if (color == ColorType.ForceGrayscalePages)
+            else if (color == ColorType.ErasableBlue)
             {
-                return record.Prints.Sum(print => print.ColorMode == RecordColorMode.TrueGrayscale ? print.Pages : 0);
+                return record.Prints.Sum(print => print.ColorMode == RecordColorMode.ErasableBlue ? print.Pages : 0);
             }
             // Any other ColorType value counts as 0.
             return 0;
@@ -188,8 +189,8 @@ namespace quaravan.Core.Report
         /// </summary>
         protected int GetEcoPageCount(IRecord record, ColorType color, bool duplex)
         {
-            var colorModes = new List<RecordColorMode> { RecordColorMode.FullColor, RecordColorMode.IntelligentColorMode, RecordColorMode.HighlightColorMode };
-            if (record.Type == RecordType.Copying)
+            var colorModes = new List<RecordColorMode> { RecordColorMode.FullColor, RecordColorMode.TwinColor, RecordColorMode.MonoColor };
+            if (record.Type == RecordType.Copy)
             {
                 foreach (var print in record.Prints)
                 {
@@ -197,32 +198,32 @@ namespace quaravan.Core.Report
                     {
                         return record.EcoPages;
                     }
-                    else if (color == ColorType.ColorPages && !duplex)
+                    else if (color == ColorType.Color && !duplex)
                     {
                         return colorModes.Contains(print.ColorMode) && !print.Duplex ? print.Pages : 0;
                     }
-                    else if (color == ColorType.GrayscalePages && !duplex)
+                    else if (color == ColorType.Mono && !duplex)
                     {
 
-                        return !colorModes.Contains(print.ColorMode) && print.ColorMode != RecordColorMode.TrueGrayscale && !print.Duplex ? print.Pages : 0;
+                        return !colorModes.Contains(print.ColorMode) && print.ColorMode != RecordColorMode.ErasableBlue && !print.Duplex ? print.Pages : 0;
                     }
-                    else if (color == ColorType.ColorPages)
+                    else if (color == ColorType.Color)
                     {
                         // A matching duplex print of one page counts as 1; larger ones count as
                         // record.EcoPages. So Pages 1 gives 1, and Pages 4 gives EcoPages.
                         if (duplex) { return colorModes.Contains(print.ColorMode) && print.Duplex ? print.Pages == 1 ? 1 : record.EcoPages : 0; }
                     }
-                    else if (color == ColorType.GrayscalePages)
+                    else if (color == ColorType.Mono)
                     {
-                        if (duplex) { return !colorModes.Contains(print.ColorMode) && print.ColorMode != RecordColorMode.TrueGrayscale && print.Duplex ? print.Pages == 1 ? 1 : record.EcoPages : 0; }
+                        if (duplex) { return !colorModes.Contains(print.ColorMode) && print.ColorMode != RecordColorMode.ErasableBlue && print.Duplex ? print.Pages == 1 ? 1 : record.EcoPages : 0; }
                     }
-                    else if (color == ColorType.ForceGrayscalePages)
+                    else if (color == ColorType.ErasableBlue)
                     {
-                        if (duplex) { return print.ColorMode == RecordColorMode.TrueGrayscale && print.Duplex ? print.Pages == 1 ? 1 : record.EcoPages : 0; }
+                        if (duplex) { return print.ColorMode == RecordColorMode.ErasableBlue && print.Duplex ? print.Pages == 1 ? 1 : record.EcoPages : 0; }
                     }
-                    if (color == ColorType.ForceGrayscalePages && !duplex)
+                    if (color == ColorType.ErasableBlue && !duplex)
                     {
-                        return print.ColorMode == RecordColorMode.TrueGrayscale && !print.Duplex ? print.Pages : 0;
+                        return print.ColorMode == RecordColorMode.ErasableBlue && !print.Duplex ? print.Pages : 0;
                     }
                 }
             }
@@ -250,13 +251,13 @@ namespace quaravan.Core.Report
 
             foreach (var sortResult in GroupAndOrderBy(records, report.GroupByFirst))
             {
-                if (report.GroupBySecond != ReportField.Nothing)
+                if (report.GroupBySecond != ReportField.Unused)
                 {
                     foreach (var firstGroup in GroupAndOrderBy(sortResult.ToList(), report.GroupBySecond))
                     {
                         // A third grouping is applied only inside a second one; when GroupBySecond
                         // is Nothing, GroupByThird is ignored.
-                        if (report.GroupByThird != ReportField.Nothing)
+                        if (report.GroupByThird != ReportField.Unused)
                         {
                             foreach (var secondGroup in GroupAndOrderBy(firstGroup.ToList(), report.GroupByThird))
                             {
@@ -302,12 +303,12 @@ namespace quaravan.Core.Report
         {
             switch (field)
             {
-                case ReportField.UserName: return rec => rec.UserName;
+                case ReportField.LoginName: return rec => rec.UserName;
                 case ReportField.Department: return rec => rec.Department;
-                case ReportField.Printer: return rec => rec.Device;
+                case ReportField.Device: return rec => rec.Device;
                 case ReportField.Project: return rec => rec.Project;
-                case ReportField.Type: return rec => rec.Type.ToString();
-                case ReportField.ColorPages: return rec => rec.HasColorPages.ToString();
+                case ReportField.RecordType: return rec => rec.Type.ToString();
+                case ReportField.JobColorType: return rec => rec.HasColorPages.ToString();
                 default: return _ => string.Empty;
             }
         }
@@ -317,14 +318,14 @@ namespace quaravan.Core.Report
             switch (field)
             {
                 // Falls back to the raw user name when no full name is known.
-                case ReportField.UserName: return !userFullnames.ContainsKey(value) ? value : userFullnames[value];
+                case ReportField.LoginName: return !userFullnames.ContainsKey(value) ? value : userFullnames[value];
                 case ReportField.Department: return !string.IsNullOrEmpty(value) ? string.Format(Core.Misc.Text.GetTextReport("report.group.department", language), value) : Core.Misc.Text.GetTextReport("report.group.department.without", language);
-                case ReportField.Printer: return string.Format(Core.Misc.Text.GetTextReport("report.group.device", language), value);
+                case ReportField.Device: return string.Format(Core.Misc.Text.GetTextReport("report.group.device", language), value);
                 case ReportField.Project: return !string.IsNullOrEmpty(value) ? string.Format(Core.Misc.Text.GetTextReport("report.group.project", language), value) : Core.Misc.Text.GetTextReport("report.group.project.without", language);
                 // The key is lowercased to build the text key, so "Scan" becomes
                 // "report.group.type.scan" and "True" becomes "report.group.color.true".
-                case ReportField.Type: return Core.Misc.Text.GetTextReport("report.group.type." + value.ToLower(), language);
-                case ReportField.ColorPages: return Core.Misc.Text.GetTextReport("report.group.color." + value.ToLower(), language);
+                case ReportField.RecordType: return Core.Misc.Text.GetTextReport("report.group.type." + value.ToLower(), language);
+                case ReportField.JobColorType: return Core.Misc.Text.GetTextReport("report.group.color." + value.ToLower(), language);
                 default: return string.Empty;
             }
         }

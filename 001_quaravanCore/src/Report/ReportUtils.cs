@@ -17,13 +17,13 @@ namespace quaravan.Core.Report
             var fields = new List<ReportField>();
             if (report.Detailed)
             {
-                fields.Add(ReportField.Document);
+                fields.Add(ReportField.DocName);
                 if (proAccess)
                 {
                     fields.Add(ReportField.Cost);
                 }
-                fields.Add(ReportField.Pages);
-                fields.Add(ReportField.User);
+                fields.Add(ReportField.PagesTotal);
+                fields.Add(ReportField.LoginName);
                 fields.Add(ReportField.Device);
                 if (proAccess)
                 {
@@ -34,14 +34,14 @@ namespace quaravan.Core.Report
                         {
                             // Contract is only added outside cloud mode and only for two product
                             // names; Generate also strips it in cloud mode.
-                            fields.Add(ReportField.Contract);
+                            fields.Add(ReportField.Subproject);
                         }
                     }
                 }
-                fields.Add(ReportField.Function);
-                fields.Add(ReportField.Color);
+                fields.Add(ReportField.RecordType);
+                fields.Add(ReportField.JobColorType);
                 fields.Add(ReportField.Duplex);
-                if (Application.CSProduct == CSProduct.Operations)
+                if (Application.CSProduct == CSProduct.MOPS)
                 {
                     fields.Add(ReportField.UpApi);
                 }
@@ -52,7 +52,7 @@ namespace quaravan.Core.Report
                     fields.Add(ReportField.CostFactor);
                 }
                 fields.Add(ReportField.Queue);
-                fields.Add(ReportField.StartTime);
+                fields.Add(ReportField.RecordTime);
             }
             else
             {
@@ -62,14 +62,14 @@ namespace quaravan.Core.Report
                 {
                     fields.Add(report.GroupByFirst);
                 }
-                if (report.GroupBySecond != ReportField.Nothing)
+                if (report.GroupBySecond != ReportField.Unused)
                 {
                     if (proAccess || report.GroupBySecond != ReportField.Project)
                     {
                         fields.Add(report.GroupBySecond);
                     }
                 }
-                if (report.GroupByThird != ReportField.Nothing)
+                if (report.GroupByThird != ReportField.Unused)
                 {
                     if (proAccess || report.GroupByThird != ReportField.Project)
                     {
@@ -82,16 +82,16 @@ namespace quaravan.Core.Report
                     {
                         if (ApplicationInfo.Product.Name == "bririTo" || ApplicationInfo.Product.Name == "talleZo")
                         {
-                            fields.Add(ReportField.Contract);
+                            fields.Add(ReportField.Subproject);
                         }
                     }
                 }
                 // Summary always comes after the grouping and contract columns.
                 fields.Add(ReportField.Summary);
-                fields.Add(ReportField.Function);
-                fields.Add(ReportField.Color);
+                fields.Add(ReportField.RecordType);
+                fields.Add(ReportField.JobColorType);
                 fields.Add(ReportField.Duplex);
-                if (Application.CSProduct == CSProduct.Operations)
+                if (Application.CSProduct == CSProduct.MOPS)
                 {
                     fields.Add(ReportField.UpApi);
                 }

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using quaravan.Core.App;
+using quaravan.Core.DB;
+using quaravan.Core.DB.Stat;
+using quaravan.Core.Util;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace Core.Tests
+{
+    [Collection("Config")]
+    public class AccountingTests
+    {
+        static IDirectQueuePrice Price(int blackSimplex, int blackDuplex, int colorSimplex, int colorDuplex)
+        {
+            return new Fake<IDirectQueuePrice>().Set("BlackSimplex", blackSimplex).Set("BlackDuplex", blackDuplex)
+                .Set("ColorSimplex", colorSimplex).Set("ColorDuplex", colorDuplex).Object;
+        }
+
+        [Fact]
+        public void ADirectPrintIsPricedFromTheQueuesTableAndItsRecordChargesTheBalanceAndBooksTheSavedSheets()
+        {
+            TestConfigFactory.Register();
+            var prices = new SortedList<PaperFormat, IDirectQueuePrice> { { PaperFormat.A4, Price(5, 4, 20, 15) }, { PaperFormat.A3, Price(10, 8, 40, 30) } };
+            IDirectQueue direct = new Fake<IDirectQueue>().Set("Prices", prices).Object;
+            IQueue queue = new Fake<IQueue>().Set("Name", "floor-2").Set("DirectOrNull", direct).Object;
+            var calculator = new PriceCalculator();
+
+            // 3 black and 2 colour duplex pages on A3, 2 copies: (2*30 + 3*8) * 2.
+            Assert.Equal(168, calculator.GetDirectPrintPrice(queue, 5, 3, 2, 2, true, true, PaperFormat.A3));
+            // A format without its own price is charged at the A4 price: 4 colour simplex pages.
+            Assert.Equal(80, calculator.GetDirectPrintPrice(queue, 4, 0, 0, 1, true, false, PaperFormat.A5));
+            // A black-and-white printer charges a whole colour job at the black price.
+            IQueue bwQueue = new Fake<IQueue>().Set("Name", "bw").Set("DirectOrNull", new Fake<IDirectQueue>().Set("Prices", prices).Set("BwPrinter", true).Object).Object;
+            Assert.Equal(20, calculator.GetDirectPrintPrice(bwQueue, 4, 0, 0, 1, true, false, PaperFormat.A4));
+
+            int charged = 0;
+            IUser user = new Fake<IUser>().Set("Name", "anna").Set("AccountingType", UserAccType.Balance).Set("Quota", new quaravan.Core.Util.Checker.QuotaChecker.Quota())
+                .On("ReduceBalance", a => { charged += (int)a[0]; return null; }).Object;
+            IDevice device = new Fake<IDevice>().Set("Type", DeviceType.SOLVIMEXGENERIC).Set("UniqueIdentifier", "mfp-1")
+                .On("IsLicensedOrTrial", a => true).Object;
+            var records = new List<(RecordType type, int ecoPages, EcoReason reason)>();
+            SchedulerTests.Register(
+                ("statFactory", new Fake<IStatFactory>().Object),
+                ("departmentFactory", new Fake<IDepartmentFactory>().Object),
+                ("recordFactory", new Fake<IRecordFactory>().On("Create", a => { var d = (RecordData)a[1]; records.Add(((RecordType)a[2], d.EcoPages, d.Reason)); return null; }).Object));
+
+            var data = new RecordData
+            {
+                Cost = 168,
+                Copies = 2,
+                Prints = new List<RecordData.Print>
+                {
+                    new RecordData.Print { Pages = 3, Format = PaperFormat.A3, ColorMode = RecordColorMode.Monochrome, Duplex = true },
+                    new RecordData.Print { Pages = 2, Format = PaperFormat.A3, ColorMode = RecordColorMode.FullColor, Duplex = true },
+                },
+            };
+            new Accounting(user).RecordPrint(data, device, true);
+
+            Assert.Equal(168, charged);
+            Assert.Equal(168, data.Accounted);
+            // The print record, then the eco record: 5 duplex pages save 3 sheets.
+            Assert.Equal(new[] { (RecordType.Print, 0, EcoReason.Recycled), (RecordType.Eco, 3, EcoReason.ConvertToDuplexByUser) }, records.ToArray());
+        }
+    }
+}

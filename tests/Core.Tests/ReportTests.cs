@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using iTextSharp.text.pdf;
+using quaravan.Core.DB;
+using quaravan.Core.Report;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace Core.Tests
+{
+    [Collection("Config")]
+    public class ReportTests
+    {
+        static IRecord Record(string user, RecordType type, params (int pages, RecordColorMode mode)[] prints)
+        {
+            var list = prints.Select(p => new Fake<IRecordPrint>().Set("Pages", p.pages).Set("ColorMode", p.mode).Object).ToList();
+            return new Fake<IRecord>().Set("UserName", user).Set("Type", type).Set("Prints", list)
+                .Set("HasColorPages", prints.Any(p => p.mode == RecordColorMode.FullColor)).Set("Cost", 10 * prints.Sum(p => p.pages)).Object;
+        }
+
+        static (IReport report, List<IRecord> records, List<ReportField> fields) SummaryByUser()
+        {
+            TestConfigFactory config = TestConfigFactory.Register();
+            config.Values["CsvReportDelimiterSymbol"] = ";";
+            SchedulerTests.Register(("userFactory", new Fake<IUserFactory>().On("GetAllOids", a => new List<OID>()).Object));
+            ReportBase.ReportSubDirectory = Path.Combine(Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("GroupByFirst", ReportField.LoginName)
+                .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
+            var records = new List<IRecord>
+            {
+                Record("bob", RecordType.Print, (4, RecordColorMode.Monochrome)),
+                Record("anna", RecordType.Print, (3, RecordColorMode.Monochrome), (2, RecordColorMode.FullColor)),
+                Record("anna", RecordType.Scan),
+            };
+            return (report, records, new List<ReportField> { ReportField.LoginName, ReportField.JobsCount, ReportField.PagesTotal, ReportField.PagesColor, ReportField.PagesMono });
+        }
+
+        [Fact]
+        public void ASummarizedCsvReportHasOneRowPerUserWithItsSums()
+        {
+            var (report, records, fields) = SummaryByUser();
+            FileInfo file = new CsvReport(report, records, ReportField.LoginName, false).CreateFile("Usage", "all time", fields, true);
+
+            string[] lines = File.ReadAllLines(file.FullName, Encoding.UTF8);
+            Assert.Equal(3, lines.Length);
+            // Rows in name order; anna: 2 records, 5 pages, 2 colour, 3 mono (the scan has no pages).
+            Assert.Equal("\"anna\";\"2\";\"5\";\"2\";\"3\";", lines[1]);
+            Assert.Equal("\"bob\";\"1\";\"4\";\"0\";\"4\";", lines[2]);
+        }
+
+        [Fact]
+        public void APdfReportHoldsTheSameTable()
+        {
+            var (report, records, fields) = SummaryByUser();
+            FileInfo file = new PdfReport(report, records, ReportField.LoginName, false, Path.Combine(Path.GetTempPath(), "no-chart.png")).CreateFile("Usage", "all time", fields, true);
+
+            var reader = new PdfReader(file.FullName);
+            Assert.Equal(1, reader.NumberOfPages);
+            string page = Encoding.GetEncoding(1252).GetString(reader.GetPageContent(1));
+            Assert.Contains("(Usage)", page);
+            Assert.Contains("(anna)", page);
+            Assert.Contains("(bob)", page);
+            // The scratch delimited file is gone: only the PDF is left in the report folder.
+            Assert.Single(Directory.GetFiles(ReportBase.ReportSubDirectory));
+        }
+    }
+}
