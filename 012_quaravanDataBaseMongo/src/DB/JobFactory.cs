@@ -84,7 +84,7 @@ namespace quaravan.DataBase.Mongo.DB
 
         /// <summary>
         /// Finds a job still waiting for a popup for this user and/or client. Jobs whose popup type
-        /// is External or None are excluded. Each combination of present and absent user, client
+        /// is Done or None are excluded. Each combination of present and absent user, client
         /// name and IP address gets its own query. An absent part is left out of the filter rather
         /// than matched as empty. When all three are missing the method returns null.
         /// </summary>
@@ -104,7 +104,7 @@ namespace quaravan.DataBase.Mongo.DB
                         ),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -117,7 +117,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, client.ToUpper()),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -130,7 +130,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, @"\\" + ipAddress),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -142,7 +142,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -157,7 +157,7 @@ namespace quaravan.DataBase.Mongo.DB
                         ),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -169,7 +169,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, client.ToUpper()),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -181,7 +181,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Job.Keys.CLIENT, @"\\" + ipAddress),
                         Query.NotIn(
                             Job.Keys.POPUP_TYPE,
-                            new BsonValue[] { PopupType.External.ToString(), PopupType.None.ToString() }
+                            new BsonValue[] { PopupType.Done.ToString(), PopupType.None.ToString() }
                         )
                     )
                 );
@@ -407,7 +407,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Query.In(Job.Keys.QUEUE_ID, new BsonArray(queueIds))
             );
 
-            // When a popup is mandatory, only jobs that need no further popup input (External or
+            // When a popup is mandatory, only jobs that need no further popup input (Done or
             // None) may be listed.
             if (popupMandatory)
             {
@@ -416,7 +416,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Job.Keys.POPUP_TYPE,
                         new BsonValue[] 
                         {
-                            PopupType.External.ToString(),
+                            PopupType.Done.ToString(),
                             PopupType.None.ToString()
                         }
                     )
@@ -503,7 +503,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Job.Keys.POPUP_TYPE,
                         new BsonValue[] 
                         {
-                            PopupType.External.ToString(),
+                            PopupType.Done.ToString(),
                             PopupType.None.ToString()
                         }
                     )
@@ -981,8 +981,8 @@ namespace quaravan.DataBase.Mongo.DB
                     // Maps PJL duplex "0"/"1"/"2" together with page orientation and sheet
                     // orientation to a duplex mode. The mode is "off" whenever the sheet
                     // orientation is missing or the pair is not listed. For example, landscape
-                    // (Orientation "1") with duplex "1" and sheet "1" gives twiddle, while
-                    // portrait with duplex "1" and sheet "0" gives bidirectional.
+                    // (Orientation "1") with duplex "1" and sheet "1" gives DuplexCalendar, while
+                    // portrait with duplex "1" and sheet "0" gives DuplexBook.
                     if (string.IsNullOrEmpty(jobInfo.Pjl.Duplex))
                         bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                     else if (jobInfo.Pjl.Duplex == "0" || jobInfo.Pjl.Duplex == "1" || jobInfo.Pjl.Duplex == "2")
@@ -992,26 +992,26 @@ namespace quaravan.DataBase.Mongo.DB
                             if (jobInfo.Pjl.Orientation == "1") //landscape
                             {
                                 if (jobInfo.Pjl.Duplex == "0" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.unidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Simplex.ToString();
                                 else if (jobInfo.Pjl.Duplex == "1" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.twiddle.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexCalendar.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.bidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexBook.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.diagonal.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Pamphlet.ToString();
                                 else
                                     bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                             }
                             else
                             {
                                 if (jobInfo.Pjl.Duplex == "0" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.unidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Simplex.ToString();
                                 else if (jobInfo.Pjl.Duplex == "1" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.bidirectional.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexBook.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "0")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.twiddle.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.DuplexCalendar.ToString();
                                 else if (jobInfo.Pjl.Duplex == "2" && jobInfo.Pjl.SheetOrientation == "1")
-                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.diagonal.ToString();
+                                    bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.Pamphlet.ToString();
                                 else
                                     bson[Job.Keys.DUPLEX_MODE] = EbxDuplexMode.None.ToString();
                             }
