@@ -40,18 +40,18 @@ namespace quaravan.Core.Report
                 }
                 fields.Add(ReportField.RecordType);
                 fields.Add(ReportField.JobColorType);
-                fields.Add(ReportField.Duplex);
+                fields.Add(ReportField.JobDetails);
                 if (Application.CSProduct == CSProduct.MOPS)
                 {
-                    fields.Add(ReportField.UpApi);
+                    fields.Add(ReportField.UploadJobSize);
                 }
                 // The department and cost factor columns appear only in cloud mode.
                 if (App.Config.CloudMode)
                 {
                     fields.Add(ReportField.Department);
-                    fields.Add(ReportField.CostFactor);
+                    fields.Add(ReportField.Accounted);
                 }
-                fields.Add(ReportField.Queue);
+                fields.Add(ReportField.SendingHost);
                 fields.Add(ReportField.RecordTime);
             }
             else
@@ -87,18 +87,18 @@ namespace quaravan.Core.Report
                     }
                 }
                 // Summary always comes after the grouping and contract columns.
-                fields.Add(ReportField.Summary);
+                fields.Add(ReportField.JobsCount);
                 fields.Add(ReportField.RecordType);
                 fields.Add(ReportField.JobColorType);
-                fields.Add(ReportField.Duplex);
+                fields.Add(ReportField.JobDetails);
                 if (Application.CSProduct == CSProduct.MOPS)
                 {
-                    fields.Add(ReportField.UpApi);
+                    fields.Add(ReportField.UploadJobSize);
                 }
                 if (App.Config.CloudMode)
                 {
                     fields.Add(ReportField.Department);
-                    fields.Add(ReportField.CostFactor);
+                    fields.Add(ReportField.Accounted);
                 }
             }
 
