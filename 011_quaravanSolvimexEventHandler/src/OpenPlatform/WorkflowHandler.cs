@@ -293,7 +293,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                             return;
                         }
 
-                        if (accounting.User.AccountingType == UserAccType.EwbSelfSelect || accounting.User.AccountingType == UserAccType.EwbBackup)
+                        if (accounting.User.AccountingType == UserAccType.Balance || accounting.User.AccountingType == UserAccType.QuotaAndBalance)
                         {
                             int ewbBalance = new BalanceChecker().GetBalanceEwb(accounting.User, device);
                             // For self-select and backup accounting types, a zero or negative
