@@ -33,6 +33,22 @@ namespace Terminal.Tests
 
         public TerminalServerFixture()
         {
+            Server = new Server
+            {
+                Services = { dalvoviaService.BindService(DalvoviaServiceImpl.GetInstance()) },
+                Ports = { new ServerPort("127.0.0.1", ServerPort.PickUnused, ServerCredentials.Insecure) },
+            };
+            Server.Start();
+        }
+
+        /// <summary>
+        /// Registers this fixture's records as the database (other test classes register theirs).
+        /// </summary>
+        public void Register()
+        {
+            Terminals.Clear();
+            Session = null;
+            Licensed = true;
             TestConfigFactory.Register();
             Set("DalvoViaFactory", new Fake<IDalvoViaFactory>()
                 .On("FindByIp", a => Terminals.TryGetValue((string)a[0], out var t) ? t : null)
@@ -51,16 +67,9 @@ namespace Terminal.Tests
                 .On("GetForQueueOrDefault", a => new Fake<IPriceTable>().Set("Name", "default").Set("CopyA4", 10).Set("CopyA4Color", 50).Object).Object);
             Set("ActivityFactory", new Fake<IActivityFactory>().Object);
             Set("QueueFactory", new Fake<IQueueFactory>().Object);
-
-            Server = new Server
-            {
-                Services = { dalvoviaService.BindService(DalvoviaServiceImpl.GetInstance()) },
-                Ports = { new ServerPort("127.0.0.1", ServerPort.PickUnused, ServerCredentials.Insecure) },
-            };
-            Server.Start();
         }
 
-        private static void Set(string factory, object value)
+        internal static void Set(string factory, object value)
         {
             typeof(DataBase).GetProperty(factory).GetSetMethod(true).Invoke(null, new[] { value });
         }
@@ -104,9 +113,7 @@ namespace Terminal.Tests
         public DalvoViaServiceTests(TerminalServerFixture server)
         {
             this.server = server;
-            server.Terminals.Clear();
-            server.Session = null;
-            server.Licensed = true;
+            server.Register();
         }
 
         private TerminalClient Connect()

@@ -14,6 +14,7 @@ namespace Terminal.Tests
     {
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         private readonly Dictionary<string, Func<object[], object>> methods = new Dictionary<string, Func<object[], object>>();
+        private readonly Dictionary<string, string> aliases = new Dictionary<string, string>();
 
         public Fake() : base(typeof(T)) { }
 
@@ -31,6 +32,21 @@ namespace Terminal.Tests
             return this;
         }
 
+        /// <summary>
+        /// property reads and writes what sameAs holds (two views of one stored value).
+        /// </summary>
+        public Fake<T> Alias(string property, string sameAs)
+        {
+            aliases[property] = sameAs;
+            return this;
+        }
+
+        private string Key(string property)
+        {
+            string key;
+            return aliases.TryGetValue(property, out key) ? key : property;
+        }
+
         public override IMessage Invoke(IMessage msg)
         {
             var call = (IMethodCallMessage)msg;
@@ -38,12 +54,12 @@ namespace Terminal.Tests
             object result = null;
             if (method.Name.StartsWith("get_") && call.InArgCount == 0)
             {
-                if (!properties.TryGetValue(method.Name.Substring(4), out result))
+                if (!properties.TryGetValue(Key(method.Name.Substring(4)), out result))
                     result = Default(method.ReturnType);
             }
             else if (method.Name.StartsWith("set_") && call.InArgCount == 1)
             {
-                properties[method.Name.Substring(4)] = call.InArgs[0];
+                properties[Key(method.Name.Substring(4))] = call.InArgs[0];
             }
             else
             {

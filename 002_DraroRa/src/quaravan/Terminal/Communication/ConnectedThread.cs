@@ -318,7 +318,7 @@ namespace quaravan.Terminal.Communication {
         #region SetupStartScreen
         private void SetupStartScreen() {
             StringBuilder @return = new StringBuilder();
-            if (Application.CSProduct == CSProduct.SecureAccounting) {
+            if (Application.CSProduct == CSProduct.MOPS) {
                 @return.Append("0032322060");
                 if(!bdalvovia) {
                     if(!loadUp.UsePin) {
@@ -329,7 +329,7 @@ namespace quaravan.Terminal.Communication {
                     }
                     onOperation(COMMANDS.WELCOME, @return.ToString());
                 }
-            } else if (Application.CSProduct == CSProduct.PayAsYouGo) {
+            } else if (Application.CSProduct == CSProduct.TALLEZO) {
                 @return.Append("0060,0,0");
                 if(!bdalvovia) {
                     if (loadUp.EnableCustomWelcome) {
@@ -504,7 +504,7 @@ namespace quaravan.Terminal.Communication {
                     break;
                 case COMMANDS.STATUS:
                     packetIndex = 0;
-                    if((user.AccountingType == UserAccType.Credit) || (user.AccountingType == UserAccType.QuotaOrCreditNoFallback))  {
+                    if((user.AccountingType == UserAccType.Balance) || (user.AccountingType == UserAccType.QuotaAndBalance))  {
                         getStringFromPacket();
                         getStringFromPacket();
                         getStringFromPacket();
@@ -515,7 +515,7 @@ namespace quaravan.Terminal.Communication {
                         getStringFromPacket();
                         getStringFromPacket();
                         string returnstring = getStringFromPacket();
-                        if(dalvoVia.CopyAccountingType == AccountingType.Credit){
+                        if(dalvoVia.CopyAccountingType == AccountingType.Click){
                             user.Balance.Value = Int32.Parse(ConvertHex(returnstring));
                         }
                     }
@@ -784,7 +784,7 @@ namespace quaravan.Terminal.Communication {
                             for(int i = 0; i < tokens.Length; i++) {
                                 int jobIndex = int.Parse(tokens[i].ToString());
                                 IJob job = jobs[jobIndex];
-                                if (Application.CSProduct == CSProduct.PayAsYouGo) {
+                                if (Application.CSProduct == CSProduct.TALLEZO) {
                                     IPriceTable priceTableToUse = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                                     price += new PriceCalculator().GetPrintPriceTallezo(priceTableToUse, job);
                                 } else {
@@ -793,7 +793,7 @@ namespace quaravan.Terminal.Communication {
                                 jobsToBePrinted.Add(job);
                             }
 
-                            if(user.AccountingType == UserAccType.QuotaOrCredit) {
+                            if(user.AccountingType == UserAccType.Quota) {
                                 if(!CheckQuota(jobsToBePrinted)) {
                                     onOperation(COMMANDS.DISPLAYBUF, "80, Warning");
                                     onOperation(COMMANDS.DISPLAYBUF, "81, ");
@@ -802,7 +802,7 @@ namespace quaravan.Terminal.Communication {
                                     onOperation(COMMANDS.DIALOG, "0,0,1,3,80,81,82,83");
                                     canPrint = false;
                                 }
-                            } else if(user.AccountingType == UserAccType.Credit) {
+                            } else if(user.AccountingType == UserAccType.Balance) {
                                 if(!CheckBalance(jobsToBePrinted)) {
                                     onOperation(COMMANDS.DISPLAYBUF, "80, Warning");
                                     onOperation(COMMANDS.DISPLAYBUF, "81, ");
@@ -811,11 +811,11 @@ namespace quaravan.Terminal.Communication {
                                     onOperation(COMMANDS.DIALOG, "0,0,1,3,80,81,82,83");
                                     canPrint = false;
                                 }
-                            } else if(user.AccountingType == UserAccType.QuotaOrCreditNoFallback) {
+                            } else if(user.AccountingType == UserAccType.QuotaAndBalance) {
                                 if(CheckQuota(jobsToBePrinted)) {
                                     user.ReducingBalanceType = ReduceBalanceType.Quota;
                                 } else if(CheckBalance(jobsToBePrinted)) {
-                                    user.ReducingBalanceType = ReduceBalanceType.Credit;
+                                    user.ReducingBalanceType = ReduceBalanceType.Balance;
                                 } else {
                                     onOperation(COMMANDS.DISPLAYBUF, "80, Warning");
                                     onOperation(COMMANDS.DISPLAYBUF, "81,Insufficient Quota And Balance");
@@ -827,7 +827,7 @@ namespace quaravan.Terminal.Communication {
                             }
 
                             if(canPrint) {
-                                if(user.AccountingType == UserAccType.Credit) {
+                                if(user.AccountingType == UserAccType.Balance) {
                                     onOperation(COMMANDS.DISPLAYBUF, "82,Printjob price: " + new CurrencyBuilder().Create(price, false));
                                     onOperation(COMMANDS.DISPLAYBUF, "83,Your Balance: " + new CurrencyBuilder().Create(user.Balance.Value - price, false));
                                     onOperation(COMMANDS.DIALOG, "0,0,1,3,80,81,82,83");
@@ -852,7 +852,7 @@ namespace quaravan.Terminal.Communication {
                                 int jobIndex = int.Parse(tokens2[i].ToString());
                                 jobsToBeDeleted.Add(jobs[jobIndex]);
                             }
-                            new JobRemover().DeleteJobsNoSourceLog(jobsToBeDeleted, EcoReason.Reason_Deleted);
+                            new JobRemover().DeleteJobsNoSourceLog(jobsToBeDeleted, EcoReason.DeletedByUser);
                             onOperation(COMMANDS.DISPLAYBUF, "92,Deleted " + jobsToBeDeleted.Count + " printjobs");
                             onOperation(COMMANDS.DIALOG, "0,0,1,3,90,92,91");
                             Thread.Sleep(4000);
@@ -887,7 +887,7 @@ namespace quaravan.Terminal.Communication {
                     addedValue = newBalance - user.Balance.Value;
                     user.Balance.Value = newBalance;
                     if(addedValue > 0) {
-                        DataBase.ActivityFactory.Create(ActivityType.Credit_via_Terminal, user, addedValue, user.Balance.Value, 0, "Load UP - " + loadUp.IpAddress);
+                        DataBase.ActivityFactory.Create(ActivityType.AddBalance, user, addedValue, user.Balance.Value, 0, "Load UP - " + loadUp.IpAddress);
                     }
                     startWelcomeTimer(58 * 1000);
                     SetupStartScreen();
@@ -1003,7 +1003,7 @@ namespace quaravan.Terminal.Communication {
                     user.SetBalance(newBalance2);
                     if(addedValue > 0) {
                         loadUp.TransactionID++;
-                        DataBase.ActivityFactory.Create(ActivityType.Credit_via_Terminal, user, addedValue, user.Balance.Value, previousBalance, "Load UP - " + loadUp.IpAddress);
+                        DataBase.ActivityFactory.Create(ActivityType.AddBalance, user, addedValue, user.Balance.Value, previousBalance, "Load UP - " + loadUp.IpAddress);
                     }
                     startWelcomeTimer(58 * 1000);
                     SetupStartScreen();
@@ -1058,7 +1058,7 @@ namespace quaravan.Terminal.Communication {
                     } else if(VCCPacket.VCCPacketStruct.data[2] == 0x36) {
                         Logger.General().Info(ipAddress, "Dispense card successful");
                         loadUp.TransactionID++;
-                        DataBase.ActivityFactory.Create(ActivityType.Card_Purchase, user, loadUp.CardPrice, user.Balance.Value, user.Balance.Value, "Load UP - " + loadUp.IpAddress);
+                        DataBase.ActivityFactory.Create(ActivityType.BuyCard, user, loadUp.CardPrice, user.Balance.Value, user.Balance.Value, "Load UP - " + loadUp.IpAddress);
                     }
                     byte[] data3 = new byte[VCCPacket.VCCPacketStruct.data_len - 3];
                     Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, data3, 0, VCCPacket.VCCPacketStruct.data_len - 3);
@@ -1067,7 +1067,7 @@ namespace quaravan.Terminal.Communication {
                     previousBalance = user.Balance.Value;
                     if(credit > 0) {
                         user.AddBalance(credit);
-                        DataBase.ActivityFactory.Create(ActivityType.Credit_via_Terminal, user, credit, user.Balance.Value, previousBalance, "Load UP - " + loadUp.IpAddress);
+                        DataBase.ActivityFactory.Create(ActivityType.AddBalance, user, credit, user.Balance.Value, previousBalance, "Load UP - " + loadUp.IpAddress);
                     }
                     startWelcomeTimer(58 * 1000);
                     SetupStartScreen();
@@ -1250,17 +1250,17 @@ namespace quaravan.Terminal.Communication {
                         SetupCopierMode();
                     } else if(dalvoVia.CopyPrint == DalvoViaFunctions.Print) {
                         SetupPrinting();
-                    } else if(dalvoVia.CopyPrint == DalvoViaFunctions.Both) {
+                    } else if(dalvoVia.CopyPrint == DalvoViaFunctions.CopyPrint) {
                         onOperation(COMMANDS.KEYPRESSOLD, "100,0,30,0,2");
                     }
                 } else {
-                    if(Application.CSProduct == CSProduct.SecureAccounting) {
+                    if(Application.CSProduct == CSProduct.MOPS) {
                         if(loadUp.IsDispenserActivated) {
                             onOperation(COMMANDS.KEYPRESS, "60," + user.Fullname + ",1,4");
                         } else {
                             SetupAddValueSession();
                         }
-                    } else if(Application.CSProduct == CSProduct.PayAsYouGo) {
+                    } else if(Application.CSProduct == CSProduct.TALLEZO) {
                         if(loadUp.IsDispenserActivated) {
                             onOperation(COMMANDS.DISPLAYBUF, "100,Welcome "+ user.Fullname);
                             onOperation(COMMANDS.KEYPRESSOLD, "100,0,60,0,3");
@@ -1301,7 +1301,7 @@ namespace quaravan.Terminal.Communication {
                         queue = DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue);
                         string titel = currentJob.DocumentName.Length < 30 ? currentJob.DocumentName : currentJob.DocumentName.Substring(0, 30);
                         int price = 0;
-                        if (Application.CSProduct == CSProduct.PayAsYouGo) {
+                        if (Application.CSProduct == CSProduct.TALLEZO) {
                             IPriceTable priceTableToUse = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                             price = new PriceCalculator().GetPrintPriceTallezo(priceTableToUse, currentJob);
                         } else {
@@ -1310,11 +1310,11 @@ namespace quaravan.Terminal.Communication {
 
                         onOperation(COMMANDS.LOADPRINT, (i + 1).ToString() + "," + titel + "," + currentJob.Pages + "," + price);
                     }
-                    if(user.AccountingType == UserAccType.Credit) {
+                    if(user.AccountingType == UserAccType.Balance) {
                         onOperation(COMMANDS.DISPLAYPRINT, "1," + jobs.Count + "," + user.Balance.Value + ",60,2,1");
-                    } else if(user.AccountingType == UserAccType.None || user.AccountingType == UserAccType.QuotaOrCredit) {
+                    } else if(user.AccountingType == UserAccType.None || user.AccountingType == UserAccType.Quota) {
                         onOperation(COMMANDS.DISPLAYPRINT, "1," + jobs.Count + ",0,60,0,1");
-                    } else if(user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.QuotaOrCreditNoFallback) {
+                    } else if(user.AccountingType == UserAccType.Quota || user.AccountingType == UserAccType.QuotaAndBalance) {
                         onOperation(COMMANDS.DISPLAYPRINT, "1," + jobs.Count + "," + user.Balance.Value + ",60,1,1");
                     }
                 }
@@ -1336,11 +1336,11 @@ namespace quaravan.Terminal.Communication {
                     priceValues.Append(priceTable.GetPriceValue(priceLine.Value).ToString() + ",");
                 }
             }
-            if(user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.QuotaOrCreditNoFallback) {
+            if(user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
                 onOperation(COMMANDS.PRICES, priceValues.ToString());
                 Logger.General().Info(ipAddress, priceValues.ToString());
                 onOperation(COMMANDS.COPIER, "E,3200," + user.Balance.Value);
-            } else if(user.AccountingType == UserAccType.None || user.AccountingType == UserAccType.QuotaOrCredit) {
+            } else if(user.AccountingType == UserAccType.None || user.AccountingType == UserAccType.Quota) {
                 onOperation(COMMANDS.PRICES, "0,0,0,0,0,0,0,0");
                 onOperation(COMMANDS.COPIER, "E,3200,0");
             } else if(user.AccountingType == UserAccType.Quota) {
@@ -1353,7 +1353,7 @@ namespace quaravan.Terminal.Communication {
         /// Setup the loadUp add value screeen
         /// </summary>
         private void SetupAddValueSession() {
-            if(user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.QuotaOrCreditNoFallback) {
+            if(user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
                 onOperation(COMMANDS.TRANSACTIONSTRINGS, loadUp.TransactionID + "," + DateTime.Now.ToString("dd/MM/yyyy") + "," + DateTime.Now.ToString("HH:mm:ss") + "," + loadUp.DeviceId + ","+Config.VATValue);
                 Thread.Sleep(200);
                 LoadHeaderFooter();
@@ -1375,7 +1375,7 @@ namespace quaravan.Terminal.Communication {
         /// Setup the loadUp buy card screen
         /// </summary>
         private void SetupBuyCardSession() {
-            if(user.AccountingType == UserAccType.Credit || user.AccountingType == UserAccType.QuotaOrCreditNoFallback) {
+            if(user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance) {
                 onOperation(COMMANDS.TRANSACTIONSTRINGS, loadUp.TransactionID + "," + DateTime.Now.ToString("dd/MM/yyyy") + "," + DateTime.Now.ToString("HH:mm:ss") + "," + loadUp.DeviceId + "," + Config.VATValue);
                 Thread.Sleep(200);
                 LoadHeaderFooter();
@@ -1440,7 +1440,7 @@ namespace quaravan.Terminal.Communication {
                 if (job.PrintOrNull != null && job.PrintOrNull.SetCopies != 0) {
                     mNumberCopies *= job.PrintOrNull.SetCopies;
                 }
-                if (Application.CSProduct == CSProduct.PayAsYouGo) {
+                if (Application.CSProduct == CSProduct.TALLEZO) {
                     IPriceTable priceTableToUse = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                     mFullPrice += new PriceCalculator().GetPrintPriceTallezo(priceTableToUse, job.Pages, job.PagesBw, job.PagesColor, mNumberCopies, job.Color, job.Format);
                 } else {

@@ -663,7 +663,7 @@ namespace quaravan.Terminal.Communication
                                             GetSmartOneStatus(inputIp).CurrentAction = "CheckCardStarted->user=" + user.Name;
 
                                             GetSmartOneStatus(inputIp).CurrentAction = "CheckCardStarted->HP-Login";
-                                            HpLoginLogout.Login(device, user, terminalSession, HpLoginCaller.Smartshopper);
+                                            HpLoginLogout.Login(device, user, terminalSession, HpLoginCaller.SmartOne);
                                         }
                                         else
                                         {
@@ -733,7 +733,7 @@ namespace quaravan.Terminal.Communication
                                 if (!string.IsNullOrEmpty(terminalSession.AccessTokenRefreshed) && !string.IsNullOrEmpty(terminalSession.SessionTokenRefreshed) && device != null)
                                 {
                                     GetSmartOneStatus(inputIp).CurrentAction = "CheckCardStarted->HP-Logout";
-                                    HpLoginLogout.Logout(device, HpLogoutCaller.Smartshopper, "SmartOne " + (si == null ? "" : si.IpAddress));
+                                    HpLoginLogout.Logout(device, HpLogoutCaller.SmartOne, "SmartOne " + (si == null ? "" : si.IpAddress));
                                 }
                             }
                             catch (AuthException e)
@@ -756,7 +756,7 @@ namespace quaravan.Terminal.Communication
                                     {
                                         showMsg = true;
                                         var hp = new HpConnector(device);
-                                        hp.UiShowMessage(HpMessageType.Ok, "smartone_unknown_card", msg, null);
+                                        hp.UiShowMessage(HpMessageType.INFO, "smartone_unknown_card", msg, null);
                                     }
                                 }
                                 catch (HpConnectionException connectionException)
