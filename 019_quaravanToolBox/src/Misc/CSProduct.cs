@@ -12,6 +12,11 @@ namespace quaravan.ToolBox.Misc
         Enterprise = 4,
         MailPrintForLP = 5,
         MailPrintForLPWithConnect = 6,
-        Operations = 7
+        Operations = 7,
+        CentralServer = 8,
+        Ultimate = 9,
+        First = 10,
+        QueuePrinting = 11,
+        quaravan_online = 12
     }
 }

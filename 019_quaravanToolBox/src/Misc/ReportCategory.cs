@@ -13,6 +13,7 @@ namespace quaravan.ToolBox.Misc
         Protocol = 5,
         Eco = 6,
         Transaction = 7,
-        Balance = 8
+        Balance = 8,
+        FAIR = 9
     }
 }
