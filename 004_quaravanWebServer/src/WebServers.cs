@@ -55,7 +55,7 @@ namespace quaravan.WebServer
 
             // The hardware service port gets a certificate only on full hosts running the waiting
             // queue product.
-            if (!CloudManager.StartupInfo.IsSmallBusinessHost && quaravan.Core.App.Application.CSProduct == CSProduct.WaitingQueue)
+            if (!CloudManager.StartupInfo.IsSmallBusinessHost && quaravan.Core.App.Application.CSProduct == CSProduct.BRIRITO)
             {
                 ReInstallHpServiceCertificate();
             }

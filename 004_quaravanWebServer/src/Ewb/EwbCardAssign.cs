@@ -282,7 +282,7 @@ namespace quaravan.WebServer.Ewb
 
             if (EwbTools.isEBN(request, dev0))
             {
-                if (dev0.EbnDisplayMode == EbnDisplayMode.Mode128x128)
+                if (dev0.EbnDisplayMode == EbnDisplayMode.BRIGHT)
                 {
                     header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/globalB.css\" />";
                 }
@@ -312,7 +312,7 @@ namespace quaravan.WebServer.Ewb
             }
             if (EwbTools.isEBN(request, dev0))
             {
-                if (dev0.EbnDisplayMode == EbnDisplayMode.Mode128x128)
+                if (dev0.EbnDisplayMode == EbnDisplayMode.BRIGHT)
                 {
                     header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/card_assignB.css\" />";
                 }

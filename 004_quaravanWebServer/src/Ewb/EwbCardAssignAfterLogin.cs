@@ -81,7 +81,7 @@ namespace quaravan.WebServer.Ewb
         strHTML += @"    <link rel=""stylesheet"" type=""text/css"" href=""" + cloudAddress + "/ewb/css/global3.css\" />";
       }
       if( EwbTools.isEBN( request, device ) ) {
-        if( device.EbnDisplayMode == EbnDisplayMode.Bw ) {
+        if( device.EbnDisplayMode == EbnDisplayMode.BRIGHT ) {
           strHTML += @"    <link rel=""stylesheet"" type=""text/css"" href=""" + cloudAddress + "/ewb/css/globalB.css\" />";
         } else {
           strHTML += @"    <link rel=""stylesheet"" type=""text/css"" href=""" + cloudAddress + "/ewb/css/globalN.css\" />";
@@ -98,7 +98,7 @@ namespace quaravan.WebServer.Ewb
         strHTML += @"    <link rel=""stylesheet"" type=""text/css"" href=""" + cloudAddress + "/ewb/css/card_assign_after_login800x600.css\" />";
       }
       if( EwbTools.isEBN( request, device ) ) {
-        if( device.EbnDisplayMode == EbnDisplayMode.Bw ) {
+        if( device.EbnDisplayMode == EbnDisplayMode.BRIGHT ) {
           strHTML += @"    <link rel=""stylesheet"" type=""text/css"" href=""" + cloudAddress + "/ewb/css/card_assign_after_loginB.css\" />";
         } else {
           strHTML += @"    <link rel=""stylesheet"" type=""text/css"" href=""" + cloudAddress + "/ewb/css/card_assign_after_loginN.css\" />";

@@ -438,7 +438,7 @@ namespace quaravan.WebServer.Ewb
             if (EwbTools.isEBN(request, device))
             {
                 html += "<div id='div_is_ebn' class='hidden'></div>";
-                if (device.EbnDisplayMode == EbnDisplayMode.B)
+                if (device.EbnDisplayMode == EbnDisplayMode.BRIGHT)
                 {
                     html += "<div id='div_is_ebn_b' class='hidden'></div>";
                 }

@@ -192,7 +192,7 @@ namespace quaravan.WebServer.Ewb
             {
                 // EBN devices in Eflow display mode get the B sheets; all other EBN modes get the
                 // N sheets.
-                if (device.EbnDisplayMode == ToolBox.Misc.EbnDisplayMode.Eflow)
+                if (device.EbnDisplayMode == ToolBox.Misc.EbnDisplayMode.BRIGHT)
                 {
                     page += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + domain + "/ewb/css/globalB.css\" />";
                 }
@@ -221,7 +221,7 @@ namespace quaravan.WebServer.Ewb
 
             if (EwbTools.isEBN(request, device))
             {
-                if (device.EbnDisplayMode == ToolBox.Misc.EbnDisplayMode.Eflow)
+                if (device.EbnDisplayMode == ToolBox.Misc.EbnDisplayMode.BRIGHT)
                 {
                     page += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + domain + "/ewb/css/messageB.css\" />";
                 }

@@ -226,7 +226,7 @@ namespace quaravan.WebServer.Ewb
 
                     if (EwbTools.isEBN(request, dbDevice))
                     {
-                        if (dbDevice.EbnDisplayMode == EbnDisplayMode.B)
+                        if (dbDevice.EbnDisplayMode == EbnDisplayMode.BRIGHT)
                         {
                             details += "_B.png";
                         }
@@ -1242,7 +1242,7 @@ namespace quaravan.WebServer.Ewb
             }
             if (EwbTools.isEBN(request, dbDevice))
             {
-                if (dbDevice.EbnDisplayMode == EbnDisplayMode.B)
+                if (dbDevice.EbnDisplayMode == EbnDisplayMode.BRIGHT)
                 {
                     html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/globalB.css\" />";
                 }
@@ -1278,7 +1278,7 @@ namespace quaravan.WebServer.Ewb
             }
             if (EwbTools.isEBN(request, dbDevice))
             {
-                if (dbDevice.EbnDisplayMode == EbnDisplayMode.B)
+                if (dbDevice.EbnDisplayMode == EbnDisplayMode.BRIGHT)
                 {
                     html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/print_selectB.css\" />";
                 }

@@ -223,7 +223,7 @@ namespace quaravan.WebServer.Ewb
                                 Log.Logger.General().Info(ip, j.JobId + " " + printLogString);
                             }
 
-                            if (j.PopupType == PopupType.Accounting)
+                            if (j.PopupType == PopupType.None)
                             {
                                 j.ProjectName = session.Project;
                                 j.SubprojectName = session.Subproject;
@@ -517,7 +517,7 @@ namespace quaravan.WebServer.Ewb
                         Log.Logger.General().Info(ip, j.JobId + " " + printLogString);
                     }
 
-                    if (j.PopupType == PopupType.Accounting)
+                    if (j.PopupType == PopupType.None)
                     {
                         j.ProjectName = session.Project;
                         j.SubprojectName = session.Subproject;

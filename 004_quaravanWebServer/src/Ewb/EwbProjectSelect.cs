@@ -546,7 +546,7 @@ namespace quaravan.WebServer.Ewb
       if (EwbTools.isEB3(request, device)) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/global3.css\" />"; }
       if (EwbTools.isEBN(request, device))
       {
-        if (device.EbnDisplayMode == EbnDisplayMode.Horizontal) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/globalB.css\" />"; }
+        if (device.EbnDisplayMode == EbnDisplayMode.BRIGHT) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/globalB.css\" />"; }
         else { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/globalN.css\" />"; }
       }
       if (EwbTools.Has1024x600Screen(request, device)) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/global1024x600.css\" />"; }
@@ -556,7 +556,7 @@ namespace quaravan.WebServer.Ewb
       if (EwbTools.isEB3(request, device)) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/project_select3.css\" />"; }
       if (EwbTools.isEBN(request, device))
       {
-        if (device.EbnDisplayMode == EbnDisplayMode.Horizontal) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/project_selectB.css\" />"; }
+        if (device.EbnDisplayMode == EbnDisplayMode.BRIGHT) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/project_selectB.css\" />"; }
         else { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/project_selectN.css\" />"; }
       }
       if (EwbTools.Has1024x600Screen(request, device)) { html += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + cloudAddress + "/ewb/css/project_select1024x600.css\" />"; }

@@ -379,7 +379,7 @@ namespace quaravan.WebServer.Ewb
             }
             if (EwbTools.isEBN(request, dbDevice))
             {
-                if (dbDevice.EbnDisplayMode == EbnDisplayMode.Big) header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/globalB.css\" />";
+                if (dbDevice.EbnDisplayMode == EbnDisplayMode.BRIGHT) header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/globalB.css\" />";
                 else header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/globalN.css\" />";
             }
             if (EwbTools.Has1024x600Screen(request, dbDevice))
@@ -401,7 +401,7 @@ namespace quaravan.WebServer.Ewb
             }
             if (EwbTools.isEBN(request, dbDevice))
             {
-                if (dbDevice.EbnDisplayMode == EbnDisplayMode.Big) header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/selectB.css\" />";
+                if (dbDevice.EbnDisplayMode == EbnDisplayMode.BRIGHT) header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/selectB.css\" />";
                 else header += "    <link rel=\"stylesheet\" type=\"text/css\" href=\"" + pathSuffix + "/ewb/css/selectN.css\" />";
             }
             if (EwbTools.Has1024x600Screen(request, dbDevice))

@@ -58,7 +58,7 @@ namespace quaravan.WebServer.Ewb2
                         {
                             // The remote app will be closed. Set the session as waiting for close to app cookie control 
                             // 'KeepPrintsAfterLogout' doesn't work with eWB for the moment.
-                            session.Status = EbxSessionStatus.WaitingRemoteAppClose;
+                            session.Status = EbxSessionStatus.DeleteWorkflows;
                             Logger.General().Info(device.UniqueIdentifier, "set EbxSessionStatus=" + session.Status + " for " + user.Name);
                             Logger.General().Info(device.UniqueIdentifier, "WorkflowCancelRunning. If there are running workflows, they will be stopped. User=" + username);
                             output["stopJobs"] = true;

@@ -46,14 +46,14 @@ namespace quaravan.WebServer.HpPanel {
 
 			if(query == "HpDoLogoutOtherDevices" && 
 				(device.HpOrNull.LoginType == EHpPanelLoginType.Embedded || 
-				 device.HpOrNull.LoginType == EHpPanelLoginType.Internal)) {
+				 device.HpOrNull.LoginType == EHpPanelLoginType.Smartone)) {
 				return HpDoLogoutFromAllDevices(request, device);
 			}
 
 			if(query == "HpDoCardSelfAssign" && 
 			   device.CardAssign && 
 			   (device.HpOrNull.LoginMethodCard || 
-			    device.HpOrNull.LoginType == EHpPanelLoginType.Internal)) {
+			    device.HpOrNull.LoginType == EHpPanelLoginType.Smartone)) {
 				return CardSelfAssignProcess(request, device);
 			}
 			
@@ -258,7 +258,7 @@ namespace quaravan.WebServer.HpPanel {
 							case EHpPanelLoginType.Embedded:
 								HpLoginLogout.LoginEmbedded(device, user, true, HpLoginCaller.CardSelfAssignment);
 								break;
-							case EHpPanelLoginType.Internal:
+							case EHpPanelLoginType.Smartone:
 								HpLoginLogout.Login(device, user, (ITerminalSession) null, HpLoginCaller.CardSelfAssignment);
 								break;
 						}

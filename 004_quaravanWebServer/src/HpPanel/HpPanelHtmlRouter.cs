@@ -66,7 +66,7 @@ namespace quaravan.WebServer.HpPanel
                 devicePostfix = " - " + Config.IpAddress.Substring(Config.IpAddress.LastIndexOf('.') + 1, Config.IpAddress.Length - (Config.IpAddress.LastIndexOf('.') + 1));
             }
 
-            if (pageName == "credentials" && device.HpOrNull.LoginType != EHpPanelLoginType.MANUAL)
+            if (pageName == "credentials" && device.HpOrNull.LoginType != EHpPanelLoginType.Embedded)
             {
                 // NTLM / KERBEROS can not start with Credentials, because of a wrong context id
                 pageName = "welcome";

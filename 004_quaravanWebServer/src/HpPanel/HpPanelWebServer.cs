@@ -51,7 +51,7 @@ namespace quaravan.WebServer.HpPanel
       if( CloudManager.StartupInfo.IsSmallBusinessHost ) {
         return false;
       }
-      return Application.CSProduct == CSProduct.HPPanel;
+      return Application.CSProduct == CSProduct.BRIRITO;
     }
 
     public void SetUseSSL( bool value )

@@ -20,7 +20,7 @@ namespace quaravan.WebServer.Userportal
 			user = Core.DB.DataBase.UserFactory.FindByOID(session.UserOid);
 			// With no user: accounting is disabled, token login is false, and the popup is treated
 			// as enabled.
-			htmlPermissions = new UserportalHtmlPermissions(user?.AccountingType ?? UserAccType.None, user != null && user.Login.Type == LoginType.Token, user == null || user.PopupType != PopupType.None);
+			htmlPermissions = new UserportalHtmlPermissions(user?.AccountingType ?? UserAccType.None, user != null && user.Login.Type == LoginType.Internal, user == null || user.PopupType != PopupType.None);
 
 			if (user == null)
 			{

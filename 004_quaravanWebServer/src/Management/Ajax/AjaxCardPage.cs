@@ -256,7 +256,7 @@ namespace quaravan.WebServer.Management.Ajax
                                 return new JObject { { "value", $"{cardProfile.SkipFront}" } };
 
                             case "converter":
-                                cardProfile.Converter = EnumUtil.Parse(value, CardProfileConvertType.BINARY);
+                                cardProfile.Converter = EnumUtil.Parse(value, CardProfileConvertType.None);
                                 return new JObject { { "value", cardProfile.Converter.ToString() } };
 
                             case "skipRear":
@@ -265,7 +265,7 @@ namespace quaravan.WebServer.Management.Ajax
                                 return new JObject { { "value", $"{cardProfile.SkipRear}" } };
 
                             case "formater":
-                                cardProfile.Formater = EnumUtil.Parse(value, CardProfileFormatType.NO_LEADING_ZEROS);
+                                cardProfile.Formater = EnumUtil.Parse(value, CardProfileFormatType.None);
                                 return new JObject { { "value", cardProfile.Formater.ToString() } };
 
                             case "dataLength":

@@ -175,7 +175,7 @@ internal sealed class AjaxDepartmentPage
                     // "adminrole_" prefix, whereas the write keys do: "cashier" here matches
                     // "adminrole_cashier" in DoChangeAdminroles, and "load_up" matches
                     // "adminrole_load_up".
-                    if (quaravan.Core.App.Installation.ProVersion || Application.CSProduct == CSProduct.LoadUp)
+                    if (quaravan.Core.App.Installation.ProVersion || Application.CSProduct == CSProduct.TALLEZO)
                     {
                         List<IRole> roles = department.Roles;
 

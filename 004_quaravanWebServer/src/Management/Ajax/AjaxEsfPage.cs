@@ -1380,7 +1380,7 @@ namespace quaravan.WebServer.Management.Ajax
                                     // and whose name starts with "SOLVIMEX" in any letter case,
                                     // become search results.
                                     if (device.SnmpDeviceBrand == SnmpDeviceBrand.SOLVIMEX ||
-                                        device.SnmpDeviceBrand == SnmpDeviceBrand.eDOCUWORLD) {
+                                        device.SnmpDeviceBrand == SnmpDeviceBrand.SOLVIMEX_ESF) {
                                         if (device.Name.StartsWith("SOLVIMEX", StringComparison.OrdinalIgnoreCase)) {
                                             if (!string.IsNullOrEmpty(App.Config.SearchEsfBlacklist)) {
                                                 // The blacklist is a comma-separated list of device

@@ -671,14 +671,14 @@ namespace quaravan.WebServer.Management.Ajax
 				var usedOids = DataBase.PermissionFactory.GetUsedDevicesDistinct();
 				var types = new List<DeviceType>
 				{
-					DeviceType.Ibis,
-					DeviceType.Itool
+					DeviceType.Ebx,
+					DeviceType.Eb3
 				};
 
 				// Entra ID devices are offered only in cloud mode.
 				if (Core.App.Config.CloudMode)
 				{
-					types.Add(DeviceType.EntraId);
+					types.Add(DeviceType.EbCloud);
 				}
 
 				var list = new JArray();
@@ -761,7 +761,7 @@ namespace quaravan.WebServer.Management.Ajax
 
 				// HP printers are listed with IpAddress under "ip", matching the caption used for
 				// them elsewhere.
-				foreach (var device in DataBase.DeviceFactory.GetAllForTypes(new List<DeviceType> { DeviceType.HttpPrinter }))
+				foreach (var device in DataBase.DeviceFactory.GetAllForTypes(new List<DeviceType> { DeviceType.Hp }))
 				{
 					if (usedOids.Contains(device.Oid))
 						continue;

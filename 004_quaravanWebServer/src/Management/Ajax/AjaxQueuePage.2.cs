@@ -190,7 +190,7 @@ namespace quaravan.WebServer.Management.Ajax
 
 							// Price and SNMP tables are offered only for the MOBILE product. The
 							// SNMP block also needs the touch-on protocol setting.
-							if (App.Application.CSProduct == CSProduct.MOBILE)
+							if (App.Application.CSProduct == CSProduct.TALLEZO)
 							{
 								var price_tables = new JArray(DataBase.PriceTableFactory.GetAllPriceTables()
 									.Select(price_table => new JObject

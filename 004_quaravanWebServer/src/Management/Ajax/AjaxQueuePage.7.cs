@@ -39,7 +39,7 @@ namespace quaravan.WebServer.Management.Ajax
         if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
         {
           // Both Direct and EbxDirect carry direct prices. DirectSolvimex queues are refused here.
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
           {
             Logger.Management(nameof (QueueDoDeleteDirectPrice), SourceFile, 1963).Info("[" + this.execUser + "] queue '" + queue.Name + "': delete '" + paperFormat.ToString() + "'");
             queue.DirectOrNull.DeleteFormat(paperFormat);
@@ -70,7 +70,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
           {
             Logger.Management(nameof (QueueDoAddDirectPriceFormats), SourceFile, 1991).Info("[" + this.execUser + "] queue '" + queue.Name + "': add formats '" + string.Join("', '", (IEnumerable<string>) stringList) + "'");
             foreach (string str in stringList)
@@ -107,7 +107,7 @@ namespace quaravan.WebServer.Management.Ajax
         {
           // Only DirectSolvimex queues take a device here, and that device must itself be of type
           // Solvimex.
-          if (queue.Type == QueueType.DirectSolvimex)
+          if (queue.Type == QueueType.EbxDirect)
           {
             IDevice deviceById = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(stringValue2));
             if (deviceById != null && deviceById.Type == DeviceType.Ebx)
@@ -142,7 +142,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.DirectSolvimex)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
           {
             if (queue.DirectOrNull != null)
             {
@@ -155,10 +155,10 @@ namespace quaravan.WebServer.Management.Ajax
                 switch (queue.Type)
                 {
                   case QueueType.Direct:
-                  case QueueType.EbxDirect:
+                  case QueueType.IppDirect:
                     queue.DirectOrNull.RemoveFallbackQueue();
                     break;
-                  case QueueType.DirectSolvimex:
+                  case QueueType.EbxDirect:
                     foreach (IQueue ebxForSolvimexDevice in DataBase.QueueFactory.GetAllEbxForSolvimexDevice(queue.Oid))
                       ebxForSolvimexDevice.DirectOrNull.RemoveFallbackQueue();
                     break;
@@ -183,16 +183,16 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 // Without the flag only VirtualPrinter and SendAndHold queues may receive failed
                 // jobs. For DirectSolvimex the same fallback is written to every related queue.
-                if (vqueue.Type == QueueType.Virtual || vqueue.Type == QueueType.Virtual)
+                if (vqueue.Type == QueueType.Virtual || vqueue.Type == QueueType.IppVirtual)
                 {
                   queue.DirectOrNull.FallbackQueueID = vqueue.Oid;
                   switch (queue.Type)
                   {
                     case QueueType.Direct:
-                    case QueueType.EbxDirect:
+                    case QueueType.IppDirect:
                       queue.DirectOrNull.FallbackQueueID = vqueue.Oid;
                       break;
-                    case QueueType.DirectSolvimex:
+                    case QueueType.EbxDirect:
                       foreach (IQueue ebxForSolvimexDevice in DataBase.QueueFactory.GetAllEbxForSolvimexDevice(queue.Oid))
                         ebxForSolvimexDevice.DirectOrNull.FallbackQueueID = vqueue.Oid;
                       break;
@@ -234,7 +234,7 @@ namespace quaravan.WebServer.Management.Ajax
         IQueue queue = (IQueue) null;
         if (!string.IsNullOrEmpty(stringValue1) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue1))) != null)
         {
-          if (queue.Type == QueueType.Direct || queue.Type == QueueType.EbxDirect || queue.Type == QueueType.DirectSolvimex)
+          if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
           {
             if (queue.DirectOrNull != null)
             {
@@ -338,7 +338,7 @@ namespace quaravan.WebServer.Management.Ajax
             // Unless the config allows direct targets, only VirtualPrinter and SendAndHold queues
             // are accepted. This is checked before allSelected is expanded, so a rejected target
             // never triggers the job lookup.
-            if (!App.Config.AllowRedirectToDirectOrEbx && queue.Type != QueueType.Virtual && queue.Type != QueueType.Virtual)
+            if (!App.Config.AllowRedirectToDirectOrEbx && queue.Type != QueueType.Virtual && queue.Type != QueueType.IppVirtual)
               return WebTools.CreateErrorJson("Only virtual queues are supported");
             // The expansion receives the already filtered list. The count used in the reply below
             // is taken after this step.
@@ -348,10 +348,11 @@ namespace quaravan.WebServer.Management.Ajax
             switch (queue.Type)
             {
               case QueueType.Virtual:
+              case QueueType.IppVirtual:
                 Logger.General(nameof (QueueDoBatchMoveToQueue), SourceFile, 2174).Info(1, " MoveTo virtual queue ");
                 num = DataBase.JobFactory.MultipleJobsMove(this.execUser, jobOidsForBatch, queue);
                 break;
-              case QueueType.DirectSolvimex:
+              case QueueType.EbxDirect:
                 bool keep = args.GetBool("keep", false);
                 // The device comes from the queue's TargetDeviceID. Without it, the whole batch
                 // stops before any job is touched.
@@ -378,7 +379,7 @@ namespace quaravan.WebServer.Management.Ajax
                   if (new JobChecker().CheckEbxDirektJobAndHandleError(userByOid, deviceById, jobByOid, queue).Reason == JobErrorReason.Ok)
                   {
                     // Login initialisation runs for every device type except Terminal.
-                    if (deviceById.Type != DeviceType.Terminal)
+                    if (deviceById.Type != DeviceType.SOLVIMEXGENERIC)
                       new LoginInitProcess().ProcessAtNewJob(deviceById, userByOid, userByOid.Name);
                     // An existing print object is retargeted to this device and to the job's
                     // owner. A new one is created only when none exists.
@@ -404,7 +405,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 break;
               case QueueType.Direct:
-              case QueueType.EbxDirect:
+              case QueueType.IppDirect:
                 bool keepPrint = args.GetBool("keep", false);
                 IMonitor monitorByOid = DataBase.MonitorFactory.FindByOID(queue.MonitorID);
                 foreach (OID jobsOid in jobOidsForBatch)

@@ -127,7 +127,7 @@ namespace quaravan.WebServer.Management.Ajax
 									}
 									// For every device type except LocalPrinter, the login init
 									// for the owner runs before that owner's jobs are released.
-									bool flag5 = device.Type != DeviceType.LocalPrinter;
+									bool flag5 = device.Type != DeviceType.SOLVIMEXGENERIC;
 									if (flag5)
 									{
 										new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);

@@ -101,7 +101,7 @@ namespace quaravan.WebServer.Management.Ajax {
                                 queue2.IpAddress = autoDetectAddress;
                             }
                         }
-                        else if (isUseSnmpEnabled && Application.CSProduct == CSProduct.interactive && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
+                        else if (isUseSnmpEnabled && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
                         {
                             result = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.snmp_table"));
                         }
@@ -380,7 +380,7 @@ namespace quaravan.WebServer.Management.Ajax {
                                 queue2.IpAddress = accountedAddress;
                             }
                         }
-                        else if (useSnmpAccounted && Application.CSProduct == CSProduct.interactive && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
+                        else if (useSnmpAccounted && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
                         {
                             accountedOutput = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.snmp_table"));
                         }

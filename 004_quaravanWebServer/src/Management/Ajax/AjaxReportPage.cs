@@ -95,19 +95,19 @@ namespace quaravan.WebServer.Management.Ajax
                                                                 ReportField.Device,
                                                                 ReportField.JobDetails,
                                                                 ReportField.SendingHost,
-                                                                ReportField.JOB_STATUS,
+                                                                ReportField.Accounted,
                                                                 ReportField.DocName,
                                                                 ReportField.Department,
                                                                 ReportField.RecordType,
                                                                 ReportField.Project,
-                                                                ReportField.Project,
-                                                                ReportField.PAPER_FORMAT,
+                                                                ReportField.Subproject,
+                                                                ReportField.JobColorType,
                                                                 ReportField.RecordTime
                                                             }) {
                 // For this product, grouping by project, job status, cost center and paper format
                 // is not offered.
                 if (Core.App.Application.CSProduct == CSProduct.MOPS) {
-                    if (f == ReportField.Project || f == ReportField.JOB_STATUS || f == ReportField.Project || f == ReportField.PAPER_FORMAT) {
+                    if (f == ReportField.Project || f == ReportField.Accounted || f == ReportField.Subproject || f == ReportField.JobColorType) {
                         continue;
                     }
                 }
@@ -477,13 +477,13 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if (record.Type == RecordType.Eco)
                     {
-                        if (record.EcoReason == EcoReason.TSE_ECO.ToString())
+                        if (record.EcoReason == EcoReason.Recycled.ToString())
                         {
                             // TSE_ECO records count only their EcoPages as recycled; their Prints
                             // are not read here.
                             aRecycled += record.EcoPages;
                         }
-                        else if (!(record.EcoReason != EcoReason.TONER_OR_INK.ToString()) || !(record.EcoReason != EcoReason.INACTIVITY.ToString()) || !(record.EcoReason != EcoReason.ENERGYSAVE.ToString()))
+                        else if (!(record.EcoReason != EcoReason.DeletedByUser.ToString()) || !(record.EcoReason != EcoReason.DeletedByPolicy.ToString()) || !(record.EcoReason != EcoReason.DeletedByRule.ToString()))
                         {
                             foreach (IRecordPrint eprint in record.Prints)
                             {
@@ -596,29 +596,29 @@ namespace quaravan.WebServer.Management.Ajax
                 fields.Add(ReportField.RecordTime);
                 fields.Add(ReportField.RecordTime);
                 fields.Add(ReportField.DocName);
-                fields.Add(ReportField.JOB_STATUS);
+                fields.Add(ReportField.Accounted);
                 fields.Add(ReportField.RecordType);
                 if (Core.App.Installation.ProVersion || ApplicationInfo.Product.Name == "MOPS") {
                     fields.Add(ReportField.Project);
-                    fields.Add(ReportField.Project);
+                    fields.Add(ReportField.Subproject);
                     if (!Core.App.Config.CloudMode) {
                         if (ApplicationInfo.Product.Name == "bririTo" || ApplicationInfo.Product.Name == "talleZo") {
-                            fields.Add(ReportField.CUSTOM1);
+                            fields.Add(ReportField.UserEmail);
                         }
                     }
                 }
-                fields.Add(ReportField.CUSTOM2);
-                fields.Add(ReportField.CUSTOM3);
-                fields.Add(ReportField.CUSTOM4);
+                fields.Add(ReportField.UserPin);
+                fields.Add(ReportField.UserLoginName);
+                fields.Add(ReportField.LoginName);
                 if (Core.App.Application.CSProduct == CSProduct.BRIRITO) {
-                    fields.Add(ReportField.DEVICE_GROUPS);
+                    fields.Add(ReportField.Domain);
                 }
                 if (Core.App.Config.CloudMode) {
-                    fields.Add(ReportField.SendingHost);
-                    fields.Add(ReportField.OPERATING_SYSTEM);
+                    fields.Add(ReportField.DownloadJobSize);
+                    fields.Add(ReportField.UploadJobSize);
                 }
-                fields.Add(ReportField.BANK_NOTE_PAPER);
-                fields.Add(ReportField.CHEQUE_PAPER);
+                fields.Add(ReportField.PagesMono);
+                fields.Add(ReportField.PagesColor);
             }
             else {
                 // Without Pro or the named product, a PROJECT group-by is not offered as a column.
@@ -644,19 +644,19 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 if (isProOrMops && !Core.App.Config.CloudMode) {
                     if (ApplicationInfo.Product.Name == "bririTo" || ApplicationInfo.Product.Name == "talleZo") {
-                        fields.Add(ReportField.CUSTOM1);
+                        fields.Add(ReportField.UserEmail);
                     }
                 }
                 fields.Add(ReportField.PagesTotal);
-                fields.Add(ReportField.CUSTOM2);
-                fields.Add(ReportField.CUSTOM3);
-                fields.Add(ReportField.CUSTOM4);
+                fields.Add(ReportField.UserPin);
+                fields.Add(ReportField.UserLoginName);
+                fields.Add(ReportField.LoginName);
                 if(Core.App.Application.CSProduct == CSProduct.BRIRITO) {
-                    fields.Add(ReportField.DEVICE_GROUPS);
+                    fields.Add(ReportField.Domain);
                 }
                 if (Core.App.Config.CloudMode) {
-                    fields.Add(ReportField.SendingHost);
-                    fields.Add(ReportField.OPERATING_SYSTEM);
+                    fields.Add(ReportField.DownloadJobSize);
+                    fields.Add(ReportField.UploadJobSize);
                 }
             }
 

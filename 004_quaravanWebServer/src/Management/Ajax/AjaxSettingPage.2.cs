@@ -1187,7 +1187,7 @@ namespace quaravan.WebServer.Management.Ajax
                                     // login type is listed under the SmartOne it points to. If
                                     // HpOrNull is null for a device, this dereference throws and
                                     // the whole tab becomes an error reply.
-                                    if (m.HpOrNull.LoginType == EHpPanelLoginType.Local)
+                                    if (m.HpOrNull.LoginType == EHpPanelLoginType.Embedded)
                                     {
                                         // The name is the IP, plus " / " and the description only
                                         // when a description exists.

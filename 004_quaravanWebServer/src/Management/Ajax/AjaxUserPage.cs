@@ -1545,8 +1545,8 @@ namespace quaravan.WebServer.Management.Ajax
                     ChangeAndGetValue(user, roleSettings, enabled, AdminRole.READER_PROFILES);
                     ChangeAndGetValue(user, roleSettings, enabled, AdminRole.CASHIER);
                     ChangeAndGetValue(user, roleSettings, enabled, AdminRole.ENCRYPT_RECORD);
-                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.FairUse);
-                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.Device);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.PRICE_LINES);
+                    if (App.Config.CloudMode) ChangeAndGetValue(user, roleSettings, enabled, AdminRole.SNMP_TABLE);
                     Logger.Management("DoChangeAdminroles").Info("[{0}] user '{1}': adminrole.select_all > '{2}'", execUser, user.Name, enabled);
                     return new JObject { { "value", true } };
                 case "adminrole.user":

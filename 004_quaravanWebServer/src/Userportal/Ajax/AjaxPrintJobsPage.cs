@@ -458,7 +458,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 						}
 					});
 				}
-				new JobRemover ().DeleteJobsUserportal (jobsToDelete, EcoReason.DiscardedInParrotEarth);
+				new JobRemover ().DeleteJobsUserportal (jobsToDelete, EcoReason.DeletedByUser);
 				json.Add ("job_ids", deletedJobIdsAsJArray);
 			} catch (Exception e) {
 				json = WebTools.CreateErrorJson (e.Message);
@@ -619,7 +619,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 				}
 				json.Add ("preview_filename", previewFile);
 			} else if (Config.EnablePrintPreview) {
-				if (job.Creator == CreatorType.SmallBusiness) {
+				if (job.Creator == CreatorType.EMAIL) {
 					if (Directory.Exists (Core.App.Application.PrintPreviewAbsoluteDir)) {
 						foreach (var file in Directory.GetFiles (Core.App.Application.PrintPreviewAbsoluteDir)) {
 							if (Path.GetFileNameWithoutExtension (file).Contains ("preview_" + job.JobId)) {
