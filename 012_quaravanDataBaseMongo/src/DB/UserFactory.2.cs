@@ -284,8 +284,8 @@ namespace quaravan.DataBase.Mongo.DB
                     // list queries sort on it first and on name second.
                     user["name_sort"] = name.ToLower();
                     user["name_short"] = GenerateNameShort(name);
-                    // Every user made here starts as a Device account.
-                    user["acc_type"] = UserAccType.Device.ToString();
+                    // Every user made here starts as a Balance account.
+                    user["acc_type"] = UserAccType.Balance.ToString();
                     user["created"] = DateTime.Now;
                     user["creator_type"] = creatorType.ToString();
                     WriteConcernResult writeConcernResult = collection.Insert(user, WriteConcern.Acknowledged);

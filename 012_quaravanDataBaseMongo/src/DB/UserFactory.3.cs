@@ -180,9 +180,9 @@ namespace quaravan.DataBase.Mongo.DB
                 foreach (BsonDocument document in cursor)
                 {
                     // enforce graceful downgrade to basic if pro version is not installed anymore.
-                    if (document.Contains("acc_type") && document["acc_type"] == UserAccType.admin.ToString())
+                    if (document.Contains("acc_type") && document["acc_type"] == UserAccType.QuotaAndBalance.ToString())
                     {
-                        document["acc_type"] = UserAccType.user.ToString();
+                        document["acc_type"] = UserAccType.Balance.ToString();
                     }
                     list.Add(new ComplexListItem(document));
                 }
