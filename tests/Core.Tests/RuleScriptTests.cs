@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using quaravan.Core.DB;
+using quaravan.Core.DB.Rules;
+using quaravan.Core.Rules;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace Core.Tests
+{
+    [Collection("Config")]
+    public class RuleScriptTests
+    {
+        static IRule Rule(string name, RuleConditionType condition, string value, RuleActionType action)
+        {
+            return new Fake<IRule>().Set("Name", name)
+                .Set("Condition", new Fake<IRuleCondition>().Set("Type", condition).Set("Value", value).Object)
+                .Set("Action", new Fake<IRuleAction>().Set("Type", action).Object).Object;
+        }
+
+        static IJob Job(string id, string document, int pages, int copies)
+        {
+            return new Fake<IJob>().Set("JobId", id).Set("UserName", "anna").Set("DocumentName", document)
+                .Set("Pages", pages).Set("Copies", copies).Set("Client", "pc-7").Object;
+        }
+
+        [Fact]
+        public void TheRulesBecomeOnePythonScriptWhoseActionsReachTheJobsTheyMatch()
+        {
+            TestConfigFactory.Register();
+            string stored = null;
+            var rules = new List<IRule>
+            {
+                Rule("long jobs \"duplex\"", RuleConditionType.PagesLarger, "10", RuleActionType.ConvertToDuplex),
+                Rule("pdf in b/w", RuleConditionType.DocumentNameEndsWith, ".PDF", RuleActionType.ConvertToBW),
+            };
+            IJob big = Job("J-1", "Report.pdf", 6, 2), small = Job("J-2", "letter.pdf", 3, 1), other = Job("J-3", "notes.txt", 4, 1);
+            var jobs = new Dictionary<string, IJob> { { "J-1", big }, { "J-2", small }, { "J-3", other } };
+            SchedulerTests.Register(
+                ("ruleFactory", new Fake<IRuleFactory>().On("GetAll", a => rules).On("WriteScript", a => { stored = (string)a[0]; return null; }).On("ReadScript", a => stored).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => jobs[(string)a[0]]).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByName", a => new Fake<IUser>().Set("Name", "anna").Object).Object),
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => new Fake<IQueue>().Set("Name", "follow-me").Object).Object));
+
+            string script = PythonScript.GenerateScript();
+            Assert.Equal(stored, script);
+            foreach (IJob job in jobs.Values)
+                PythonScript.RunScript(job, script);
+
+            // 6 pages x 2 copies = 12 > 10 and a .pdf name: both rules.
+            Assert.True(big.ScriptConvertToDuplex);
+            Assert.True(big.ScriptConvertToBW);
+            // 3 pages: only the name rule.
+            Assert.False(small.ScriptConvertToDuplex);
+            Assert.True(small.ScriptConvertToBW);
+            Assert.False(other.ScriptConvertToDuplex || other.ScriptConvertToBW);
+
+            // A number condition that is no number never reaches the stored script.
+            rules.Add(Rule("bad", RuleConditionType.PagesSmaller, "ten", RuleActionType.Delete));
+            Assert.Throws<FormatException>(() => PythonScript.GenerateScript());
+            Assert.Equal(script, stored);
+        }
+    }
+}
