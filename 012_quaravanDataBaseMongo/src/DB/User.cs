@@ -231,19 +231,19 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				get
 				{
-					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.SEP;
+					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.MOPS;
 					UserAccType accType = EnumUtil.Parse<UserAccType>( GetAsString( "acc_type" ), UserAccType.Balance );
-					if ( accType == UserAccType.Rights && !isEnterpriseOrSepPro )
+					if ( accType == UserAccType.QuotaAndBalance && !isEnterpriseOrSepPro )
 						return UserAccType.Balance;
 					return accType;
 				}
 
 				set
 				{
-					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.SEP;
-					// Rights is stored as Balance unless the installation is pro or the SEP
+					bool isEnterpriseOrSepPro = Installation.ProVersion || Application.CSProduct == CSProduct.MOPS;
+					// QuotaAndBalance is stored as Balance unless the installation is pro or the MOPS
 					// product; the getter applies the same rule to values already stored.
-					UserAccType newType = value == UserAccType.Rights && !isEnterpriseOrSepPro ? UserAccType.Balance : value;
+					UserAccType newType = value == UserAccType.QuotaAndBalance && !isEnterpriseOrSepPro ? UserAccType.Balance : value;
 					SetString( "acc_type", newType.ToString() );
 				}
 			}

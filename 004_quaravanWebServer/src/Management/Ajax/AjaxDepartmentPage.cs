@@ -175,7 +175,7 @@ internal sealed class AjaxDepartmentPage
                     // "adminrole_" prefix, whereas the write keys do: "cashier" here matches
                     // "adminrole_cashier" in DoChangeAdminroles, and "load_up" matches
                     // "adminrole_load_up".
-                    if (quaravan.Core.App.Installation.ProVersion || Application.CSProduct == CSProduct.LoadUp)
+                    if (quaravan.Core.App.Installation.ProVersion || Application.CSProduct == CSProduct.TALLEZO)
                     {
                         List<IRole> roles = department.Roles;
 
@@ -357,7 +357,7 @@ internal sealed class AjaxDepartmentPage
                 if (department == null)
                 {
                     Logger.Management(nameof(DepartmentAddDepartment)).Info("[{0}] create new department '{1}'", execUser, name);
-                    department = DataBase.DepartmentFactory.Create(name, ToolBox.Misc.DepartmentType.NoDeptType, desc);
+                    department = DataBase.DepartmentFactory.Create(name, ToolBox.Misc.DepartmentType.Internal, desc);
                 }
                 else
                 {

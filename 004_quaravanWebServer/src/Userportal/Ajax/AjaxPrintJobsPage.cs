@@ -174,8 +174,8 @@ namespace quaravan.WebServer.Userportal.Ajax
 							var calcPriceBw = 0;
 							var calcPriceMulti = 0;
 							if (isDeviceQueue && targetDevice != null) {
-								calcPriceColor = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), job.RenderMode, job.Color, job.Pages, job.PagesBw, job.PagesColor);
-								calcPriceBw = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), null, false, job.Pages);
+								calcPriceColor = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), job.RenderMode, job.Color, job.Pages, job.PagesBw, job.PagesColor, job.Copies);
+								calcPriceBw = new PriceCalculator ().CalcPrice (user, targetDevice, job.Format.ToString (), null, false, job.Pages, job.Pages, 0, job.Copies);
 							} else if (!isDeviceQueue && targetQueue != null) {
 								if (Core.App.Application.CSProduct == CSProduct.TALLEZO) {
 									var priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault (targetQueue);
@@ -458,7 +458,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 						}
 					});
 				}
-				new JobRemover ().DeleteJobsUserportal (jobsToDelete, EcoReason.DiscardedInParrotEarth);
+				new JobRemover ().DeleteJobsUserportal (jobsToDelete, EcoReason.DeletedByUser);
 				json.Add ("job_ids", deletedJobIdsAsJArray);
 			} catch (Exception e) {
 				json = WebTools.CreateErrorJson (e.Message);
@@ -518,7 +518,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 								if (q != null) {
 									queueName = q.Name;
 								}
-								Notification.SendEmailNotification (notification, MailTemplateHelper.EMailTemplateContext.TeamprintStart, user.Name, newUser.Name, job, queueName, job.PopupType.ToString ());
+								Notification.SendEmailNotification (notification, MailTemplateHelper.EMailTemplateContext.template_userportal_change_user_for_job, user.Name, newUser.Name, job, queueName, job.PopupType.ToString ());
 							}
 						} catch (Exception ex) {
 							// Keine handlingspflichtigen Fehler
@@ -619,7 +619,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 				}
 				json.Add ("preview_filename", previewFile);
 			} else if (Config.EnablePrintPreview) {
-				if (job.Creator == CreatorType.SmallBusiness) {
+				if (job.Creator == CreatorType.EMAIL) {
 					if (Directory.Exists (Core.App.Application.PrintPreviewAbsoluteDir)) {
 						foreach (var file in Directory.GetFiles (Core.App.Application.PrintPreviewAbsoluteDir)) {
 							if (Path.GetFileNameWithoutExtension (file).Contains ("preview_" + job.JobId)) {
