@@ -201,7 +201,7 @@ namespace quaravan.Hp.EventHandler
 
 
 
-                            new Printing(device, accounting.User).ReleaseJobsEmbedded(new List<IJob> { job }, ref releasedJob);
+                            new Printing(device, accounting.User).ReleaseJobsEmbedded(new List<IJob> { job }, out releasedJob);
 
 
 

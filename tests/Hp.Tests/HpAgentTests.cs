@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using HpDeviceStandIn;
+using OXPd.Domain.Job;
+using OXPd.Domain.Media;
+using OXPd.Domain.Statistics;
+using OXPd.Service.AuthenticationAgent;
+using OXPd.Service.QuotaAgent;
+using quaravan.Core.App;
+using quaravan.Core.DB;
+using quaravan.Core.DB.Device;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace Hp.Tests
+{
+    [Collection("hp")]
+    public class HpAgentTests
+    {
+        private readonly HpFixture hp;
+
+        public HpAgentTests(HpFixture hp)
+        {
+            this.hp = hp;
+            hp.Install();
+        }
+
+        // 001's auto-configuration registers the product's agents on the device: authentication,
+        // authorization, statistics pointing at 003's services with the device's address as
+        // context, the card readers it owns; and reads the device's identity and permissions.
+        [Fact]
+        public void AutoConfigurationRegistersTheAgentsOnTheDevice()
+        {
+            DeviceState device = hp.Device.State;
+            string services = "http://127.0.0.1:" + quaravan.Core.App.Config.HpServicePort;
+            lock (device.Lock)
+            {
+                var agent = Assert.Single(device.AuthenticationAgents);
+                Assert.Equal(services + "/AuthenticationAgent/AuthenticationAgentService.svc", agent.authenticationAgent.uri);
+                Assert.Equal(HpFixture.Ip, agent.serverContextId);
+                Assert.Equal(hp.Hp.AuthenticationGuid, agent.id);
+                Assert.Equal(services + "/AuthorizationAgent/AuthorizationAgentService.svc", device.Authorization.authorizationAgent.uri);
+                Assert.Equal(hp.Hp.AuthenticationGuid, device.Authorization.defaultSignInMethod);
+                var statistics = Assert.Single(device.StatisticsAgents);
+                Assert.Equal(services + "/StatisticsAgent/StatisticsAgentService.svc", statistics.statisticsAgent.uri);
+                Assert.NotEmpty(device.OwnedAccessories);
+                Assert.All(device.OwnedAccessories, a => Assert.Equal(services + "/Accessories/AccessoriesServiceCallback.svc", a.callback.uri));
+            }
+            Assert.True(hp.Hp.IsConfigured);
+            Assert.Equal(device.SerialNumber, hp.DeviceRecord.Object.SerialNumber);
+            Assert.Equal(DeviceState.Permissions.Length, hp.Hp.Permissions.Count(p => DeviceState.Permissions.Any(d => d[0] == p.Guid)));
+        }
+
+        // Panel sign-in: with the HP session the panel's sign-in left on the device the agent
+        // answers the user's identity and language; without one it refuses with the product's text.
+        [Fact]
+        public void PanelSignInAnswersTheSignedInUserAndRefusesWithoutSession()
+        {
+            hp.OkSession = hp.Session.Object;
+            PostPromptResult accepted = hp.Driver.SignIn();
+            Assert.Equal(PostPromptResultCode.Succeeded, accepted.resultCode);
+            Assert.Equal("alice", accepted.authenticationInfo.authenticatedUserInfo.userName);
+            Assert.Equal("Alice Example", accepted.authenticationInfo.authenticatedUserInfo.displayName);
+            Assert.Equal("en-US", accepted.authenticationInfo.userPreferences.languageCode);
+
+            hp.OkSession = null;
+            PostPromptResult refused = hp.Driver.SignIn();
+            Assert.Equal(PostPromptResultCode.Canceled, refused.resultCode);
+            Assert.Null(refused.authenticationInfo);
+            Assert.Contains(HpFixture.Ip, refused.failureMessage);
+        }
+
+        // Authorization: the device's permissions are read back from the device and each one the
+        // user's rights allow (mapped to the product's permission keys) is answered by its id.
+        [Fact]
+        public void AuthorizationAnswersTheUsersPermissions()
+        {
+            hp.OkSession = hp.Session.Object;
+            hp.GrantedKeys.Clear();
+            hp.GrantedKeys.Add(HpPermission.GetKeyFromName("Copy"));
+            hp.Driver.SignIn();
+
+            var result = hp.Driver.Authorize();
+
+            string copy = DeviceState.Permissions.Single(p => p[1] == "Copy")[0];
+            Assert.Equal(new[] { copy }, result.userPermissionSet);
+            Assert.Equal(HpPage.MFP, hp.Hp.LastPage);
+        }
+
+        // Quota: after sign-in the panel shows the user's balance; before a print job the device
+        // gets the balance as its credit limit and the price table's prices per impression.
+        [Fact]
+        public void QuotaIsAnsweredFromTheUsersBalance()
+        {
+            hp.OkSession = hp.Session.Object;
+            hp.Session.Set("BudgetTotal", 1234);
+            hp.Driver.SignIn();
+
+            string credits = hp.Driver.PostAuthCredits().creditsString;
+            StartJobPrePromptResult limits = hp.Driver.StartJob("quota-1", hp.Driver.Job(JobCategory.Print, JobDataSource.NetworkIO, JobDestination.PrintEngine));
+
+            Assert.Contains(new quaravan.Core.Misc.Currency.CurrencyBuilder().Create(1234, true), credits);
+            Assert.Equal(PrePromptAction.Continue, limits.prePromptAction);
+            Assert.Equal(1234, limits.jobProcessingLimits.totalCredits);
+            Assert.Equal(10, limits.jobProcessingLimits.impressionCosts.defaultMonoSimplexImpressionCost);
+            Assert.Equal(40, limits.jobProcessingLimits.impressionCosts.defaultColorSimplexImpressionCost);
+            Assert.Equal(20, limits.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].monoSimplexImpressionCost);
+        }
+
+        // Statistics: a finished print job reported by the device is booked as a print record of
+        // the signed-in user, its pages priced from the device's price table.
+        [Fact]
+        public void JobStatisticsAreBookedAsARecord()
+        {
+            hp.OkSession = hp.Session.Object;
+            hp.Driver.SignIn();
+            lock (hp.Records) hp.Records.Clear();
+            var sets = new[]
+            {
+                new PrintedSheetSet { count = 3, frontImpressionClassification = ImpressionClassification.Monochrome, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex },
+                new PrintedSheetSet { count = 2, frontImpressionClassification = ImpressionClassification.Color, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Duplex },
+            };
+
+            hp.Driver.EndJob("job-1", hp.Driver.Statistics(JobCategory.Print, JobDataSource.NetworkIO, "letter", sets, 0, JobDestination.PrintEngine));
+
+            Tuple<RecordData, RecordType> booked;
+            lock (hp.Records) booked = Assert.Single(hp.Records, r => r.Item2 == RecordType.Print);
+            RecordData record = booked.Item1;
+            Assert.Equal("alice", record.Username);
+            Assert.Equal(HpFixture.Ip, record.Device);
+            Assert.Equal("letter", record.DocumentName);
+            Assert.Equal(new[] { 3, 2 }, record.Prints.Select(p => p.Pages).ToArray());
+            Assert.Equal(new[] { false, true }, record.Prints.Select(p => p.Color).ToArray());
+            Assert.Equal(3 * 10 + 2 * 40, record.Cost);
+        }
+    }
+}
