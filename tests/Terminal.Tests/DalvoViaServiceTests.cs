@@ -28,6 +28,7 @@ namespace Terminal.Tests
 
         public readonly Dictionary<string, IDalvoVia> Terminals = new Dictionary<string, IDalvoVia>();
         public readonly Dictionary<string, IUser> Cards = new Dictionary<string, IUser>();
+        public readonly List<IJob> Jobs = new List<IJob>();
         public ITerminalSession Session;
         public bool Licensed = true;
 
@@ -47,6 +48,7 @@ namespace Terminal.Tests
         public void Register()
         {
             Terminals.Clear();
+            Jobs.Clear();
             Session = null;
             Licensed = true;
             TestConfigFactory.Register();
@@ -67,6 +69,8 @@ namespace Terminal.Tests
                 .On("GetForQueueOrDefault", a => new Fake<IPriceTable>().Set("Name", "default").Set("CopyA4", 10).Set("CopyA4Color", 50).Object).Object);
             Set("ActivityFactory", new Fake<IActivityFactory>().Object);
             Set("QueueFactory", new Fake<IQueueFactory>().Object);
+            // The held jobs of a user in the terminal's virtual queues.
+            Set("JobFactory", new Fake<IJobFactory>().On("GetAllForUserAndQueues", a => Jobs.FindAll(j => j.UserOid == a[0])).Object);
         }
 
         internal static void Set(string factory, object value)
@@ -87,6 +91,12 @@ namespace Terminal.Tests
                 .Set("Oid", new Fake<OID>().On("ToString", a => "session-" + user.Name).Object).Object;
         }
 
+        public void AddJob(IUser user, string jobId, PaperFormat format, int bw, int color)
+        {
+            Jobs.Add(new Fake<IJob>().Set("UserOid", user.Oid).Set("JobId", jobId).Set("DocumentName", jobId + ".pdf").Set("Format", format)
+                .Set("PagesBw", bw).Set("PagesColor", color).Set("Pages", bw + color).Set("Copies", 1).Set("Created", DateTime.Now).Object);
+        }
+
         public IUser AddUser(string name, string card, int balance)
         {
             OID oid = new Fake<OID>().Object;
@@ -94,7 +104,8 @@ namespace Terminal.Tests
                 .Set("AccountingType", UserAccType.Balance)
                 .Set("Balance", new Fake<IBalance>().Set("Value", balance).Object)
                 .Set("Login", new Fake<ILogin>().Set("Type", LoginType.Internal).Object)
-                .Set("ProjectSettings", new Fake<IProjectSettings>().Set("ProjectIds", new List<OID>()).Object).Object;
+                .Set("ProjectSettings", new Fake<IProjectSettings>().Set("ProjectIds", new List<OID>()).Object)
+                .Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
             Cards[card] = user;
             return user;
         }
@@ -124,7 +135,9 @@ namespace Terminal.Tests
         [Fact]
         public void TerminalRegistersThenUserLogsInByCardAndGetsSessionInfo()
         {
-            server.AddUser("anna", "1001", 500);
+            IUser anna = server.AddUser("anna", "1001", 500);
+            server.AddJob(anna, "j1", PaperFormat.A4, 3, 0);
+            server.AddJob(anna, "j2", PaperFormat.A3, 1, 2);
             using (TerminalClient terminal = Connect())
             {
                 LoginResponse login = terminal.LoginTerminal("SN-1");
@@ -147,6 +160,14 @@ namespace Terminal.Tests
                 Assert.Equal(10, session.PursePricetable.CopySmallBW);
                 Assert.Equal(50, session.PursePricetable.CopySmallColor);
                 Assert.NotNull(server.Session);
+                Assert.Equal(2, session.UnprintedJobCount);
+
+                // The held jobs as the terminal lists them, pages split by small and large format.
+                PrintJobList jobs = terminal.Jobs();
+                Assert.Equal(new[] { "j1", "j2" }, jobs.PrintJobs.Select(j => j.JobId));
+                Assert.Equal(3, jobs.PrintJobs[0].PagesSmallBW);
+                Assert.Equal(1, jobs.PrintJobs[1].PagesLargeBW);
+                Assert.Equal(2, jobs.PrintJobs[1].PagesLargeColor);
             }
         }
 

@@ -25,6 +25,7 @@ using quaravan.ToolBox.Misc;
 using quaravan.Terminal.Misc;
 
 using Timer = System.Timers.Timer;
+using DalvoViaPrinting = quaravan.Core.Util.DalvoViaPrinting;
 
 namespace quaravan.Terminal.Communication {
     internal sealed class ConnectedThread {

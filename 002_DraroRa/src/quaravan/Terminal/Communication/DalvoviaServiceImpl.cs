@@ -15,11 +15,13 @@ namespace quaravan.Terminal.Communication
     using quaravan.Core.DB.Terminal;
     using quaravan.Core.DB.TerminalSession;
     using quaravan.Core.Misc;
+    using quaravan.Core.Util;
     using quaravan.Core.Util.Checker;
     using quaravan.Terminal.Misc;
     using quaravan.ToolBox.Cloud;
     using quaravan.ToolBox.Misc;
     using DataBase = quaravan.Core.DB.DataBase;
+    using DalvoViaPrinting = quaravan.Core.Util.DalvoViaPrinting;
     using LoginType = DraroRa.LoginType;
     using PrintJobStatus = DraroRa.PrintJobStatus;
     using SnmpResult = DraroRa.SnmpResult;
@@ -341,6 +343,7 @@ namespace quaravan.Terminal.Communication
             info.Result = SessionInfoResult.Ok;
             info.SessionId = session.Oid.ToString();
             info.UserDisplayId = string.IsNullOrEmpty(user.Fullname) ? user.Name : user.Fullname;
+            info.UnprintedJobCount = new DalvoViaPrinting(dalvoVia, user).GetJobs(false).Count;
             info.CostCenterList.AddRange(GetCostCenters(user, null, 0));
             if (!string.IsNullOrEmpty(user.ProjectSettings.LastProject))
             {
@@ -387,6 +390,25 @@ namespace quaravan.Terminal.Communication
         #endregion
 
         #region copy accounting and payment
+
+        public override Task<SnmpValueInfo> startSNMPMonitoring(Empty request, ServerCallContext context)
+        {
+            string ip = PeerIp(context);
+            IDalvoVia dalvoVia = DataBase.DalvoViaFactory.FindByIp(ip);
+            ITerminalSession session = dalvoVia == null ? null : DataBase.TerminalSessionFactory.FindSession(dalvoVia);
+            IQueue queue = dalvoVia == null || dalvoVia.TargetQueue.IsNull ? null : DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue);
+            if (session == null || queue == null)
+            {
+                return Task.FromResult(new SnmpValueInfo() { Result = SnmpResult.OtherError, ErrorMsg = session == null ? "No session" : "No target queue" });
+            }
+            session.ActiveSnmpAccounting = true;
+            bool busy = DalvoViaSnmpAccounting.IsSnmpAccountingRunning(queue.Oid);
+            if (!busy)
+            {
+                new Thread(new ParameterizedThreadStart(DalvoViaSnmpAccounting.StartSnmpAccountingThread)) { Name = SmallBusiness.GetNameForThread("startSNMPMonitoring") }.Start(queue);
+            }
+            return Task.FromResult(new SnmpValueInfo() { Result = SnmpResult.Started, DeviceBusy = busy });
+        }
 
         /// <summary>
         /// Ends the accounting loop of the session; the accounting thread sends the final counters
@@ -448,6 +470,109 @@ namespace quaravan.Terminal.Communication
         public override Task<Empty> payScanResult(PayScanResponse request, ServerCallContext context)
         {
             Logger.General().Info(PeerIp(context), "Pay scan result {0} for session {1}", request.Result, request.SessionId);
+            return Task.FromResult(new Empty());
+        }
+
+        #endregion
+
+        #region print jobs
+
+        public override Task<PrintJobList> getPrintJobList(Empty request, ServerCallContext context)
+        {
+            IDalvoVia dalvoVia = DataBase.DalvoViaFactory.FindByIp(PeerIp(context));
+            IUser user = dalvoVia == null ? null : GetSessionUser(DataBase.TerminalSessionFactory.FindSession(dalvoVia));
+            PrintJobList list = new PrintJobList();
+            if (user == null)
+            {
+                list.ErrorCode = 1;
+                list.ErrorMsg = "No session";
+                return Task.FromResult(list);
+            }
+            foreach (IJob job in new DalvoViaPrinting(dalvoVia, user).GetJobs(false))
+            {
+                bool large = job.Format == PaperFormat.A3;
+                int bw = job.PagesBw;
+                int color = job.PagesColor;
+                list.PrintJobs.Add(new PrintJob()
+                {
+                    JobId = job.JobId,
+                    JobType = PrintJobType.Print,
+                    JobStatus = PrintJobStatus.Printable,
+                    DocName = job.DocumentName ?? string.Empty,
+                    PrintTimestamp = new DateTimeOffset(job.Created).ToUnixTimeMilliseconds(),
+                    DeleteEnabled = true,
+                    PagesSmallBW = large ? 0 : bw,
+                    PagesLargeBW = large ? bw : 0,
+                    PagesSmallColor = large ? 0 : color,
+                    PagesLargeColor = large ? color : 0,
+                    AmountCopies = job.Copies < 1 ? 1 : job.Copies,
+                    Duplex = job.Duplex,
+                });
+            }
+            return Task.FromResult(list);
+        }
+
+        public override Task<ReleasePrintJobResponse> releasePrintJob(ReleasePrintJobRequest request, ServerCallContext context)
+        {
+            string ip = PeerIp(context);
+            IDalvoVia dalvoVia = DataBase.DalvoViaFactory.FindByIp(ip);
+            IUser user = dalvoVia == null ? null : GetSessionUser(DataBase.TerminalSessionFactory.FindSession(dalvoVia));
+            if (user == null || dalvoVia.TargetQueue.IsNull)
+            {
+                return Task.FromResult(new ReleasePrintJobResponse() { Result = ReleasePrintJobResult.Error, ErrorCode = 1, ErrorMsg = user == null ? "No session" : "No target queue" });
+            }
+            try
+            {
+                DalvoViaPrinting printing = new DalvoViaPrinting(dalvoVia, user);
+                List<IJob> jobs = printing.GetJobs(false).Where(j => request.JobIds.Contains(j.JobId)).ToList();
+                printing.ReleaseJobs(jobs);
+                Logger.General().Info(ip, "{0} jobs released for '{1}'", jobs.Count, user.Name);
+                return Task.FromResult(new ReleasePrintJobResponse() { Result = ReleasePrintJobResult.Ok });
+            }
+            catch (Exception e)
+            {
+                Logger.General().Error(ip, e);
+                return Task.FromResult(new ReleasePrintJobResponse() { Result = ReleasePrintJobResult.Error, ErrorCode = 2, ErrorMsg = e.Message });
+            }
+        }
+
+        public override Task<DeletePrintJobResponse> deletePrintJob(DeletePrintJobRequest request, ServerCallContext context)
+        {
+            string ip = PeerIp(context);
+            IDalvoVia dalvoVia = DataBase.DalvoViaFactory.FindByIp(ip);
+            IUser user = dalvoVia == null ? null : GetSessionUser(DataBase.TerminalSessionFactory.FindSession(dalvoVia));
+            if (user == null)
+            {
+                return Task.FromResult(new DeletePrintJobResponse() { Result = DeletePrintJobResult.Error, ErrorCode = 1, ErrorMsg = "No session" });
+            }
+            List<IJob> jobs = new DalvoViaPrinting(dalvoVia, user).GetJobs(false).Where(j => request.JobIds.Contains(j.JobId)).ToList();
+            new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.DeletedByUser);
+            Logger.General().Info(ip, "{0} jobs deleted for '{1}'", jobs.Count, user.Name);
+            return Task.FromResult(new DeletePrintJobResponse() { Result = DeletePrintJobResult.Ok });
+        }
+
+        /// <summary>
+        /// Cancels at the print manager the jobs of the session's user that are printing on the
+        /// terminal's target queue.
+        /// </summary>
+        public override Task<Empty> cancelActivePrintJobs(Empty request, ServerCallContext context)
+        {
+            string ip = PeerIp(context);
+            IDalvoVia dalvoVia = DataBase.DalvoViaFactory.FindByIp(ip);
+            IUser user = dalvoVia == null ? null : GetSessionUser(DataBase.TerminalSessionFactory.FindSession(dalvoVia));
+            IQueue queue = user == null || dalvoVia.TargetQueue.IsNull ? null : DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue);
+            IMonitor monitor = queue == null ? null : DataBase.MonitorFactory.FindByOID(queue.MonitorID);
+            if (monitor != null)
+            {
+                quaravan.Core.PrinterManager.PrinterManagerConnector pmc = new quaravan.Core.PrinterManager.PrinterManagerConnector(monitor.IpAddress, monitor.Port);
+                IJob job;
+                while ((job = DataBase.JobFactory.FindOneForSnmpAccounting(queue.Oid)) != null && job.UserOid == user.Oid)
+                {
+                    Logger.General().Info(ip, "Cancel job {0}", job.JobId);
+                    pmc.CancelDirectJob(job, queue);
+                    DataBase.JobFactory.Delete(job);
+                }
+            }
             return Task.FromResult(new Empty());
         }
 

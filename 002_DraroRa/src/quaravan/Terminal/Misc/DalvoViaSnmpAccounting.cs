@@ -267,7 +267,7 @@ namespace quaravan.Terminal.Misc
                                 if (deviceNotReadyStart.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now)
                                 {
                                     IQueue newQueue = null;
-                                    if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, job, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), ref newQueue))
+                                    if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, job, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), out newQueue))
                                     {
                                         Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will be deleted." + jobDebug);
                                         EventLogger.Error("event.snmp_accounting.before_job_start", eventText);
@@ -294,7 +294,7 @@ namespace quaravan.Terminal.Misc
                                             if (j.Created.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now)
                                             {
                                                 newQueue = null;
-                                                if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, j, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), ref newQueue))
+                                                if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, j, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), out newQueue))
                                                 {
                                                     Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be deleted." + jobDebug);
                                                     EventLogger.Error("event.snmp_accounting.before_job_start", eventText);
