@@ -40,7 +40,7 @@ namespace quaravan.Core.Solvimex
         /// Returns (model, serial number). The client is closed on every exit, including
         /// exceptions, which reach the caller.
         /// </summary>
-        public Tuple<string, string> CheckDeviceAndGetModelAndSerialNumber(IDevice device, bool updateRoles)
+        public Tuple<string, string> CheckDeviceAndGetModelAndSerialNumber(IDevice device, bool updateRoles = false)
         {
             try
             {

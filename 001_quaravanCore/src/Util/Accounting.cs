@@ -127,7 +127,7 @@ namespace quaravan.Core.Util
             }
         }
 
-        public void RecordPrint(RecordData recordData, IDevice device, bool reduceBalance)
+        public void RecordPrint(RecordData recordData, IDevice device, bool reduceBalance = true)
         {
             if (recordData == null)
             {
@@ -267,7 +267,7 @@ namespace quaravan.Core.Util
             }
         }
 
-        public void RecordCopy(RecordData recordData, IDevice device, bool reduceBalance)
+        public void RecordCopy(RecordData recordData, IDevice device, bool reduceBalance = true)
         {
             if (recordData == null)
             {
@@ -341,7 +341,7 @@ namespace quaravan.Core.Util
             }
         }
 
-        public void RecordScan(RecordData recordData, IDevice device, bool reduceBalance)
+        public void RecordScan(RecordData recordData, IDevice device, bool reduceBalance = true)
         {
             if (recordData == null)
             {
@@ -395,7 +395,7 @@ namespace quaravan.Core.Util
             }
         }
 
-        public void RecordFaxSent(RecordData recordData, IDevice device, bool reduceBalance)
+        public void RecordFaxSent(RecordData recordData, IDevice device, bool reduceBalance = true)
         {
             if (recordData == null)
             {

@@ -166,7 +166,7 @@ namespace quaravan.Core.Util
             DataBase.JobFactory.Delete(jobsToDelete);
         }
 
-        public void DeleteJobsNoSourceLog(List<IJob> jobs, EcoReason ecoReason)
+        public void DeleteJobsNoSourceLog(List<IJob> jobs, EcoReason ecoReason = EcoReason.Empty)
         {
             DeleteJobs(string.Empty, jobs, ecoReason);
         }

@@ -40,7 +40,7 @@ namespace quaravan.Core.Util
         /// </summary>
         private static bool init = true;
 
-        public LocalPrintPreview(IJob dbJob, string sourceOrNull) : base(dbJob.JobId, dbJob.DocumentName, dbJob.PJL, dbJob.IsIpp, sourceOrNull)
+        public LocalPrintPreview(IJob dbJob, string sourceOrNull = null) : base(dbJob.JobId, dbJob.DocumentName, dbJob.PJL, dbJob.IsIpp, sourceOrNull)
         {
             try
             {

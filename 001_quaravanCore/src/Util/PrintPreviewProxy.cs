@@ -24,7 +24,7 @@ namespace quaravan.Core.Util
         /// </summary>
         internal static bool EncryptPCL;
 
-        public PrintPreviewProxy(IJob dbJob, string sourceOrNull) : base(dbJob.JobId, dbJob.DocumentName, dbJob.PJL, dbJob.IsIpp, sourceOrNull)
+        public PrintPreviewProxy(IJob dbJob, string sourceOrNull = null) : base(dbJob.JobId, dbJob.DocumentName, dbJob.PJL, dbJob.IsIpp, sourceOrNull)
         {
             try
             {

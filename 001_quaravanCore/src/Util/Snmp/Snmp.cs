@@ -50,7 +50,7 @@ namespace quaravan.Core.Util.Snmp
         /// This constructor leaves _device null, so only the IDevice constructor supports the
         /// methods that store drawer or toner levels on the device.
         /// </summary>
-        public Snmp(string ip, int snmpPort, int snmpTimeout, string publicCommunity, bool throwSocketException)
+        public Snmp(string ip, int snmpPort, int snmpTimeout, string publicCommunity, bool throwSocketException = false)
         {
             this.ip = ip;
             snmp = new SnmpCommunication(ip, snmpPort, snmpTimeout, publicCommunity, throwSocketException);
