@@ -67,6 +67,10 @@ namespace quaravan.Core.DB
         /// them. Each one also takes setOnlyKeepInMemory, which goes with the OnlyKeepInMemory
         /// property.
         /// </summary>
+        /// <summary>
+        /// A detached copy in memory: changes to it are not written to the database.
+        /// </summary>
+        IRecord Copy();
         void SetWithoutWriteToDbUserName(string userName, bool setOnlyKeepInMemory);
         void SetWithoutWriteToDbUserFullName(string userFullName, bool setOnlyKeepInMemory);
         void SetWithoutWriteToDbUserPrincipalName(string userPrincipalName, bool setOnlyKeepInMemory);
