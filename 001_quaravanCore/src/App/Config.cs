@@ -1032,7 +1032,7 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static double ClientLongPollSleep
         {
-            get { return GetDb("ClientLongPollSleep", (double)(30.0)); }
+            get { return GetDb("ClientLongPollSleep", (double)(30000.0)); }
             set { SetDb("ClientLongPollSleep", value); }
         }
 
@@ -1911,7 +1911,7 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static double GatewayLongPollSleep
         {
-            get { return GetDb("GatewayLongPollSleep", (double)(30.0)); }
+            get { return GetDb("GatewayLongPollSleep", (double)(30000.0)); }
             set { SetDb("GatewayLongPollSleep", value); }
         }
 
