@@ -293,7 +293,7 @@ namespace quaravan.Core.App
 
         public static double AsposeModuleRequestTimeout
         {
-            get { return GetDb("AsposeModuleRequestTimeout", (double)(120.0)); }
+            get { return GetDb("AsposeModuleRequestTimeout", (double)(120000.0)); }
             set { SetDb("AsposeModuleRequestTimeout", value); }
         }
 
@@ -997,7 +997,7 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static int ClientIsAliveTimeWait
         {
-            get { return GetDb("ClientIsAliveTimeWait", (int)(60)); }
+            get { return GetDb("ClientIsAliveTimeWait", (int)(1000)); }
             set { SetDb("ClientIsAliveTimeWait", value); }
         }
 
@@ -1060,14 +1060,14 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static int ClientOperationCleanerInterval
         {
-            get { return GetDb("ClientOperationCleanerInterval", (int)(60)); }
+            get { return GetDb("ClientOperationCleanerInterval", (int)(60000)); }
             set { SetDb("ClientOperationCleanerInterval", value); }
         }
 
         [ClientConfig]
         public static int ClientOperationCleanerTime
         {
-            get { return GetDb("ClientOperationCleanerTime", (int)(600)); }
+            get { return GetDb("ClientOperationCleanerTime", (int)(600000)); }
             set { SetDb("ClientOperationCleanerTime", value); }
         }
 
@@ -1179,7 +1179,7 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static int ClientWaitForErrorTime
         {
-            get { return GetDb("ClientWaitForErrorTime", (int)(30)); }
+            get { return GetDb("ClientWaitForErrorTime", (int)(30000)); }
             set { SetDb("ClientWaitForErrorTime", value); }
         }
 
@@ -1897,7 +1897,7 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static int GatewayIsAliveTimeWait
         {
-            get { return GetDb("GatewayIsAliveTimeWait", (int)(60)); }
+            get { return GetDb("GatewayIsAliveTimeWait", (int)(1000)); }
             set { SetDb("GatewayIsAliveTimeWait", value); }
         }
 
@@ -1918,14 +1918,14 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static int GatewayOperationCleanerInterval
         {
-            get { return GetDb("GatewayOperationCleanerInterval", (int)(60)); }
+            get { return GetDb("GatewayOperationCleanerInterval", (int)(60000)); }
             set { SetDb("GatewayOperationCleanerInterval", value); }
         }
 
         [ClientConfig]
         public static int GatewayOperationCleanerTime
         {
-            get { return GetDb("GatewayOperationCleanerTime", (int)(600)); }
+            get { return GetDb("GatewayOperationCleanerTime", (int)(600000)); }
             set { SetDb("GatewayOperationCleanerTime", value); }
         }
 
@@ -1939,7 +1939,7 @@ namespace quaravan.Core.App
         [ClientConfig]
         public static int GatewayWaitForErrorTime
         {
-            get { return GetDb("GatewayWaitForErrorTime", (int)(30)); }
+            get { return GetDb("GatewayWaitForErrorTime", (int)(30000)); }
             set { SetDb("GatewayWaitForErrorTime", value); }
         }
 
@@ -2107,13 +2107,13 @@ namespace quaravan.Core.App
 
         public static double HpSessionErrorTimeout
         {
-            get { return GetDb("HpSessionErrorTimeout", (double)(10.0)); }
+            get { return GetDb("HpSessionErrorTimeout", (double)(10000.0)); }
             set { SetDb("HpSessionErrorTimeout", value); }
         }
 
         public static int HpSessionLifetimeInterval
         {
-            get { return GetDb("HpSessionLifetimeInterval", (int)(60)); }
+            get { return GetDb("HpSessionLifetimeInterval", (int)(60000)); }
             set { SetDb("HpSessionLifetimeInterval", value); }
         }
 
@@ -2125,7 +2125,7 @@ namespace quaravan.Core.App
 
         public static double HpStopJobTimeout
         {
-            get { return GetDb("HpStopJobTimeout", (double)(30.0)); }
+            get { return GetDb("HpStopJobTimeout", (double)(30000.0)); }
             set { SetDb("HpStopJobTimeout", value); }
         }
 
@@ -2239,7 +2239,7 @@ namespace quaravan.Core.App
 
         public static int LdapDetectUserOrJobTime
         {
-            get { return GetDb("LdapDetectUserOrJobTime", (int)(10)); }
+            get { return GetDb("LdapDetectUserOrJobTime", (int)(10000)); }
             set { SetDb("LdapDetectUserOrJobTime", value); }
         }
 
@@ -2353,7 +2353,7 @@ namespace quaravan.Core.App
 
         public static int MailPrintBlockWait
         {
-            get { return GetDb("MailPrintBlockWait", (int)(60)); }
+            get { return GetDb("MailPrintBlockWait", (int)(60000)); }
             set { SetDb("MailPrintBlockWait", value); }
         }
 
@@ -2413,7 +2413,7 @@ namespace quaravan.Core.App
 
         public static int MailPrintWait
         {
-            get { return GetDb("MailPrintWait", (int)(60)); }
+            get { return GetDb("MailPrintWait", (int)(60000)); }
             set { SetDb("MailPrintWait", value); }
         }
 
@@ -2923,13 +2923,13 @@ namespace quaravan.Core.App
 
         public static double SinglePrintTimeout
         {
-            get { return GetDb("SinglePrintTimeout", (double)(60.0)); }
+            get { return GetDb("SinglePrintTimeout", (double)(60000.0)); }
             set { SetDb("SinglePrintTimeout", value); }
         }
 
         public static double SinglePrintTimeout2
         {
-            get { return GetDb("SinglePrintTimeout2", (double)(60.0)); }
+            get { return GetDb("SinglePrintTimeout2", (double)(60000.0)); }
             set { SetDb("SinglePrintTimeout2", value); }
         }
 
@@ -2941,13 +2941,13 @@ namespace quaravan.Core.App
 
         public static int SmartOneCheckInterval
         {
-            get { return GetDb("SmartOneCheckInterval", (int)(60)); }
+            get { return GetDb("SmartOneCheckInterval", (int)(60000)); }
             set { SetDb("SmartOneCheckInterval", value); }
         }
 
         public static int SmartOneKeepAliveInterval
         {
-            get { return GetDb("SmartOneKeepAliveInterval", (int)(60)); }
+            get { return GetDb("SmartOneKeepAliveInterval", (int)(60000)); }
             set { SetDb("SmartOneKeepAliveInterval", value); }
         }
 
@@ -3037,19 +3037,19 @@ namespace quaravan.Core.App
 
         public static double SnmpWaitForCountersChangeAfterJobStartTimeout
         {
-            get { return GetDb("SnmpWaitForCountersChangeAfterJobStartTimeout", (double)(30.0)); }
+            get { return GetDb("SnmpWaitForCountersChangeAfterJobStartTimeout", (double)(30000.0)); }
             set { SetDb("SnmpWaitForCountersChangeAfterJobStartTimeout", value); }
         }
 
         public static double SnmpWaitForDeviceIsReadyAfterJobStartTimeout
         {
-            get { return GetDb("SnmpWaitForDeviceIsReadyAfterJobStartTimeout", (double)(30.0)); }
+            get { return GetDb("SnmpWaitForDeviceIsReadyAfterJobStartTimeout", (double)(30000.0)); }
             set { SetDb("SnmpWaitForDeviceIsReadyAfterJobStartTimeout", value); }
         }
 
         public static double SnmpWaitForDeviceIsReadyBeforeJobStartTimeout
         {
-            get { return GetDb("SnmpWaitForDeviceIsReadyBeforeJobStartTimeout", (double)(30.0)); }
+            get { return GetDb("SnmpWaitForDeviceIsReadyBeforeJobStartTimeout", (double)(30000.0)); }
             set { SetDb("SnmpWaitForDeviceIsReadyBeforeJobStartTimeout", value); }
         }
 
@@ -3061,7 +3061,7 @@ namespace quaravan.Core.App
 
         public static double SnmpWaitForDeviceNotReadyBeforeJobStartTimeout
         {
-            get { return GetDb("SnmpWaitForDeviceNotReadyBeforeJobStartTimeout", (double)(30.0)); }
+            get { return GetDb("SnmpWaitForDeviceNotReadyBeforeJobStartTimeout", (double)(30000.0)); }
             set { SetDb("SnmpWaitForDeviceNotReadyBeforeJobStartTimeout", value); }
         }
 
@@ -3559,7 +3559,7 @@ namespace quaravan.Core.App
 
         public static double WorkflowCleanerTimeout
         {
-            get { return GetDb("WorkflowCleanerTimeout", (double)(3600.0)); }
+            get { return GetDb("WorkflowCleanerTimeout", (double)(3600000.0)); }
             set { SetDb("WorkflowCleanerTimeout", value); }
         }
 
