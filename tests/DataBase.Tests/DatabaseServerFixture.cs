@@ -13,8 +13,8 @@ namespace DataBase.Tests
 {
     /// <summary>
     /// The database server program (the MongoDB stand-in the DataManager starts) on a free loopback port
-    /// with its own data folder; the product's client is pointed at it and its config factory registered,
-    /// as the DataManager does at start.
+    /// with its own data folder; the product's client is pointed at it and its config factory
+    /// and the factories registered as the DataManager does at start.
     /// </summary>
     public sealed class DatabaseServerFixture : IDisposable
     {
@@ -34,6 +34,16 @@ namespace DataBase.Tests
             MongoDbClient.SetServerAddress("127.0.0.1", Port);
             MongoDbClient.IsAccessible = true;
             quaravan.Core.DB.DataBase.RegisterConfigFactory(new ConfigFactory());
+            // the factories as the DataManager registers them (013 DataManagerApplication.RegisterFactories)
+            quaravan.Core.DB.DataBase.RegisterFactories(new BOIDFactory(), new ActivityFactory(), new CardProfileFactory(),
+                new ClientFactory(), new ClientSettingsFactory(), new GatewayFactory(), new DepartmentFactory(), new DeviceFactory(),
+                new DomainFactory(), new EbxSessionFactory(), new EbxWorkflowFactory(), new EventLogFactory(), new JobFactory(),
+                new MobileReleaseFactory(), new MonitorFactory(), new NetcardFactory(), new PermissionFactory(), new ProjectFactory(),
+                new QueueFactory(), new RecordFactory(), new ReportFactory(), new RuleFactory(), new quaravan.DataBase.Mongo.DB.TaskFactory(),
+                new UserDeviceStatFactory(), new UserFactory(), new MailPrintFactory(), new NotificationFactory(), new DalvoViaFactory(),
+                new LoadUpFactory(), new SmartOneFactory(), new SnmpTableFactory(), new StatFactory(), new PriceTableFactory(),
+                new TerminalSessionFactory(), new InstantPrintFactory(), new InstantPrintConfigFactory(), new MailTemplateFactory(),
+                new IcLicenseHelper(), new HpJobFactory(), new WixInstallerFactory());
         }
 
         private static string ServerExe()
