@@ -449,7 +449,7 @@ namespace EF.DataManager
 
                     // The banner depends on the product kind; the local cloud banner also shows
                     // the SmallBusiness marker.
-                    if (Application.CSProduct == CSProduct.Production)
+                    if (Application.CSProduct == CSProduct.MOPS)
                     {
                         Console.WriteLine();
                         Console.ForegroundColor = ConsoleColor.Blue;
@@ -464,7 +464,7 @@ namespace EF.DataManager
                         Console.WriteLine();
                         Console.ForegroundColor = ConsoleColor.Gray;
                     }
-                    else if (Application.CSProduct == CSProduct.Local && Config.CloudMode)
+                    else if (Application.CSProduct == CSProduct.BRIRITO && Config.CloudMode)
                     {
                         Console.WriteLine();
                         Console.ForegroundColor = ConsoleColor.Red;
@@ -478,7 +478,7 @@ namespace EF.DataManager
                         Console.WriteLine();
                         Console.ForegroundColor = ConsoleColor.Gray;
                     }
-                    else if (Application.CSProduct == CSProduct.Local)
+                    else if (Application.CSProduct == CSProduct.BRIRITO)
                     {
                         Console.WriteLine();
                         Console.ForegroundColor = ConsoleColor.Red;
