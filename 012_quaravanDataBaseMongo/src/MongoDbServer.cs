@@ -150,7 +150,8 @@ namespace quaravan.DataBase.Mongo
 				}
 
 				process = new Process();
-				process.StartInfo.FileName = exe;
+				// Under Mono a backslash in the path is part of a file name: the child would look for its assemblies beside the wrong folder.
+				process.StartInfo.FileName = Path.DirectorySeparatorChar == '/' ? exe.Replace('\\', '/') : exe;
 
 				var args = "--dbpath \"" + path + "\" --port " + port + " " + logging + EngineConfigInFile;
 				if (!Config.CloudMode)
