@@ -2941,13 +2941,13 @@ namespace quaravan.Core.App
 
         public static int SmartOneCheckInterval
         {
-            get { return GetDb("SmartOneCheckInterval", (int)(60000)); }
+            get { return GetDb("SmartOneCheckInterval", (int)(60)); }
             set { SetDb("SmartOneCheckInterval", value); }
         }
 
         public static int SmartOneKeepAliveInterval
         {
-            get { return GetDb("SmartOneKeepAliveInterval", (int)(60000)); }
+            get { return GetDb("SmartOneKeepAliveInterval", (int)(60)); }
             set { SetDb("SmartOneKeepAliveInterval", value); }
         }
 
