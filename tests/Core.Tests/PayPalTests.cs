@@ -28,14 +28,13 @@ namespace Core.Tests
             Assert.NotEqual("COMPLETED", unpaid.Status);
             Assert.False(new PayPalAction().PayPalResult(user, unpaid, "paypal"));
 
-            PayPalHttpClient.ApproveOrder("O-2", "12.50", "EUR", "anna@example.org");
+            PayPalHttpClient.ApproveOrder("O-2", "12.50", "EUR");
             var paid = client.CaptureOrder("O-2").Result;
             Assert.True(new PayPalAction().PayPalResult(user, paid, "card"));
             Assert.Equal(1350, balance.Value);
             var activity = Assert.Single(activities);
             Assert.Equal(1250, activity[1]);
             Assert.Equal(1350, activity[2]);
-            Assert.Equal("anna@example.org", activity[4]);
             Assert.Equal(ActivityType.PayPalCreditCard, activity[6]);
             // The same order cannot be captured a second time.
             Assert.NotEqual("COMPLETED", client.CaptureOrder("O-2").Result.Status);

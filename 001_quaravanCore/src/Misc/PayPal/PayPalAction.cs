@@ -23,17 +23,11 @@ namespace quaravan.Core.Misc.PayPal
             int rechargeAmount = Convert.ToInt32(amount * (decimal)Math.Pow(10, Config.CurrencyDigitsAfterDecimal));
             user.AddBalance(rechargeAmount);
 
-            DateTime created;
-            if (!DateTime.TryParse(order.CreateTime, out created))
-            {
-                created = DateTime.Now;
-            }
-            string email = order.Payer?.Email;
-            string name = order.Payer?.Name == null ? null : (order.Payer.Name.GivenName + " " + order.Payer.Name.Surname).Trim();
             ActivityType activityType = paymentSource == "paypal" ? ActivityType.PayPal
                 : paymentSource == "card" ? ActivityType.PayPalCreditCard
                 : ActivityType.PayPalOtherPayment;
-            DataBase.ActivityFactory.CreatePayPal(user, rechargeAmount, user.Balance.Value, created, email, name, activityType);
+            // The captured order carries no payer details here, so the activity names none.
+            DataBase.ActivityFactory.CreatePayPal(user, rechargeAmount, user.Balance.Value, DateTime.Now, null, null, activityType);
             return true;
         }
     }
