@@ -7,6 +7,8 @@ using OXPd.Domain.Statistics;
 using OXPd.Service.AuthenticationAgent;
 using OXPd.Service.QuotaAgent;
 using quaravan.Core.App;
+using quaravan.Core.Auth;
+using quaravan.Core.Hp;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Device;
 using quaravan.ToolBox.Misc;
@@ -51,23 +53,28 @@ namespace Hp.Tests
             Assert.Equal(DeviceState.Permissions.Length, hp.Hp.Permissions.Count(p => DeviceState.Permissions.Any(d => d[0] == p.Guid)));
         }
 
-        // Panel sign-in: with the HP session the panel's sign-in left on the device the agent
-        // answers the user's identity and language; without one it refuses with the product's text.
+        // Panel sign-in by PIN: the panel's PIN check signs the user in on the device (an HP
+        // session, the device's sign-in prompt reserved); the device then asks the agent, which
+        // answers the user's identity and language. A wrong PIN is refused and leaves no session,
+        // so the agent refuses the device's sign-in with the product's text.
         [Fact]
-        public void PanelSignInAnswersTheSignedInUserAndRefusesWithoutSession()
+        public void PanelSignInByPinIsAcceptedAndAWrongPinRefused()
         {
-            hp.OkSession = hp.Session.Object;
+            hp.OkSession = null;
+            Assert.Throws<AuthException>(() => new Authentication().AuthenticateByPin("0000"));
+            PostPromptResult refused = hp.Driver.SignIn();
+            Assert.Equal(PostPromptResultCode.Canceled, refused.resultCode);
+            Assert.Null(refused.authenticationInfo);
+            Assert.Contains(HpFixture.Ip, refused.failureMessage);
+
+            IUser user = new Authentication().AuthenticateByPin(HpFixture.Pin);
+            HpLoginLogout.LoginEmbedded(hp.DeviceRecord.Object, user, true, HpLoginCaller.AjaxLogin);
             PostPromptResult accepted = hp.Driver.SignIn();
             Assert.Equal(PostPromptResultCode.Succeeded, accepted.resultCode);
             Assert.Equal("alice", accepted.authenticationInfo.authenticatedUserInfo.userName);
             Assert.Equal("Alice Example", accepted.authenticationInfo.authenticatedUserInfo.displayName);
             Assert.Equal("en-US", accepted.authenticationInfo.userPreferences.languageCode);
-
-            hp.OkSession = null;
-            PostPromptResult refused = hp.Driver.SignIn();
-            Assert.Equal(PostPromptResultCode.Canceled, refused.resultCode);
-            Assert.Null(refused.authenticationInfo);
-            Assert.Contains(HpFixture.Ip, refused.failureMessage);
+            Assert.Equal(hp.Device.State.AuthenticationContextId, hp.Hp.AuthenticationContextIdNoRefresh);
         }
 
         // Authorization: the device's permissions are read back from the device and each one the

@@ -109,12 +109,14 @@ namespace Hp.Tests
     /// <summary>
     /// One HP device stand-in on loopback, the agents of 003 hosted by HpService as the DataManager
     /// starts them, and the product's database seen through fakes of its factories: one device
-    /// record (the stand-in's address, HP settings, trial), one user, the HP session the panel
-    /// sign-in created (or none), one price table, and the records booked.
+    /// record (the stand-in's address, HP settings, trial), one user (PIN 4711, balance 12.34),
+    /// the HP session the panel sign-in created (or none), one price table, and the records booked.
     /// </summary>
     public sealed class HpFixture : IDisposable
     {
         public const string Ip = "127.0.0.1";
+        /// <summary>The PIN of the one user.</summary>
+        public const string Pin = "4711";
         public readonly HpDevice Device;
         public readonly DeviceDriver Driver;
         internal readonly TestHp Hp = new TestHp { AdminPass = "admin", LoginType = EHpPanelLoginType.Embedded, OverrunPages = 0, OverrunBalance = 0 };
@@ -147,13 +149,14 @@ namespace Hp.Tests
             OID userOid = new TestOid("user-1");
             DeviceRecord.Set("Oid", deviceOid).Set("IpAddress", Ip).Set("HpOrNull", Hp).Set("IsColor", true).Set("UniqueIdentifier", Ip)
                 .On("IsLicensedOrTrial", a => true);
-            var login = new Fake<ILogin>().Set("DomainId", new TestOid("domain-1"));
+            var login = new Fake<ILogin>().Set("DomainId", new TestOid("domain-1")).Set("Type", LoginType.Internal);
+            var balance = new Fake<IBalance>().Set("Value", 1234).Set("Limit", 0);
             var projects = new Fake<IProjectSettings>();
             var ewb = new Fake<IUserEwbSettings>();
             User.Set("Oid", userOid).Set("Name", "alice").Set("Fullname", "Alice Example").Set("Language", Languages.English)
-                .Set("AccountingType", UserAccType.Balance).Set("ReducingBalanceType", ReduceBalanceType.None).Set("Login", login.Object).Set("ProjectSettings", projects.Object).Set("Ewb", ewb.Object);
+                .Set("AccountingType", UserAccType.Balance).Set("ReducingBalanceType", ReduceBalanceType.None).Set("Login", login.Object).Set("Balance", balance.Object).Set("IsActivated", true).Set("ProjectSettings", projects.Object).Set("Ewb", ewb.Object);
             Session.Set("Oid", new TestOid("session-1")).Set("UserId", userOid).Set("DeviceId", deviceOid).Set("Status", EbxSessionStatus.OK)
-                .Set("HpSession", new Fake<IHpSession>().Object);
+                .Set("HpSession", new Fake<IHpSession>().Object).Set("BudgetTotal", 1234);
             PriceTable.Set("PrintA4", 10).Set("PrintA4Color", 40).Set("PrintA3", 20).Set("PrintA3Color", 80)
                 .Set("CopyA4", 12).Set("CopyA4Color", 45).Set("CopyA3", 24).Set("CopyA3Color", 90).Set("Scan4Mail", 3).Set("Scan4Net", 2);
 
@@ -162,9 +165,12 @@ namespace Hp.Tests
                 .On("FindByIpOrResolvedIp", a => (string)a[0] == Ip ? DeviceRecord.Object : null);
             var users = new Fake<IUserFactory>()
                 .On("FindByOID", a => userOid.Equals(a[0]) ? User.Object : null)
-                .On("FindByNameOrAlias", a => (string)a[0] == "alice" ? User.Object : null);
+                .On("FindByNameOrAlias", a => (string)a[0] == "alice" ? User.Object : null)
+                .On("FindByPin", a => (string)a[0] == Pin ? User.Object : null);
             var sessions = new Fake<IEbxSessionFactory>()
                 .On("FindHpOkSession", a => OkSession)
+                .On("GetSessionsForUser", a => OkSession == null ? new List<IEbxSession>() : new List<IEbxSession> { OkSession })
+                .On("CreateHpSingletonSession", a => OkSession = Session.Object)
                 .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null);
             var permissions = new Fake<IPermissionFactory>()
                 .On("HasGroup", a => false)
@@ -173,7 +179,7 @@ namespace Hp.Tests
                 .On("Create", a => { lock (Records) Records.Add(Tuple.Create((RecordData)a[1], (RecordType)a[2])); return new Fake<IRecord>().Object; });
             var priceTables = new Fake<IPriceTableFactory>().On("GetForDeviceOrDefault", a => PriceTable.Object);
             DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().Object, null, null, null,
-                new Fake<IDepartmentFactory>().Object, devices.Object, new Fake<IDomainFactory>().Object, sessions.Object, null,
+                new Fake<IDepartmentFactory>().Object, devices.Object, new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object, sessions.Object, null,
                 new Fake<IEventLogFactory>().Object, new Fake<IJobFactory>().Object, null, null, null, permissions.Object, null, null,
                 records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, null, null,
                 new Fake<IStatFactory>().Object, priceTables.Object, null, null, null, null, null, new Fake<IHpJobFactory>().Object, null);
