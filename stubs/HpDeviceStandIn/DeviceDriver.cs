@@ -247,7 +247,7 @@ namespace HpDeviceStandIn
 
         /// <summary>
         /// A card on the reader being read: one HID report event per key (press then release),
-        /// the last one with Enter (0x28), to the callback the reader reads for.
+        /// 50 ms apart, the last one with Enter (0x28), to the callback the reader reads for.
         /// </summary>
         public void SwipeCard(string accessoryContextId, string cardNumber)
         {
@@ -276,6 +276,8 @@ namespace HpDeviceStandIn
                     },
                 };
                 HpDevice.Call<IAccessoriesServiceCallback>(callback.uri, c => c.HidReportEvent(data));
+                // A reader reports key by key, some milliseconds apart.
+                System.Threading.Thread.Sleep(50);
             }
         }
     }

@@ -11,6 +11,7 @@ using quaravan.Core.Auth;
 using quaravan.Core.Hp;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Device;
+using quaravan.Core.DB.HpJob;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -75,6 +76,44 @@ namespace Hp.Tests
             Assert.Equal("Alice Example", accepted.authenticationInfo.authenticatedUserInfo.displayName);
             Assert.Equal("en-US", accepted.authenticationInfo.userPreferences.languageCode);
             Assert.Equal(hp.Device.State.AuthenticationContextId, hp.Hp.AuthenticationContextIdNoRefresh);
+        }
+
+        private static bool Within(int seconds, Func<bool> condition)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(100))
+                if (condition()) return true;
+            return condition();
+        }
+
+        // Card login: the card reader plugged into the device is opened and read by 003's
+        // accessories callback; the key reports of a swiped card are joined into its number and
+        // its user is signed in on the device (HP session, sign-in prompt reserved).
+        [Fact]
+        public void SwipedCardSignsItsUserIn()
+        {
+            hp.OkSession = null;
+            DeviceState device = hp.Device.State;
+            lock (device.Lock) device.AuthenticationContextId = null;
+            string reader = hp.Driver.ConnectCardReader(2520, 1040);
+            Assert.True(Within(10, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
+
+            hp.Driver.SwipeCard(reader, HpFixture.Card);
+
+            Assert.True(Within(10, () => hp.OkSession != null));
+            Assert.True(Within(10, () => { lock (device.Lock) return device.AuthenticationContextId != null; }));
+        }
+
+        // Copy at the panel: the copy the product starts on the device reports its end to 003's
+        // copy callback, which marks the session's HP job printed.
+        [Fact]
+        public void CopyJobEndMarksTheHpJobPrinted()
+        {
+            hp.OkSession = hp.Session.Object;
+            new HpConnector(hp.DeviceRecord.Object).CopyStart(hp.Session.Object);
+
+            IHpJob job;
+            lock (hp.HpJobs) job = Assert.Single(hp.HpJobs.Values);
+            Assert.True(Within(10, () => job.Status == HpJobStatus.Printed));
         }
 
         // Authorization: the device's permissions are read back from the device and each one the

@@ -117,6 +117,8 @@ namespace Hp.Tests
         public const string Ip = "127.0.0.1";
         /// <summary>The PIN of the one user.</summary>
         public const string Pin = "4711";
+        /// <summary>The card number of the one user.</summary>
+        public const string Card = "80375261";
         public readonly HpDevice Device;
         public readonly DeviceDriver Driver;
         internal readonly TestHp Hp = new TestHp { AdminPass = "admin", LoginType = EHpPanelLoginType.Embedded, OverrunPages = 0, OverrunBalance = 0 };
@@ -129,6 +131,8 @@ namespace Hp.Tests
         /// <summary>Permission keys the user is granted on the device.</summary>
         internal readonly HashSet<string> GrantedKeys = new HashSet<string>();
         internal readonly List<Tuple<RecordData, RecordType>> Records = new List<Tuple<RecordData, RecordType>>();
+        /// <summary>The HP jobs of the session, by the device's job id.</summary>
+        internal readonly Dictionary<string, IHpJob> HpJobs = new Dictionary<string, IHpJob>();
         private bool installed;
 
         public HpFixture()
@@ -166,23 +170,28 @@ namespace Hp.Tests
             var users = new Fake<IUserFactory>()
                 .On("FindByOID", a => userOid.Equals(a[0]) ? User.Object : null)
                 .On("FindByNameOrAlias", a => (string)a[0] == "alice" ? User.Object : null)
-                .On("FindByPin", a => (string)a[0] == Pin ? User.Object : null);
+                .On("FindByPin", a => (string)a[0] == Pin ? User.Object : null)
+                .On("FindByCardNumber", a => (string)a[0] == Card ? User.Object : null);
             var sessions = new Fake<IEbxSessionFactory>()
                 .On("FindHpOkSession", a => OkSession)
                 .On("GetSessionsForUser", a => OkSession == null ? new List<IEbxSession>() : new List<IEbxSession> { OkSession })
                 .On("CreateHpSingletonSession", a => OkSession = Session.Object)
+                .On("FindSessionById", a => OkSession)
                 .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null);
             var permissions = new Fake<IPermissionFactory>()
                 .On("HasGroup", a => false)
                 .On("CheckUserHpPermission", a => GrantedKeys.Contains((string)a[3]) ? PermissionCheckerResult.OK : PermissionCheckerResult.NoUserPerm);
             var records = new Fake<IRecordFactory>()
                 .On("Create", a => { lock (Records) Records.Add(Tuple.Create((RecordData)a[1], (RecordType)a[2])); return new Fake<IRecord>().Object; });
+            var hpJobs = new Fake<IHpJobFactory>()
+                .On("CreateCopy", a => { var job = new Fake<IHpJob>().Set("HpGuid", (string)a[1]).Set("Type", HpJobType.COPY).Object; lock (HpJobs) HpJobs[(string)a[1]] = job; return job; })
+                .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; });
             var priceTables = new Fake<IPriceTableFactory>().On("GetForDeviceOrDefault", a => PriceTable.Object);
-            DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().Object, null, null, null,
+            DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
                 new Fake<IDepartmentFactory>().Object, devices.Object, new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object, sessions.Object, null,
                 new Fake<IEventLogFactory>().Object, new Fake<IJobFactory>().Object, null, null, null, permissions.Object, null, null,
                 records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, null, null,
-                new Fake<IStatFactory>().Object, priceTables.Object, null, null, null, null, null, new Fake<IHpJobFactory>().Object, null);
+                new Fake<IStatFactory>().Object, priceTables.Object, null, null, null, null, null, hpJobs.Object, null);
 
             Device = new HpDevice(Ip, Config.HpOxpPort, HpDevice.FreePort(), HpDevice.FreePort());
             Device.Start();
