@@ -29,6 +29,7 @@ namespace Terminal.Tests
         public readonly Dictionary<string, IDalvoVia> Terminals = new Dictionary<string, IDalvoVia>();
         public readonly Dictionary<string, IUser> Cards = new Dictionary<string, IUser>();
         public readonly List<IJob> Jobs = new List<IJob>();
+        public readonly List<IProject> Projects = new List<IProject>();
         public ITerminalSession Session;
         public bool Licensed = true;
 
@@ -49,6 +50,7 @@ namespace Terminal.Tests
         {
             Terminals.Clear();
             Jobs.Clear();
+            Projects.Clear();
             Session = null;
             Licensed = true;
             TestConfigFactory.Register();
@@ -64,7 +66,16 @@ namespace Terminal.Tests
                 .On("FindByCardNumber", a => Cards.TryGetValue((string)a[0], out var u) ? u : null)
                 .On("FindByOID", a => Cards.Values.FirstOrDefault(u => u.Oid == a[0])).Object);
             Set("EbxSessionFactory", new Fake<IEbxSessionFactory>().Object);
-            Set("ProjectFactory", new Fake<IProjectFactory>().On("GetUserAndGlobal", a => new List<IProject>()).Object);
+            // GetUserAndGlobal(projectIds, search, skip, limit, ref count): global and the user's projects.
+            Set("ProjectFactory", new Fake<IProjectFactory>()
+                .On("GetUserAndGlobal", a =>
+                {
+                    List<IProject> found = Projects.FindAll(p => (p.Global || ((List<OID>)a[0]).Contains(p.Oid)) && (a[1] == null || p.Name.Contains((string)a[1])));
+                    a[4] = (long)found.Count;
+                    return (int)a[3] > 0 ? found.Take((int)a[3]).ToList() : found;
+                })
+                .On("FindByName", a => Projects.Find(p => string.Equals(p.Name, (string)a[0], StringComparison.OrdinalIgnoreCase)))
+                .On("Create", a => AddProject((string)a[0], (bool)a[2])).Object);
             Set("PriceTableFactory", new Fake<IPriceTableFactory>()
                 .On("GetForQueueOrDefault", a => new Fake<IPriceTable>().Set("Name", "default").Set("CopyA4", 10).Set("CopyA4Color", 50).Object).Object);
             Set("ActivityFactory", new Fake<IActivityFactory>().Object);
@@ -89,6 +100,18 @@ namespace Terminal.Tests
         {
             return new Fake<ITerminalSession>().Set("UserId", user.Oid)
                 .Set("Oid", new Fake<OID>().On("ToString", a => "session-" + user.Name).Object).Object;
+        }
+
+        public IProject AddProject(string name, bool global)
+        {
+            List<ISubproject> subprojects = new List<ISubproject>();
+            Fake<OID> oid = new Fake<OID>().On("ToString", a => "oid-" + name);
+            oid.On("Equals", a => ReferenceEquals(a[0], oid.Object));
+            IProject project = new Fake<IProject>().Set("Oid", oid.Object).Set("Name", name).Set("Global", global)
+                .Set("Subprojects", subprojects)
+                .On("AddSubproject", a => { subprojects.Add(new Fake<ISubproject>().Set("Name", a[0]).Object); return true; }).Object;
+            Projects.Add(project);
+            return project;
         }
 
         public void AddJob(IUser user, string jobId, PaperFormat format, int bw, int color)
@@ -251,6 +274,32 @@ namespace Terminal.Tests
                 Assert.Equal(LogoutResult.Complete, terminal.Logout().Result);
                 Assert.Null(server.Session);
                 Assert.Equal(LogoutResult.AccountinfoMissing, terminal.Logout().Result);
+            }
+        }
+
+        [Fact]
+        public void CostCentresAreSearchedAndAddedForTheSessionUser()
+        {
+            IUser user = server.AddUser("fred", "5005", 100);
+            server.AddProject("P-Alpha", true).AddSubproject("north", "");
+            server.AddProject("P-Beta", false);
+            using (TerminalClient terminal = Connect())
+            {
+                terminal.LoginTerminal("SN-6");
+                server.Terminals["127.0.0.1"].IsActivated = true;
+                terminal.LoginCard("5005");
+
+                SearchCostCenterResponse found = terminal.Client.searchCostCenter(new SearchCostCenterRequest() { SearchPattern = new CostCenter() { Project = "P-" }, TransferAll = true });
+                Assert.Equal(new[] { "P-Alpha/", "P-Alpha/north" }, found.CostCenterList.Select(c => c.Project + "/" + c.Subproject));
+                Assert.Equal(1, found.NumAllCostCenters);
+
+                AddCostCenterResponse added = terminal.Client.addCostCenter(new CostCenter() { Project = "P-Gamma", Subproject = "east" });
+                Assert.Equal(AddCostCenterResult.Ok, added.Result);
+                Assert.Equal("oid-P-Gamma", added.CostCenter.Id);
+                Assert.Equal(AddCostCenterResult.AlreadyExist, terminal.Client.addCostCenter(new CostCenter() { Project = "p-alpha", Subproject = "north" }).Result);
+
+                found = terminal.Client.searchCostCenter(new SearchCostCenterRequest() { SearchPattern = new CostCenter() { Project = "P-" }, TransferAll = true });
+                Assert.Equal(new[] { "P-Alpha/", "P-Alpha/north", "P-Gamma/", "P-Gamma/east" }, found.CostCenterList.Select(c => c.Project + "/" + c.Subproject));
             }
         }
     }

@@ -51,6 +51,7 @@ namespace Terminal.Tests
         {
             var call = (IMethodCallMessage)msg;
             var method = (MethodInfo)call.MethodBase;
+            object[] args = call.Args;
             object result = null;
             if (method.Name.StartsWith("get_") && call.InArgCount == 0)
             {
@@ -64,9 +65,10 @@ namespace Terminal.Tests
             else
             {
                 Func<object[], object> answer;
-                result = methods.TryGetValue(method.Name, out answer) ? answer(call.Args) : Default(method.ReturnType);
+                result = methods.TryGetValue(method.Name, out answer) ? answer(args) : Default(method.ReturnType);
             }
-            return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            // What an answer writes into args goes back to ref and out parameters.
+            return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
         }
 
         private static object Default(Type type)
