@@ -10,6 +10,7 @@ using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Web.Session;
 using quaravan.WebServer.Web.Misc;
+using quaravan.WebServer.Log;
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
 using quaravan.Core.Auth;
