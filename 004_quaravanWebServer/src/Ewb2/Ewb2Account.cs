@@ -58,7 +58,7 @@ namespace quaravan.WebServer.Ewb2
 
                     if (job_type == "Copy")
                     {
-                        accounting.RecordCopy(data, device);
+                        accounting.RecordCopy(data, device, true);
                         continue;
                     }
 
@@ -66,13 +66,13 @@ namespace quaravan.WebServer.Ewb2
                     // silently.
                     if (job_type != "Print") continue;
 
-                    accounting.RecordPrint(data, device);
+                    accounting.RecordPrint(data, device, true);
 
                     if (accounting.User.Ewb.WorkflowDeleteOnLogout || accounting.User.Ewb.WorkflowDeleteOnError)
                     {
                         //in some cases then printing we got jobId and user by job
-                        if (accounting.User.AccountingType == UserAccType.QuaravanEWB_PRE ||
-                            accounting.User.AccountingType == UserAccType.QuaravanEWB_SAP)
+                        if (accounting.User.AccountingType == UserAccType.Balance ||
+                            accounting.User.AccountingType == UserAccType.Protocol)
                         {
                             int balance = new BalanceChecker().GetBalanceEwb(accounting.User, device);
                             // A zero or negative balance clears the user's single-print queue on
@@ -140,14 +140,14 @@ namespace quaravan.WebServer.Ewb2
                 if (strUser != null && strUser.Length > 9)
                 {
                     var docName = strUser.Substring(strUser.Length - 8);
-                    var job = DataBase.JobFactory.FindByJobId(docName);
+                    var docJob = DataBase.JobFactory.FindByJobId(docName);
 
                     // No matching job means the entry is not accounted here and null is returned
                     // to the caller.
-                    if (job == null) //Print Log for SinglePrint
+                    if (docJob == null) //Print Log for SinglePrint
                         return null;
 
-                    var jobUsername = job.UserName;
+                    var jobUsername = docJob.UserName;
 
                     user = DataBase.UserFactory.FindByNameOrAlias(jobUsername, true);
                 }
@@ -168,7 +168,7 @@ namespace quaravan.WebServer.Ewb2
                 Location = device.Location,
                 Description = device.Description,
                 NameForReport = device.NameForReport,
-                DeviceType = RecordDeviceType.WEP,
+                DeviceType = RecordDeviceType.Ebx,
                 WorkflowID = GetStringFromLog(log, "workflow_id"),
                 SubmissionTime = DateTime.Parse(GetStringFromLog(log, "accepted_time"), new CultureInfo("en-US", false)),
                 FinishTime = DateTime.Parse(GetStringFromLog(log, "completed_time"), new CultureInfo("en-US", false)),
@@ -351,7 +351,7 @@ namespace quaravan.WebServer.Ewb2
                             Duplex = duplex,
                             Pages = printedPages - printCountPages,
                             Format = paperFormat,
-                            ColorMode = printColorMode == RecordColorMode.FullColor ? RecordColorMode.BlackWhite : RecordColorMode.FullColor
+                            ColorMode = printColorMode == RecordColorMode.FullColor ? RecordColorMode.GrayScale8bit : RecordColorMode.FullColor
                         };
                         prints.Add(rest);
 
@@ -379,7 +379,7 @@ namespace quaravan.WebServer.Ewb2
                                 Format = job.Format,
                                 Duplex = print.Duplex,
                                 Pages = job.PagesBw * setsPrinted,
-                                ColorMode = RecordColorMode.BlackWhite
+                                ColorMode = RecordColorMode.GrayScale8bit
                             };
                             prints.Add(printBw);
                             cost += CalculateCost(prices, printBw);
@@ -418,16 +418,16 @@ namespace quaravan.WebServer.Ewb2
 
             switch (print.ColorMode)
             {
-                case RecordColorMode.Black:
-                case RecordColorMode.Draft:
-                case RecordColorMode.BlackWhite:
+                case RecordColorMode.Monochrome:
+                case RecordColorMode.GrayScale4bit:
+                case RecordColorMode.GrayScale8bit:
                     cost = print.Pages * (isLargeFormat ? prices.BlackLarge : prices.BlackSmall);
                     break;
                 case RecordColorMode.ErasableBlue:
                     cost = print.Pages * (isLargeFormat ? prices.ErasableBlueLarge : prices.ErasableBlueSmall);
                     break;
                 case RecordColorMode.TwinColor:
-                case RecordColorMode.ReduceColor:
+                case RecordColorMode.MonoColor:
                     cost = print.Pages * (isLargeFormat ? prices.TwinColorLarge : prices.TwinColorSmall);
                     break;
                 default:
@@ -961,10 +961,10 @@ namespace quaravan.WebServer.Ewb2
             //accounting
             var data = converter.CreateDataFromScanLogEntry(scanLogEntry, prices, project, subproject, int.Parse(scanLogEntry.WorkflowId));
 
-            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.SCANNED))
+            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.Scan))
                 return;
 
-            accounting.RecordScan(data, device);
+            accounting.RecordScan(data, device, true);
         }
 
         private static void AccountPrint(IDevice device, printLogEntryType printLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices)
@@ -972,7 +972,7 @@ namespace quaravan.WebServer.Ewb2
             //accounting
             var data = converter.CreateDataFromPrintLogEntry(printLogEntry, prices);
 
-            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.PRINTED))
+            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.Print))
                 return;
 
             if (Config.AccountPrintOpe)
@@ -983,7 +983,7 @@ namespace quaravan.WebServer.Ewb2
                     accounting = new Core.Util.Accounting(user);
                 }
             }            
-            accounting.RecordPrint(data, device);
+            accounting.RecordPrint(data, device, true);
         }
 
         /// <summary>
@@ -1005,7 +1005,7 @@ namespace quaravan.WebServer.Ewb2
                 return null;
             }
 
-            if (accounting.User.AccountingType == UserAccType.QuaravanEWB_PRE || accounting.User.AccountingType == UserAccType.QuaravanEWB_SAP)
+            if (accounting.User.AccountingType == UserAccType.Balance || accounting.User.AccountingType == UserAccType.Protocol)
             {
                 int balance = new BalanceChecker().GetBalanceEwb(accounting.User, device);
                 if (balance <= 0)
@@ -1034,10 +1034,10 @@ namespace quaravan.WebServer.Ewb2
             //accounting
             var data = converter.CreateDataFromCopyLogEntry(copyLogEntry, prices, project, subproject, int.Parse(copyLogEntry.WorkflowId));
 
-            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.COPIED))
+            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.Copy))
                 return;
 
-            accounting.RecordCopy(data, device);
+            accounting.RecordCopy(data, device, true);
         }
 
         private static void AccountFaxSent(IDevice device, faxSentLogEntryType faxSentLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, string project, string subproject)
@@ -1045,10 +1045,10 @@ namespace quaravan.WebServer.Ewb2
             //accounting
             var data = converter.CreateDataFromFaxLogEntry(faxSentLogEntry, project, subproject, int.Parse(faxSentLogEntry.WorkflowId));
 
-            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.FAXED_SEND))
+            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.Fax))
                 return;
 
-            accounting.RecordFaxSent(data, device);
+            accounting.RecordFaxSent(data, device, true);
         }
 
         private static void AccountErase(IDevice device, eraseLogEntryType eraseLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, string project, string subproject)
@@ -1056,7 +1056,7 @@ namespace quaravan.WebServer.Ewb2
             //accounting
             var data = converter.CreateDataFromEraseLogEntry(eraseLogEntry, project, subproject, int.Parse(eraseLogEntry.WorkflowId));
 
-            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.ERASED))
+            if (data == null || !CanLogEntryBeAccounted(device, data, RecordType.Eco))
                 return;
 
             accounting.RecordEraseEbx(data, device);
@@ -1079,7 +1079,7 @@ namespace quaravan.WebServer.Ewb2
                 {
                     var username = (string)jsonObject["username"];
                     var user = Ewb2Tools.GetUser(device.UniqueIdentifier, username);
-                    if (user != null && user.AccountingType == UserAccType.QuaravanEWB_PRE)
+                    if (user != null && user.AccountingType == UserAccType.Balance)
                     {
                         var session = DataBase.EbxSessionFactory.GetOrCreateSession(device, user);
                         session.BudgetInternal = 0;

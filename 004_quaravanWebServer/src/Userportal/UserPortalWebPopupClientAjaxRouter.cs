@@ -467,7 +467,7 @@ namespace quaravan.WebServer.Userportal
             {
                 var job = Core.DB.DataBase.JobFactory.FindByOID(jobOid);
                 JobRemover remover = new JobRemover();
-                remover.DeleteJobsNoSourceLog(new List<IJob>() { job });
+                remover.DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.DeletedByUser);
             }
             catch
             {

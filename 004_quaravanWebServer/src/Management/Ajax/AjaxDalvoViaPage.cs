@@ -86,7 +86,7 @@ namespace quaravan.WebServer.Management.Ajax
                     JArray directQueues = new JArray();
                     List<IMonitor> monitors = DataBase.MonitorFactory.GetAll();
                     // Queues of type Undefined and Direct are both offered as direct queues.
-                    foreach (var queue in DataBase.QueueFactory.GetAllForTypes(QueueType.Undefined, QueueType.Direct))
+                    foreach (var queue in DataBase.QueueFactory.GetAllForTypes(QueueType.IppDirect, QueueType.Direct))
                     {
                         JObject direct = new JObject();
                         direct.Add("oid", queue.Oid.ToString());
@@ -495,7 +495,7 @@ namespace quaravan.WebServer.Management.Ajax
                         dalvoVia.CopyAccountingType = EnumUtil.Parse<AccountingType>(value);
                         // Budget accounting for copies turns on SNMP accounting on the target's
                         // direct queue. Moving away from Budget leaves that flag as it is.
-                        if (dalvoVia.CopyAccountingType == AccountingType.Budget)
+                        if (dalvoVia.CopyAccountingType == AccountingType.Snmp)
                         {
                             DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue).DirectOrNull.IsSnmpAccounted = true;
                         }
@@ -509,7 +509,7 @@ namespace quaravan.WebServer.Management.Ajax
                         dalvoVia.PrintAccountingType = EnumUtil.Parse<AccountingType>(value);
                         // Same rule as for copies: Budget print accounting turns on SNMP
                         // accounting on the target's direct queue.
-                        if (dalvoVia.PrintAccountingType == AccountingType.Budget)
+                        if (dalvoVia.PrintAccountingType == AccountingType.Snmp)
                         {
                             DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue).DirectOrNull.IsSnmpAccounted = true;
                         }

@@ -1408,12 +1408,12 @@ namespace quaravan.WebServer.Management.Ajax
                         // is refused. Only a stopped process is started, and in any other state
                         // the reply names the domain without starting a new import.
                         SyncProcess getStatus = SyncProcess.Create(SyncProcess.ManuallyStartedUserImport);
-                        if (getStatus.State == SyncProcess.SyncState.Imports)
+                        if (getStatus.State == SyncProcess.SyncState.Running)
                         {
                             return WebTools.CreateErrorJson(Text.GetText("domain.box.import.is.running", this.language));
                         }
 
-                        if (getStatus.State == SyncProcess.SyncState.Stopped)
+                        if (getStatus.State == SyncProcess.SyncState.Created)
                         {
                             Logger.Management().Info("[{0}] user import for domain '{1}' started", this.execUser, domain.Name);
                             getStatus.Synchronize(domain);

@@ -283,7 +283,7 @@ namespace quaravan.WebServer.Management.Ajax
                             // With no Ebx part, EbxOrNull?.LogDataPrivacySetting is null, which is
                             // not DataIsNotStored. Such a device is therefore shown with the
                             // "store" text.
-                            devicejson.Add("log_data_privacy_setting", Text.GetText(device.EbxOrNull?.LogDataPrivacySetting != LogDataPrivacy.DataIsNotStored 
+                            devicejson.Add("log_data_privacy_setting", Text.GetText(device.EbxOrNull?.LogDataPrivacySetting != LogDataPrivacy.NotToStore 
                                 ? "setting.autoconfiguration.log_data_privacy.store"
                                 : "setting.autoconfiguration.log_data_privacy.not_to_store"));
 
@@ -634,7 +634,7 @@ namespace quaravan.WebServer.Management.Ajax
             var isInstalled = false;
             var deviceOnline = false;
 
-            DataBase.DeviceFactory.CheckTonerLevel(device.TonerYellow, ref isWarning, ref isError, ref isInstalled, ref deviceOnline);
+            DataBase.DeviceFactory.CheckTonerLevel(device.TonerYellow, out isWarning, out isError, out isInstalled, out deviceOnline);
             // A toner adds a message only when the check reports the device online. The first
             // matching flag decides, so each colour gets at most one message: isInstalled gives
             // the not-installed error, then empty is an error, then low is a warning.
@@ -648,7 +648,7 @@ namespace quaravan.WebServer.Management.Ajax
                     warningsjson.Add(CreateDeviceWarning("ebx.health.toner.yellow.low", isError: false));
             }
 
-            DataBase.DeviceFactory.CheckTonerLevel(device.TonerMagenta, ref isWarning, ref isError, ref isInstalled, ref deviceOnline);
+            DataBase.DeviceFactory.CheckTonerLevel(device.TonerMagenta, out isWarning, out isError, out isInstalled, out deviceOnline);
             if (deviceOnline)
             {
                 if (isInstalled)
@@ -659,7 +659,7 @@ namespace quaravan.WebServer.Management.Ajax
                     warningsjson.Add(CreateDeviceWarning("ebx.health.toner.magenta.low", isError: false));
             }
 
-            DataBase.DeviceFactory.CheckTonerLevel(device.TonerCyan, ref isWarning, ref isError, ref isInstalled, ref deviceOnline);
+            DataBase.DeviceFactory.CheckTonerLevel(device.TonerCyan, out isWarning, out isError, out isInstalled, out deviceOnline);
             if (deviceOnline)
             {
                 if (isInstalled)
@@ -670,7 +670,7 @@ namespace quaravan.WebServer.Management.Ajax
                     warningsjson.Add(CreateDeviceWarning("ebx.health.toner.cyan.low", isError: false));
             }
 
-            DataBase.DeviceFactory.CheckTonerLevel(device.TonerErasableBlue, ref isWarning, ref isError, ref isInstalled, ref deviceOnline);
+            DataBase.DeviceFactory.CheckTonerLevel(device.TonerErasableBlue, out isWarning, out isError, out isInstalled, out deviceOnline);
             if (deviceOnline)
             {
                 if (isInstalled)
@@ -681,7 +681,7 @@ namespace quaravan.WebServer.Management.Ajax
                     warningsjson.Add(CreateDeviceWarning("ebx.health.toner.erasable_blue.low", isError: false));
             }
 
-            DataBase.DeviceFactory.CheckTonerLevel(device.TonerBlack, ref isWarning, ref isError, ref isInstalled, ref deviceOnline);
+            DataBase.DeviceFactory.CheckTonerLevel(device.TonerBlack, out isWarning, out isError, out isInstalled, out deviceOnline);
             if (deviceOnline)
             {
                 if (isInstalled)
@@ -698,7 +698,7 @@ namespace quaravan.WebServer.Management.Ajax
             var lowDrawers = new List<string>();
             foreach (var d in device.Drawers)
             {
-                DataBase.DeviceFactory.CheckDrawerLevel(d.Level, ref isWarning, ref isError);
+                DataBase.DeviceFactory.CheckDrawerLevel(d.Level, out isWarning, out isError);
                 // A drawer lands in both lists if the check sets both flags.
                 if (isError)
                     emptyDrawers.Add(GetDrawerName(d.Number));
@@ -916,7 +916,7 @@ namespace quaravan.WebServer.Management.Ajax
                     IDevice existingDevice = null;
                     if (App.Config.CloudMode)
                     {
-                        existingDevice = DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.EBX_CLOUD);
+                        existingDevice = DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.EbCloud);
                     }
                     else
                     {
@@ -958,7 +958,7 @@ namespace quaravan.WebServer.Management.Ajax
                     device = CreateDeviceEbx(args);
                     else if (type == DeviceType.Eb3)
                     device = CreateDeviceEb3(args);
-                    else if (type == DeviceType.EBX_CLOUD)
+                    else if (type == DeviceType.EbCloud)
                     device = CreateDeviceEbCloud(args);
                     // Null also comes back when the creator found required arguments missing (IP,
                     // ports or serial). The same "unknown device type" error is then sent.
@@ -970,7 +970,7 @@ namespace quaravan.WebServer.Management.Ajax
                         var queues = DataBase.QueueFactory.GetAllForOIDs(args.GetOidList("queues"));
 
                         // The SNMP community is not stored for cloud devices.
-                        if (type != DeviceType.EBX_CLOUD)
+                        if (type != DeviceType.EbCloud)
                         device.SnmpCommunity = snmpCommunity;
                         device.Description = description;
                         device.NameForReport = nameForReport;
@@ -1047,7 +1047,7 @@ namespace quaravan.WebServer.Management.Ajax
                 IDevice existingDevice = null;
                 if (App.Config.CloudMode)
                 {
-                    existingDevice = DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.EBX_CLOUD);
+                    existingDevice = DataBase.DeviceFactory.FindBySerialNumber(serialNumber, DeviceType.EbCloud);
                 }
                 else
                 {
@@ -1081,7 +1081,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                 // Copy gets the new IP or serial number. Description and report name come from the
                 // request, and everything else comes from the source device.
-                var newDevice = DataBase.DeviceFactory.Copy(originalDevice, sourceReceivedIp: ip, sourceReceivedSerialNumber: serialNumber);
+                var newDevice = DataBase.DeviceFactory.Copy(originalDevice, newIpAddress: ip, newSerialNumber: serialNumber);
                 newDevice.Description = description;
                 // The copy already exists from here on. If the initialization below throws, the
                 // catch answers with error JSON, but the copy stays.
@@ -1709,7 +1709,7 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         if (device.Type == DeviceType.Ebx)
                         {
-                            var info = new EbxChecker(device).CheckDeviceAndGetModelAndSerialNumber(device);
+                            var info = new EbxChecker(device).CheckDeviceAndGetModelAndSerialNumber(device, false);
                             device.Model = info.Item1;
                             device.SerialNumber = info.Item2;
                             Logger.Management().Info(string.Format("[{0}] device {1}: Model > '{2}'", execUser, device.IpAddress, device.Model));
@@ -2074,7 +2074,7 @@ namespace quaravan.WebServer.Management.Ajax
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
                         // Any value other than "true" selects HTTP.
-                        device.ConnectionType = on ? DeviceConnectionType.Ipps : DeviceConnectionType.HTTP;
+                        device.ConnectionType = on ? DeviceConnectionType.Ipps : DeviceConnectionType.Raw;
 
                         Logger.Management().Info(string.Format("[{0}] device {1}: Connection Type > switched {2}", execUser, device.UniqueIdentifier, device.ConnectionType.ToString()));
 
@@ -3115,10 +3115,10 @@ namespace quaravan.WebServer.Management.Ajax
                     if ((device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(id))) != null)
                     {
                         // Any value other than "Malfunction" selects Consumable.
-                        if (newMode == EbnDisplayMode.Malfunction.ToString())
-                            device.EbnDisplayMode = EbnDisplayMode.Malfunction;
+                        if (newMode == EbnDisplayMode.BRIGHT.ToString())
+                            device.EbnDisplayMode = EbnDisplayMode.BRIGHT;
                         else
-                            device.EbnDisplayMode = EbnDisplayMode.Consumable;
+                            device.EbnDisplayMode = EbnDisplayMode.DARK;
 
                         Logger.Management().Info(string.Format("[{0}] device {1}: DisplayMode > '{2}'", execUser, device.UniqueIdentifier, device.EbnDisplayMode.ToString()));
 
@@ -3349,7 +3349,7 @@ namespace quaravan.WebServer.Management.Ajax
                                 // Solvimex devices are kept.
                                 if (DataBase.DeviceFactory.FindByIpOrResolvedIp(foundDevice.Ip) == null)
                                 {
-                                    if (foundDevice.SnmpDeviceBrand == SnmpDeviceBrand.Solvimex)
+                                    if (foundDevice.SnmpDeviceBrand == SnmpDeviceBrand.SOLVIMEX)
                                     {
                                         if(!string.IsNullOrEmpty(App.Config.SearchEbBlacklist))
                                         {
@@ -3434,7 +3434,7 @@ namespace quaravan.WebServer.Management.Ajax
             
             if (!string.IsNullOrEmpty(serialNumber))
             {
-                var device = DataBase.DeviceFactory.Create(serialNumber, DeviceType.EBX_CLOUD);
+                var device = DataBase.DeviceFactory.Create(serialNumber, DeviceType.EbCloud);
                 device.CreateEbx();
                 return device;
             }
@@ -3556,7 +3556,7 @@ namespace quaravan.WebServer.Management.Ajax
                     var snmpCommunity = args.GetStringValue("snmpCommunity");
 
                     // SNMP uses the global port and timeout with the community from the request.
-                    var snmp = new Snmp(ip, App.Config.SnmpPort, App.Config.SnmpTimeout, snmpCommunity);
+                    var snmp = new Snmp(ip, App.Config.SnmpPort, App.Config.SnmpTimeout, snmpCommunity, false);
                     string modelName = snmp.GetModelName();
                     string serialNumber = snmp.GetSerialNumber();
 

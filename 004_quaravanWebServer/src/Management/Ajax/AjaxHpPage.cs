@@ -150,7 +150,7 @@ namespace quaravan.WebServer.Management.Ajax
                             // text under "test_automation" rather than thrown.
                             int repeat = args.GetInteger("repeat", 0);
                             int pin = args.GetInteger("pin", 0);
-                            json.Add("test_automation", new HpPanelTest(device).TestLoginPin(repeat, pin, testModeOn: true));
+                            json.Add("test_automation", new HpPanelTest(device).TestLoginPin(repeat, pin, checkStartStop: true));
                         }
                         catch (Exception ex)
                         {
@@ -161,7 +161,7 @@ namespace quaravan.WebServer.Management.Ajax
                         try
                         {
                             int repeat = args.GetInteger("repeat", 0);
-                            json.Add("test_automation", new HpPanelTest(device).TestLoginUsernamePassword(repeat, testModeOn: true));
+                            json.Add("test_automation", new HpPanelTest(device).TestLoginUsernamePassword(repeat, checkStartStop: true));
                         }
                         catch (Exception ex)
                         {
@@ -172,7 +172,7 @@ namespace quaravan.WebServer.Management.Ajax
                         try
                         {
                             int repeat = args.GetInteger("repeat", 0);
-                            json.Add("test_automation", new HpPanelTest(device).TestCopy(repeat, testModeOn: true));
+                            json.Add("test_automation", new HpPanelTest(device).TestCopy(repeat, checkStartStop: true));
                         }
                         catch (Exception ex)
                         {
@@ -183,7 +183,7 @@ namespace quaravan.WebServer.Management.Ajax
                         try
                         {
                             int repeat = args.GetInteger("repeat", 0);
-                            json.Add("test_automation", new HpPanelTest(device).TestScanToMail(repeat, testModeOn: true));
+                            json.Add("test_automation", new HpPanelTest(device).TestScanToMail(repeat, checkStartStop: true));
                         }
                         catch (Exception ex)
                         {
@@ -194,7 +194,7 @@ namespace quaravan.WebServer.Management.Ajax
                         try
                         {
                             int repeat = args.GetInteger("repeat", 0);
-                            json.Add("test_automation", new HpPanelTest(device).TestScanToSmb(repeat, testModeOn: true));
+                            json.Add("test_automation", new HpPanelTest(device).TestScanToSmb(repeat, checkStartStop: true));
                         }
                         catch (Exception ex)
                         {
@@ -300,7 +300,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                 foreach (IQueue queue in allQueues)
                 {
-                    if (queue.Type != QueueType.IppQueue &&
+                    if (queue.Type != QueueType.IppVirtual &&
                         queue.Type != QueueType.Virtual)
                     {
                         continue;
@@ -476,7 +476,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                             foreach (IQueue queue in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds))
                             {
-                                if (queue.Type == QueueType.IppQueue ||
+                                if (queue.Type == QueueType.IppVirtual ||
                                     queue.Type == QueueType.Virtual)
                                 {
                                     JObject item = new JObject();
@@ -724,13 +724,13 @@ namespace quaravan.WebServer.Management.Ajax
                     case DeviceStatus.Warning:
                         i18nKeyForWarningsJson = "general.device.hp.state.warning";
                         break;
-                    case DeviceStatus.CRITICAL:
+                    case DeviceStatus.Error:
                         i18nKeyForWarningsJson = "general.device.hp.state.error";
                         break;
-                    case DeviceStatus.PAPERJAM:
+                    case DeviceStatus.PaperJam:
                         i18nKeyForWarningsJson = "general.device.hp.state.paperjam";
                         break;
-                    case DeviceStatus.EXCEPTION:
+                    case DeviceStatus.Exception:
                         i18nKeyForWarningsJson = "general.device.hp.state.exception";
                         break;
                 }
@@ -754,7 +754,7 @@ namespace quaravan.WebServer.Management.Ajax
                 // isConsumableSuppliesOutOfHardware is set. Within that, not installed wins over
                 // empty, and empty wins over low. Not installed and empty are marked as errors;
                 // low is a plain warning.
-                DataBase.DeviceFactory.CheckTonerLevel(device.TonerYellow, ref isWarning, ref isError, ref isNotInstalled, ref isConsumableSuppliesOutOfHardware);
+                DataBase.DeviceFactory.CheckTonerLevel(device.TonerYellow, out isWarning, out isError, out isNotInstalled, out isConsumableSuppliesOutOfHardware);
                 if (isConsumableSuppliesOutOfHardware)
                 {
                     if (isNotInstalled)
@@ -771,7 +771,7 @@ namespace quaravan.WebServer.Management.Ajax
                     }
                 }
 
-                DataBase.DeviceFactory.CheckTonerLevel(device.TonerMagenta, ref isWarning, ref isError, ref isNotInstalled, ref isConsumableSuppliesOutOfHardware);
+                DataBase.DeviceFactory.CheckTonerLevel(device.TonerMagenta, out isWarning, out isError, out isNotInstalled, out isConsumableSuppliesOutOfHardware);
                 if (isConsumableSuppliesOutOfHardware)
                 {
                     if (isNotInstalled)
@@ -788,7 +788,7 @@ namespace quaravan.WebServer.Management.Ajax
                     }
                 }
 
-                DataBase.DeviceFactory.CheckTonerLevel(device.TonerCyan, ref isWarning, ref isError, ref isNotInstalled, ref isConsumableSuppliesOutOfHardware);
+                DataBase.DeviceFactory.CheckTonerLevel(device.TonerCyan, out isWarning, out isError, out isNotInstalled, out isConsumableSuppliesOutOfHardware);
                 if (isConsumableSuppliesOutOfHardware)
                 {
                     if (isNotInstalled)
@@ -805,7 +805,7 @@ namespace quaravan.WebServer.Management.Ajax
                     }
                 }
 
-                DataBase.DeviceFactory.CheckTonerLevel(device.TonerBlack, ref isWarning, ref isError, ref isNotInstalled, ref isConsumableSuppliesOutOfHardware);
+                DataBase.DeviceFactory.CheckTonerLevel(device.TonerBlack, out isWarning, out isError, out isNotInstalled, out isConsumableSuppliesOutOfHardware);
                 if (isConsumableSuppliesOutOfHardware)
                 {
                     if (isNotInstalled)
@@ -833,7 +833,7 @@ namespace quaravan.WebServer.Management.Ajax
                     // isWarning and isError are the same variables the toner checks used. Each
                     // drawer's result is read right after its own call, and one drawer may land in
                     // both lists.
-                    DataBase.DeviceFactory.CheckDrawerLevel(drawer.Level, ref isWarning, ref isError);
+                    DataBase.DeviceFactory.CheckDrawerLevel(drawer.Level, out isWarning, out isError);
 
                     if (isError)
                     {
@@ -1457,7 +1457,7 @@ namespace quaravan.WebServer.Management.Ajax
                     // draw on the IcLicenseHelper pool and need a SmartOne assigned first. Turning
                     // a licence off is always allowed; turning it on needs a free licence in the
                     // matching pool.
-                    if (device.HpOrNull.LoginType == EHpPanelLoginType.DeviceCode)
+                    if (device.HpOrNull.LoginType == EHpPanelLoginType.Embedded)
                     {
                         if (!on || DataBase.DeviceFactory.LicensesAvailable > 0)
                         {
@@ -2244,7 +2244,7 @@ namespace quaravan.WebServer.Management.Ajax
 
             foreach (IQueue queue in DataBase.QueueFactory.GetAllForOIDs(device.QueueIds))
             {
-                if (queue.Type == QueueType.IppQueue ||
+                if (queue.Type == QueueType.IppVirtual ||
                     queue.Type == QueueType.Virtual)
                 {
                     JObject item = new JObject();
@@ -2488,7 +2488,7 @@ namespace quaravan.WebServer.Management.Ajax
                 {
                     if (device.Type == DeviceType.Hp && device.HpOrNull != null)
                     {
-                        if (device.HpOrNull.LoginType == EHpPanelLoginType.SmartOne)
+                        if (device.HpOrNull.LoginType == EHpPanelLoginType.Smartone)
                         {
                             // For SmartOne logins the terminal session is looked up first. If
                             // anything in that lookup throws, the user is still logged out from
@@ -2500,18 +2500,18 @@ namespace quaravan.WebServer.Management.Ajax
                                 ISmartOne smartOne = DataBase.SmartOneFactory.FindByOID(device.HpOrNull.SmartOneOID);
                                 DataBase.TerminalSessionFactory.FindSessionBySmartOne(smartOne);
 
-                                HpLoginLogout.Logout(device, HpLogoutCaller.HpDoLogoutUser, "HpDoLogoutUser");
+                                HpLoginLogout.Logout(device, HpLogoutCaller.Management, "HpDoLogoutUser");
                             }
                             catch (Exception ex)
                             {
                                 Logger.Management("HpDoLogoutUser").Error(ex);
 
-                                HpLoginLogout.Logout(device, HpLogoutCaller.HpDoLogoutUser, "HpDoLogoutUser1");
+                                HpLoginLogout.Logout(device, HpLogoutCaller.Management, "HpDoLogoutUser1");
                             }
                         }
                         else
                         {
-                            HpLoginLogout.Logout(device, HpLogoutCaller.HpDoLogoutUser, "HpDoLogoutUser2");
+                            HpLoginLogout.Logout(device, HpLogoutCaller.Management, "HpDoLogoutUser2");
                         }
 
                         return WebTools.CreateSuccessJson(Text.GetText("hp.panel.logout.user.ok"));
@@ -3030,7 +3030,7 @@ namespace quaravan.WebServer.Management.Ajax
                         // and drops the SmartOne binding; other types take a SmartOne licence.
                         // Without a free licence the device stays unlicensed, and the reply still
                         // succeeds with license false.
-                        if (device.HpOrNull.LoginType == EHpPanelLoginType.DeviceCode)
+                        if (device.HpOrNull.LoginType == EHpPanelLoginType.Embedded)
                         {
                             if (DataBase.DeviceFactory.LicensesAvailable > 0)
                             {
@@ -3283,7 +3283,7 @@ namespace quaravan.WebServer.Management.Ajax
                     newDevice = DataBase.DeviceFactory.Create(devIP, DeviceType.Hp);
                     // New devices start with automatic connection type and an HP part carrying the
                     // admin password.
-                    newDevice.ConnectionType = DeviceConnectionType.IPAuto;
+                    newDevice.ConnectionType = DeviceConnectionType.Hp;
                     newDevice.CreateHp().AdminPass = devAdminPass;
 
                     // Offline devices are only created in the database. Install runs only for

@@ -630,7 +630,7 @@ namespace quaravan.WebServer.Management.Ajax
                     var result = MailConnector.TestConnection(mailPrint);
                     switch (result)
                     {
-                        case MailConnector.TestResult.MissingParametersError:
+                        case MailConnector.TestResult.MissingParameter:
                             return WebTools.CreateErrorJson(Text.GetText("mobile_print.mail.connection.test.failed") + " - " + Text.GetText("mobile_print.mail.connection.test.failed.missing_parameters"));
                         case MailConnector.TestResult.Failed:
                             return WebTools.CreateErrorJson(Text.GetText("mobile_print.mail.connection.test.failed"));
@@ -908,9 +908,9 @@ namespace quaravan.WebServer.Management.Ajax
 
                 switch(testResult)
                 {
-                    case MailConnector.TestResult.Success:
+                    case MailConnector.TestResult.Succeeded:
                         return WebTools.CreateSuccessJson(Text.GetText("mobile_print.mail.connection.test.success") + " <br>(" + ImapConnector.ImapBadError + ")");
-                    case MailConnector.TestResult.MissingParametersError:
+                    case MailConnector.TestResult.MissingParameter:
                         return WebTools.CreateSuccessJson(message + " - " + Text.GetText("mobile_print.mail.connection.test.failed.missing_parameters"));
                     case MailConnector.TestResult.Failed:
                         return WebTools.CreateErrorJson(message);

@@ -123,7 +123,7 @@ namespace quaravan.WebServer.Management.Ajax
 							// This branch asks only for pull-print jobs and passes 0 as the limit,
 							// not the parsed one. The response below still reports the parsed
 							// limit as entriesPerPage.
-							foreach (IJob pullJob in DataBase.JobFactory.GetJobsForManagement(queue, skip, 0, sort, sortBy, oidList, pullPrintOnly: true))
+							foreach (IJob pullJob in DataBase.JobFactory.GetJobsForManagement(queue, skip, 0, sort, sortBy, oidList, includePrinted: false))
 							{
 								JObject jobJson = new JObject();
 								jobJson.Add("oid", pullJob.Oid.ToString());

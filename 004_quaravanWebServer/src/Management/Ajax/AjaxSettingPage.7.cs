@@ -461,7 +461,7 @@ namespace quaravan.WebServer.Management.Ajax
 
                 return WebTools.CreateErrorJson(Text.GetText("setting.box.license.downgrade", language));
             }
-            else if (result == Installation.LicensingResult.WrongTokenForUpdate)
+            else if (result == Installation.LicensingResult.UpdateOnly)
             {
                 // log
                 Logger.Management().Error(String.Format("[{0}] No original licenses for 'update license' found", execUser));
@@ -488,7 +488,7 @@ namespace quaravan.WebServer.Management.Ajax
             {
                 // A trial is allowed only from Essential mode without the professional version;
                 // any other state returns the error text.
-                if (Installation.LicenseMode == Installation.Mode.Essential && Installation.ProVersion == false)
+                if (Installation.LicenseMode == Installation.Mode.Trial && Installation.ProVersion == false)
                 {
                     Installation.GetInstance().EnableTrialPro();
                     return new JObject { { "ok", true } };

@@ -360,7 +360,7 @@ namespace quaravan.WebServer.Management.Ajax
             Installation inst = Installation.GetInstance();
             string error = string.Empty;
 
-            if (Installation.LicenseMode == Installation.Mode.CLOWN)
+            if (Installation.LicenseMode == Installation.Mode.Demo)
             {
                 error = Text.GetText("setting.license.error.demo_mode");
             }

@@ -400,7 +400,7 @@ namespace quaravan.WebServer.Management.Ajax
 							if (session != null)
 							{
 								Logger.General().Info(smartOne.IpAddress, "[" + this.execUser + "] EjectCard --> EndSession");
-								SmartOneService.GetInstance().EndSession(session, "Management.DoEjectCard");
+								SmartOneService.GetInstance().EndSession(session, "Management.DoEjectCard", false);
 							}
 						}
 						catch (Exception ex)

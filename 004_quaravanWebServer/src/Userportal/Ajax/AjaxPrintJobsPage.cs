@@ -604,7 +604,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 			}
 
 			if (!Config.CloudMode) {
-				pictoFilename = new LocalPrintPreview (job).CreatePreview (jobPage);
+				pictoFilename = new LocalPrintPreview (job, null).CreatePreview (jobPage);
 				string previewFile = Core.App.Application.PrintPreviewAbsoluteDir + pictoFilename;
 				if (job.PJL == PrintJobLanguage.PCL || job.PJL == PrintJobLanguage.PCLXL) {
 					if (LocalPrintPreview.EncryptPCL) {
@@ -634,7 +634,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 				} else {
 					// If Preview will be generated but with error, pictoFilename is string.Empty
 					if (job.Size <= Config.PrintPreviewMaxJobSize)
-						pictoFilename = new PrintPreviewProxy (job).CreatePreview (jobPage);
+						pictoFilename = new PrintPreviewProxy (job, null).CreatePreview (jobPage);
 					if (!String.IsNullOrEmpty (pictoFilename)) {
 						json.Add ("preview_filename", "preview\\" + pictoFilename);
 					}
