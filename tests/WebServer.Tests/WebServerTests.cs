@@ -1,0 +1,166 @@
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using quaravan.Core.App;
+using Xunit;
+using static WebServer.Tests.WebServerFixture;
+
+namespace WebServer.Tests
+{
+    /// <summary>
+    /// The management console and the user portal as a browser uses them: /ajax queries with the session cookie
+    /// DoLogin sets, the pages, and the files of the site folder.
+    /// </summary>
+    [Collection("web")]
+    public class WebServerTests
+    {
+        private static int Management => Config.HttpPort;
+        private static int Portal => Config.HttpPortUserPortal;
+
+        private static HttpClient Admin()
+        {
+            var browser = Browser();
+            Assert.True(SignIn(browser, Management, WebServerFixture.Admin, AdminPassword).ContainsKey("sid"));
+            return browser;
+        }
+
+        private static string Get(HttpClient browser, int port, string pathAndQuery)
+        {
+            return browser.GetStringAsync(Url(port, pathAndQuery)).Result;
+        }
+
+        [Fact]
+        public void SignInWithTheRightPasswordOpensTheSessionAndAWrongOneDoesNot()
+        {
+            var stranger = Browser();
+            JObject wrong = SignIn(stranger, Management, WebServerFixture.Admin, "not-the-password");
+            Assert.False(wrong.ContainsKey("sid"));
+            JObject refused = Ajax(stranger, Management, "UserGetAll");
+            Assert.True((bool)refused["siderr"]);
+
+            var admin = Admin();
+            Assert.False(Ajax(admin, Management, "UserGetAll").ContainsKey("siderr"));
+        }
+
+        [Fact]
+        public void AUserIsAddedListedChangedAndDeleted()
+        {
+            var admin = Admin();
+            JObject added = Ajax(admin, Management, "UserAddUser", "name", "anna", "fullname", "Anna A", "pass", "anna-pass-1", "confirm", "anna-pass-1", "email", "anna@example.org");
+            string oid = (string)added["oid"];
+            Assert.False(string.IsNullOrEmpty(oid), added.ToString());
+            Assert.Contains("anna", Ajax(admin, Management, "UserGetAll", "skip", "0", "limit", "50", "pattern", "anna").ToString());
+
+            Ajax(admin, Management, "UserChangeSetting", "oid", oid, "type", "full_name", "value", "Anna Changed");
+            Assert.Contains("Anna Changed", Ajax(admin, Management, "UserGetUser", "oid", oid).ToString());
+
+            Ajax(admin, Management, "UserBatchDeleteUsers", "oids", oid);
+            Assert.DoesNotContain("anna", Ajax(admin, Management, "UserGetAll", "skip", "0", "limit", "50", "pattern", "anna").ToString());
+        }
+
+        [Fact]
+        public void ADepartmentIsAddedListedChangedAndDeleted()
+        {
+            var admin = Admin();
+            JObject added = Ajax(admin, Management, "DepartmentAddDepartment", "name", "Accounts", "desc", "first");
+            string oid = (string)added["oid"];
+            Assert.False(string.IsNullOrEmpty(oid), added.ToString());
+            Assert.Contains("Accounts", Ajax(admin, Management, "DepartmentGetAll", "skip", "0", "limit", "50").ToString());
+
+            Ajax(admin, Management, "DepartmentDoChangeDescription", "oid", oid, "description", "second");
+            Assert.Contains("second", Ajax(admin, Management, "DepartmentGetDepartment", "oid", oid).ToString());
+
+            Ajax(admin, Management, "DepartmentDoBatchDelete", "oids", oid);
+            Assert.DoesNotContain("Accounts", Ajax(admin, Management, "DepartmentGetAll", "skip", "0", "limit", "50").ToString());
+        }
+
+        [Fact]
+        public void AServerSettingChangedThroughSettingDoChangeIsReadBack()
+        {
+            var admin = Admin();
+            JObject changed = Ajax(admin, Management, "SettingDoChange", "name", "userportal.session_timeout", "value", "37");
+            Assert.Equal(37, (int)changed["value"]);
+            Assert.Equal(37, (int)Ajax(admin, Management, "SettingGetAll", "oid", "userportal")["session_timeout"]);
+
+            JObject unknown = Ajax(admin, Management, "SettingDoChange", "name", "userportal.no_such_setting", "value", "1");
+            Assert.True(unknown.ContainsKey("error"));
+        }
+
+        [Fact]
+        public void AnUnknownQueryIsAnsweredWithTheProductsError()
+        {
+            var admin = Admin();
+            var answer = admin.PostAsync(Url(Management, "/ajax"), new StringContent("query=NoSuchQuery", System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result;
+            Assert.Equal(HttpStatusCode.BadRequest, answer.StatusCode);
+            Assert.Contains("Unknown request: NoSuchQuery", answer.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void AStaticFileIsServedAndASecondRequestWithItsETagGets304()
+        {
+            var browser = Browser();
+            var first = browser.GetAsync(Url(Management, "/css/style/core.css")).Result;
+            Assert.Equal(HttpStatusCode.OK, first.StatusCode);
+            Assert.Contains("body", first.Content.ReadAsStringAsync().Result);
+
+            var again = new HttpRequestMessage(HttpMethod.Get, Url(Management, "/css/style/core.css"));
+            again.Headers.TryAddWithoutValidation("If-None-Match", first.Headers.ETag.Tag);
+            again.Headers.TryAddWithoutValidation("If-Modified-Since", first.Content.Headers.LastModified.Value.ToString("r"));
+            Assert.Equal(HttpStatusCode.NotModified, browser.SendAsync(again).Result.StatusCode);
+
+            Assert.Equal(HttpStatusCode.NotFound, browser.GetAsync(Url(Management, "/../../etc/passwd")).Result.StatusCode);
+        }
+
+        [Fact]
+        public void ThePortalSignsAUserInAndListsHisJobs()
+        {
+            var admin = Admin();
+            Ajax(admin, Management, "SettingTrialPro");
+            quaravan.WebServer.WebServers.GetInstance().UserportalStart();
+            JObject added = Ajax(admin, Management, "UserAddUser", "name", "paul", "fullname", "Paul P", "pass", "paul-pass-1", "confirm", "paul-pass-1", "email", "paul@example.org");
+            Assert.False(string.IsNullOrEmpty((string)added["oid"]), added.ToString());
+
+            var paul = Browser();
+            Assert.False(SignIn(paul, Portal, "paul", "wrong-pass").ContainsKey("sid"));
+            Assert.True(SignIn(paul, Portal, "paul", "paul-pass-1").ContainsKey("sid"));
+            JObject jobs = Ajax(paul, Portal, "PrintJobsGetJobs");
+            Assert.False(jobs.ContainsKey("error"), jobs.ToString());
+
+            Assert.Contains("print_history", Get(paul, Portal, "/?page=print_history"));
+        }
+
+        [Fact]
+        public void TheLoginPageOpensWithoutASessionAndAPageAfterSignInHasItsMarkersFilled()
+        {
+            string login = Get(Browser(), Management, "/");
+            Assert.Contains("id=\"login\"", login);
+            Assert.Contains(WebServerFixture.Admin, login);
+            Assert.DoesNotContain("{%", login);
+
+            string page = Get(Admin(), Management, "/?page=department");
+            Assert.Contains("data-list=\"DepartmentGetAll\"", page);
+            Assert.Contains("?page=user", page);
+            Assert.DoesNotContain("{%", page);
+            Assert.DoesNotContain("{#", page);
+            Assert.DoesNotContain("{§", page);
+            Assert.DoesNotContain("<h1>", page);
+        }
+
+        [Fact]
+        public void AnAdminRoleLimitedToUsersSeesOnlyTheUserPage()
+        {
+            var admin = Admin();
+            JObject added = Ajax(admin, Management, "UserAddUser", "name", "operator", "fullname", "Op", "pass", "op-pass-12", "confirm", "op-pass-12", "email", "op@example.org");
+            string oid = (string)added["oid"];
+            Ajax(admin, Management, "UserChangeSetting", "oid", oid, "type", "adminrole.use", "value", "true");
+            Ajax(admin, Management, "UserChangeSetting", "oid", oid, "type", "adminrole.user", "value", "true");
+
+            var op = Browser();
+            Assert.True(SignIn(op, Management, "operator", "op-pass-12").ContainsKey("sid"));
+            string page = Get(op, Management, "/?page=department");
+            Assert.Contains("data-list=\"UserGetAll\"", page);
+            Assert.Contains("?page=user\"", page);
+            Assert.DoesNotContain("?page=department\"", page);
+        }
+    }
+}
