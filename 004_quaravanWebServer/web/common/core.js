@@ -25,7 +25,7 @@
 
   function show(el, json) {
     var out = el.querySelector('.result') || document.getElementById('result');
-    if (out) out.textContent = json.error ? json.error : JSON.stringify(json);
+    if (out) out.textContent = json.msg_state === 'error' ? json.msg_text : JSON.stringify(json);
   }
 
   function render(list, rows) {
@@ -81,11 +81,13 @@
     var tab = box.getAttribute('data-settings');
     ajax('SettingGetAll', { oid: tab }).then(function (json) {
       var html = '<table class="list">';
-      Object.keys(json).forEach(function (k) {
-        var v = json[k];
-        if (v !== null && typeof v === 'object') return;
-        html += '<tr><td>' + k + '</td><td><input data-setting="' + tab + '.' + k + '" value="' + String(v === null ? '' : v).replace(/"/g, '&quot;') + '"></td></tr>';
-      });
+      (function walk(obj, prefix) {
+        Object.keys(obj).forEach(function (k) {
+          var v = obj[k];
+          if (v !== null && typeof v === 'object') { if (!Array.isArray(v)) walk(v, prefix + k + '.'); return; }
+          html += '<tr><td>' + prefix + k + '</td><td><input data-setting="' + tab + '.' + prefix + k + '" value="' + String(v === null ? '' : v).replace(/"/g, '&quot;') + '"></td></tr>';
+        });
+      })(json, '');
       box.innerHTML = html + '</table>';
       box.querySelectorAll('input[data-setting]').forEach(function (input) {
         input.addEventListener('change', function () {
