@@ -34,5 +34,11 @@ namespace quaravan.ToolBox.Misc
         /// Administrator password used for an HP device when none is configured.
         /// </summary>
         public const string HpDeviceAdminPass = "";
+
+        /// <summary>
+        /// Administrator name and password used for an EBX device when the management page leaves them empty.
+        /// </summary>
+        public const string EbxDeviceAdminName = "";
+        public const string EbxDeviceAdminPass = "";
     }
 }
