@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.DB;
+using quaravan.Core.DB.Terminal;
 using quaravan.Core.Report;
 using quaravan.DataBase.Mongo.DB;
 using quaravan.ToolBox.Misc;
@@ -114,6 +115,29 @@ namespace DataBase.Tests
             Assert.True(notInstalled && !isLow && !isEmpty);
             factory.CheckDrawerLevel(50, out isLow, out isEmpty);
             Assert.False(isLow || isEmpty);
+        }
+    }
+
+    [Collection("database")]
+    public class TerminalLicenseTests
+    {
+        public TerminalLicenseTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void TouchTerminalAndSmartOne_NotLicensedWithoutIcLicences()
+        {
+            IDalvoVia touch = quaravan.Core.DB.DataBase.DalvoViaFactory.Create("127.0.0.50", "hall");
+            ISmartOne unit = quaravan.Core.DB.DataBase.SmartOneFactory.Create("127.0.0.51", "desk", 4000, 4001, false, "unit", "pass");
+            touch.License = true;
+            unit.License = true;
+            quaravan.Core.DB.DataBase.IcLicenseHelper.UpdateLicenses();
+
+            Assert.False(quaravan.Core.DB.DataBase.DalvoViaFactory.FindByIp("127.0.0.50").License);
+            Assert.False(quaravan.Core.DB.DataBase.SmartOneFactory.FindByIp("127.0.0.51").License);
+            Assert.False(unit.IsLicensedOrTrial());
+            Assert.Equal(0, quaravan.Core.DB.DataBase.IcLicenseHelper.LicensesAssigned);
         }
     }
 
