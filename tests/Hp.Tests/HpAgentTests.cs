@@ -7,8 +7,11 @@ using OXPd.Domain.Statistics;
 using OXPd.Service.AuthenticationAgent;
 using OXPd.Service.QuotaAgent;
 using quaravan.Core.App;
+using quaravan.Core.Auth;
+using quaravan.Core.Hp;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Device;
+using quaravan.Core.DB.HpJob;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -51,23 +54,66 @@ namespace Hp.Tests
             Assert.Equal(DeviceState.Permissions.Length, hp.Hp.Permissions.Count(p => DeviceState.Permissions.Any(d => d[0] == p.Guid)));
         }
 
-        // Panel sign-in: with the HP session the panel's sign-in left on the device the agent
-        // answers the user's identity and language; without one it refuses with the product's text.
+        // Panel sign-in by PIN: the panel's PIN check signs the user in on the device (an HP
+        // session, the device's sign-in prompt reserved); the device then asks the agent, which
+        // answers the user's identity and language. A wrong PIN is refused and leaves no session,
+        // so the agent refuses the device's sign-in with the product's text.
         [Fact]
-        public void PanelSignInAnswersTheSignedInUserAndRefusesWithoutSession()
+        public void PanelSignInByPinIsAcceptedAndAWrongPinRefused()
         {
-            hp.OkSession = hp.Session.Object;
+            hp.OkSession = null;
+            Assert.Throws<AuthException>(() => new Authentication().AuthenticateByPin("0000"));
+            PostPromptResult refused = hp.Driver.SignIn();
+            Assert.Equal(PostPromptResultCode.Canceled, refused.resultCode);
+            Assert.Null(refused.authenticationInfo);
+            Assert.Contains(HpFixture.Ip, refused.failureMessage);
+
+            IUser user = new Authentication().AuthenticateByPin(HpFixture.Pin);
+            HpLoginLogout.LoginEmbedded(hp.DeviceRecord.Object, user, true, HpLoginCaller.AjaxLogin);
             PostPromptResult accepted = hp.Driver.SignIn();
             Assert.Equal(PostPromptResultCode.Succeeded, accepted.resultCode);
             Assert.Equal("alice", accepted.authenticationInfo.authenticatedUserInfo.userName);
             Assert.Equal("Alice Example", accepted.authenticationInfo.authenticatedUserInfo.displayName);
             Assert.Equal("en-US", accepted.authenticationInfo.userPreferences.languageCode);
+            Assert.Equal(hp.Device.State.AuthenticationContextId, hp.Hp.AuthenticationContextIdNoRefresh);
+        }
 
+        private static bool Within(int seconds, Func<bool> condition)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(100))
+                if (condition()) return true;
+            return condition();
+        }
+
+        // Card login: the card reader plugged into the device is opened and read by 003's
+        // accessories callback; the key reports of a swiped card are joined into its number and
+        // its user is signed in on the device (HP session, sign-in prompt reserved).
+        [Fact]
+        public void SwipedCardSignsItsUserIn()
+        {
             hp.OkSession = null;
-            PostPromptResult refused = hp.Driver.SignIn();
-            Assert.Equal(PostPromptResultCode.Canceled, refused.resultCode);
-            Assert.Null(refused.authenticationInfo);
-            Assert.Contains(HpFixture.Ip, refused.failureMessage);
+            DeviceState device = hp.Device.State;
+            lock (device.Lock) device.AuthenticationContextId = null;
+            string reader = hp.Driver.ConnectCardReader(2520, 1040);
+            Assert.True(Within(10, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
+
+            hp.Driver.SwipeCard(reader, HpFixture.Card);
+
+            Assert.True(Within(10, () => hp.OkSession != null));
+            Assert.True(Within(10, () => { lock (device.Lock) return device.AuthenticationContextId != null; }));
+        }
+
+        // Copy at the panel: the copy the product starts on the device reports its end to 003's
+        // copy callback, which marks the session's HP job printed.
+        [Fact]
+        public void CopyJobEndMarksTheHpJobPrinted()
+        {
+            hp.OkSession = hp.Session.Object;
+            new HpConnector(hp.DeviceRecord.Object).CopyStart(hp.Session.Object);
+
+            IHpJob job;
+            lock (hp.HpJobs) job = Assert.Single(hp.HpJobs.Values);
+            Assert.True(Within(10, () => job.Status == HpJobStatus.Printed));
         }
 
         // Authorization: the device's permissions are read back from the device and each one the

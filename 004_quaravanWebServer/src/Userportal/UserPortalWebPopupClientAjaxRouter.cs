@@ -10,6 +10,7 @@ using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Web.Request;
 using quaravan.WebServer.Web.Session;
 using quaravan.WebServer.Web.Misc;
+using quaravan.WebServer.Log;
 using quaravan.Core.DB;
 using quaravan.Core.Misc;
 using quaravan.Core.Auth;
@@ -466,7 +467,7 @@ namespace quaravan.WebServer.Userportal
             {
                 var job = Core.DB.DataBase.JobFactory.FindByOID(jobOid);
                 JobRemover remover = new JobRemover();
-                remover.DeleteJobsNoSourceLog(new List<IJob>() { job });
+                remover.DeleteJobsNoSourceLog(new List<IJob>() { job }, EcoReason.DeletedByUser);
             }
             catch
             {
