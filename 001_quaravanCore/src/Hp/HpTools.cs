@@ -110,7 +110,7 @@ namespace quaravan.Core.Hp
     }
 
     /// <summary>
-    /// Only the first destination decides: CLOUD maps to Fax, Email to scan-to-mail and anything else
+    /// Only the first destination decides: WebService maps to IpFax, Email to scan-to-mail and anything else
     /// to scan-to-folder. A null or empty array also gives scan-to-folder.
     /// </summary>
     public static HpJobType ConvertScanJobType(JobDestination[] jobDestinations)
