@@ -103,17 +103,20 @@ namespace Hp.Tests
             Assert.True(Within(10, () => { lock (device.Lock) return device.AuthenticationContextId != null; }));
         }
 
-        // Copy at the panel: the copy the product starts on the device reports its end to 003's
-        // copy callback, which marks the session's HP job printed.
+        // Copy and scan at the panel: the job the product starts on the device reports its end to
+        // 003's copy or scan callback, which marks the session's HP job printed.
         [Fact]
-        public void CopyJobEndMarksTheHpJobPrinted()
+        public void CopyAndScanJobEndsMarkTheHpJobsPrinted()
         {
             hp.OkSession = hp.Session.Object;
             new HpConnector(hp.DeviceRecord.Object).CopyStart(hp.Session.Object);
+            new HpConnector(hp.DeviceRecord.Object).ScanStart(hp.Session.Object, HpJobType.SCAN_4_MAIL);
 
-            IHpJob job;
-            lock (hp.HpJobs) job = Assert.Single(hp.HpJobs.Values);
-            Assert.True(Within(10, () => job.Status == HpJobStatus.Printed));
+            IHpJob copy, scan;
+            lock (hp.HpJobs) copy = Assert.Single(hp.HpJobs.Values, j => j.Type == HpJobType.COPY);
+            lock (hp.HpJobs) scan = Assert.Single(hp.HpJobs.Values, j => j.Type == HpJobType.SCAN_4_MAIL);
+            Assert.True(Within(10, () => copy.Status == HpJobStatus.Printed));
+            Assert.True(Within(10, () => scan.Status == HpJobStatus.Printed));
         }
 
         // Authorization: the device's permissions are read back from the device and each one the

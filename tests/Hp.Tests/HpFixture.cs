@@ -184,7 +184,9 @@ namespace Hp.Tests
             var records = new Fake<IRecordFactory>()
                 .On("Create", a => { lock (Records) Records.Add(Tuple.Create((RecordData)a[1], (RecordType)a[2])); return new Fake<IRecord>().Object; });
             var hpJobs = new Fake<IHpJobFactory>()
-                .On("CreateCopy", a => { var job = new Fake<IHpJob>().Set("HpGuid", (string)a[1]).Set("Type", HpJobType.COPY).Object; lock (HpJobs) HpJobs[(string)a[1]] = job; return job; })
+                .On("CreateCopy", a => NewHpJob((string)a[1], HpJobType.COPY))
+                .On("CreateScan4Mail", a => NewHpJob((string)a[1], HpJobType.SCAN_4_MAIL))
+                .On("CreateScan4Net", a => NewHpJob((string)a[1], HpJobType.SCAN_4_NET))
                 .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; });
             var priceTables = new Fake<IPriceTableFactory>().On("GetForDeviceOrDefault", a => PriceTable.Object);
             DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
@@ -198,6 +200,13 @@ namespace Hp.Tests
             HpService.GetInstance().Start();
             WarmUp();
             Driver = new DeviceDriver(Device);
+        }
+
+        private IHpJob NewHpJob(string hpGuid, HpJobType type)
+        {
+            IHpJob job = new Fake<IHpJob>().Set("HpGuid", hpGuid).Set("Type", type).Object;
+            lock (HpJobs) HpJobs[hpGuid] = job;
+            return job;
         }
 
         /// <summary>
