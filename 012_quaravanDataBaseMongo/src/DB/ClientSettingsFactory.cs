@@ -14,7 +14,7 @@ namespace quaravan.DataBase.Mongo.DB
     /// Factory for per-client setting records; each record lives in its own document of the
     /// client_setting collection and holds that client's print queues.
     /// </summary>
-    internal class ClientSettingsFactory : IClientSettingFactory
+    public class ClientSettingsFactory : IClientSettingFactory
     {
         private static readonly string CollectionName = "client_setting";
 

@@ -22,7 +22,7 @@ using quaravan.DataBase.Mongo.Misc;
 using quaravan.Core.Log;
 
 namespace quaravan.DataBase.Mongo.DB {
-    class UserDeviceStatFactory : IUserDeviceStatFactory {
+    public class UserDeviceStatFactory : IUserDeviceStatFactory {
 
         #region SUB-TYPES
 
