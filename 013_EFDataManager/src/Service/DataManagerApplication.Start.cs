@@ -13,7 +13,6 @@ using quaravan.Terminal.Communication;
 using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer;
-using quaravan.WebServer.Web.Session;
 
 namespace EF.DataManager.Service
 {
@@ -33,7 +32,6 @@ namespace EF.DataManager.Service
 				RegisterFactories();
 				ServerController.Register(this);
 				try { PrinterManagerConnector.InitPrinterManagerConnector(); } catch (Exception ex) { Logger.System().Error(ex); }
-				try { WebSessions.InitWebSessions(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { quaravan.Core.Sync.SyncProcess.InitSyncProcess(); } catch (Exception ex) { Logger.System().Error(ex); }
 				// 012 cannot reference the SmartOne service (002): the host hands it in.
 				SmartOneFactory.StartSmartOneThreadHandler = smartOne => SmartOneService.GetInstance().StartSmartOneThread(smartOne);
