@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using iTextSharp.text.pdf;
+using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Report;
 using quaravan.ToolBox.Misc;
@@ -49,6 +50,32 @@ namespace Core.Tests
             // Rows in name order; anna: 2 records, 5 pages, 2 colour, 3 mono (the scan has no pages).
             Assert.Equal("\"anna\";\"2\";\"5\";\"2\";\"3\";", lines[1]);
             Assert.Equal("\"bob\";\"1\";\"4\";\"0\";\"4\";", lines[2]);
+        }
+
+        [Fact]
+        public void TheDefaultColumnsOfADetailedReportShowTheUploadSizeOnlyInTheOperationsEdition()
+        {
+            var (_, records, _) = SummaryByUser();
+            records[1].UploadJobSize = 4096;
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("Detailed", true).Set("GroupByFirst", ReportField.Unused)
+                .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
+            CSProduct product = Application.CSProduct;
+            try
+            {
+                Application.CSProduct = CSProduct.Operations;
+                List<ReportField> fields = ReportUtils.GetDefaultReportFields(report);
+                FileInfo file = new CsvReport(report, records, ReportField.LoginName, false).CreateFile("Usage", "all time", fields, false);
+                string[] anna = File.ReadAllLines(file.FullName, Encoding.UTF8).Where(l => l.Contains("\"anna\"")).ToArray();
+                Assert.Equal(2, anna.Length);
+                Assert.Contains(anna, l => l.Contains("\"4096\""));
+
+                Application.CSProduct = CSProduct.MOPS;
+                Assert.DoesNotContain(ReportField.UploadJobSize, ReportUtils.GetDefaultReportFields(report));
+            }
+            finally
+            {
+                Application.CSProduct = product;
+            }
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace quaravan.Core.Report
                 fields.Add(ReportField.RecordType);
                 fields.Add(ReportField.JobColorType);
                 fields.Add(ReportField.JobDetails);
-                if (Application.CSProduct == CSProduct.MOPS)
+                if (Application.CSProduct == CSProduct.Operations)
                 {
                     fields.Add(ReportField.UploadJobSize);
                 }
@@ -91,7 +91,7 @@ namespace quaravan.Core.Report
                 fields.Add(ReportField.RecordType);
                 fields.Add(ReportField.JobColorType);
                 fields.Add(ReportField.JobDetails);
-                if (Application.CSProduct == CSProduct.MOPS)
+                if (Application.CSProduct == CSProduct.Operations)
                 {
                     fields.Add(ReportField.UploadJobSize);
                 }
