@@ -94,8 +94,7 @@ namespace quaravan.Core.Util
 
                     string[] parts = connectionAddress.Split('\u0004');
                     string host = parts[0];
-                    // The port is parsed as Int16, so a port above 32767 throws OverflowException.
-                    int port = Int16.Parse(parts[1]);
+                    int port = int.Parse(parts[1]);
 
                     var printManagerConnector = new PrinterManagerConnector(host, port);
 

@@ -149,7 +149,7 @@ namespace quaravan.Core.Util
                     server = array[0];
                     // A malformed key throws here and is handled by the catch below, like a
                     // connection failure.
-                    port = short.Parse(array[1]);
+                    port = int.Parse(array[1]);
 
                     PrinterManagerConnector printerManager = new PrinterManagerConnector(server, port);
                     Logger.General().Info(sourceForLog, "Sending deleteJobs command with " + jobIds.Count + " printJobs to PrinterManager " + server + ":" + port);

@@ -79,7 +79,7 @@ namespace quaravan.Core.Util
                 {
                     string[] array = address.Split('\u0004');
                     string server = array[0];
-                    int port = short.Parse(array[1]);
+                    int port = int.Parse(array[1]);
                     PrinterManagerConnector printerManager = new PrinterManagerConnector(server, port);
                     Logger.General().Info(mobileRelease.Oid.ToString(), "Starting PrintAndAccountVirtualJobsToDirectQueue with {0} printJobs to PrinterManager {1}:{2}", new object[]
                     {

@@ -77,7 +77,7 @@ namespace quaravan.Core.Util
                 {
                     string[] array = address.Split('\u0004');
                     string server = array[0];
-                    int port = short.Parse(array[1]);
+                    int port = int.Parse(array[1]);
                     PrinterManagerConnector printerManager = new PrinterManagerConnector(server, port);
                     Logger.General().Info(netcard.IpAddress, "Sending CopyJobsToDirectQueue with {0} printJobs to PrinterManager {1}:{2}", new object[]
                     {

@@ -692,10 +692,7 @@ namespace quaravan.Core.Util
                     string devId = device.UniqueIdentifier;
                     string[] ipPort = record.Key.Split(new char[]{ '\u0004' });
                     string host = ipPort[ 0 ];
-                    // Int16.Parse accepts values up to 32767 only. A print server on a higher port
-                    // throws OverflowException, and no try surrounds this loop, so the whole
-                    // release ends there.
-                    int port = Int16.Parse(ipPort[ 1 ]);
+                    int port = int.Parse(ipPort[ 1 ]);
                     PrinterManagerConnector pmConnector = new PrinterManagerConnector(host, port);
                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 536).Info(devId, "Sending releaseJobs with " + record.Value.Count.ToString() + " printJobs to PrinterManager " + host + ":" + port.ToString(), Array.Empty<object>());
                     if (Config.CloudMode)

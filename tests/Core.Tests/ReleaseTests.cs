@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Sockets;
+using System.Threading;
+using quaravan.Core.DB;
+using quaravan.Core.Util;
+using quaravan.PmBridge.GetFromPM;
+using quaravan.PmBridge.GetFromPM.Data;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace Core.Tests
+{
+    [Collection("Config")]
+    public class ReleaseTests
+    {
+        /// <summary>The PrinterManager's listener as the release test stands it in: keeps the released jobs.</summary>
+        sealed class PrinterManagerSide : DataManagerRequestHandlerBase
+        {
+            public readonly List<ReleaseJobInfo> Released = new List<ReleaseJobInfo>();
+            public override ReleaseJobsResponse OnReleaseJobs(ReleaseJobsRequest request) { Released.AddRange(request.Jobs); return new ReleaseJobsResponse { Result = true }; }
+            public override GetQueueListResponse OnGetQueueList(GetQueueListRequest request) => throw new NotSupportedException();
+            public override ChangeMonitoringResponse OnChangeMonitoring(ChangeMonitoringRequest request) => throw new NotSupportedException();
+            public override TestIppResponse OnTestIpp(TestIppRequest request) => throw new NotSupportedException();
+            public override IppServerHealthStatusResponse OnIppServerHealthStatus(IppServerHealthStatusRequest request) => throw new NotSupportedException();
+            public override StopMonitoringResponse OnStopMonitoring(StopMonitoringRequest request) => throw new NotSupportedException();
+            public override ChangePortResponse OnChangePort(ChangePortRequest request) => throw new NotSupportedException();
+            public override UpdateTimeZoneResponse OnUpdateTimeZone(UpdateTimeZoneRequest request) => throw new NotSupportedException();
+            public override RestartPMResponse OnRestartPM(RestartPMRequest request) => throw new NotSupportedException();
+            public override ChangeIppSettingResponse OnChangeIppSetting(ChangeIppSettingRequest request) => throw new NotSupportedException();
+            public override SetDataManagerAddressResponse OnSetDataManagerAddress(SetDataManagerAddressRequest request) => throw new NotSupportedException();
+            public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request) => throw new NotSupportedException();
+            public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) => throw new NotSupportedException();
+            public override CopyJobsToDirectQueueResponse OnCopyJobsToDirectQueue(CopyJobsToDirectQueueRequest request) => throw new NotSupportedException();
+            public override GetIpsForQueuesResponse OnGetIpsForQueues(GetIpsForQueuesRequest request) => throw new NotSupportedException();
+            public override ResumeDirectJobResponse OnResumeDirectJob(ResumeDirectJobRequest request) => throw new NotSupportedException();
+            public override MoveDirectJobToVirualQueueResponse OnMoveDirectJobToVirualQueue(MoveDirectJobToVirualQueueRequest request) => throw new NotSupportedException();
+            public override CancelDirectJobResponse OnCancelDirectJob(CancelDirectJobRequest request) => throw new NotSupportedException();
+            public override UpdateIppQueuesResponse OnUpdateIppQueues(UpdateIppQueuesRequest request) => throw new NotSupportedException();
+            public override GetParameterResponse OnGetParameter(GetParameterRequest request) => throw new NotSupportedException();
+            public override SetParameterResponse OnSetParameter(SetParameterRequest request) => throw new NotSupportedException();
+            public override GetAllParametersResponse OnGetAllParameters(GetAllParametersRequest request) => throw new NotSupportedException();
+            public override SearchIppDevicesResponse OnSearchIppDevices(SearchIppDevicesRequest request) => throw new NotSupportedException();
+            public override GetServerAnalyserStringsResponse OnGetServerAnalyserStrings(GetServerAnalyserStringsRequest request) => throw new NotSupportedException();
+            public override ShutdownResponse OnShutdown(ShutdownRequest request) => throw new NotSupportedException();
+            public override GetIppCertificateResponse OnGetIppCertificate(GetIppCertificateRequest request) => throw new NotSupportedException();
+            public override SetStartupInfoResponse OnSetStartupInfo(SetStartupInfoRequest request) => throw new NotSupportedException();
+            public override PatchMoveToSmallBusinessResponse OnPatchMoveToSmallBusiness(PatchMoveToSmallBusinessRequest request) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void HeldJobsAreReleasedToTheirPrintServerWithTheUsersSettingsAndMarkedAsHandedOn()
+        {
+            quaravan.PmBridge.Misc.Config.CryptDataPrinterManagerCommunication = false;
+            TestConfigFactory.Register();
+            int port = PrinterManagerRequestTests.FreePort();
+            var printServer = new PrinterManagerSide();
+            printServer.Start(port);
+            try
+            {
+                // The listener's thread comes up late: wait until it accepts.
+                var watch = Stopwatch.StartNew();
+                while (true)
+                {
+                    try { using (new TcpClient("127.0.0.1", port)) break; }
+                    catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(10)) { Thread.Sleep(100); }
+                }
+
+                var monitorOid = new Fake<OID>().Object;
+                var monitor = new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Set("Port", port).Object;
+                var queue = new Fake<IQueue>().Set("MonitorID", monitorOid).Object;
+                var device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "10.1.2.3").Set("UniqueIdentifier", "mfp1")
+                    .On("IsLicensedOrTrial", a => true).Object;
+                var anna = new Fake<IUser>().Set("Name", "anna").Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
+                var print = new Fake<IPrint>().Set("SetCopies", 2).Set("SetColor", EbxRenderModes.GRAYSCALE).Object;
+                var job = new Fake<IJob>().Set("JobId", "J9").Set("DocumentName", "report.pdf").Set("Copies", 1).Set("PrintOrNull", print)
+                    .Set("PjlHeaderType", PjlHeaderType.SolvimexEbx).Object;
+                SchedulerTests.Register(
+                    ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => queue).Object),
+                    ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
+                    ("deviceFactory", new Fake<IDeviceFactory>().On("FindByOID", a => device).Object),
+                    ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => (string)a[0] == "J9" ? job : null).Object),
+                    ("userFactory", new Fake<IUserFactory>().Object));
+
+                new Printing(device, anna).ReleaseJobs(new List<IJob> { job });
+
+                // One request to the job's print server: the job's spool file, for the user, with
+                // the copies and colour chosen at the device; the job is then with the PrinterManager.
+                var released = Assert.Single(printServer.Released);
+                Assert.Equal("J9", released.JobID);
+                Assert.Equal("J9.SPL", released.FileName);
+                Assert.Equal("anna", released.NewUserLogin);
+                Assert.Equal("10.1.2.3", released.DeviceIP);
+                Assert.Equal("2", released.SetCopies);
+                Assert.Equal(EbxRenderModes.GRAYSCALE, released.SetColor);
+                Assert.Equal(PrintJobStatus.PrinterManager, print.Status);
+            }
+            finally
+            {
+                printServer.Stop();
+            }
+        }
+    }
+}
