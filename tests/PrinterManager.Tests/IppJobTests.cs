@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using quaravan.PrinterManager.Misc;
@@ -15,6 +14,9 @@ namespace PrinterManager.Tests
     [Collection("DataManager")] // the DataManager address is one setting of the process
     public class IppJobTests
     {
+        readonly Link link;
+        public IppJobTests(Link link) { this.link = link; }
+
         [Fact]
         public void IppJobLeftByTheServerIsReportedAndMovedAndRemovedFromTheServersList()
         {
@@ -39,36 +41,22 @@ namespace PrinterManager.Tests
             });
             Registry.SetValue(ippServer + @"\Jobs", id, new[] { json }, RegistryValueKind.MultiString);
 
-            int port = Spool.FreePort();
-            var dataManager = new DataManagerSide { MoveTo = "V" + id };
-            dataManager.Start(port);
-            try
-            {
-                Config.ObjectId = "pm-test";
-                Config.DataServerIP = "127.0.0.1";
-                Config.DataServerPort = port;
-                Config.ResolveSendingHost = false;
-                Thread.Sleep(500); // the listener's thread starts late
+            var dataManager = link.Use();
+            dataManager.MoveTo = "V" + id;
+            // What IppServerHandler does for each job it finds in the server's list.
+            JobHandler.ProcessNewIppJob(IppJob.ParseFromDb(id, json));
 
-                // What IppServerHandler does for each job it finds in the server's list.
-                JobHandler.ProcessNewIppJob(IppJob.ParseFromDb(id, json));
+            Assert.NotNull(dataManager.NewJob);
+            var job = dataManager.NewJob.JobInfo;
+            Assert.True(job.IsIpp);
+            Assert.Equal(queue, job.QueueName);
+            Assert.Equal("bob", job.JobOwner);
+            Assert.True(job.IsDuplex);
+            Assert.Equal(data.Length, job.Size);
 
-                Assert.NotNull(dataManager.NewJob);
-                var job = dataManager.NewJob.JobInfo;
-                Assert.True(job.IsIpp);
-                Assert.Equal(queue, job.QueueName);
-                Assert.Equal("bob", job.JobOwner);
-                Assert.True(job.IsDuplex);
-                Assert.Equal(data.Length, job.Size);
-
-                Assert.Equal(data, Crypter.GetDecryptedCryptoStreamAsMemoryStream(Crypter.GetCsDecrypt(SpoolDir.GetVirtualSpoolDirectory() + "\\V" + id + ".IPP", out file)).ToArray());
-                file.Dispose();
-                Assert.Null(Registry.GetValue(ippServer + @"\Jobs", id, null));
-            }
-            finally
-            {
-                dataManager.Stop();
-            }
+            Assert.Equal(data, Crypter.GetDecryptedCryptoStreamAsMemoryStream(Crypter.GetCsDecrypt(SpoolDir.GetVirtualSpoolDirectory() + "\\V" + id + ".IPP", out file)).ToArray());
+            file.Dispose();
+            Assert.Null(Registry.GetValue(ippServer + @"\Jobs", id, null));
         }
     }
 }

@@ -349,8 +349,8 @@ namespace quaravan.PrinterManager.Net
     {
       string path = spoolDir + "\\" + fileName;
       string fullBase = Path.GetFullPath(spoolDir + "\\");
-      if (!fullBase.EndsWith("\\"))
-        fullBase += "\\";
+      if (!fullBase.EndsWith(Path.DirectorySeparatorChar.ToString()))
+        fullBase += Path.DirectorySeparatorChar;
       if (!Path.GetFullPath(path).StartsWith(fullBase, StringComparison.OrdinalIgnoreCase))
         throw new IOException("File '" + fileName + "' is not located in the spool directory");
       return path;

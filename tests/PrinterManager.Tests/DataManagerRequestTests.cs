@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Printing;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Win32;
+using quaravan.PmBridge.GetFromDM.Data;
+using quaravan.PmBridge.GetFromPM.Data;
+using quaravan.PmBridge.Misc;
+using Config = quaravan.PrinterManager.Misc.Config;
+using quaravan.PrinterManager.Misc;
+using quaravan.PrinterManager.Net;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace PrinterManager.Tests
+{
+    /// <summary>What the DataManager asks of the PrinterManager over the bridge (jobs 2, 7, 11, 12, 13, 14, 17).</summary>
+    [Collection("DataManager")]
+    public class DataManagerRequestTests
+    {
+        static readonly string PmKey = @"HKEY_LOCAL_MACHINE\SOFTWARE" + (IntPtr.Size == 8 ? @"\Wow6432Node" : "") + @"\bririTo\PrinterManager";
+        readonly Link link;
+        public DataManagerRequestTests(Link link) { this.link = link; }
+
+        /// <summary>A printer on a loopback port that keeps what it receives.</summary>
+        sealed class Printer : IDisposable
+        {
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            public readonly int Port;
+            public Printer() { listener.Start(); Port = ((IPEndPoint)listener.LocalEndpoint).Port; }
+
+            public string Receive()
+            {
+                var accept = listener.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(20000), "the printer received nothing");
+                using (var client = accept.Result)
+                using (var ms = new MemoryStream())
+                {
+                    client.ReceiveTimeout = 20000;
+                    client.GetStream().CopyTo(ms);
+                    return Encoding.ASCII.GetString(ms.ToArray());
+                }
+            }
+
+            public void Dispose() => listener.Stop();
+        }
+
+        static string Queue(string prefix, string port, bool paused)
+        {
+            string queue = prefix + "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            FolderSpooler.AddQueue(queue, port);
+            if (paused)
+                using (var q = new PrintQueue(new LocalPrintServer(), queue)) q.Pause();
+            return queue;
+        }
+
+        static int HeldJob(string queue, string data)
+        {
+            int id = FolderSpooler.NewJob(queue, "doc", "alice", 1);
+            File.WriteAllText(FolderSpooler.DataFile(id), data);
+            FolderSpooler.SetStatus(id, System.Printing.PrintJobStatus.Paused, System.Printing.PrintJobStatus.Spooling);
+            return id;
+        }
+
+        static string NextStatus(DataManagerSide dm, string jobId)
+        {
+            string s;
+            do Assert.True(dm.Statuses.TryTake(out s, 20000), "no status of job " + jobId);
+            while (!s.StartsWith(jobId + ":"));
+            return s;
+        }
+
+        [Fact]
+        public void ReleasedJobIsPrintedWithItsNewHeaderItsProgressReportedAndItsFileDeleted()
+        {
+            var dm = link.Use();
+            string pdf = "%PDF-1.4\n1 0 obj << /Type /Catalog >> endobj\ntrailer << /Root 1 0 R >>\n%%EOF\n";
+            string jobId = "R" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string file = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), jobId + ".SPL");
+            File.WriteAllText(file, pdf, Encoding.ASCII);
+
+            using (var printer = new Printer())
+            {
+                var job = new ReleaseJobInfo
+                {
+                    JobID = jobId, FileName = jobId + ".SPL", DeviceIP = "127.0.0.1", ConnectionType = DeviceConnectionType.Raw, RawPort = printer.Port,
+                    NewJobName = "report", NewUserLogin = "alice", NewLdapName = "alice", Keep = false,
+                    Pjl = PrintJobLanguage.PDF, PjlHeaderType = PjlHeaderType.PDF, DeviceType = DeviceType.Ebx,
+                    SetColor = "", SetCopies = "", Copies = "1"
+                };
+                var response = link.Bridge.ReleaseJobs(new ReleaseJobsRequest { Jobs = { job } });
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.True(response.Result);
+
+                string data = printer.Receive();
+                Assert.StartsWith("\u001B%-12345X@PJL ENTER LANGUAGE=PDF\r\n", data);
+                Assert.Contains(pdf, data);
+                Assert.Equal(jobId + ":Transfer:", NextStatus(dm, jobId));
+                Assert.Equal(jobId + ":Printed:", NextStatus(dm, jobId));
+                for (int i = 0; i < 50 && File.Exists(file); i++) Thread.Sleep(100);
+                Assert.False(File.Exists(file));
+            }
+        }
+
+        [Fact]
+        public void QueuesTheDataManagerListsAreHeldAndGoBackToPrintingWhenMonitoringStops()
+        {
+            var dm = link.Use();
+            string held = Queue("Secure", "file:///tmp", false);
+            string direct = Queue("Direct", "file:///tmp", true);
+            dm.Monitored = new List<GetMonitoringPrinterListResponse.Queue> { new GetMonitoringPrinterListResponse.Queue { Name = held, Type = QueueType.VirtualWinSpool } };
+
+            // What the PrinterManager asks at start and every 30 minutes.
+            new DataManagerConnector().GetMonitoringPrinterList(true);
+            Assert.True(new PrintQueue(new LocalPrintServer(), held).IsPaused);
+            Assert.Equal("VirtualWinSpool", Registry.GetValue(PmKey + @"\Monitor", held, null));
+
+            // A direct queue: watched, but printing goes on.
+            var change = link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = direct, Type = QueueType.WinSpool, RawPrint = false } } });
+            Assert.True(change.Result);
+            Assert.False(new PrintQueue(new LocalPrintServer(), direct).IsPaused);
+            Assert.Equal("WinSpool", Registry.GetValue(PmKey + @"\Monitor", direct, null));
+
+            var stop = link.Bridge.StopMonitoring(new StopMonitoringRequest { Queues = { new StopMonitoringRequest.Queue { Name = held } } });
+            Assert.Equal(BridgeErrorCode.None, stop.ErrorCode);
+            Assert.False(new PrintQueue(new LocalPrintServer(), held).IsPaused);
+            Assert.Null(Registry.GetValue(PmKey + @"\Monitor", held, null));
+        }
+
+        [Fact]
+        public void HeldDirectJobsArePrintedCancelledMovedAndDeletedAsTheDataManagerAsks()
+        {
+            link.Use();
+            using (var printer = new Printer())
+            {
+                string queue = Queue("Direct", "socket://127.0.0.1:" + printer.Port, false);
+                int print = HeldJob(queue, "print me"), cancel = HeldJob(queue, "cancel me"), move = HeldJob(queue, "move me");
+
+                Assert.Equal(BridgeErrorCode.None, link.Bridge.ResumeDirectJob(new ResumeDirectJobRequest { WinSpoolerID = print, QueueName = queue }).ErrorCode);
+                Assert.Equal("print me", printer.Receive());
+
+                link.Bridge.CancelDirectJob(new CancelDirectJobRequest { WinSpoolerID = cancel, QueueName = queue });
+                string virtualJob = "M" + move;
+                link.Bridge.MoveDirectJobToVirualQueue(new MoveDirectJobToVirualQueueRequest { WinSpoolerID = move, QueueName = queue, JobID = virtualJob });
+                using (var q = new PrintQueue(new LocalPrintServer(), queue))
+                {
+                    Assert.Null(q.GetJob(cancel));
+                    Assert.Null(q.GetJob(move));
+                }
+                string moved = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), virtualJob + ".SPL");
+                Assert.Equal("move me", File.ReadAllText(moved));
+
+                // Deleting held jobs: only files inside the virtual spool folder.
+                string outside = Path.Combine(SpoolDir.GetSpoolDirectory(), virtualJob + ".SPL");
+                File.WriteAllText(outside, "keep");
+                var delete = link.Bridge.DeleteJobs(new DeleteJobsRequest { IDs = { virtualJob, @"..\" + virtualJob } });
+                Assert.True(delete.Result);
+                Assert.False(File.Exists(moved));
+                Assert.True(File.Exists(outside));
+            }
+        }
+
+        [Fact]
+        public void QueueListAndPrinterAddressesOfQueues()
+        {
+            link.Use();
+            string queue = Queue("Floor2", "socket://127.0.0.1:9100", false);
+
+            Assert.Contains(queue, link.Bridge.GetQueueList(new GetQueueListRequest()).QueueList);
+
+            var ips = link.Bridge.GetIpsForQueues(new GetIpsForQueuesRequest
+            {
+                Queues =
+                {
+                    new GetIpsForQueuesRequest.Queue { Name = queue },
+                    new GetIpsForQueuesRequest.Queue { Name = "ipp", IppPrint = true, IppUrl = "ipps://127.0.0.1:631/ipp/print" },
+                    new GetIpsForQueuesRequest.Queue { Name = "no-such-queue" },
+                }
+            }).Ips;
+            Assert.Equal(new List<string> { "127.0.0.1", "127.0.0.1", "" }, ips);
+        }
+
+        [Fact]
+        public void SettingsAreReadAndChangedRemotelyAndTheHeartbeatFollowsThem()
+        {
+            var dm = link.Use();
+            int interval = Config.HeartbeatInterval;
+            var set = link.Bridge.SetParameter(new SetParameterRequest { Name = "HeartbeatInterval", IntValue = 300 });
+            Assert.Equal(BridgeErrorCode.None, set.ErrorCode);
+            Assert.Equal(300L, Convert.ToInt64(link.Bridge.GetParameter(new GetParameterRequest { Name = "HeartbeatInterval" }).Value));
+            Assert.Equal(300L, Convert.ToInt64(link.Bridge.GetAllParameters(new GetAllParametersRequest()).Values["HeartbeatInterval"]));
+            Assert.Equal(BridgeErrorCode.Exception, link.Bridge.GetParameter(new GetParameterRequest { Name = "NoSuchSetting" }).ErrorCode);
+
+            int before = dm.Heartbeats;
+            Heartbeat.GetInstance().Start();
+            try
+            {
+                for (int i = 0; i < 100 && dm.Heartbeats < before + 2; i++) Thread.Sleep(100);
+                Assert.True(dm.Heartbeats >= before + 2, "no heartbeats");
+            }
+            finally
+            {
+                Heartbeat.GetInstance().Stop();
+                Config.HeartbeatInterval = interval;
+            }
+
+            Assert.Equal(BridgeErrorCode.MissingParameter, link.Bridge.SetDataManagerAddress(new SetDataManagerAddressRequest { Ip = "127.0.0.2", Port = 0 }).ErrorCode);
+            Assert.True(link.Bridge.SetDataManagerAddress(new SetDataManagerAddressRequest { Ip = "127.0.0.2", Port = 11030 }).Result);
+            Assert.Equal("127.0.0.2", Config.DataServerIP);
+            Assert.Equal(11030, Config.DataServerPort);
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Sockets;
+using System.Threading;
+using quaravan.PmBridge.GetFromDM;
+using quaravan.PmBridge.GetFromDM.Data;
+using quaravan.PmBridge.GetFromPM;
+using quaravan.PrinterManager.Misc;
+using quaravan.PrinterManager.Net;
+using Xunit;
+
+namespace PrinterManager.Tests
+{
+    /// <summary>The DataManager's side of the bridge as the tests stand it in: records what the PrinterManager reports, answers as set.</summary>
+    sealed class DataManagerSide : PrinterManagerRequestHandlerBase
+    {
+        public NewJobEventRequest NewJob;
+        public string MoveTo;
+        public List<GetMonitoringPrinterListResponse.Queue> Monitored = new List<GetMonitoringPrinterListResponse.Queue>();
+        public int Heartbeats;
+        public readonly BlockingCollection<string> Statuses = new BlockingCollection<string>();
+
+        public override NewJobEventResponse OnNewJobEvent(NewJobEventRequest request)
+        {
+            NewJob = request;
+            return new NewJobEventResponse { MoveToVirtualJobId = MoveTo };
+        }
+
+        public override SetJobStatusResponse OnSetJobStatus(SetJobStatusRequest request)
+        {
+            Statuses.Add(request.JobId + ":" + request.Status + ":" + request.LastError);
+            return new SetJobStatusResponse { Ok = true };
+        }
+
+        public override GetMonitoringPrinterListResponse OnGetMonitoringPrinterList(GetMonitoringPrinterListRequest request, string ipAddress) => new GetMonitoringPrinterListResponse { Queues = Monitored };
+        public override SendHeartbeatResponse OnHeartbeat(SendHeartbeatRequest request) { Interlocked.Increment(ref Heartbeats); return new SendHeartbeatResponse(); }
+        public override void TryUpdateMonitorIpAddressAndHostname(string monitorOid, string ipAddress, string hostName) { }
+        public override ReadyToPrintEbxDirectResponse OnReadyToPrintEbxDirect(ReadyToPrintEbxDirectRequest request) => throw new NotSupportedException();
+        public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) => throw new NotSupportedException();
+        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => throw new NotSupportedException();
+        public override PrintErrorResponse OnPrintError(PrintErrorRequest request) => throw new NotSupportedException();
+        public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) => throw new NotSupportedException();
+        public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) => throw new NotSupportedException();
+        public override SetHpGuidResponse OnSetHpGuid(SetHpGuidRequest request) => throw new NotSupportedException();
+        public override RemoveHiddenAndPrintEbxDirectResponse OnRemoveHiddenAndPrintEbxDirect(RemoveHiddenAndPrintEbxDirectRequest request) => throw new NotSupportedException();
+    }
+
+    /// <summary>
+    /// The link both ways, started once for the collection: the PrinterManager's own request handler
+    /// (what PrinterManagerApplication.Start opens on Config.Port) and the DataManager stand-in the
+    /// PrinterManager reports to.
+    /// </summary>
+    public sealed class Link : IDisposable
+    {
+        internal readonly DataManagerSide DataManager = new DataManagerSide();
+        internal readonly PrinterManagerBridge Bridge;
+        readonly int dataManagerPort = Spool.FreePort();
+
+        public Link()
+        {
+            Spool.Init();
+            int pmPort = Spool.FreePort();
+            DataManager.Start(dataManagerPort);
+            DataManagerConnector.InitDataManagerConnector();
+            DataManagerRequestHandler.GetInstance().Start(pmPort);
+            Bridge = new PrinterManagerBridge("127.0.0.1", pmPort);
+            WaitListening(dataManagerPort);
+            WaitListening(pmPort);
+        }
+
+        /// <summary>Points the PrinterManager at the DataManager stand-in (other tests of the collection point it elsewhere).</summary>
+        internal DataManagerSide Use()
+        {
+            Config.ObjectId = "pm-test";
+            Config.DataServerIP = "127.0.0.1";
+            Config.DataServerPort = dataManagerPort;
+            Config.ResolveSendingHost = false;
+            return DataManager;
+        }
+
+        static void WaitListening(int port)
+        {
+            var sw = Stopwatch.StartNew();
+            while (true)
+            {
+                try { using (new TcpClient("127.0.0.1", port)) return; }
+                catch (SocketException) when (sw.ElapsedMilliseconds < 10000) { Thread.Sleep(100); }
+            }
+        }
+
+        public void Dispose()
+        {
+            DataManagerRequestHandler.GetInstance().Stop();
+            DataManager.Stop();
+        }
+    }
+
+    [CollectionDefinition("DataManager")]
+    public class LinkCollection : ICollectionFixture<Link> { }
+}
