@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net.Sockets;
 using System.Threading;
+using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Util;
 using quaravan.PmBridge.GetFromPM;
@@ -13,12 +14,13 @@ using Xunit;
 namespace Core.Tests
 {
     [Collection("Config")]
-    public class ReleaseTests
+    public class ReleaseTests : IClassFixture<ReleaseTests.PrintServer>
     {
         /// <summary>The PrinterManager's listener as the release test stands it in: keeps the released jobs.</summary>
-        sealed class PrinterManagerSide : DataManagerRequestHandlerBase
+        internal sealed class PrinterManagerSide : DataManagerRequestHandlerBase
         {
             public readonly List<ReleaseJobInfo> Released = new List<ReleaseJobInfo>();
+            public readonly List<string> Deleted = new List<string>();
             public override ReleaseJobsResponse OnReleaseJobs(ReleaseJobsRequest request) { Released.AddRange(request.Jobs); return new ReleaseJobsResponse { Result = true }; }
             public override GetQueueListResponse OnGetQueueList(GetQueueListRequest request) => throw new NotSupportedException();
             public override ChangeMonitoringResponse OnChangeMonitoring(ChangeMonitoringRequest request) => throw new NotSupportedException();
@@ -31,7 +33,7 @@ namespace Core.Tests
             public override ChangeIppSettingResponse OnChangeIppSetting(ChangeIppSettingRequest request) => throw new NotSupportedException();
             public override SetDataManagerAddressResponse OnSetDataManagerAddress(SetDataManagerAddressRequest request) => throw new NotSupportedException();
             public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request) => throw new NotSupportedException();
-            public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) => throw new NotSupportedException();
+            public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) { Deleted.AddRange(request.IDs); return new DeleteJobsResponse { Result = true }; }
             public override CopyJobsToDirectQueueResponse OnCopyJobsToDirectQueue(CopyJobsToDirectQueueRequest request) => throw new NotSupportedException();
             public override GetIpsForQueuesResponse OnGetIpsForQueues(GetIpsForQueuesRequest request) => throw new NotSupportedException();
             public override ResumeDirectJobResponse OnResumeDirectJob(ResumeDirectJobRequest request) => throw new NotSupportedException();
@@ -49,57 +51,97 @@ namespace Core.Tests
             public override PatchMoveToSmallBusinessResponse OnPatchMoveToSmallBusiness(PatchMoveToSmallBusinessRequest request) => throw new NotSupportedException();
         }
 
-        [Fact]
-        public void HeldJobsAreReleasedToTheirPrintServerWithTheUsersSettingsAndMarkedAsHandedOn()
+        /// <summary>One print server stand-in on a free loopback port for the class.</summary>
+        public sealed class PrintServer : IDisposable
         {
-            quaravan.PmBridge.Misc.Config.CryptDataPrinterManagerCommunication = false;
-            TestConfigFactory.Register();
-            int port = PrinterManagerRequestTests.FreePort();
-            var printServer = new PrinterManagerSide();
-            printServer.Start(port);
-            try
+            internal readonly int Port = PrinterManagerRequestTests.FreePort();
+            internal readonly PrinterManagerSide Side = new PrinterManagerSide();
+
+            public PrintServer()
             {
+                quaravan.PmBridge.Misc.Config.CryptDataPrinterManagerCommunication = false;
+                Side.Start(Port);
                 // The listener's thread comes up late: wait until it accepts.
                 var watch = Stopwatch.StartNew();
                 while (true)
                 {
-                    try { using (new TcpClient("127.0.0.1", port)) break; }
+                    try { using (new TcpClient("127.0.0.1", Port)) break; }
                     catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(10)) { Thread.Sleep(100); }
                 }
-
-                var monitorOid = new Fake<OID>().Object;
-                var monitor = new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Set("Port", port).Object;
-                var queue = new Fake<IQueue>().Set("MonitorID", monitorOid).Object;
-                var device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "10.1.2.3").Set("UniqueIdentifier", "mfp1")
-                    .On("IsLicensedOrTrial", a => true).Object;
-                var anna = new Fake<IUser>().Set("Name", "anna").Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
-                var print = new Fake<IPrint>().Set("SetCopies", 2).Set("SetColor", EbxRenderModes.GRAYSCALE).Object;
-                var job = new Fake<IJob>().Set("JobId", "J9").Set("DocumentName", "report.pdf").Set("Copies", 1).Set("PrintOrNull", print)
-                    .Set("PjlHeaderType", PjlHeaderType.SolvimexEbx).Object;
-                SchedulerTests.Register(
-                    ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => queue).Object),
-                    ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
-                    ("deviceFactory", new Fake<IDeviceFactory>().On("FindByOID", a => device).Object),
-                    ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => (string)a[0] == "J9" ? job : null).Object),
-                    ("userFactory", new Fake<IUserFactory>().Object));
-
-                new Printing(device, anna).ReleaseJobs(new List<IJob> { job });
-
-                // One request to the job's print server: the job's spool file, for the user, with
-                // the copies and colour chosen at the device; the job is then with the PrinterManager.
-                var released = Assert.Single(printServer.Released);
-                Assert.Equal("J9", released.JobID);
-                Assert.Equal("J9.SPL", released.FileName);
-                Assert.Equal("anna", released.NewUserLogin);
-                Assert.Equal("10.1.2.3", released.DeviceIP);
-                Assert.Equal("2", released.SetCopies);
-                Assert.Equal(EbxRenderModes.GRAYSCALE, released.SetColor);
-                Assert.Equal(PrintJobStatus.PrinterManager, print.Status);
             }
-            finally
-            {
-                printServer.Stop();
-            }
+
+            public void Dispose() => Side.Stop();
+        }
+
+        private readonly PrintServer server;
+        private readonly IMonitor monitor;
+
+        public ReleaseTests(PrintServer server)
+        {
+            this.server = server;
+            monitor = new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Set("Port", server.Port).Object;
+        }
+
+        [Fact]
+        public void HeldJobsAreReleasedToTheirPrintServerWithTheUsersSettingsAndMarkedAsHandedOn()
+        {
+            TestConfigFactory.Register();
+            var monitorOid = new Fake<OID>().Object;
+            var queue = new Fake<IQueue>().Set("MonitorID", monitorOid).Object;
+            var device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "10.1.2.3").Set("UniqueIdentifier", "mfp1")
+                .On("IsLicensedOrTrial", a => true).Object;
+            var anna = new Fake<IUser>().Set("Name", "anna").Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
+            var print = new Fake<IPrint>().Set("SetCopies", 2).Set("SetColor", EbxRenderModes.GRAYSCALE).Object;
+            var job = new Fake<IJob>().Set("JobId", "J9").Set("DocumentName", "report.pdf").Set("Copies", 1).Set("PrintOrNull", print)
+                .Set("PjlHeaderType", PjlHeaderType.SolvimexEbx).Object;
+            SchedulerTests.Register(
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => queue).Object),
+                ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
+                ("deviceFactory", new Fake<IDeviceFactory>().On("FindByOID", a => device).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => (string)a[0] == "J9" ? job : null).Object),
+                ("userFactory", new Fake<IUserFactory>().Object));
+
+            new Printing(device, anna).ReleaseJobs(new List<IJob> { job });
+
+            // One request to the job's print server: the job's spool file, for the user, with
+            // the copies and colour chosen at the device; the job is then with the PrinterManager.
+            var released = Assert.Single(server.Side.Released);
+            Assert.Equal("J9", released.JobID);
+            Assert.Equal("J9.SPL", released.FileName);
+            Assert.Equal("anna", released.NewUserLogin);
+            Assert.Equal("10.1.2.3", released.DeviceIP);
+            Assert.Equal("2", released.SetCopies);
+            Assert.Equal(EbxRenderModes.GRAYSCALE, released.SetColor);
+            Assert.Equal(PrintJobStatus.PrinterManager, print.Status);
+        }
+
+        [Fact]
+        public void DeletedJobsLeaveTheirPrintServerAndTheDatabaseAndAreBookedAsSavedPaper()
+        {
+            TestConfigFactory.Register();
+            var queue = new Fake<IQueue>().Set("Name", "follow-me").Set("MonitorID", new Fake<OID>().Object).Object;
+            var anna = new Fake<IUser>().Set("Name", "anna").Object;
+            var job = new Fake<IJob>().Set("JobId", "J4").Set("DocumentName", "draft.pdf").Set("Pages", 7).Set("Duplex", true).Object;
+            var records = new List<(RecordType type, RecordData data)>();
+            object deleted = null;
+            SchedulerTests.Register(
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => queue).Object),
+                ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByOID", a => anna).Object),
+                ("recordFactory", new Fake<IRecordFactory>().On("Create", a => { records.Add(((RecordType)a[2], (RecordData)a[1])); return null; }).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("Delete", a => { deleted = a[0]; return a[0] is List<IJob> ? (object)1L : true; }).Object),
+                ("eventLogFactory", new Fake<IEventLogFactory>().Object));
+
+            new JobRemover().DeleteJobsUserportal(new List<IJob> { job }, EcoReason.DeletedByUser);
+
+            // The print server drops the spool file; the 7 duplex pages not printed save 4 sheets.
+            Assert.Equal(new[] { "J4" }, server.Side.Deleted.ToArray());
+            var record = Assert.Single(records);
+            Assert.Equal(RecordType.Eco, record.type);
+            Assert.Equal(4, record.data.EcoPages);
+            Assert.Equal(EcoReason.DeletedByUser, record.data.Reason);
+            Assert.Equal("anna", record.data.Username);
+            Assert.Same(job, Assert.Single((List<IJob>)deleted));
         }
     }
 }
