@@ -42,7 +42,7 @@ namespace quaravan.Core.Gateway
                 if (isClientConfig)
                 {
                     var propValue = prop.GetValue(config);
-                    var propName = prop.Name.StartsWith("Gatetway") ? prop.Name.Substring("Gateway".Length) : prop.Name;
+                    var propName = prop.Name.StartsWith("Gateway") ? prop.Name.Substring("Gateway".Length) : prop.Name;
                     mappings.Add(new PropertyMapping() {PropertyName = propName, PropertyValue = propValue });
                 }
             }
