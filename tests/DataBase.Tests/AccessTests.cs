@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using quaravan.Core.App.SecurityGroups;
+using quaravan.Core.DB;
+using quaravan.ToolBox.Misc;
+using Xunit;
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class UserLookupTests
+    {
+        public UserLookupTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void User_FoundByAliasUpnPinAndMail_PlaceholdersKeptOutOfLists_DepartmentMembers()
+        {
+            IUserFactory users = quaravan.Core.DB.DataBase.UserFactory;
+            IUser user = users.Create("kmeier", UserCreatorType.INTERNAL);
+            Assert.True(user.AddAlias("K.Meier"));
+            user.UserPrincipalName = "kmeier@corp.example";
+            user.Pin = "4711";
+            Assert.True(user.AddEmails(new List<string> { "Karl.Meier@corp.example", "KM@corp.example" }));
+
+            Assert.Equal(user.Oid, users.FindByNameOrAliasOrUpn("k.meier", true).Oid);
+            Assert.Equal(user.Oid, users.FindByNameOrAliasOrUpn("KMEIER@CORP.EXAMPLE", true).Oid);
+            Assert.Null(users.FindByAlias("k.meier", false));
+            Assert.Equal(user.Oid, users.FindByPin("4711").Oid);
+            Assert.Equal(user.Oid, users.FindByMailAddress("karl.meier@CORP.example").Oid);
+            Assert.Equal(user.Oid, users.FindByMailAddress("km@corp.example").Oid);
+
+            IUser noUser = users.GetNoUser();
+            IUser unknownCard = users.GetUnknownCard();
+            Assert.Equal(noUser.Oid, users.GetNoUser().Oid);
+            List<OID> all = users.GetAllOids();
+            Assert.Contains(user.Oid, all);
+            Assert.DoesNotContain(noUser.Oid, all);
+            Assert.DoesNotContain(unknownCard.Oid, all);
+            Assert.Equal(all.Count, users.GetTotalCount());
+
+            IDepartment sales = quaravan.Core.DB.DataBase.DepartmentFactory.Create("Sales-Lookup", DepartmentType.Internal, "");
+            Assert.Equal(1, users.MultipleSetDepartment("admin", new List<OID> { user.Oid }, sales));
+            IUser member = users.GetAllForDepartment(sales.Oid).Single();
+            Assert.Equal(user.Oid, member.Oid);
+            Assert.Equal("Sales-Lookup", member.DepartmentName);
+            users.Delete(new List<OID> { user.Oid }, "test");
+        }
+    }
+
+    [Collection("database")]
+    public class DepartmentQuotaTests
+    {
+        public DepartmentQuotaTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void Quota_SetRaisedAndDisabled_UnsetQuotasStayUnset()
+        {
+            IDepartmentFactory departments = quaravan.Core.DB.DataBase.DepartmentFactory;
+            IDepartment a = departments.Create("Quota-A", DepartmentType.Internal, "first");
+            IDepartment b = departments.Create("Quota-B", DepartmentType.Internal, "second");
+            Assert.Equal(a.Oid, departments.Create("Quota-A", DepartmentType.Internal, "again").Oid);
+            a.Quota.Total = 100;
+            b.Quota.Total = 10;
+            b.Quota.Color = 5;
+            var both = new List<OID> { a.Oid, b.Oid };
+
+            departments.MultipleChangeQuota("admin", both, new Map<string, string> { { "total", "20" }, { "color", "3" } }, true);
+            Assert.Equal(120, departments.FindByOID(a.Oid).Quota.Total);
+            Assert.Null(departments.FindByOID(a.Oid).Quota.Color);
+            Assert.Equal(30, departments.FindByOID(b.Oid).Quota.Total);
+            Assert.Equal(8, departments.FindByOID(b.Oid).Quota.Color);
+
+            departments.MultipleChangeQuota("admin", both, new Map<string, string> { { "total", "7" }, { "color", "disable" } }, false);
+            Assert.Equal(7, departments.FindByOID(a.Oid).Quota.Total);
+            Assert.Null(departments.FindByOID(b.Oid).Quota.Color);
+            Assert.Equal(2, departments.Delete("admin", both));
+            Assert.Null(departments.FindByName("quota-a", true));
+        }
+    }
+
+    [Collection("database")]
+    public class JobsPerUserTests
+    {
+        public JobsPerUserTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void Jobs_ListedPerUserAndQueues_HiddenAndColourFilteredOut_HandedToAnotherUser()
+        {
+            IMonitor monitor = quaravan.Core.DB.DataBase.MonitorFactory.Create("localhost", "127.0.0.1", 9100);
+            IQueue first = quaravan.Core.DB.DataBase.QueueFactory.Create(monitor, "PerUser-1", QueueType.Virtual);
+            IQueue second = quaravan.Core.DB.DataBase.QueueFactory.Create(monitor, "PerUser-2", QueueType.Virtual);
+            IUser owner = quaravan.Core.DB.DataBase.UserFactory.Create("job-owner", UserCreatorType.INTERNAL);
+            IUser other = quaravan.Core.DB.DataBase.UserFactory.Create("job-other", UserCreatorType.INTERNAL);
+            IJobFactory jobs = quaravan.Core.DB.DataBase.JobFactory;
+            IJob bw = jobs.Create(owner, first, new PrintJobInfo { DocumentName = "b-mono.pdf", Pages = 1, PagesBw = 1 }, CreatorType.WIN_SPOOLER);
+            IJob color = jobs.Create(owner, first, new PrintJobInfo { DocumentName = "A-colour.pdf", Pages = 2, PagesColor = 2, IsColor = true }, CreatorType.WIN_SPOOLER);
+            IJob hidden = jobs.CreateHidden(owner, second, new PrintJobInfo { DocumentName = "c-hidden.pdf", Pages = 1 }, CreatorType.WIN_SPOOLER);
+            Assert.NotEqual(bw.JobId, color.JobId);
+            var queues = new List<OID> { first.Oid, second.Oid };
+
+            Assert.Equal(new[] { "A-colour.pdf", "b-mono.pdf" },
+                jobs.GetAllForUserAndQueues(owner.Oid, queues, 0, 0, false, false, false, EwbJoblistSort.DocumentNameAsc).Select(j => j.DocumentName));
+            Assert.Equal(bw.Oid, jobs.GetAllForUserAndQueues(owner.Oid, queues, 0, 0, true, false, false, EwbJoblistSort.DateTimeDesc).Single().Oid);
+            Assert.Equal(3, jobs.GetAllForUserAndQueuesWithHidden(owner.Oid, queues, 0, 0, false, false, false, EwbJoblistSort.DateTimeDesc).Count);
+            Assert.Empty(jobs.GetAllForUserAndQueues(other.Oid, queues, 0, 0, false, false, false, EwbJoblistSort.DateTimeDesc));
+            Assert.Equal(2, jobs.GetCountForQueue(first.Oid, false));
+            Assert.Equal(0, jobs.GetCountForQueue(second.Oid, true));
+
+            Assert.Equal(1, jobs.MultipleChangeUser("admin", new List<OID> { color.Oid }, other));
+            Assert.Equal(bw.Oid, jobs.FindAllForUser(owner, 0, 0).Single().Oid);
+            Assert.Equal("job-other", jobs.FindByUserAndJobId(other, color.JobId).UserName);
+            Assert.Null(jobs.FindByUserAndJobId(owner, color.JobId));
+
+            jobs.Delete(new List<IJob> { bw, color, hidden });
+            quaravan.Core.DB.DataBase.QueueFactory.Delete(queues);
+        }
+    }
+
+    [Collection("database")]
+    public class PermissionCheckTests
+    {
+        public PermissionCheckTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void DirectQueue_QueueEntriesWinOverAllQueueEntries_UserOverDepartment_UnsetInherits()
+        {
+            IPermissionFactory permissions = quaravan.Core.DB.DataBase.PermissionFactory;
+            IMonitor monitor = quaravan.Core.DB.DataBase.MonitorFactory.Create("localhost", "127.0.0.1", 9100);
+            IQueue queue = quaravan.Core.DB.DataBase.QueueFactory.Create(monitor, "Perm-Direct", QueueType.Direct);
+            IDepartment department = quaravan.Core.DB.DataBase.DepartmentFactory.Create("Perm-Dept", DepartmentType.Internal, "");
+            IUser user = quaravan.Core.DB.DataBase.UserFactory.Create("perm-user", UserCreatorType.INTERNAL);
+            user.SetDepartment(department);
+            var groups = new List<SecurityGroup>();
+
+            // nothing stored: printing is allowed
+            Assert.True(permissions.HasUserDirectPrintPermissions(user, queue, groups, true));
+
+            IPermission defaults = permissions.CreateDefaultAllDirect("admin");
+            Assert.Equal(defaults.Oid, permissions.CreateDefaultAllDirect("admin").Oid);
+            IPermission departmentOnQueue = permissions.CreateDirect("admin", queue, department);
+            permissions.MultipleUpdate("admin", new List<OID> { departmentOnQueue.Oid }, PermissionType.Direct, "print", false);
+            Assert.False(permissions.HasUserDirectPrintPermissions(user, queue, groups, false));
+
+            // the user's entry for all queues does not beat the department's entry for this queue
+            IPermission userOnAll = permissions.CreateAllDirect("admin", user);
+            permissions.MultipleUpdate("admin", new List<OID> { userOnAll.Oid }, PermissionType.Direct, "print", true);
+            Assert.False(permissions.HasUserDirectPrintPermissions(user, queue, groups, false));
+
+            IPermission userOnQueue = permissions.CreateDirect("admin", queue, user);
+            permissions.MultipleUpdate("admin", new List<OID> { userOnQueue.Oid }, PermissionType.Direct, "print", true);
+            permissions.MultipleUpdate("admin", new List<OID> { departmentOnQueue.Oid }, PermissionType.Direct, "color", false);
+            Assert.True(permissions.HasUserDirectPrintPermissions(user, queue, groups, false));
+            Assert.False(permissions.HasUserDirectPrintPermissions(user, queue, groups, true));
+            Assert.Equal(new List<OID> { queue.Oid }, permissions.GetUsedQueuesDistinct());
+
+            // back to "inherited": the department decides again
+            permissions.MultipleUpdate("admin", new List<OID> { userOnQueue.Oid }, PermissionType.Direct, "print", null);
+            Assert.False(permissions.HasUserDirectPrintPermissions(user, queue, groups, false));
+
+            Assert.Equal(2, permissions.DeleteAllForDirect("admin", queue));
+            Assert.True(permissions.HasUserDirectPrintPermissions(user, queue, groups, true));
+            permissions.Delete("admin", new List<OID> { defaults.Oid, userOnAll.Oid });
+        }
+    }
+}
