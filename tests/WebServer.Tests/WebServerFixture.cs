@@ -26,9 +26,13 @@ namespace WebServer.Tests
         public const string AdminPassword = "admin-secret-1";
         private readonly string dbPath = Path.Combine(Path.GetTempPath(), "webserver-tests-" + Guid.NewGuid().ToString("N"));
         private readonly Process server;
+        /// <summary>This host's PrinterManager listener (it opens its port 3 s after the start: started first).</summary>
+        public readonly PrinterManagerSide PrinterManager = new PrinterManagerSide();
+        public readonly int PrinterManagerPort = FreePort();
 
         public WebServerFixture()
         {
+            PrinterManager.Start(PrinterManagerPort);
             Directory.CreateDirectory(dbPath);
             int dbPort = FreePort();
             server = Process.Start(new ProcessStartInfo("mono", "\"" + ServerExe() + "\" --dbpath \"" + dbPath + "\" --port " + dbPort + " --bind_ip 127.0.0.1")
@@ -101,7 +105,7 @@ namespace WebServer.Tests
             return Ajax(browser, port, "DoLogin", "auth", Auth(name, password));
         }
 
-        private static int FreePort()
+        public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -110,7 +114,7 @@ namespace WebServer.Tests
             return port;
         }
 
-        private static void WaitForPort(int port)
+        public static void WaitForPort(int port)
         {
             var deadline = DateTime.Now.AddSeconds(30);
             while (DateTime.Now < deadline)
@@ -144,6 +148,7 @@ namespace WebServer.Tests
         public void Dispose()
         {
             try { WebServers.GetInstance().Stop(); } catch (Exception) { }
+            PrinterManager.Stop();
             try { server.Kill(); server.WaitForExit(10000); } catch (Exception) { }
             try { Directory.Delete(dbPath, true); } catch (Exception) { }
         }

@@ -12,8 +12,15 @@ namespace WebServer.Tests
     /// DoLogin sets, the pages, and the files of the site folder.
     /// </summary>
     [Collection("web")]
-    public class WebServerTests
+    public partial class WebServerTests
     {
+        private readonly WebServerFixture fixture;
+
+        public WebServerTests(WebServerFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         private static int Management => Config.HttpPort;
         private static int Portal => Config.HttpPortUserPortal;
 
