@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Diagnostics;
+using System.IO;
 using System.Text;
+using System.Threading;
 using Core.Tests;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
@@ -59,6 +62,7 @@ namespace Mobile.Tests
         private readonly Fake<IQueue> floor2;
         private readonly Dictionary<string, IQueue> queues = new Dictionary<string, IQueue>();
         private readonly List<IJob> deletedFromDb = new List<IJob>();
+        private readonly List<object[]> uploaded = new List<object[]>();
         private bool printPermission = true;
 
         /// <summary>An id as the database hands them out.</summary>
@@ -107,10 +111,18 @@ namespace Mobile.Tests
             }).On("RemovePrintObject", a => { job.Set("PrintOrNull", null); return null; });
 
             Func<object[], IUser> byName = a => "anna".Equals(a[0]) ? anna.Object : null;
-            var users = new Fake<IUserFactory>().On("FindByNameOrAliasOrUpn", byName).On("FindByName", byName).On("FindByAlias", byName);
+            var users = new Fake<IUserFactory>().On("FindByNameOrAliasOrUpn", byName).On("FindByName", byName).On("FindByAlias", byName)
+                .On("FindByPin", a => "1234".Equals(a[0]) ? anna.Object : null);
+            var design = new Fake<ISubproject>().Set("Name", "Design").Object;
+            var apollo = new Fake<IProject>().Set("Oid", new Id("p1")).Set("Name", "Apollo").Set("Global", true)
+                .Set("Subprojects", new List<ISubproject> { design }).On("SubprojectCount", a => 1L).Object;
+            var projects = new Fake<IProjectFactory>().On("FindByOID", a => apollo.Oid.Equals(a[0]) ? apollo : null)
+                .On("GetUserAndGlobal", a => new List<IProject> { apollo });
             var jobs = new Fake<IJobFactory>().On("FindByJobId", a => "J1".Equals(a[0]) ? job.Object : null)
                 .On("GetAllForUserAndQueues", a => ((List<OID>)a[1]).Contains(new Id("q1")) ? new List<IJob> { job.Object } : new List<IJob>())
-                .On("Delete", a => { deletedFromDb.AddRange((List<IJob>)a[0]); return 1L; });
+                .On("Delete", a => { if (a[0] is IJob) return true; deletedFromDb.AddRange((List<IJob>)a[0]); return 1L; })
+                .On("CreateHidden", a => new Fake<IJob>().Set("JobId", "H1").Object)
+                .On("Create", a => { uploaded.Add(a); return new Fake<IJob>().Set("JobId", "U1").Object; });
             var releases = new Fake<IMobileReleaseFactory>().On("FindByOID", a => lobby.Object.Oid.Equals(a[0]) ? lobby.Object : null)
                 .On("GetAllForMobileService", a => new List<IMobileRelease> { lobby.Object });
             var queueFactory = new Fake<IQueueFactory>().On("FindByOID", a => a[0] != null && queues.ContainsKey(a[0].ToString()) ? queues[a[0].ToString()] : null)
@@ -120,8 +132,8 @@ namespace Mobile.Tests
                 new Fake<IDeviceFactory>().On("FindByOID", a => device.Object.Oid.Equals(a[0]) ? device.Object : null).Object,
                 new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object,
                 new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => new Fake<IEbxSession>().Object).Object, null, null,
-                jobs.Object, releases.Object, new Fake<IMonitorFactory>().On("FindByOID", a => new Id("m1").Equals(a[0]) ? monitor : null).Object, null,
-                permissions.Object, null, queueFactory.Object, null, null, null, null, null,
+                jobs.Object, releases.Object, new Fake<IMonitorFactory>().Set("LocalHostIp", "127.0.0.1").On("FindByOID", a => new Id("m1").Equals(a[0]) ? monitor : null).Object, null,
+                permissions.Object, projects.Object, queueFactory.Object, null, null, null, null, null,
                 users.Object, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
         }
 
@@ -146,13 +158,20 @@ namespace Mobile.Tests
             Post("ReleaseJobs?username=anna&deviceId=" + releaseCode + "&projectId=&subprojectName=", "[{\"JobId\":\"J1\"}]");
 
         [Fact]
-        public void Login_RightPasswordAuthenticates_WrongPasswordIsRefused()
+        public void Login_RightPasswordOrAllowedPinAuthenticates_OthersAreRefused()
         {
             string answer = Get("GetUser?username=anna&password=secret");
             Assert.Contains("\"Authenticated\":true", answer);
             Assert.Contains("\"Username\":\"anna\"", answer);
 
             Assert.Contains("\"Authenticated\":false", Get("GetUser?username=anna&password=wrong"));
+
+            // The PIN counts only where the server allows PIN login and the user's PIN may be used on the phone.
+            Assert.Contains("\"Authenticated\":false", Get("GetUserByPin?pin=1234"));
+            Config.MobileAllowPinLogin = true;
+            Assert.Contains("\"Authenticated\":false", Get("GetUserByPin?pin=1234"));
+            anna.Set("AllowMobilePinLogin", true);
+            Assert.Contains("\"Username\":\"anna\"", Get("GetUserByPin?pin=1234"));
         }
 
         // The app's main path: the user lists her held jobs for the release she scanned and releases
@@ -197,6 +216,136 @@ namespace Mobile.Tests
             Assert.Equal(1, (int)Release("r1")["ErrorCode"]); // System: no target queue configured
 
             Assert.Empty(server.PrinterManager.Released);
+        }
+
+        // The release codes the user may pick (listed or scanned as QR code) are the mobile releases
+        // whose target queue exists; an unknown code is not verified.
+        [Fact]
+        public void ReleasesAreListedAndAScannedReleaseCodeIsVerified()
+        {
+            var listed = JObject.Parse(Get("GetDevices?username=anna&searchId=7&pattern=&skip=0&limit=10"));
+            Assert.Equal(7, (int)listed["SearchId"]);
+            var lobbyDevice = listed["Devices"].Single();
+            Assert.Equal("r1", (string)lobbyDevice["DeviceId"]);
+            Assert.Equal("Lobby", (string)lobbyDevice["Name"]);
+            Assert.True((bool)lobbyDevice["PrintPermission"]);
+
+            var scanned = JObject.Parse(Get("VerifyQRCode?username=anna&deviceId=r1"));
+            Assert.True((bool)scanned["Verified"]);
+            Assert.Equal("Lobby", (string)scanned["Device"]["Name"]);
+            Assert.False((bool)JObject.Parse(Get("VerifyQRCode?username=anna&deviceId=r9"))["Verified"]);
+        }
+
+        // Upload targets are the queues that accept uploads.
+        [Fact]
+        public void QueuesAcceptingUploadsAreListed()
+        {
+            floor2.Set("AcceptsUploads", true);
+            var queue = JObject.Parse(Get("GetQueues"))["Queues"].Single();
+            Assert.Equal("q2", (string)queue["Oid"]);
+            Assert.Equal("Floor2", (string)queue["Name"]);
+            Assert.Equal((int)QueueType.LocalDirect, (int)queue["Type"]);
+        }
+
+        // Deleted jobs are removed at the PrinterManager holding them and from the database; a list
+        // naming an unknown job deletes nothing.
+        [Fact]
+        public void DeletedJobsLeaveThePrinterManagerAndTheDatabase()
+        {
+            Assert.Equal("Error", (string)Post("DeleteJobs", "[{\"JobId\":\"J1\"},{\"JobId\":\"J9\"}]")["ResponseString"]);
+            Assert.Empty(deletedFromDb);
+
+            Assert.Equal("Ok", (string)Post("DeleteJobs", "[{\"JobId\":\"J1\"}]")["ResponseString"]);
+            Assert.Equal("J1", server.PrinterManager.Deleted.Single());
+            Assert.Same(job.Object, deletedFromDb.Single());
+        }
+
+        // Projects and their subprojects are offered for cost accounting; a release books the chosen
+        // ones on the job and keeps them as the user's last choice; an unknown subproject is refused.
+        [Fact]
+        public void ChosenProjectAndSubprojectAreBookedOnTheReleasedJob()
+        {
+            var project = JObject.Parse(Get("GetProjects?username=anna&searchId=2&pattern=&skip=0&limit=10"))["Projects"].Single();
+            Assert.Equal("p1", (string)project["ProjectId"]);
+            Assert.True((bool)project["HasSubprojects"]);
+            Assert.Equal("Design", (string)JArray.Parse(Get("GetSubprojects?projectId=p1")).Single()["Name"]);
+
+            anna.Object.ProjectSettings.Use = true;
+            var refused = Post("ReleaseJobs?username=anna&deviceId=r1&projectId=p1&subprojectName=Build", "[{\"JobId\":\"J1\"}]");
+            Assert.Equal(3, (int)refused["ErrorCode"]); // ProjectMissing
+
+            var answer = Post("ReleaseJobs?username=anna&deviceId=r1&projectId=p1&subprojectName=Design", "[{\"JobId\":\"J1\"}]");
+            Assert.Equal("Ok", (string)answer["ResponseString"]);
+            Assert.Equal("Apollo", job.Object.ProjectName);
+            Assert.Equal("Design", job.Object.SubprojectName);
+            Assert.Equal("Apollo", anna.Object.ProjectSettings.LastProject);
+            Assert.Equal("J1", server.PrinterManager.Released.Single().JobID);
+        }
+
+        // The app's housekeeping: the server answers it is up, tells whether PIN login is allowed and
+        // whether the user may upload.
+        [Fact]
+        public void StatusSettingsAndPermissionsFollowTheConfiguration()
+        {
+            Assert.Equal("Service is UP!", (string)JObject.Parse(Get("GetStatus"))["ResponseString"]);
+            Assert.False((bool)JObject.Parse(Get("GetSettings"))["IsPinLoginAllowed"]);
+            Assert.False((bool)JObject.Parse(Get("GetUserPermissions?username=anna"))["HasUploadingEnabled"]);
+
+            Config.MobileAllowPinLogin = true;
+            Config.UserportalAllowUpload = true;
+            Assert.True((bool)JObject.Parse(Get("GetSettings"))["IsPinLoginAllowed"]);
+            Assert.True((bool)JObject.Parse(Get("GetUserPermissions?username=anna"))["HasUploadingEnabled"]);
+        }
+
+        // A document uploaded from the phone is kept encrypted in the upload directory, then becomes
+        // a job of the user in the chosen queue (here a queue of this server's own print server),
+        // its content stored encrypted in the spool directory.
+        [Fact]
+        public void UploadedDocumentBecomesAJobInTheChosenQueue()
+        {
+            var pdfText = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            foreach (string obj in new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>", "<</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]>>" })
+            {
+                offsets.Add(pdfText.Length);
+                pdfText.Append(offsets.Count + " 0 obj" + obj + "endobj\n");
+            }
+            int xref = pdfText.Length;
+            pdfText.Append("xref\n0 4\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            pdfText.Append("trailer<</Size 4/Root 1 0 R>>\nstartxref\n" + xref + "\n%%EOF\n");
+            byte[] pdf = Encoding.ASCII.GetBytes(pdfText.ToString());
+            string spooled = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "U1.IPP");
+            File.Delete(spooled);
+            string answer;
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/octet-stream";
+                answer = Encoding.UTF8.GetString(client.UploadData("http://127.0.0.1:" + server.Port
+                    + "/MobileService/UploadFile?fileName=note.pdf&username=anna&sourceDevice=phone&queueOid=q1", pdf));
+            }
+            Assert.Equal("\"ok\"", answer);
+
+            string upload = Path.Combine(Application.UploadDirectory, "note.pdf\u00a7.enc");
+            var watch = Stopwatch.StartNew();
+            while ((uploaded.Count == 0 || File.Exists(upload)) && watch.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(100);
+            }
+            var created = uploaded.Single();
+            Assert.Same(anna.Object, created[0]);
+            Assert.Equal("Secure", ((IQueue)created[1]).Name);
+            Assert.Equal("note.pdf", ((PrintJobInfo)created[2]).DocumentName);
+            Assert.Equal(1, ((PrintJobInfo)created[2]).Pages);
+            FileStream file;
+            using (var stored = new MemoryStream())
+            {
+                using (var decrypted = Crypter.GetCsDecrypt(spooled, out file))
+                {
+                    decrypted.CopyTo(stored);
+                }
+                file.Close();
+                Assert.Equal(pdf, stored.ToArray());
+            }
         }
     }
 }
