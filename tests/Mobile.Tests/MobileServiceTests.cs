@@ -63,6 +63,7 @@ namespace Mobile.Tests
         private readonly Dictionary<string, IQueue> queues = new Dictionary<string, IQueue>();
         private readonly List<IJob> deletedFromDb = new List<IJob>();
         private readonly List<object[]> uploaded = new List<object[]>();
+        private volatile bool uploadDone;
         private bool printPermission = true;
 
         /// <summary>An id as the database hands them out.</summary>
@@ -120,7 +121,7 @@ namespace Mobile.Tests
                 .On("GetUserAndGlobal", a => new List<IProject> { apollo });
             var jobs = new Fake<IJobFactory>().On("FindByJobId", a => "J1".Equals(a[0]) ? job.Object : null)
                 .On("GetAllForUserAndQueues", a => ((List<OID>)a[1]).Contains(new Id("q1")) ? new List<IJob> { job.Object } : new List<IJob>())
-                .On("Delete", a => { if (a[0] is IJob) return true; deletedFromDb.AddRange((List<IJob>)a[0]); return 1L; })
+                .On("Delete", a => { if (a[0] is IJob) return uploadDone = true; deletedFromDb.AddRange((List<IJob>)a[0]); return 1L; })
                 .On("CreateHidden", a => new Fake<IJob>().Set("JobId", "H1").Object)
                 .On("Create", a => { uploaded.Add(a); return new Fake<IJob>().Set("JobId", "U1").Object; });
             var releases = new Fake<IMobileReleaseFactory>().On("FindByOID", a => lobby.Object.Oid.Equals(a[0]) ? lobby.Object : null)
@@ -152,6 +153,22 @@ namespace Mobile.Tests
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
                 return JObject.Parse(client.UploadString("http://127.0.0.1:" + server.Port + "/MobileService/" + operation, body));
             }
+        }
+
+        /// <summary>A one-page A4 PDF.</summary>
+        private static byte[] Pdf()
+        {
+            var pdfText = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            foreach (string obj in new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>", "<</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]>>" })
+            {
+                offsets.Add(pdfText.Length);
+                pdfText.Append(offsets.Count + " 0 obj" + obj + "endobj\n");
+            }
+            int xref = pdfText.Length;
+            pdfText.Append("xref\n0 4\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+            pdfText.Append("trailer<</Size 4/Root 1 0 R>>\nstartxref\n" + xref + "\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdfText.ToString());
         }
 
         private JObject Release(string releaseCode) =>
@@ -303,17 +320,7 @@ namespace Mobile.Tests
         [Fact]
         public void UploadedDocumentBecomesAJobInTheChosenQueue()
         {
-            var pdfText = new StringBuilder("%PDF-1.4\n");
-            var offsets = new List<int>();
-            foreach (string obj in new[] { "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[3 0 R]/Count 1>>", "<</Type/Page/Parent 2 0 R/MediaBox[0 0 595 842]>>" })
-            {
-                offsets.Add(pdfText.Length);
-                pdfText.Append(offsets.Count + " 0 obj" + obj + "endobj\n");
-            }
-            int xref = pdfText.Length;
-            pdfText.Append("xref\n0 4\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
-            pdfText.Append("trailer<</Size 4/Root 1 0 R>>\nstartxref\n" + xref + "\n%%EOF\n");
-            byte[] pdf = Encoding.ASCII.GetBytes(pdfText.ToString());
+            byte[] pdf = Pdf();
             string spooled = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "U1.IPP");
             File.Delete(spooled);
             string answer;
@@ -325,9 +332,9 @@ namespace Mobile.Tests
             }
             Assert.Equal("\"ok\"", answer);
 
-            string upload = Path.Combine(Application.UploadDirectory, "note.pdf\u00a7.enc");
+            // The upload's hidden placeholder job is dropped once the job is made and spooled.
             var watch = Stopwatch.StartNew();
-            while ((uploaded.Count == 0 || File.Exists(upload)) && watch.Elapsed < TimeSpan.FromSeconds(20))
+            while (!uploadDone && watch.Elapsed < TimeSpan.FromSeconds(20))
             {
                 Thread.Sleep(100);
             }
@@ -345,6 +352,35 @@ namespace Mobile.Tests
                 }
                 file.Close();
                 Assert.Equal(pdf, stored.ToArray());
+            }
+        }
+
+        // A page preview of a held PDF job is rendered from its encrypted spool file into the preview
+        // directory, encrypted; the app gets the image's name.
+        [Fact]
+        public void PagePreviewOfAHeldJobIsRenderedFromItsSpoolFile()
+        {
+            Config.EnablePrintPreview = true;
+            job.Set("PJL", PrintJobLanguage.PDF).Set("IsIpp", true);
+            FileStream file;
+            using (var spool = Crypter.GetCsEncrypt(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "J1.IPP"), out file))
+            {
+                spool.Write(Pdf(), 0, Pdf().Length);
+            }
+            file.Close();
+            File.Delete(Path.Combine(Application.PrintPreviewAbsoluteDir, "preview_J1_0001.jpg.enc"));
+
+            var preview = JObject.Parse(Get("GetImagePreview?jobID=J1&page=1"));
+
+            Assert.Equal("preview_J1_0001.jpg.enc", (string)preview["Url"]);
+            using (var image = new MemoryStream())
+            {
+                using (var decrypted = Crypter.GetCsDecrypt(Path.Combine(Application.PrintPreviewAbsoluteDir, "preview_J1_0001.jpg.enc"), out file))
+                {
+                    decrypted.CopyTo(image);
+                }
+                file.Close();
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.ToArray().Take(2).ToArray()); // a JPEG
             }
         }
     }
