@@ -45,6 +45,11 @@ namespace Core.Tests
             {
                 properties[method.Name.Substring(4)] = call.InArgs[0];
             }
+            else if (method.Name == "Equals" && call.InArgCount == 1 && !methods.ContainsKey("Equals"))
+            {
+                // Unless a test answers it, an object equals only itself, as the stored ones do.
+                result = ReferenceEquals(GetTransparentProxy(), call.InArgs[0]);
+            }
             else
             {
                 Func<object[], object> answer;

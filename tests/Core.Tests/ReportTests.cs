@@ -79,6 +79,33 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void AGeneratedReportShowsEncryptedUserNamesOnlyToTheHolderOfTheRecordPassword()
+        {
+            TestConfigFactory config = TestConfigFactory.Register();
+            config.Values["CsvReportDelimiterSymbol"] = ";";
+            config.Values["EncrpytRecordPassword1"] = "ab";
+            config.Values["EncrpytRecordPassword2"] = "cd";
+            ReportBase.ReportSubDirectory = Path.Combine(Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
+            Func<IRecord> stored = () =>
+            {
+                var copy = new Fake<IRecord>().Set("Prints", new List<IRecordPrint>());
+                copy.On("SetWithoutWriteToDbUserName", a => { copy.Set("UserName", a[0]); return null; });
+                return new Fake<IRecord>().Set("UserName", Common.CryptMarker + new Crypter().Encrypt("anna")).Set("UserFullname", "").Set("UserPrincipalName", "")
+                    .Set("UserEmail", "").Set("UserPin", "").Set("DocumentName", "").Set("Prints", new List<IRecordPrint>()).On("Copy", a => copy.Object).Object;
+            };
+            SchedulerTests.Register(("recordFactory", new Fake<IRecordFactory>().On("GetRecordsForReport", a => new List<IRecord> { stored() }).Object),
+                ("userFactory", new Fake<IUserFactory>().On("GetAllOids", a => new List<OID>()).Object));
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("GroupByFirst", ReportField.LoginName)
+                .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
+            var filter = new ReportFilter { ReportFields = new List<ReportField> { ReportField.LoginName, ReportField.JobsCount } };
+            Func<string, string> row = password => File.ReadAllLines(new LocalReportGenerator(report, ReportFileType.Csv)
+                .Generate("created", ReportSortDirection.Asc, filter, password, false).FullName, Encoding.UTF8)[1];
+
+            Assert.Equal("\"anna\";\"1\";", row("abcd"));
+            Assert.Equal("\"Encrypted\";\"1\";", row("wrong"));
+        }
+
+        [Fact]
         public void APdfReportHoldsTheSameTable()
         {
             var (report, records, fields) = SummaryByUser();
