@@ -24,6 +24,12 @@ namespace Core.Tests
             {
                 TestConfigFactory.Register().Values["PopUpPort"] = Port;
                 PopupServerTcp.GetInstance().Start();
+                // The listener's thread reads the port late: wait until it accepts.
+                for (int attempt = 0; ; attempt++)
+                {
+                    try { using (new TcpClient("127.0.0.1", Port)) break; }
+                    catch (SocketException) when (attempt < 100) { System.Threading.Thread.Sleep(100); }
+                }
             }
 
             public void Dispose() => PopupServerTcp.GetInstance().Stop();
@@ -39,26 +45,16 @@ namespace Core.Tests
         /// <summary>One request as the popup client sends it; the raw answer.</summary>
         private string Ask(JObject request)
         {
-            for (int attempt = 0; ; attempt++)
+            using (var client = new TcpClient())
             {
-                try
+                client.Connect(IPAddress.Loopback, port);
+                client.ReceiveTimeout = client.SendTimeout = 10000;
+                // The pop-up client accepts the server's own certificate.
+                using (var ssl = new SslStream(client.GetStream(), false, (s, c, ch, e) => true))
                 {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect(IPAddress.Loopback, port);
-                        client.ReceiveTimeout = client.SendTimeout = 10000;
-                        // The pop-up client accepts the server's own certificate.
-                        using (var ssl = new SslStream(client.GetStream(), false, (s, c, ch, e) => true))
-                        {
-                            ssl.AuthenticateAsClient("localhost", null, SslProtocols.Tls12, false);
-                            new BinaryWriter(ssl).Write(request.ToString());
-                            return new BinaryReader(ssl).ReadString();
-                        }
-                    }
-                }
-                catch (SocketException) when (attempt < 50)
-                {
-                    System.Threading.Thread.Sleep(100); // the listener thread is not up yet
+                    ssl.AuthenticateAsClient("localhost", null, SslProtocols.Tls12, false);
+                    new BinaryWriter(ssl).Write(request.ToString());
+                    return new BinaryReader(ssl).ReadString();
                 }
             }
         }
