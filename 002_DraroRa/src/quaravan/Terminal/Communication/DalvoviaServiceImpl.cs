@@ -401,13 +401,16 @@ namespace quaravan.Terminal.Communication
             {
                 return Task.FromResult(new SnmpValueInfo() { Result = SnmpResult.OtherError, ErrorMsg = session == null ? "No session" : "No target queue" });
             }
+            // The counters at the start: the terminal counts the session's pages from them.
+            bool read = false;
+            SnmpCounter counters = string.IsNullOrEmpty(queue.DirectOrNull?.IpAddress) ? null : new Snmp(queue.DirectOrNull.IpAddress).GetCounters(queue.DirectOrNull.SnmpTableID, out read);
             session.ActiveSnmpAccounting = true;
             bool busy = DalvoViaSnmpAccounting.IsSnmpAccountingRunning(queue.Oid);
             if (!busy)
             {
                 new Thread(new ParameterizedThreadStart(DalvoViaSnmpAccounting.StartSnmpAccountingThread)) { Name = SmallBusiness.GetNameForThread("startSNMPMonitoring") }.Start(queue);
             }
-            return Task.FromResult(new SnmpValueInfo() { Result = SnmpResult.Started, DeviceBusy = busy });
+            return Task.FromResult(new SnmpValueInfo() { Result = SnmpResult.Started, DeviceBusy = busy, SnmpValues = read ? ToSnmpValues(counters) : null });
         }
 
         /// <summary>
