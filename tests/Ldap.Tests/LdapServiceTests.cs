@@ -67,12 +67,14 @@ namespace Ldap.Tests
             var login = new Fake<ILogin>().Set("Type", LoginType.Internal).Set("Password", password).Object;
             var projects = new Fake<IProjectSettings>().Set("LastProject", string.Empty).Object;
             anna = new Fake<IUser>().Set("Name", "anna").Set("IsActivated", true).Set("Login", login)
-                .Set("ProjectSettings", projects).Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("AccountingType", UserAccType.Quota).Set("Quota", quota).Object;
+                .Set("ProjectSettings", projects).Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("AccountingType", UserAccType.Quota).Set("Quota", quota)
+                .Set("Pin", "2468").Set("HomeDirectory", @"\\files\anna").Set("EmailAddresses", new List<string> { "anna@example.org" }).Object;
             IUser nobody = new Fake<IUser>().Set("Name", "nobody").Object;
 
             var users = new Fake<IUserFactory>()
                 .On("FindByNameOrAliasOrUpn", a => "anna".Equals((string)a[0], StringComparison.OrdinalIgnoreCase) ? anna : null)
                 .On("FindByCardNumber", a => (string)a[0] == "4711" ? anna : null)
+                .On("FindByPin", a => (string)a[0] == "2468" ? anna : null)
                 .On("GetNoUser", a => nobody)
                 .On("GetUnknownCard", a => nobody);
             var devices = new Fake<IDeviceFactory>().On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? device : null);
@@ -168,6 +170,49 @@ namespace Ldap.Tests
             Assert.Equal(new[] { "anna" }, logins);
 
             Assert.DoesNotContain("uid:", Search("(ebmusercard=9999)", "uid"));
+        }
+
+        [Fact]
+        public void AdminBind_NeedsTheConfiguredPassword_HealthProbeIsAnsweredAccessible()
+        {
+            string output;
+            Bind("cn=admin,dc=print", "adminpw", out output);
+            Assert.DoesNotContain("Invalid credentials", output);
+            // ldapwhoami's follow-up (an extended operation) is one the service does not support.
+            Assert.Contains("Not supported", output);
+            Assert.Equal(49, Bind("cn=admin,dc=print", "wrong", out output));
+
+            // LDAP result "other" (80) with the message: a monitoring probe's "reachable".
+            Assert.Equal(80, Bind("dc=LdapHealthStatus", "x", out output));
+            Assert.Contains("Is accessible", output);
+            Assert.Empty(logins);
+        }
+
+        [Fact]
+        public void PinSearch_FindsThePinsUser_UnknownPinFindsNobody()
+        {
+            Assert.Contains("uid: anna", Search("(ebmuserpin=2468)", "uid"));
+            Assert.Equal(new[] { "anna" }, logins);
+
+            Assert.DoesNotContain("uid:", Search("(ebmuserpin=1357)", "uid"));
+            Assert.Equal(new[] { "anna" }, logins);
+        }
+
+        [Fact]
+        public void UserLookup_AnswersHomeDirectoryAndMail_FromTheUserOrTheSettings()
+        {
+            string found = Search("(uid=anna)", "homedirectory", "mail", "useraccountcontrol", "ebmuserpin");
+            Assert.Contains(@"homedirectory: \\files\anna", found);
+            Assert.Contains("mail: anna@example.org", found);
+            Assert.Contains("useraccountcontrol: 512", found);
+            Assert.Contains("ebmuserpin: 2468", found);
+
+            // A home directory pattern of the settings and the device's own sender address win.
+            Config.CustomHomeDir = @"\\nas\scans\::username";
+            device.SenderEmail = "scanner@example.org";
+            found = Search("(uid=anna)", "homedirectory", "mail");
+            Assert.Contains(@"homedirectory: \\nas\scans\anna", found);
+            Assert.Contains("mail: scanner@example.org", found);
         }
 
         [Fact]
