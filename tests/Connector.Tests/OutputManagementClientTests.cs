@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using quaravan.Solvimex.Connector.Misc;
 using quaravan.Solvimex.Connector.OpenPlatform;
 using Xunit;
 
@@ -37,6 +38,12 @@ namespace Connector.Tests
         {
             client.Close();
             device.Dispose();
+        }
+
+        // The value of the first element of that name in what the device was given by operation.
+        string Setting(string operation, string element)
+        {
+            return device.Settings[operation].Descendants().First(e => e.Name.LocalName == element).Value;
         }
 
         [Fact]
@@ -130,6 +137,90 @@ namespace Connector.Tests
 
             Assert.Equal(new[] { "eF_CopyJob", "eF_PrintJob" }, device.Roles);
             Assert.True(device.Settings.ContainsKey("importRoleInfoFile"));
+        }
+
+        [Fact]
+        public void DeviceStatusDetailsComeBackForTheDashboard()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+            device.StatusDetails.Add(Tuple.Create("PaperEmpty", "13", "Drawer 2 is empty"));
+
+            statusDetailType detail = Assert.Single(client.GetDeviceStatus(token).Status.Detail);
+
+            Assert.Equal("PaperEmpty", detail.CodeName);
+            Assert.Equal("Drawer 2 is empty", detail.StatusMessage);
+        }
+
+        [Fact]
+        public void PricesAreSetAsTheDevicesJobQuotaInItsCurrency()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.SetPrices(token, new EbxPrices { BlackSmall = 5, FullColorLarge = 125, ColorScan = 2 }, true);
+
+            Func<string, string, string> price = (kind, size) => device.Settings["setQuotaManagementSetting"].Descendants()
+                .First(e => e.Name.LocalName == kind).Elements().First(e => e.Name.LocalName == size).Value;
+            Assert.Equal("1.25", price("FullColor", "Large"));
+            Assert.Equal("0.05", price("Black", "Small"));
+            Assert.Equal("0.02", Setting("setQuotaManagementSetting", "ColorScan"));
+            Assert.Equal("JobQuota", Setting("setQuotaManagementSetting", "Type"));
+        }
+
+        [Fact]
+        public void SecurityUsesTheProductsDirectoryServiceForUserCardAndPinLogin_MdsIsSwitchedOff()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+            client.SetDirectoryService(token, "bririTo", 4, "127.0.0.1", 389, 636, false, "dc=example", "reader", "secret", false);
+
+            client.SetSecurity(token, false, false, false, true, false, true, true, false, "bririTo", "bririTo-ssl");
+            client.DisabledMDS(token);
+
+            Assert.Equal("LDAPAuthentication", Setting("setSecuritySetting", "UserAuthenticationMode"));
+            Assert.Equal("4", Setting("setSecuritySetting", "PrimaryLDAPServerID"));
+            Assert.Equal("4", Setting("setSecuritySetting", "PrimaryPINServerID"));
+            Assert.Equal("4", Setting("setSecuritySetting", "LDAPServerID"));
+            Assert.Equal("false", Setting("setMDSSetting", "Enable"));
+        }
+
+        [Fact]
+        public void EwbHomePageIsTheEwbServerListedAndTrustedOnce()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.SetEwb(token, "127.0.0.1", 8080, false, false);
+            client.SetEwb(token, "127.0.0.1", 8080, false, false);
+
+            var ewb = (eWBEnvironmentSettingType)Reader(device.Port).getApplicationEnvironmentSetting(token, new getApplicationEnvironmentSetting { ApplicationName = "EWB" }).ApplicationEnvironmentSetting;
+            Assert.Equal("http://127.0.0.1:8080/ewb", ewb.HomePage);
+            Assert.Equal(new[] { "http://127.0.0.1:8080/ewb" }, ewb.TrustedServerList);
+            Assert.Equal("bririTo", Assert.Single(ewb.URLList).Name);
+        }
+
+        [Fact]
+        public void EnergySaveAutoClearIsSetAndReadBack_NegativeLeavesItAlone()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.SetEnergySaveSetting(token, 90);
+            client.SetEnergySaveSetting(token, -1);
+
+            Assert.Equal(90, client.getEnergySaveSetting(token));
+            Assert.Equal(1, device.Received.Count(o => o == "setEnergySaveSetting"));
+        }
+
+        [Fact]
+        public void WorkflowsAreListedSuspendedAndEnded()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+            device.AddWorkflow("11");
+            device.AddWorkflow("12");
+
+            Assert.Equal(2, client.GetAllWorkflows(token).Length);
+            Assert.Equal(operationResultType.success, client.suspendWorkflow(token, "12"));
+            Assert.Equal("Suspend", device.WorkflowStatus("12"));
+            Assert.Equal(operationResultType.success, client.endWorkflow(token, "11"));
+            Assert.Single(client.GetAllWorkflows(token));
+            Assert.Single(client.GetWorkflow(token, "12"));
         }
 
         [Fact]
