@@ -106,6 +106,29 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ExportedBalanceActivitiesShowTheFullNameTheKindAndTheBalanceBeforeEachChange()
+        {
+            TestConfigFactory.Register();
+            SchedulerTests.Register(("userFactory", new Fake<IUserFactory>().Object));
+            var entries = new List<IActivity>
+            {
+                new Fake<IActivity>().Set("UserName", "anna").Set("Type", ActivityType.ReduceBalance).Set("NewBalance", 350).Set("Delta", 150).Set("ExecUser", "admin").Object,
+                new Fake<IActivity>().Set("UserName", "bob").Set("Type", ActivityType.AddBalance).Set("NewBalance", 1000).Set("Delta", 200).Set("ExecUser", "Scheduler").Object,
+            };
+            var fullnames = new Map<string, string> { { "bob", "Bob Stone" } };
+
+            string path = new ActivityReport().CreateCsv(entries, new List<string> { "username", "type", "old_balance", "amount" }, fullnames, false);
+
+            string[] lines = File.ReadAllLines(path, Encoding.UTF8);
+            var money = new quaravan.Core.Misc.Currency.CurrencyBuilder();
+            var usage = quaravan.Core.App.Config.CurrencyFormatUsage;
+            Assert.Equal(3, lines.Length);
+            Assert.Equal("\"anna\";\"Table type reduce\";\"" + money.Create(500L, usage, false) + "\";\"" + money.Create(150L, usage, false) + "\"", lines[1]);
+            Assert.Equal("\"Bob Stone\";\"Table type add\";\"" + money.Create(800L, usage, false) + "\";\"" + money.Create(200L, usage, false) + "\"", lines[2]);
+            File.Delete(path);
+        }
+
+        [Fact]
         public void APdfReportHoldsTheSameTable()
         {
             var (report, records, fields) = SummaryByUser();
