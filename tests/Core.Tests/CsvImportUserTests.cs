@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using quaravan.Core.DB;
+using quaravan.Core.DB.NestedBson;
 using quaravan.Core.Util;
 using quaravan.ToolBox.Misc;
 using Xunit;
@@ -70,6 +71,47 @@ namespace Core.Tests
                 Assert.Equal(EventType.Error, error[0]);
                 Assert.Equal("event.csv_import.no_username", error[1]);
                 Assert.Equal(new List<string> { "2 (;No Name;***)" }, error[2]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ProjectsAreImportedGlobalOrForTheNamedUserWithTheirDescriptionsAndSubprojects()
+        {
+            TestConfigFactory.Register();
+            var projects = new Dictionary<string, (string description, bool global, List<string> subprojects)>();
+            var annasProjects = new List<string>();
+            var anna = new Fake<IUser>().Set("Name", "anna").Set("ProjectSettings", new Fake<IProjectSettings>()
+                .On("AddProjects", a => { ((List<IProject>)a[0]).ForEach(p => annasProjects.Add(p.Name)); return null; }).Object).Object;
+            SchedulerTests.Register(
+                ("projectFactory", new Fake<IProjectFactory>().On("Create", a =>
+                {
+                    var entry = ((string)a[1], (bool)a[2], new List<string>());
+                    projects[(string)a[0]] = entry;
+                    return new Fake<IProject>().Set("Name", a[0]).On("AddSubproject", s => { entry.Item3.Add(s[0] + "|" + s[1]); return true; }).Object;
+                }).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByNameOrAliasOrUpn", a => (string)a[0] == "anna" ? anna : null).Object),
+                ("eventLogFactory", new Fake<IEventLogFactory>().Object));
+
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(file, new[] { "Bridge (steel works);Pillars (north)", "Tunnel;;anna", "Road;;nobody" });
+                Assert.True(new CsvImportProject().StartImport(file, CsvImportProject.Separator.Semicolon, CsvImportProject.DescriptionSeparator.RoundBrackets, "admin", false));
+                DateTime until = DateTime.Now.AddSeconds(20);
+                while (CsvImportProject.Finished == DateTime.MinValue && DateTime.Now < until)
+                    Thread.Sleep(50);
+
+                // A line for an unknown user imports nothing but counts as processed.
+                Assert.Equal(3, CsvImportProject.ProcessedLines);
+                Assert.Equal(("steel works", true), (projects["Bridge"].description, projects["Bridge"].global));
+                Assert.Equal(new List<string> { "Pillars|north" }, projects["Bridge"].subprojects);
+                Assert.False(projects["Tunnel"].global);
+                Assert.False(projects.ContainsKey("Road"));
+                Assert.Equal(new List<string> { "Tunnel" }, annasProjects);
             }
             finally
             {
