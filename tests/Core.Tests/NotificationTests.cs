@@ -85,5 +85,38 @@ namespace Core.Tests
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void ALowBalanceIsWarnedAboutOnceByMail()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var config = TestConfigFactory.Register();
+                config.Values["SmtpHost"] = "127.0.0.1";
+                config.Values["SmtpPort"] = ((IPEndPoint)listener.LocalEndpoint).Port;
+                config.Values["SmtpAuth"] = 0;
+                config.Values["EmailFrom"] = "print@example.org";
+                SchedulerTests.Register(("mailTemplateFactory", new Fake<IMailTemplateFactory>().Object));
+                IBalance balance = new Fake<IBalance>().Set("Warning", true).Set("Value", 50).Set("WarnLimit", 100).Object;
+                IUser anna = new Fake<IUser>().Set("Name", "anna").Set("EmailAddresses", new List<string> { "anna@example.org" }).Set("Balance", balance).Object;
+
+                Task<string> received = ReceiveOneMail(listener);
+                quaravan.Core.Util.BalanceQuotaWarning.BalanceWarning(anna);
+                Assert.True(received.Wait(TimeSpan.FromSeconds(15)));
+                Assert.Contains("RCPT TO:<anna@example.org>", received.Result);
+                Assert.Contains("Low balance warning: anna", received.Result);
+                Assert.True(balance.HasAlreadyWarned);
+
+                // Already warned: no second mail (a send would wait for the silent sink).
+                Assert.True(Task.Run(() => quaravan.Core.Util.BalanceQuotaWarning.BalanceWarning(anna)).Wait(TimeSpan.FromSeconds(5)));
+                Assert.False(listener.Pending());
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }
