@@ -37,6 +37,38 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void AMailedCodeConfirmsARegistrationOrAnAddedAddressOnlyWhenItMatches()
+        {
+            TestConfigFactory.Register();
+            var data = new List<IAuthentificationData> { new Fake<IAuthentificationData>().Set("Email", "anna@example.org").Set("Guid", "c0de").Object };
+            var added = new List<string>();
+            IUser pending = new Fake<IUser>().Set("Name", "anna").Set("IsActivated", false).Set("ReadyToRemove", true).Set("AuthenticationData", data).Object;
+            IUser active = new Fake<IUser>().Set("Name", "bob").Set("IsActivated", true).Set("AuthenticationData", data)
+                .On("AddEmails", a => { added.AddRange((List<string>)a[0]); return true; }).Object;
+            IUser found = pending;
+            Register(new Fake<IUserFactory>().On("FindByAuthenticationData", a => found).Object, null);
+            string html = null;
+
+            EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "wrong", "portal.example.org", ref html);
+            Assert.Equal("Registration failed", html);
+            Assert.False(pending.IsActivated);
+
+            EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "c0de", "portal.example.org", ref html);
+            Assert.Equal("Registration succeeded: \"http://portal.example.org\"", html);
+            Assert.True(pending.IsActivated);
+            Assert.False(pending.ReadyToRemove);
+
+            found = active;
+            EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "c0de", "portal.example.org", ref html);
+            Assert.Equal("Add succeded", html);
+            Assert.Equal(new List<string> { "anna@example.org" }, added);
+
+            found = null;
+            EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "c0de", "portal.example.org", ref html);
+            Assert.Equal("User not found", html);
+        }
+
+        [Fact]
         public void EventsAreStoredForTheDashboard()
         {
             TestConfigFactory.Register();
