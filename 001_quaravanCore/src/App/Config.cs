@@ -1738,7 +1738,7 @@ namespace quaravan.Core.App
 
         public static int EsfCardAssignTimeout
         {
-            get { return GetDb("EsfCardAssignTimeout", (int)(60)); }
+            get { return GetDb("EsfCardAssignTimeout", (int)(60000)); }
             set { SetDb("EsfCardAssignTimeout", value); }
         }
 
