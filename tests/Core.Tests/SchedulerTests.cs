@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using quaravan.Core.DB;
 using quaravan.Core.Schedules;
@@ -53,6 +54,30 @@ namespace Core.Tests
             handler.Invoke(scheduler, new object[] { task(DateTime.Now.AddHours(-2), false) });
             Assert.Equal(2, deletes);
             Assert.Equal(2, advanced);
+        }
+
+        [Fact]
+        public void AQuotaTaskChangesTheQuotaOfTheListedUsersOrOfEveryDepartment()
+        {
+            TestConfigFactory.Register();
+            var changes = new List<string>();
+            Func<string, Func<object[], object>> record = who => a =>
+            {
+                var quota = (Map<string, string>)a[2];
+                changes.Add(who + ":" + a[0] + ":" + ((List<OID>)a[1]).Count + ":" + string.Join(",", quota.Keys) + "=" + string.Join(",", quota.Values) + ":" + a[3]);
+                return null;
+            };
+            var department = new Fake<IDepartment>().Object;
+            Register(("oidFactory", new Fake<OIDFactory>().On("Parse", a => a[0] is List<string> ids ? ids.ConvertAll(id => new Fake<OID>().Object) : (object)new Fake<OID>().Object).Object),
+                ("eventLogFactory", new Fake<IEventLogFactory>().Object),
+                ("userFactory", new Fake<IUserFactory>().On("MultipleChangeQuota", record("users")).Object),
+                ("departmentFactory", new Fake<IDepartmentFactory>().On("GetAll", a => new List<IDepartment> { department, department }).On("MultipleChangeQuota", record("departments")).Object));
+            Func<Map<string, object>, ITask> task = args => new Fake<ITask>().Set("Name", "quota").Set("Class", TaskType.QuotaTask).Set("Args", args).Object;
+
+            Assert.True(Scheduler.ExecuteSingleTask(task(new Map<string, object> { { "target", "users" }, { "oids", "u1,u2,u3" }, { "quota", "print" }, { "value", "50" }, { "action", "add" } })));
+            Assert.True(Scheduler.ExecuteSingleTask(task(new Map<string, object> { { "target", "alldepartments" }, { "quota", "total" }, { "value", "200" }, { "action", "set" } })));
+
+            Assert.Equal(new[] { "users:Scheduler:3:print=50:True", "departments:Scheduler:2:total=200:False" }, changes.ToArray());
         }
     }
 }
