@@ -1,0 +1,110 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static WebServer.Tests.WebServerFixture;
+
+namespace WebServer.Tests
+{
+    /// <summary>The management pages' Ajax jobs, one test each, as the console's pages call them.</summary>
+    public partial class WebServerTests
+    {
+        private static string Hex(string text) => string.Concat(text.Select(c => ((int)c).ToString("x2")));
+
+        [Fact]
+        public void SignOutClosesTheSessionAndTheLanguageListNeedsNone()
+        {
+            JObject languages = Ajax(Browser(), Management, "GetLang");
+            Assert.True(((JObject)languages["languages"]).Count > 0);
+            Assert.False(languages.ContainsKey("authorized"));
+
+            var admin = Admin();
+            Assert.True((bool)Ajax(admin, Management, "DoLogout")["siderr"]);
+            Assert.True((bool)Ajax(admin, Management, "UserGetAll")["siderr"]);
+        }
+
+        [Fact]
+        public void AProjectGetsASubprojectAndAUserIsEditedAndRemoved()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "paul", "fullname", "Paul P", "pass", B64("paul-pass-1"), "confirm", B64("paul-pass-1"), "email", "paul@example.org")["oid"];
+            string oid = (string)Ajax(admin, Management, "ProjectAddProject", "name", "Bridge", "desc", "first", "global", "false")["oid"];
+            Assert.Contains("Bridge", (string)Ajax(admin, Management, "ProjectAddProject", "name", "Bridge")["msg"]);
+
+            Ajax(admin, Management, "ProjectAddSubproject", "oid", oid, "name", "Pillar", "desc", "north");
+            Ajax(admin, Management, "ProjectAddUsers", "oid", oid, "users", user);
+            Ajax(admin, Management, "ProjectDoEdit", "oid", oid, "type", "projectdescription", "value", "second");
+            JObject project = Ajax(admin, Management, "ProjectGetProject", "oid", oid);
+            Assert.Equal("second", (string)project["description"]);
+            Assert.Equal("Pillar", (string)project["subprojects"][0]["name"]);
+            Assert.Equal(user, (string)project["users"][0]["oid"]);
+            Assert.Contains("Bridge", Ajax(admin, Management, "ProjectGetProjectList", "pattern", "Bridge", "searchFields", "name").ToString());
+
+            Ajax(admin, Management, "ProjectRemoveProjects", "oids", oid);
+            Assert.Empty(Ajax(admin, Management, "ProjectGetProject", "oid", oid));
+        }
+
+        [Fact]
+        public void ACardProfileConvertsATestNumberAsItsSettingsSay()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "CardCreateProfile", "name", "Badge")["oid"];
+            Assert.Equal("error", (string)Ajax(admin, Management, "CardCreateProfile", "name", "Badge")["msg_state"]);
+
+            Assert.Equal("2", (string)Ajax(admin, Management, "CardChangeSetting", "oid", oid, "name", "skipFront", "value", "2")["value"]);
+            Ajax(admin, Management, "CardChangeSetting", "oid", oid, "name", "converter", "value", "ToDecimal");
+            JObject test = Ajax(admin, Management, "CardMakeTest", "oid", oid, "data", "xx0A1B");
+            Assert.Equal(Hex("0A1B"), (string)test["testSkipFront"]);
+            Assert.Equal(Hex("2587"), (string)test["testConverter"]);
+
+            Ajax(admin, Management, "CardRemoveProfile", "oid", oid);
+            Assert.DoesNotContain(oid, Ajax(admin, Management, "CardGetAll").ToString());
+        }
+
+        [Fact]
+        public void APriceTableIsAddedChangedAndRemoved()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "PriceTableAddPriceTable", "name", "Colour office", "description", "first")["oid"];
+            Assert.Equal("error", (string)Ajax(admin, Management, "PriceTableAddPriceTable", "name", "Colour office")["msg_state"]);
+
+            Ajax(admin, Management, "PriceTableChangeSetting", "oid", oid, "name", "printA4Quota", "value", "120");
+            Ajax(admin, Management, "PriceTableChangeSetting", "oid", oid, "name", "description", "value", "second");
+            JObject table = Ajax(admin, Management, "PriceTableGetPriceTable", "oid", oid);
+            Assert.Equal(120, (int)table["printA4Quota"]);
+            Assert.Equal("second", (string)table["description"]);
+            Assert.Contains("Colour office", Ajax(admin, Management, "PriceTablesGetAll").ToString());
+
+            Ajax(admin, Management, "PriceTableRemovePriceTable", "oid", oid);
+            Assert.DoesNotContain("Colour office", Ajax(admin, Management, "PriceTablesGetAll").ToString());
+        }
+
+        [Fact]
+        public void AnSnmpTableIsExportedToXmlRemovedAndImportedBack()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "SnmpTableAddSnmpTable", "name", "BrandX", "description", "first")["oid"];
+            Assert.Equal("1.3.6.1.4.1.9.1", (string)Ajax(admin, Management, "SnmpTableChangeSetting", "oid", oid, "name", "printA4", "value", "1.3.6.1.4.1.9.1")["value"]);
+            Assert.Equal("error", (string)Ajax(admin, Management, "SnmpTableChangeSetting", "oid", oid, "name", "noSuchField", "value", "1")["msg_state"]);
+
+            Assert.True((bool)Ajax(admin, Management, "SnmpTableExport", "oid", oid)["export"]);
+            Ajax(admin, Management, "SnmpTableRemoveSnmpTable", "oid", oid);
+            Assert.DoesNotContain("BrandX", Ajax(admin, Management, "SnmpTableGetAll").ToString());
+            Assert.Contains("BrandX", Ajax(admin, Management, "SnmpTableGetAllTableNames").ToString());
+
+            string imported = (string)Ajax(admin, Management, "SnmpTableImportXMLSnmpTable", "names", "BrandX", "description", "again")["oid"];
+            Assert.Equal("1.3.6.1.4.1.9.1", (string)Ajax(admin, Management, "SnmpTableGetSnmpTable", "oid", imported)["printA4"]);
+        }
+
+        [Fact]
+        public void ANetworkCardReaderIsCreatedOnceListedAndRemoved()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "NetcardCreateNetcard", "ip", "127.0.0.9", "description", "door")["oid"];
+            Assert.Equal("error", (string)Ajax(admin, Management, "NetcardCreateNetcard", "ip", "127.0.0.9")["msg_state"]);
+            Assert.Contains("127.0.0.9", Ajax(admin, Management, "NetcardGetAll").ToString());
+
+            Ajax(admin, Management, "NetcardRemoveNetcard", "oid", oid);
+            Assert.DoesNotContain("127.0.0.9", Ajax(admin, Management, "NetcardGetAll").ToString());
+        }
+    }
+}
