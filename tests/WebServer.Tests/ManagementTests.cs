@@ -106,5 +106,36 @@ namespace WebServer.Tests
             Ajax(admin, Management, "NetcardRemoveNetcard", "oid", oid);
             Assert.DoesNotContain("127.0.0.9", Ajax(admin, Management, "NetcardGetAll").ToString());
         }
+    
+        [Fact]
+        public void AScheduledQuotaTaskIsAddedChangedRunNowAndRemoved()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "quinn", "fullname", "Quinn Q", "pass", B64("quinn-pass-1"), "confirm", B64("quinn-pass-1"), "email", "quinn@example.org")["oid"];
+            string oid = (string)Ajax(admin, Management, "SchedulesAddScheduleTask", "name", "Monthly quota", "desc", "first", "type", "quota_user")["oid"];
+            Assert.Equal("error", (string)Ajax(admin, Management, "SchedulesAddScheduleTask", "name", "Monthly quota", "type", "quota_user")["msg_state"]);
+            Assert.Equal("error", (string)Ajax(admin, Management, "SchedulesAddScheduleTask", "name", "Other", "type", "no_such_type")["msg_state"]);
+            Assert.Contains("Monthly quota", Ajax(admin, Management, "SchedulesGetAllTasks").ToString());
+
+            Ajax(admin, Management, "UserChangeSetting", "oid", user, "type", "accounting_type", "value", "Quota");
+            Ajax(admin, Management, "SchedulesChangeSetting", "oid", oid, "name", "quota.value", "value", "7");
+            Assert.False(Ajax(admin, Management, "SchedulesExecuteTask", "oid", oid).ContainsKey("msg_state"));
+            JToken total = Ajax(admin, Management, "UserGetUser", "oid", user)["quotas"].First(q => (string)q["name"] == "total");
+            Assert.Equal(7, (int)total["value"]);
+
+            Assert.True((bool)Ajax(admin, Management, "SchedulesRemoveTask", "oid", oid)["ok"]);
+            Assert.DoesNotContain("Monthly quota", Ajax(admin, Management, "SchedulesGetAllTasks").ToString());
+        }
+
+        /// <summary>Job rules, report tasks and IPP queues are Pro jobs: without a Pro licence each is refused.</summary>
+        [Fact]
+        public void ProJobsAreRefusedWithoutAProLicence()
+        {
+            var admin = Admin();
+            string proOnly = quaravan.Core.Misc.Text.GetText("index.error.only.pro.version", quaravan.Core.App.Config.Language);
+            Assert.Equal(proOnly, (string)Ajax(admin, Management, "RulesAddRule", "name", "Secret documents")["msg_text"]);
+            Assert.Equal(proOnly, (string)Ajax(admin, Management, "QueueDoAddIppQueue", "name", "Hall", "type", "Virtual")["msg_text"]);
+            Assert.Equal("only for Pro version", (string)Ajax(admin, Management, "SchedulesAddScheduleTask", "name", "Report", "type", "report")["msg_text"]);
+        }
     }
 }
