@@ -137,5 +137,22 @@ namespace WebServer.Tests
             Assert.Equal(proOnly, (string)Ajax(admin, Management, "QueueDoAddIppQueue", "name", "Hall", "type", "Virtual")["msg_text"]);
             Assert.Equal("only for Pro version", (string)Ajax(admin, Management, "SchedulesAddScheduleTask", "name", "Report", "type", "report")["msg_text"]);
         }
+
+        /// <summary>A built-in report and the activity log are exported to CSV files the browser then downloads.</summary>
+        [Fact]
+        public void AReportAndTheActivityLogAreExportedToDownloadableCsvFiles()
+        {
+            var admin = Admin();
+            string report = (string)Ajax(admin, Management, "ReportGetAll").SelectTokens("$..oid").First();
+            string file = (string)Ajax(admin, Management, "ReportGenerate", "oid", report, "type", "Csv")["file"];
+            Assert.StartsWith("/tmp/", file);
+            Assert.EndsWith(".csv", file);
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.GetAsync(Url(Management, file)).Result.StatusCode);
+
+            Assert.Equal(0, (int)Ajax(admin, Management, "ActivityGetAll", "skip", "0", "limit", "10")["total"]);
+            string activities = (string)Ajax(admin, Management, "ActivityExport", "type", "csv")["file"];
+            Assert.StartsWith("/tmp/", activities);
+            Assert.Equal(System.Net.HttpStatusCode.OK, admin.GetAsync(Url(Management, activities)).Result.StatusCode);
+        }
     }
 }

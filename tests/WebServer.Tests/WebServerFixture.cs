@@ -59,6 +59,8 @@ namespace WebServer.Tests
                 new MailPrintFactory(), new NotificationFactory(), new DalvoViaFactory(), new LoadUpFactory(), new SmartOneFactory(),
                 new SnmpTableFactory(), new StatFactory(), new PriceTableFactory(), new TerminalSessionFactory(), new InstantPrintFactory(),
                 new InstantPrintConfigFactory(), new MailTemplateFactory(), new IcLicenseHelper(), new HpJobFactory(), new WixInstallerFactory());
+            // As the DataManager's start: the built-in report templates.
+            quaravan.Core.DB.DataBase.ReportFactory.CreateDefaults();
 
             Config.AdminName = Admin;
             Config.AdminPassword = AdminPassword;

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -209,7 +210,7 @@ namespace quaravan.WebServer.Web
         {
             string url = request.Url;
             string root = Path.GetFullPath(Native(GetRootDirectory(request, ref url))).TrimEnd(Path.DirectorySeparatorChar);
-            string path = Path.GetFullPath(Path.Combine(root, Native(url.TrimStart('/'))));
+            string path = MatchCase(root, Path.GetFullPath(Path.Combine(root, Native(url.TrimStart('/')))));
             FileInfo file = new FileInfo(path);
             if (!path.StartsWith(root + Path.DirectorySeparatorChar) || !file.Exists)
             {
@@ -223,6 +224,27 @@ namespace quaravan.WebServer.Web
             headers.Add("ETag: " + cache.ResponseEtag);
             headers.Add("Last-Modified: " + cache.ResponseModifiedValue.ToString("r"));
             return cache.IsClientUpTodate ? new byte[0] : File.ReadAllBytes(path);
+        }
+
+        /// <summary>
+        /// WebRequest lowercases the path (the file system it was written for ignores case): below the
+        /// root, each missing part is looked up ignoring case, so /tmp/reports/report_..._A1.csv is found.
+        /// </summary>
+        private static string MatchCase(string root, string path)
+        {
+            if (File.Exists(path) || !path.StartsWith(root + Path.DirectorySeparatorChar))
+                return path;
+            string found = root;
+            foreach (string part in path.Substring(root.Length + 1).Split(Path.DirectorySeparatorChar))
+            {
+                string next = Path.Combine(found, part);
+                if (!File.Exists(next) && !Directory.Exists(next))
+                    next = Directory.Exists(found) ? Directory.EnumerateFileSystemEntries(found).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) : null;
+                if (next == null)
+                    return path;
+                found = next;
+            }
+            return found;
         }
 
         private static ResponseContentType GetContentType(string extension)

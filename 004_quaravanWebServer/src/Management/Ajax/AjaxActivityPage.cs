@@ -225,9 +225,9 @@ namespace quaravan.WebServer.Management.Ajax {
                 string reportPath = args.GetStringValue("type") == "csv" ? report.CreateCsv(activities, columns, users, false) : report.CreatePdf(activities, columns, users, caption);
 
                 Logger.Management("ActivityExport").Info("[{0}] export activity report >> {1}", execUser, reportPath);
-                // Strips every occurrence of the web directory and turns backslashes into slashes,
-                // so the client gets a web-relative path.
-                return new JObject { { "file", reportPath.Replace(Application.WebDirectory, "").Replace("\\", "/") } };
+                // Turns backslashes into slashes (in the web directory too, so it matches on Linux)
+                // and strips every occurrence of the web directory: the client gets a web-relative path.
+                return new JObject { { "file", reportPath.Replace("\\", "/").Replace(Application.WebDirectory.Replace("\\", "/"), "") } };
             } catch (Exception e) {
                 Logger.Management("ActivityExport").Error(e);
                 return WebTools.CreateErrorJson(e.Message);

@@ -328,7 +328,7 @@ namespace quaravan.WebServer.Management.Ajax
                             Log.Logger.Management().Info("[{0}] report file >> {1}", execUser, toPrint.Name);
                             return new JObject()
                             {
-                                { "file", toPrint.FullName.Replace(Application.WebDirectory, "" ).Replace("\\", "/") }
+                                { "file", toPrint.FullName.Replace("\\", "/").Replace(Application.WebDirectory.Replace("\\", "/"), "") }
                             };
                         }
                     }

@@ -426,10 +426,10 @@ namespace quaravan.WebServer.Management.Ajax
             // A null or missing file yields the localized creation error rather than an exception.
             if (file != null && file.Exists) {
                 Logger.Management().Info($"[{this.execUser}] report file >> {file.Name}");
-                // The result is a web path: the web directory prefix is removed and backslashes
-                // become slashes. Example: web directory "C:\web" and file "C:\web\temp\r.pdf"
+                // The result is a web path: backslashes become slashes (in the web directory too,
+                // so it matches on Linux) and the web directory prefix is removed. Example: web directory "C:\web" and file "C:\web\temp\r.pdf"
                 // give "/temp/r.pdf".
-                return new JObject() { { "file", file.FullName.Replace(Core.App.Application.WebDirectory, ("")).Replace(@"\", "/") } };
+                return new JObject() { { "file", file.FullName.Replace(@"\", "/").Replace(Core.App.Application.WebDirectory.Replace(@"\", "/"), "") } };
             }
             return WebTools.CreateErrorJson(Text.GetText("report.create.error", this.language));
         }

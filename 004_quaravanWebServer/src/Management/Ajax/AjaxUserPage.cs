@@ -2361,7 +2361,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 Logger.Management("UserDataExport").Info("[{0}] export user data report >> {1}", execUser, destFilePath);
 
-                return new JObject { { "file", destFilePath.Replace(App.Application.WebDirectory, "").Replace(@"\", @"/") } };
+                return new JObject { { "file", destFilePath.Replace(@"\", @"/").Replace(App.Application.WebDirectory.Replace(@"\", @"/"), "") } };
             }
             catch (Exception e)
             {
