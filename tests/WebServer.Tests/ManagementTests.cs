@@ -154,5 +154,37 @@ namespace WebServer.Tests
             Assert.StartsWith("/tmp/", activities);
             Assert.Equal(System.Net.HttpStatusCode.OK, admin.GetAsync(Url(Management, activities)).Result.StatusCode);
         }
+
+        [Fact]
+        public void TheDashboardListsTheEventLogOfATimeFrameKeepsItsCleanerTimeAndClearsIt()
+        {
+            var admin = Admin();
+            quaravan.Core.Misc.EventLogger.Info("schedules.task.execute.run", "Nightly (QuotaTask)");
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            string from = (now - 3600000).ToString(), to = (now + 3600000).ToString();
+            Assert.Contains("Nightly (QuotaTask)", Ajax(admin, Management, "DashboardEventLogGetAllForTimeFrame", "fromTime", from, "toTime", to)["messages"].ToString());
+
+            Ajax(admin, Management, "DashboardEventLogChangeCleanerTime", "value", "48");
+            Assert.Equal(48, (int)Ajax(admin, Management, "DashboardEventLogGetAllForTimeFrame", "fromTime", from, "toTime", to)["cleaner_time"]);
+            Ajax(admin, Management, "DashboardEventLogRemove");
+            Assert.Empty(Ajax(admin, Management, "DashboardEventLogGetAllForTimeFrame", "fromTime", from, "toTime", to)["messages"]);
+        }
+
+        [Fact]
+        public void TheSelectionListsOfferUsersDepartmentsProjectsAndFormatsMatchingAPattern()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "selma", "fullname", "Selma S", "pass", B64("selma-pass-1"), "confirm", B64("selma-pass-1"), "email", "selma@example.org")["oid"];
+            string department = (string)Ajax(admin, Management, "DepartmentAddDepartment", "name", "Selection dept", "desc", "")["oid"];
+            string project = (string)Ajax(admin, Management, "ProjectAddProject", "name", "Selection project", "desc", "")["oid"];
+
+            Assert.Contains(user, Ajax(admin, Management, "GeneralGetUsersForSelection", "pattern", "selma").ToString());
+            Assert.DoesNotContain(user, Ajax(admin, Management, "GeneralGetUsersForSelection", "pattern", "selma", "blockedOids", user).ToString());
+            Assert.Contains(department, Ajax(admin, Management, "GeneralGetDepartmentsForSelection", "pattern", "selection").ToString());
+            Assert.Contains(project, Ajax(admin, Management, "GeneralGetProjectsForSelection", "pattern", "selection").ToString());
+            JObject formats = Ajax(admin, Management, "GeneralGetFormatsForSelection", "pattern", "a4", "blockedOids", "A4");
+            Assert.DoesNotContain("\"A4\"", formats["entries"].ToString());
+            Assert.Contains("A4", formats["entries"].ToString());
+        }
     }
 }
