@@ -1,0 +1,47 @@
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static WebServer.Tests.WebServerFixture;
+
+namespace WebServer.Tests
+{
+    public partial class WebServerTests
+    {
+        /// <summary>The EWB panel of an EBX device, whose browser sends the signed-in user in X-EWB-EncodedUserName.</summary>
+        private static HttpRequestMessage FromPanel(HttpMethod method, string pathAndQuery, string user)
+        {
+            var request = new HttpRequestMessage(method, Url(Management, pathAndQuery));
+            request.Headers.TryAddWithoutValidation("X-EWB-EncodedUserName", user);
+            return request;
+        }
+
+        /// <summary>
+        /// An EBX device added (offline) at this machine's address shows its panel user the EWB select page (job count,
+        /// print buttons, the page's scripts served) and answers the panel's Ajax calls (the user's "no select" choice).
+        /// </summary>
+        [Fact]
+        public void AnEbxDevicesPanelShowsItsUserTheSelectPageAndAnswersItsAjaxCalls()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "eva", "fullname", "Eva E", "pass", B64("eva-pass-12"), "confirm", B64("eva-pass-12"), "email", "eva@example.org")["oid"];
+            Ajax(admin, Management, "UserChangeSetting", "oid", user, "type", "accounting_type", "value", "None");
+            JObject device = Ajax(admin, Management, "EbxAddDevice", "type", "Ebx", "ip", "127.0.0.1", "port", "80", "portSsl", "443", "isOffline", "true", "desc", "Floor 1");
+            Assert.False(string.IsNullOrEmpty((string)device["oid"]), device.ToString());
+            Assert.Equal("error", (string)Ajax(admin, Management, "EbxAddDevice", "type", "Ebx", "ip", "127.0.0.1", "port", "80", "portSsl", "443", "isOffline", "true")["msg_state"]);
+
+            var panel = new HttpClient();
+            string page = panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=select", "eva")).Result.Content.ReadAsStringAsync().Result;
+            Assert.True(page.Contains("id='btn_print'"), page);
+            Assert.Contains("(0)", page);
+            foreach (Match script in Regex.Matches(page, "src=\"(/ewb/js/[^\"]+)\""))
+                Assert.True(panel.GetAsync(Url(Management, script.Groups[1].Value)).Result.IsSuccessStatusCode, script.Groups[1].Value);
+
+            var noSelect = FromPanel(HttpMethod.Post, "/ewb/ajax", "eva");
+            noSelect.Content = new StringContent("query=EwbNoSelect&noSelect=true&userBsonId=" + user, Encoding.UTF8, "application/x-www-form-urlencoded");
+            Assert.Empty(JObject.Parse(panel.SendAsync(noSelect).Result.Content.ReadAsStringAsync().Result));
+            Assert.Contains("id='chk_no_select' checked", panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=select", "eva")).Result.Content.ReadAsStringAsync().Result);
+        }
+    }
+}
