@@ -186,5 +186,22 @@ namespace WebServer.Tests
             Assert.DoesNotContain("\"A4\"", formats["entries"].ToString());
             Assert.Contains("A4", formats["entries"].ToString());
         }
+
+        [Fact]
+        public void AMobileReleaseCodeIsCreatedPrintedOnAQrSheetAndRemoved()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "MobilePrint_MobileReleaseCreateMobileRelease", "name", "Lobby")["oid"];
+            Assert.False(string.IsNullOrEmpty(oid));
+            Assert.Equal("error", (string)Ajax(admin, Management, "MobilePrint_MobileReleaseCreateMobileRelease", "name", "Lobby")["msg_state"]);
+            Assert.Contains("Lobby", Ajax(admin, Management, "MobilePrint_MobileReleaseGetAll").ToString());
+
+            string sheet = (string)Ajax(admin, Management, "MobilePrint_MobileReleasePrintGenerate", "type", "html")["file"];
+            Assert.StartsWith("/", sheet);
+            Assert.Contains("Lobby", admin.GetStringAsync(Url(Management, sheet)).Result);
+
+            Assert.True((bool)Ajax(admin, Management, "MobilePrint_MobileReleaseRemoveMobileRelease", "oid", oid)["ok"]);
+            Assert.DoesNotContain("Lobby", Ajax(admin, Management, "MobilePrint_MobileReleaseGetAll").ToString());
+        }
     }
 }
