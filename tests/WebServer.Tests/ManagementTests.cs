@@ -203,5 +203,21 @@ namespace WebServer.Tests
             Assert.True((bool)Ajax(admin, Management, "MobilePrint_MobileReleaseRemoveMobileRelease", "oid", oid)["ok"]);
             Assert.DoesNotContain("Lobby", Ajax(admin, Management, "MobilePrint_MobileReleaseGetAll").ToString());
         }
+
+        /// <summary>The browser extension's endpoint: closed until switched on, then it answers a known user's print identity.</summary>
+        [Fact]
+        public void TheBrowserExtensionEndpointAnswersAKnownUserOnceSwitchedOn()
+        {
+            var admin = Admin();
+            Ajax(admin, Management, "UserAddUser", "name", "chris", "fullname", "Chris C", "pass", B64("chris-pass-1"), "confirm", B64("chris-pass-1"), "email", "chris@example.org");
+            System.Func<string, JObject> extension = body => JObject.Parse(new System.Net.Http.HttpClient().PostAsync(Url(Management, "/chrome"),
+                new System.Net.Http.StringContent(body, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result);
+
+            Ajax(admin, Management, "SettingDoChange", "name", "chrome.chrome_enabled", "value", "false");
+            Assert.Equal("Chrome is disabled", (string)extension("query=ChromeGetUserInfo&email=chris@example.org")["msg_text"]);
+            Ajax(admin, Management, "SettingDoChange", "name", "chrome.chrome_enabled", "value", "true");
+            Assert.Equal("chris", (string)extension("query=ChromeGetUserInfo&email=chris@example.org")["userInfo"]["jobUserName"]);
+            Assert.Equal("error", (string)extension("query=ChromeGetUserInfo&email=nobody@example.org")["msg_state"]);
+        }
     }
 }
