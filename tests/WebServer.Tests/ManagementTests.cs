@@ -11,15 +11,18 @@ namespace WebServer.Tests
         private static string Hex(string text) => string.Concat(text.Select(c => ((int)c).ToString("x2")));
 
         [Fact]
-        public void SignOutClosesTheSessionAndTheLanguageListNeedsNone()
+        public void ASessionIsFoundByCookieOrSidUntilSignOutAndTheLanguageListNeedsNone()
         {
             JObject languages = Ajax(Browser(), Management, "GetLang");
             Assert.True(((JObject)languages["languages"]).Count > 0);
             Assert.False(languages.ContainsKey("authorized"));
 
-            var admin = Admin();
+            var admin = Browser();
+            string sid = (string)SignIn(admin, Management, WebServerFixture.Admin, AdminPassword)["sid"];
+            Assert.False(Ajax(Browser(), Management, "UserGetAll", "sid", sid).ContainsKey("siderr"));
             Assert.True((bool)Ajax(admin, Management, "DoLogout")["siderr"]);
             Assert.True((bool)Ajax(admin, Management, "UserGetAll")["siderr"]);
+            Assert.True((bool)Ajax(Browser(), Management, "UserGetAll", "sid", sid)["siderr"]);
         }
 
         [Fact]
