@@ -222,5 +222,25 @@ namespace WebServer.Tests
             Assert.Equal("chris", (string)extension("query=ChromeGetUserInfo&email=chris@example.org")["userInfo"]["jobUserName"]);
             Assert.Equal("error", (string)extension("query=ChromeGetUserInfo&email=nobody@example.org")["msg_state"]);
         }
+
+        /// <summary>An EBX device gets its default permission, then one for a user, which is listed and removed again.</summary>
+        [Fact]
+        public void AUserIsGrantedAndDeniedAPermissionForAnEbxDevice()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "pia", "fullname", "Pia P", "pass", B64("pia-pass-12"), "confirm", B64("pia-pass-12"), "email", "pia@example.org")["oid"];
+            string device = (string)Ajax(admin, Management, "EbxAddDevice", "type", "Ebx", "ip", "127.0.0.6", "port", "80", "portSsl", "443", "isOffline", "true")["oid"];
+
+            Assert.Contains(device, Ajax(admin, Management, "PermissionGetEbxList").ToString());
+            Assert.Equal(device, (string)Ajax(admin, Management, "PermissionAddEbx", "oids", device)["show"]);
+            Assert.DoesNotContain(device, Ajax(admin, Management, "PermissionGetEbxList").ToString());
+            Assert.Equal(user, (string)Ajax(admin, Management, "PermissionAddUser", "leftOid", device, "tabType", "Ebx", "oids", user)["show"]);
+            JObject rights = Ajax(admin, Management, "PermissionGetRightList", "leftOid", device, "tabType", "Ebx");
+            Assert.False(string.IsNullOrEmpty((string)rights["default_oid"]), rights.ToString());
+            JToken granted = rights["users"].Single(u => (string)u["id"] == user);
+
+            Ajax(admin, Management, "PermissionRemovePermissions", "oids", (string)granted["oid"]);
+            Assert.Empty(Ajax(admin, Management, "PermissionGetRightList", "leftOid", device, "tabType", "Ebx")["users"]);
+        }
     }
 }
