@@ -37,7 +37,7 @@ namespace Core.Tests
         }
 
         [Fact]
-        public void APrinterManagersNewJobIsHeldForItsOwnerAndItsStatusReportsReachTheJob()
+        public void APrinterManagersNewJobIsHeldForItsOwnerAndItsStatusHeartbeatAndEventsAreKept()
         {
             quaravan.PmBridge.Misc.Config.CryptDataPrinterManagerCommunication = false;
             int port = FreePort();
@@ -49,6 +49,7 @@ namespace Core.Tests
             var print = new Fake<IPrint>().Object;
             var job = new Fake<IJob>().Set("JobId", "J7").Set("PrintOrNull", print).Object;
             var created = new List<object[]>();
+            var events = new List<string>();
             SchedulerTests.Register(
                 ("oidFactory", new Fake<OIDFactory>().On("Parse", a => monitorOid).Object),
                 ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
@@ -58,7 +59,7 @@ namespace Core.Tests
                 ("jobFactory", new Fake<IJobFactory>().On("Create", a => { created.Add(a); return job; })
                     .On("FindByJobId", a => (string)a[0] == "J7" ? job : null).Object),
                 ("deviceFactory", new Fake<IDeviceFactory>().Object),
-                ("eventLogFactory", new Fake<IEventLogFactory>().Object));
+                ("eventLogFactory", new Fake<IEventLogFactory>().On("Create", a => { events.Add((EventType)a[0] + " " + a[1] + " " + string.Join("|", (List<string>)a[2])); return null; }).Object));
             PrinterManagerRequestHandler.GetInstance().Start();
             try
             {
@@ -91,6 +92,14 @@ namespace Core.Tests
                 Assert.True(status.Ok);
                 Assert.Equal(PrintJobStatus.Error, print.Status);
                 Assert.Equal("paper jam", print.LastError);
+
+                // The PrinterManager's heartbeat marks its monitor alive; its event log lines are stored
+                // with the sender's address.
+                Assert.Equal(BridgeErrorCode.None, Call(() => bridge.SendHeartbeat(new SendHeartbeatRequest { MonitorOid = "5f0000000000000000000001" })).ErrorCode);
+                Assert.True(DateTime.Now - monitor.LastHeartBeat < TimeSpan.FromMinutes(1));
+                events.Clear();
+                Call(() => bridge.MonitorEventLog(new MonitorEventLogRequest { Type = EventType.Error, JobID = "J7", Description = "spooler stopped" }));
+                Assert.Equal(new[] { "Error event.pm.error (127.0.0.1) JobId 'J7': spooler stopped" }, events.ToArray());
             }
             finally
             {
