@@ -79,5 +79,30 @@ namespace Core.Tests
 
             Assert.Equal(new[] { "users:Scheduler:3:print=50:True", "departments:Scheduler:2:total=200:False" }, changes.ToArray());
         }
+
+        [Fact]
+        public void ThePreviewCleanerRemovesThePagesOfJobsThatAreGoneAndKeepsTheOthers()
+        {
+            TestConfigFactory.Register();
+            string dir = quaravan.Core.App.Application.PrintPreviewAbsoluteDir;
+            System.IO.Directory.CreateDirectory(dir);
+            Func<string, string> page = name => System.IO.Path.Combine(dir, name);
+            foreach (string name in new[] { "preview_KEEP0001_0001.jpg", "preview_KEEP0001_0002.jpg", "preview_GONE0002_0001.jpg" })
+                System.IO.File.WriteAllText(page(name), "");
+            Register(("eventLogFactory", new Fake<IEventLogFactory>().Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => (string)a[0] == "KEEP0001" ? new Fake<IJob>().Object : null).Object));
+
+            Assert.True(Scheduler.ExecuteSingleTask(new Fake<ITask>().Set("Name", "previews").Set("Class", TaskType.PreviewCleanerTask).Object));
+
+            // The files are removed on a thread of their own.
+            DateTime until = DateTime.Now.AddSeconds(10);
+            while (System.IO.File.Exists(page("preview_GONE0002_0001.jpg")) && DateTime.Now < until)
+                System.Threading.Thread.Sleep(50);
+            Assert.False(System.IO.File.Exists(page("preview_GONE0002_0001.jpg")));
+            Assert.True(System.IO.File.Exists(page("preview_KEEP0001_0001.jpg")));
+            Assert.True(System.IO.File.Exists(page("preview_KEEP0001_0002.jpg")));
+            System.IO.File.Delete(page("preview_KEEP0001_0001.jpg"));
+            System.IO.File.Delete(page("preview_KEEP0001_0002.jpg"));
+        }
     }
 }
