@@ -99,6 +99,16 @@ namespace OpenPlatformDevice
             return AddLog("Print", workflowId, userName, pages, colorMode, entry);
         }
 
+        /// <summary>Records a finished copy job in the device's job log and returns the entry's Id.</summary>
+        public int AddCopyLog(string workflowId, string userName, int pages, string colorMode, string paperSize)
+        {
+            XElement entry = new XElement(Log + "CopyLogEntry",
+                new XElement(Log + "PrintCountList", new XElement(Log + "PrintCount",
+                    new XElement(Log + "Pages", pages),
+                    new XElement(Log + "PrintInfo", new XElement(Log + "PaperSize", paperSize), new XElement(Log + "ColorMode", colorMode), new XElement(Log + "Duplex", "Simplex")))));
+            return AddLog("Copy", workflowId, userName, pages, colorMode, entry);
+        }
+
         /// <summary>Records a finished scan job in the device's job log and returns the entry's Id.</summary>
         public int AddScanLog(string workflowId, string userName, int pages, string colorMode)
         {
@@ -444,7 +454,8 @@ namespace OpenPlatformDevice
             List<LogEntry> entries = selected.ToList();
             return new XElement(Log + "JobLog",
                 new XElement(Log + "PrintLog", entries.Where(l => l.Kind == "Print").Select(l => new XElement(l.Entry))),
-                new XElement(Log + "ScanLog", entries.Where(l => l.Kind == "Scan").Select(l => new XElement(l.Entry))));
+                new XElement(Log + "ScanLog", entries.Where(l => l.Kind == "Scan").Select(l => new XElement(l.Entry))),
+                new XElement(Log + "CopyLog", entries.Where(l => l.Kind == "Copy").Select(l => new XElement(l.Entry))));
         }
 
         List<string> Subscriptions(string operation)
