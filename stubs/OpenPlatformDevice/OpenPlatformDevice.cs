@@ -452,10 +452,9 @@ namespace OpenPlatformDevice
                 }
             }
             List<LogEntry> entries = selected.ToList();
-            return new XElement(Log + "JobLog",
-                new XElement(Log + "PrintLog", entries.Where(l => l.Kind == "Print").Select(l => new XElement(l.Entry))),
-                new XElement(Log + "ScanLog", entries.Where(l => l.Kind == "Scan").Select(l => new XElement(l.Entry))),
-                new XElement(Log + "CopyLog", entries.Where(l => l.Kind == "Copy").Select(l => new XElement(l.Entry))));
+            // A kind's element only when it has entries, in the order of the job log's type.
+            return new XElement(Log + "JobLog", new[] { "Print", "Scan", "Copy" }.Where(kind => entries.Any(l => l.Kind == kind))
+                .Select(kind => new XElement(Log + (kind + "Log"), entries.Where(l => l.Kind == kind).Select(l => new XElement(l.Entry)))));
         }
 
         List<string> Subscriptions(string operation)

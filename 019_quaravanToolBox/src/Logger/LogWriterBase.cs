@@ -38,7 +38,7 @@ namespace quaravan.ToolBox.Logger
 
         private void RewriteCallerContext(Exception ex)
         {
-            context = new CallerContext(ex.TargetSite.Name, ex.TargetSite.DeclaringType.Name, 0);
+            context = new CallerContext(ex.TargetSite?.Name ?? "", ex.TargetSite?.DeclaringType?.Name ?? "", 0);
         }
     }
 }
