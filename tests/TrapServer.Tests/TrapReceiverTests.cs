@@ -22,6 +22,7 @@ namespace TrapServer.Tests
             readonly string filter;
             public readonly ManualResetEventSlim Received = new ManualResetEventSlim();
             public string Ip;
+            public readonly System.Collections.Concurrent.ConcurrentQueue<string> Senders = new System.Collections.Concurrent.ConcurrentQueue<string>();
             public Trap Trap;
 
             public Receiver(int port, string filter) { this.port = port; this.filter = filter; }
@@ -30,7 +31,7 @@ namespace TrapServer.Tests
             protected override bool LogTrap() => false;
             protected override string TrapFilter() => filter;
             protected override void EventLogError(string i18nKey, params string[] values) { }
-            protected override void ProcessTrap(string ip, Trap trap) { Ip = ip; Trap = trap; Received.Set(); }
+            protected override void ProcessTrap(string ip, Trap trap) { Ip = ip; Trap = trap; Senders.Enqueue(ip); Received.Set(); }
         }
 
         static int FreeUdpPort()
@@ -110,11 +111,11 @@ namespace TrapServer.Tests
             try
             {
                 Assert.True(SendUntilReceived(receiver, JobLog("1", port), TimeSpan.FromSeconds(15)), "no trap reached ProcessTrap");
-                receiver.Received.Reset();
-
                 SnmpTrap(JobLog("1", port, "127.0.0.2"));
 
-                Assert.False(receiver.Received.Wait(2000));
+                // A late trap of the first sends may still come in; none may come from the filtered sender.
+                Thread.Sleep(2000);
+                Assert.DoesNotContain("127.0.0.2", receiver.Senders);
             }
             finally
             {
