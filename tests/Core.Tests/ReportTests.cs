@@ -79,6 +79,56 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void AGeneratedReportShowsEncryptedUserNamesOnlyToTheHolderOfTheRecordPassword()
+        {
+            TestConfigFactory config = TestConfigFactory.Register();
+            config.Values["CsvReportDelimiterSymbol"] = ";";
+            config.Values["EncrpytRecordPassword1"] = "ab";
+            config.Values["EncrpytRecordPassword2"] = "cd";
+            ReportBase.ReportSubDirectory = Path.Combine(Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
+            Func<IRecord> stored = () =>
+            {
+                var copy = new Fake<IRecord>().Set("Prints", new List<IRecordPrint>());
+                copy.On("SetWithoutWriteToDbUserName", a => { copy.Set("UserName", a[0]); return null; });
+                return new Fake<IRecord>().Set("UserName", Common.CryptMarker + new Crypter().Encrypt("anna")).Set("UserFullname", "").Set("UserPrincipalName", "")
+                    .Set("UserEmail", "").Set("UserPin", "").Set("DocumentName", "").Set("Prints", new List<IRecordPrint>()).On("Copy", a => copy.Object).Object;
+            };
+            SchedulerTests.Register(("recordFactory", new Fake<IRecordFactory>().On("GetRecordsForReport", a => new List<IRecord> { stored() }).Object),
+                ("userFactory", new Fake<IUserFactory>().On("GetAllOids", a => new List<OID>()).Object));
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("GroupByFirst", ReportField.LoginName)
+                .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
+            var filter = new ReportFilter { ReportFields = new List<ReportField> { ReportField.LoginName, ReportField.JobsCount } };
+            Func<string, string> row = password => File.ReadAllLines(new LocalReportGenerator(report, ReportFileType.Csv)
+                .Generate("created", ReportSortDirection.Asc, filter, password, false).FullName, Encoding.UTF8)[1];
+
+            Assert.Equal("\"anna\";\"1\";", row("abcd"));
+            Assert.Equal("\"Encrypted\";\"1\";", row("wrong"));
+        }
+
+        [Fact]
+        public void ExportedBalanceActivitiesShowTheFullNameTheKindAndTheBalanceBeforeEachChange()
+        {
+            TestConfigFactory.Register();
+            SchedulerTests.Register(("userFactory", new Fake<IUserFactory>().Object));
+            var entries = new List<IActivity>
+            {
+                new Fake<IActivity>().Set("UserName", "anna").Set("Type", ActivityType.ReduceBalance).Set("NewBalance", 350).Set("Delta", 150).Set("ExecUser", "admin").Object,
+                new Fake<IActivity>().Set("UserName", "bob").Set("Type", ActivityType.AddBalance).Set("NewBalance", 1000).Set("Delta", 200).Set("ExecUser", "Scheduler").Object,
+            };
+            var fullnames = new Map<string, string> { { "bob", "Bob Stone" } };
+
+            string path = new ActivityReport().CreateCsv(entries, new List<string> { "username", "type", "old_balance", "amount" }, fullnames, false);
+
+            string[] lines = File.ReadAllLines(path, Encoding.UTF8);
+            var money = new quaravan.Core.Misc.Currency.CurrencyBuilder();
+            var usage = quaravan.Core.App.Config.CurrencyFormatUsage;
+            Assert.Equal(3, lines.Length);
+            Assert.Equal("\"anna\";\"Table type reduce\";\"" + money.Create(500L, usage, false) + "\";\"" + money.Create(150L, usage, false) + "\"", lines[1]);
+            Assert.Equal("\"Bob Stone\";\"Table type add\";\"" + money.Create(800L, usage, false) + "\";\"" + money.Create(200L, usage, false) + "\"", lines[2]);
+            File.Delete(path);
+        }
+
+        [Fact]
         public void APdfReportHoldsTheSameTable()
         {
             var (report, records, fields) = SummaryByUser();
