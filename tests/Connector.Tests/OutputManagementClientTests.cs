@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Xml.Linq;
 using quaravan.Solvimex.Connector.Misc;
 using quaravan.Solvimex.Connector.OpenPlatform;
 using Xunit;
@@ -67,6 +68,10 @@ namespace Connector.Tests
             client.SetUserBalance(token, id, 1234);
 
             Assert.Equal("12.34", device.UserBalance("alice"));
+
+            // At logout the balance on the device is switched off and emptied.
+            client.DisableUserBalance(token, id);
+            Assert.Equal("0.00", device.UserBalance("alice"));
         }
 
         [Fact]
@@ -194,6 +199,21 @@ namespace Connector.Tests
             Assert.Equal("http://127.0.0.1:8080/ewb", ewb.HomePage);
             Assert.Equal(new[] { "http://127.0.0.1:8080/ewb" }, ewb.TrustedServerList);
             Assert.Equal("bririTo", Assert.Single(ewb.URLList).Name);
+        }
+
+        [Fact]
+        public void PanelKeyNamedAfterTheProductOpensTheEwbServer_NothingGivenSendsNothing()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.SetPanel(token, null, "127.0.0.1", 8443, true, null, null, false);
+            Assert.DoesNotContain("setPanelManagementSetting", device.Received);
+
+            client.SetPanel(token, "Copy", "127.0.0.1", 8443, true, "BririTo", "Scan", false);
+            Assert.Equal("Copy", Setting("setPanelManagementSetting", "DefaultScreen"));
+            XElement[] keys = device.Settings["setPanelManagementSetting"].Descendants().Where(e => e.Name.LocalName.StartsWith("ProgrammableKey") && e.Name.LocalName.Length > 15).ToArray();
+            Assert.Equal(new[] { "URL", "Scan" }, keys.Select(k => k.Elements().First(e => e.Name.LocalName == "Function").Value));
+            Assert.Equal("https://127.0.0.1:8443/ewb", keys[0].Elements().First(e => e.Name.LocalName == "Details").Value);
         }
 
         [Fact]
