@@ -70,9 +70,13 @@ namespace Ldap.Tests
                 .Set("ProjectSettings", projects).Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("AccountingType", UserAccType.Quota).Set("Quota", quota)
                 .Set("Pin", "2468").Set("HomeDirectory", @"\\files\anna").Set("EmailAddresses", new List<string> { "anna@example.org" }).Object;
             IUser nobody = new Fake<IUser>().Set("Name", "nobody").Object;
+            // Ben pays from his balance and has a job running on this device.
+            IUser ben = new Fake<IUser>().Set("Name", "ben").Set("IsActivated", true).Set("Login", login).Set("ProjectSettings", projects)
+                .Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("AccountingType", UserAccType.Balance).Set("Balance", new Fake<IBalance>().Set("Value", 100).Object).Set("Quota", new QuotaChecker.Quota()).Object;
+            var workflows = new Fake<IEbxWorkflowFactory>().On("HasUserActiveJobs", a => a[0] == ben);
 
             var users = new Fake<IUserFactory>()
-                .On("FindByNameOrAliasOrUpn", a => "anna".Equals((string)a[0], StringComparison.OrdinalIgnoreCase) ? anna : null)
+                .On("FindByNameOrAliasOrUpn", a => "anna".Equals((string)a[0], StringComparison.OrdinalIgnoreCase) ? anna : "ben".Equals(a[0]) ? ben : null)
                 .On("FindByCardNumber", a => (string)a[0] == "4711" ? anna : null)
                 .On("FindByPin", a => (string)a[0] == "2468" ? anna : null)
                 .On("GetNoUser", a => nobody)
@@ -87,7 +91,7 @@ namespace Ldap.Tests
                 a => (EbxPermission)a[3] == EbxPermission.RemoteScan ? PermissionCheckerResult.NoUserPerm : PermissionCheckerResult.OK);
 
             DataBase.RegisterFactories(null, null, cards.Object, null, null, null,
-                new Fake<IDepartmentFactory>().Object, devices.Object, null, sessions.Object, null,
+                new Fake<IDepartmentFactory>().Object, devices.Object, null, sessions.Object, workflows.Object,
                 null, null, null, null, null, permissions.Object, null, null, null, null, null, null, null,
                 users.Object, null, null, null, null, null, null, new Fake<quaravan.Core.DB.Stat.IStatFactory>().Object,
                 null, null, null, null, null, null, null, null);
@@ -213,6 +217,18 @@ namespace Ldap.Tests
             found = Search("(uid=anna)", "homedirectory", "mail");
             Assert.Contains(@"homedirectory: \\nas\scans\anna", found);
             Assert.Contains("mail: scanner@example.org", found);
+        }
+
+        [Fact]
+        public void LdapsSearchIsTheUsersPanelLogin_RefusedWhileHisJobRunsHere_PlainSearchIsAPrintJobs()
+        {
+            // A print job's lookup (plain LDAP) is stopped only by the user's jobs on other devices.
+            Assert.Contains("user_rights: 11011", Search("(uid=ben)", "user_rights"));
+
+            string output;
+            Assert.Equal(0, Client("ldapsearch", "ldaps://127.0.0.1:" + sslPort, out output,
+                "-LLL", "-D", "cn=admin", "-w", "adminpw", "-b", "dc=print", "(uid=ben)", "user_rights"));
+            Assert.Contains("user_rights: 00000", output);
         }
 
         [Fact]
