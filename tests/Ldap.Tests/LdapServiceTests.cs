@@ -29,6 +29,9 @@ namespace Ldap.Tests
         private readonly QuotaChecker.Quota quota = new QuotaChecker.Quota();
         private readonly List<string> logins = new List<string>();
         private readonly List<string> lockedSessions = new List<string>();
+        private readonly List<IDevice> cloudDevices = new List<IDevice>();
+        private readonly List<IQueue> addedQueues = new List<IQueue>();
+        private readonly List<IQueue> virtualQueues = new List<IQueue> { new Fake<IQueue>().Set("Name", "secure").Object };
         // The service answers a repeated bind within a second from its buffer: each test its own password.
         private readonly string password = "secret-" + Guid.NewGuid().ToString("N");
 
@@ -81,7 +84,16 @@ namespace Ldap.Tests
                 .On("FindByPin", a => (string)a[0] == "2468" ? anna : null)
                 .On("GetNoUser", a => nobody)
                 .On("GetUnknownCard", a => nobody);
-            var devices = new Fake<IDeviceFactory>().On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? device : null);
+            // In cloud mode a device is known by its serial number and made on first contact.
+            var devices = new Fake<IDeviceFactory>().On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? device : null)
+                .On("FindBySerialNumber", a => cloudDevices.Find(d => d.UniqueIdentifier == (string)a[0]))
+                .On("Create", a =>
+                {
+                    var made = new Fake<IDevice>().Set("UniqueIdentifier", a[0]).Set("Type", a[1]).Set("LastLoginAttemptAt", DateTime.MinValue);
+                    made.On("IsLicensedOrTrial", b => made.Object.License).On("AddQueues", b => { addedQueues.AddRange((List<IQueue>)b[0]); return null; });
+                    cloudDevices.Add(made.Object);
+                    return made.Object;
+                });
             var sessions = new Fake<IEbxSessionFactory>()
                 .On("GetOrCreateSession", a => new Fake<IEbxSession>().On("Login", b => { logins.Add(((IUser)a[1]).Name); return null; }).Object)
                 .On("CreateDeviceLockedSession", a => { lockedSessions.Add(((IDevice)a[0]).UniqueIdentifier); return null; });
@@ -92,7 +104,7 @@ namespace Ldap.Tests
 
             DataBase.RegisterFactories(null, null, cards.Object, null, null, null,
                 new Fake<IDepartmentFactory>().Object, devices.Object, null, sessions.Object, workflows.Object,
-                null, null, null, null, null, permissions.Object, null, null, null, null, null, null, null,
+                null, null, null, null, null, permissions.Object, null, new Fake<IQueueFactory>().On("GetAllVirtualQueues", a => virtualQueues).Object, null, null, null, null, null,
                 users.Object, null, null, null, null, null, null, new Fake<quaravan.Core.DB.Stat.IStatFactory>().Object,
                 null, null, null, null, null, null, null, null);
         }
@@ -229,6 +241,22 @@ namespace Ldap.Tests
             Assert.Equal(0, Client("ldapsearch", "ldaps://127.0.0.1:" + sslPort, out output,
                 "-LLL", "-D", "cn=admin", "-w", "adminpw", "-b", "dc=print", "(uid=ben)", "user_rights"));
             Assert.Contains("user_rights: 00000", output);
+        }
+
+        [Fact]
+        public void CloudDeviceIsKnownBySerial_MadeOnFirstContactWithAllVirtualQueues()
+        {
+            Config.CloudMode = true;
+            string output;
+            Bind("uid=anna,serial=CN0042,dc=print", password, out output);
+            Bind("uid=anna,serial=CN0042,dc=print", "wrong", out output);
+
+            IDevice made = Assert.Single(cloudDevices);
+            Assert.Equal("CN0042", made.UniqueIdentifier);
+            Assert.Equal(DeviceType.Ebx, made.Type);
+            Assert.True(made.License);
+            Assert.Equal(virtualQueues, addedQueues);
+            Assert.Equal(new[] { "anna" }, logins);
         }
 
         [Fact]
