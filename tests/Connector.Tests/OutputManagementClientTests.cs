@@ -59,6 +59,18 @@ namespace Connector.Tests
         }
 
         [Fact]
+        public void AdminSessionIsKeptAliveAndEnded_WrongAdminPasswordIsRefused()
+        {
+            Assert.Equal("Authentication failed", Assert.Throws<FaultException>(() => client.GetToken(device.AdminName, "wrong")).Message);
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+
+            client.KeepSessionAlive(token);
+            client.Logout(token);
+
+            Assert.Equal(new[] { "login", "login", "keepSessionAlive", "logout" }, device.Received);
+        }
+
+        [Fact]
         public void BalanceOfTheUserFoundOnTheDeviceIsSentInTheDevicesCurrency()
         {
             sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
