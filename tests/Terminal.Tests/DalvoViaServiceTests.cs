@@ -60,6 +60,7 @@ namespace Terminal.Tests
                 .On("Create", a => Terminals[(string)a[0]] = NewTerminal((string)a[0], (string)a[5])).Object);
             Set("TerminalSessionFactory", new Fake<ITerminalSessionFactory>()
                 .On("FindSession", a => Session)
+                .On("GetAll", a => Session == null ? new List<ITerminalSession>() : new List<ITerminalSession> { Session })
                 .On("Create", a => Session = NewSession((IUser)a[1]))
                 .On("Delete", a => { Session = null; return 1L; }).Object);
             Set("UserFactory", new Fake<IUserFactory>()
@@ -191,6 +192,30 @@ namespace Terminal.Tests
                 Assert.Equal(3, jobs.PrintJobs[0].PagesSmallBW);
                 Assert.Equal(1, jobs.PrintJobs[1].PagesLargeBW);
                 Assert.Equal(2, jobs.PrintJobs[1].PagesLargeColor);
+            }
+        }
+
+        [Fact]
+        public void KeepAliveKeepsTheSession_ATerminalThatStopsSendingItIsDisabledByTheChecker()
+        {
+            server.AddUser("ines", "8008", 200);
+            using (TerminalClient terminal = Connect())
+            {
+                terminal.LoginTerminal("SN-9");
+                IDalvoVia stored = server.Terminals["127.0.0.1"];
+                stored.IsActivated = true;
+                terminal.LoginCard("8008");
+                server.Session.TerminalIp = "127.0.0.1";
+                server.Session.LastAlive = DateTime.Now.AddMinutes(-5);
+
+                ServerInfo info = terminal.Client.keepAlive(new TerminalInfo());
+                Assert.True(info.ConfigurationValid);
+                new quaravan.Core.Schedules.TerminalSessionCheckerTask().Execute(null, false);
+                Assert.True(stored.IsActivated);
+
+                server.Session.LastAlive = DateTime.Now.AddMinutes(-5);
+                new quaravan.Core.Schedules.TerminalSessionCheckerTask().Execute(null, false);
+                Assert.False(stored.IsActivated);
             }
         }
 
