@@ -262,7 +262,9 @@ namespace Connector.Tests
             string[] address = { "http://127.0.0.1:1/EventService" };
 
             client.SubscribeWorkflowEvents(token, address);
+            client.RenewWorkflowEventsSubscription(token, address);
             Assert.Equal(address, client.GetWorkflowEventsSubscription(token));
+            Assert.Contains("renewWorkflowEventSubscription", device.Received);
 
             client.UnsubscribeWorkflowEvents(token, address);
             Assert.Empty(client.GetWorkflowEventsSubscription(token));
