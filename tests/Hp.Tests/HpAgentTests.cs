@@ -78,6 +78,39 @@ namespace Hp.Tests
             Assert.Equal(hp.Device.State.AuthenticationContextId, hp.Hp.AuthenticationContextIdNoRefresh);
         }
 
+        // Sign-out at the panel: the agent logs the session out. The user pays by balance, so the
+        // copy job still running is cancelled on the device; the device's sign-in is released and
+        // its user session ended; the session is deleted with its HP jobs.
+        [Fact]
+        public void SignOutEndsTheSessionOnTheDevice()
+        {
+            DeviceState device = hp.Device.State;
+            hp.OkSession = hp.Session.Object;
+            lock (device.Lock) device.AuthenticationContextId = "signed-in";
+            hp.Driver.SignIn();
+            lock (hp.HpJobs) hp.HpJobs.Clear();
+            hp.NewHpJob("copy-running", HpJobType.COPY).Status = HpJobStatus.Printing;
+            int ended, deleted = hp.DeletedSessions;
+            lock (device.Lock)
+            {
+                device.CopyJobs["copy-running"] = new OXPd.Service.Copy.CopyJobStatus { resultCode = OXPd.Service.Copy.JobResultCode.Active };
+                ended = device.EndedUserSessions;
+            }
+
+            hp.Driver.SignOut();
+
+            Assert.True(Within(10, () => hp.DeletedSessions == deleted + 1));
+            Assert.Null(hp.OkSession);
+            lock (hp.HpJobs) Assert.Empty(hp.HpJobs);
+            lock (device.Lock)
+            {
+                Assert.Equal(OXPd.Service.Copy.JobResultCode.Canceled, device.CopyJobs["copy-running"].resultCode);
+                Assert.Null(device.AuthenticationContextId);
+                Assert.True(device.EndedUserSessions > ended);
+            }
+            Assert.Equal(HpPage.UNKNOWN, hp.Hp.LastPage);
+        }
+
         private static bool Within(int seconds, Func<bool> condition)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(100))

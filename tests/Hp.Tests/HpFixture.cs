@@ -8,6 +8,7 @@ using quaravan.Core.DB;
 using quaravan.Core.DB.Device;
 using quaravan.Core.DB.HpJob;
 using quaravan.Core.DB.EbxSession;
+using quaravan.Core.DB.Terminal;
 using quaravan.Core.DB.NestedBson;
 using quaravan.Core.DB.Stat;
 using quaravan.Core.DB.PriceTable;
@@ -133,6 +134,8 @@ namespace Hp.Tests
         internal readonly List<Tuple<RecordData, RecordType>> Records = new List<Tuple<RecordData, RecordType>>();
         /// <summary>The HP jobs of the session, by the device's job id.</summary>
         internal readonly Dictionary<string, IHpJob> HpJobs = new Dictionary<string, IHpJob>();
+        /// <summary>HP sessions deleted so far.</summary>
+        internal int DeletedSessions;
         private bool installed;
 
         public HpFixture()
@@ -148,6 +151,8 @@ namespace Hp.Tests
             Config.HpAutoConfigInstallPrint = false;
             Config.HpAutoConfigInstallCopy = false;
             Config.HpAutoConfigInstallScan = false;
+            // The stand-in keeps no job records to drop: the sign-out does not wait for it.
+            Config.HpStopJobTimeout = 0;
 
             OID deviceOid = new TestOid("device-1");
             OID userOid = new TestOid("user-1");
@@ -177,7 +182,9 @@ namespace Hp.Tests
                 .On("GetSessionsForUser", a => OkSession == null ? new List<IEbxSession>() : new List<IEbxSession> { OkSession })
                 .On("CreateHpSingletonSession", a => OkSession = Session.Object)
                 .On("FindSessionById", a => OkSession)
-                .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null);
+                .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null)
+                .On("Refresh", a => a[0])
+                .On("DeleteHpSession", a => { if (a[0] == OkSession) OkSession = null; DeletedSessions++; return null; });
             var permissions = new Fake<IPermissionFactory>()
                 .On("HasGroup", a => false)
                 .On("CheckUserHpPermission", a => GrantedKeys.Contains((string)a[3]) ? PermissionCheckerResult.OK : PermissionCheckerResult.NoUserPerm);
@@ -187,12 +194,15 @@ namespace Hp.Tests
                 .On("CreateCopy", a => NewHpJob((string)a[1], HpJobType.COPY))
                 .On("CreateScan4Mail", a => NewHpJob((string)a[1], HpJobType.SCAN_4_MAIL))
                 .On("CreateScan4Net", a => NewHpJob((string)a[1], HpJobType.SCAN_4_NET))
-                .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; });
+                .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; })
+                .On("FindBySession", a => { lock (HpJobs) return HpJobs.Values.ToList(); })
+                .On("GetNotCancelledJobs", a => { lock (HpJobs) return HpJobs.Values.Where(j => j.Status != HpJobStatus.Cancelled).ToList(); })
+                .On("RemoveAllHpJobs", a => { lock (HpJobs) HpJobs.Clear(); return 0L; });
             var priceTables = new Fake<IPriceTableFactory>().On("GetForDeviceOrDefault", a => PriceTable.Object);
             DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
                 new Fake<IDepartmentFactory>().Object, devices.Object, new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object, sessions.Object, null,
                 new Fake<IEventLogFactory>().Object, new Fake<IJobFactory>().Object, null, null, null, permissions.Object, null, null,
-                records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, null, null,
+                records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, new Fake<ISmartOneFactory>().Object, null,
                 new Fake<IStatFactory>().Object, priceTables.Object, null, null, null, null, null, hpJobs.Object, null);
 
             Device = new HpDevice(Ip, Config.HpOxpPort, HpDevice.FreePort(), HpDevice.FreePort());
@@ -202,7 +212,7 @@ namespace Hp.Tests
             Driver = new DeviceDriver(Device);
         }
 
-        private IHpJob NewHpJob(string hpGuid, HpJobType type)
+        internal IHpJob NewHpJob(string hpGuid, HpJobType type)
         {
             IHpJob job = new Fake<IHpJob>().Set("HpGuid", hpGuid).Set("Type", type).Object;
             lock (HpJobs) HpJobs[hpGuid] = job;
