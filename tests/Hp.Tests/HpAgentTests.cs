@@ -189,6 +189,56 @@ namespace Hp.Tests
             Assert.Equal(20, limits.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].monoSimplexImpressionCost);
         }
 
+        // Quota at a job's edges: a job is stopped while the balance is below the device's overrun
+        // limit; a finished job is answered with the balance text.
+        [Fact]
+        public void QuotaStopsAJobBelowTheOverrunBalanceAndReconcilesWithTheBalance()
+        {
+            hp.OkSession = hp.Session.Object;
+            hp.Session.Set("BudgetTotal", 500);
+            hp.Driver.SignIn();
+            StartJobPrePromptResult stopped;
+            hp.Hp.OverrunBalance = 600;
+            try
+            {
+                stopped = hp.Driver.StartJob("quota-2", hp.Driver.Job(JobCategory.Print, JobDataSource.Scanner, JobDestination.PrintEngine));
+            }
+            finally
+            {
+                hp.Hp.OverrunBalance = 0;
+            }
+            ReconcileResult reconciled = hp.Driver.Reconcile("quota-2", 120, 120, 0, JobDoneStatus.Succeeded);
+
+            string balance = new quaravan.Core.Misc.Currency.CurrencyBuilder().Create(500, true);
+            Assert.Equal(PrePromptAction.Stop, stopped.prePromptAction);
+            Assert.NotNull(stopped.message);
+            Assert.Contains(balance, reconciled.creditsString);
+        }
+
+        // Per-sheet tracking: each sheet the device reports printed or scanned is charged to the
+        // balance at once, its colour read from the sheet's impression classification, and the
+        // price added to its HP job.
+        [Fact]
+        public void DeliveredSheetsAreChargedOneByOne()
+        {
+            hp.OkSession = hp.Session.Object;
+            lock (hp.Charges) hp.Charges.Clear();
+            IHpJob print = hp.NewHpJob("print-sheets", HpJobType.PRINT);
+            hp.NewHpJob("scan-sheets", HpJobType.SCAN_4_MAIL);
+            Func<int, bool> charged = n => Within(10, () => { lock (hp.Charges) return hp.Charges.Count == n; });
+
+            hp.Driver.PrintedSheetsDelivered("print-sheets", new PrintedSheet { frontImpressionClassification = ImpressionClassification.Color, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex });
+            Assert.True(charged(1));
+            hp.Driver.PrintedSheetsDelivered("print-sheets", new PrintedSheet { frontImpressionClassification = ImpressionClassification.Monochrome, mediaSizeId = MediaSizeId.ISO_A3_297x420mm, plex = Plex.Simplex });
+            Assert.True(charged(2));
+            hp.Driver.ScannedSheetsDelivered("scan-sheets", new ScannedSheet { mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex });
+            Assert.True(charged(3));
+
+            lock (hp.Charges)
+                Assert.Equal(new[] { Tuple.Create(40, HpJobType.PRINT), Tuple.Create(20, HpJobType.PRINT), Tuple.Create(3, HpJobType.SCAN_4_MAIL) }, hp.Charges);
+            Assert.Equal(60, print.Price);
+        }
+
         // Statistics: a finished print job reported by the device is booked as a print record of
         // the signed-in user, its pages priced from the device's price table.
         [Fact]

@@ -134,6 +134,8 @@ namespace Hp.Tests
         internal readonly List<Tuple<RecordData, RecordType>> Records = new List<Tuple<RecordData, RecordType>>();
         /// <summary>The HP jobs of the session, by the device's job id.</summary>
         internal readonly Dictionary<string, IHpJob> HpJobs = new Dictionary<string, IHpJob>();
+        /// <summary>The amounts charged to the session's balance, with the job type.</summary>
+        internal readonly List<Tuple<int, HpJobType>> Charges = new List<Tuple<int, HpJobType>>();
         /// <summary>HP sessions deleted so far.</summary>
         internal int DeletedSessions;
         private bool installed;
@@ -184,6 +186,7 @@ namespace Hp.Tests
                 .On("FindSessionById", a => OkSession)
                 .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null)
                 .On("Refresh", a => a[0])
+                .On("ReduceBudgetAndBalance", a => { lock (Charges) Charges.Add(Tuple.Create((int)a[3], (HpJobType)a[4])); return null; })
                 .On("DeleteHpSession", a => { if (a[0] == OkSession) OkSession = null; DeletedSessions++; return null; });
             var permissions = new Fake<IPermissionFactory>()
                 .On("HasGroup", a => false)
