@@ -6,6 +6,7 @@ using OXPd.Domain.Media;
 using OXPd.Domain.Statistics;
 using OXPd.Service.AuthenticationAgent;
 using OXPd.Service.QuotaAgent;
+using OXPd.Service.Scan;
 using quaravan.Core.App;
 using quaravan.Core.Auth;
 using quaravan.Core.Hp;
@@ -136,6 +137,29 @@ namespace Hp.Tests
             Assert.True(Within(10, () => { lock (device.Lock) return device.AuthenticationContextId != null; }));
         }
 
+        // A card swiped while its user is signed in signs the user out; an unknown card, with
+        // card self-assignment on, opens the panel's self-assignment page for that card.
+        [Fact]
+        public void SwipedCardSignsOutItsUserAndAnUnknownCardOpensSelfAssignment()
+        {
+            DeviceState device = hp.Device.State;
+            string reader = hp.Driver.ConnectCardReader(2520, 1040);
+            Assert.True(Within(10, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
+            hp.OkSession = hp.Session.Object;
+            lock (hp.HpJobs) hp.HpJobs.Clear();
+            int deleted = hp.DeletedSessions;
+
+            hp.Driver.SwipeCard(reader, HpFixture.Card);
+            Assert.True(Within(10, () => hp.DeletedSessions == deleted + 1));
+
+            hp.OkSession = null;
+            hp.Hp.LoginMethodCard = true;
+            hp.DeviceRecord.Set("CardAssign", true);
+            hp.Driver.SwipeCard(reader, "12345678");
+            Assert.True(Within(10, () => { lock (device.Lock) return device.UiContexts.Values.Any(p => p.EndsWith("/?page=card_self_assignment&card_id=12345678")); }));
+            Assert.Equal(HpPage.CARD_SELF_ASSIGNMENT, hp.Hp.LastPage);
+        }
+
         // Copy and scan at the panel: the job the product starts on the device reports its end to
         // 003's copy or scan callback, which marks the session's HP job printed.
         [Fact]
@@ -150,6 +174,22 @@ namespace Hp.Tests
             lock (hp.HpJobs) scan = Assert.Single(hp.HpJobs.Values, j => j.Type == HpJobType.SCAN_4_MAIL);
             Assert.True(Within(10, () => copy.Status == HpJobStatus.Printed));
             Assert.True(Within(10, () => scan.Status == HpJobStatus.Printed));
+        }
+
+        // A scan cancelled at the device: the device's event marks its HP job cancelled, and the
+        // job is removed after the configured wait.
+        [Fact]
+        public void CancelledScanJobIsRemovedAfterTheWait()
+        {
+            hp.OkSession = hp.Session.Object;
+            Config.HpScanCanceledWaitDeleteHpJob = 300;
+            IHpJob scan = hp.NewHpJob("scan-cancelled", HpJobType.SCAN_4_NET);
+            var cancelled = new ScanJobEventData { jobId = "scan-cancelled", serverContextId = HpFixture.Ip, status = new ScanJobStatus { resultCode = ResultCode.CANCEL } };
+
+            HpDevice.Call<IScanServiceCallback>("http://127.0.0.1:" + Config.HpServicePort + "/Scan/ScanServiceCallback.svc", c => c.ScanJobEvent(cancelled));
+
+            Assert.True(Within(10, () => scan.Status == HpJobStatus.Cancelled));
+            Assert.True(Within(10, () => { lock (hp.HpJobs) return !hp.HpJobs.ContainsKey("scan-cancelled"); }));
         }
 
         // Authorization: the device's permissions are read back from the device and each one the

@@ -200,6 +200,7 @@ namespace Hp.Tests
                 .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; })
                 .On("FindBySession", a => { lock (HpJobs) return HpJobs.Values.ToList(); })
                 .On("GetNotCancelledJobs", a => { lock (HpJobs) return HpJobs.Values.Where(j => j.Status != HpJobStatus.Cancelled).ToList(); })
+                .On("RemoveHpJob", a => { lock (HpJobs) return HpJobs.Remove(HpJobs.First(j => j.Value == a[0]).Key); })
                 .On("RemoveAllHpJobs", a => { lock (HpJobs) HpJobs.Clear(); return 0L; });
             var priceTables = new Fake<IPriceTableFactory>().On("GetForDeviceOrDefault", a => PriceTable.Object);
             DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
