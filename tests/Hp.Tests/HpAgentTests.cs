@@ -31,7 +31,8 @@ namespace Hp.Tests
 
         // 001's auto-configuration registers the product's agents on the device: authentication,
         // authorization, statistics pointing at 003's services with the device's address as
-        // context, the card readers it owns; and reads the device's identity and permissions.
+        // context, the card readers it owns, the Print/Copy/Scan buttons opening the product's
+        // panel pages; and reads the device's identity and permissions.
         [Fact]
         public void AutoConfigurationRegistersTheAgentsOnTheDevice()
         {
@@ -49,6 +50,9 @@ namespace Hp.Tests
                 Assert.Equal(services + "/StatisticsAgent/StatisticsAgentService.svc", statistics.statisticsAgent.uri);
                 Assert.NotEmpty(device.OwnedAccessories);
                 Assert.All(device.OwnedAccessories, a => Assert.Equal(services + "/Accessories/AccessoriesServiceCallback.svc", a.callback.uri));
+                Assert.Equal(new[] { hp.Hp.TopLevelButtonPrintId, hp.Hp.TopLevelButtonCopyId, hp.Hp.TopLevelButtonScanId }, device.TopLevelButtons.Select(b => b.id).ToArray());
+                Assert.Equal(new[] { "printjobs", "copy", "scan" }, device.TopLevelButtons.Select(b => b.browserTarget.webApplication.uri.Split('=').Last()).ToArray());
+                Assert.All(device.TopLevelButtons, b => Assert.NotEmpty(b.icon));
             }
             Assert.True(hp.Hp.IsConfigured);
             Assert.Equal(device.SerialNumber, hp.DeviceRecord.Object.SerialNumber);

@@ -149,10 +149,6 @@ namespace Hp.Tests
             Config.HpUsePing = false;
             Config.HpConnectionTimeout = 10;
             Config.HpResponseTimeout = 20;
-            // The panel buttons need the panel's icon (etc/hp/images), which is not in the tree.
-            Config.HpAutoConfigInstallPrint = false;
-            Config.HpAutoConfigInstallCopy = false;
-            Config.HpAutoConfigInstallScan = false;
             // The stand-in keeps no job records to drop: the sign-out does not wait for it.
             Config.HpStopJobTimeout = 0;
 
