@@ -84,8 +84,9 @@ namespace Hp.Tests
         }
 
         // Sign-out at the panel: the agent logs the session out. The user pays by balance, so the
-        // copy job still running is cancelled on the device; the device's sign-in is released and
-        // its user session ended; the session is deleted with its HP jobs.
+        // copy job and the print job still running are cancelled on the device (the print job over
+        // IPP); the device's sign-in is released and its user session ended; the session is
+        // deleted with its HP jobs.
         [Fact]
         public void SignOutEndsTheSessionOnTheDevice()
         {
@@ -95,6 +96,15 @@ namespace Hp.Tests
             hp.Driver.SignIn();
             lock (hp.HpJobs) hp.HpJobs.Clear();
             hp.NewHpJob("copy-running", HpJobType.COPY).Status = HpJobStatus.Printing;
+            var printJob = new OXPd.Helpers.IppRequest();
+            printJob.SetOperationId(OXPd.Helpers.IppConstants.IppOperation.IPP_PRINT_JOB);
+            printJob.Data = new byte[] { 0x25, 0x50, 0x44, 0x46 };
+            hp.Device.Ipp.Answer(printJob.ToArray());
+            var printing = hp.Device.Ipp.Jobs.Last();
+            printing.State = OXPd.Helpers.IppConstants.IppJobState.IPP_JOB_PROCESSING;
+            IHpJob print = hp.NewHpJob("print-running", HpJobType.PRINT);
+            print.Status = HpJobStatus.Printing;
+            print.HpPrintJobId = printing.Id;
             int ended, deleted = hp.DeletedSessions;
             lock (device.Lock)
             {
@@ -110,6 +120,7 @@ namespace Hp.Tests
             lock (device.Lock)
             {
                 Assert.Equal(OXPd.Service.Copy.JobResultCode.Canceled, device.CopyJobs["copy-running"].resultCode);
+                Assert.Equal(OXPd.Helpers.IppConstants.IppJobState.IPP_JOB_CANCELED, printing.State);
                 Assert.Null(device.AuthenticationContextId);
                 Assert.True(device.EndedUserSessions > ended);
             }

@@ -151,6 +151,8 @@ namespace Hp.Tests
             Config.HpResponseTimeout = 20;
             // The stand-in keeps no job records to drop: the sign-out does not wait for it.
             Config.HpStopJobTimeout = 0;
+            // The stand-in's IPP certificate is self-signed: it stands for a device certificate this machine trusts.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
 
             OID deviceOid = new TestOid("device-1");
             OID userOid = new TestOid("user-1");
