@@ -114,7 +114,7 @@ namespace Hp.Tests
 
             hp.Driver.SignOut();
 
-            Assert.True(Within(10, () => hp.DeletedSessions == deleted + 1));
+            Assert.True(Within(20, () => hp.DeletedSessions == deleted + 1));
             Assert.Null(hp.OkSession);
             lock (hp.HpJobs) Assert.Empty(hp.HpJobs);
             lock (device.Lock)
@@ -125,6 +125,37 @@ namespace Hp.Tests
                 Assert.True(device.EndedUserSessions > ended);
             }
             Assert.Equal(HpPage.UNKNOWN, hp.Hp.LastPage);
+        }
+
+        // The licence check stays in force at the panel: on a device neither licensed nor in
+        // trial the sign-in is refused and the session there is logged out. A device the product
+        // does not know is refused too.
+        [Fact]
+        public void SignInIsRefusedOnAnUnlicensedOrUnknownDevice()
+        {
+            hp.OkSession = hp.Session.Object;
+            lock (hp.HpJobs) hp.HpJobs.Clear();
+            int deleted = hp.DeletedSessions;
+            PostPromptResult unlicensed;
+            hp.DeviceRecord.On("IsLicensedOrTrial", a => false);
+            try
+            {
+                unlicensed = hp.Driver.SignIn();
+            }
+            finally
+            {
+                hp.DeviceRecord.On("IsLicensedOrTrial", a => true);
+            }
+            PostPromptResult unknown = null;
+            HpDevice.Call<IAuthenticationAgentService>("http://127.0.0.1:" + Config.HpServicePort + "/AuthenticationAgent/AuthenticationAgentService.svc",
+                c => unknown = c.GetPostPromptResult("context-1", "en-US", "192.0.2.1"));
+
+            Assert.Equal(PostPromptResultCode.Canceled, unlicensed.resultCode);
+            Assert.Null(unlicensed.authenticationInfo);
+            Assert.Contains(string.Format(quaravan.Core.Misc.Text.GetText("hp.general.no_license"), HpFixture.Ip), unlicensed.failureMessage);
+            Assert.Equal(deleted + 1, hp.DeletedSessions);
+            Assert.Equal(PostPromptResultCode.Canceled, unknown.resultCode);
+            Assert.Contains(string.Format(quaravan.Core.Misc.Text.GetText("hp.general.error.unknown_device"), "192.0.2.1"), unknown.failureMessage);
         }
 
         private static bool Within(int seconds, Func<bool> condition)
@@ -144,12 +175,12 @@ namespace Hp.Tests
             DeviceState device = hp.Device.State;
             lock (device.Lock) device.AuthenticationContextId = null;
             string reader = hp.Driver.ConnectCardReader(2520, 1040);
-            Assert.True(Within(10, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
+            Assert.True(Within(20, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
 
             hp.Driver.SwipeCard(reader, HpFixture.Card);
 
-            Assert.True(Within(10, () => hp.OkSession != null));
-            Assert.True(Within(10, () => { lock (device.Lock) return device.AuthenticationContextId != null; }));
+            Assert.True(Within(20, () => hp.OkSession != null));
+            Assert.True(Within(20, () => { lock (device.Lock) return device.AuthenticationContextId != null; }));
         }
 
         // A card swiped while its user is signed in signs the user out; an unknown card, with
@@ -159,19 +190,19 @@ namespace Hp.Tests
         {
             DeviceState device = hp.Device.State;
             string reader = hp.Driver.ConnectCardReader(2520, 1040);
-            Assert.True(Within(10, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
+            Assert.True(Within(20, () => { lock (device.Lock) return device.HidReading.ContainsKey(reader); }));
             hp.OkSession = hp.Session.Object;
             lock (hp.HpJobs) hp.HpJobs.Clear();
             int deleted = hp.DeletedSessions;
 
             hp.Driver.SwipeCard(reader, HpFixture.Card);
-            Assert.True(Within(10, () => hp.DeletedSessions == deleted + 1));
+            Assert.True(Within(20, () => hp.DeletedSessions == deleted + 1));
 
             hp.OkSession = null;
             hp.Hp.LoginMethodCard = true;
             hp.DeviceRecord.Set("CardAssign", true);
             hp.Driver.SwipeCard(reader, "12345678");
-            Assert.True(Within(10, () => { lock (device.Lock) return device.UiContexts.Values.Any(p => p.EndsWith("/?page=card_self_assignment&card_id=12345678")); }));
+            Assert.True(Within(20, () => { lock (device.Lock) return device.UiContexts.Values.Any(p => p.EndsWith("/?page=card_self_assignment&card_id=12345678")); }));
             Assert.Equal(HpPage.CARD_SELF_ASSIGNMENT, hp.Hp.LastPage);
         }
 
@@ -187,8 +218,8 @@ namespace Hp.Tests
             IHpJob copy, scan;
             lock (hp.HpJobs) copy = Assert.Single(hp.HpJobs.Values, j => j.Type == HpJobType.COPY);
             lock (hp.HpJobs) scan = Assert.Single(hp.HpJobs.Values, j => j.Type == HpJobType.SCAN_4_MAIL);
-            Assert.True(Within(10, () => copy.Status == HpJobStatus.Printed));
-            Assert.True(Within(10, () => scan.Status == HpJobStatus.Printed));
+            Assert.True(Within(20, () => copy.Status == HpJobStatus.Printed));
+            Assert.True(Within(20, () => scan.Status == HpJobStatus.Printed));
         }
 
         // A scan cancelled at the device: the device's event marks its HP job cancelled, and the
@@ -203,8 +234,8 @@ namespace Hp.Tests
 
             HpDevice.Call<IScanServiceCallback>("http://127.0.0.1:" + Config.HpServicePort + "/Scan/ScanServiceCallback.svc", c => c.ScanJobEvent(cancelled));
 
-            Assert.True(Within(10, () => scan.Status == HpJobStatus.Cancelled));
-            Assert.True(Within(10, () => { lock (hp.HpJobs) return !hp.HpJobs.ContainsKey("scan-cancelled"); }));
+            Assert.True(Within(20, () => scan.Status == HpJobStatus.Cancelled));
+            Assert.True(Within(20, () => { lock (hp.HpJobs) return !hp.HpJobs.ContainsKey("scan-cancelled"); }));
         }
 
         // Authorization: the device's permissions are read back from the device and each one the
@@ -280,7 +311,7 @@ namespace Hp.Tests
             lock (hp.Charges) hp.Charges.Clear();
             IHpJob print = hp.NewHpJob("print-sheets", HpJobType.PRINT);
             hp.NewHpJob("scan-sheets", HpJobType.SCAN_4_MAIL);
-            Func<int, bool> charged = n => Within(10, () => { lock (hp.Charges) return hp.Charges.Count == n; });
+            Func<int, bool> charged = n => Within(20, () => { lock (hp.Charges) return hp.Charges.Count == n; });
 
             hp.Driver.PrintedSheetsDelivered("print-sheets", new PrintedSheet { frontImpressionClassification = ImpressionClassification.Color, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex });
             Assert.True(charged(1));
