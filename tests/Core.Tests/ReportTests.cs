@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using iTextSharp.text.pdf;
+using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.Report;
 using quaravan.ToolBox.Misc;
@@ -49,6 +50,59 @@ namespace Core.Tests
             // Rows in name order; anna: 2 records, 5 pages, 2 colour, 3 mono (the scan has no pages).
             Assert.Equal("\"anna\";\"2\";\"5\";\"2\";\"3\";", lines[1]);
             Assert.Equal("\"bob\";\"1\";\"4\";\"0\";\"4\";", lines[2]);
+        }
+
+        [Fact]
+        public void TheDefaultColumnsOfADetailedReportShowTheUploadSizeOnlyInTheOperationsEdition()
+        {
+            var (_, records, _) = SummaryByUser();
+            records[1].UploadJobSize = 4096;
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("Detailed", true).Set("GroupByFirst", ReportField.Unused)
+                .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
+            CSProduct product = Application.CSProduct;
+            try
+            {
+                Application.CSProduct = CSProduct.Operations;
+                List<ReportField> fields = ReportUtils.GetDefaultReportFields(report);
+                FileInfo file = new CsvReport(report, records, ReportField.LoginName, false).CreateFile("Usage", "all time", fields, false);
+                string[] anna = File.ReadAllLines(file.FullName, Encoding.UTF8).Where(l => l.Contains("\"anna\"")).ToArray();
+                Assert.Equal(2, anna.Length);
+                Assert.Contains(anna, l => l.Contains("\"4096\""));
+
+                Application.CSProduct = CSProduct.MOPS;
+                Assert.DoesNotContain(ReportField.UploadJobSize, ReportUtils.GetDefaultReportFields(report));
+            }
+            finally
+            {
+                Application.CSProduct = product;
+            }
+        }
+
+        [Fact]
+        public void AGeneratedReportShowsEncryptedUserNamesOnlyToTheHolderOfTheRecordPassword()
+        {
+            TestConfigFactory config = TestConfigFactory.Register();
+            config.Values["CsvReportDelimiterSymbol"] = ";";
+            config.Values["EncrpytRecordPassword1"] = "ab";
+            config.Values["EncrpytRecordPassword2"] = "cd";
+            ReportBase.ReportSubDirectory = Path.Combine(Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
+            Func<IRecord> stored = () =>
+            {
+                var copy = new Fake<IRecord>().Set("Prints", new List<IRecordPrint>());
+                copy.On("SetWithoutWriteToDbUserName", a => { copy.Set("UserName", a[0]); return null; });
+                return new Fake<IRecord>().Set("UserName", Common.CryptMarker + new Crypter().Encrypt("anna")).Set("UserFullname", "").Set("UserPrincipalName", "")
+                    .Set("UserEmail", "").Set("UserPin", "").Set("DocumentName", "").Set("Prints", new List<IRecordPrint>()).On("Copy", a => copy.Object).Object;
+            };
+            SchedulerTests.Register(("recordFactory", new Fake<IRecordFactory>().On("GetRecordsForReport", a => new List<IRecord> { stored() }).Object),
+                ("userFactory", new Fake<IUserFactory>().On("GetAllOids", a => new List<OID>()).Object));
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("GroupByFirst", ReportField.LoginName)
+                .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
+            var filter = new ReportFilter { ReportFields = new List<ReportField> { ReportField.LoginName, ReportField.JobsCount } };
+            Func<string, string> row = password => File.ReadAllLines(new LocalReportGenerator(report, ReportFileType.Csv)
+                .Generate("created", ReportSortDirection.Asc, filter, password, false).FullName, Encoding.UTF8)[1];
+
+            Assert.Equal("\"anna\";\"1\";", row("abcd"));
+            Assert.Equal("\"Encrypted\";\"1\";", row("wrong"));
         }
 
         [Fact]
