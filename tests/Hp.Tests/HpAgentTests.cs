@@ -158,6 +158,34 @@ namespace Hp.Tests
             Assert.Contains(string.Format(quaravan.Core.Misc.Text.GetText("hp.general.error.unknown_device"), "192.0.2.1"), unknown.failureMessage);
         }
 
+        // A user paying by balance with nothing left is not signed in on the device: the panel is
+        // sent to the product's message page telling so.
+        [Fact]
+        public void UserWithoutBalanceIsShownTheMessageAndNotSignedIn()
+        {
+            DeviceState device = hp.Device.State;
+            hp.OkSession = null;
+            hp.Hp.LastPage = HpPage.UNKNOWN;
+            hp.Session.Set("BudgetTotal", 0);
+            lock (device.Lock) device.AuthenticationContextId = null;
+
+            try
+            {
+                HpLoginLogout.LoginEmbedded(hp.DeviceRecord.Object, hp.User.Object, true, HpLoginCaller.AjaxLogin);
+            }
+            finally
+            {
+                hp.Session.Set("BudgetTotal", 1234);
+            }
+
+            lock (device.Lock)
+            {
+                Assert.Null(device.AuthenticationContextId);
+                Assert.Contains("/?page=message&context=user_has_no_balance&message_type=INFO", device.UiContexts[device.CurrentUiContextId]);
+            }
+            Assert.Equal(HpPage.MESSAGE, hp.Hp.LastPage);
+        }
+
         private static bool Within(int seconds, Func<bool> condition)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(100))
@@ -308,6 +336,7 @@ namespace Hp.Tests
         public void DeliveredSheetsAreChargedOneByOne()
         {
             hp.OkSession = hp.Session.Object;
+            hp.Session.Set("BudgetTotal", 1234);
             lock (hp.Charges) hp.Charges.Clear();
             IHpJob print = hp.NewHpJob("print-sheets", HpJobType.PRINT);
             hp.NewHpJob("scan-sheets", HpJobType.SCAN_4_MAIL);
