@@ -59,6 +59,37 @@ namespace Hp.Tests
             Assert.Equal(DeviceState.Permissions.Length, hp.Hp.Permissions.Count(p => DeviceState.Permissions.Any(d => d[0] == p.Guid)));
         }
 
+        // Deleting an HP device from the product uninstalls the product from it first: its
+        // sign-in and statistics agents, its authorization and quota settings and its panel
+        // buttons leave the device; then the device's sessions, permissions and record are
+        // deleted. (The device is installed again for the other tests.)
+        [Fact]
+        public void DeletingTheDeviceUninstallsTheProductFromIt()
+        {
+            DeviceState device = hp.Device.State;
+            hp.OkSession = hp.Session.Object;
+            hp.Deleted.Clear();
+            try
+            {
+                Remover.DeleteHpDevice("admin", hp.DeviceRecord.Object);
+
+                lock (device.Lock)
+                {
+                    Assert.Empty(device.AuthenticationAgents);
+                    Assert.Empty(device.StatisticsAgents);
+                    Assert.Empty(device.TopLevelButtons);
+                    Assert.Null(device.Authorization);
+                    Assert.Null(device.Quota);
+                }
+                Assert.False(hp.Hp.IsConfigured);
+                Assert.Equal(new[] { "session session-1", "permissions", "device" }, hp.Deleted);
+            }
+            finally
+            {
+                hp.Install(again: true);
+            }
+        }
+
         // Panel sign-in by PIN: the panel's PIN check signs the user in on the device (an HP
         // session, the device's sign-in prompt reserved); the device then asks the agent, which
         // answers the user's identity and language. A wrong PIN is refused and leaves no session,

@@ -136,6 +136,8 @@ namespace Hp.Tests
         internal readonly Dictionary<string, IHpJob> HpJobs = new Dictionary<string, IHpJob>();
         /// <summary>The amounts charged to the session's balance, with the job type.</summary>
         internal readonly List<Tuple<int, HpJobType>> Charges = new List<Tuple<int, HpJobType>>();
+        /// <summary>What the removal of the device deleted from the database, in order.</summary>
+        internal readonly List<string> Deleted = new List<string>();
         /// <summary>HP sessions deleted so far.</summary>
         internal int DeletedSessions;
         private bool installed;
@@ -171,7 +173,8 @@ namespace Hp.Tests
 
             var devices = new Fake<IDeviceFactory>()
                 .On("FindByOID", a => deviceOid.Equals(a[0]) ? DeviceRecord.Object : null)
-                .On("FindByIpOrResolvedIp", a => (string)a[0] == Ip ? DeviceRecord.Object : null);
+                .On("FindByIpOrResolvedIp", a => (string)a[0] == Ip ? DeviceRecord.Object : null)
+                .On("Delete", a => { Deleted.Add("device"); return 1L; });
             var users = new Fake<IUserFactory>()
                 .On("FindByOID", a => userOid.Equals(a[0]) ? User.Object : null)
                 .On("FindByNameOrAlias", a => (string)a[0] == "alice" ? User.Object : null)
@@ -184,10 +187,13 @@ namespace Hp.Tests
                 .On("FindSessionById", a => OkSession)
                 .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null)
                 .On("Refresh", a => a[0])
+                .On("GetSessionsForDevice", a => OkSession == null ? new List<IEbxSession>() : new List<IEbxSession> { OkSession })
+                .On("Delete", a => { Deleted.Add("session " + a[0]); return 1L; })
                 .On("ReduceBudgetAndBalance", a => { lock (Charges) Charges.Add(Tuple.Create((int)a[3], (HpJobType)a[4])); return null; })
                 .On("DeleteHpSession", a => { if (a[0] == OkSession) OkSession = null; DeletedSessions++; return null; });
             var permissions = new Fake<IPermissionFactory>()
                 .On("HasGroup", a => false)
+                .On("DeleteAllForHp", a => { Deleted.Add("permissions"); return 0L; })
                 .On("CheckUserHpPermission", a => GrantedKeys.Contains((string)a[3]) ? PermissionCheckerResult.OK : PermissionCheckerResult.NoUserPerm);
             var records = new Fake<IRecordFactory>()
                 .On("Create", a => { lock (Records) Records.Add(Tuple.Create((RecordData)a[1], (RecordType)a[2])); return new Fake<IRecord>().Object; });
@@ -235,11 +241,11 @@ namespace Hp.Tests
         }
 
         /// <summary>001's auto-configuration of the device, once for the tests that need the agents registered.</summary>
-        public void Install()
+        public void Install(bool again = false)
         {
             lock (this)
             {
-                if (installed) return;
+                if (installed && !again) return;
                 new quaravan.Core.Hp.HpConnector(DeviceRecord.Object).Install();
                 // The quota agent is registered apart, when quota is switched on for the device.
                 new quaravan.Core.Hp.HpConnector(DeviceRecord.Object).QuotaRegisterAgent();
