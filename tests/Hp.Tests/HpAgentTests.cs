@@ -334,6 +334,33 @@ namespace Hp.Tests
             Assert.Equal(20, limits.jobProcessingLimits.impressionCosts.impressionCostsByMediaSizes[0].monoSimplexImpressionCost);
         }
 
+        // Statistics of a copy and of a scan: the copy (a print from the scanner) is booked as a
+        // copy record priced from the copy prices, the scan to e-mail as a scan record priced per
+        // scanned sheet; the copy's HP job is removed once booked.
+        [Fact]
+        public void CopyAndScanStatisticsAreBookedAsTheirRecords()
+        {
+            hp.OkSession = hp.Session.Object;
+            hp.Driver.SignIn();
+            lock (hp.Records) hp.Records.Clear();
+            hp.NewHpJob("copy-done", HpJobType.COPY);
+            var sheets = new[] { new PrintedSheetSet { count = 2, frontImpressionClassification = ImpressionClassification.Color, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex } };
+
+            hp.Driver.EndJob("copy-done", hp.Driver.Statistics(JobCategory.Print, JobDataSource.Scanner, "copy", sheets, 0, JobDestination.PrintEngine));
+            hp.Driver.EndJob("scan-done", hp.Driver.Statistics(JobCategory.DigitalSend, JobDataSource.Scanner, "scan", null, 4, JobDestination.Email));
+
+            RecordData copy, scan;
+            lock (hp.Records)
+            {
+                copy = Assert.Single(hp.Records, r => r.Item2 == RecordType.Copy).Item1;
+                scan = Assert.Single(hp.Records, r => r.Item2 == RecordType.Scan).Item1;
+            }
+            Assert.Equal(2 * 45, copy.Cost);
+            Assert.Equal(4, scan.ScanPages);
+            Assert.Equal(4 * 3, scan.Cost);
+            lock (hp.HpJobs) Assert.False(hp.HpJobs.ContainsKey("copy-done"));
+        }
+
         // Quota at a job's edges: a job is stopped while the balance is below the device's overrun
         // limit; a finished job is answered with the balance text.
         [Fact]

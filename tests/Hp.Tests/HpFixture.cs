@@ -165,7 +165,7 @@ namespace Hp.Tests
             var projects = new Fake<IProjectSettings>();
             var ewb = new Fake<IUserEwbSettings>();
             User.Set("Oid", userOid).Set("Name", "alice").Set("Fullname", "Alice Example").Set("Language", Languages.English)
-                .Set("AccountingType", UserAccType.Balance).Set("ReducingBalanceType", ReduceBalanceType.None).Set("Login", login.Object).Set("Balance", balance.Object).Set("IsActivated", true).Set("ProjectSettings", projects.Object).Set("Ewb", ewb.Object);
+                .Set("AccountingType", UserAccType.Balance).Set("ReducingBalanceType", ReduceBalanceType.None).Set("Login", login.Object).Set("Balance", balance.Object).Set("IsActivated", true).Set("ProjectSettings", projects.Object).Set("Ewb", ewb.Object).Set("Quota", new Fake<IQuota>().Object);
             Session.Set("Oid", new TestOid("session-1")).Set("UserId", userOid).Set("DeviceId", deviceOid).Set("Status", EbxSessionStatus.OK)
                 .Set("HpSession", new Fake<IHpSession>().Object).Set("BudgetTotal", 1234);
             PriceTable.Set("PrintA4", 10).Set("PrintA4Color", 40).Set("PrintA3", 20).Set("PrintA3Color", 80)
