@@ -8,6 +8,7 @@ using quaravan.Core.DB;
 using quaravan.Core.DB.Device;
 using quaravan.Core.DB.HpJob;
 using quaravan.Core.DB.EbxSession;
+using quaravan.Core.DB.Terminal;
 using quaravan.Core.DB.NestedBson;
 using quaravan.Core.DB.Stat;
 using quaravan.Core.DB.PriceTable;
@@ -133,6 +134,12 @@ namespace Hp.Tests
         internal readonly List<Tuple<RecordData, RecordType>> Records = new List<Tuple<RecordData, RecordType>>();
         /// <summary>The HP jobs of the session, by the device's job id.</summary>
         internal readonly Dictionary<string, IHpJob> HpJobs = new Dictionary<string, IHpJob>();
+        /// <summary>The amounts charged to the session's balance, with the job type.</summary>
+        internal readonly List<Tuple<int, HpJobType>> Charges = new List<Tuple<int, HpJobType>>();
+        /// <summary>What the removal of the device deleted from the database, in order.</summary>
+        internal readonly List<string> Deleted = new List<string>();
+        /// <summary>HP sessions deleted so far.</summary>
+        internal int DeletedSessions;
         private bool installed;
 
         public HpFixture()
@@ -144,10 +151,10 @@ namespace Hp.Tests
             Config.HpUsePing = false;
             Config.HpConnectionTimeout = 10;
             Config.HpResponseTimeout = 20;
-            // The panel buttons need the panel's icon (etc/hp/images), which is not in the tree.
-            Config.HpAutoConfigInstallPrint = false;
-            Config.HpAutoConfigInstallCopy = false;
-            Config.HpAutoConfigInstallScan = false;
+            // The stand-in keeps no job records to drop: the sign-out does not wait for it.
+            Config.HpStopJobTimeout = 0;
+            // The stand-in's IPP certificate is self-signed: it stands for a device certificate this machine trusts.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
 
             OID deviceOid = new TestOid("device-1");
             OID userOid = new TestOid("user-1");
@@ -158,7 +165,7 @@ namespace Hp.Tests
             var projects = new Fake<IProjectSettings>();
             var ewb = new Fake<IUserEwbSettings>();
             User.Set("Oid", userOid).Set("Name", "alice").Set("Fullname", "Alice Example").Set("Language", Languages.English)
-                .Set("AccountingType", UserAccType.Balance).Set("ReducingBalanceType", ReduceBalanceType.None).Set("Login", login.Object).Set("Balance", balance.Object).Set("IsActivated", true).Set("ProjectSettings", projects.Object).Set("Ewb", ewb.Object);
+                .Set("AccountingType", UserAccType.Balance).Set("ReducingBalanceType", ReduceBalanceType.None).Set("Login", login.Object).Set("Balance", balance.Object).Set("IsActivated", true).Set("ProjectSettings", projects.Object).Set("Ewb", ewb.Object).Set("Quota", new Fake<IQuota>().Object);
             Session.Set("Oid", new TestOid("session-1")).Set("UserId", userOid).Set("DeviceId", deviceOid).Set("Status", EbxSessionStatus.OK)
                 .Set("HpSession", new Fake<IHpSession>().Object).Set("BudgetTotal", 1234);
             PriceTable.Set("PrintA4", 10).Set("PrintA4Color", 40).Set("PrintA3", 20).Set("PrintA3Color", 80)
@@ -166,7 +173,8 @@ namespace Hp.Tests
 
             var devices = new Fake<IDeviceFactory>()
                 .On("FindByOID", a => deviceOid.Equals(a[0]) ? DeviceRecord.Object : null)
-                .On("FindByIpOrResolvedIp", a => (string)a[0] == Ip ? DeviceRecord.Object : null);
+                .On("FindByIpOrResolvedIp", a => (string)a[0] == Ip ? DeviceRecord.Object : null)
+                .On("Delete", a => { Deleted.Add("device"); return 1L; });
             var users = new Fake<IUserFactory>()
                 .On("FindByOID", a => userOid.Equals(a[0]) ? User.Object : null)
                 .On("FindByNameOrAlias", a => (string)a[0] == "alice" ? User.Object : null)
@@ -177,9 +185,15 @@ namespace Hp.Tests
                 .On("GetSessionsForUser", a => OkSession == null ? new List<IEbxSession>() : new List<IEbxSession> { OkSession })
                 .On("CreateHpSingletonSession", a => OkSession = Session.Object)
                 .On("FindSessionById", a => OkSession)
-                .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null);
+                .On("FindSession", a => (EbxSessionStatus)a[1] == EbxSessionStatus.OK ? OkSession : null)
+                .On("Refresh", a => a[0])
+                .On("GetSessionsForDevice", a => OkSession == null ? new List<IEbxSession>() : new List<IEbxSession> { OkSession })
+                .On("Delete", a => { Deleted.Add("session " + a[0]); return 1L; })
+                .On("ReduceBudgetAndBalance", a => { lock (Charges) Charges.Add(Tuple.Create((int)a[3], (HpJobType)a[4])); return null; })
+                .On("DeleteHpSession", a => { if (a[0] == OkSession) OkSession = null; DeletedSessions++; return null; });
             var permissions = new Fake<IPermissionFactory>()
                 .On("HasGroup", a => false)
+                .On("DeleteAllForHp", a => { Deleted.Add("permissions"); return 0L; })
                 .On("CheckUserHpPermission", a => GrantedKeys.Contains((string)a[3]) ? PermissionCheckerResult.OK : PermissionCheckerResult.NoUserPerm);
             var records = new Fake<IRecordFactory>()
                 .On("Create", a => { lock (Records) Records.Add(Tuple.Create((RecordData)a[1], (RecordType)a[2])); return new Fake<IRecord>().Object; });
@@ -187,12 +201,16 @@ namespace Hp.Tests
                 .On("CreateCopy", a => NewHpJob((string)a[1], HpJobType.COPY))
                 .On("CreateScan4Mail", a => NewHpJob((string)a[1], HpJobType.SCAN_4_MAIL))
                 .On("CreateScan4Net", a => NewHpJob((string)a[1], HpJobType.SCAN_4_NET))
-                .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; });
+                .On("GetHpJobByHpGuid", a => { IHpJob job; lock (HpJobs) HpJobs.TryGetValue((string)a[1], out job); return job; })
+                .On("FindBySession", a => { lock (HpJobs) return HpJobs.Values.ToList(); })
+                .On("GetNotCancelledJobs", a => { lock (HpJobs) return HpJobs.Values.Where(j => j.Status != HpJobStatus.Cancelled).ToList(); })
+                .On("RemoveHpJob", a => { lock (HpJobs) return HpJobs.Remove(HpJobs.First(j => j.Value == a[0]).Key); })
+                .On("RemoveAllHpJobs", a => { lock (HpJobs) HpJobs.Clear(); return 0L; });
             var priceTables = new Fake<IPriceTableFactory>().On("GetForDeviceOrDefault", a => PriceTable.Object);
             DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
                 new Fake<IDepartmentFactory>().Object, devices.Object, new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object, sessions.Object, null,
                 new Fake<IEventLogFactory>().Object, new Fake<IJobFactory>().Object, null, null, null, permissions.Object, null, null,
-                records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, null, null,
+                records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, new Fake<ISmartOneFactory>().Object, null,
                 new Fake<IStatFactory>().Object, priceTables.Object, null, null, null, null, null, hpJobs.Object, null);
 
             Device = new HpDevice(Ip, Config.HpOxpPort, HpDevice.FreePort(), HpDevice.FreePort());
@@ -202,7 +220,7 @@ namespace Hp.Tests
             Driver = new DeviceDriver(Device);
         }
 
-        private IHpJob NewHpJob(string hpGuid, HpJobType type)
+        internal IHpJob NewHpJob(string hpGuid, HpJobType type)
         {
             IHpJob job = new Fake<IHpJob>().Set("HpGuid", hpGuid).Set("Type", type).Object;
             lock (HpJobs) HpJobs[hpGuid] = job;
@@ -223,11 +241,11 @@ namespace Hp.Tests
         }
 
         /// <summary>001's auto-configuration of the device, once for the tests that need the agents registered.</summary>
-        public void Install()
+        public void Install(bool again = false)
         {
             lock (this)
             {
-                if (installed) return;
+                if (installed && !again) return;
                 new quaravan.Core.Hp.HpConnector(DeviceRecord.Object).Install();
                 // The quota agent is registered apart, when quota is switched on for the device.
                 new quaravan.Core.Hp.HpConnector(DeviceRecord.Object).QuotaRegisterAgent();
