@@ -242,5 +242,26 @@ namespace WebServer.Tests
             Ajax(admin, Management, "PermissionRemovePermissions", "oids", (string)granted["oid"]);
             Assert.Empty(Ajax(admin, Management, "PermissionGetRightList", "leftOid", device, "tabType", "Ebx")["users"]);
         }
+
+        /// <summary>A CSV file of users is uploaded (multipart, as a browser sends it: the boundary unquoted) and imported; the import's status ends "not running".</summary>
+        [Fact]
+        public void AUserCsvFileIsUploadedAndImported()
+        {
+            var admin = Admin();
+            var form = new System.Net.Http.MultipartFormDataContent("csv-upload-boundary");
+            form.Headers.Remove("Content-Type");
+            form.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=csv-upload-boundary");
+            form.Add(new System.Net.Http.StringContent("UserCsvImportUpload"), "\"query\"");
+            form.Add(new System.Net.Http.StringContent("users.csv"), "\"filename\"");
+            form.Add(new System.Net.Http.ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("ida;Ida Imported;ida-pass-1\r\njon;Jon Imported\r\n")), "\"file\"", "\"users.csv\"");
+            JObject uploaded = JObject.Parse(admin.PostAsync(Url(Management, "/ajax"), form).Result.Content.ReadAsStringAsync().Result);
+            Assert.False(string.IsNullOrEmpty((string)uploaded["uniqueFilePath"]), uploaded.ToString());
+
+            Assert.Empty(Ajax(admin, Management, "UserCsvImport", "separator", "Semicolon"));
+            var deadline = System.DateTime.Now.AddSeconds(10);
+            while ((string)Ajax(admin, Management, "UserCsvImportStatus")["running"] == "true" && System.DateTime.Now < deadline) { }
+            Assert.Contains("Ida Imported", Ajax(admin, Management, "UserGetAll", "pattern", "ida").ToString());
+            Assert.Contains("Jon Imported", Ajax(admin, Management, "UserGetAll", "pattern", "jon").ToString());
+        }
     }
 }
