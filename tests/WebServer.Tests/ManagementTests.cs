@@ -263,5 +263,17 @@ namespace WebServer.Tests
             Assert.Contains("Ida Imported", Ajax(admin, Management, "UserGetAll", "pattern", "ida").ToString());
             Assert.Contains("Jon Imported", Ajax(admin, Management, "UserGetAll", "pattern", "jon").ToString());
         }
+
+        /// <summary>An LDAP domain is stored only after its server answered: one that cannot be reached is refused.</summary>
+        [Fact]
+        public void AnLdapDomainWhoseServerCannotBeReachedIsRefusedAndNotStored()
+        {
+            var admin = Admin();
+            JObject refused = Ajax(admin, Management, "DomainDoAddLdapDomain", "name", "corp", "host", "127.0.0.1", "port", FreePort().ToString(), "ssl", "false", "admin", B64("cn=admin"), "pass", B64("secret"), "basisdn", "dc=corp");
+            Assert.Equal("error", (string)refused["msg_state"]);
+            Assert.NotEqual(quaravan.Core.Misc.Text.GetText("index.error.only.pro.version", quaravan.Core.App.Config.Language), (string)refused["msg_text"]);
+            Assert.Equal("empty data given", (string)Ajax(admin, Management, "DomainDoAddLdapDomain", "name", "corp", "host", "127.0.0.1", "port", "389")["msg_text"]);
+            Assert.DoesNotContain("corp", Ajax(admin, Management, "DomainGetAllDomains").ToString());
+        }
     }
 }
