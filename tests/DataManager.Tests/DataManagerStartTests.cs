@@ -7,17 +7,22 @@ using System.Text;
 using System.Threading;
 using quaravan.Core.App;
 using quaravan.DataBase.Mongo;
+using quaravan.Core.DB;
 using quaravan.DataBase.Mongo.DB;
+using quaravan.PmBridge.GetFromDM;
+using quaravan.PmBridge.GetFromDM.Data;
+using BridgeErrorCode = quaravan.PmBridge.Misc.BridgeErrorCode;
+using quaravan.ToolBox.Misc;
 using Xunit;
 
 namespace DataManager.Tests
 {
     /// <summary>
-    /// The DataManager program as it is started in the console: its database server (the MongoDB
-    /// stand-in) on a free loopback port, its ports set in the database beforehand, then
-    /// `DataManager.exe -noservice -mongodb=...` until the management console answers.
+    /// The DataManager program as it is started in the console (`DataManager.exe -noservice
+    /// -mongodb=...`) and as a service (mono-service), on its database server (the MongoDB
+    /// stand-in) on a free loopback port, with its ports set in the database beforehand.
     /// </summary>
-    public class DataManagerStartTests
+    public class DataManagerStartTests : IClassFixture<DataManagerStartTests.DatabaseFixture>
     {
         private static int FreePort()
         {
@@ -38,9 +43,9 @@ namespace DataManager.Tests
             throw new FileNotFoundException("out/bin/DataManager.exe not found above " + AppDomain.CurrentDomain.BaseDirectory);
         }
 
-        private static Process Run(string exe, string arguments, StringBuilder output)
+        private static Process Run(string exe, string arguments, StringBuilder output, string host = "mono")
         {
-            var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
+            var info = new ProcessStartInfo(host, (host == "mono" ? "" : arguments + " ") + "\"" + exe + "\" " + (host == "mono" ? arguments : ""))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -63,63 +68,156 @@ namespace DataManager.Tests
             {
                 if (!process.HasExited) process.Kill();
                 process.WaitForExit(10000);
+                process.Dispose();
             }
             catch (InvalidOperationException) { }
         }
 
-        [Fact]
-        public void ConsoleStartServesTheManagementConsole()
+        private static bool Listens(int port)
         {
-            string bin = BinDirectory();
-            string startConfigDir = Path.Combine(bin, "..", "start-config");
-            string startConfig = Path.Combine(startConfigDir, "StartConfig.txt");
-            string savedStartConfig = File.Exists(startConfig) ? File.ReadAllText(startConfig) : null;
-            string dbPath = Path.Combine(Path.GetTempPath(), "datamanager-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dbPath);
-            int dbPort = FreePort();
-            var dbOutput = new StringBuilder();
-            var output = new StringBuilder();
-            Process db = Run(Path.Combine(bin, "briritodb64.exe"), "--dbpath \"" + dbPath + "\" --port " + dbPort + " --bind_ip 127.0.0.1", dbOutput);
-            Process dataManager = null;
             try
             {
+                using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, port); }
+                return true;
+            }
+            catch (SocketException) { return false; }
+        }
+
+        private readonly DatabaseFixture db;
+
+        public DataManagerStartTests(DatabaseFixture db)
+        {
+            this.db = db;
+        }
+
+        /// <summary>
+        /// The database server on a free port with its own folder, shared by the starts of this
+        /// class (starting a second one in the same test process crashed the Mono test host); the start
+        /// configuration (database not started by the DataManager, on that port) and the ports
+        /// of the servers written beforehand, everything put back at the end.
+        /// </summary>
+        public sealed class DatabaseFixture : IDisposable
+        {
+            public readonly string Bin = BinDirectory();
+            public readonly int Port = FreePort();
+            public readonly int Http = FreePort(), PrinterManagerLink = FreePort(), Popup = FreePort(), Card = FreePort(), Ldap = FreePort();
+            private readonly string dbPath = Path.Combine(Path.GetTempPath(), "datamanager-tests-" + Guid.NewGuid().ToString("N"));
+            private readonly string startConfig;
+            private readonly string savedStartConfig;
+            private Process server;
+
+            public DatabaseFixture()
+            {
+                Directory.CreateDirectory(dbPath);
+                string startConfigDir = Path.Combine(Bin, "..", "start-config");
+                startConfig = Path.Combine(startConfigDir, "StartConfig.txt");
+                savedStartConfig = File.Exists(startConfig) ? File.ReadAllText(startConfig) : null;
                 // The database runs already: the DataManager must not start its own.
                 Directory.CreateDirectory(startConfigDir);
-                File.WriteAllText(startConfig, "StartMongoDB=0" + Environment.NewLine);
+                File.WriteAllText(startConfig, "StartMongoDB=0" + Environment.NewLine + "MongoDbPort=" + Port + Environment.NewLine);
+                EnsureRunning();
 
-                MongoDbClient.SetServerAddress("127.0.0.1", dbPort);
+                MongoDbClient.SetServerAddress("127.0.0.1", Port);
                 MongoDbClient.IsAccessible = true;
                 quaravan.Core.DB.DataBase.RegisterConfigFactory(new ConfigFactory());
-                WaitFor(() => { using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, dbPort); } return true; }, 30, "the database server to listen");
-                int httpPort = FreePort();
-                Config.HttpPort = httpPort;
+                Config.HttpPort = Http;
                 Config.HttpPortUserPortal = FreePort();
                 Config.HpPanelPort = FreePort();
                 Config.Ewb2Port = FreePort();
-                Config.DataManagerPort = FreePort();
+                Config.DataManagerPort = PrinterManagerLink;
+                Config.ClientPort = FreePort();
+                Config.HpServicePort = FreePort();
+                // switched on: the pop-up server and the card reader server; switched off: LDAP
+                Config.StartPopupServer = true;
+                Config.PopUpPort = Popup;
+                Config.StartCardServer = true;
+                Config.CardServerPort = Card;
+                Config.StartLdapNoSslServer = false;
+                Config.LdapPortNoSsl = Ldap;
+            }
 
-                dataManager = Run(Path.Combine(bin, "DataManager.exe"), "-noservice -mongodb=127.0.0.1:" + dbPort, output);
-                string page = null;
-                WaitFor(() =>
+            /// <summary>Starts the server again where a DataManager's stop has shut it down.</summary>
+            public void EnsureRunning()
+            {
+                if (server != null && !server.HasExited) return;
+                server = Run(Path.Combine(Bin, "briritodb64.exe"), "--dbpath \"" + dbPath + "\" --port " + Port + " --bind_ip 127.0.0.1", new StringBuilder());
+                WaitFor(() => Listens(Port), 30, "the database server to listen");
+            }
+
+            public void Dispose()
+            {
+                Kill(server);
+                if (savedStartConfig != null) File.WriteAllText(startConfig, savedStartConfig); else File.Delete(startConfig);
+                try { Directory.Delete(dbPath, true); } catch (Exception) { }
+            }
+        }
+
+        private static string WaitForConsole(Process dataManager, StringBuilder output, int httpPort)
+        {
+            string page = null;
+            WaitFor(() =>
+            {
+                Assert.False(dataManager.HasExited, "DataManager exited with " + (dataManager.HasExited ? dataManager.ExitCode : 0) + ":\n" + output);
+                using (var web = new WebClient())
                 {
-                    Assert.False(dataManager.HasExited, "DataManager exited with " + (dataManager.HasExited ? dataManager.ExitCode : 0) + ":\n" + output);
-                    using (var web = new WebClient())
-                    {
-                        page = web.DownloadString("http://127.0.0.1:" + httpPort + "/");
-                    }
-                    return true;
-                }, 120, "the management console to answer");
+                    page = web.DownloadString("http://127.0.0.1:" + httpPort + "/");
+                }
+                return true;
+            }, 120, "the management console to answer");
+            return page;
+        }
 
-                Assert.Contains("<html", page, StringComparison.OrdinalIgnoreCase);
+        [Fact]
+        public void ConsoleStart_ServesConsoleAndPrinterManagerLink_StartsTheServersSwitchedOn()
+        {
+            string bin = db.Bin;
+            IMonitor monitor = new MonitorFactory().Create("print-host", "127.0.0.1", 9100);
+            var output = new StringBuilder();
+            Process dataManager = Run(Path.Combine(bin, "DataManager.exe"), "-noservice -mongodb=127.0.0.1:" + db.Port, output);
+            try
+            {
+                Assert.Contains("<html", WaitForConsole(dataManager, output, db.Http), StringComparison.OrdinalIgnoreCase);
+
+                // the PrinterManager's first request: its monitor, with its IPP ports stored
+                var request = new GetMonitoringPrinterListRequest { MonitorOid = monitor.Oid.ToString(), Port = 9100, IppPort = 8631, IppsPort = 8632 };
+                GetMonitoringPrinterListResponse response = new DataManagerBridge("127.0.0.1", db.PrinterManagerLink, monitor.Oid.ToString()).GetMonitoringPrinterList(request);
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.Equal(monitor.Oid.ToString(), response.MonitorOid);
+                Assert.Equal(8631, new MonitorFactory().FindByOID(monitor.Oid).IppPort);
+
+                WaitFor(() => Listens(db.Popup) && Listens(db.Card), 30, "the pop-up and card servers to listen");
+                Assert.False(Listens(db.Ldap), "the LDAP server is switched off");
                 // The defaults the scheduler runs were created at start.
                 Assert.NotEmpty(new TaskFactory().GetAll());
             }
             finally
             {
-                if (dataManager != null) Kill(dataManager);
-                Kill(db);
-                if (savedStartConfig != null) File.WriteAllText(startConfig, savedStartConfig); else File.Delete(startConfig);
-                try { Directory.Delete(dbPath, true); } catch (Exception) { }
+                Kill(dataManager);
+            }
+        }
+
+        [Fact]
+        public void ServiceStart_ServesConsole_StopEndsTheServersAndTheProcess()
+        {
+            string bin = db.Bin;
+            string lockFile = Path.Combine(Path.GetTempPath(), "datamanager-tests-" + Guid.NewGuid().ToString("N") + ".lock");
+            var output = new StringBuilder();
+            Process service = Run(Path.Combine(bin, "DataManager.exe"), "--no-daemon -l:\"" + lockFile + "\" -d:\"" + bin + "\"", output, "mono-service");
+            try
+            {
+                Assert.Contains("<html", WaitForConsole(service, output, db.Http), StringComparison.OrdinalIgnoreCase);
+                WaitFor(() => Listens(db.PrinterManagerLink) && Listens(db.Popup), 30, "the PrinterManager link and the pop-up server to listen");
+
+                // the service manager's stop
+                Process.Start("kill", "-TERM " + service.Id).WaitForExit(10000);
+                Assert.True(service.WaitForExit(30000), "the service did not end after the stop:\n" + output);
+                Assert.False(Listens(db.Http) || Listens(db.PrinterManagerLink) || Listens(db.Popup) || Listens(db.Card));
+            }
+            finally
+            {
+                Kill(service);
+                File.Delete(lockFile);
+                db.EnsureRunning();
             }
         }
 
