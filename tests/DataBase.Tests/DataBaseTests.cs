@@ -186,6 +186,40 @@ namespace DataBase.Tests
         }
 
         [Fact]
+        public void PagesSummedPerUserAndPeriod_RenamedUserKeepsHistory_RepeatedCloudRecordsAndPeriodRemoved()
+        {
+            var records = new RecordFactory();
+            DateTime from = DateTime.Today, to = DateTime.Today.AddDays(1);
+            int before = records.GetMonthlyStat(from, to).TotalPagesCount;
+            IUser carla = quaravan.Core.DB.DataBase.UserFactory.Create("carla-rec", UserCreatorType.INTERNAL);
+            records.Create(null, Print("carla-rec", "SN-SUM", 2, 3), RecordType.Print);
+            records.Create(null, Print("carla-rec", "SN-SUM", 4), RecordType.Copy);
+            var eco = Print("carla-rec", "SN-SUM", 6);
+            eco.EcoPages = 6;
+            records.Create(null, eco, RecordType.Eco);
+            Assert.Equal(9, records.GetPrintedPagesForUser(carla));
+            Assert.Equal(before + 9, records.GetMonthlyStat(from, to).TotalPagesCount);
+            Assert.Equal(9, records.GetPagesPerDevice(from, to).Single(d => d.SerialNumber == "SN-SUM").PagesCount);
+
+            records.RenameUser("carla-rec", "carla-new", "CARLA-REC", "Carla New");
+            IUser renamed = quaravan.Core.DB.DataBase.UserFactory.Create("carla-new", UserCreatorType.INTERNAL);
+            Assert.Equal(3, records.FindForUser(renamed, 0, 0, true).Count(r => r.UserFullname == "Carla New"));
+            Assert.Equal(2, records.FindForUser(renamed, 0, 0, false).Count);
+            Assert.DoesNotContain("carla-rec", records.GetUsersFromAllRecords());
+
+            var cloud = Print("carla-new", "SN-SUM", 1);
+            cloud.WorkflowID = "wf-1";
+            IRecord first = records.Create(null, cloud, RecordType.Print);
+            records.Create(null, cloud, RecordType.Print);
+            records.DeleteDuplicatedEbCloudRecords();
+            Assert.Equal(first.Oid, records.FindByIpSerialOrNameAndWorkflowId("127.0.0.20", "wf-1").Oid);
+            Assert.Equal(3, records.FindForUser(renamed, 0, 0, false).Count);
+
+            Assert.True(records.DeleteRecordsBetween(from, to) >= 4);
+            Assert.Equal(0, records.GetMonthlyStat(from, to).TotalPagesCount);
+        }
+
+        [Fact]
         public void ReportFields_MapBothWays_AndUnknownFieldsGiveNoMatch()
         {
             var records = new RecordFactory();
