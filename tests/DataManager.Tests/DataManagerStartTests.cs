@@ -101,20 +101,22 @@ namespace DataManager.Tests
             public readonly string Bin = BinDirectory();
             public readonly int Port = FreePort();
             public readonly int Http = FreePort(), PrinterManagerLink = FreePort(), Popup = FreePort(), Card = FreePort(), Ldap = FreePort();
-            private readonly string dbPath = Path.Combine(Path.GetTempPath(), "datamanager-tests-" + Guid.NewGuid().ToString("N"));
-            private readonly string startConfig;
+            // the DataManager's own database folder (<root>/db), for the start that runs its bundled database
+            private readonly string dbPath;
+            public readonly string StartConfig;
             private readonly string savedStartConfig;
             private Process server;
 
             public DatabaseFixture()
             {
+                dbPath = Path.GetFullPath(Path.Combine(Bin, "..", "db"));
                 Directory.CreateDirectory(dbPath);
                 string startConfigDir = Path.Combine(Bin, "..", "start-config");
-                startConfig = Path.Combine(startConfigDir, "StartConfig.txt");
-                savedStartConfig = File.Exists(startConfig) ? File.ReadAllText(startConfig) : null;
+                StartConfig = Path.Combine(startConfigDir, "StartConfig.txt");
+                savedStartConfig = File.Exists(StartConfig) ? File.ReadAllText(StartConfig) : null;
                 // The database runs already: the DataManager must not start its own.
                 Directory.CreateDirectory(startConfigDir);
-                File.WriteAllText(startConfig, "StartMongoDB=0" + Environment.NewLine + "MongoDbPort=" + Port + Environment.NewLine);
+                File.WriteAllText(StartConfig, "StartMongoDB=0" + Environment.NewLine + "MongoDbPort=" + Port + Environment.NewLine);
                 EnsureRunning();
 
                 MongoDbClient.SetServerAddress("127.0.0.1", Port);
@@ -144,10 +146,18 @@ namespace DataManager.Tests
                 WaitFor(() => Listens(Port), 30, "the database server to listen");
             }
 
+            /// <summary>Stops the server on the port with the product's shutdown command.</summary>
+            public void ShutDown()
+            {
+                System.Threading.Tasks.Task.Run(() => MongoDbClient.ShutDownServer()).Wait(20000);
+                WaitFor(() => !Listens(Port), 20, "the database server to stop");
+                if (server != null) server.WaitForExit(10000);
+            }
+
             public void Dispose()
             {
                 Kill(server);
-                if (savedStartConfig != null) File.WriteAllText(startConfig, savedStartConfig); else File.Delete(startConfig);
+                if (savedStartConfig != null) File.WriteAllText(StartConfig, savedStartConfig); else File.Delete(StartConfig);
                 try { Directory.Delete(dbPath, true); } catch (Exception) { }
             }
         }
@@ -217,6 +227,29 @@ namespace DataManager.Tests
             {
                 Kill(service);
                 File.Delete(lockFile);
+                db.EnsureRunning();
+            }
+        }
+
+        [Fact]
+        public void BundledDatabase_StartedByTheDataManagerOnItsPortAndFolder()
+        {
+            db.ShutDown();
+            File.WriteAllText(db.StartConfig, "StartMongoDB=1" + Environment.NewLine + "MongoDbPort=" + db.Port + Environment.NewLine);
+            var output = new StringBuilder();
+            Process dataManager = Run(Path.Combine(db.Bin, "DataManager.exe"), "-noservice", output);
+            try
+            {
+                Assert.Contains("<html", WaitForConsole(dataManager, output, db.Http), StringComparison.OrdinalIgnoreCase);
+                Assert.True(Listens(db.Port));
+                // the database the fixture wrote before: the ports the console runs on
+                Assert.Equal(db.Http, Config.HttpPort);
+            }
+            finally
+            {
+                Kill(dataManager);
+                if (Listens(db.Port)) db.ShutDown();
+                File.WriteAllText(db.StartConfig, "StartMongoDB=0" + Environment.NewLine + "MongoDbPort=" + db.Port + Environment.NewLine);
                 db.EnsureRunning();
             }
         }

@@ -150,7 +150,8 @@ namespace MongoStandIn.Server
             string line = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss.fffzzz") + " I - " + message;
             lock (logSync)
             {
-                Console.WriteLine(line);
+                // A closed output (the starting program has ended) must not stop the server's work.
+                try { Console.WriteLine(line); } catch (IOException) { }
                 if (logWriter != null) logWriter.WriteLine(line);
             }
         }
