@@ -1,88 +1,90 @@
-using System;
-using System.Net;
-using System.Net.Sockets;
-using Core.Tests;
-using quaravan.Core.App;
+using System.Linq;
 using quaravan.Core.DB;
-using quaravan.Core.DB.NestedBson;
-using quaravan.Core.DB.Device;
-using quaravan.Core.Util.Checker;
-using quaravan.Lexmark.Service;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
 namespace Lexmark.Tests
 {
     /// <summary>
-    /// The device app's JSON service as the DataManager starts it (plain HTTP), on a free loopback
-    /// port; the test posts as the app on the device at 127.0.0.1 does. Devices, users and sessions
-    /// are answered by the factories the DataManager registers, here in memory.
+    /// The calls the Lexmark device app makes, posted to the service as the app on the device at
+    /// 127.0.0.1 does (<see cref="LexmarkFixture"/>).
     /// </summary>
     [Collection("Config")]
-    public class LexmarkServiceTests : IDisposable
+    public class LexmarkServiceTests : IClassFixture<LexmarkFixture>
     {
-        private readonly int port;
+        private readonly LexmarkFixture f;
 
-        public LexmarkServiceTests()
+        public LexmarkServiceTests(LexmarkFixture fixture)
         {
-            TestConfigFactory.Register();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Config.LexmarkServicePort = port;
-
-            // A device the administrator gave a licence: the tests begin behind the licence check.
-            var deviceFake = new Fake<IDevice>().Set("UniqueIdentifier", "127.0.0.1").Set("License", true).Set("Oid", new Fake<OID>().Object)
-                .Set("EsfOrNull", new Fake<IEsf>().Object);
-            deviceFake.On("IsLicensedOrTrial", a => Installation.LicenseMode == Installation.Mode.Trial || deviceFake.Object.License);
-            IDevice device = deviceFake.Object;
-            IUser anna = new Fake<IUser>().Set("Name", "anna").Set("IsActivated", true).Set("AccountingType", UserAccType.Quota)
-                .Set("Quota", new QuotaChecker.Quota()).Set("Login", new Fake<ILogin>().Set("Type", LoginType.Internal).Object)
-                .Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("ProjectSettings", new Fake<IProjectSettings>().Object).Object;
-
-            var devices = new Fake<IDeviceFactory>().On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? device : null);
-            var users = new Fake<IUserFactory>().On("FindByCardNumber", a => (string)a[0] == "4711" ? anna : null);
-            var cards = new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]);
-            var permissions = new Fake<IPermissionFactory>()
-                .On("CheckUserEsfPermission", a => PermissionCheckerResult.OK)
-                .On("HasUserEsfPermission", a => true);
-            var sessions = new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => new Fake<IEbxSession>().Object);
-            // No domains are configured.
-            var domains = new Fake<IDomainFactory>().On("GetAll", a => new System.Collections.Generic.List<IDomain>());
-            DataBase.RegisterFactories(null, null, cards.Object, null, null, null,
-                new Fake<IDepartmentFactory>().Object, devices.Object, domains.Object, sessions.Object, null,
-                null, null, null, null, null, permissions.Object, new Fake<IProjectFactory>().Object, null, null, null, null, null, null,
-                users.Object, null, null, null, null, null, null, null,
-                null, null, null, null, null, null, null, null);
-
-            LexmarkService.GetInstance().Start();
-        }
-
-        public void Dispose()
-        {
-            LexmarkService.GetInstance().Stop();
-        }
-
-        private string Post(string operation, string body)
-        {
-            using (var client = new WebClient())
-            {
-                client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                return client.UploadString("http://127.0.0.1:" + port + "/LexmarkService/" + operation, body);
-            }
+            f = fixture;
+            f.Reset();
         }
 
         [Fact]
         public void CardLogin_AuthenticatesTheCardsUser_UnknownCardIsRefused()
         {
-            string answer = Post("GetUser?type=card&credentials1=4711&credentials2=", "\"SN-1\"");
-            Assert.Contains("\"Authenticated\":true", answer);
-            Assert.Contains("\"Username\":\"anna\"", answer);
+            var answer = f.Post("GetUser?type=card&credentials1=4711&credentials2=", "\"SN-1\"");
+            Assert.True((bool)answer["Authenticated"]);
+            Assert.Equal("anna", (string)answer["Username"]);
 
-            answer = Post("GetUser?type=card&credentials1=9999&credentials2=", "\"SN-1\"");
-            Assert.Contains("\"Authenticated\":false", answer);
-            Assert.Contains("\"Reason\":\"user_not_found\"", answer);
+            answer = f.Post("GetUser?type=card&credentials1=9999&credentials2=", "\"SN-1\"");
+            Assert.False((bool)answer["Authenticated"]);
+            Assert.Equal("user_not_found", (string)answer["Reason"]);
+        }
+
+        // The user lists her held jobs at the device and releases one in black and white, twice: it
+        // goes to the print server of the device's queue with her choices, addressed to the device;
+        // when the device reports it printed, the print is booked to her and the held job is gone.
+        [Fact]
+        public void HeldJobIsListedReleasedToTheDevicesPrintServerAndItsPrintIsBooked()
+        {
+            var list = f.Post("GetJobs?username=anna", "\"SN-1\"");
+            var job = list["Jobs"].Single();
+            Assert.Equal("A1B2C3D4", (string)job["JobId"]);
+            Assert.Equal("report.pdf", (string)job["DocumentName"]);
+            Assert.Equal(3, (int)job["Pages"]);
+
+            var answer = f.Post("ReleaseJobs?username=anna&projectId=&subprojectName=&serialNr=SN-1",
+                "[{\"JobId\":\"A1B2C3D4\",\"Copies\":2,\"ChangedStatusCopies\":true,\"Mono\":true,\"ChangedStatusMono\":true,\"DuplexMode\":\"None\"}]");
+            Assert.Equal("Ok", (string)answer["ResponseString"]);
+            var released = Assert.Single(f.PrinterManager.Released);
+            Assert.Equal("A1B2C3D4", released.JobID);
+            Assert.Equal("anna", released.NewUserLogin);
+            Assert.Equal("127.0.0.1", released.DeviceIP);
+            Assert.Equal("A1B2C3D4.SPL", released.FileName);
+            Assert.Equal(EbxRenderModes.GRAYSCALE, released.SetColor);
+            Assert.Equal("2", released.SetCopies);
+            Assert.Equal(PrintJobStatus.PrinterManager, f.Job.Object.PrintOrNull.Status);
+
+            // The device names the printed job as the print server handed it on.
+            var stats = "{\"jobID\":\"77\",\"userName\":\"anna\",\"esfJobType\":\"HeldJob\",\"jobName\":\"" + released.NewJobName + "\",\"prints\":["
+                + string.Join(",", Enumerable.Repeat("{\"mediaSize\":\"ISO_A4\",\"coverageInfo\":{\"black\":5}}", 6)) + "]}";
+            var balance = f.Post("OperationLog?serialNr=SN-1", stats);
+            Assert.Equal("anna", (string)balance["UserName"]);
+            var record = Assert.Single(f.Records);
+            Assert.Equal(RecordType.Print, record.Item3);
+            Assert.Equal("anna", record.Item2.Username);
+            Assert.Equal("report.pdf", record.Item2.DocumentName);
+            Assert.Equal("A1B2C3D4", record.Item2.JobId);
+            var print = Assert.Single(record.Item2.Prints);
+            Assert.Equal((PaperFormat.A4, RecordColorMode.Monochrome, 6), (print.Format, print.ColorMode, print.Pages));
+            Assert.Same(f.Job.Object, Assert.Single(f.Deleted));
+        }
+
+        // A balance user whose balance is used up: nothing reaches the print server, the job keeps
+        // no print order, and the device is told why (error 10).
+        [Fact]
+        public void ReleaseWithoutBalanceIsRefused()
+        {
+            f.User("bob", "4712", UserAccType.Balance, -20);
+            f.Job.Set("UserOid", f.Users["bob"].Oid).Set("UserName", "bob");
+
+            var answer = f.Post("ReleaseJobs?username=bob&projectId=&subprojectName=&serialNr=SN-1", "[{\"JobId\":\"A1B2C3D4\"}]");
+
+            Assert.Equal("Error", (string)answer["ResponseString"]);
+            Assert.Equal(10, (int)answer["ErrorCode"]);
+            Assert.Empty(f.PrinterManager.Released);
+            Assert.Null(f.Job.Object.PrintOrNull);
         }
     }
 }
