@@ -71,7 +71,12 @@ namespace Lexmark.Tests
                 .On("GetAllForUserAndQueues", a => Job != null && ReferenceEquals(a[0], Job.Object.UserOid) && ((List<OID>)a[1]).Any(q => ReferenceEquals(q, queueOid))
                     ? new List<IJob> { Job.Object } : new List<IJob>())
                 .On("FindByJobId", a => Job != null && (string)a[0] == Job.Object.JobId ? Job.Object : null)
-                .On("Delete", a => { Deleted.Add((IJob)a[0]); return true; });
+                .On("Delete", a =>
+                {
+                    if (a[0] is IJob one) { Deleted.Add(one); return true; }
+                    Deleted.AddRange((List<IJob>)a[0]);
+                    return (long)((List<IJob>)a[0]).Count;
+                });
             var sessions = new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => Session);
             var permissions = new Fake<IPermissionFactory>()
                 .On("CheckUserEsfPermission", a => PermissionCheckerResult.OK)
@@ -102,6 +107,7 @@ namespace Lexmark.Tests
             Records.Clear();
             Deleted.Clear();
             PrinterManager.Released.Clear();
+            PrinterManager.DeletedIds.Clear();
             Session = new Fake<IEbxSession>().Object;
             IUser anna = User("anna", "4711", UserAccType.Quota, 0);
             Job = new Fake<IJob>().Set("Oid", new Fake<OID>().Object).Set("JobId", "A1B2C3D4").Set("UserOid", anna.Oid).Set("UserName", "anna")
@@ -162,10 +168,11 @@ namespace Lexmark.Tests
         }
     }
 
-    /// <summary>The print server as the tests stand it in: keeps the jobs released to it, answers nothing else.</summary>
+    /// <summary>The print server as the tests stand it in: keeps the jobs released and deleted on it, answers nothing else.</summary>
     public sealed class PrintServer : DataManagerRequestHandlerBase
     {
         public readonly List<ReleaseJobInfo> Released = new List<ReleaseJobInfo>();
+        public readonly List<string> DeletedIds = new List<string>();
         private int port;
 
         public new void Start(int port)
@@ -200,7 +207,7 @@ namespace Lexmark.Tests
         public override ChangeIppSettingResponse OnChangeIppSetting(ChangeIppSettingRequest request) => throw new NotSupportedException();
         public override SetDataManagerAddressResponse OnSetDataManagerAddress(SetDataManagerAddressRequest request) => throw new NotSupportedException();
         public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request) => throw new NotSupportedException();
-        public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) => throw new NotSupportedException();
+        public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) { lock (DeletedIds) DeletedIds.AddRange(request.IDs); return new DeleteJobsResponse { Result = true }; }
         public override CopyJobsToDirectQueueResponse OnCopyJobsToDirectQueue(CopyJobsToDirectQueueRequest request) => throw new NotSupportedException();
         public override GetIpsForQueuesResponse OnGetIpsForQueues(GetIpsForQueuesRequest request) => throw new NotSupportedException();
         public override ResumeDirectJobResponse OnResumeDirectJob(ResumeDirectJobRequest request) => throw new NotSupportedException();

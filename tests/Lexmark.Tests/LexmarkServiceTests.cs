@@ -86,5 +86,49 @@ namespace Lexmark.Tests
             Assert.Empty(f.PrinterManager.Released);
             Assert.Null(f.Job.Object.PrintOrNull);
         }
+
+        // The user deletes her held job at the device: the print server drops its spool file, the job
+        // leaves the database and the saved sheets are booked to her as deleted by the user. A job
+        // the database does not know is answered with error 9.
+        [Fact]
+        public void HeldJobIsDeletedOnThePrintServerAndInTheDatabase_UnknownJobIsRefused()
+        {
+            var answer = f.Post("DeleteJobs?serialNr=SN-1", "[{\"JobId\":\"A1B2C3D4\"}]");
+
+            Assert.Equal("Ok", (string)answer["ResponseString"]);
+            Assert.Equal("A1B2C3D4", Assert.Single(f.PrinterManager.DeletedIds));
+            Assert.Same(f.Job.Object, Assert.Single(f.Deleted));
+            var record = Assert.Single(f.Records);
+            Assert.Equal((RecordType.Eco, "anna", EcoReason.DeletedByUser), (record.Item3, record.Item1.Name, record.Item2.Reason));
+
+            answer = f.Post("DeleteJobs?serialNr=SN-1", "[{\"JobId\":\"NOSUCHID\"}]");
+            Assert.Equal(9, (int)answer["ErrorCode"]);
+        }
+
+        // The device reports a copy, an e-mail scan and a sent fax of the logged-in user: each is
+        // booked as its kind of record, taken off her quotas (scans and faxes leave the total quota
+        // as the default setting has it), and the answer shows the quotas left.
+        [Fact]
+        public void CopyScanAndFaxReportsAreBookedAndTakenOffTheQuota()
+        {
+            var quota = f.Users["anna"].Quota;
+            quota.Total = 100;
+            quota.Copy = 50;
+            quota.Scan = 20;
+            quota.Fax = 10;
+            string side = "{\"mediaSize\":\"ISO_A4\",\"coverageInfo\":{\"black\":5}}";
+
+            var answer = f.Post("OperationLog?serialNr=SN-1", "{\"jobID\":\"c1\",\"userName\":\"anna\",\"esfJobType\":\"Copy\",\"prints\":[" + side + "," + side + "]}");
+            Assert.Equal((98, 48), ((int)answer["Quota"]["Total"], (int)answer["Quota"]["Copy"]));
+            answer = f.Post("OperationLog?serialNr=SN-1", "{\"jobID\":\"s1\",\"userName\":\"anna\",\"esfJobType\":\"Email\",\"scans\":[{\"colorType\":\"color\"},{\"colorType\":\"mono\"},{\"colorType\":\"mono\"}]}");
+            Assert.Equal((98, 17), ((int)answer["Quota"]["Total"], (int)answer["Quota"]["Scan"]));
+            answer = f.Post("OperationLog?serialNr=SN-1", "{\"jobID\":\"f1\",\"userName\":\"anna\",\"esfJobType\":\"FaxSend\",\"scans\":[{\"colorType\":\"mono\"}],\"prints\":[]}");
+            Assert.Equal((98, 9), ((int)answer["Quota"]["Total"], (int)answer["Quota"]["Fax"]));
+
+            Assert.Equal(new[] { RecordType.Copy, RecordType.Scan, RecordType.Fax }, f.Records.Select(r => r.Item3).ToArray());
+            Assert.Equal(2, f.Records[0].Item2.Prints.Single().Pages);
+            Assert.Equal(3, f.Records[1].Item2.ScanPages);
+            Assert.Equal(1, f.Records[2].Item2.FaxPages);
+        }
     }
 }
