@@ -38,6 +38,10 @@ namespace Lexmark.Tests
         public readonly PrintServer PrinterManager = new PrintServer();
         internal Fake<IJob> Job;
         public IEbxSession Session;
+        internal readonly Fake<IDeviceFactory> Devices = new Fake<IDeviceFactory>();
+        internal readonly Fake<IProjectFactory> Projects = new Fake<IProjectFactory>();
+        internal readonly Fake<OIDFactory> Oids = new Fake<OIDFactory>();
+        internal readonly Fake<IQueueFactory> Queues = new Fake<IQueueFactory>();
         private readonly OID queueOid = new Fake<OID>().Object;
 
         public LexmarkFixture()
@@ -60,7 +64,7 @@ namespace Lexmark.Tests
             OID monitorOid = new Fake<OID>().Object;
             IQueue queue = new Fake<IQueue>().Set("Name", "lexmark-2nd-floor").Set("MonitorID", monitorOid).Object;
 
-            var devices = new Fake<IDeviceFactory>()
+            Devices
                 .On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? Device.Object : null)
                 .On("FindByOID", a => ReferenceEquals(a[0], deviceOid) ? Device.Object : null);
             var users = new Fake<IUserFactory>()
@@ -85,10 +89,10 @@ namespace Lexmark.Tests
                 .On("Create", a => { Records.Add(Tuple.Create((IUser)a[0], (RecordData)a[1], (RecordType)a[2])); return new Fake<IRecord>().Object; });
             // No domains are configured.
             var domains = new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>());
-            DataBase.RegisterFactories(null, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
-                new Fake<IDepartmentFactory>().Object, devices.Object, domains.Object, sessions.Object, null,
+            DataBase.RegisterFactories(Oids.Object, new Fake<IActivityFactory>().Object, new Fake<ICardProfileFactory>().On("PrepareDefaultCardID", a => a[1]).Object, null, null, null,
+                new Fake<IDepartmentFactory>().Object, Devices.Object, domains.Object, sessions.Object, null,
                 new Fake<IEventLogFactory>().Object, jobs.Object, null, new Fake<IMonitorFactory>().On("FindByOID", a => ReferenceEquals(a[0], monitorOid) ? monitor : null).Object, null,
-                permissions.Object, new Fake<IProjectFactory>().Object, new Fake<IQueueFactory>().On("FindByOID", a => ReferenceEquals(a[0], queueOid) ? queue : null).Object,
+                permissions.Object, Projects.Object, Queues.On("FindByOID", a => ReferenceEquals(a[0], queueOid) ? queue : null).Object,
                 records.Object, null, null, null, null, users.Object, null, new Fake<INotificationFactory>().Object, null, null, null, null,
                 new Fake<IStatFactory>().Object, null, null, null, null, null, null, null, null);
 
@@ -102,6 +106,7 @@ namespace Lexmark.Tests
         /// </summary>
         public void Reset()
         {
+            Config.CloudMode = false;
             Users.Clear();
             Cards.Clear();
             Records.Clear();

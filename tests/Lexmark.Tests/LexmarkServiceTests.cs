@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
+using Core.Tests;
+using quaravan.Core.App;
 using quaravan.Core.DB;
+using quaravan.Core.DB.Device;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -129,6 +133,119 @@ namespace Lexmark.Tests
             Assert.Equal(2, f.Records[0].Item2.Prints.Single().Pages);
             Assert.Equal(3, f.Records[1].Item2.ScanPages);
             Assert.Equal(1, f.Records[2].Item2.FaxPages);
+        }
+
+        // Events of the device app: a balance user's logout frees the balance reserved for him at
+        // the device, "unlock" lifts the lock after wrong logins, "home" ends a card assignment.
+        [Fact]
+        public void UserEventsEndTheSessionsBudgetUnlockTheDeviceAndEndACardAssignment()
+        {
+            f.User("bob", "4712", UserAccType.Balance, 500);
+            f.Session.BudgetInternal = 500;
+            var answer = f.Post("UserEvent?type=logout&arg=bob", "\"SN-1\"");
+            Assert.Equal("logout", (string)answer["ResponseString"]);
+            Assert.Equal(0, f.Session.BudgetInternal);
+
+            f.Device.Object.FailedAttemptsCount = 3;
+            f.Post("UserEvent?type=unlock&arg=", "\"SN-1\"");
+            Assert.Equal(0, f.Device.Object.FailedAttemptsCount);
+
+            f.Device.Object.CardAssignId = "0815";
+            f.Post("UserEvent?type=home&arg=", "\"SN-1\"");
+            Assert.Null(f.Device.Object.CardAssignId);
+        }
+
+        // The device reports an alert and its supply levels: both are kept on its record.
+        [Fact]
+        public void DeviceAlertsAndSupplyLevelsAreKeptOnTheDevice()
+        {
+            var answer = f.Post("DeviceStatus?statusMessage=Paper%20jam&alertType=1&subsystem=tray2", "\"SN-1\"");
+            Assert.Equal("Ok", (string)answer["ResponseString"]);
+            IDevice device = f.Device.Object;
+            Assert.Equal(("Paper jam", "tray2", DeviceStatus.Error), (device.EsfDeviceStatusMessage, device.EsfDeviceSubsystem, device.DeviceHealthStatus));
+            f.Post("DeviceStatus?statusMessage=&alertType=2&subsystem=", "\"SN-1\"");
+            Assert.Equal(DeviceStatus.Offline, device.DeviceHealthStatus);
+            f.Post("DeviceStatus?statusMessage=&alertType=0&subsystem=", "\"SN-1\"");
+            Assert.Equal(DeviceStatus.Ok, device.DeviceHealthStatus);
+
+            f.Post("TonersStatus?blackToner=80&yellowToner=70&cyanToner=60&magentaToner=50&imagingUnit=40&maintenanceKit=30", "\"SN-1\"");
+            Assert.Equal((80, 70, 60, 50, 40, 30), (device.TonerBlack, device.TonerYellow, device.TonerCyan, device.TonerMagenta, device.TonerEsfImagingUnit, device.TonerEsfMaintenanceKit));
+            Assert.True(device.LastOnline > System.DateTime.Now.AddMinutes(-1));
+        }
+
+        // The app registers its device when it starts. On a server of its own the device is the one
+        // the administrator set up, so the app is only told so; in cloud mode an unknown serial
+        // number becomes a new device with every virtual queue, a known one gets the app's new data.
+        [Fact]
+        public void DeviceAppRegistersItsDevice()
+        {
+            var answer = f.Post("LoginDevice?appVersion=2.1&localHostname=lex1&localIpAddress=10.0.0.7&isColor=true", "\"SN-9\"");
+            Assert.Equal(("false", false), ((string)answer["ResponseString"], (bool)answer["CloudModeEnabled"]));
+
+            Config.CloudMode = true;
+            var queues = new List<IQueue> { new Fake<IQueue>().Object };
+            f.Queues.On("GetAllVirtualQueues", a => queues);
+            IDevice created = null;
+            List<IQueue> added = null;
+            f.Devices.On("FindBySerialNumber", a => created).On("Create", a =>
+            {
+                var device = new Fake<IDevice>().Set("UniqueIdentifier", a[0]);
+                device.On("CreateEsf", b => { IEsf esf = new Fake<IEsf>().Object; device.Set("EsfOrNull", esf); return esf; })
+                    .On("AddQueues", b => { added = (List<IQueue>)b[0]; return null; });
+                return created = device.Object;
+            });
+
+            answer = f.Post("LoginDevice?appVersion=2.1&localHostname=lex1&localIpAddress=10.0.0.7&isColor=true", "\"SN-9\"");
+            Assert.Equal("Device sucessfully added: SN-9", (string)answer["ResponseString"]);
+            Assert.True((bool)answer["CloudModeEnabled"] && (bool)answer["AllowDirectPrint"] && (bool)answer["UsePinFirst"]);
+            Assert.Same(queues, added);
+            Assert.Equal(("SN-9", "2.1", "lex1", "10.0.0.7", true), (created.SerialNumber, created.AppVersion, created.LocalHostname, created.LocalIpAddress, created.IsColor));
+
+            answer = f.Post("LoginDevice?appVersion=2.2&localHostname=&localIpAddress=&isColor=true", "\"SN-9\"");
+            Assert.StartsWith("Device with this serial number already exists", (string)answer["ResponseString"]);
+            Assert.Equal(("2.2", "lex1"), (created.AppVersion, created.LocalHostname));
+        }
+
+        // The user picks a project for cost accounting: the page of projects she may use with their
+        // total, then the subprojects of the one chosen.
+        [Fact]
+        public void ProjectsAndTheirSubprojectsAreListed()
+        {
+            OID oid = new Fake<OID>().On("ToString", a => "p-17").Object;
+            var sub = new Fake<ISubproject>().Set("Name", "phase 2").Set("Description", "second phase").Object;
+            IProject project = new Fake<IProject>().Set("Oid", oid).Set("Name", "Bridge").Set("Description", "new bridge").Set("Global", true)
+                .Set("Subprojects", new List<ISubproject> { sub }).On("SubprojectCount", a => 1L).Object;
+            var all = new List<IProject> { project, new Fake<IProject>().Set("Oid", new Fake<OID>().Object).Set("Name", "Bridge B").Object };
+            f.Projects.On("GetAllForMobileService", a => (string)a[1] != "anna" ? new List<IProject>()
+                : all.Skip((int)a[2]).Take((int)a[3] > 0 ? (int)a[3] : all.Count).ToList())
+                .On("FindByOID", a => ReferenceEquals(a[0], oid) ? project : null);
+            f.Oids.On("Parse", a => (string)a[0] == "p-17" ? oid : null);
+
+            var answer = f.Post("GetProjects?searchId=4&pattern=Bri&skip=0&limit=1", "\"anna\"");
+            Assert.Equal((2, 4), ((int)answer["Total"], (int)answer["SearchId"]));
+            var listed = answer["Projects"].Single();
+            Assert.Equal(("p-17", "Bridge", true, true), ((string)listed["ProjectId"], (string)listed["Name"], (bool)listed["IsGlobal"], (bool)listed["HasSubprojects"]));
+
+            answer = f.Post("GetSubprojects", "\"p-17\"");
+            Assert.Equal("phase 2", (string)answer["SubProjects"].Single()["Name"]);
+        }
+
+        // The app's own log lines land in the server's log under the device's address, with the
+        // app's class, method and line: errors as errors, test lines flagged, others as information.
+        [Fact]
+        public void DeviceAppLogLinesLandInTheServerLog()
+        {
+            string marker = System.Guid.NewGuid().ToString("N");
+            foreach (string type in new[] { "error", "test", "info" })
+            {
+                var answer = f.Post("LogMessage?type=" + type + "&serverIp=10.0.0.1&callerClass=ReleaseView&callerMethod=onPrint&lineNumber=42&serialNr=SN-1", "\"" + type + " " + marker + "\"");
+                Assert.Equal("Log sent", (string)answer["ResponseString"]);
+            }
+
+            string log = System.IO.File.ReadAllText(quaravan.ToolBox.Logger.Log.CurrentLogFile);
+            Assert.Matches("ERR Lex +\\[127\\.0\\.0\\.1\\] +ReleaseView\\.onPrint\\[42\\] > error " + marker, log);
+            Assert.Matches("TEST.*ReleaseView\\.onPrint\\[42\\].*Device IP\\(127\\.0\\.0\\.1\\) Server\\(10\\.0\\.0\\.1\\) - test " + marker, log);
+            Assert.Matches("  +Lex +\\[127\\.0\\.0\\.1\\] +ReleaseView\\.onPrint\\[42\\] > info " + marker, log);
         }
     }
 }
