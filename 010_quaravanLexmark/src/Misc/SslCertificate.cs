@@ -143,8 +143,8 @@ namespace quaravan.Lexmark.Misc
             using (Process p = Process.Start(httpcfg)) {
                 string error = string.Empty;
                 using (StreamReader r = p.StandardOutput) {
-                    // Output is read fully before ExitCode is checked. This lets the process run
-                    // to completion and avoids blocking on a full output pipe.
+                    // Output is read fully before waiting for the exit code. This avoids blocking
+                    // on a full output pipe.
                     while (!r.EndOfStream) {
                         string l = r.ReadLine();
                         error += l;
@@ -154,6 +154,7 @@ namespace quaravan.Lexmark.Misc
                 }
                 // A positive exit code throws with the tool's output. Failure to delete in
                 // RemoveCertificate is only logged.
+                p.WaitForExit();
                 if (p.ExitCode > 0) {
                     Logger.System().Error("Install eSF certificate error: " + httpcfg.FileName + " '" + httpcfg.Arguments + "' > error code " + p.ExitCode + " >>> " + error);
                     throw new Exception(error);
@@ -192,6 +193,7 @@ namespace quaravan.Lexmark.Misc
                     r.Close();
                 }
 
+                p.WaitForExit();
                 if (p.ExitCode > 0) {
                     Logger.System().Info("Couldn't delete certificate. (" + httpcfg.FileName + " '" + httpcfg.Arguments + "' > exit code " + p.ExitCode + ")");
                 } else {
