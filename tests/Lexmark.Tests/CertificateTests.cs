@@ -14,11 +14,12 @@ namespace Lexmark.Tests
     [Collection("Config")]
     public class CertificateTests
     {
-        // The secured service makes its own server certificate once, keeps it as PFX in the
-        // configuration, reloads it from there on every start and offers the public part for download
-        // in the web directory.
+        // The secured service (the DataManager's choice outside Azure mode) makes its own server
+        // certificate once, keeps it as PFX in the configuration, reloads it from there on every start,
+        // offers the public part for download in the web directory, binds it to its port and answers
+        // the device over HTTPS with it.
         [Fact]
-        public void ServerCertificateIsMadeOnceKeptInTheConfigurationAndPublished()
+        public void ServerCertificateIsMadeOnceKeptPublishedAndServedOverHttps()
         {
             TestConfigFactory.Register();
             Config.IpAddress = "127.0.0.1";
@@ -29,20 +30,9 @@ namespace Lexmark.Tests
             // then yields no private key (a runtime fault, README "Known faults under Mono").
             Assert.Equal("CN=127.0.0.1", first.Subject);
             Assert.NotNull(Config.LexmarkSslCertificate);
-
             var again = new SslCertificate().CreateCertificate();
             Assert.Equal(first.Thumbprint, again.Thumbprint);
-            Assert.Contains("BEGIN CERTIFICATE", File.ReadAllText(Path.Combine(Application.WebDirectory, ApplicationInfo.Product.Name + "-lexmark.cer")));
-        }
 
-        // The secured service (the DataManager's choice outside Azure mode) binds its certificate to
-        // its port and answers the device over HTTPS with the certificate published for download.
-        [Fact]
-        public void SecuredServiceAnswersOverHttpsWithThePublishedCertificate()
-        {
-            TestConfigFactory.Register();
-            Config.IpAddress = "127.0.0.1";
-            Directory.CreateDirectory(Application.WebDirectory);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -58,6 +48,7 @@ namespace Lexmark.Tests
             {
                 string pem = File.ReadAllText(Path.Combine(Application.WebDirectory, ApplicationInfo.Product.Name + "-lexmark.cer"));
                 var published = new X509Certificate2(System.Convert.FromBase64String(pem.Replace("-----BEGIN CERTIFICATE-----", "").Replace("-----END CERTIFICATE-----", "")));
+                Assert.Equal(first.Thumbprint, published.Thumbprint);
                 ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == published.Thumbprint;
                 using (var client = new WebClient())
                 {
