@@ -69,6 +69,7 @@ namespace Lexmark.Tests
                 .On("FindByOID", a => ReferenceEquals(a[0], deviceOid) ? Device.Object : null);
             var users = new Fake<IUserFactory>()
                 .On("FindByCardNumber", a => Cards.TryGetValue((string)a[0], out IUser u) ? u : null)
+                .On("FindByPin", a => (string)a[0] == "1234" ? Users["anna"] : null)
                 .On("FindByNameOrAliasOrUpn", a => Users.TryGetValue((string)a[0], out IUser u) ? u : null)
                 .On("FindByOID", a => Users.Values.FirstOrDefault(u => ReferenceEquals(u.Oid, a[0])));
             var jobs = new Fake<IJobFactory>()
@@ -101,12 +102,13 @@ namespace Lexmark.Tests
         }
 
         /// <summary>
-        /// Fresh state for a test: anna (quota, card 4711) with one held job of 3 pages, no records,
-        /// nothing released.
+        /// Fresh state for a test: anna (quota, card 4711, PIN 1234) with one held job of 3 pages, no
+        /// records, nothing released, no card assignment or wrong logins on the device.
         /// </summary>
         public void Reset()
         {
             Config.CloudMode = false;
+            Device.Set("CardAssign", false).Set("CardAssignId", null).Set("FailedAttemptsCount", 0);
             Users.Clear();
             Cards.Clear();
             Records.Clear();
@@ -128,10 +130,12 @@ namespace Lexmark.Tests
 
         public IUser User(string name, string card, UserAccType accounting, int balance)
         {
-            IUser user = new Fake<IUser>().Set("Oid", new Fake<OID>().Object).Set("Name", name).Set("IsActivated", true).Set("AccountingType", accounting)
+            var fake = new Fake<IUser>();
+            IUser user = fake.Set("Oid", new Fake<OID>().Object).Set("Name", name).Set("IsActivated", true).Set("AccountingType", accounting)
                 .Set("Quota", new QuotaChecker.Quota()).Set("Balance", new Fake<IBalance>().Set("Value", balance).Object)
                 .Set("Login", new Fake<ILogin>().Set("Type", LoginType.Internal).Object).Set("Teamprint", new Fake<ITeamprint>().Object)
                 .Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("ProjectSettings", new Fake<IProjectSettings>().Object).Object;
+            fake.On("AddCardNumber", a => { Cards[(string)a[0]] = user; return true; });
             Users[name] = user;
             Cards[card] = user;
             return user;

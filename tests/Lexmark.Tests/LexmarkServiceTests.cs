@@ -75,10 +75,11 @@ namespace Lexmark.Tests
             Assert.Same(f.Job.Object, Assert.Single(f.Deleted));
         }
 
-        // A balance user whose balance is used up: nothing reaches the print server, the job keeps
-        // no print order, and the device is told why (error 10).
+        // A balance user whose balance is used up, a user who must name a project and names none:
+        // nothing reaches the print server, the job keeps no print order, and the device is told why
+        // (error 10).
         [Fact]
-        public void ReleaseWithoutBalanceIsRefused()
+        public void ReleaseIsRefusedWithoutBalanceOrWithoutTheRequiredProject()
         {
             f.User("bob", "4712", UserAccType.Balance, -20);
             f.Job.Set("UserOid", f.Users["bob"].Oid).Set("UserName", "bob");
@@ -89,6 +90,12 @@ namespace Lexmark.Tests
             Assert.Equal(10, (int)answer["ErrorCode"]);
             Assert.Empty(f.PrinterManager.Released);
             Assert.Null(f.Job.Object.PrintOrNull);
+
+            f.Users["anna"].ProjectSettings.Use = true;
+            f.Users["anna"].ProjectSettings.Required = true;
+            answer = f.Post("ReleaseJobs?username=anna&projectId=&subprojectName=&serialNr=SN-1", "[{\"JobId\":\"A1B2C3D4\"}]");
+            Assert.Equal((10, "No project id transmitted"), ((int)answer["ErrorCode"], (string)answer["ErrorInfo"]));
+            Assert.Empty(f.PrinterManager.Released);
         }
 
         // The user deletes her held job at the device: the print server drops its spool file, the job
@@ -246,6 +253,40 @@ namespace Lexmark.Tests
             Assert.Matches("ERR Lex +\\[127\\.0\\.0\\.1\\] +ReleaseView\\.onPrint\\[42\\] > error " + marker, log);
             Assert.Matches("TEST.*ReleaseView\\.onPrint\\[42\\].*Device IP\\(127\\.0\\.0\\.1\\) Server\\(10\\.0\\.0\\.1\\) - test " + marker, log);
             Assert.Matches("  +Lex +\\[127\\.0\\.0\\.1\\] +ReleaseView\\.onPrint\\[42\\] > info " + marker, log);
+        }
+
+        // A card the server does not know starts its assignment at a device that allows it; the next
+        // user who signs in there (by PIN) gets the card, and her next card login succeeds.
+        [Fact]
+        public void UnknownCardIsAssignedToTheUserWhoSignsInNext()
+        {
+            // The assignment waits for one minute (milliseconds).
+            Config.EsfCardAssignTimeout = 60000;
+            f.Device.Object.CardAssign = true;
+            var answer = f.Post("GetUser?type=card&credentials1=5555&credentials2=", "\"SN-1\"");
+            Assert.Equal(("card_assign", false), ((string)answer["Reason"], (bool)answer["Authenticated"]));
+
+            answer = f.Post("GetUser?type=pin&credentials1=1234&credentials2=", "\"SN-1\"");
+            Assert.Equal(("card_assign_success", true, "anna"), ((string)answer["Reason"], (bool)answer["Authenticated"], (string)answer["Username"]));
+            Assert.Null(f.Device.Object.CardAssignId);
+
+            answer = f.Post("GetUser?type=card&credentials1=5555&credentials2=", "\"SN-1\"");
+            Assert.Equal("anna", (string)answer["Username"]);
+        }
+
+        // Wrong PINs are counted per device; the configured count locks the device for the
+        // configured minutes, and a good login starts the count anew.
+        [Fact]
+        public void WrongPinsLockTheDevice()
+        {
+            Config.WrongAuthMaxTries = 2;
+            var answer = f.Post("GetUser?type=pin&credentials1=0000&credentials2=", "\"SN-1\"");
+            Assert.Equal("user_not_found", (string)answer["Reason"]);
+            answer = f.Post("GetUser?type=pin&credentials1=0000&credentials2=", "\"SN-1\"");
+            Assert.Equal(("device_locked", "300"), ((string)answer["Reason"], (string)answer["Args"]));
+
+            Assert.True((bool)f.Post("GetUser?type=pin&credentials1=1234&credentials2=", "\"SN-1\"")["Authenticated"]);
+            Assert.Equal(0, f.Device.Object.FailedAttemptsCount);
         }
     }
 }
