@@ -108,7 +108,7 @@ namespace Lexmark.Tests
         public void Reset()
         {
             Config.CloudMode = false;
-            Device.Set("CardAssign", false).Set("CardAssignId", null).Set("FailedAttemptsCount", 0);
+            Device.Set("QuickPrint", false).Set("CardAssign", false).Set("CardAssignId", null).Set("FailedAttemptsCount", 0);
             Users.Clear();
             Cards.Clear();
             Records.Clear();

@@ -288,5 +288,18 @@ namespace Lexmark.Tests
             Assert.True((bool)f.Post("GetUser?type=pin&credentials1=1234&credentials2=", "\"SN-1\"")["Authenticated"]);
             Assert.Equal(0, f.Device.Object.FailedAttemptsCount);
         }
+
+        // On a device set to quick print, the login itself sends all the user's held jobs to the
+        // print server of the device's queue and tells the app how many.
+        [Fact]
+        public void QuickPrintDeviceReleasesTheHeldJobsAtLogin()
+        {
+            f.Device.Object.QuickPrint = true;
+            var answer = f.Post("GetUser?type=card&credentials1=4711&credentials2=", "\"SN-1\"");
+
+            Assert.Equal(("anna", "1"), ((string)answer["Username"], (string)answer["Args"]));
+            var released = Assert.Single(f.PrinterManager.Released);
+            Assert.Equal(("A1B2C3D4", "anna", "127.0.0.1"), (released.JobID, released.NewUserLogin, released.DeviceIP));
+        }
     }
 }
