@@ -38,6 +38,7 @@ namespace Lexmark.Tests
         public readonly PrintServer PrinterManager = new PrintServer();
         internal Fake<IJob> Job;
         public IEbxSession Session;
+        public readonly List<IDevice> ReservedAt = new List<IDevice>();
         internal readonly Fake<IDeviceFactory> Devices = new Fake<IDeviceFactory>();
         internal readonly Fake<IProjectFactory> Projects = new Fake<IProjectFactory>();
         internal readonly Fake<OIDFactory> Oids = new Fake<OIDFactory>();
@@ -82,7 +83,8 @@ namespace Lexmark.Tests
                     Deleted.AddRange((List<IJob>)a[0]);
                     return (long)((List<IJob>)a[0]).Count;
                 });
-            var sessions = new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => Session);
+            var sessions = new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => Session)
+                .On("GetDevicesWithReservedBudgetInternal", a => ReservedAt.ToList());
             var permissions = new Fake<IPermissionFactory>()
                 .On("CheckUserEsfPermission", a => PermissionCheckerResult.OK)
                 .On("HasUserEsfPermission", a => true);
@@ -111,6 +113,7 @@ namespace Lexmark.Tests
             Device.Set("QuickPrint", false).Set("CardAssign", false).Set("CardAssignId", null).Set("FailedAttemptsCount", 0);
             Users.Clear();
             Cards.Clear();
+            ReservedAt.Clear();
             Records.Clear();
             Deleted.Clear();
             PrinterManager.Released.Clear();

@@ -301,5 +301,21 @@ namespace Lexmark.Tests
             var released = Assert.Single(f.PrinterManager.Released);
             Assert.Equal(("A1B2C3D4", "anna", "127.0.0.1"), (released.JobID, released.NewUserLogin, released.DeviceIP));
         }
+
+        // A balance user with no balance left may still sign in for what costs nothing (here every
+        // price is 0: no pro licence), told that his balance is used up; while his balance is held
+        // for a session at another device, he is refused and told where.
+        [Fact]
+        public void BalanceUserWithoutBalanceSignsInOnlyForFreeFunctions_ReservedElsewhereIsRefused()
+        {
+            f.User("bob", "4712", UserAccType.Balance, 0);
+            var answer = f.Post("GetUser?type=card&credentials1=4712&credentials2=", "\"SN-1\"");
+            Assert.Equal((true, "balance_reserved"), ((bool)answer["Authenticated"], (string)answer["Reason"]));
+
+            f.ReservedAt.Add(new Fake<IDevice>().Set("UniqueIdentifier", "lex-7").Object);
+            answer = f.Post("GetUser?type=card&credentials1=4712&credentials2=", "\"SN-1\"");
+            Assert.Equal((false, "balance_reserved"), ((bool)answer["Authenticated"], (string)answer["Reason"]));
+            Assert.Contains("lex-7", (string)answer["Args"]);
+        }
     }
 }
