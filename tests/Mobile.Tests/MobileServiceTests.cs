@@ -65,6 +65,7 @@ namespace Mobile.Tests
         private readonly List<object[]> uploaded = new List<object[]>();
         private volatile bool uploadDone;
         private bool printPermission = true;
+        private IDepartment department;
 
         /// <summary>An id as the database hands them out.</summary>
         private sealed class Id : OID
@@ -129,7 +130,8 @@ namespace Mobile.Tests
             var queueFactory = new Fake<IQueueFactory>().On("FindByOID", a => a[0] != null && queues.ContainsKey(a[0].ToString()) ? queues[a[0].ToString()] : null)
                 .On("GetAll", a => queues.Values.ToList());
             var permissions = new Fake<IPermissionFactory>().On("HasUserDirectPrintPermissions", a => printPermission);
-            DataBase.RegisterFactories(new Fake<OIDFactory>().On("Parse", a => new Id((string)a[0])).Object, null, null, null, null, null, null,
+            DataBase.RegisterFactories(new Fake<OIDFactory>().On("Parse", a => new Id((string)a[0])).Object, null, null, null, null, null,
+                new Fake<IDepartmentFactory>().On("FindByOID", a => department).Object,
                 new Fake<IDeviceFactory>().On("FindByOID", a => device.Object.Oid.Equals(a[0]) ? device.Object : null).Object,
                 new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object,
                 new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => new Fake<IEbxSession>().Object).Object, null, null,
@@ -211,6 +213,23 @@ namespace Mobile.Tests
             Assert.Equal("anna", released.NewUserLogin);
         }
 
+        // A user paying from her balance sees it with the list, and each job's price at the target
+        // queue's rates, in colour as spooled and in mono.
+        [Fact]
+        public void BalanceUserSeesHerBalanceAndEachJobsPriceAtTheTargetQueue()
+        {
+            anna.Set("AccountingType", UserAccType.Balance).Set("Balance", new Fake<IBalance>().Set("Value", 15).Object);
+            job.Set("Color", true).Set("PagesBw", 1).Set("PagesColor", 1);
+
+            var listed = JObject.Parse(Get("GetJobs?username=anna&deviceId=r1"));
+
+            Assert.Equal(15, (long)listed["Balance"]);
+            var priced = listed["Jobs"].Single();
+            Assert.True((bool)priced["HasPrice"]);
+            Assert.Equal(10 + 50, (long)priced["ColorPrice"]);
+            Assert.Equal(2 * 10, (long)priced["MonoPrice"]);
+        }
+
         // A release the checks refuse answers "Error" with the code of the product's exception kind
         // (MobileReleaseErrorType), and nothing reaches the PrinterManager; a job prepared for the
         // release loses its print object again, so it stays held.
@@ -222,6 +241,11 @@ namespace Mobile.Tests
             Assert.Equal("Error", (string)answer["ResponseString"]);
             Assert.Equal(6, (int)answer["ErrorCode"]); // NotEnoughBalance: 2 pages at 10 cost 20
             Assert.Null(job.Object.PrintOrNull);
+
+            // Quota first, then balance: neither the department's 1 page nor the balance covers the job.
+            anna.Set("AccountingType", UserAccType.QuotaAndBalance);
+            department = new Fake<IDepartment>().Set("UseQuota", true).Set("Quota", new QuotaChecker.Quota { Total = 1 }).Object;
+            Assert.Equal(8, (int)Release("r1")["ErrorCode"]); // NotEnoughQuotaAndBalance
 
             printPermission = false;
             Assert.Equal(4, (int)Release("r1")["ErrorCode"]); // NoPermission
