@@ -25,18 +25,23 @@ namespace Mobile.Tests
     /// </summary>
     public sealed class MobileServer : IDisposable
     {
-        public readonly int Port;
+        public int Port;
         internal readonly PrinterManagerSide PrinterManager = new PrinterManagerSide();
 
         public MobileServer()
         {
             TestConfigFactory.Register();
+            Config.MobileServicePort = Port = FreePort();
+            MobileService.GetInstance().Start();
+        }
+
+        public static int FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Config.MobileServicePort = Port;
-            MobileService.GetInstance().Start();
+            return port;
         }
 
         public void Dispose()
@@ -405,6 +410,22 @@ namespace Mobile.Tests
                 }
                 file.Close();
                 Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.ToArray().Take(2).ToArray()); // a JPEG
+            }
+        }
+
+        // A new port set on the settings page restarts the service (stop, then start) on that port.
+        [Fact]
+        public void RestartMovesTheServiceToTheConfiguredPort()
+        {
+            int old = server.Port;
+            MobileService.GetInstance().Stop();
+            Config.MobileServicePort = server.Port = MobileServer.FreePort();
+            MobileService.GetInstance().Start();
+
+            Assert.Equal("Service is UP!", (string)JObject.Parse(Get("GetStatus"))["ResponseString"]);
+            using (var client = new WebClient())
+            {
+                Assert.Throws<WebException>(() => client.DownloadString("http://127.0.0.1:" + old + "/MobileService/GetStatus"));
             }
         }
     }
