@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
@@ -9,6 +10,7 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.NestedBson;
 using quaravan.Core.Solvimex;
+using quaravan.Core.Util.Checker;
 using quaravan.Solvimex.EventHandler.EventService;
 using quaravan.Solvimex.EventHandler.OpenPlatform;
 using quaravan.ToolBox.Misc;
@@ -32,6 +34,10 @@ namespace Solvimex.Tests
         private readonly IEbxSession session = new Fake<IEbxSession>().Set("Project", "P1").Set("BudgetInternal", 300).Object;
         private readonly Dictionary<int, IEbxWorkflow> workflows = new Dictionary<int, IEbxWorkflow>();
         private readonly List<string> calls = new List<string>();
+        private readonly OID systemUserOid = new Fake<OID>().Object;
+        private readonly IUser system;
+        private readonly List<Tuple<IUser, RecordData, RecordType>> records = new List<Tuple<IUser, RecordData, RecordType>>();
+        private bool accounting;
         private bool over;
         private OutputManager deviceSession;
 
@@ -46,7 +52,7 @@ namespace Solvimex.Tests
 
         public NotificationServiceTests()
         {
-            TestConfigFactory.Register();
+            TestConfigFactory.Register().Values["AccountingUserSystem"] = "system";
             Config.IpAddress = "127.0.0.1";
             Config.OpenPlatformPort = port;
             Config.OpenPlatformEntryPoint = "EventService";
@@ -54,32 +60,44 @@ namespace Solvimex.Tests
             Config.SetBalanceToZeroAtMfpLogout = true;
 
             IEbx ebx = new Fake<IEbx>().Set("Port", mfp.Port).Set("AdminName", mfp.AdminName).Set("AdminPass", mfp.AdminPassword).Object;
-            device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "127.0.0.1").Set("UniqueIdentifier", mfp.SerialNumber)
-                .Set("SerialNumber", mfp.SerialNumber).Set("EbxOrNull", ebx).Object;
+            // A device the administrator gave a licence: the tests begin behind the licence check.
+            var deviceFake = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "127.0.0.1").Set("UniqueIdentifier", mfp.SerialNumber)
+                .Set("SerialNumber", mfp.SerialNumber).Set("EbxOrNull", ebx).Set("License", true);
+            deviceFake.On("IsLicensedOrTrial", a => deviceFake.Object.License);
+            device = deviceFake.Object;
             anna = new Fake<IUser>().Set("Name", "anna").Set("AccountingType", UserAccType.Balance)
                 .Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
+            system = new Fake<IUser>().Set("Oid", systemUserOid).Set("Name", "accounting").Set("AccountingType", UserAccType.Balance).Set("Quota", new QuotaChecker.Quota())
+                .Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("Login", new Fake<ILogin>().Object).Object;
 
             var devices = new Fake<IDeviceFactory>()
                 .On("FindBySerialNumber", a => (string)a[0] == mfp.SerialNumber ? device : null)
                 .On("FindByOID", a => device);
-            var users = new Fake<IUserFactory>().On("FindByNameOrAliasOrUpn", a => (string)a[0] == "anna" ? anna : null);
+            var users = new Fake<IUserFactory>().On("FindByNameOrAliasOrUpn", a => (string)a[0] == "anna" ? anna : null)
+                .On("FindByOID", a => a[0] == systemUserOid ? system : null);
             var sessions = new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => session);
             var workflowFactory = new Fake<IEbxWorkflowFactory>()
                 .On("GetWorkflow", a => { lock (workflows) return workflows.TryGetValue((int)a[2], out IEbxWorkflow w) ? w : null; })
                 .On("CreateWorkflow", a =>
                 {
-                    var w = new Fake<IEbxWorkflow>().Set("WorkflowId", (int)a[2]).Set("Type", (WorkflowType)a[3]).Object;
+                    var w = new Fake<IEbxWorkflow>().Set("WorkflowId", (int)a[2]).Set("Type", (WorkflowType)a[3]).Set("UserId", ((IUser)a[1]).Oid).Object;
                     lock (workflows) workflows[(int)a[2]] = w;
                     return w;
                 })
                 .On("GetAllNotCompleted", a => new List<IEbxWorkflow>())
                 // The workflow handler polls this every second for as long as it lives; after the
                 // test the failing poll ends its thread, as any error there does.
-                .On("GetAllToHandle", a => { if (over) throw new ObjectDisposedException("test over"); return new List<IEbxWorkflow>(); })
+                .On("GetAllToHandle", a =>
+                {
+                    if (over) throw new ObjectDisposedException("test over");
+                    lock (workflows) return accounting ? workflows.Values.Where(w => w.Status == WorkflowEventNameType.Complete).ToList() : new List<IEbxWorkflow>();
+                })
+                .On("Delete", a => { lock (workflows) workflows.Clear(); return a[0] is IEbxWorkflow ? (object)true : 1L; })
                 .On("DeleteLogout", a => { lock (calls) calls.Add("DeleteLogout " + ((IUser)a[1]).Name); return null; });
-            DataBase.RegisterFactories(null, null, null, null, null, null, null, devices.Object,
-                null, sessions.Object, workflowFactory.Object, null, new Fake<IJobFactory>().Object, null, null, null, null, null, null, null,
-                null, null, null, null, users.Object, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var recordFactory = new Fake<IRecordFactory>().On("Create", a => { lock (records) records.Add(Tuple.Create((IUser)a[0], (RecordData)a[1], (RecordType)a[2])); return null; });
+            DataBase.RegisterFactories(new Fake<OIDFactory>().On("Parse", a => "system".Equals(a[0]) ? systemUserOid : null).Object, null, null, null, null, null, new Fake<IDepartmentFactory>().Object, devices.Object,
+                new Fake<IDomainFactory>().Object, sessions.Object, workflowFactory.Object, null, new Fake<IJobFactory>().Object, null, null, null, null, null, null, recordFactory.Object,
+                null, null, null, null, users.Object, null, null, null, null, null, null, new Fake<quaravan.Core.DB.Stat.IStatFactory>().Object, null, null, null, null, null, null, null, null);
 
             NotificationService.GetInstance().Start();
         }
@@ -110,13 +128,13 @@ namespace Solvimex.Tests
             Assert.True(done());
         }
 
-        private void Workflow(string name, string id)
+        private void Workflow(string name, string id, string user = "anna", string kind = "Print")
         {
             Mfp().workflowEventNotification(new workflowEventNotification1
             {
                 workflowEventNotification = new workflowEventNotification
                 {
-                    WorkflowEvent = new workflowEventType { DeviceID = mfp.SerialNumber, UserName = "anna", Name = name, WorkflowName = "Print", WorkflowID = id, WorkflowStatusReason = "0" }
+                    WorkflowEvent = new workflowEventType { DeviceID = mfp.SerialNumber, UserName = user, Name = name, WorkflowName = kind, WorkflowID = id, WorkflowStatusReason = "0" }
                 }
             });
         }
@@ -153,6 +171,32 @@ namespace Solvimex.Tests
             Until(() => { lock (calls) return calls.Contains("DeleteLogout anna"); });
             Assert.Equal(0m, decimal.Parse(mfp.UserBalance("anna"), System.Globalization.CultureInfo.InvariantCulture));
             Assert.Equal(0, session.BudgetInternal);
+        }
+
+        // Accounting of MFP jobs: once a job's workflow is complete, the workflow handler fetches the
+        // device's job log for it and books the copy with its counts; a user the server does not know
+        // is booked on the accounting system user.
+        [Fact]
+        public void CopyOfAnUnknownUserIsBookedFromTheDeviceLogOnTheAccountingSystemUser()
+        {
+            mfp.AddCopyLog("21", "guest", 3, "Monochrome", "A4");
+            Workflow("Complete", "21", "guest", "Copy");
+            Until(() => { lock (workflows) return workflows.ContainsKey(21) && workflows[21].Status == WorkflowEventNameType.Complete; });
+            Assert.Same(systemUserOid, workflows[21].UserId);
+
+            deviceSession = OutputManager.GetInstance(device, "test"); // the session the handler uses
+            accounting = true;
+            WorkflowHandler.GetInstance();
+            Until(() => { lock (records) return records.Count > 0; });
+
+            var booked = records.Single();
+            Assert.Same(system, booked.Item1);
+            Assert.Equal(RecordType.Copy, booked.Item3);
+            Assert.Equal("accounting", booked.Item2.Username);
+            Assert.Equal("21", booked.Item2.WorkflowID);
+            Assert.Equal(3, booked.Item2.Prints.Single().Pages);
+            Assert.Equal(RecordColorMode.Monochrome, booked.Item2.Prints.Single().ColorMode);
+            Until(() => { lock (workflows) return workflows.Count == 0; }); // accounted workflows are deleted
         }
     }
 }
