@@ -65,7 +65,8 @@ namespace Solvimex.Tests
                 .Set("SerialNumber", mfp.SerialNumber).Set("EbxOrNull", ebx).Set("License", true);
             deviceFake.On("IsLicensedOrTrial", a => deviceFake.Object.License);
             device = deviceFake.Object;
-            anna = new Fake<IUser>().Set("Name", "anna").Set("AccountingType", UserAccType.Balance)
+            anna = new Fake<IUser>().Set("Oid", new Fake<OID>().Object).Set("Name", "anna").Set("AccountingType", UserAccType.Balance)
+                .Set("Quota", new QuotaChecker.Quota()).Set("Balance", new Fake<IBalance>().Object).Set("Login", new Fake<ILogin>().Object)
                 .Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
             system = new Fake<IUser>().Set("Oid", systemUserOid).Set("Name", "accounting").Set("AccountingType", UserAccType.Balance).Set("Quota", new QuotaChecker.Quota())
                 .Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("Login", new Fake<ILogin>().Object).Object;
@@ -74,7 +75,7 @@ namespace Solvimex.Tests
                 .On("FindBySerialNumber", a => (string)a[0] == mfp.SerialNumber ? device : null)
                 .On("FindByOID", a => device);
             var users = new Fake<IUserFactory>().On("FindByNameOrAliasOrUpn", a => (string)a[0] == "anna" ? anna : null)
-                .On("FindByOID", a => a[0] == systemUserOid ? system : null);
+                .On("FindByOID", a => a[0] == systemUserOid ? system : a[0] == anna.Oid ? anna : null);
             var sessions = new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => session);
             var workflowFactory = new Fake<IEbxWorkflowFactory>()
                 .On("GetWorkflow", a => { lock (workflows) return workflows.TryGetValue((int)a[2], out IEbxWorkflow w) ? w : null; })
@@ -94,9 +95,10 @@ namespace Solvimex.Tests
                 })
                 .On("Delete", a => { lock (workflows) workflows.Clear(); return a[0] is IEbxWorkflow ? (object)true : 1L; })
                 .On("DeleteLogout", a => { lock (calls) calls.Add("DeleteLogout " + ((IUser)a[1]).Name); return null; });
+            var jobs = new Fake<IJobFactory>().On("ResetEwbSinglePrint", a => { lock (calls) calls.Add("ResetEwbSinglePrint " + ((IUser)a[1]).Name + " " + a[2]); return null; });
             var recordFactory = new Fake<IRecordFactory>().On("Create", a => { lock (records) records.Add(Tuple.Create((IUser)a[0], (RecordData)a[1], (RecordType)a[2])); return null; });
             DataBase.RegisterFactories(new Fake<OIDFactory>().On("Parse", a => "system".Equals(a[0]) ? systemUserOid : null).Object, null, null, null, null, null, new Fake<IDepartmentFactory>().Object, devices.Object,
-                new Fake<IDomainFactory>().Object, sessions.Object, workflowFactory.Object, null, new Fake<IJobFactory>().Object, null, null, null, null, null, null, recordFactory.Object,
+                new Fake<IDomainFactory>().Object, sessions.Object, workflowFactory.Object, null, jobs.Object, null, null, null, null, null, null, recordFactory.Object,
                 null, null, null, null, users.Object, null, null, null, null, null, null, new Fake<quaravan.Core.DB.Stat.IStatFactory>().Object, null, null, null, null, null, null, null, null);
 
             NotificationService.GetInstance().Start();
@@ -197,6 +199,27 @@ namespace Solvimex.Tests
             Assert.Equal(3, booked.Item2.Prints.Single().Pages);
             Assert.Equal(RecordColorMode.Monochrome, booked.Item2.Prints.Single().ColorMode);
             Until(() => { lock (workflows) return workflows.Count == 0; }); // accounted workflows are deleted
+        }
+
+        // A user printing one job at a time from her balance (single print, jobs dropped at logout):
+        // once her print is booked and the balance is used up, her waiting jobs are not released.
+        [Fact]
+        public void BookedPrintThatUsesUpTheBalanceStopsTheSinglePrintRelease()
+        {
+            anna.Ewb.WorkflowDeleteOnLogout = true;
+            mfp.AddPrintLog("30", "anna", "Report.pdf", 2, "Monochrome", "A4", false);
+            Workflow("Complete", "30");
+            Until(() => { lock (workflows) return workflows.ContainsKey(30) && workflows[30].Status == WorkflowEventNameType.Complete; });
+
+            deviceSession = OutputManager.GetInstance(device, "test"); // the session the handler uses
+            accounting = true;
+            WorkflowHandler.GetInstance();
+            Until(() => { lock (calls) return calls.Contains("ResetEwbSinglePrint anna NotEnoughBalance"); });
+
+            var booked = records.Single();
+            Assert.Same(anna, booked.Item1);
+            Assert.Equal(RecordType.Print, booked.Item3);
+            Assert.Equal(2, booked.Item2.Prints.Single().Pages);
         }
     }
 }
