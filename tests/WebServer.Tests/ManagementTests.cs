@@ -275,5 +275,24 @@ namespace WebServer.Tests
             Assert.Equal("empty data given", (string)Ajax(admin, Management, "DomainDoAddLdapDomain", "name", "corp", "host", "127.0.0.1", "port", "389")["msg_text"]);
             Assert.DoesNotContain("corp", Ajax(admin, Management, "DomainGetAllDomains").ToString());
         }
+
+        /// <summary>A mail template replaces a context's default text until it is removed again.</summary>
+        [Fact]
+        public void AMailTemplateIsStoredReadAndRemoved()
+        {
+            var admin = Admin();
+            const string context = "template_userportal_reset_password";
+            string standard = (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", context)["html_data"];
+            var template = new JObject { { "context", context }, { "enabled", true }, { "subject", "Reset" }, { "html_data", "<p>Reset {link}</p>" } }.ToString();
+
+            Assert.Equal("Reset", (string)Ajax(admin, Management, "SettingSetMailTemplate", "response", template)["subject"]);
+            JObject stored = Ajax(admin, Management, "SettingGetMailTemplate", "context", context);
+            Assert.Equal("<p>Reset {link}</p>", (string)stored["html_data"]);
+            Assert.True((bool)stored["enabled"]);
+            Assert.Equal("error", (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", "no_such_context")["msg_state"]);
+
+            Ajax(admin, Management, "SettingRemoveMailTemplate", "response", template);
+            Assert.Equal(standard, (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", context)["html_data"]);
+        }
     }
 }
