@@ -29,6 +29,9 @@ namespace Ldap.Tests
         private readonly QuotaChecker.Quota quota = new QuotaChecker.Quota();
         private readonly List<string> logins = new List<string>();
         private readonly List<string> lockedSessions = new List<string>();
+        private readonly List<IDevice> cloudDevices = new List<IDevice>();
+        private readonly List<IQueue> addedQueues = new List<IQueue>();
+        private readonly List<IQueue> virtualQueues = new List<IQueue> { new Fake<IQueue>().Set("Name", "secure").Object };
         // The service answers a repeated bind within a second from its buffer: each test its own password.
         private readonly string password = "secret-" + Guid.NewGuid().ToString("N");
 
@@ -70,14 +73,27 @@ namespace Ldap.Tests
                 .Set("ProjectSettings", projects).Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("AccountingType", UserAccType.Quota).Set("Quota", quota)
                 .Set("Pin", "2468").Set("HomeDirectory", @"\\files\anna").Set("EmailAddresses", new List<string> { "anna@example.org" }).Object;
             IUser nobody = new Fake<IUser>().Set("Name", "nobody").Object;
+            // Ben pays from his balance and has a job running on this device.
+            IUser ben = new Fake<IUser>().Set("Name", "ben").Set("IsActivated", true).Set("Login", login).Set("ProjectSettings", projects)
+                .Set("Ewb", new Fake<IUserEwbSettings>().Object).Set("AccountingType", UserAccType.Balance).Set("Balance", new Fake<IBalance>().Set("Value", 100).Object).Set("Quota", new QuotaChecker.Quota()).Object;
+            var workflows = new Fake<IEbxWorkflowFactory>().On("HasUserActiveJobs", a => a[0] == ben);
 
             var users = new Fake<IUserFactory>()
-                .On("FindByNameOrAliasOrUpn", a => "anna".Equals((string)a[0], StringComparison.OrdinalIgnoreCase) ? anna : null)
+                .On("FindByNameOrAliasOrUpn", a => "anna".Equals((string)a[0], StringComparison.OrdinalIgnoreCase) ? anna : "ben".Equals(a[0]) ? ben : null)
                 .On("FindByCardNumber", a => (string)a[0] == "4711" ? anna : null)
                 .On("FindByPin", a => (string)a[0] == "2468" ? anna : null)
                 .On("GetNoUser", a => nobody)
                 .On("GetUnknownCard", a => nobody);
-            var devices = new Fake<IDeviceFactory>().On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? device : null);
+            // In cloud mode a device is known by its serial number and made on first contact.
+            var devices = new Fake<IDeviceFactory>().On("FindByIpOrResolvedIp", a => (string)a[0] == "127.0.0.1" ? device : null)
+                .On("FindBySerialNumber", a => cloudDevices.Find(d => d.UniqueIdentifier == (string)a[0]))
+                .On("Create", a =>
+                {
+                    var made = new Fake<IDevice>().Set("UniqueIdentifier", a[0]).Set("Type", a[1]).Set("LastLoginAttemptAt", DateTime.MinValue);
+                    made.On("IsLicensedOrTrial", b => made.Object.License).On("AddQueues", b => { addedQueues.AddRange((List<IQueue>)b[0]); return null; });
+                    cloudDevices.Add(made.Object);
+                    return made.Object;
+                });
             var sessions = new Fake<IEbxSessionFactory>()
                 .On("GetOrCreateSession", a => new Fake<IEbxSession>().On("Login", b => { logins.Add(((IUser)a[1]).Name); return null; }).Object)
                 .On("CreateDeviceLockedSession", a => { lockedSessions.Add(((IDevice)a[0]).UniqueIdentifier); return null; });
@@ -87,8 +103,8 @@ namespace Ldap.Tests
                 a => (EbxPermission)a[3] == EbxPermission.RemoteScan ? PermissionCheckerResult.NoUserPerm : PermissionCheckerResult.OK);
 
             DataBase.RegisterFactories(null, null, cards.Object, null, null, null,
-                new Fake<IDepartmentFactory>().Object, devices.Object, null, sessions.Object, null,
-                null, null, null, null, null, permissions.Object, null, null, null, null, null, null, null,
+                new Fake<IDepartmentFactory>().Object, devices.Object, null, sessions.Object, workflows.Object,
+                null, null, null, null, null, permissions.Object, null, new Fake<IQueueFactory>().On("GetAllVirtualQueues", a => virtualQueues).Object, null, null, null, null, null,
                 users.Object, null, null, null, null, null, null, new Fake<quaravan.Core.DB.Stat.IStatFactory>().Object,
                 null, null, null, null, null, null, null, null);
         }
@@ -213,6 +229,34 @@ namespace Ldap.Tests
             found = Search("(uid=anna)", "homedirectory", "mail");
             Assert.Contains(@"homedirectory: \\nas\scans\anna", found);
             Assert.Contains("mail: scanner@example.org", found);
+        }
+
+        [Fact]
+        public void LdapsSearchIsTheUsersPanelLogin_RefusedWhileHisJobRunsHere_PlainSearchIsAPrintJobs()
+        {
+            // A print job's lookup (plain LDAP) is stopped only by the user's jobs on other devices.
+            Assert.Contains("user_rights: 11011", Search("(uid=ben)", "user_rights"));
+
+            string output;
+            Assert.Equal(0, Client("ldapsearch", "ldaps://127.0.0.1:" + sslPort, out output,
+                "-LLL", "-D", "cn=admin", "-w", "adminpw", "-b", "dc=print", "(uid=ben)", "user_rights"));
+            Assert.Contains("user_rights: 00000", output);
+        }
+
+        [Fact]
+        public void CloudDeviceIsKnownBySerial_MadeOnFirstContactWithAllVirtualQueues()
+        {
+            Config.CloudMode = true;
+            string output;
+            Bind("uid=anna,serial=CN0042,dc=print", password, out output);
+            Bind("uid=anna,serial=CN0042,dc=print", "wrong", out output);
+
+            IDevice made = Assert.Single(cloudDevices);
+            Assert.Equal("CN0042", made.UniqueIdentifier);
+            Assert.Equal(DeviceType.Ebx, made.Type);
+            Assert.True(made.License);
+            Assert.Equal(virtualQueues, addedQueues);
+            Assert.Equal(new[] { "anna" }, logins);
         }
 
         [Fact]

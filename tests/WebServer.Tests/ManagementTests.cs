@@ -242,5 +242,57 @@ namespace WebServer.Tests
             Ajax(admin, Management, "PermissionRemovePermissions", "oids", (string)granted["oid"]);
             Assert.Empty(Ajax(admin, Management, "PermissionGetRightList", "leftOid", device, "tabType", "Ebx")["users"]);
         }
+
+        /// <summary>A CSV file of users is uploaded (multipart, as a browser sends it: the boundary unquoted) and imported; the import's status ends "not running".</summary>
+        [Fact]
+        public void AUserCsvFileIsUploadedAndImported()
+        {
+            var admin = Admin();
+            var form = new System.Net.Http.MultipartFormDataContent("csv-upload-boundary");
+            form.Headers.Remove("Content-Type");
+            form.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=csv-upload-boundary");
+            form.Add(new System.Net.Http.StringContent("UserCsvImportUpload"), "\"query\"");
+            form.Add(new System.Net.Http.StringContent("users.csv"), "\"filename\"");
+            form.Add(new System.Net.Http.ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("ida;Ida Imported;ida-pass-1\r\njon;Jon Imported\r\n")), "\"file\"", "\"users.csv\"");
+            JObject uploaded = JObject.Parse(admin.PostAsync(Url(Management, "/ajax"), form).Result.Content.ReadAsStringAsync().Result);
+            Assert.False(string.IsNullOrEmpty((string)uploaded["uniqueFilePath"]), uploaded.ToString());
+
+            Assert.Empty(Ajax(admin, Management, "UserCsvImport", "separator", "Semicolon"));
+            var deadline = System.DateTime.Now.AddSeconds(10);
+            while ((string)Ajax(admin, Management, "UserCsvImportStatus")["running"] == "true" && System.DateTime.Now < deadline) { }
+            Assert.Contains("Ida Imported", Ajax(admin, Management, "UserGetAll", "pattern", "ida").ToString());
+            Assert.Contains("Jon Imported", Ajax(admin, Management, "UserGetAll", "pattern", "jon").ToString());
+        }
+
+        /// <summary>An LDAP domain is stored only after its server answered: one that cannot be reached is refused.</summary>
+        [Fact]
+        public void AnLdapDomainWhoseServerCannotBeReachedIsRefusedAndNotStored()
+        {
+            var admin = Admin();
+            JObject refused = Ajax(admin, Management, "DomainDoAddLdapDomain", "name", "corp", "host", "127.0.0.1", "port", FreePort().ToString(), "ssl", "false", "admin", B64("cn=admin"), "pass", B64("secret"), "basisdn", "dc=corp");
+            Assert.Equal("error", (string)refused["msg_state"]);
+            Assert.NotEqual(quaravan.Core.Misc.Text.GetText("index.error.only.pro.version", quaravan.Core.App.Config.Language), (string)refused["msg_text"]);
+            Assert.Equal("empty data given", (string)Ajax(admin, Management, "DomainDoAddLdapDomain", "name", "corp", "host", "127.0.0.1", "port", "389")["msg_text"]);
+            Assert.DoesNotContain("corp", Ajax(admin, Management, "DomainGetAllDomains").ToString());
+        }
+
+        /// <summary>A mail template replaces a context's default text until it is removed again.</summary>
+        [Fact]
+        public void AMailTemplateIsStoredReadAndRemoved()
+        {
+            var admin = Admin();
+            const string context = "template_userportal_reset_password";
+            string standard = (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", context)["html_data"];
+            var template = new JObject { { "context", context }, { "enabled", true }, { "subject", "Reset" }, { "html_data", "<p>Reset {link}</p>" } }.ToString();
+
+            Assert.Equal("Reset", (string)Ajax(admin, Management, "SettingSetMailTemplate", "response", template)["subject"]);
+            JObject stored = Ajax(admin, Management, "SettingGetMailTemplate", "context", context);
+            Assert.Equal("<p>Reset {link}</p>", (string)stored["html_data"]);
+            Assert.True((bool)stored["enabled"]);
+            Assert.Equal("error", (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", "no_such_context")["msg_state"]);
+
+            Ajax(admin, Management, "SettingRemoveMailTemplate", "response", template);
+            Assert.Equal(standard, (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", context)["html_data"]);
+        }
     }
 }
