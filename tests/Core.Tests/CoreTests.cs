@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using quaravan.Core.App;
 using quaravan.Core.DB;
@@ -52,6 +53,22 @@ namespace Core.Tests
             Assert.Equal("-12,34 EUR", builder.Create(-1234, true, true));
             Assert.Equal("12,34", builder.Create(1234, true, false));
             Assert.Equal("1234", builder.Create(1234, false, true));
+        }
+
+        [Fact]
+        public void AnEnteredAmountIsReadInMinorUnitsAndASignInAnotherStyleIsRefused()
+        {
+            TestConfigFactory.Register();
+            Config.CurrencyDecimalSymbol = ",";
+            Config.CurrencyDigitsAfterDecimal = 2;
+            Config.CurrencyNegativePattern = 8; // leading minus
+
+            Assert.Equal(1250, CurrencyParser.ParseFromRequest(" 12,5 ", true));
+            Assert.Equal(1234, CurrencyParser.ParseFromRequest("12,345", true));
+            Assert.Equal(-300, CurrencyParser.ParseFromRequest("-3", true));
+            Assert.Throws<FormatException>(() => CurrencyParser.ParseFromRequest("3-", true));
+            Assert.Throws<FormatException>(() => CurrencyParser.ParseFromRequest("3 EUR", true));
+            Assert.Equal(17, CurrencyParser.ParseFromRequest("17", false));
         }
     }
 
