@@ -294,5 +294,23 @@ namespace WebServer.Tests
             Ajax(admin, Management, "SettingRemoveMailTemplate", "response", template);
             Assert.Equal(standard, (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", context)["html_data"]);
         }
+
+        [Fact]
+        public void AUserJoinsADepartmentAndLeavesIt()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "dora", "fullname", "Dora D", "pass", B64("dora-pass-12"), "confirm", B64("dora-pass-12"), "email", "dora@example.org")["oid"];
+            string department = (string)Ajax(admin, Management, "DepartmentAddDepartment", "name", "Sales", "desc", "")["oid"];
+            System.Func<string> departmentOfDora = () => (string)Ajax(admin, Management, "DepartmentGetAllUsers")["users"].Single(u => (string)u["oid"] == user)["department"];
+            string without = departmentOfDora();
+
+            Assert.Empty(Ajax(admin, Management, "DepartmentAddUsers", "oid", department, "users", user));
+            Assert.Equal(department, (string)Ajax(admin, Management, "UserGetUser", "oid", user)["department"]);
+            Assert.NotEqual(without, departmentOfDora());
+
+            Assert.Empty(Ajax(admin, Management, "DepartmentRemoveUsers", "users", user));
+            Assert.Equal(without, departmentOfDora());
+            Assert.Equal("error", (string)Ajax(admin, Management, "DepartmentRemoveUsers")["msg_state"]);
+        }
     }
 }
