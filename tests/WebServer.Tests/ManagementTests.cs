@@ -312,5 +312,21 @@ namespace WebServer.Tests
             Assert.Equal(without, departmentOfDora());
             Assert.Equal("error", (string)Ajax(admin, Management, "DepartmentRemoveUsers")["msg_state"]);
         }
+
+        /// <summary>A LoadUp terminal is created once per address, gets the collector every terminal shares, and is removed.</summary>
+        [Fact]
+        public void ALoadUpTerminalIsCreatedGetsTheCollectorAndIsRemoved()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "LoadUpCreateLoadUp", "ip", "127.0.0.7", "device_id", "LU-1")["oid"];
+            Assert.Equal("error", (string)Ajax(admin, Management, "LoadUpCreateLoadUp", "ip", "127.0.0.7", "device_id", "LU-2")["msg_state"]);
+            Assert.Contains("127.0.0.7", Ajax(admin, Management, "LoadUpGetAll").ToString());
+
+            Ajax(admin, Management, "LoadUpAddCollector", "collector_name", "cashier", "collector_pass", "c-pass");
+            Assert.Equal(new[] { "cashier", "c-pass" }, Ajax(admin, Management, "LoadUpGetCollector")["collector"].Select(c => (string)c));
+
+            Ajax(admin, Management, "LoadUpRemoveLoadUp", "oid", oid);
+            Assert.DoesNotContain("127.0.0.7", Ajax(admin, Management, "LoadUpGetAll").ToString());
+        }
     }
 }
