@@ -328,5 +328,16 @@ namespace WebServer.Tests
             Ajax(admin, Management, "LoadUpRemoveLoadUp", "oid", oid);
             Assert.DoesNotContain("127.0.0.7", Ajax(admin, Management, "LoadUpGetAll").ToString());
         }
+
+        /// <summary>An ESF device is added (offline: no app installed) once per address and listed.</summary>
+        [Fact]
+        public void AnEsfDeviceIsAddedOncePerAddressAndListed()
+        {
+            var admin = Admin();
+            JObject added = Ajax(admin, Management, "EsfAddDevice", "ip", "127.0.0.8", "isOffline", "true", "desc", "Copy room");
+            Assert.False(string.IsNullOrEmpty((string)added["oid"]), added.ToString());
+            Assert.Equal("error", (string)Ajax(admin, Management, "EsfAddDevice", "ip", "127.0.0.8", "isOffline", "true")["msg_state"]);
+            Assert.Contains((string)added["oid"], Ajax(admin, Management, "EsfGetAll", "skip", "0", "limit", "50").ToString());
+        }
     }
 }
