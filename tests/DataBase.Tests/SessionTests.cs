@@ -1,4 +1,5 @@
 using System.Linq;
+using quaravan.ToolBox;
 using quaravan.Core.Auth;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Terminal;
@@ -79,6 +80,40 @@ namespace DataBase.Tests
             Assert.Null(sessions.FindByOID(atDesk.Oid));
             Assert.Contains(sessions.GetAll(), s => s.Oid.Equals(atHall.Oid));
             Assert.Equal(1, sessions.Delete(atHall.Oid));
+        }
+    }
+}
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class DefaultsTests
+    {
+        public DefaultsTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void TasksAndReports_CreatedOnce_TaskUnderItsOldNameTakenOver()
+        {
+            var tasks = new quaravan.DataBase.Mongo.DB.TaskFactory();
+            ITask old = tasks.Create("PrintJobCleanerTask", System.DateTime.Now, TaskType.PrintJobCleanerTask, new Map<string, object>());
+            tasks.CreateDefaults();
+            long count = tasks.CountAll();
+            tasks.CreateDefaults();
+            Assert.Equal(count, tasks.CountAll());
+            Assert.Null(tasks.FindByName("PrintJobCleanerTask"));
+            ITask cleaner = tasks.FindByName("PrintJobCleaner");
+            Assert.Equal(old.Oid, cleaner.Oid);
+            Assert.Equal(1, cleaner.ScheduleInterval.Days);
+            Assert.Equal(1, tasks.FindByName("LogDirCleaner").ScheduleInterval.Days);
+
+            var reports = new quaravan.DataBase.Mongo.DB.ReportFactory();
+            reports.CreateDefaults();
+            int reportCount = reports.GetAll().Count;
+            Assert.True(reportCount > 0);
+            reports.CreateDefaults();
+            Assert.Equal(reportCount, reports.GetAll().Count);
         }
     }
 }
