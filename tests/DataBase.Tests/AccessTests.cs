@@ -171,3 +171,49 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class DomainTests
+    {
+        public DomainTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void Domain_SecretsStoredEncrypted_EntraIdSuffixCompletesUserNames()
+        {
+            IDomainFactory domains = quaravan.Core.DB.DataBase.DomainFactory;
+            IDomain ldap = domains.Create(DomainType.Ldap, "corp", "127.0.0.1");
+            Assert.Equal(ldap.Oid, domains.Create(DomainType.Ldap, "corp", "127.0.0.1").Oid);
+            ldap.Credential.Username = "svc";
+            ldap.Credential.Password = "geheim";
+            IDomain entra = domains.Create(DomainType.AzureAd, "tenant", "login.example");
+            entra.AzureAd.ClientSecret = "s3cret";
+            entra.AzureAd.Addition = "@tenant.example";
+            try
+            {
+                var stored = new quaravan.DataBase.Mongo.MongoDbClient().GetDatabase().GetCollection("domain")
+                    .FindOneAs<MongoDB.Bson.BsonDocument>(MongoDB.Driver.Builders.Query.EQ("name", "corp"));
+                Assert.DoesNotContain("geheim", stored.ToString());
+                Assert.Equal("geheim", domains.FindByOID(ldap.Oid).Credential.Password);
+                Assert.Equal("s3cret", domains.FindByName("TENANT").AzureAd.ClientSecret);
+                Assert.Equal(entra.Oid, domains.GetAzureAdWithAddition().Single().Oid);
+
+                IUser eva = quaravan.Core.DB.DataBase.UserFactory.Create("eva@tenant.example", UserCreatorType.INTERNAL);
+                eva.AzureAdObjectId = "0000-eva";
+                Assert.Equal(eva.Oid, quaravan.Core.DB.DataBase.UserFactory.FindByName("EVA", true).Oid);
+                Assert.Equal(eva.Oid, quaravan.Core.DB.DataBase.UserFactory.FindByNameOrAliasOrUpn("eva", false).Oid);
+                Assert.Null(quaravan.Core.DB.DataBase.UserFactory.FindByName("eva@other.example", true));
+                Assert.Equal(eva.Oid, quaravan.Core.DB.DataBase.UserFactory.FindByAzureAdObjectId("0000-eva").Oid);
+                quaravan.Core.DB.DataBase.UserFactory.Delete(new List<OID> { eva.Oid }, "test");
+            }
+            finally
+            {
+                domains.Delete(ldap.Oid);
+                domains.Delete(entra.Oid);
+            }
+        }
+    }
+}
