@@ -217,3 +217,39 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class ActivityTests
+    {
+        public ActivityTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void BalanceActivities_ListedPerUser_RemainingBalanceOfDeletedUserLogged()
+        {
+            IActivityFactory activities = quaravan.Core.DB.DataBase.ActivityFactory;
+            IUser ida = quaravan.Core.DB.DataBase.UserFactory.Create("ida-act", UserCreatorType.INTERNAL);
+            IUser jan = quaravan.Core.DB.DataBase.UserFactory.Create("jan-act", UserCreatorType.INTERNAL);
+            ida.AccountingType = UserAccType.Balance;
+            ida.SetBalance(300);
+            activities.Create(ActivityType.AddBalance, ida, 200, 300, 100, "admin");
+            activities.Create(ActivityType.AddBalance, jan, 50, 50, 0, "admin");
+            quaravan.Core.DB.DataBase.UserFactory.Delete(new List<OID> { ida.Oid, jan.Oid }, "admin");
+
+            var filter = new quaravan.Core.Report.ReportFilter { PeriodDateFrom = System.DateTime.Today.AddDays(-1), PeriodDateTo = System.DateTime.Today };
+            filter.UserNames.Add("ida-act");
+            Newtonsoft.Json.Linq.JObject page = activities.GetActivitiesForManagement(0, 10, "asc", "created", filter);
+            Assert.Equal(2, (int)page["total"]);
+            Assert.Equal(new[] { "AddBalance", "UserDeleted" }, page["entries"].Select(e => (string)e["type"]));
+            Assert.All(page["entries"], e => Assert.Equal("admin", (string)e["exec_user"]));
+            Assert.Equal("-300", ((string)page["entries"][1]["value"]).Replace(".00", "").Replace(",00", "").Trim());
+            // no balance left: nothing logged at the deletion
+            filter.UserNames[0] = "jan-act";
+            Assert.Equal(1, (int)activities.GetActivitiesForManagement(0, 10, "asc", "created", filter)["total"]);
+            Assert.Contains("jan-act", activities.GetUsersFromAllActivityRecords());
+        }
+    }
+}
