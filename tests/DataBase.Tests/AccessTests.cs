@@ -253,3 +253,48 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class ManagementListTests
+    {
+        public ManagementListTests(DatabaseServerFixture server)
+        {
+        }
+
+        /// <summary>The list request of the management page as the web server hands it in.</summary>
+        private sealed class ListRequest : quaravan.Core.Web.IPaginatedListParameters
+        {
+            public int Skip { get; set; }
+            public int Limit { get; set; }
+            public List<OID> BlockedOids { get; } = new List<OID>();
+            public List<string> SearchFields { get; } = new List<string> { "name" };
+            public string SearchPattern { get; set; }
+            public Map<string, string> Filters { get; } = new Map<string, string>();
+            public string Sort { get; set; } = "false";
+            public List<OID> CheckedOids { get; set; } = new List<OID>();
+            public bool AreAllChecked { get; set; }
+        }
+
+        [Fact]
+        public void Departments_SearchedPagedAndSorted_BatchSelectionAllButUnchecked()
+        {
+            IDepartmentFactory departments = quaravan.Core.DB.DataBase.DepartmentFactory;
+            IDepartment a = departments.Create("Pagx A", DepartmentType.Internal, "");
+            IDepartment b = departments.Create("pagx B", DepartmentType.Internal, "");
+            IDepartment c = departments.Create("Pagx C", DepartmentType.Internal, "");
+            IDepartment other = departments.Create("Zeta", DepartmentType.Internal, "pagx in the description only");
+
+            Newtonsoft.Json.Linq.JObject page = departments.GetAll(new ListRequest { SearchPattern = "PAGX", Skip = 1, Limit = 1 });
+            Assert.Equal(3, (long)page["maxEntries"]);
+            Assert.Equal("pagx B", (string)page["values"].Single()["name"]);
+            page = departments.GetAll(new ListRequest { SearchPattern = "pagx", Limit = 10, Sort = "true" });
+            Assert.Equal(new[] { "Pagx C", "pagx B", "Pagx A" }, page["values"].Select(v => (string)v["name"]));
+
+            List<OID> batch = departments.GetOidsForBatchOperation(new ListRequest { SearchPattern = "pagx", AreAllChecked = true, CheckedOids = new List<OID> { a.Oid } });
+            Assert.Equal(new[] { b.Oid.ToString(), c.Oid.ToString() }, batch.Select(o => o.ToString()).OrderBy(o => o == b.Oid.ToString() ? 0 : 1));
+            Assert.Equal(4, departments.Delete("admin", new List<OID> { a.Oid, b.Oid, c.Oid, other.Oid }));
+        }
+    }
+}
