@@ -298,3 +298,36 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class ProjectTests
+    {
+        public ProjectTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void Projects_UserSeesOwnAndGlobal_FavouritesApart_SubprojectsFoundByDeepSearch()
+        {
+            IProjectFactory projects = quaravan.Core.DB.DataBase.ProjectFactory;
+            IProject alpha = projects.Create("Alpha-prj", "open to all", true);
+            IProject beta = projects.Create("Beta-prj", "assigned", false);
+            IProject gamma = projects.Create("Gamma-prj", "other", false);
+            Assert.True(gamma.AddSubproject("Delta-sub", "hidden below"));
+            var none = new List<OID>();
+            long count = 0;
+
+            List<IProject> listed = projects.GetUserAndGlobal(none, new List<OID> { beta.Oid }, "", false, 0, 10, false, ref count);
+            Assert.Equal(new[] { "Alpha-prj", "Beta-prj" }, listed.Select(p => p.Name).Where(n => n.EndsWith("-prj")));
+            Assert.Equal(beta.Oid, projects.GetUserAndGlobal(new List<OID> { alpha.Oid }, new List<OID> { beta.Oid }, "", false, 0, 10, false, ref count).Single(p => p.Name.EndsWith("-prj")).Oid);
+            Assert.Empty(projects.GetUserAndGlobal(none, new List<OID> { gamma.Oid }, "delta", false, 0, 10, false, ref count));
+            Assert.Equal(gamma.Oid, projects.GetUserAndGlobal(none, new List<OID> { gamma.Oid }, "delta", true, 0, 10, false, ref count).Single().Oid);
+            Assert.Equal(1, count);
+
+            Assert.Equal(3, projects.Delete(new[] { alpha.Oid, beta.Oid, gamma.Oid }));
+            Assert.Null(projects.FindByName("alpha-prj", true));
+        }
+    }
+}
