@@ -331,3 +331,36 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class CardProfileTests
+    {
+        public CardProfileTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void CardProfile_StoredSettingsConvertTheCardNumber_OneDefaultAtATime()
+        {
+            ICardProfileFactory profiles = quaravan.Core.DB.DataBase.CardProfileFactory;
+            ICardProfile reader = profiles.Create("Reader-Hall");
+            reader.SkipFront = 2;
+            reader.SkipRear = 1;
+            reader.DataLength = 4;
+            reader.Reverse = true;
+            reader.Converter = CardProfileConvertType.ToDecimal;
+            ICardProfile plain = profiles.Create("Reader-Plain");
+
+            Assert.Equal("6922", profiles.FindByName("reader-hall", true).PrepareCardID("127.0.0.70", "xx0A1BZ"));
+            Assert.Equal("AB12", profiles.PrepareDefaultCardID("127.0.0.70", "ab12"));
+
+            reader.SetDefaultFlag(true);
+            plain.SetDefaultFlag(true);
+            Assert.Equal(plain.Oid, profiles.FindDefault().Oid);
+            Assert.False(profiles.FindByName("Reader-Hall", false).DefaultProfile);
+            Assert.Equal(2, profiles.Delete(new List<OID> { reader.Oid, plain.Oid }));
+        }
+    }
+}
