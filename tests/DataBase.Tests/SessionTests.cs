@@ -117,3 +117,51 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class EventAndNotificationTests
+    {
+        public EventAndNotificationTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void EventLog_ShownEntriesPerTimeFrame_EmptyKeyRefused_OldEntriesCleared()
+        {
+            IEventLogFactory events = quaravan.Core.DB.DataBase.EventLogFactory;
+            IEventLog error = events.Create(EventType.Error, "Event.Test.NoLicense", new System.Collections.Generic.List<string> { "127.0.0.80", "queue" });
+            IEventLog hidden = events.Create(EventType.Info, "event.test.hidden", new System.Collections.Generic.List<string>());
+            hidden.Shown = false;
+            Assert.Throws<System.ArgumentException>(() => events.Create(EventType.Info, "", new System.Collections.Generic.List<string>()));
+
+            var listed = events.GetAllForTimeFrame(System.DateTime.Now.AddMinutes(-1), System.DateTime.Now.AddMinutes(1));
+            IEventLog found = listed.Single(e => e.Oid.Equals(error.Oid));
+            Assert.Equal("event.test.nolicense", found.Key);
+            Assert.Equal(new[] { "127.0.0.80", "queue" }, found.Values);
+            Assert.DoesNotContain(listed, e => e.Oid.Equals(hidden.Oid));
+            Assert.True(events.HasErrorEventLog());
+
+            events.DeleteEventsAfterHours(1);
+            Assert.Equal(2, events.Delete(new System.Collections.Generic.List<OID> { error.Oid, hidden.Oid }));
+        }
+
+        [Fact]
+        public void Notifications_ForUserOrClient_FoundByEach()
+        {
+            INotificationFactory notifications = quaravan.Core.DB.DataBase.NotificationFactory;
+            IUser user = quaravan.Core.DB.DataBase.UserFactory.Create("notified-user", UserCreatorType.INTERNAL);
+            INotification toUser = notifications.Create(user, "Quota", "used up", true);
+            INotification toClient = notifications.Create(@"\\PC-17", "Job", "printed", false);
+
+            Assert.Equal(toUser.Oid, notifications.FindByUser(user).Oid);
+            Assert.Equal("used up", notifications.FindByUser(user).Message);
+            Assert.Equal(toClient.Oid, notifications.FindByClient(@"\\PC-17").Oid);
+            Assert.False(notifications.FindByClient(@"\\PC-17").OkButton);
+            notifications.DeleteNotificationsAfterHours(1);
+            Assert.Equal(2, notifications.Delete(new System.Collections.Generic.List<OID> { toUser.Oid, toClient.Oid }));
+            Assert.Null(notifications.FindByUser(user));
+        }
+    }
+}
