@@ -165,3 +165,42 @@ namespace DataBase.Tests
         }
     }
 }
+
+namespace DataBase.Tests
+{
+    [Collection("database")]
+    public class QueueRemovalTests
+    {
+        public QueueRemovalTests(DatabaseServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void RemovedQueue_UnlinkedFromDevicesAndMailAccounts_MailAccountDisabled_MailPasswordStoredEncrypted()
+        {
+            IMonitor monitor = quaravan.Core.DB.DataBase.MonitorFactory.Create("localhost", "127.0.0.1", 9100);
+            IQueue queue = quaravan.Core.DB.DataBase.QueueFactory.Create(monitor, "Mail-Q", QueueType.Virtual);
+            var mailAccounts = quaravan.Core.DB.DataBase.MailPrintFactory;
+            var mail = mailAccounts.Create("mailbox-1", MailPrintProtocol.POP3, queue);
+            mail.Enabled = true;
+            mail.Pop3.Password = "pop-secret";
+            IDevice device = quaravan.Core.DB.DataBase.DeviceFactory.Create("127.0.0.90", DeviceType.Esf);
+            quaravan.Core.DB.DataBase.DeviceFactory.MultipleSetQueues("admin", new System.Collections.Generic.List<OID> { device.Oid }, new System.Collections.Generic.List<OID> { queue.Oid });
+
+            var stored = new quaravan.DataBase.Mongo.MongoDbClient().GetDatabase().GetCollection("mail_print")
+                .FindOneAs<MongoDB.Bson.BsonDocument>(MongoDB.Driver.Builders.Query.EQ("name", "mailbox-1"));
+            Assert.DoesNotContain("pop-secret", stored.ToString());
+            Assert.Equal("pop-secret", mailAccounts.FindByName("mailbox-1").Pop3.Password);
+
+            quaravan.Core.App.Remover.DeleteQueues(new System.Collections.Generic.List<OID> { queue.Oid });
+            var unlinked = mailAccounts.FindByName("mailbox-1");
+            Assert.True(unlinked.QueueId == null || unlinked.QueueId.IsNull);
+            Assert.False(unlinked.Enabled);
+            Assert.Empty(quaravan.Core.DB.DataBase.DeviceFactory.FindByOID(device.Oid).QueueIds);
+
+            mailAccounts.Delete(new System.Collections.Generic.List<OID> { unlinked.Oid });
+            quaravan.Core.DB.DataBase.DeviceFactory.Delete(new[] { device.Oid });
+            quaravan.Core.DB.DataBase.QueueFactory.Delete(new System.Collections.Generic.List<OID> { queue.Oid });
+        }
+    }
+}
