@@ -176,10 +176,15 @@ namespace DataBase.Tests
         }
 
         [Fact]
-        public void RemovedQueue_UnlinkedFromDevicesAndMailAccounts_MailAccountDisabled_MailPasswordStoredEncrypted()
+        public void RemovedQueue_UnlinkedFromDevicesMailAccountsAndRules_RuleMovingThereRemoved_MailPasswordStoredEncrypted()
         {
             IMonitor monitor = quaravan.Core.DB.DataBase.MonitorFactory.Create("localhost", "127.0.0.1", 9100);
             IQueue queue = quaravan.Core.DB.DataBase.QueueFactory.Create(monitor, "Mail-Q", QueueType.Virtual);
+            IQueue kept = quaravan.Core.DB.DataBase.QueueFactory.Create(monitor, "Kept-Q", QueueType.Virtual);
+            var rules = quaravan.Core.DB.DataBase.RuleFactory;
+            var applied = rules.Create("rule-on-queues", RuleConditionType.DocumentNameEndsWith, ".xls", RuleActionType.ConvertToBW, "");
+            applied.AddQueues(new System.Collections.Generic.List<OID> { queue.Oid, kept.Oid });
+            var moving = rules.Create("rule-moving-there", RuleConditionType.DocumentNameEndsWith, ".pdf", RuleActionType.MoveTo, queue.Oid.ToString());
             var mailAccounts = quaravan.Core.DB.DataBase.MailPrintFactory;
             var mail = mailAccounts.Create("mailbox-1", MailPrintProtocol.POP3, queue);
             mail.Enabled = true;
@@ -197,10 +202,13 @@ namespace DataBase.Tests
             Assert.True(unlinked.QueueId == null || unlinked.QueueId.IsNull);
             Assert.False(unlinked.Enabled);
             Assert.Empty(quaravan.Core.DB.DataBase.DeviceFactory.FindByOID(device.Oid).QueueIds);
+            Assert.Equal(new[] { kept.Oid.ToString() }, rules.FindByOID(applied.Oid).Queues.Select(q => q.ToString()));
+            Assert.Null(rules.FindByOID(moving.Oid));
+            rules.Delete(new System.Collections.Generic.List<OID> { applied.Oid });
 
             mailAccounts.Delete(new System.Collections.Generic.List<OID> { unlinked.Oid });
             quaravan.Core.DB.DataBase.DeviceFactory.Delete(new[] { device.Oid });
-            quaravan.Core.DB.DataBase.QueueFactory.Delete(new System.Collections.Generic.List<OID> { queue.Oid });
+            quaravan.Core.DB.DataBase.QueueFactory.Delete(new System.Collections.Generic.List<OID> { queue.Oid, kept.Oid });
         }
     }
 }
