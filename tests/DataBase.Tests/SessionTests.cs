@@ -4,6 +4,7 @@ using quaravan.Core.Auth;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Terminal;
 using quaravan.Core.DB.TerminalSession;
+using quaravan.Core.DB.HpJob;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -55,6 +56,32 @@ namespace DataBase.Tests
             Assert.Null(sessions.GetDeviceLockedSession(device));
             sessions.DeleteHpSession(session);
             Assert.Empty(sessions.GetSessionsForDevice(device));
+        }
+
+        [Fact]
+        public void HpJobs_OfASession_PagesAddedPerFormat_CopyFoundByGuid_RemovedWithTheSession()
+        {
+            IDevice device = quaravan.Core.DB.DataBase.DeviceFactory.Create("127.0.0.32", DeviceType.Hp);
+            IUser user = quaravan.Core.DB.DataBase.UserFactory.Create("hp-job-user", UserCreatorType.INTERNAL);
+            IEbxSession session = quaravan.Core.DB.DataBase.EbxSessionFactory.CreateHpSingletonSession(device, user);
+            var hpJobs = quaravan.Core.DB.DataBase.HpJobFactory;
+            IHpJob copy = hpJobs.CreateCopy(session, "guid-copy-1");
+            copy.AddPages(2, 1, PaperFormat.A4);
+            copy.AddPages(2, 1, PaperFormat.A4);
+            copy.AddPages(1, 0, PaperFormat.A3);
+
+            IHpJob stored = hpJobs.GetHpJobByHpGuid(session, "guid-copy-1");
+            Assert.Equal(copy.Oid, stored.Oid);
+            Assert.Equal(HpJobType.COPY, stored.Type);
+            IPages a4 = stored.Pages.Single(p => p.Format == PaperFormat.A4);
+            Assert.Equal(4, a4.PagesBw);
+            Assert.Equal(2, a4.PagesColor);
+            Assert.Equal(1, stored.Pages.Single(p => p.Format == PaperFormat.A3).PagesBw);
+            Assert.Equal(copy.Oid, hpJobs.FindBySession(session, HpJobType.COPY).Single().Oid);
+
+            Assert.Equal(1, hpJobs.RemoveAllHpJobs(session));
+            Assert.Null(hpJobs.GetHpJobByOid(copy.Oid));
+            quaravan.Core.DB.DataBase.EbxSessionFactory.DeleteHpSession(session);
         }
 
         [Fact]
