@@ -383,7 +383,7 @@ namespace Hp.Tests
 
             string balance = new quaravan.Core.Misc.Currency.CurrencyBuilder().Create(500, true);
             Assert.Equal(PrePromptAction.Stop, stopped.prePromptAction);
-            Assert.NotNull(stopped.message);
+            Assert.Contains(balance, stopped.message.body);
             Assert.Contains(balance, reconciled.creditsString);
         }
 
