@@ -34,6 +34,15 @@ namespace PopUp.Tests
 
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
         /// <summary>Waits at most timeoutMs for the next request with the given op; others are skipped.</summary>
         public JObject Next(string op, int timeoutMs = 15000)
         {

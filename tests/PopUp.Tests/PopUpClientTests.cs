@@ -6,6 +6,9 @@ using System.Threading;
 using System.Windows.Forms;
 using EF.PrintClient;
 using Newtonsoft.Json.Linq;
+using quaravan.Core.DB;
+using quaravan.Core.Popup;
+using quaravan.ToolBox.Misc;
 using Xunit;
 using Dialog = EF.PrintClient.PopUp;
 
@@ -201,6 +204,56 @@ namespace PopUp.Tests
             finally
             {
                 Program.user.SaveJobs = 0;
+            }
+        }
+
+        [Fact]
+        public void TheDataManagersPopupServer_SendsTextsAndThePendingJobOfTheUser_AndTakesTheAnswer()
+        {
+            var config = Core.Tests.TestConfigFactory.Register();
+            int port = LoopbackPopupServer.FreePort();
+            config.Values["PopUpPort"] = port;
+            config.Values["PopupActivated"] = 1;
+            config.Values["PopupFindPrintJobsByUsernameNew"] = 1;
+            string askedFor = null;
+            var user = new Core.Tests.Fake<IUser>().Set("Name", "alice").Object;
+            var job = new Core.Tests.Fake<IJob>().Set("JobId", "J42").Set("DocumentName", "budget.xlsx").Set("Pages", 4).Set("Copies", 1)
+                .Set("PopupType", PopupType.Confirmation).Object;
+            var users = new Core.Tests.Fake<IUserFactory>()
+                .On("FindByNameOrAliasOrUpn", a => { askedFor = (string)a[0]; return user; }).On("FindByOID", a => user);
+            var jobs = new Core.Tests.Fake<IJobFactory>()
+                .On("FindOneForPopup", a => a[0] == user && job.PopupType == PopupType.Confirmation ? job : null).On("FindByJobId", a => (string)a[0] == "J42" ? job : null);
+            DataBase.RegisterFactories(null, null, null, null, null, null, null, null, null, null, null, null, jobs.Object, null, null, null, null, null, null, null,
+                null, null, null, null, users.Object, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var popupServer = PopupServerTcp.GetInstance();
+            popupServer.Start();
+            Program.argsServerPort = port;
+            try
+            {
+                // the server's listener thread comes up a little after Start
+                Assert.NotNull(WaitFor(() => Text.TextAbfragen() ? "texts" : null));
+                Assert.Equal(quaravan.Core.Misc.Text.GetText("popup.status.connection", (Lang)"en"), Program.connection);
+
+                Status.StatusAbfragen();
+                Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J42"));
+                Assert.NotNull(dialog);
+                Assert.Equal("alice", askedFor);
+                Assert.Equal("budget.xlsx", f.OnUi(() => dialog.lbl_docName.Text));
+
+                f.OnUi(() =>
+                {
+                    Control<CheckBox>(dialog, "chk_teamprint").Checked = true;
+                    Control<Button>(dialog, "btn_submit").PerformClick();
+                    return 0;
+                });
+                Assert.NotNull(WaitFor(() => job.PopupType == PopupType.Done ? "answered" : null));
+                Assert.True(job.TeamprintPrivate);
+                Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+            }
+            finally
+            {
+                popupServer.Stop();
+                Program.argsServerPort = server.Port;
             }
         }
 
