@@ -1,5 +1,6 @@
 // Stand-in for the PrinterManager's helper program ippclient.exe (Printing/IppsPrinting.cs):
-//   ippclient <url> "<file>" "<user>"   sends the file to the printer URL as an IPP Print-Job
+//   ippclient <url> "<file>" "<user>"   sends the file (encrypted by the PrinterManager, 019 Crypter)
+//                                       decrypted to the printer URL as an IPP Print-Job
 //   ippclient identify <url>            asks Get-Printer-Attributes and prints "{ version: 'M.m',"
 // ipp:// and ipps:// URLs are sent over http(s) (ports 631/443 when none is given); the IPP
 // messages use 014's encoder (OXPd.Helpers).
@@ -7,6 +8,7 @@ using System;
 using System.IO;
 using System.Net;
 using OXPd.Helpers;
+using quaravan.ToolBox.Misc;
 
 static class Program
 {
@@ -39,7 +41,12 @@ static class Program
             if (args.Length == 3)
             {
                 Console.WriteLine("sending " + args[1] + " to " + args[0]);
-                var response = Send(args[0], Request(IppConstants.IppOperation.IPP_PRINT_JOB, args[0], args[2], File.ReadAllBytes(args[1])));
+                FileStream file;
+                byte[] data;
+                using (var cs = Crypter.GetCsDecrypt(args[1], out file))
+                    data = Crypter.GetDecryptedCryptoStreamAsMemoryStream(cs).ToArray();
+                file.Dispose();
+                var response = Send(args[0], Request(IppConstants.IppOperation.IPP_PRINT_JOB, args[0], args[2], data));
                 Console.WriteLine("status " + response.StatusCode);
                 return (int)response.StatusCode < 0x100 ? 0 : 1;
             }

@@ -108,6 +108,78 @@ namespace PrinterManager.Tests
             }
         }
 
+        /// <summary>The IPP client program where the PrinterManager starts it (bin\ippclient.exe beside the program folder): this tree's out/bin.</summary>
+        static void InstallIppClient()
+        {
+            string bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "bin"));
+            if (File.Exists(Path.Combine(bin, "ippclient.exe")))
+                return;
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "out", "bin", "ippclient.exe")))
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            System.Diagnostics.Process.Start("ln", "-sfn \"" + Path.Combine(root, "out", "bin") + "\" \"" + bin + "\"").WaitForExit(10000);
+        }
+
+        [Fact]
+        public void ReleasedJobGoesToAnIppPrinterThroughTheIppClientAndTheIppUrlTestGivesItsVersion()
+        {
+            InstallIppClient();
+            var dm = link.Use();
+            var requests = new System.Collections.Concurrent.BlockingCollection<byte[]>();
+            int port = Spool.FreePort();
+            var printer = new HttpListener();
+            printer.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            printer.Start();
+            Task.Run(() =>
+            {
+                while (printer.IsListening)
+                {
+                    var context = printer.GetContext();
+                    using (var ms = new MemoryStream())
+                    {
+                        context.Request.InputStream.CopyTo(ms);
+                        requests.Add(ms.ToArray());
+                    }
+                    byte[] ok = { 2, 0, 0, 0, 0, 0, 0, 1, 3 }; // IPP 2.0 successful-ok, no attributes
+                    context.Response.ContentType = "application/ipp";
+                    context.Response.OutputStream.Write(ok, 0, ok.Length);
+                    context.Response.Close();
+                }
+            });
+            bool pro = Config.ProVersion;
+            Config.ProVersion = true; // IPP printing is a feature of the pro version
+            try
+            {
+                string url = "ipp://127.0.0.1:" + port + "/ipp/print";
+                Assert.Equal("2.0", link.Bridge.TestIpp(new TestIppRequest { Url = url }).IppVersion);
+                Assert.True(requests.TryTake(out _, 1000));
+
+                string pdf = "%PDF-1.4\n1 0 obj << /Type /Catalog >> endobj\ntrailer << /Root 1 0 R >>\n%%EOF\n";
+                string jobId = "I" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                File.WriteAllText(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), jobId + ".SPL"), pdf, Encoding.ASCII);
+                var job = new ReleaseJobInfo
+                {
+                    JobID = jobId, FileName = jobId + ".SPL", DeviceIP = "127.0.0.3", ConnectionType = DeviceConnectionType.Ipps, IppUrl = url,
+                    NewJobName = "report", NewUserLogin = "alice", NewLdapName = "alice", Keep = true,
+                    Pjl = PrintJobLanguage.PDF, PjlHeaderType = PjlHeaderType.PDF, DeviceType = DeviceType.Ebx,
+                    SetColor = "", SetCopies = "", Copies = "1"
+                };
+                Assert.True(link.Bridge.ReleaseJobs(new ReleaseJobsRequest { Jobs = { job } }).Result);
+
+                Assert.Equal(jobId + ":Transfer:", NextStatus(dm, jobId));
+                Assert.Equal(jobId + ":Printed:", NextStatus(dm, jobId));
+                Assert.True(requests.TryTake(out byte[] printJob, 5000), "the printer received nothing");
+                string body = Encoding.ASCII.GetString(printJob);
+                Assert.Contains("requesting-user-name\0\u0005alice", body);
+                Assert.Contains("@PJL ENTER LANGUAGE=PDF\r\n" + pdf, body);
+            }
+            finally
+            {
+                Config.ProVersion = pro;
+                printer.Close();
+            }
+        }
+
         [Fact]
         public void QueuesTheDataManagerListsAreHeldAndGoBackToPrintingWhenMonitoringStops()
         {
