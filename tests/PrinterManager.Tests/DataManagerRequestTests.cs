@@ -181,6 +181,57 @@ namespace PrinterManager.Tests
         }
 
         [Fact]
+        public void ReleasedJobIsFetchedByAnHpDeviceWhoseJobIdAndGuidGoToTheDataManager()
+        {
+            var dm = link.Use();
+            // Of the HP device stand-in only what printing uses: its discovery document and its IPP
+            // service (its SOAP services would slow the first HTTP request of this process for seconds).
+            var device = new HpDeviceStandIn.HpDevice("127.0.0.1", Spool.FreePort(), Spool.FreePort(), Spool.FreePort());
+            var ipp = new HpDeviceStandIn.IppServer("127.0.0.1", device.IppsPort);
+            var discovery = new HttpListener();
+            discovery.Prefixes.Add("http://127.0.0.1:" + device.DiscoveryPort + "/");
+            discovery.Start();
+            Task.Run(() =>
+            {
+                while (discovery.IsListening)
+                {
+                    var context = discovery.GetContext();
+                    context.Response.ContentType = "text/xml";
+                    new System.Xml.Serialization.XmlSerializer(typeof(OXPd.Domain.ServiceDiscovery.OXPdDiscoveryTree)).Serialize(context.Response.OutputStream, device.DiscoveryTree());
+                    context.Response.Close();
+                }
+            });
+            ipp.Start();
+            try
+            {
+                string jobId = "H" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                File.WriteAllText(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), jobId + ".SPL"), "%PDF-1.4\n%%EOF\n", Encoding.ASCII);
+                var job = new ReleaseJobInfo
+                {
+                    JobID = jobId, FileName = jobId + ".SPL", DeviceIP = "127.0.0.1", ConnectionType = DeviceConnectionType.Hp,
+                    NewJobName = "report", NewUserLogin = "alice", NewLdapName = "alice", Keep = true,
+                    Pjl = PrintJobLanguage.PDF, PjlHeaderType = PjlHeaderType.PDF, DeviceType = DeviceType.Hp,
+                    SetColor = "", SetCopies = "2", Copies = "1",
+                    Hp = new ReleaseJobInfo.HpPrintParameters { HpAdminPass = "admin", HpOxpPort = (short)device.DiscoveryPort, uiContextId = "", HpColorMode = "" }
+                };
+                Assert.True(link.Bridge.ReleaseJobs(new ReleaseJobsRequest { Jobs = { job } }).Result);
+
+                Assert.Equal(jobId + ":Transfer:", NextStatus(dm, jobId));
+                string hpJobId = NextStatus(dm, jobId);
+                var taken = ipp.Jobs.Single();
+                Assert.Contains("/printUri/" + jobId + "_127.0.0.1_", taken.DocumentUri);
+                Assert.Equal(jobId + ":HpJobId:" + taken.Id, hpJobId);
+                Assert.Equal(jobId + ":HpGuid:" + taken.Uuid.Replace("urn:uuid:", ""), NextStatus(dm, jobId));
+                Assert.Equal(jobId + ":Printed:", NextStatus(dm, jobId));
+            }
+            finally
+            {
+                ipp.Stop();
+                discovery.Close();
+            }
+        }
+
+        [Fact]
         public void QueuesTheDataManagerListsAreHeldAndGoBackToPrintingWhenMonitoringStops()
         {
             var dm = link.Use();

@@ -39,11 +39,11 @@ namespace PrinterManager.Tests
         public override void TryUpdateMonitorIpAddressAndHostname(string monitorOid, string ipAddress, string hostName) { }
         public override ReadyToPrintEbxDirectResponse OnReadyToPrintEbxDirect(ReadyToPrintEbxDirectRequest request) => throw new NotSupportedException();
         public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) => throw new NotSupportedException();
-        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => throw new NotSupportedException();
+        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => new MonitorEventLogResponse();
         public override PrintErrorResponse OnPrintError(PrintErrorRequest request) => throw new NotSupportedException();
         public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) => throw new NotSupportedException();
-        public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) => throw new NotSupportedException();
-        public override SetHpGuidResponse OnSetHpGuid(SetHpGuidRequest request) => throw new NotSupportedException();
+        public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) { Statuses.Add(request.JobId + ":HpJobId:" + request.HpJobID); return new SetHpJobIdResponse(); }
+        public override SetHpGuidResponse OnSetHpGuid(SetHpGuidRequest request) { Statuses.Add(request.JobId + ":HpGuid:" + request.HpGuid); return new SetHpGuidResponse(); }
         public override RemoveHiddenAndPrintEbxDirectResponse OnRemoveHiddenAndPrintEbxDirect(RemoveHiddenAndPrintEbxDirectRequest request) => throw new NotSupportedException();
     }
 
@@ -61,6 +61,8 @@ namespace PrinterManager.Tests
         public Link()
         {
             Spool.Init();
+            // As Program.Main: devices' own certificates are trusted.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => true;
             int pmPort = Spool.FreePort();
             DataManager.Start(dataManagerPort);
             DataManagerConnector.InitDataManagerConnector();
