@@ -13,6 +13,7 @@ using quaravan.PmBridge.GetFromDM.Data;
 using quaravan.PmBridge.GetFromPM.Data;
 using quaravan.PmBridge.Misc;
 using Config = quaravan.PrinterManager.Misc.Config;
+using Crypter = quaravan.ToolBox.Misc.Crypter;
 using quaravan.PrinterManager.Misc;
 using quaravan.PrinterManager.Net;
 using quaravan.ToolBox.Misc;
@@ -229,6 +230,52 @@ namespace PrinterManager.Tests
                 ipp.Stop();
                 discovery.Close();
             }
+        }
+
+        [Fact]
+        public void JobsPreparedForCloudPrintGetTheirDownloadUrlsAndAreReportedReady()
+        {
+            var dm = link.Use();
+            string jobId = "C" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string spooled = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), jobId + ".SPL");
+            File.WriteAllText(spooled, "%PDF-1.4\n%%EOF\n", Encoding.ASCII);
+            var job = new ReleaseJobInfo
+            {
+                JobID = jobId, FileName = jobId + ".SPL", DeviceSerial = "SN1", ConnectionType = DeviceConnectionType.Cloud,
+                NewJobName = jobId + " report", NewUserLogin = "alice", NewLdapName = "alice", Keep = false,
+                Pjl = PrintJobLanguage.PDF, PjlHeaderType = PjlHeaderType.PDF, DeviceType = DeviceType.Ebx,
+                SetColor = "", SetCopies = "3", Copies = "1"
+            };
+
+            var response = link.Bridge.PrepareJobsForCloudPrint(new PrepareJobsForCloudPrintRequest { Jobs = { job } });
+
+            Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+            string host = string.IsNullOrEmpty(Config.ExternalHostName) ? Config.IpAddress : Config.ExternalHostName;
+            Assert.StartsWith("http://" + host + ":" + Config.IppHttpPort + "/printUri/SN1_", response.Urls.Single());
+            Assert.EndsWith("_" + jobId, response.Urls[0]);
+            // the download is the job with its new header, encrypted, in the virtual spool folder
+            FileStream file;
+            using (var cs = Crypter.GetCsDecrypt(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), response.Urls[0].Substring(response.Urls[0].LastIndexOf('/') + 1)), out file))
+                Assert.Contains("%PDF-1.4", Encoding.ASCII.GetString(Crypter.GetDecryptedCryptoStreamAsMemoryStream(cs).ToArray()));
+            file.Dispose();
+            Assert.Equal(new List<int> { 3 }, response.Copies);
+            Assert.Equal(jobId + ":Ready:", NextStatus(dm, jobId));
+            Assert.False(File.Exists(spooled));
+        }
+
+        [Fact]
+        public void IppQueuesSetByTheDataManagerReplaceTheServersQueues()
+        {
+            link.Use();
+            string old = "ipp-old-" + Guid.NewGuid().ToString("N").Substring(0, 6), secure = "ipp-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            link.Bridge.UpdateIppQueues(new UpdateIppQueuesRequest { Queues = { new UpdateIppQueuesRequest.Queue { Name = old, Type = QueueType.IppDirect } } });
+            Assert.Equal(QueueType.IppDirect, quaravan.PrinterManager.Monitor.IppServerHandler.GetQueueType(old));
+
+            var response = link.Bridge.UpdateIppQueues(new UpdateIppQueuesRequest { Queues = { new UpdateIppQueuesRequest.Queue { Name = secure, Type = QueueType.IppVirtual } } });
+
+            Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+            Assert.Equal(QueueType.IppVirtual, quaravan.PrinterManager.Monitor.IppServerHandler.GetQueueType(secure));
+            Assert.Null(Registry.GetValue(PmKey + @"\IPPServer\Queues", old, null));
         }
 
         [Fact]

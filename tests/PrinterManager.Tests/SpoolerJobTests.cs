@@ -30,12 +30,18 @@ namespace PrinterManager.Tests
             File.WriteAllBytes(FolderSpooler.DataFile(id), data);
             FolderSpooler.SetStatus(id, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
 
+            Config.SetJobCounter(19990101, "Date"); // the counters were last set on another day
+            Config.SetJobCounter(7, "Day");
+            int total = Config.JobCounter;
             var dataManager = link.Use();
             dataManager.MoveTo = "V" + id;
             // What the PrinterManager does when the spooler signals the job ("<queue>\x02<id>").
             JobHandler.NewJobEventHandler(queue, QueueType.VirtualWinSpool, id);
 
             Assert.NotNull(dataManager.NewJob);
+            Assert.Equal(total + 1, Config.JobCounter);
+            Assert.Equal(1, Config.GetJobCounter("Day"));
+            Assert.Equal(1, Config.GetJobCounter("Year"));
             Assert.Equal(queue, dataManager.NewJob.JobInfo.QueueName);
             Assert.Equal("alice", dataManager.NewJob.JobInfo.JobOwner);
             Assert.Equal(id, dataManager.NewJob.JobInfo.WinSpoolerID);
