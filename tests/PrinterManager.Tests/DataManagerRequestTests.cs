@@ -304,6 +304,37 @@ namespace PrinterManager.Tests
         }
 
         [Fact]
+        public void TheQueueCleanerHandsOnAJobLeftInAWatchedQueue()
+        {
+            var dm = link.Use();
+            string queue = Queue("Secure", "file:///tmp", false);
+            int id = FolderSpooler.NewJob(queue, "left.pdf", "bob", 1);
+            byte[] data = JobAnalysisTests.PclXlJob();
+            File.WriteAllBytes(FolderSpooler.DataFile(id), data);
+            FolderSpooler.SetStatus(id, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
+            dm.MoveTo = "L" + id;
+            string moved = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "L" + id + ".SPL");
+
+            link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = queue, Type = QueueType.VirtualWinSpool } } });
+            try
+            {
+                for (int i = 0; i < 100 && !File.Exists(moved); i++) Thread.Sleep(100);
+                Assert.Equal(data, File.ReadAllBytes(moved));
+                Assert.Equal(id, dm.NewJob.JobInfo.WinSpoolerID);
+                Assert.Equal("bob", dm.NewJob.JobInfo.JobOwner);
+                using (var q = new PrintQueue(new LocalPrintServer(), queue))
+                {
+                    Assert.True(q.IsPaused);
+                    Assert.Null(q.GetJob(id));
+                }
+            }
+            finally
+            {
+                link.Bridge.StopMonitoring(new StopMonitoringRequest { Queues = { new StopMonitoringRequest.Queue { Name = queue } } });
+            }
+        }
+
+        [Fact]
         public void HeldDirectJobsArePrintedCancelledMovedAndDeletedAsTheDataManagerAsks()
         {
             link.Use();

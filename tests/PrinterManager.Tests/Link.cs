@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Net.Sockets;
+using System.Linq;
 using System.Threading;
 using quaravan.PmBridge.GetFromDM;
 using quaravan.PmBridge.GetFromDM.Data;
@@ -57,10 +57,14 @@ namespace PrinterManager.Tests
         internal readonly DataManagerSide DataManager = new DataManagerSide();
         internal readonly PrinterManagerBridge Bridge;
         readonly int dataManagerPort = Spool.FreePort();
+        readonly bool useWmi;
 
         public Link()
         {
             Spool.Init();
+            // Mono has no WMI: the queue list then comes from the spooler at once, not after WMI's 5 s.
+            useWmi = Config.UseManagementObjectSearcher;
+            Config.UseManagementObjectSearcher = false;
             // As Program.Main: devices' own certificates are trusted.
             System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => true;
             int pmPort = Spool.FreePort();
@@ -82,13 +86,14 @@ namespace PrinterManager.Tests
             return DataManager;
         }
 
+        /// <summary>The listeners open their port a few seconds after Start.</summary>
         static void WaitListening(int port)
         {
             var sw = Stopwatch.StartNew();
-            while (true)
+            while (!System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port))
             {
-                try { using (new TcpClient("127.0.0.1", port)) return; }
-                catch (SocketException) when (sw.ElapsedMilliseconds < 10000) { Thread.Sleep(100); }
+                Assert.True(sw.ElapsedMilliseconds < 10000, "nothing listens on " + port);
+                Thread.Sleep(100);
             }
         }
 
@@ -96,6 +101,7 @@ namespace PrinterManager.Tests
         {
             DataManagerRequestHandler.GetInstance().Stop();
             DataManager.Stop();
+            Config.UseManagementObjectSearcher = useWmi;
         }
     }
 
