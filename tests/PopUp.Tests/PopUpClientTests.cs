@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -204,6 +205,86 @@ namespace PopUp.Tests
             finally
             {
                 Program.user.SaveJobs = 0;
+            }
+        }
+
+        [Fact]
+        public void ProjectJob_ListsTheProjectsAndSubprojects_AndTheAnswerCarriesTheChosenOnes()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J5" }, { "doc_name", "plan.dwg" }, { "pages", 2 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "Project" },
+            };
+            var projects = new JObject
+            {
+                { "projects", new JArray { new JObject { { "id", "P1" }, { "name", "Alpha" }, { "description", "first" } }, new JObject { { "id", "P2" }, { "name", "Beta" }, { "description", "second" } } } },
+                { "project_count", 2 }, { "project_per_page", 20 },
+            };
+            var subprojects = new JObject { { "has_subprojects", "true" }, { "subprojects", new JArray { new JObject { { "name", "B-1" }, { "description", "one" } } } } };
+            ServeJobOnce(job, r =>
+                (string)r["op"] == "project_query" ? projects.ToString()
+                : (string)r["op"] == "subproject_query" ? ((string)r["project_id"] == "P2" ? subprojects.ToString() : new JObject { { "has_subprojects", "false" } }.ToString())
+                : "ok");
+
+            Status.StatusAbfragen();
+            Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J5"));
+            Assert.NotNull(dialog);
+            Assert.Equal("J5", (string)server.Next("project_query")["job_id"]);
+            var list = Control<ListView>(dialog, "lst_projects");
+            Assert.Equal(new[] { "Alpha", "Beta" }, f.OnUi(() => list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray()));
+
+            f.OnUi(() => { list.Items.Cast<ListViewItem>().Single(i => i.SubItems[3].Text == "P2").Selected = true; return 0; });
+            Assert.Equal("P2", (string)server.Next("subproject_query")["project_id"]);
+            var sub = Control<ListView>(dialog, "lst_subProjects");
+            f.OnUi(() =>
+            {
+                sub.Items[0].Selected = true;
+                Control<Button>(dialog, "btn_submit").PerformClick();
+                return 0;
+            });
+
+            JObject answer = server.Next("job_answer");
+            Assert.NotNull(answer);
+            Assert.Equal("P2", (string)answer["project_id"]);
+            Assert.Equal("B-1", (string)answer["subproject"]);
+            Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+        }
+
+        /// <summary>The program itself, started as a user starts it: options from "bririTo Popup.ini", the command line before them.</summary>
+        [Fact]
+        public void Program_StartsWithTheOptionsOfItsIniFileAndCommandLine_AndPollsTheServer()
+        {
+            string exe = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(exe, "out", "bin", "bririTo PopUp.exe")))
+                exe = Path.GetDirectoryName(exe.TrimEnd('/'));
+            exe = Path.Combine(exe, "out", "bin", "bririTo PopUp.exe");
+            string dir = Path.Combine(Path.GetTempPath(), "popup-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (var own = new LoopbackPopupServer()) // the in-process client of the other tests polls the fixture's
+            {
+                File.WriteAllLines(Path.Combine(dir, "bririTo Popup.ini"), new[] { "ip=127.0.0.2", "lang=de", "port=" + own.Port });
+                own.Answer = r => (string)r["op"] == "text_request" ? ClientFixture.Texts.ToString() : "no_new_data";
+
+                var start = new ProcessStartInfo("mono", "\"" + exe + "\" -ip=127.0.0.1") { WorkingDirectory = dir, UseShellExecute = false };
+                using (var program = Process.Start(start))
+                {
+                    try
+                    {
+                        JObject text = own.Next("text_request", 20000);
+                        Assert.NotNull(text);
+                        Assert.Equal("de", (string)text["lang"]);
+                        JObject status = own.Next("status_request", 20000);
+                        Assert.NotNull(status);
+                        Assert.Equal(Environment.MachineName, (string)status["machine_name"]);
+                    }
+                    finally
+                    {
+                        program.Kill();
+                        program.WaitForExit(10000);
+                        Directory.Delete(dir, true);
+                    }
+                }
             }
         }
 
