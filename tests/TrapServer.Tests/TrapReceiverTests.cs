@@ -29,7 +29,9 @@ namespace TrapServer.Tests
             protected override int GetPort() => port;
             protected override bool LogTrap() => false;
             protected override string TrapFilter() => filter;
-            protected override void EventLogError(string i18nKey, params string[] values) { }
+            public readonly ManualResetEventSlim Failed = new ManualResetEventSlim();
+            public string Error;
+            protected override void EventLogError(string i18nKey, params string[] values) { Error = i18nKey + ": " + string.Join("|", values); Failed.Set(); }
             protected override void ProcessTrap(string ip, Trap trap) { Ip = ip; Trap = trap; Received.Set(); }
         }
 
@@ -119,6 +121,22 @@ namespace TrapServer.Tests
             finally
             {
                 receiver.Stop();
+            }
+        }
+
+        [Fact]
+        public void BusyTrapPortIsReportedToTheEventLog()
+        {
+            using (var busy = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                busy.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false); // Mono shares ports by default
+                busy.Bind(new IPEndPoint(IPAddress.Any, 0));
+                int port = ((IPEndPoint)busy.LocalEndPoint).Port;
+                var receiver = new Receiver(port, "");
+                receiver.Start();
+
+                Assert.True(receiver.Failed.Wait(10000), "no event log entry");
+                Assert.Equal("event.trapreceiver.start.failed: Port " + port + " is already in use", receiver.Error);
             }
         }
     }
