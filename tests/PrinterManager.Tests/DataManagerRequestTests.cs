@@ -109,6 +109,45 @@ namespace PrinterManager.Tests
             }
         }
 
+        [Fact]
+        public void JobForAPrinterThatRefusesIsRetriedUntilTheSpoolerTimeoutThenReportedAndDeleted()
+        {
+            var dm = link.Use();
+            int timeout = Config.SpoolerTimeout, wait = Config.SpoolerWaitError;
+            Config.SpoolerTimeout = 1500;
+            Config.SpoolerWaitError = 200;
+            try
+            {
+                string jobId = "E" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                string file = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), jobId + ".SPL");
+                File.WriteAllText(file, "%PDF-1.4\n%%EOF\n", Encoding.ASCII);
+                var job = new ReleaseJobInfo
+                {
+                    JobID = jobId, FileName = jobId + ".SPL", DeviceIP = "127.0.0.5", ConnectionType = DeviceConnectionType.Raw, RawPort = Spool.FreePort(),
+                    NewJobName = "report", NewUserLogin = "alice", NewLdapName = "alice", Keep = false,
+                    Pjl = PrintJobLanguage.PDF, PjlHeaderType = PjlHeaderType.PDF, DeviceType = DeviceType.Ebx,
+                    SetColor = "", SetCopies = "", Copies = "1"
+                };
+                Assert.True(link.Bridge.ReleaseJobs(new ReleaseJobsRequest { Jobs = { job } }).Result);
+
+                var statuses = new List<string>();
+                do statuses.Add(NextStatus(dm, jobId));
+                while (!statuses.Last().Contains("SpoolerTimeout"));
+                Assert.Equal(jobId + ":Transfer:", statuses[0]);
+                Assert.StartsWith(jobId + ":Error:", statuses[1]);
+                Assert.Contains(jobId + ":Transfer:", statuses.Skip(2)); // tried again
+                Assert.Equal(jobId + ":Error:SpoolerTimeout (1 s) reached. Printer IP address: 127.0.0.5", statuses.Last());
+                Assert.Equal(jobId + ":PrintError:spooler_timeout", NextStatus(dm, jobId));
+                for (int i = 0; i < 50 && File.Exists(file); i++) Thread.Sleep(100);
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                Config.SpoolerTimeout = timeout;
+                Config.SpoolerWaitError = wait;
+            }
+        }
+
         /// <summary>The IPP client program where the PrinterManager starts it (bin\ippclient.exe beside the program folder): this tree's out/bin.</summary>
         static void InstallIppClient()
         {

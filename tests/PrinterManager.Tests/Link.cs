@@ -40,7 +40,7 @@ namespace PrinterManager.Tests
         public override ReadyToPrintEbxDirectResponse OnReadyToPrintEbxDirect(ReadyToPrintEbxDirectRequest request) => throw new NotSupportedException();
         public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) => throw new NotSupportedException();
         public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => new MonitorEventLogResponse();
-        public override PrintErrorResponse OnPrintError(PrintErrorRequest request) => throw new NotSupportedException();
+        public override PrintErrorResponse OnPrintError(PrintErrorRequest request) { Statuses.Add(request.JobID + ":PrintError:" + request.Reason); return new PrintErrorResponse { Delete = true }; }
         public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) => throw new NotSupportedException();
         public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) { Statuses.Add(request.JobId + ":HpJobId:" + request.HpJobID); return new SetHpJobIdResponse(); }
         public override SetHpGuidResponse OnSetHpGuid(SetHpGuidRequest request) { Statuses.Add(request.JobId + ":HpGuid:" + request.HpGuid); return new SetHpGuidResponse(); }
