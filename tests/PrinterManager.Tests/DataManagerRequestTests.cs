@@ -161,7 +161,7 @@ namespace PrinterManager.Tests
         }
 
         [Fact]
-        public void ReleasedJobGoesToAnIppPrinterThroughTheIppClientAndTheIppUrlTestGivesItsVersion()
+        public void ReleasedJobGoesToAnIppPrinterThroughTheIppClientInTheProVersionOnly_AndTheIppUrlTestGivesItsVersion()
         {
             InstallIppClient();
             var dm = link.Use();
@@ -187,10 +187,19 @@ namespace PrinterManager.Tests
                 }
             });
             bool pro = Config.ProVersion;
-            Config.ProVersion = true; // IPP printing is a feature of the pro version
+            string url = "ipp://127.0.0.1:" + port + "/ipp/print";
             try
             {
-                string url = "ipp://127.0.0.1:" + port + "/ipp/print";
+                // IPP printing is a feature of the pro version
+                Config.ProVersion = false;
+                string refused = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                File.WriteAllText(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), refused + ".SPL"), "%PDF-1.4\n%%EOF\n", Encoding.ASCII);
+                link.Bridge.ReleaseJobs(new ReleaseJobsRequest { Jobs = { new ReleaseJobInfo { JobID = refused, FileName = refused + ".SPL", DeviceIP = "127.0.0.6", ConnectionType = DeviceConnectionType.Ipps, IppUrl = url, Keep = true } } });
+                Assert.Equal(refused + ":Transfer:", NextStatus(dm, refused));
+                Assert.Equal(refused + ":Error:IPP Printing is only available in ProVersion.", NextStatus(dm, refused));
+                Assert.False(requests.TryTake(out _, 500));
+                Config.ProVersion = true;
+
                 Assert.Equal("2.0", link.Bridge.TestIpp(new TestIppRequest { Url = url }).IppVersion);
                 Assert.True(requests.TryTake(out _, 1000));
 
