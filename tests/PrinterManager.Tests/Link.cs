@@ -18,6 +18,7 @@ namespace PrinterManager.Tests
     {
         public NewJobEventRequest NewJob;
         public string MoveTo;
+        public NewJobEventResponse Answer; // else "move to the virtual spool as MoveTo"
         public List<GetMonitoringPrinterListResponse.Queue> Monitored = new List<GetMonitoringPrinterListResponse.Queue>();
         public int Heartbeats;
         public readonly BlockingCollection<string> Statuses = new BlockingCollection<string>();
@@ -25,7 +26,7 @@ namespace PrinterManager.Tests
         public override NewJobEventResponse OnNewJobEvent(NewJobEventRequest request)
         {
             NewJob = request;
-            return new NewJobEventResponse { MoveToVirtualJobId = MoveTo };
+            return Answer ?? new NewJobEventResponse { MoveToVirtualJobId = MoveTo };
         }
 
         public override SetJobStatusResponse OnSetJobStatus(SetJobStatusRequest request)

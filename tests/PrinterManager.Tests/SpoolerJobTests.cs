@@ -53,5 +53,45 @@ namespace PrinterManager.Tests
             using (var q = new PrintQueue(new LocalPrintServer(), queue))
                 Assert.Null(q.GetJob(id));
         }
+
+        [Fact]
+        public void JobIsDeletedOrPrintedDirectlyAsTheDataManagerAnswers()
+        {
+            var dataManager = link.Use();
+            var printer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            printer.Start();
+            try
+            {
+                string queue = "Direct-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                FolderSpooler.AddQueue(queue, "socket://127.0.0.1:" + ((System.Net.IPEndPoint)printer.LocalEndpoint).Port);
+                int deleted = FolderSpooler.NewJob(queue, "secret.pdf", "alice", 1), printed = FolderSpooler.NewJob(queue, "memo.pdf", "alice", 1);
+                foreach (int id in new[] { deleted, printed })
+                {
+                    File.WriteAllBytes(FolderSpooler.DataFile(id), JobAnalysisTests.PclXlJob());
+                    FolderSpooler.SetStatus(id, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
+                }
+
+                dataManager.Answer = new NewJobEventResponse { Delete = true };
+                JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, deleted);
+                using (var q = new PrintQueue(new LocalPrintServer(), queue))
+                    Assert.Null(q.GetJob(deleted));
+
+                dataManager.Answer = new NewJobEventResponse { DirectPrintOk = true };
+                JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, printed);
+                var accept = printer.AcceptTcpClientAsync();
+                Assert.True(accept.Wait(10000), "the printer received nothing");
+                using (var client = accept.Result)
+                using (var ms = new MemoryStream())
+                {
+                    client.GetStream().CopyTo(ms);
+                    Assert.Equal(JobAnalysisTests.PclXlJob(), ms.ToArray());
+                }
+            }
+            finally
+            {
+                dataManager.Answer = null;
+                printer.Stop();
+            }
+        }
     }
 }
