@@ -416,6 +416,27 @@ namespace PrinterManager.Tests
         }
 
         [Fact]
+        public void TheDataManagerMovesThePrinterManagersListenPort()
+        {
+            link.Use();
+            int saved = Config.Port, port = Spool.FreePort();
+            try
+            {
+                Assert.True(link.Bridge.ChangePort(new ChangePortRequest { PrinterManagerPort = port }).Result);
+                Link.WaitListening(port);
+                Assert.Equal(port, Config.Port);
+                var moved = new quaravan.PmBridge.GetFromPM.PrinterManagerBridge("127.0.0.1", port);
+                Assert.Equal(BridgeErrorCode.SocketException, link.Bridge.GetQueueList(new GetQueueListRequest()).ErrorCode);
+                Assert.True(moved.ChangePort(new ChangePortRequest { PrinterManagerPort = link.PrinterManagerPort }).Result);
+            }
+            finally
+            {
+                Link.WaitListening(link.PrinterManagerPort);
+                Config.Port = saved;
+            }
+        }
+
+        [Fact]
         public void QueueListAndPrinterAddressesOfQueues()
         {
             link.Use();

@@ -57,6 +57,7 @@ namespace PrinterManager.Tests
     {
         internal readonly DataManagerSide DataManager = new DataManagerSide();
         internal readonly PrinterManagerBridge Bridge;
+        internal readonly int PrinterManagerPort;
         readonly int dataManagerPort = Spool.FreePort();
         readonly bool useWmi;
 
@@ -73,6 +74,7 @@ namespace PrinterManager.Tests
             DataManagerConnector.InitDataManagerConnector();
             DataManagerRequestHandler.GetInstance().Start(pmPort);
             Bridge = new PrinterManagerBridge("127.0.0.1", pmPort);
+            PrinterManagerPort = pmPort;
             WaitListening(dataManagerPort);
             WaitListening(pmPort);
         }
@@ -88,7 +90,7 @@ namespace PrinterManager.Tests
         }
 
         /// <summary>The listeners open their port a few seconds after Start.</summary>
-        static void WaitListening(int port)
+        internal static void WaitListening(int port)
         {
             var sw = Stopwatch.StartNew();
             while (!System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port))
