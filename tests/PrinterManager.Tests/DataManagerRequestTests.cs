@@ -420,20 +420,29 @@ namespace PrinterManager.Tests
         {
             link.Use();
             int saved = Config.Port, port = Spool.FreePort();
+            var moved = new quaravan.PmBridge.GetFromPM.PrinterManagerBridge("127.0.0.1", port);
             try
             {
                 Assert.True(link.Bridge.ChangePort(new ChangePortRequest { PrinterManagerPort = port }).Result);
-                Link.WaitListening(port);
+                Assert.True(Answers(moved), "nothing answers on the new port");
                 Assert.Equal(port, Config.Port);
-                var moved = new quaravan.PmBridge.GetFromPM.PrinterManagerBridge("127.0.0.1", port);
                 Assert.Equal(BridgeErrorCode.SocketException, link.Bridge.GetQueueList(new GetQueueListRequest()).ErrorCode);
-                Assert.True(moved.ChangePort(new ChangePortRequest { PrinterManagerPort = link.PrinterManagerPort }).Result);
             }
             finally
             {
-                Link.WaitListening(link.PrinterManagerPort);
+                moved.ChangePort(new ChangePortRequest { PrinterManagerPort = link.PrinterManagerPort });
+                Assert.True(Answers(link.Bridge), "nothing answers on the old port again");
                 Config.Port = saved;
             }
+        }
+
+        /// <summary>The listener opens its port a few seconds after it is (re)started.</summary>
+        static bool Answers(quaravan.PmBridge.GetFromPM.PrinterManagerBridge bridge)
+        {
+            for (int i = 0; i < 100; i++, Thread.Sleep(100))
+                if (bridge.GetIppServerHealthStatus(new IppServerHealthStatusRequest()).ErrorCode != BridgeErrorCode.SocketException)
+                    return true;
+            return false;
         }
 
         [Fact]
