@@ -55,7 +55,7 @@ namespace PrinterManager.Tests
         }
 
         [Fact]
-        public void JobIsDeletedOrPrintedDirectlyAsTheDataManagerAnswers()
+        public void JobIsDeletedPrintedDirectlyOrReadiedForInstantPrintAsTheDataManagerAnswers()
         {
             var dataManager = link.Use();
             var printer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -86,6 +86,18 @@ namespace PrinterManager.Tests
                     client.GetStream().CopyTo(ms);
                     Assert.Equal(JobAnalysisTests.PclXlJob(), ms.ToArray());
                 }
+
+                while (dataManager.Statuses.TryTake(out _)) { }
+                int instant = FolderSpooler.NewJob(queue, "slides.pdf", "alice", 1);
+                File.WriteAllBytes(FolderSpooler.DataFile(instant), JobAnalysisTests.PclXlJob());
+                FolderSpooler.SetStatus(instant, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
+                dataManager.Answer = new NewJobEventResponse { JobID = "I" + instant, InstantPrint = true };
+                JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, instant);
+                Assert.Equal(JobAnalysisTests.PclXlJob(), File.ReadAllBytes(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "I" + instant + ".SPL")));
+                Assert.True(dataManager.Statuses.TryTake(out string ready, 10000));
+                Assert.Equal("I" + instant + ":ReadyToPrintInstant", ready);
+                Assert.True(dataManager.Statuses.TryTake(out string done, 10000));
+                Assert.Equal("I" + instant + ":NewJobDone", done);
             }
             finally
             {
