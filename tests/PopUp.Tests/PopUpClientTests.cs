@@ -28,7 +28,7 @@ namespace PopUp.Tests
             var ready = new ManualResetEventSlim();
             var ui = new Thread(() =>
             {
-                Program.notiIco = new NotifyIcon { Icon = Program.Product.TaskbarIcon };
+                Program.notiIco = new NotifyIcon { Icon = Program.Product.TaskbarIcon, BalloonTipTitle = "Print pop-up" };
                 Program.jobTimeSave = new MenuItem();
                 Program.userDataSave = new MenuItem();
                 Program.infoFenster = new Info();
@@ -58,6 +58,7 @@ namespace PopUp.Tests
             { "popup.notify.context.info", "About" },
             { "popup.notify.context.exit", "Quit" },
             { "popup.notify.context.savejobs", "Skip {0} jobs" },
+            { "popup.notify.context.saveuserdata", "Don't ask again" },
             { "popup.notify.balloon.title", "Print pop-up" },
         };
 
@@ -205,6 +206,43 @@ namespace PopUp.Tests
             finally
             {
                 Program.user.SaveJobs = 0;
+            }
+        }
+
+        [Fact]
+        public void UsernamePasswordJob_SendsTheEnteredCredentials_AndRemembersThemWhenAsked()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J6" }, { "doc_name", "shared.pdf" }, { "pages", 1 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "UsernamePassword" },
+            };
+            ServeJobOnce(job, r => "ok");
+            try
+            {
+                Status.StatusAbfragen();
+                Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J6"));
+                Assert.NotNull(dialog);
+                f.OnUi(() =>
+                {
+                    Control<TextBox>(dialog, "txt_user").Text = "bob";
+                    Control<TextBox>(dialog, "txt_pwd").Text = "s3cret";
+                    Control<CheckBox>(dialog, "chk_saveUserData").Checked = true;
+                    Control<Button>(dialog, "btn_submit").PerformClick();
+                    return 0;
+                });
+
+                JObject answer = server.Next("job_answer");
+                Assert.NotNull(answer);
+                Assert.Equal("bob", (string)answer["username"]);
+                Assert.Equal("s3cret", (string)answer["password"]);
+                Assert.Equal("bob", Program.user.Username);
+                Assert.Equal("s3cret", Program.user.Password);
+            }
+            finally
+            {
+                Program.user.Username = "";
+                Program.user.Password = "";
             }
         }
 
