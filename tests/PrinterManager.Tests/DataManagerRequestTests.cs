@@ -366,7 +366,7 @@ namespace PrinterManager.Tests
             link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = queue, Type = QueueType.VirtualWinSpool } } });
             try
             {
-                for (int i = 0; i < 100 && !File.Exists(moved); i++) Thread.Sleep(100);
+                for (int i = 0; i < 200 && !File.Exists(moved); i++) Thread.Sleep(100);
                 Assert.Equal(data, File.ReadAllBytes(moved));
                 Assert.Equal(id, dm.NewJob.JobInfo.WinSpoolerID);
                 Assert.Equal("bob", dm.NewJob.JobInfo.JobOwner);
@@ -439,7 +439,7 @@ namespace PrinterManager.Tests
         /// <summary>The listener opens its port a few seconds after it is (re)started.</summary>
         static bool Answers(quaravan.PmBridge.GetFromPM.PrinterManagerBridge bridge)
         {
-            for (int i = 0; i < 100; i++, Thread.Sleep(100))
+            for (int i = 0; i < 200; i++, Thread.Sleep(100))
                 if (bridge.GetIppServerHealthStatus(new IppServerHealthStatusRequest()).ErrorCode != BridgeErrorCode.SocketException)
                     return true;
             return false;

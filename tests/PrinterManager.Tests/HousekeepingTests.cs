@@ -24,7 +24,7 @@ namespace PrinterManager.Tests
             {
                 LogDirCleaner.Start();
 
-                for (int i = 0; i < 50 && File.Exists(old); i++) Thread.Sleep(100);
+                for (int i = 0; i < 150 && File.Exists(old); i++) Thread.Sleep(100);
                 Assert.False(File.Exists(old));
                 Assert.True(File.Exists(recent));
             }

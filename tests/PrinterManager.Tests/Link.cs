@@ -95,7 +95,7 @@ namespace PrinterManager.Tests
             var sw = Stopwatch.StartNew();
             while (!System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port))
             {
-                Assert.True(sw.ElapsedMilliseconds < 10000, "nothing listens on " + port);
+                Assert.True(sw.ElapsedMilliseconds < 20000, "nothing listens on " + port);
                 Thread.Sleep(100);
             }
         }

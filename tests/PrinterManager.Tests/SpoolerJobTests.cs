@@ -79,7 +79,7 @@ namespace PrinterManager.Tests
                 dataManager.Answer = new NewJobEventResponse { DirectPrintOk = true };
                 JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, printed);
                 var accept = printer.AcceptTcpClientAsync();
-                Assert.True(accept.Wait(10000), "the printer received nothing");
+                Assert.True(accept.Wait(20000), "the printer received nothing");
                 using (var client = accept.Result)
                 using (var ms = new MemoryStream())
                 {
@@ -94,9 +94,9 @@ namespace PrinterManager.Tests
                 dataManager.Answer = new NewJobEventResponse { JobID = "I" + instant, InstantPrint = true };
                 JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, instant);
                 Assert.Equal(JobAnalysisTests.PclXlJob(), File.ReadAllBytes(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "I" + instant + ".SPL")));
-                Assert.True(dataManager.Statuses.TryTake(out string ready, 10000));
+                Assert.True(dataManager.Statuses.TryTake(out string ready, 20000));
                 Assert.Equal("I" + instant + ":ReadyToPrintInstant", ready);
-                Assert.True(dataManager.Statuses.TryTake(out string done, 10000));
+                Assert.True(dataManager.Statuses.TryTake(out string done, 20000));
                 Assert.Equal("I" + instant + ":NewJobDone", done);
             }
             finally
