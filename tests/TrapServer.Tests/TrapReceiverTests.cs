@@ -22,6 +22,7 @@ namespace TrapServer.Tests
             readonly string filter;
             public readonly ManualResetEventSlim Received = new ManualResetEventSlim();
             public string Ip;
+            public readonly System.Collections.Concurrent.ConcurrentQueue<string> Senders = new System.Collections.Concurrent.ConcurrentQueue<string>();
             public Trap Trap;
 
             public Receiver(int port, string filter) { this.port = port; this.filter = filter; }
@@ -32,7 +33,7 @@ namespace TrapServer.Tests
             public readonly ManualResetEventSlim Failed = new ManualResetEventSlim();
             public string Error;
             protected override void EventLogError(string i18nKey, params string[] values) { Error = i18nKey + ": " + string.Join("|", values); Failed.Set(); }
-            protected override void ProcessTrap(string ip, Trap trap) { Ip = ip; Trap = trap; Received.Set(); }
+            protected override void ProcessTrap(string ip, Trap trap) { Ip = ip; Trap = trap; Senders.Enqueue(ip); Received.Set(); }
         }
 
         static int FreeUdpPort()
@@ -112,11 +113,11 @@ namespace TrapServer.Tests
             try
             {
                 Assert.True(SendUntilReceived(receiver, JobLog("1", port), TimeSpan.FromSeconds(15)), "no trap reached ProcessTrap");
-                receiver.Received.Reset();
-
                 SnmpTrap(JobLog("1", port, "127.0.0.2"));
 
-                Assert.False(receiver.Received.Wait(2000));
+                // A late trap of the first sends may still come in; none may come from the filtered sender.
+                Thread.Sleep(2000);
+                Assert.DoesNotContain("127.0.0.2", receiver.Senders);
             }
             finally
             {
