@@ -1,11 +1,15 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using EF.PrintClient;
 using Newtonsoft.Json.Linq;
+using quaravan.Core.DB;
+using quaravan.Core.Popup;
+using quaravan.ToolBox.Misc;
 using Xunit;
 using Dialog = EF.PrintClient.PopUp;
 
@@ -24,7 +28,7 @@ namespace PopUp.Tests
             var ready = new ManualResetEventSlim();
             var ui = new Thread(() =>
             {
-                Program.notiIco = new NotifyIcon { Icon = Program.Product.TaskbarIcon };
+                Program.notiIco = new NotifyIcon { Icon = Program.Product.TaskbarIcon, BalloonTipTitle = "Print pop-up" };
                 Program.jobTimeSave = new MenuItem();
                 Program.userDataSave = new MenuItem();
                 Program.infoFenster = new Info();
@@ -54,6 +58,7 @@ namespace PopUp.Tests
             { "popup.notify.context.info", "About" },
             { "popup.notify.context.exit", "Quit" },
             { "popup.notify.context.savejobs", "Skip {0} jobs" },
+            { "popup.notify.context.saveuserdata", "Don't ask again" },
             { "popup.notify.balloon.title", "Print pop-up" },
         };
 
@@ -201,6 +206,173 @@ namespace PopUp.Tests
             finally
             {
                 Program.user.SaveJobs = 0;
+            }
+        }
+
+        [Fact]
+        public void UsernamePasswordJob_SendsTheEnteredCredentials_AndRemembersThemWhenAsked()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J6" }, { "doc_name", "shared.pdf" }, { "pages", 1 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "UsernamePassword" },
+            };
+            ServeJobOnce(job, r => "ok");
+            try
+            {
+                Status.StatusAbfragen();
+                Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J6"));
+                Assert.NotNull(dialog);
+                f.OnUi(() =>
+                {
+                    Control<TextBox>(dialog, "txt_user").Text = "bob";
+                    Control<TextBox>(dialog, "txt_pwd").Text = "s3cret";
+                    Control<CheckBox>(dialog, "chk_saveUserData").Checked = true;
+                    Control<Button>(dialog, "btn_submit").PerformClick();
+                    return 0;
+                });
+
+                JObject answer = server.Next("job_answer");
+                Assert.NotNull(answer);
+                Assert.Equal("bob", (string)answer["username"]);
+                Assert.Equal("s3cret", (string)answer["password"]);
+                Assert.Equal("bob", Program.user.Username);
+                Assert.Equal("s3cret", Program.user.Password);
+            }
+            finally
+            {
+                Program.user.Username = "";
+                Program.user.Password = "";
+            }
+        }
+
+        [Fact]
+        public void ProjectJob_ListsTheProjectsAndSubprojects_AndTheAnswerCarriesTheChosenOnes()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J5" }, { "doc_name", "plan.dwg" }, { "pages", 2 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "Project" },
+            };
+            var projects = new JObject
+            {
+                { "projects", new JArray { new JObject { { "id", "P1" }, { "name", "Alpha" }, { "description", "first" } }, new JObject { { "id", "P2" }, { "name", "Beta" }, { "description", "second" } } } },
+                { "project_count", 2 }, { "project_per_page", 20 },
+            };
+            var subprojects = new JObject { { "has_subprojects", "true" }, { "subprojects", new JArray { new JObject { { "name", "B-1" }, { "description", "one" } } } } };
+            ServeJobOnce(job, r =>
+                (string)r["op"] == "project_query" ? projects.ToString()
+                : (string)r["op"] == "subproject_query" ? ((string)r["project_id"] == "P2" ? subprojects.ToString() : new JObject { { "has_subprojects", "false" } }.ToString())
+                : "ok");
+
+            Status.StatusAbfragen();
+            Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J5"));
+            Assert.NotNull(dialog);
+            Assert.Equal("J5", (string)server.Next("project_query")["job_id"]);
+            var list = Control<ListView>(dialog, "lst_projects");
+            Assert.Equal(new[] { "Alpha", "Beta" }, f.OnUi(() => list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray()));
+
+            f.OnUi(() => { list.Items.Cast<ListViewItem>().Single(i => i.SubItems[3].Text == "P2").Selected = true; return 0; });
+            Assert.Equal("P2", (string)server.Next("subproject_query")["project_id"]);
+            var sub = Control<ListView>(dialog, "lst_subProjects");
+            f.OnUi(() =>
+            {
+                sub.Items[0].Selected = true;
+                Control<Button>(dialog, "btn_submit").PerformClick();
+                return 0;
+            });
+
+            JObject answer = server.Next("job_answer");
+            Assert.NotNull(answer);
+            Assert.Equal("P2", (string)answer["project_id"]);
+            Assert.Equal("B-1", (string)answer["subproject"]);
+            Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+        }
+
+        /// <summary>The program itself, started as a user starts it: options from "bririTo Popup.ini", the command line before them.</summary>
+        [Fact]
+        public void Program_StartsWithTheOptionsOfItsIniFileAndCommandLine_AndPollsTheServer()
+        {
+            string exe = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(exe, "out", "bin", "bririTo PopUp.exe")))
+                exe = Path.GetDirectoryName(exe.TrimEnd('/'));
+            exe = Path.Combine(exe, "out", "bin", "bririTo PopUp.exe");
+            string dir = Path.Combine(Path.GetTempPath(), "popup-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (var own = new LoopbackPopupServer()) // the in-process client of the other tests polls the fixture's
+            {
+                File.WriteAllLines(Path.Combine(dir, "bririTo Popup.ini"), new[] { "ip=127.0.0.2", "lang=de", "port=" + own.Port });
+                own.Answer = r => (string)r["op"] == "text_request" ? ClientFixture.Texts.ToString() : "no_new_data";
+
+                var start = new ProcessStartInfo("mono", "\"" + exe + "\" -ip=127.0.0.1") { WorkingDirectory = dir, UseShellExecute = false };
+                using (var program = Process.Start(start))
+                {
+                    try
+                    {
+                        JObject text = own.Next("text_request", 20000);
+                        Assert.NotNull(text);
+                        Assert.Equal("de", (string)text["lang"]);
+                        JObject status = own.Next("status_request", 20000);
+                        Assert.NotNull(status);
+                        Assert.Equal(Environment.MachineName, (string)status["machine_name"]);
+                    }
+                    finally
+                    {
+                        program.Kill();
+                        program.WaitForExit(10000);
+                        Directory.Delete(dir, true);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void TheDataManagersPopupServer_SendsTextsAndThePendingJobOfTheUser_AndTakesTheAnswer()
+        {
+            var config = Core.Tests.TestConfigFactory.Register();
+            int port = LoopbackPopupServer.FreePort();
+            config.Values["PopUpPort"] = port;
+            config.Values["PopupActivated"] = 1;
+            config.Values["PopupFindPrintJobsByUsernameNew"] = 1;
+            string askedFor = null;
+            var user = new Core.Tests.Fake<IUser>().Set("Name", "alice").Object;
+            var job = new Core.Tests.Fake<IJob>().Set("JobId", "J42").Set("DocumentName", "budget.xlsx").Set("Pages", 4).Set("Copies", 1)
+                .Set("PopupType", PopupType.Confirmation).Object;
+            var users = new Core.Tests.Fake<IUserFactory>()
+                .On("FindByNameOrAliasOrUpn", a => { askedFor = (string)a[0]; return user; }).On("FindByOID", a => user);
+            var jobs = new Core.Tests.Fake<IJobFactory>()
+                .On("FindOneForPopup", a => a[0] == user && job.PopupType == PopupType.Confirmation ? job : null).On("FindByJobId", a => (string)a[0] == "J42" ? job : null);
+            DataBase.RegisterFactories(null, null, null, null, null, null, null, null, null, null, null, null, jobs.Object, null, null, null, null, null, null, null,
+                null, null, null, null, users.Object, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            var popupServer = PopupServerTcp.GetInstance();
+            popupServer.Start();
+            Program.argsServerPort = port;
+            try
+            {
+                // the server's listener thread comes up a little after Start
+                Assert.NotNull(WaitFor(() => Text.TextAbfragen() ? "texts" : null));
+                Assert.Equal(quaravan.Core.Misc.Text.GetText("popup.status.connection", (Lang)"en"), Program.connection);
+
+                Status.StatusAbfragen();
+                Dialog dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J42"));
+                Assert.NotNull(dialog);
+                Assert.Equal("alice", askedFor);
+                Assert.Equal("budget.xlsx", f.OnUi(() => dialog.lbl_docName.Text));
+
+                f.OnUi(() =>
+                {
+                    Control<CheckBox>(dialog, "chk_teamprint").Checked = true;
+                    Control<Button>(dialog, "btn_submit").PerformClick();
+                    return 0;
+                });
+                Assert.NotNull(WaitFor(() => job.PopupType == PopupType.Done ? "answered" : null));
+                Assert.True(job.TeamprintPrivate);
+                Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+            }
+            finally
+            {
+                popupServer.Stop();
+                Program.argsServerPort = server.Port;
             }
         }
 
