@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Net.Sockets;
+using System.Linq;
 using System.Threading;
 using quaravan.PmBridge.GetFromDM;
 using quaravan.PmBridge.GetFromDM.Data;
@@ -18,6 +18,7 @@ namespace PrinterManager.Tests
     {
         public NewJobEventRequest NewJob;
         public string MoveTo;
+        public NewJobEventResponse Answer; // else "move to the virtual spool as MoveTo"
         public List<GetMonitoringPrinterListResponse.Queue> Monitored = new List<GetMonitoringPrinterListResponse.Queue>();
         public int Heartbeats;
         public readonly BlockingCollection<string> Statuses = new BlockingCollection<string>();
@@ -25,7 +26,7 @@ namespace PrinterManager.Tests
         public override NewJobEventResponse OnNewJobEvent(NewJobEventRequest request)
         {
             NewJob = request;
-            return new NewJobEventResponse { MoveToVirtualJobId = MoveTo };
+            return Answer ?? new NewJobEventResponse { MoveToVirtualJobId = MoveTo };
         }
 
         public override SetJobStatusResponse OnSetJobStatus(SetJobStatusRequest request)
@@ -38,12 +39,12 @@ namespace PrinterManager.Tests
         public override SendHeartbeatResponse OnHeartbeat(SendHeartbeatRequest request) { Interlocked.Increment(ref Heartbeats); return new SendHeartbeatResponse(); }
         public override void TryUpdateMonitorIpAddressAndHostname(string monitorOid, string ipAddress, string hostName) { }
         public override ReadyToPrintEbxDirectResponse OnReadyToPrintEbxDirect(ReadyToPrintEbxDirectRequest request) => throw new NotSupportedException();
-        public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) => throw new NotSupportedException();
-        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => throw new NotSupportedException();
-        public override PrintErrorResponse OnPrintError(PrintErrorRequest request) => throw new NotSupportedException();
-        public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) => throw new NotSupportedException();
-        public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) => throw new NotSupportedException();
-        public override SetHpGuidResponse OnSetHpGuid(SetHpGuidRequest request) => throw new NotSupportedException();
+        public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) { Statuses.Add(request.JobID + ":ReadyToPrintInstant"); return new ReadyToPrintInstantResponse(); }
+        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => new MonitorEventLogResponse();
+        public override PrintErrorResponse OnPrintError(PrintErrorRequest request) { Statuses.Add(request.JobID + ":PrintError:" + request.Reason); return new PrintErrorResponse { Delete = true }; }
+        public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) { Statuses.Add(request.JobID + ":NewJobDone"); return new NewJobDoneResponse(); }
+        public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) { Statuses.Add(request.JobId + ":HpJobId:" + request.HpJobID); return new SetHpJobIdResponse(); }
+        public override SetHpGuidResponse OnSetHpGuid(SetHpGuidRequest request) { Statuses.Add(request.JobId + ":HpGuid:" + request.HpGuid); return new SetHpGuidResponse(); }
         public override RemoveHiddenAndPrintEbxDirectResponse OnRemoveHiddenAndPrintEbxDirect(RemoveHiddenAndPrintEbxDirectRequest request) => throw new NotSupportedException();
     }
 
@@ -56,16 +57,24 @@ namespace PrinterManager.Tests
     {
         internal readonly DataManagerSide DataManager = new DataManagerSide();
         internal readonly PrinterManagerBridge Bridge;
+        internal readonly int PrinterManagerPort;
         readonly int dataManagerPort = Spool.FreePort();
+        readonly bool useWmi;
 
         public Link()
         {
             Spool.Init();
+            // Mono has no WMI: the queue list then comes from the spooler at once, not after WMI's 5 s.
+            useWmi = Config.UseManagementObjectSearcher;
+            Config.UseManagementObjectSearcher = false;
+            // As Program.Main: devices' own certificates are trusted.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, errors) => true;
             int pmPort = Spool.FreePort();
             DataManager.Start(dataManagerPort);
             DataManagerConnector.InitDataManagerConnector();
             DataManagerRequestHandler.GetInstance().Start(pmPort);
             Bridge = new PrinterManagerBridge("127.0.0.1", pmPort);
+            PrinterManagerPort = pmPort;
             WaitListening(dataManagerPort);
             WaitListening(pmPort);
         }
@@ -80,13 +89,14 @@ namespace PrinterManager.Tests
             return DataManager;
         }
 
-        static void WaitListening(int port)
+        /// <summary>The listeners open their port a few seconds after Start.</summary>
+        internal static void WaitListening(int port)
         {
             var sw = Stopwatch.StartNew();
-            while (true)
+            while (!System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port))
             {
-                try { using (new TcpClient("127.0.0.1", port)) return; }
-                catch (SocketException) when (sw.ElapsedMilliseconds < 10000) { Thread.Sleep(100); }
+                Assert.True(sw.ElapsedMilliseconds < 20000, "nothing listens on " + port);
+                Thread.Sleep(100);
             }
         }
 
@@ -94,6 +104,7 @@ namespace PrinterManager.Tests
         {
             DataManagerRequestHandler.GetInstance().Stop();
             DataManager.Stop();
+            Config.UseManagementObjectSearcher = useWmi;
         }
     }
 

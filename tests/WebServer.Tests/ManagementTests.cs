@@ -294,5 +294,50 @@ namespace WebServer.Tests
             Ajax(admin, Management, "SettingRemoveMailTemplate", "response", template);
             Assert.Equal(standard, (string)Ajax(admin, Management, "SettingGetMailTemplate", "context", context)["html_data"]);
         }
+
+        [Fact]
+        public void AUserJoinsADepartmentAndLeavesIt()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "dora", "fullname", "Dora D", "pass", B64("dora-pass-12"), "confirm", B64("dora-pass-12"), "email", "dora@example.org")["oid"];
+            string department = (string)Ajax(admin, Management, "DepartmentAddDepartment", "name", "Sales", "desc", "")["oid"];
+            System.Func<string> departmentOfDora = () => (string)Ajax(admin, Management, "DepartmentGetAllUsers")["users"].Single(u => (string)u["oid"] == user)["department"];
+            string without = departmentOfDora();
+
+            Assert.Empty(Ajax(admin, Management, "DepartmentAddUsers", "oid", department, "users", user));
+            Assert.Equal(department, (string)Ajax(admin, Management, "UserGetUser", "oid", user)["department"]);
+            Assert.NotEqual(without, departmentOfDora());
+
+            Assert.Empty(Ajax(admin, Management, "DepartmentRemoveUsers", "users", user));
+            Assert.Equal(without, departmentOfDora());
+            Assert.Equal("error", (string)Ajax(admin, Management, "DepartmentRemoveUsers")["msg_state"]);
+        }
+
+        /// <summary>A LoadUp terminal is created once per address, gets the collector every terminal shares, and is removed.</summary>
+        [Fact]
+        public void ALoadUpTerminalIsCreatedGetsTheCollectorAndIsRemoved()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "LoadUpCreateLoadUp", "ip", "127.0.0.7", "device_id", "LU-1")["oid"];
+            Assert.Equal("error", (string)Ajax(admin, Management, "LoadUpCreateLoadUp", "ip", "127.0.0.7", "device_id", "LU-2")["msg_state"]);
+            Assert.Contains("127.0.0.7", Ajax(admin, Management, "LoadUpGetAll").ToString());
+
+            Ajax(admin, Management, "LoadUpAddCollector", "collector_name", "cashier", "collector_pass", "c-pass");
+            Assert.Equal(new[] { "cashier", "c-pass" }, Ajax(admin, Management, "LoadUpGetCollector")["collector"].Select(c => (string)c));
+
+            Ajax(admin, Management, "LoadUpRemoveLoadUp", "oid", oid);
+            Assert.DoesNotContain("127.0.0.7", Ajax(admin, Management, "LoadUpGetAll").ToString());
+        }
+
+        /// <summary>An ESF device is added (offline: no app installed) once per address and listed.</summary>
+        [Fact]
+        public void AnEsfDeviceIsAddedOncePerAddressAndListed()
+        {
+            var admin = Admin();
+            JObject added = Ajax(admin, Management, "EsfAddDevice", "ip", "127.0.0.8", "isOffline", "true", "desc", "Copy room");
+            Assert.False(string.IsNullOrEmpty((string)added["oid"]), added.ToString());
+            Assert.Equal("error", (string)Ajax(admin, Management, "EsfAddDevice", "ip", "127.0.0.8", "isOffline", "true")["msg_state"]);
+            Assert.Contains((string)added["oid"], Ajax(admin, Management, "EsfGetAll", "skip", "0", "limit", "50").ToString());
+        }
     }
 }
