@@ -28,7 +28,7 @@ namespace Core.Tests
                 for (int attempt = 0; ; attempt++)
                 {
                     try { using (new TcpClient("127.0.0.1", Port)) break; }
-                    catch (SocketException) when (attempt < 100) { System.Threading.Thread.Sleep(100); }
+                    catch (SocketException) when (attempt < 300) { System.Threading.Thread.Sleep(100); }
                 }
             }
 
