@@ -220,6 +220,26 @@ namespace DataBase.Tests
         }
 
         [Fact]
+        public void MonthlyTotals_TakenFromTheRecords_KeptForTheCacheTime()
+        {
+            var records = new RecordFactory();
+            var stats = quaravan.Core.DB.DataBase.StatFactory;
+            records.Create(null, Print("stat-user", "SN-STAT", 7), RecordType.Print);
+            DateTime now = DateTime.Now;
+            int expected = records.GetMonthlyStat(new DateTime(now.Year, now.Month, 1), now.AddMinutes(1)).TotalPagesCount;
+
+            stats.UpdateJobSizeSums();
+            quaravan.Core.DB.Stat.IStat month = stats.GetStatByDate(DateTime.Now);
+            Assert.Equal(expected, month.TotalPagesCount);
+            Assert.Equal(month.Oid, stats.GetOrCreateStatByDate(DateTime.Now).Oid);
+
+            // within the cache time (24 h) the totals are not taken again
+            records.Create(null, Print("stat-user", "SN-STAT", 5), RecordType.Print);
+            stats.UpdateJobSizeSums();
+            Assert.Equal(expected, stats.GetStatByDate(DateTime.Now).TotalPagesCount);
+        }
+
+        [Fact]
         public void ReportFields_MapBothWays_AndUnknownFieldsGiveNoMatch()
         {
             var records = new RecordFactory();
