@@ -155,7 +155,7 @@ namespace Lexmark.Tests
         }
 
         /// <summary>
-        /// A free loopback port below 32768: 001 reads the print server's port with Int16.Parse.
+        /// A free loopback port.
         /// </summary>
         private static int FreePort()
         {

@@ -14,7 +14,7 @@ namespace Mobile.Tests
     /// <summary>
     /// The PrinterManager behind the held queues' monitor, as the tests stand it in: records the jobs
     /// the DataManager releases or deletes there. It listens (after the bridge's own 3 s start delay)
-    /// on a free port below 32768, as the monitor ports the release paths parse as Int16.
+    /// on a free loopback port.
     /// </summary>
     sealed class PrinterManagerSide : DataManagerRequestHandlerBase, IDisposable
     {

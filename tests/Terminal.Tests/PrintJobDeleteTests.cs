@@ -19,8 +19,8 @@ using TerminalClient = DalvoViaTerminal.DalvoViaTerminal;
 namespace Terminal.Tests
 {
     /// <summary>
-    /// The printer manager's bridge listener on a free loopback port below 32768 (the callers parse
-    /// monitor ports as Int16), recording the delete requests it gets.
+    /// The printer manager's bridge listener on a free loopback port, recording the delete requests
+    /// it gets.
     /// </summary>
     public sealed class PrinterManagerFixture : DataManagerRequestHandlerBase, IDisposable
     {
