@@ -83,6 +83,8 @@ namespace Core.Tests
             Assert.Equal("Send failed", Text.GetText("setting.email.send.failed", Languages.English));
             // An unknown key comes back as the key itself.
             Assert.Equal("no.such.key", Text.GetText("no.such.key", Languages.English));
+            // The panel's release status (EWB, Lexmark) tells how many jobs were sent.
+            Assert.Equal("Single print jobs: 3", string.Format(Text.GetTextEwb("ewb.print.single_print.jobs", Languages.English), 3));
 
             // A template of the mail texts: the job's page count and the product version.
             string template = Text.GetText("mail.template.context.description.error.snmp_error", Languages.English) + ": ::pages pages, version ::product_version";
