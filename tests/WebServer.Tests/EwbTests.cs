@@ -35,8 +35,22 @@ namespace WebServer.Tests
             string page = panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=select", "eva")).Result.Content.ReadAsStringAsync().Result;
             Assert.True(page.Contains("id='btn_print'"), page);
             Assert.Contains("(0)", page);
-            foreach (Match script in Regex.Matches(page, "src=\"(/ewb/js/[^\"]+)\""))
-                Assert.True(panel.GetAsync(Url(Management, script.Groups[1].Value)).Result.IsSuccessStatusCode, script.Groups[1].Value);
+            foreach (string op in new[] { "select", "print_select", "project_select", "card_assign", "card_assign_after_login" })
+            {
+                string opPage = op == "select" ? page : panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=" + op, "eva")).Result.Content.ReadAsStringAsync().Result;
+                foreach (Match script in Regex.Matches(opPage, "src=\"(/ewb/js/[^\"]+)\""))
+                    Assert.True(panel.GetAsync(Url(Management, script.Groups[1].Value)).Result.IsSuccessStatusCode, op + ": " + script.Groups[1].Value);
+                if (op == "print_select")
+                {
+                    // The job list page's script asks for as many lines as the page has rows and pages through them.
+                    var list = FromPanel(HttpMethod.Post, "/ewb/ajax", "eva");
+                    int rows = Regex.Matches(opPage, "id='tr_job_row").Count;
+                    list.Content = new StringContent("query=EwbGetJobList&page=0&lines=" + rows + "&userBsonId=" + user, Encoding.UTF8, "application/x-www-form-urlencoded");
+                    JObject jobs = JObject.Parse(panel.SendAsync(list).Result.Content.ReadAsStringAsync().Result);
+                    Assert.Equal("0", (string)jobs["job" + (rows - 1)]?["job_id"]);
+                    Assert.Equal(1, (int)jobs["maxpage"]);
+                }
+            }
 
             var noSelect = FromPanel(HttpMethod.Post, "/ewb/ajax", "eva");
             noSelect.Content = new StringContent("query=EwbNoSelect&noSelect=true&userBsonId=" + user, Encoding.UTF8, "application/x-www-form-urlencoded");

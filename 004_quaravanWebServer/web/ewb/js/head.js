@@ -1,10 +1,7 @@
 /* Script of the EWB panel pages (every page loads /ewb/js/head.js after the core script): the onload hooks the
    pages call; a page's own script (select.js, ...) replaces its hook. */
 function onloadHead() { }
-function onloadMessage() {
-  var b = document.getElementById('btn_message_ok') || document.getElementById('btn_message_ok_300');
-  if (b) b.onclick = function () { ewbGo(ewbNextOp()); };
-}
+function onloadMessage() { }
 function onloadSelect() { }
 function onloadPrintSelect() { }
 function onloadProjectSelect() { }
