@@ -52,6 +52,24 @@ namespace WebServer.Tests
                 }
             }
 
+            // A global project: the project page's buttons fill from EwbGetProjectButtons as its script asks, and the
+            // button's object id sent back to the page (a project with no subprojects) stores it and opens the select page.
+            string project = (string)Ajax(admin, Management, "ProjectAddProject", "name", "Harbour", "desc", "", "global", "true")["oid"];
+            string projectPage = panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=project_select", "eva")).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("id='btn_project0'", projectPage);
+            foreach (string script in new[] { "/ewb/js/project_select_3.js", "/ewb/js/keyboard.js" })
+                Assert.True(projectPage.Contains(script) && panel.GetAsync(Url(Management, script)).Result.IsSuccessStatusCode, script);
+            var buttons = FromPanel(HttpMethod.Post, "/ewb/ajax", "eva");
+            string mode = Regex.Match(projectPage, "id='div_searchmode' class='hidden'>([^<]*)<").Groups[1].Value;
+            string total = Regex.Match(projectPage, "id='div_project_count_total' class='hidden'>([^<]*)<").Groups[1].Value;
+            buttons.Content = new StringContent("query=EwbGetProjectButtons&search=&page=0&projectObjectId=&searchMode=" + mode + "&projectCountTotal=" + total + "&userBsonId=" + user, Encoding.UTF8, "application/x-www-form-urlencoded");
+            JObject found = JObject.Parse(panel.SendAsync(buttons).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(project, (string)found["objectId0"]);
+            Assert.Equal("Harbour", (string)found["label0"]);
+            string chosen = panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=project_select&searchMode=" + mode + "&objectId=" + project + "&projectObjectId=", "eva")).Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("id='btn_print'", chosen);
+            Ajax(admin, Management, "ProjectRemoveProjects", "oids", project);
+
             var noSelect = FromPanel(HttpMethod.Post, "/ewb/ajax", "eva");
             noSelect.Content = new StringContent("query=EwbNoSelect&noSelect=true&userBsonId=" + user, Encoding.UTF8, "application/x-www-form-urlencoded");
             Assert.Empty(JObject.Parse(panel.SendAsync(noSelect).Result.Content.ReadAsStringAsync().Result));
