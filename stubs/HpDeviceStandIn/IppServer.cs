@@ -77,7 +77,12 @@ namespace HpDeviceStandIn
             var p12 = new Mono.Security.X509.PKCS12 { Password = "standin" };
             p12.AddCertificate(new Mono.Security.X509.X509Certificate(der));
             p12.AddPkcs8ShroudedKeyBag(rsa);
-            return new X509Certificate2(p12.GetBytes(), "standin");
+            // Mono now and then loads the PKCS#12 without its private key (README "Known faults under
+            // Mono"); TLS then fails on the first handshake, so load it again (a few times at most).
+            X509Certificate2 certificate = new X509Certificate2(p12.GetBytes(), "standin");
+            for (int tries = 1; !certificate.HasPrivateKey && tries < 5; tries++)
+                certificate = new X509Certificate2(p12.GetBytes(), "standin");
+            return certificate;
         }
 
         private void Accept()
