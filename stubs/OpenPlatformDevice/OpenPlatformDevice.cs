@@ -93,20 +93,22 @@ namespace OpenPlatformDevice
             XElement entry = new XElement(Log + "PrintLogEntry",
                 new XElement(Log + "DocumentName", documentName),
                 new XElement(Log + "IPAddress", "127.0.0.1"),
-                new XElement(Log + "PrintCountList", new XElement(Log + "PrintCount",
-                    new XElement(Log + "Pages", pages),
-                    new XElement(Log + "PrintInfo", new XElement(Log + "PaperSize", paperSize), new XElement(Log + "ColorMode", colorMode), new XElement(Log + "Duplex", duplex ? "Duplex" : "Simplex")))));
+                PrintCountList(pages, paperSize, colorMode, duplex));
             return AddLog("Print", workflowId, userName, pages, colorMode, entry);
         }
 
         /// <summary>Records a finished copy job in the device's job log and returns the entry's Id.</summary>
         public int AddCopyLog(string workflowId, string userName, int pages, string colorMode, string paperSize)
         {
-            XElement entry = new XElement(Log + "CopyLogEntry",
-                new XElement(Log + "PrintCountList", new XElement(Log + "PrintCount",
-                    new XElement(Log + "Pages", pages),
-                    new XElement(Log + "PrintInfo", new XElement(Log + "PaperSize", paperSize), new XElement(Log + "ColorMode", colorMode), new XElement(Log + "Duplex", "Simplex")))));
+            XElement entry = new XElement(Log + "CopyLogEntry", PrintCountList(pages, paperSize, colorMode, false));
             return AddLog("Copy", workflowId, userName, pages, colorMode, entry);
+        }
+
+        static XElement PrintCountList(int pages, string paperSize, string colorMode, bool duplex)
+        {
+            return new XElement(Log + "PrintCountList", new XElement(Log + "PrintCount",
+                new XElement(Log + "Pages", pages),
+                new XElement(Log + "PrintInfo", new XElement(Log + "PaperSize", paperSize), new XElement(Log + "ColorMode", colorMode), new XElement(Log + "Duplex", duplex ? "Duplex" : "Simplex"))));
         }
 
         /// <summary>Records a finished scan job in the device's job log and returns the entry's Id.</summary>
