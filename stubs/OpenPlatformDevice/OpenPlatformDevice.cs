@@ -55,13 +55,21 @@ namespace OpenPlatformDevice
         /// <summary>Names of the operations received, in order.</summary>
         public readonly List<string> Received = new List<string>();
 
-        public OpenPlatformDevice()
+        /// <summary>What the device answers, one line per request (the program sets its console).</summary>
+        public TextWriter Answers = TextWriter.Null;
+
+        /// <summary>The device on a loopback address (the console tells devices apart by address), on the given port or a free one.</summary>
+        public OpenPlatformDevice(string ip = "127.0.0.1", int port = 0)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add("http://127.0.0.1:" + Port + "/OutputManagementService/");
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Parse(ip), 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Port = port;
+            listener.Prefixes.Add("http://" + ip + ":" + Port + "/OutputManagementService/");
             listener.Start();
             // The device starts with one directory service entry, as a device out of the box has.
             networkSettings.Add(new XElement(Dc + "NetworkSetting", new XAttribute(XNamespace.Xmlns + "dc", Dc.NamespaceName), new XAttribute(Xsi + "type", "dc:directoryServiceListType"),
@@ -229,6 +237,7 @@ namespace OpenPlatformDevice
                 }
             }
 
+            Answers.WriteLine(name + " -> " + answer.ToString(SaveOptions.DisableFormatting));
             XDocument envelope = new XDocument(new XElement(Soap + "Envelope", new XAttribute(XNamespace.Xmlns + "SOAP-ENV", Soap.NamespaceName), new XElement(Soap + "Body", answer)));
             byte[] xml = Encoding.UTF8.GetBytes(envelope.ToString(SaveOptions.DisableFormatting));
             context.Response.StatusCode = status;
