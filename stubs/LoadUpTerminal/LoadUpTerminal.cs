@@ -26,12 +26,13 @@ namespace LoadUpTerminal
         /// <summary>The packets the server sent: command and data.</summary>
         public BlockingCollection<KeyValuePair<byte, byte[]>> Received { get; } = new BlockingCollection<KeyValuePair<byte, byte[]>>();
 
-        public LoadUpTerminal()
+        /// <summary>The terminal on the given loopback address, else on a free one of its own.</summary>
+        public LoadUpTerminal(IPAddress address = null)
         {
             Random random = new Random();
             for (int attempt = 0; ; attempt++)
             {
-                Address = new IPAddress(new byte[] { 127, (byte)random.Next(1, 255), (byte)random.Next(1, 255), (byte)random.Next(2, 255) });
+                Address = address ?? new IPAddress(new byte[] { 127, (byte)random.Next(1, 255), (byte)random.Next(1, 255), (byte)random.Next(2, 255) });
                 try
                 {
                     listener1234 = new TcpListener(Address, 1234);
@@ -40,7 +41,7 @@ namespace LoadUpTerminal
                     listener1235.Start();
                     break;
                 }
-                catch (SocketException) when (attempt < 10)
+                catch (SocketException) when (attempt < 10 && address == null)
                 {
                     listener1234?.Stop();
                 }

@@ -33,23 +33,31 @@ namespace SmartOneReader
         public List<JObject> EndedSessions { get; } = new List<JObject>();
         public bool LoggedIn { get { lock (sync) return accessToken != null; } }
 
-        public SmartOneReader(string scannerId, string password)
+        /// <summary>What the reader answers, one line per request (the program sets its console).</summary>
+        public TextWriter Answers = TextWriter.Null;
+
+        /// <summary>The reader on a loopback address (the server tells readers apart by address), on the given port or a free one.</summary>
+        public SmartOneReader(string scannerId, string password, string ip = "127.0.0.1", int port = 0)
         {
             this.scannerId = scannerId;
             this.password = password;
             for (int attempt = 0; ; attempt++)
             {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                Port = port;
+                if (port == 0)
+                {
+                    TcpListener probe = new TcpListener(IPAddress.Parse(ip), 0);
+                    probe.Start();
+                    Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                    probe.Stop();
+                }
                 try
                 {
-                    listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+                    listener.Prefixes.Add("http://" + ip + ":" + Port + "/");
                     listener.Start();
                     break;
                 }
-                catch (HttpListenerException) when (attempt < 5)
+                catch (HttpListenerException) when (attempt < 5 && port == 0)
                 {
                     listener.Prefixes.Clear();
                 }
@@ -66,6 +74,12 @@ namespace SmartOneReader
                 sessionToken = Guid.NewGuid().ToString("N");
                 endPressed = false;
             }
+        }
+
+        /// <summary>The card is taken out: the reader ends its session at the next keep-alive.</summary>
+        public void RemoveCard()
+        {
+            lock (sync) card = null;
         }
 
         public void PressEnd()
@@ -99,6 +113,7 @@ namespace SmartOneReader
                     status = 400;
                     answer = new JObject { { "error", e.Message } };
                 }
+                Answers.WriteLine(context.Request.Url.AbsolutePath + " -> " + status + " " + answer.ToString(Newtonsoft.Json.Formatting.None));
                 byte[] bytes = Encoding.UTF8.GetBytes(answer.ToString());
                 context.Response.StatusCode = status;
                 context.Response.ContentType = "application/json";
