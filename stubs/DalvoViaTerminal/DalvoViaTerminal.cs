@@ -1,8 +1,8 @@
 // Stand-in for a DalvoVia touch terminal: the client side of the terminal protocol, built on the
 // generated dalvoviaServiceClient of 002. It registers with the server, keeps the admin and session
 // streams open (what arrives is queued for the caller) and runs a user session. Loopback use only.
-// As a program: DalvoViaTerminal <host> <port> <card number> logs in, shows the session and jobs,
-// and logs out.
+// As a program: DalvoViaTerminal <host> <port> [serial number] registers, prints what the streams
+// bring, and runs the user session from standard input (card, pin, jobs, pay, logout).
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -103,28 +103,36 @@ namespace DalvoViaTerminal
 
         public static int Main(string[] args)
         {
-            if (args.Length < 3)
+            if (args.Length < 2)
             {
-                Console.WriteLine("DalvoViaTerminal <host> <port> <card number>");
+                Console.WriteLine("DalvoViaTerminal <host> <port> [serial number]" + Environment.NewLine + "commands: card <number> | pin <pin> | jobs | pay <amount> | logout | quit");
                 return 2;
             }
             using (DalvoViaTerminal terminal = new DalvoViaTerminal(args[0], int.Parse(args[1])))
             {
-                LoginResponse login = terminal.LoginTerminal("standin-1");
+                LoginResponse login = terminal.LoginTerminal(args.Length > 2 ? args[2] : "standin-1");
                 Console.WriteLine("terminal: " + login);
                 if (login.Result != LoginResult.Success)
                 {
                     return 1;
                 }
                 terminal.Subscribe();
-                SessionInfo session = terminal.LoginCard(args[2]);
-                Console.WriteLine("session: " + session);
-                if (session.Result != SessionInfoResult.Ok)
+                Task.Run(() => { foreach (AdminNotification n in terminal.AdminNotifications.GetConsumingEnumerable()) Console.WriteLine("<- admin " + n); });
+                Task.Run(() => { foreach (SessionNotification n in terminal.SessionNotifications.GetConsumingEnumerable()) Console.WriteLine("<- session " + n); });
+                for (string line = Console.ReadLine(); line != null && line != "quit"; line = Console.ReadLine())
                 {
-                    return 1;
+                    string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    try
+                    {
+                        object answer = w.Length == 0 ? "" : w[0] == "card" ? terminal.LoginCard(w[1]) : w[0] == "pin" ? terminal.LoginPin(w[1])
+                            : w[0] == "jobs" ? terminal.Jobs() : w[0] == "pay" ? terminal.Pay(int.Parse(w[1])) : w[0] == "logout" ? (object)terminal.Logout() : "unknown command";
+                        Console.WriteLine(answer);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("error: " + e.Message);
+                    }
                 }
-                Console.WriteLine("jobs: " + terminal.Jobs());
-                Console.WriteLine("logout: " + terminal.Logout());
             }
             return 0;
         }
