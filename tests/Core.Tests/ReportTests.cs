@@ -28,7 +28,7 @@ namespace Core.Tests
             config.Values["CsvReportDelimiterSymbol"] = ";";
             SchedulerTests.Register(("userFactory", new Fake<IUserFactory>().On("GetAllOids", a => new List<OID>()).Object));
             ReportBase.ReportSubDirectory = Path.Combine(Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
-            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("GroupByFirst", ReportField.LoginName)
+            IReport report = new Fake<IReport>().Set("Category", ReportCategory.Custom).Set("GroupByFirst", ReportField.Username)
                 .Set("GroupBySecond", ReportField.Unused).Set("GroupByThird", ReportField.Unused).Object;
             var records = new List<IRecord>
             {

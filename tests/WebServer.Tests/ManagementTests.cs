@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static WebServer.Tests.WebServerFixture;
@@ -125,9 +126,39 @@ namespace WebServer.Tests
             Assert.False(Ajax(admin, Management, "SchedulesExecuteTask", "oid", oid).ContainsKey("msg_state"));
             JToken total = Ajax(admin, Management, "UserGetUser", "oid", user)["quotas"].First(q => (string)q["name"] == "total");
             Assert.Equal(7, (int)total["value"]);
+            Assert.Equal("addtotal", (string)Ajax(admin, Management, "SchedulesGetTaskData", "oid", oid)["quota"]["action"]);
 
             Assert.True((bool)Ajax(admin, Management, "SchedulesRemoveTask", "oid", oid)["ok"]);
             Assert.DoesNotContain("Monthly quota", Ajax(admin, Management, "SchedulesGetAllTasks").ToString());
+        }
+
+        /// <summary>The balance task is a Pro job: the test sets the installation Pro (as a licensed one has it).</summary>
+        [Fact]
+        public void AScheduledBalanceTaskAddsBalanceToItsUsersWhenRunNow()
+        {
+            var admin = Admin();
+            string user = (string)Ajax(admin, Management, "UserAddUser", "name", "bella", "fullname", "Bella B", "pass", B64("bella-pass-1"), "confirm", B64("bella-pass-1"), "email", "bella@example.org")["oid"];
+            System.Type installation = typeof(quaravan.Core.App.Config).Assembly.GetType("quaravan.Core.App.Installation");
+            object instance = installation.GetMethod("GetInstance", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            FieldInfo pro = installation.GetField("pro", BindingFlags.NonPublic | BindingFlags.Instance);
+            pro.SetValue(instance, true);
+            try
+            {
+                string oid = (string)Ajax(admin, Management, "SchedulesAddScheduleTask", "name", "Monthly balance", "type", "balance")["oid"];
+                Assert.Contains("Monthly balance", Ajax(admin, Management, "SchedulesGetAllTasks").ToString());
+                Ajax(admin, Management, "SchedulesChangeSetting", "oid", oid, "name", "balance.allusers", "value", "Users");
+                Ajax(admin, Management, "SchedulesChangeSetting", "oid", oid, "name", "balance.addUsers", "value", user);
+                Ajax(admin, Management, "SchedulesChangeSetting", "oid", oid, "name", "balance.value", "value", "5");
+                Assert.Equal(user, (string)Ajax(admin, Management, "SchedulesGetTaskData", "oid", oid)["balance"]["users"][0]["oid"]);
+                int before = quaravan.Core.DB.DataBase.UserFactory.FindByOID(quaravan.Core.DB.DataBase.Oid.Parse(user)).Balance.Value;
+
+                Assert.False(Ajax(admin, Management, "SchedulesExecuteTask", "oid", oid).ContainsKey("msg_state"));
+                Assert.Equal(before + 5, quaravan.Core.DB.DataBase.UserFactory.FindByOID(quaravan.Core.DB.DataBase.Oid.Parse(user)).Balance.Value);
+            }
+            finally
+            {
+                pro.SetValue(instance, false);
+            }
         }
 
         /// <summary>Job rules, report tasks and IPP queues are Pro jobs: without a Pro licence each is refused.</summary>

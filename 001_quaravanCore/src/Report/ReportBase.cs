@@ -303,7 +303,7 @@ namespace quaravan.Core.Report
         {
             switch (field)
             {
-                case ReportField.LoginName: return rec => rec.UserName;
+                case ReportField.Username: return rec => rec.UserName;
                 case ReportField.Department: return rec => rec.Department;
                 case ReportField.Device: return rec => rec.Device;
                 case ReportField.Project: return rec => rec.Project;
@@ -318,7 +318,7 @@ namespace quaravan.Core.Report
             switch (field)
             {
                 // Falls back to the raw user name when no full name is known.
-                case ReportField.LoginName: return !userFullnames.ContainsKey(value) ? value : userFullnames[value];
+                case ReportField.Username: return !userFullnames.ContainsKey(value) ? value : userFullnames[value];
                 case ReportField.Department: return !string.IsNullOrEmpty(value) ? string.Format(Core.Misc.Text.GetTextReport("report.group.department", language), value) : Core.Misc.Text.GetTextReport("report.group.department.without", language);
                 case ReportField.Device: return string.Format(Core.Misc.Text.GetTextReport("report.group.device", language), value);
                 case ReportField.Project: return !string.IsNullOrEmpty(value) ? string.Format(Core.Misc.Text.GetTextReport("report.group.project", language), value) : Core.Misc.Text.GetTextReport("report.group.project.without", language);

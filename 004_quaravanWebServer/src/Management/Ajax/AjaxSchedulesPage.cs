@@ -55,7 +55,7 @@ namespace quaravan.WebServer.Management.Ajax
 
         if (Core.App.Installation.ProVersion)
         {
-          arr.Add(TaskType.QuotaTask);
+          arr.Add(TaskType.BalanceTask);
           arr.Add(TaskType.ProjectImportTask);
         }
 
@@ -251,7 +251,7 @@ namespace quaravan.WebServer.Management.Ajax
 
               data.Add("recordsSync", sqlArgs);
             }
-            else if (currTask.Class == TaskType.QuotaTask)
+            else if (currTask.Class == TaskType.BalanceTask)
             {
               Map<string, object> quotaArgs = currTask.Args;
 
@@ -472,7 +472,7 @@ namespace quaravan.WebServer.Management.Ajax
           if (!Core.App.Installation.ProVersion && ApplicationInfo.Product.Name == "bririTo" && ApplicationInfo.Product.Name != "talleZo")
             return WebTools.CreateErrorJson("only for Pro version");
 
-          schedType = TaskType.QuotaTask;
+          schedType = TaskType.BalanceTask;
 
           lArgs.Put("action", ActivityType.AddBalance.ToString());
           lArgs.Put("allusers", true);
