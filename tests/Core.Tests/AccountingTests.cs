@@ -62,5 +62,26 @@ namespace Core.Tests
             // The print record, then the eco record: 5 duplex pages save 3 sheets.
             Assert.Equal(new[] { (RecordType.Print, 0, EcoReason.Recycled), (RecordType.Eco, 3, EcoReason.ConvertToDuplexByUser) }, records.ToArray());
         }
+
+        [Fact]
+        public void ThePrintRecordOfAnEbxDeviceLeavesTheUserOutAsTheGlobalLogDataPrivacySettingSays()
+        {
+            TestConfigFactory.Register();
+            var made = new List<string>();
+            SchedulerTests.Register(("statFactory", new Fake<IStatFactory>().Object), ("departmentFactory", new Fake<IDepartmentFactory>().Object),
+                ("recordFactory", new Fake<IRecordFactory>().On("Create", a => { made.Add("full"); return null; }).On("CreateLimitedInfoRecord", a => { made.Add("limited"); return null; }).Object));
+            IUser user = new Fake<IUser>().Set("Name", "anna").Set("AccountingType", UserAccType.Protocol).Object;
+            IDevice device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("UniqueIdentifier", "ebx-1").On("IsLicensedOrTrial", a => true)
+                .Set("EbxOrNull", new Fake<IEbx>().Set("LogDataPrivacySetting", LogDataPrivacy.NotToStore).Object).Object;
+            System.Action print = () => new Accounting(user).RecordPrint(new RecordData { Prints = new List<RecordData.Print> { new RecordData.Print { Pages = 1 } } }, device, true);
+
+            print();  // global default: the device's own setting (not to store) holds
+            Config.AutoConfigLogDataPrivacy = LogDataPrivacyConfig.Store;
+            print();
+            Config.AutoConfigLogDataPrivacy = LogDataPrivacyConfig.NotToStore;
+            print();
+
+            Assert.Equal(new[] { "limited", "full", "limited" }, made.ToArray());
+        }
     }
 }

@@ -339,9 +339,9 @@ namespace quaravan.Core.App
             set { SetDb("AutoConfigFunctionKey2", value ?? string.Empty); }
         }
 
-        public static LogDataPrivacy AutoConfigLogDataPrivacy
+        public static LogDataPrivacyConfig AutoConfigLogDataPrivacy
         {
-            get { return (LogDataPrivacy)GetDb("AutoConfigLogDataPrivacy", (int)LogDataPrivacy.Store); }
+            get { return (LogDataPrivacyConfig)GetDb("AutoConfigLogDataPrivacy", (int)LogDataPrivacyConfig.UseMFPsValue); }
             set { SetDb("AutoConfigLogDataPrivacy", (int)value); }
         }
 

@@ -706,12 +706,12 @@ namespace quaravan.Core.Util
         {
             if (device.Type == DeviceType.Ebx) // account as limited info
             {
-                if (Config.AutoConfigLogDataPrivacy == LogDataPrivacy.NotToStore)
+                if (Config.AutoConfigLogDataPrivacy == LogDataPrivacyConfig.NotToStore)
                 {
                     Logger.General().Info(device.UniqueIdentifier, "LIMITED {0} ACCOUNTING >>> LogDataPrivacy (Global)", recordType.ToString().ToUpper());
                     return true;
                 }
-                else if (Config.AutoConfigLogDataPrivacy == LogDataPrivacy.Store && device.EbxOrNull?.LogDataPrivacySetting == LogDataPrivacy.NotToStore)
+                else if (Config.AutoConfigLogDataPrivacy == LogDataPrivacyConfig.UseMFPsValue && device.EbxOrNull?.LogDataPrivacySetting == LogDataPrivacy.NotToStore)
                 {
                     Logger.General().Info(device.UniqueIdentifier, "LIMITED {0} ACCOUNTING >>> LogDataPrivacy (MFP setting)", recordType.ToString().ToUpper());
                     return true;

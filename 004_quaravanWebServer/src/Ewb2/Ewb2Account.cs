@@ -351,7 +351,7 @@ namespace quaravan.WebServer.Ewb2
                             Duplex = duplex,
                             Pages = printedPages - printCountPages,
                             Format = paperFormat,
-                            ColorMode = printColorMode == RecordColorMode.FullColor ? RecordColorMode.GrayScale8bit : RecordColorMode.FullColor
+                            ColorMode = printColorMode == RecordColorMode.FullColor ? RecordColorMode.Monochrome : RecordColorMode.FullColor
                         };
                         prints.Add(rest);
 
@@ -379,7 +379,7 @@ namespace quaravan.WebServer.Ewb2
                                 Format = job.Format,
                                 Duplex = print.Duplex,
                                 Pages = job.PagesBw * setsPrinted,
-                                ColorMode = RecordColorMode.GrayScale8bit
+                                ColorMode = RecordColorMode.Monochrome
                             };
                             prints.Add(printBw);
                             cost += CalculateCost(prices, printBw);

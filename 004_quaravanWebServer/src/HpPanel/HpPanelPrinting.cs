@@ -101,7 +101,7 @@ namespace quaravan.WebServer.HpPanel {
                     }
 
                     //force_duplex, two-sided output forced by the administrator
-                    if (job.DuplexMode == EbxDuplexMode.DuplexBook)
+                    if (job.DuplexMode == EbxDuplexMode.Simplex)
                     {
                         if (PrintSettingsChecker.CheckForceDuplex(job, device))
                         {
@@ -299,7 +299,7 @@ namespace quaravan.WebServer.HpPanel {
                     }
 
                     //force_duplex, two-sided output forced by the administrator
-                    if (job.HpDuplexMode == HpDuplexMode.DuplexBook)
+                    if (job.HpDuplexMode == HpDuplexMode.Simplex)
                     {
                         if (PrintSettingsChecker.CheckForceDuplex(job, device))
                         {

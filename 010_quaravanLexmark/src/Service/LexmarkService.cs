@@ -844,10 +844,10 @@ namespace quaravan.Lexmark.Service {
           return EbxRightStatus.NoQuotaUser;
         }
         case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoDepartmentQuota: {
-          return EbxRightStatus.NoQuotaUser;
+          return EbxRightStatus.NoQuotaDepartment;
         }
         case quaravan.Core.Util.Checker.QuotaChecker.QuotaCheckerResult.NoDeviceQuota: {
-          return EbxRightStatus.NoQuotaUser;
+          return EbxRightStatus.NoQuotaDevice;
         }
         default: {
           return EbxRightStatus.OK;

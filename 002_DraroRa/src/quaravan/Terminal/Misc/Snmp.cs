@@ -250,15 +250,15 @@ namespace quaravan.Terminal.Misc
                         return DeviceStatus.Warning;
                 }
 
-                // A device whose hrDeviceStatus is warning (3) is reported as Warning, running (2)
-                // as Ok.
+                // A device whose hrDeviceStatus is warning (3) is reported as Ok (ready), running (2)
+                // as Warning (not ready).
                 if (deviceState == "03")
                 {
-                    return DeviceStatus.Warning;
+                    return DeviceStatus.Ok;
                 }
                 else
                 {
-                    return DeviceStatus.Ok;
+                    return DeviceStatus.Warning;
                 }
             }
             catch
