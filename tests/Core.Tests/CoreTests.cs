@@ -84,13 +84,30 @@ namespace Core.Tests
             // An unknown key comes back as the key itself.
             Assert.Equal("no.such.key", Text.GetText("no.such.key", Languages.English));
             // The panel's release status (EWB, Lexmark) tells how many jobs were sent.
-            Assert.Equal("Single print jobs: 3", string.Format(Text.GetTextEwb("ewb.print.single_print.jobs", Languages.English), 3));
+            Assert.Equal("3 jobs are printed", string.Format(Text.GetTextEwb("ewb.print.single_print.jobs", Languages.English), 3));
 
             // A template of the mail texts: the job's page count and the product version.
             string template = Text.GetText("mail.template.context.description.error.snmp_error", Languages.English) + ": ::pages pages, version ::product_version";
             string text = PlaceholderReplacer.Replace(template, PlaceholderReplacer.EPlaceholder.Pages, "3");
             text = PlaceholderReplacer.ReplaceDefaultPlaceholder(text);
-            Assert.Equal("Context description error snmp error: 3 pages, version 5.7.3", text);
+            Assert.Equal("Error: SNMP error: 3 pages, version 5.7.3", text);
+        }
+
+        [Fact]
+        public void EveryReportFieldHasItsGroupAndColumnText()
+        {
+            TestConfigFactory.Register();
+
+            // The report captions, group-by choices and columns build their keys from the field's
+            // lowercased name; a missing key would show the raw key in the report.
+            foreach (ReportField field in Enum.GetValues(typeof(ReportField)))
+            {
+                foreach (string key in new[] { "report.section.groupby.field.", "report.table.header." })
+                {
+                    string name = key + field.ToString().ToLowerInvariant();
+                    Assert.NotEqual(name, Text.GetText(name, Languages.English));
+                }
+            }
         }
     }
 
