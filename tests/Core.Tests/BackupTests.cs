@@ -21,16 +21,16 @@ namespace Core.Tests
             {
                 string error = null;
                 Assert.False(BackupAndRestore.DoBackupAll("a/b", folder, ref error));
-                Assert.Equal("Filename error", error);
+                Assert.Equal("The file name is not valid.", error);
 
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(Path.Combine(folder, "nightly.archive.zip"), "");
                 Assert.False(BackupAndRestore.DoBackupAll("nightly", folder, ref error));
-                Assert.Equal("File exists", error);
+                Assert.Equal("A backup file with this name already exists.", error);
                 Assert.False(BackupAndRestore.processingBackup);
 
                 Assert.False(BackupAndRestore.DoBackupAll("monday", folder, ref error));
-                Assert.Equal("Backup failed text", error);
+                Assert.Equal("The backup failed.", error);
                 Assert.False(BackupAndRestore.processingBackup);
             }
             finally

@@ -50,22 +50,22 @@ namespace Core.Tests
             string html = null;
 
             EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "wrong", "portal.example.org", ref html);
-            Assert.Equal("Registration failed", html);
+            Assert.Equal("The registration failed.", html);
             Assert.False(pending.IsActivated);
 
             EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "c0de", "portal.example.org", ref html);
-            Assert.Equal("Registration succeeded: \"http://portal.example.org\"", html);
+            Assert.Equal("The registration for \"http://portal.example.org\" succeeded.", html);
             Assert.True(pending.IsActivated);
             Assert.False(pending.ReadyToRemove);
 
             found = active;
             EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "c0de", "portal.example.org", ref html);
-            Assert.Equal("Add succeded", html);
+            Assert.Equal("The email address was added.", html);
             Assert.Equal(new List<string> { "anna@example.org" }, added);
 
             found = null;
             EmailUserAuthentication.EmailAuthnnticateRequest("anna@example.org", "c0de", "portal.example.org", ref html);
-            Assert.Equal("User not found", html);
+            Assert.Equal("The user was not found.", html);
         }
 
         [Fact]
@@ -85,7 +85,7 @@ namespace Core.Tests
             Assert.Equal(new List<string> { "anna", "mail", "refused" }, stored[0][2]);
             Assert.Equal(EventType.Error, stored[1][0]);
             // The dashboard formats the English text with the values.
-            Assert.Equal("Notification error details: anna, mail, refused",
+            Assert.Equal("The notification to anna could not be sent (mail): refused",
                 string.Format(Text.GetText("event.notification.error.details", Languages.English), "anna", "mail", "refused"));
         }
     }

@@ -106,7 +106,7 @@ namespace Core.Tests
                 quaravan.Core.Util.BalanceQuotaWarning.BalanceWarning(anna);
                 Assert.True(received.Wait(TimeSpan.FromSeconds(15)));
                 Assert.Contains("RCPT TO:<anna@example.org>", received.Result);
-                Assert.Contains("Low balance warning: anna", received.Result);
+                Assert.Contains("Dear anna, your balance is", received.Result);
                 Assert.True(balance.HasAlreadyWarned);
 
                 // Already warned: no second mail (a send would wait for the silent sink).

@@ -102,7 +102,7 @@ namespace Core.Tests
                 .Generate("created", ReportSortDirection.Asc, filter, password, false).FullName, Encoding.UTF8)[1];
 
             Assert.Equal("\"anna\";\"1\";", row("abcd"));
-            Assert.Equal("\"Encrypted\";\"1\";", row("wrong"));
+            Assert.Equal("\"(encrypted)\";\"1\";", row("wrong"));
         }
 
         [Fact]
@@ -123,8 +123,8 @@ namespace Core.Tests
             var money = new quaravan.Core.Misc.Currency.CurrencyBuilder();
             var usage = quaravan.Core.App.Config.CurrencyFormatUsage;
             Assert.Equal(3, lines.Length);
-            Assert.Equal("\"anna\";\"Table type reduce\";\"" + money.Create(500L, usage, false) + "\";\"" + money.Create(150L, usage, false) + "\"", lines[1]);
-            Assert.Equal("\"Bob Stone\";\"Table type add\";\"" + money.Create(800L, usage, false) + "\";\"" + money.Create(200L, usage, false) + "\"", lines[2]);
+            Assert.Equal("\"anna\";\"Balance reduced\";\"" + money.Create(500L, usage, false) + "\";\"" + money.Create(150L, usage, false) + "\"", lines[1]);
+            Assert.Equal("\"Bob Stone\";\"Balance added\";\"" + money.Create(800L, usage, false) + "\";\"" + money.Create(200L, usage, false) + "\"", lines[2]);
             File.Delete(path);
         }
 
