@@ -332,18 +332,18 @@ namespace PrinterManager.Tests
             var dm = link.Use();
             string held = Queue("Secure", "file:///tmp", false);
             string direct = Queue("Direct", "file:///tmp", true);
-            dm.Monitored = new List<GetMonitoringPrinterListResponse.Queue> { new GetMonitoringPrinterListResponse.Queue { Name = held, Type = QueueType.VirtualWinSpool } };
+            dm.Monitored = new List<GetMonitoringPrinterListResponse.Queue> { new GetMonitoringPrinterListResponse.Queue { Name = held, Type = QueueType.Virtual } };
 
             // What the PrinterManager asks at start and every 30 minutes.
             new DataManagerConnector().GetMonitoringPrinterList(true);
             Assert.True(new PrintQueue(new LocalPrintServer(), held).IsPaused);
-            Assert.Equal("VirtualWinSpool", Registry.GetValue(PmKey + @"\Monitor", held, null));
+            Assert.Equal("Virtual", Registry.GetValue(PmKey + @"\Monitor", held, null));
 
             // A direct queue: watched, but printing goes on.
-            var change = link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = direct, Type = QueueType.WinSpool, RawPrint = false } } });
+            var change = link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = direct, Type = QueueType.Direct, RawPrint = false } } });
             Assert.True(change.Result);
             Assert.False(new PrintQueue(new LocalPrintServer(), direct).IsPaused);
-            Assert.Equal("WinSpool", Registry.GetValue(PmKey + @"\Monitor", direct, null));
+            Assert.Equal("Direct", Registry.GetValue(PmKey + @"\Monitor", direct, null));
 
             var stop = link.Bridge.StopMonitoring(new StopMonitoringRequest { Queues = { new StopMonitoringRequest.Queue { Name = held } } });
             Assert.Equal(BridgeErrorCode.None, stop.ErrorCode);
@@ -363,7 +363,7 @@ namespace PrinterManager.Tests
             dm.MoveTo = "L" + id;
             string moved = Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "L" + id + ".SPL");
 
-            link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = queue, Type = QueueType.VirtualWinSpool } } });
+            link.Bridge.ChangeMonitoring(new ChangeMonitoringRequest { Queues = { new ChangeMonitoringRequest.Queue { Name = queue, Type = QueueType.Virtual } } });
             try
             {
                 for (int i = 0; i < 200 && !File.Exists(moved); i++) Thread.Sleep(100);

@@ -36,7 +36,7 @@ namespace PrinterManager.Tests
             var dataManager = link.Use();
             dataManager.MoveTo = "V" + id;
             // What the PrinterManager does when the spooler signals the job ("<queue>\x02<id>").
-            JobHandler.NewJobEventHandler(queue, QueueType.VirtualWinSpool, id);
+            JobHandler.NewJobEventHandler(queue, QueueType.Virtual, id);
 
             Assert.NotNull(dataManager.NewJob);
             Assert.Equal(total + 1, Config.JobCounter);
@@ -72,12 +72,12 @@ namespace PrinterManager.Tests
                 }
 
                 dataManager.Answer = new NewJobEventResponse { Delete = true };
-                JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, deleted);
+                JobHandler.NewJobEventHandler(queue, QueueType.Direct, deleted);
                 using (var q = new PrintQueue(new LocalPrintServer(), queue))
                     Assert.Null(q.GetJob(deleted));
 
                 dataManager.Answer = new NewJobEventResponse { DirectPrintOk = true };
-                JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, printed);
+                JobHandler.NewJobEventHandler(queue, QueueType.Direct, printed);
                 var accept = printer.AcceptTcpClientAsync();
                 Assert.True(accept.Wait(20000), "the printer received nothing");
                 using (var client = accept.Result)
@@ -92,7 +92,7 @@ namespace PrinterManager.Tests
                 File.WriteAllBytes(FolderSpooler.DataFile(instant), JobAnalysisTests.PclXlJob());
                 FolderSpooler.SetStatus(instant, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
                 dataManager.Answer = new NewJobEventResponse { JobID = "I" + instant, InstantPrint = true };
-                JobHandler.NewJobEventHandler(queue, QueueType.LocalDirect, instant);
+                JobHandler.NewJobEventHandler(queue, QueueType.Direct, instant);
                 Assert.Equal(JobAnalysisTests.PclXlJob(), File.ReadAllBytes(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), "I" + instant + ".SPL")));
                 Assert.True(dataManager.Statuses.TryTake(out string ready, 20000));
                 Assert.Equal("I" + instant + ":ReadyToPrintInstant", ready);

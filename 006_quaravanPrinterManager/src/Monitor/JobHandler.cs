@@ -347,11 +347,11 @@ namespace quaravan.PrinterManager.Monitor
                     }
                 }
                 // 06.12.2017
-                else if (type == QueueType.LocalDirect && response.DirectPrintOk == true)
+                else if (type == QueueType.Direct && response.DirectPrintOk == true)
                 {
                     // Sleep for 100 millisec. After that, the job status is "Printed"
                     Thread.Sleep(100);
-                    // Resume applies only to local direct queues. The job was paused at arrival,
+                    // Resume applies only to direct queues. The job was paused at arrival,
                     // and resuming lets the spooler print it in place.
                     spoolerJob.Resume(); // We resume the job. As a result the job is printed
                     Logger.General().Info(idToLog, "Direct print. Job resumed.");
@@ -379,9 +379,9 @@ namespace quaravan.PrinterManager.Monitor
                     if (
                       type == QueueType.EbxDirect
                       || type == QueueType.Virtual
-                      || type == QueueType.LocalVirtual
-                      || (type == QueueType.LocalDirect && response.DirectPrintPopup == true)
-                      || response.DirectRawOrIppPrint || type == QueueType.Raw
+                      || type == QueueType.IppVirtual
+                      || (type == QueueType.Direct && response.DirectPrintPopup == true)
+                      || response.DirectRawOrIppPrint || type == QueueType.IppDirect
                       )
                     {
                         string jobID = response.JobID;

@@ -129,10 +129,10 @@ namespace quaravan.PrinterManager.Monitor
                                     qs = QueueSettingsDict[queueName];
                                 }
 
-                                // Only WinSpool and VirtualWinSpool queues with an active cleaner
+                                // Only Direct and Virtual queues with an active cleaner
                                 // go to QueueCleaner; every other queue type, and those without a
                                 // cleaner, go to JobHandler on a thread of their own.
-                                if (qs.queueType == QueueType.WinSpool || qs.queueType == QueueType.VirtualWinSpool)
+                                if (qs.queueType == QueueType.Direct || qs.queueType == QueueType.Virtual)
                                 {
                                     // QueueCleaner is active so we don't need to abort the job
                                     if (qs.cleaner)
@@ -242,11 +242,11 @@ namespace quaravan.PrinterManager.Monitor
             #endregion
 
             #region WinSpool
-            if (type == QueueType.WinSpool)
+            if (type == QueueType.Direct)
             {
                 if (rawPrint)
                 {
-                    // Raw print on a WinSpool queue keeps the queue paused and lets QueueCleaner
+                    // Raw print on a Direct queue keeps the queue paused and lets QueueCleaner
                     // handle its jobs. Without raw print, the queue is resumed and any cleaner for
                     // it is stopped.
                     QueueSettings.Add(name, type, rawPrint, true);
@@ -266,11 +266,11 @@ namespace quaravan.PrinterManager.Monitor
             #endregion
 
             #region VirtualWinSpool
-            if (type == QueueType.VirtualWinSpool)
+            if (type == QueueType.Virtual)
             {
                 QueueSettings.Add(name, type, rawPrint, true);
-                // VirtualWinSpool pauses the queue before registering it with the helper. WinSpool
-                // registers it first, then pauses it.
+                // A Virtual queue is paused before it is registered with the helper; a Direct queue
+                // is registered first, then paused.
                 PauseQueue(name);
                 AddToWinSpool(name, type);
                 new QueueCleaner(name, type).StartThread();
@@ -278,11 +278,11 @@ namespace quaravan.PrinterManager.Monitor
             #endregion
 
             #region Spool
-            if (type == QueueType.Spool)
+            if (type == QueueType.EbxDirect)
             {
                 QueueSettings.Add(name, type, rawPrint, true);
                 PauseQueue(name);
-                // With Config.OnlyUseVirtualQueueCleaner set, the helper is not told about Spool
+                // With Config.OnlyUseVirtualQueueCleaner set, the helper is not told about EbxDirect
                 // queues at all, so only the cleaner sees their jobs.
                 if (Config.OnlyUseVirtualQueueCleaner)
                     RemoveFromWinSpool(name);

@@ -108,7 +108,7 @@ namespace quaravan.PrinterManager.Monitor
                                 stop = true;
                             }
 
-                            if (queueType == QueueType.Direct || queueType == QueueType.DirectLr || queueType == QueueType.DirectNoTs)
+                            if (queueType == QueueType.Direct || queueType == QueueType.IppDirect || queueType == QueueType.EbxDirect)
                             {
                                 directCounter++;
                             }
@@ -210,7 +210,7 @@ namespace quaravan.PrinterManager.Monitor
                                                     // gives a very old date, so the job counts as
                                                     // overdue.
                                                     TimeSpan t = DateTime.Now - new FileInfo(jobFile).LastWriteTime;
-                                                    int timeout = (queueType == QueueType.Virtual || queueType == QueueType.DirectNoTs) ?
+                                                    int timeout = (queueType == QueueType.Virtual || queueType == QueueType.EbxDirect) ?
                                                         Config.VirtualQueueCleanerTimeout : Config.DirectQueueCleanerTimeout;
                                                     if (t.TotalMilliseconds < timeout)
                                                     {

@@ -10,14 +10,8 @@ namespace quaravan.ToolBox.Misc
         EbxDirect = 2,
         IppVirtual = 3,
         IppDirect = 4,
-        WinSpool = 5,
-        VirtualWinSpool = 6,
-        Spool = 7,
         LocalDirect = 8,
-        LocalVirtual = 9,
         Raw = 10,
-        DirectLr = 11,
-        DirectNoTs = 12,
         OneWayWithOxPdOrDefault = 13,
     }
 }
