@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Printing;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using quaravan.Core.DB;
+using quaravan.Core.PrinterManager;
+using quaravan.PrinterManager.Monitor;
+using quaravan.ToolBox.Misc;
+using Xunit;
+using DB = quaravan.Core.DB.DataBase;
+using DmConfig = quaravan.Core.App.Config;
+using Installation = quaravan.Core.App.Installation;
+using PmConfig = quaravan.PrinterManager.Misc.Config;
+
+namespace PrinterManager.Tests
+{
+    /// <summary>
+    /// The DataManager's bridge handlers on their database, in a trial installation's state (no licence key
+    /// exists: the test sets it), with this PrinterManager's monitor added on its first request and a Direct
+    /// and a Virtual queue added on it as the console adds them, each a spooler queue.
+    /// </summary>
+    public sealed class TrialDataManager : IDisposable
+    {
+        readonly DataBase.Tests.DatabaseServerFixture database = new DataBase.Tests.DatabaseServerFixture();
+        /// <summary>The Direct queue's printer: raw jobs go to its address on port 9100 (the DataManager's fixed raw port).</summary>
+        internal readonly TcpListener Printer = new TcpListener(IPAddress.Parse("127.0.27.6"), 9100);
+        internal IMonitor Monitor;
+        internal IQueue Direct, Virtual;
+
+        public TrialDataManager()
+        {
+            typeof(Installation).GetField("mode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Installation.GetInstance(), Installation.Mode.Trial);
+            DmConfig.DataManagerPort = Spool.FreePort();
+            DmConfig.AddMonitorOnRequest = true;
+            PrinterManagerRequestHandler.GetInstance().Start();
+            Link.WaitListening(DmConfig.DataManagerPort);
+            Printer.Start();
+            foreach (var name in new[] { "alice", "bob" })
+                DB.UserFactory.Create(name, UserCreatorType.INTERNAL).IsActivated = true;
+            PrinterMonitor2.InitAndRun();
+        }
+
+        public void Dispose()
+        {
+            Printer.Stop();
+            PrinterManagerRequestHandler.GetInstance().Stop();
+            database.Dispose();
+        }
+    }
+
+    /// <summary>Jobs spooled to the queues the DataManager has this PrinterManager monitor (issue 27).</summary>
+    [Collection("DataManager")]
+    public class MonitoredQueueTests : IClassFixture<TrialDataManager>
+    {
+        readonly TrialDataManager dm;
+
+        public MonitoredQueueTests(Link link, TrialDataManager dm)
+        {
+            this.dm = dm;
+            PmConfig.DataServerIP = "127.0.0.1";
+            PmConfig.DataServerPort = DmConfig.DataManagerPort;
+            PmConfig.Port = link.PrinterManagerPort;
+            if (dm.Monitor != null)
+                return;
+            PmConfig.ObjectId = "";
+            new quaravan.PrinterManager.Net.DataManagerConnector().GetMonitoringPrinterList(true);
+            dm.Monitor = DB.MonitorFactory.FindByOID(DB.Oid.Parse(PmConfig.ObjectId));
+            dm.Direct = AddQueue(QueueType.Direct);
+            dm.Virtual = AddQueue(QueueType.Virtual);
+        }
+
+        /// <summary>What the console's QueueDoAddQueue does for one name (a Direct queue prints raw to its printer's address).</summary>
+        IQueue AddQueue(QueueType type)
+        {
+            string name = type + "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            FolderSpooler.AddQueue(name, "file:///tmp");
+            IQueue queue = DB.QueueFactory.Create(dm.Monitor, name, type);
+            queue.DirectOrNull.AddFormat(PaperFormat.Unknown, 0, 0, 0, 0);
+            queue.DirectOrNull.IpAddress = "127.0.27.6";
+            new PrinterManagerConnector(dm.Monitor.IpAddress, dm.Monitor.Port).ChangeMonitoring(new List<IQueue> { queue });
+            return queue;
+        }
+
+        /// <summary>A client's job: spooled complete to the queue.</summary>
+        static int Submit(IQueue queue, string owner, byte[] data, int pages)
+        {
+            int id = FolderSpooler.NewJob(queue.Name, "doc-" + owner, owner + " (pc1)", pages);
+            File.WriteAllBytes(FolderSpooler.DataFile(id), data);
+            FolderSpooler.SetStatus(id, System.Printing.PrintJobStatus.None, System.Printing.PrintJobStatus.Spooling);
+            return id;
+        }
+
+        string Printed()
+        {
+            var accept = dm.Printer.AcceptTcpClientAsync();
+            Assert.True(accept.Wait(30000), "the printer received nothing");
+            using (var client = accept.Result)
+            using (var ms = new MemoryStream())
+            {
+                client.GetStream().CopyTo(ms);
+                return Encoding.ASCII.GetString(ms.ToArray());
+            }
+        }
+
+        static void WaitGone(IQueue queue, int id)
+        {
+            for (int i = 0; i < 300 && File.Exists(FolderSpooler.RecordFile(id)); i++) Thread.Sleep(100);
+            Assert.False(File.Exists(FolderSpooler.RecordFile(id)), "job " + id + " still in " + queue.Name);
+        }
+
+        static byte[] TwoPagePdf()
+        {
+            var pdf = new UglyToad.PdfPig.Writer.PdfDocumentBuilder();
+            pdf.AddPage(UglyToad.PdfPig.Content.PageSize.A4);
+            pdf.AddPage(UglyToad.PdfPig.Content.PageSize.A4);
+            return pdf.Build();
+        }
+
+        [Fact]
+        public void ADirectQueuesJobIsReportedPrintedToItsPrinterAndBooked()
+        {
+            IUser alice = DB.UserFactory.FindByName("alice", true);
+            byte[] pdf = TwoPagePdf();
+            int id = Submit(dm.Direct, "alice", pdf, 2);
+
+            Assert.Contains(Encoding.ASCII.GetString(pdf), Printed());
+            WaitGone(dm.Direct, id);
+            IRecord record = Assert.Single(DB.RecordFactory.FindForUser(alice, 0, 10, false));
+            Assert.Equal("doc-alice", record.DocumentName);
+            Assert.Equal(2, record.PrintPages);
+            Assert.Empty(DB.JobFactory.FindAllForUser(alice, 0, 10));
+        }
+
+        [Fact]
+        public void AVirtualQueuesJobIsHeldForItsUserAndPrintedWhenReleasedAnUnknownUsersJobIsDeleted()
+        {
+            IUser bob = DB.UserFactory.FindByName("bob", true);
+            byte[] ps = Encoding.ASCII.GetBytes("\x1b%-12345X@PJL JOB NAME=\"memo\"\r\n@PJL ENTER LANGUAGE=POSTSCRIPT\r\n%!PS-Adobe-3.0\n%%Pages: 1\nshowpage\n\x1b%-12345X");
+            int id = Submit(dm.Virtual, "bob", ps, 1);
+
+            WaitGone(dm.Virtual, id);
+            IJob held = Assert.Single(DB.JobFactory.FindAllForUser(bob, 0, 10));
+            Assert.Equal(ps, File.ReadAllBytes(Path.Combine(SpoolDir.GetVirtualSpoolDirectory(), held.JobId + ".SPL")));
+            Assert.True(new PrintQueue(new LocalPrintServer(), dm.Virtual.Name).IsPaused);
+
+            // Released from the console to the Direct queue (QueueDoBatchMoveToQueue).
+            Assert.True(new PrinterManagerConnector(dm.Monitor.IpAddress, dm.Monitor.Port).PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { held }, dm.Direct));
+            Assert.Contains("%!PS-Adobe-3.0\n%%Pages: 1\nshowpage", Printed());
+            Assert.NotEmpty(DB.RecordFactory.FindForUser(bob, 0, 10, false));
+
+            int unknown = Submit(dm.Virtual, "mallory", ps, 1);
+            WaitGone(dm.Virtual, unknown);
+            Assert.Null(DB.UserFactory.FindByName("mallory", true));
+            Assert.Empty(DB.JobFactory.GetAllForQueue(dm.Virtual));
+        }
+    }
+}
