@@ -22,7 +22,19 @@ namespace Core.Tests
 
             QrUtility.RenderImage(oid, 120);
             string image = QrUtility.GetAbsoluteFilePath(oid);
-            using (var bitmap = new Bitmap(image))
+
+            // The web server's folder of passing files, part of the installed web tree.
+            Directory.CreateDirectory(Application.WebTempDirectory);
+            FileInfo sheet = new QrCodesHtmlCreator().GeneratePage();
+            string html = File.ReadAllText(sheet.FullName);
+            Assert.Contains("5f00000000000000000000aa.png' class='qr'", html);
+            Assert.Contains("Floor 2 &lt;east&gt;", html);
+            // One release fills the row with two empty cells.
+            Assert.Equal(2, html.Split(new[] { "<td>&nbsp;</td>" }, System.StringSplitOptions.None).Length - 1);
+
+            // The image is where the sheet's link asks for it under the web folder (read as the web server reads it).
+            string src = System.Text.RegularExpressions.Regex.Match(html, "<img src='([^']+)'").Groups[1].Value;
+            using (var bitmap = new Bitmap(File.OpenRead(Application.WebDirectory.Replace('\\', '/') + src)))
             {
                 Assert.Equal(120, bitmap.Width);
                 Assert.Equal(120, bitmap.Height);
@@ -33,15 +45,6 @@ namespace Core.Tests
                 Assert.Contains(Color.Black.ToArgb(), shades);
                 Assert.Contains(Color.White.ToArgb(), shades);
             }
-
-            // The web server's folder of passing files, part of the installed web tree.
-            Directory.CreateDirectory(Application.WebTempDirectory);
-            FileInfo sheet = new QrCodesHtmlCreator().GeneratePage();
-            string html = File.ReadAllText(sheet.FullName);
-            Assert.Contains("5f00000000000000000000aa.png' class='qr'", html);
-            Assert.Contains("Floor 2 &lt;east&gt;", html);
-            // One release fills the row with two empty cells.
-            Assert.Equal(2, html.Split(new[] { "<td>&nbsp;</td>" }, System.StringSplitOptions.None).Length - 1);
             sheet.Delete();
 
             QrUtility.DeleteImage(oid);

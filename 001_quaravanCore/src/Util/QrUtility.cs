@@ -54,7 +54,7 @@ namespace quaravan.Core.Util
                 // run it.
                 Directory.CreateDirectory(ABSOLUTEDIRPATH);
                 var absolutePath = GetAbsoluteFilePath(oid);
-                image.Save(absolutePath, IMAGEFORMAT);
+                using (var file = File.Create(absolutePath)) image.Save(file, IMAGEFORMAT);
             }
             catch (Exception e)
             {

@@ -394,7 +394,7 @@ namespace quaravan.WebServer.Management.Ajax
             // instead of a JSON answer.
             using (var stream = new MemoryStream(Convert.FromBase64String(Regex.Match(url, @"data:image/(?<type>.+?),(?<data>.+)").Groups["data"].Value))) {
                 var bitmap = new Bitmap(stream);
-                bitmap.Save(fullname, format);
+                using (var file = File.Create(fullname)) bitmap.Save(file, format);
             }
             return new JObject() { { filename, "saved" } };
         }
