@@ -26,6 +26,7 @@
   function show(el, json) {
     var out = el.querySelector('.result') || document.getElementById('result');
     if (out) out.textContent = json.msg_state === 'error' ? json.msg_text : JSON.stringify(json);
+    if (out && json.file) out.innerHTML = '<a href="' + encodeURI(json.file) + '">' + String(json.file).replace(/</g, '&lt;') + '</a>';
   }
 
   function render(list, rows) {
@@ -77,6 +78,30 @@
     return ajax(form.getAttribute('data-query'), p).then(function (json) { show(form, json); loadLists(); return json; });
   }
 
+  // Every object with an oid in an answer, however deep (ReportGetAll's templates under their categories).
+  function withOid(json, out) {
+    out = out || [];
+    if (json && typeof json === 'object') {
+      if (json.oid) out.push(json);
+      Object.keys(json).forEach(function (k) { withOid(json[k], out); });
+    }
+    return out;
+  }
+
+  // A value of an answer by its dotted path; a list gives its items' value (or name) joined by commas.
+  function pick(json, path) {
+    var v = path.split('.').reduce(function (o, k) { return o && o[k]; }, json);
+    if (Array.isArray(v)) return v.map(function (i) { return i && typeof i === 'object' ? (i.value || i.name) : i; }).join(',');
+    return v === undefined || v === null ? '' : v;
+  }
+
+  // A form with data-fill: its fields with data-from take the chosen oid's answer (e.g. a report template's selection).
+  function fill(form) {
+    ajax(form.getAttribute('data-fill'), { oid: form.elements.oid.value }).then(function (json) {
+      form.querySelectorAll('[data-from]').forEach(function (e) { e.value = pick(json, e.getAttribute('data-from')); });
+    });
+  }
+
   function settings(box) {
     var tab = box.getAttribute('data-settings');
     ajax('SettingGetAll', { oid: tab }).then(function (json) {
@@ -109,6 +134,15 @@
     if (logout) logout.addEventListener('click', function (ev) { ev.preventDefault(); ajax('DoLogout').then(function () { location.href = '/'; }); });
     document.querySelectorAll('form[data-query]').forEach(function (form) {
       form.addEventListener('submit', function (ev) { ev.preventDefault(); submitForm(form); });
+    });
+    document.querySelectorAll('form[data-fill]').forEach(function (form) {
+      form.elements.oid.addEventListener('change', function () { fill(form); });
+    });
+    document.querySelectorAll('select[data-options]').forEach(function (select) {
+      ajax(select.getAttribute('data-options')).then(function (json) {
+        select.innerHTML = withOid(json).map(function (o) { return '<option value="' + o.oid + '">' + String(o.name).replace(/</g, '&lt;') + '</option>'; }).join('');
+        if (select.form && select.form.hasAttribute('data-fill')) fill(select.form);
+      });
     });
     document.querySelectorAll('[data-settings]').forEach(settings);
     loadLists();
