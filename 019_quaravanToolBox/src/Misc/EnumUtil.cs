@@ -18,7 +18,7 @@ namespace quaravan.ToolBox.Misc
         }
 
         /// <summary>
-        /// The value named by the text, or defaultValue when the text is empty or names no value.
+        /// The value named by the text (a flags enum: its names joined by commas), or defaultValue when the text is empty or names no value.
         /// </summary>
         public static T Parse<T>(string value, T defaultValue) where T : struct
         {
@@ -27,7 +27,7 @@ namespace quaravan.ToolBox.Misc
                 return defaultValue;
             }
             T result;
-            if (Enum.TryParse(value.Trim(), true, out result) && Enum.IsDefined(typeof(T), result))
+            if (Enum.TryParse(value.Trim(), true, out result) && (Enum.IsDefined(typeof(T), result) || typeof(T).IsDefined(typeof(FlagsAttribute), false)))
             {
                 return result;
             }
