@@ -1670,7 +1670,8 @@ namespace quaravan.Core.App
 
         public static MailAddress EmailFrom
         {
-            get { return GetMailAddress("EmailFrom"); }
+            // Callers read .Address and send with it: while no sender is set, this one.
+            get { return GetMailAddress("EmailFrom") ?? new MailAddress("noreply@localhost"); }
             set { SetDb("EmailFrom", value == null ? string.Empty : value.ToString()); }
         }
 
@@ -2555,10 +2556,10 @@ namespace quaravan.Core.App
             set { SetDb("PayPalCurrency", (int)value); }
         }
 
-        public static string PayPalDepositValues
+        public static string[] PayPalDepositValues
         {
-            get { return GetDb("PayPalDepositValues", string.Empty); }
-            set { SetDb("PayPalDepositValues", value ?? string.Empty); }
+            get { return GetJson("PayPalDepositValues", new string[0]); }
+            set { SetJson("PayPalDepositValues", value); }
         }
 
         public static bool PayPalEnabled

@@ -1,6 +1,10 @@
 using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
+using quaravan.Core.Client;
+using quaravan.Core.DB;
+using static quaravan.Core.DB.DataBase;
 using quaravan.Core.Misc;
+using quaravan.Core.Misc.Currency;
 using quaravan.ToolBox.Misc;
 using quaravan.WebServer.Log;
 using quaravan.WebServer.Web.Misc;
@@ -34,6 +38,7 @@ namespace quaravan.WebServer.Management.Ajax
             { "autoconfiguration.auto_config_use_mfp_lang", "AutoConfigUseMfpLanguage" },
             { "autoconfiguration.auto_config_log_data_privacy", "AutoConfigLogDataPrivacy" },
             { "autoconfiguration.keep_other_subscribes", "KeepOtherSubscribes" },
+            { "autoconfiguration.auto_config_auth_delete_printjob", "AutoConfigAuthDeletePrintjob" },
             { "autoconfiguration.hp_auto_config_install_print", "HpAutoConfigInstallPrint" },
             { "autoconfiguration.hp_auto_config_install_copy", "HpAutoConfigInstallCopy" },
             { "autoconfiguration.hp_auto_config_install_scan", "HpAutoConfigInstallScan" },
@@ -76,6 +81,7 @@ namespace quaravan.WebServer.Management.Ajax
             { "application.logfilter", "LogFilter" },
             { "application.db_logging", "MongoDbLogging" },
             { "application.db_cache", "MongoDbCache" },
+            { "application.dontcreate_previews", "EnablePrintPreview" },
             { "application.prevent_users_to_enable_quick_print", "PreventUsersToEnableQuickPrint" },
             { "application.accounting_priority", "AccountingPriority" },
             { "application.card_assign_overwrite", "CardAssignOverwritesOldCardIds" },
@@ -93,6 +99,8 @@ namespace quaravan.WebServer.Management.Ajax
             { "application.allow_pin_login", "MobileAllowPinLogin" },
             { "application.report_use_name_for_report_device", "ReportUseNameForReportDevice" },
             { "application.report_use_name_for_report_queue", "ReportUseNameForReportQueue" },
+            { "application.accounting_user_system", "AccountingUserSystem" },
+            { "application.accounting_user_fax_received", "AccountingUserFaxReceived" },
             { "application.radius_usage", "RadiusUsage" },
             { "server.server_ip", "IpAddress" },
             { "server.external_server_ip", "IpAddressExternal" },
@@ -112,21 +120,23 @@ namespace quaravan.WebServer.Management.Ajax
             { "server.clientserver.on", "StartClientServer" },
             { "server.snmptrap.port", "SnmpTrapPort" },
             { "server.snmptrap.on", "StartTrapReceiver" },
-            { "server.backup_path", "BackupPath" },
-            { "server.name", "LdapName" },
-            { "server.base", "LdapBaseDN" },
-            { "server.admin", "LdapAdminName" },
-            { "server.port_no_ssl", "LdapPortNoSsl" },
-            { "server.port_no_ssl_on", "StartLdapNoSslServer" },
-            { "server.port", "LdapPortSsl" },
-            { "server.port_on", "StartLdapServer" },
+            { "server.database.backup_path", "BackupPath" },
+            { "server.ldap.name", "LdapName" },
+            { "server.ldap.base", "LdapBaseDN" },
+            { "server.ldap.admin", "LdapAdminName" },
+            { "server.ldap.port_no_ssl", "LdapPortNoSsl" },
+            { "server.ldap.port_no_ssl_on", "StartLdapNoSslServer" },
+            { "server.ldap.port", "LdapPortSsl" },
+            { "server.ldap.port_on", "StartLdapServer" },
             { "server.support_account", "SupportAllowCreateAccount" },
             { "server.records_delete_after_months", "RecordsDeleteAfterMonths" },
             { "radius.radius.usage", "RadiusUsage" },
             { "radius.radius.server_ip_1", "RadiusHostname" },
             { "radius.radius.server_ip_2", "RadiusHostname2" },
             { "radius.radius.auth_port", "RadiusAuthPort" },
+            { "radius.radius.shared_secret", "RadiusSharedSecret" },
             { "radius.radius.nas_identifier", "RadiusNasIdentifier" },
+            { "radius.radius.domain_aliases", "RadiusDomainAliases" },
             { "radius.radius.domain_aliases_usage", "RadiusDomainAliasUsage" },
             { "client.client_analyse_post_script", "ClientAnalysePostScript" },
             { "client.client_analyse_post_script_bytes_read", "ClientAnalysePostScriptBytesRead" },
@@ -166,40 +176,40 @@ namespace quaravan.WebServer.Management.Ajax
             { "chrome.chrome_default_color_mode", "ChromeDefaultColorMode" },
             { "chrome.chrome_default_duplex_mode", "ChromeDefaultDuplexMode" },
             { "chrome.chrome_default_paper_format", "ChromeDefaultPaperFormat" },
-            { "chrome.enabled", "ChromeUserAutoCreationEnabled" },
-            { "chrome.activated", "ChromeUserAutoCreationActivated" },
-            { "chrome.pin_length", "ChromeUserAutoCreationPinLength" },
-            { "chrome.send_pin", "ChromeUserAutoCreationSendPin" },
-            { "chrome.accounting_type", "ChromeUserAutoCreationAccountingType" },
-            { "chrome.quota_total", "ChromeUserAutoCreationAccountingTypeQuotaTotal" },
-            { "chrome.quota_color", "ChromeUserAutoCreationAccountingTypeQuotaColor" },
-            { "chrome.quota_print", "ChromeUserAutoCreationAccountingTypeQuotaPrint" },
-            { "chrome.quota_copy", "ChromeUserAutoCreationAccountingTypeQuotaCopy" },
-            { "chrome.quota_scan", "ChromeUserAutoCreationAccountingTypeQuotaScan" },
-            { "chrome.quota_fax", "ChromeUserAutoCreationAccountingTypeQuotaFax" },
-            { "chrome.quota.total", "ChromeUserAutoCreationAccountingTypeQuotaTotal" },
-            { "chrome.quota.color", "ChromeUserAutoCreationAccountingTypeQuotaColor" },
-            { "chrome.quota.print", "ChromeUserAutoCreationAccountingTypeQuotaPrint" },
-            { "chrome.quota.copy", "ChromeUserAutoCreationAccountingTypeQuotaCopy" },
-            { "chrome.quota.scan", "ChromeUserAutoCreationAccountingTypeQuotaScan" },
-            { "chrome.quota.fax", "ChromeUserAutoCreationAccountingTypeQuotaFax" },
-            { "chrome.popup_type", "ChromeUserAutoCreationPopupType" },
-            { "chrome.joblist_sort", "ChromeUserAutoCreationJoblistSort" },
-            { "chrome.force_duplex", "ChromeUserAutoCreationForceDuplex" },
-            { "chrome.force_mono", "ChromeUserAutoCreationForceMono" },
-            { "chrome.force_erasable_blue", "ChromeUserAutoCreationForceErasableBlue" },
-            { "chrome.do_not_print_if_low_paper", "ChromeUserAutoCreationDoNotPrintIfLowPaper" },
-            { "chrome.directly_to_joblist", "ChromeUserAutoCreationDirectlyToJoblist" },
-            { "chrome.quick_print", "ChromeUserAutoCreationQuickPrint" },
-            { "chrome.workflow_delete_on_logout", "ChromeUserAutoCreationWorkflowDeleteOnLogout" },
-            { "chrome.workflow_cancel_running", "ChromeUserAutoCreationWorkflowCancelRunning" },
-            { "chrome.workflow_delete_on_error", "ChromeUserAutoCreationWorkflowDeleteOnError" },
-            { "chrome.workflow_error_timeout", "ChromeUserAutoCreationWorkflowErrorTimeout" },
-            { "chrome.auto_delete_days", "ChromeUserAutoCreationAutoDeleteDays" },
-            { "chrome.auto_delete_hours", "ChromeUserAutoCreationAutoDeleteHours" },
-            { "chrome.auto_delete_with_jobs", "ChromeUserAutoCreationAutoDeleteWithJobs" },
-            { "chrome.add_alias", "ChromeUserAutoCreationAddAlias" },
-            { "chrome.add_alias_gcpw", "ChromeUserAutoCreationAddAliasGcpw" },
+            { "chrome.chrome_user_auto_creation.enabled", "ChromeUserAutoCreationEnabled" },
+            { "chrome.chrome_user_auto_creation.activated", "ChromeUserAutoCreationActivated" },
+            { "chrome.chrome_user_auto_creation.pin_length", "ChromeUserAutoCreationPinLength" },
+            { "chrome.chrome_user_auto_creation.send_pin", "ChromeUserAutoCreationSendPin" },
+            { "chrome.chrome_user_auto_creation.accounting_type", "ChromeUserAutoCreationAccountingType" },
+            { "chrome.chrome_user_auto_creation.quota_total", "ChromeUserAutoCreationAccountingTypeQuotaTotal" },
+            { "chrome.chrome_user_auto_creation.quota_color", "ChromeUserAutoCreationAccountingTypeQuotaColor" },
+            { "chrome.chrome_user_auto_creation.quota_print", "ChromeUserAutoCreationAccountingTypeQuotaPrint" },
+            { "chrome.chrome_user_auto_creation.quota_copy", "ChromeUserAutoCreationAccountingTypeQuotaCopy" },
+            { "chrome.chrome_user_auto_creation.quota_scan", "ChromeUserAutoCreationAccountingTypeQuotaScan" },
+            { "chrome.chrome_user_auto_creation.quota_fax", "ChromeUserAutoCreationAccountingTypeQuotaFax" },
+            { "chrome.chrome_user_auto_creation.quota.total", "ChromeUserAutoCreationAccountingTypeQuotaTotal" },
+            { "chrome.chrome_user_auto_creation.quota.color", "ChromeUserAutoCreationAccountingTypeQuotaColor" },
+            { "chrome.chrome_user_auto_creation.quota.print", "ChromeUserAutoCreationAccountingTypeQuotaPrint" },
+            { "chrome.chrome_user_auto_creation.quota.copy", "ChromeUserAutoCreationAccountingTypeQuotaCopy" },
+            { "chrome.chrome_user_auto_creation.quota.scan", "ChromeUserAutoCreationAccountingTypeQuotaScan" },
+            { "chrome.chrome_user_auto_creation.quota.fax", "ChromeUserAutoCreationAccountingTypeQuotaFax" },
+            { "chrome.chrome_user_auto_creation.popup_type", "ChromeUserAutoCreationPopupType" },
+            { "chrome.chrome_user_auto_creation.joblist_sort", "ChromeUserAutoCreationJoblistSort" },
+            { "chrome.chrome_user_auto_creation.force_duplex", "ChromeUserAutoCreationForceDuplex" },
+            { "chrome.chrome_user_auto_creation.force_mono", "ChromeUserAutoCreationForceMono" },
+            { "chrome.chrome_user_auto_creation.force_erasable_blue", "ChromeUserAutoCreationForceErasableBlue" },
+            { "chrome.chrome_user_auto_creation.do_not_print_if_low_paper", "ChromeUserAutoCreationDoNotPrintIfLowPaper" },
+            { "chrome.chrome_user_auto_creation.directly_to_joblist", "ChromeUserAutoCreationDirectlyToJoblist" },
+            { "chrome.chrome_user_auto_creation.quick_print", "ChromeUserAutoCreationQuickPrint" },
+            { "chrome.chrome_user_auto_creation.workflow_delete_on_logout", "ChromeUserAutoCreationWorkflowDeleteOnLogout" },
+            { "chrome.chrome_user_auto_creation.workflow_cancel_running", "ChromeUserAutoCreationWorkflowCancelRunning" },
+            { "chrome.chrome_user_auto_creation.workflow_delete_on_error", "ChromeUserAutoCreationWorkflowDeleteOnError" },
+            { "chrome.chrome_user_auto_creation.workflow_error_timeout", "ChromeUserAutoCreationWorkflowErrorTimeout" },
+            { "chrome.chrome_user_auto_creation.auto_delete_days", "ChromeUserAutoCreationAutoDeleteDays" },
+            { "chrome.chrome_user_auto_creation.auto_delete_hours", "ChromeUserAutoCreationAutoDeleteHours" },
+            { "chrome.chrome_user_auto_creation.auto_delete_with_jobs", "ChromeUserAutoCreationAutoDeleteWithJobs" },
+            { "chrome.chrome_user_auto_creation.add_alias", "ChromeUserAutoCreationAddAlias" },
+            { "chrome.chrome_user_auto_creation.add_alias_gcpw", "ChromeUserAutoCreationAddAliasGcpw" },
             { "chrome.chrome_multi_users_pin_length", "ChromeMultiUsersPinLength" },
             { "chrome.chrome_multi_users_account_as_template", "ChromeMultiUsersAccountAsTemplate" },
             { "chrome.chrome_multi_users_auto_delete_days", "ChromeMultiUsersAutoDeleteDays" },
@@ -209,6 +219,7 @@ namespace quaravan.WebServer.Management.Ajax
             { "email.smtp.port", "SmtpPort" },
             { "email.smtp.auth", "SmtpAuth" },
             { "email.smtp.ssl", "SmtpSsl" },
+            { "email.email.from", "EmailFrom" },
             { "email.email.admin", "EmailAdmin" },
             { "email.email.subject", "EmailSubject" },
             { "email.email.footer", "EmailFooter" },
@@ -256,10 +267,12 @@ namespace quaravan.WebServer.Management.Ajax
             { "userportal.userportal.braintree_merchant_id", "BraintreeMerchantId" },
             { "userportal.userportal.braintree_public_key", "BraintreePublicKey" },
             { "userportal.userportal.braintree_private_key", "BraintreePrivateKey" },
+            { "userportal.userportal.braintree_deposit_values", "BraintreeDepositValues" },
             { "userportal.userportal.paypal_enabled", "PayPalEnabled" },
             { "userportal.userportal.paypal_sandbox", "PayPalSandbox" },
             { "userportal.userportal.paypal_client_id", "PayPalClientId" },
             { "userportal.userportal.paypal_client_secret", "PayPalClientSecret" },
+            { "userportal.userportal.paypal_deposit_values", "PayPalDepositValues" },
             { "userportal.userportal.paypal_currency", "PayPalCurrency" },
             { "userportal.userportal.temporary_instant_print_enabled", "UserportalAllowInstantPrint" },
             { "userportal.userportal.temporary_instant_print_notify", "UserportalInstantPrintNotify" },
@@ -317,12 +330,14 @@ namespace quaravan.WebServer.Management.Ajax
             { "expert.expert_domain_authentication_extra_logging", "DomainAuthenticationExtraLogging" },
             { "expert.expert_domain_domain_authentication_precompute_groups", "DomainAuthenticationPrecomputeGroups" },
             { "expert.expert_domain_import_filters_use_and", "DomainImportFiltersUseAnd" },
+            { "expert.expert_domain_of_login_names", "DomainOfLoginNames" },
             { "expert.expert_domain_of_login_names_initialized", "DomainOfLoginNamesInitialized" },
             { "expert.expert_domain_use_company", "DomainUseCompany" },
             { "expert.expert_drawer_paper_config_all_drawers", "DrawerPaperConfigAllDrawers" },
             { "expert.expert_drawer_paper_config_all_paper_sizes", "DrawerPaperConfigAllPaperSizes" },
             { "expert.expert_drawer_paper_config_all_paper_types", "DrawerPaperConfigAllPaperTypes" },
             { "expert.expert_drawer_paper_config_all_scaling_types", "DrawerPaperConfigAllScalingTypes" },
+            { "expert.expert_ebx_large_formats", "EbxLargeFormats" },
             { "expert.expert_ebx_only_print_directly", "EbxOnlyPrintDirectly" },
             { "expert.expert_ebx_session_lifetime", "EbxSessionLifetimeHours" },
             { "expert.expert_ebx_session_timeout", "EbxSessionTimeout" },
@@ -448,10 +463,14 @@ namespace quaravan.WebServer.Management.Ajax
             { "expert.expert_webserver_access_control_private_network", "WebServerAccessControlPrivateNetwork" },
             { "expert.expert_webserver_cert_external", "WebServerCertExternal" },
             { "expert.expert_webbserver_cert_pfx_file", "WebServerCertPfxFile" },
+            { "expert.expert_webbserver_cert_pfx_password", "WebServerCertPfxPassword" },
             { "expert.expert_webserver_extra_logging", "WebServerExtraLogging" },
             { "expert.expert_webserver_response_with_error_5xx", "WebServerResponseWithError5xx" },
             { "expert.expert_wix_installer_keep_work_directory", "WixInstallerKeepWorkDirectory" },
             { "expert.expert_aspose_module_extra_logging", "AsposeModuleExtraLogging" },
+            { "formats.date_pattern", "DatePattern" },
+            { "formats.time_pattern", "TimePattern" },
+            { "formats.vat", "VATValue" },
             { "formats.currency.format_use", "CurrencyFormatUsage" },
             { "formats.currency.symbol", "CurrencySymbol" },
             { "formats.currency.positive_pattern", "CurrencyPositivePattern" },
@@ -469,34 +488,119 @@ namespace quaravan.WebServer.Management.Ajax
     };
 
     /// <summary>
-    /// Config members whose change stops and starts a server through the registered host.
+    /// Config members whose change stops a server through the registered host and starts it again
+    /// only while its switch is on (the web servers' own start checks their switch).
     /// </summary>
     private static readonly Dictionary<string, Action<IServerController>> restartOnChange = new Dictionary<string, Action<IServerController>>
     {
-      { "HttpPortUserPortal", c => { c.StopUserportalServer(); c.StartUserportalServer(); } },
-      { "UserportalUseSSL", c => { c.StopUserportalServer(); c.StartUserportalServer(); } },
-      { "StartHttpPortUserPortal", c => { c.StopUserportalServer(); c.StartUserportalServer(); } },
-      { "HpPanelPort", c => { c.StopHpPanelWebServer(); c.StartHpPanelWebServer(); } },
-      { "HpPanelHttps", c => { c.StopHpPanelWebServer(); c.StartHpPanelWebServer(); } },
-      { "Ewb2Port", c => { c.StopEwb2WebServer(); c.StartEwb2WebServer(); } },
-      { "StartEwb2Server", c => { c.StopEwb2WebServer(); c.StartEwb2WebServer(); } },
-      { "ClientPort", c => { c.StopClientServer(); c.StartClientServer(); } },
-      { "StartClientServer", c => { c.StopClientServer(); c.StartClientServer(); } },
-      { "MobileServicePort", c => { c.StopMobileService(); c.StartMobileService(); } },
-      { "StartMobileServer", c => { c.StopMobileService(); c.StartMobileService(); } },
-      { "LexmarkServicePort", c => { c.StopLexmarkService(); c.StartLexmarkService(); } },
-      { "StartLexmarkService", c => { c.StopLexmarkService(); c.StartLexmarkService(); } },
-      { "CardServerPort", c => { c.StopCardServer(); c.StartCardServer(); } },
-      { "StartCardServer", c => { c.StopCardServer(); c.StartCardServer(); } },
-      { "PopUpPort", c => { c.StopPopupServer(); c.StartPopupServer(); } },
-      { "StartPopupServer", c => { c.StopPopupServer(); c.StartPopupServer(); } },
-      { "SnmpTrapPort", c => { c.StopTrapServer(); c.StartTrapServer(); } },
-      { "StartTrapReceiver", c => { c.StopTrapServer(); c.StartTrapServer(); } },
-      { "LdapPortNoSsl", c => { c.StopLdapNoSslServer(); c.StartLdapNoSslServer(); } },
-      { "StartLdapNoSslServer", c => { c.StopLdapNoSslServer(); c.StartLdapNoSslServer(); } },
-      { "LdapPortSsl", c => { c.StopLdapSslServer(); c.StartLdapSslServer(); } },
-      { "StartLdapServer", c => { c.StopLdapSslServer(); c.StartLdapSslServer(); } },
+      { "HttpPortUserPortal", c => Restart(c.StopUserportalServer, c.StartUserportalServer, true) },
+      { "UserportalUseSSL", c => Restart(c.StopUserportalServer, c.StartUserportalServer, true) },
+      { "StartHttpPortUserPortal", c => Restart(c.StopUserportalServer, c.StartUserportalServer, true) },
+      { "HpPanelPort", c => Restart(c.StopHpPanelWebServer, c.StartHpPanelWebServer, true) },
+      { "HpPanelHttps", c => Restart(c.StopHpPanelWebServer, c.StartHpPanelWebServer, true) },
+      { "Ewb2Port", c => Restart(c.StopEwb2WebServer, c.StartEwb2WebServer, true) },
+      { "StartEwb2Server", c => Restart(c.StopEwb2WebServer, c.StartEwb2WebServer, true) },
+      { "ClientPort", c => Restart(c.StopClientServer, c.StartClientServer, Config.StartClientServer && ClientTools.IsClientServiceEnabled()) },
+      { "StartClientServer", c => Restart(c.StopClientServer, c.StartClientServer, Config.StartClientServer && ClientTools.IsClientServiceEnabled()) },
+      { "MobileServicePort", c => Restart(c.StopMobileService, c.StartMobileService, Config.StartMobileServer) },
+      { "StartMobileServer", c => Restart(c.StopMobileService, c.StartMobileService, Config.StartMobileServer) },
+      { "LexmarkServicePort", c => Restart(c.StopLexmarkService, c.StartLexmarkService, Config.StartLexmarkService) },
+      { "StartLexmarkService", c => Restart(c.StopLexmarkService, c.StartLexmarkService, Config.StartLexmarkService) },
+      { "CardServerPort", c => Restart(c.StopCardServer, c.StartCardServer, Config.StartCardServer) },
+      { "StartCardServer", c => Restart(c.StopCardServer, c.StartCardServer, Config.StartCardServer) },
+      { "PopUpPort", c => Restart(c.StopPopupServer, c.StartPopupServer, Config.StartPopupServer) },
+      { "StartPopupServer", c => Restart(c.StopPopupServer, c.StartPopupServer, Config.StartPopupServer) },
+      { "SnmpTrapPort", c => Restart(c.StopTrapServer, c.StartTrapServer, Config.StartTrapReceiver) },
+      { "StartTrapReceiver", c => Restart(c.StopTrapServer, c.StartTrapServer, Config.StartTrapReceiver) },
+      { "LdapPortNoSsl", c => Restart(c.StopLdapNoSslServer, c.StartLdapNoSslServer, Config.StartLdapNoSslServer) },
+      { "StartLdapNoSslServer", c => Restart(c.StopLdapNoSslServer, c.StartLdapNoSslServer, Config.StartLdapNoSslServer) },
+      { "LdapPortSsl", c => Restart(c.StopLdapSslServer, c.StartLdapSslServer, Config.StartLdapServer) },
+      { "StartLdapServer", c => Restart(c.StopLdapSslServer, c.StartLdapSslServer, Config.StartLdapServer) },
     };
+
+    private static void Restart(Action stop, Action start, bool on)
+    {
+      stop();
+      if (on)
+        start();
+    }
+
+    /// <summary>
+    /// Values the page shows in another form than the Config member keeps: the conversion from the
+    /// shown text (a value it cannot convert is refused).
+    /// </summary>
+    private static readonly Dictionary<string, Func<string, object>> shownForms = new Dictionary<string, Func<string, object>>
+    {
+      { "AutoConfigAuthDeletePrintjob", v => v == "delete" ? true : v == "print" ? (object)false : throw new FormatException("'delete' or 'print' expected") },
+      { "EnablePrintPreview", v => !(bool)ParseSettingValue(typeof(bool), v) },
+      { "VATValue", v => (long)CurrencyParser.ParseFromRequest(v, Config.CurrencyFormatUsage) },
+      { "BraintreeDepositValues", DepositValues },
+      { "PayPalDepositValues", DepositValues },
+      { "RadiusDomainAliases", v => ((List<string>)ParseSettingValue(typeof(List<string>), v)).Select(pair => pair.Split('=')).ToDictionary(pair => pair.Length == 2 ? pair[0].Trim() : throw new FormatException("alias=domain expected"), pair => pair[1].Trim()) },
+      { "AccountingUserSystem", AccountingUser },
+      { "AccountingUserFaxReceived", AccountingUser },
+    };
+
+    /// <summary>Secrets SettingGetAll shows masked: the mask posted back leaves the secret as it is.</summary>
+    private static readonly Dictionary<string, string> masks = new Dictionary<string, string>
+    {
+      { "RadiusSharedSecret", WebTools.ReplacePassword("x") },
+      { "WebServerCertPfxPassword", "***" },
+    };
+
+    /// <summary>
+    /// The queue lists the tabs show, by name: the queues they are chosen from and the flag that
+    /// puts a queue on the list. The value is the list's queue oids, comma-separated.
+    /// </summary>
+    private static readonly Dictionary<string, Tuple<Func<List<IQueue>>, Action<IQueue, bool>>> queueLists = new Dictionary<string, Tuple<Func<List<IQueue>>, Action<IQueue, bool>>>
+    {
+      { "userportal.userportal.upload_queues", Tuple.Create<Func<List<IQueue>>, Action<IQueue, bool>>(() => QueueFactory.GetAll(), (q, on) => q.AcceptsUploads = on) },
+      { "userportal.userportal.ipp_queues", Tuple.Create<Func<List<IQueue>>, Action<IQueue, bool>>(() => QueueFactory.GetAllIppQueues(), (q, on) => q.IsPersonalizable = on) },
+      { "userportal.userportal.temporary_instant_print_queues", Tuple.Create<Func<List<IQueue>>, Action<IQueue, bool>>(() => QueueFactory.GetAll(), (q, on) => q.IsInstantPrintAllowed = on) },
+      { "chrome.chrome_ipp_queues", Tuple.Create<Func<List<IQueue>>, Action<IQueue, bool>>(() => QueueFactory.GetAllIppQueues(), (q, on) => q.IsShownInChrome = on) },
+    };
+
+    static AjaxSettingPage()
+    {
+      // The browser extension's external users: the same keys in their own object.
+      foreach (var pair in settingMembers.Where(p => p.Key.StartsWith("chrome.chrome_user_auto_creation.")).ToList())
+        settingMembers.Add(pair.Key.Replace("chrome_user_auto_creation.", "chrome_user_auto_creation_extern."), pair.Value.Replace("ChromeUserAutoCreation", "ChromeUserAutoCreationExtern"));
+    }
+
+    private static object DepositValues(string value)
+    {
+      string[] amounts = (string[])ParseSettingValue(typeof(string[]), value);
+      foreach (string amount in amounts)
+        Tools.ParseDecimal(amount);
+      return amounts;
+    }
+
+    /// <summary>A user by oid or name; empty or the "none" text the tab shows clears it.</summary>
+    private static object AccountingUser(string value)
+    {
+      if (string.IsNullOrEmpty(value) || value.StartsWith("&lt;"))
+        return Oid.Parse(string.Empty);
+      IUser user = UserFactory.FindByNameOrAlias(value, true);
+      if (user == null)
+        try { user = UserFactory.FindByOID(Oid.Parse(value)); } catch (Exception) { }
+      return user?.Oid ?? throw new FormatException("Unknown user '" + value + "'");
+    }
+
+    /// <summary>
+    /// Sets the flag of one of the queue lists for the queues named in value (oids) and clears it
+    /// for the others; an oid that is not among the list's queues refuses the whole change.
+    /// </summary>
+    private JObject ChangeQueueList(string name, string value, Tuple<Func<List<IQueue>>, Action<IQueue, bool>> list)
+    {
+      List<IQueue> queues = list.Item1();
+      List<string> chosen = (List<string>)ParseSettingValue(typeof(List<string>), value);
+      string unknown = chosen.FirstOrDefault(oid => !queues.Any(q => q.Oid.ToString() == oid));
+      if (unknown != null)
+        return WebTools.CreateErrorJson("Unknown queue '" + unknown + "'");
+      queues.ForEach(q => list.Item2(q, chosen.Contains(q.Oid.ToString())));
+      Logger.Management().Info("[{0}] setting '{1}' changed to '{2}'", execUser, name, value);
+      return new JObject { { "value", new JArray(chosen) } };
+    }
 
     /// <summary>
     /// Changes one server setting. Arguments: "name" (the tab and key SettingGetAll shows it
@@ -508,6 +612,8 @@ namespace quaravan.WebServer.Management.Ajax
       string value = args.GetStringValue("value");
       try
       {
+        if (name != null && queueLists.TryGetValue(name, out var queueList))
+          return ChangeQueueList(name, value, queueList);
         PropertyInfo property = null;
         if (name != null && settingMembers.TryGetValue(name, out string member))
           property = typeof(Config).GetProperty(member, BindingFlags.Public | BindingFlags.Static);
@@ -517,7 +623,9 @@ namespace quaravan.WebServer.Management.Ajax
           return WebTools.CreateErrorJson("Unknown setting '" + name + "'");
         }
 
-        property.SetValue(null, ParseSettingValue(property.PropertyType, value));
+        masks.TryGetValue(property.Name, out string mask);
+        if (mask == null || value != mask)
+          property.SetValue(null, shownForms.TryGetValue(property.Name, out var shownForm) ? shownForm(value) : ParseSettingValue(property.PropertyType, value));
         bool secret = property.Name.IndexOf("pass", StringComparison.OrdinalIgnoreCase) >= 0 || property.Name.IndexOf("secret", StringComparison.OrdinalIgnoreCase) >= 0 || property.Name.IndexOf("key", StringComparison.OrdinalIgnoreCase) >= 0;
         Logger.Management().Info("[{0}] setting '{1}' changed to '{2}'", execUser, name, secret ? "***" : value);
 
@@ -526,7 +634,7 @@ namespace quaravan.WebServer.Management.Ajax
         if (restartOnChange.TryGetValue(property.Name, out Action<IServerController> restart) && ServerController.Controller != null)
           restart(ServerController.Controller);
 
-        object stored = property.GetValue(null);
+        object stored = mask != null && !string.IsNullOrEmpty((string)property.GetValue(null)) ? mask : property.GetValue(null);
         return new JObject { { "value", stored == null ? JValue.CreateNull() : stored is Enum || stored is Lang ? new JValue(stored.ToString()) : JToken.FromObject(stored) } };
       }
       catch (Exception ex)
@@ -552,14 +660,37 @@ namespace quaravan.WebServer.Management.Ajax
       if (type == typeof(string))
         return value ?? string.Empty;
       if (type == typeof(bool))
-        return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase) || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
+      {
+        if (value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase) || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase))
+          return true;
+        if (value == "0" || string.Equals(value, "false", StringComparison.OrdinalIgnoreCase) || string.Equals(value, "off", StringComparison.OrdinalIgnoreCase))
+          return false;
+        throw new FormatException("'" + value + "' is not a switch value");
+      }
       if (type.IsEnum)
-        return Enum.Parse(type, value, true);
-      if (type == typeof(List<string>))
-        return string.IsNullOrEmpty(value) ? new List<string>() : value.Split(new[] { ',', ';', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToList();
+      {
+        object member = Enum.Parse(type, value, true);
+        return Enum.IsDefined(type, member) || type.IsDefined(typeof(FlagsAttribute), false) ? member : throw new FormatException("'" + value + "' is no " + type.Name);
+      }
+      // Lists and arrays: the items comma-separated.
+      Type item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+      if (item != null)
+      {
+        var items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+        foreach (string part in (value ?? string.Empty).Split(new[] { ',', ';', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s.Length > 0))
+          items.Add(ParseSettingValue(item, part));
+        if (!type.IsArray)
+          return items;
+        Array array = Array.CreateInstance(item, items.Count);
+        items.CopyTo(array, 0);
+        return array;
+      }
       MethodInfo fromString = type.GetMethod("op_Implicit", new[] { typeof(string) });
       if (fromString != null)
         return fromString.Invoke(null, new object[] { value });
+      ConstructorInfo fromText = type.GetConstructor(new[] { typeof(string) });
+      if (fromText != null)
+        return fromText.Invoke(new object[] { value });
       return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
     }
 
