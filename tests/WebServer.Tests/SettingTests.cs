@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using quaravan.Core.DB;
+using quaravan.ToolBox.Misc;
 using Xunit;
 using static WebServer.Tests.WebServerFixture;
 
@@ -55,6 +58,99 @@ namespace WebServer.Tests
                 }
             Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", monitor.Oid.ToString());
             Assert.True(refused.All(name => Derived.IsMatch(name)), string.Join(" ", refused.Where(name => !Derived.IsMatch(name))));
+        }
+
+        /// <summary>The DataManager as the servers' host: the pop-up server follows its switch and port.</summary>
+        [Fact]
+        public void AServerSwitchedOffStaysStoppedAndAPortChangeMovesItOnlyWhileOn()
+        {
+            var admin = Admin();
+            int first = FreePort(), second = FreePort();
+            System.Func<string, string, JObject> change = (name, value) => Ajax(admin, Management, "SettingDoChange", "name", "server.popupserver." + name, "value", value);
+            quaravan.WebServer.ServerController.Register(new EF.DataManager.Service.DataManagerApplication());
+            try
+            {
+                change("on", "true");
+                change("port", first.ToString());
+                WaitForPort(first);
+
+                change("on", "false");
+                change("port", second.ToString());
+                System.Threading.Thread.Sleep(2000);
+                Assert.Throws<TimeoutException>(() => WaitForPort(first, 1));
+                Assert.Throws<TimeoutException>(() => WaitForPort(second, 1));
+                Assert.Equal("error", (string)change("on", "maybe")["msg_state"]);
+            }
+            finally
+            {
+                quaravan.WebServer.ServerController.Register(null);
+            }
+        }
+
+        /// <summary>
+        /// The portal is a Pro job: the test begins behind the licence check, the installation set as a licensed Pro
+        /// installation has it, and a balance user signed in to the portal.
+        /// </summary>
+        private void AsProPortalUser(string name, System.Action<System.Net.Http.HttpClient, System.Net.Http.HttpClient> job)
+        {
+            var admin = Admin();
+            var installation = quaravan.Core.App.Installation.GetInstance();
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object mode = typeof(quaravan.Core.App.Installation).GetField("mode", flags).GetValue(installation);
+            typeof(quaravan.Core.App.Installation).GetField("mode", flags).SetValue(installation, quaravan.Core.App.Installation.Mode.Licensed);
+            typeof(quaravan.Core.App.Installation).GetField("pro", flags).SetValue(installation, true);
+            try
+            {
+                string user = (string)Ajax(admin, Management, "UserAddUser", "name", name, "fullname", name, "pass", B64(name + "-pass-1"), "confirm", B64(name + "-pass-1"), "email", name + "@example.org")["oid"];
+                Ajax(admin, Management, "UserChangeSetting", "oid", user, "type", "accounting_type", "value", "Balance");
+                quaravan.WebServer.WebServers.GetInstance().UserportalStart();
+                WaitForPort(Portal);
+                var portal = Browser();
+                Assert.True(SignIn(portal, Portal, name, name + "-pass-1").ContainsKey("sid"));
+                job(admin, portal);
+            }
+            finally
+            {
+                quaravan.WebServer.WebServers.GetInstance().UserportalStop();
+                typeof(quaravan.Core.App.Installation).GetField("pro", flags).SetValue(installation, false);
+                typeof(quaravan.Core.App.Installation).GetField("mode", flags).SetValue(installation, mode);
+            }
+        }
+
+        [Fact]
+        public void ADepositAmountSetOnTheBalanceTabIsOfferedAndItsTopUpStillEndsUnpaid()
+        {
+            AsProPortalUser("tina", (admin, portal) =>
+            {
+                foreach (string key in new[] { "merchant_id", "public_key", "private_key" })
+                    Ajax(admin, Management, "SettingDoChange", "name", "userportal.userportal.braintree_" + key, "value", "sandbox-" + key);
+                Assert.Equal("error", (string)Ajax(admin, Management, "SettingDoChange", "name", "userportal.userportal.braintree_deposit_values", "value", "5,ten")["msg_state"]);
+                Ajax(admin, Management, "SettingDoChange", "name", "userportal.userportal.braintree_deposit_values", "value", "5, 10");
+                JObject offered = Ajax(portal, Portal, "BalanceGetValues");
+                Assert.Equal(new[] { "5", "10" }, offered["charge_values"].Select(v => (string)v));
+
+                JObject declined = Ajax(portal, Portal, "BalanceCharge", "amount", "10", "nonce", "fake-valid-nonce");
+                Assert.False((bool)declined["success"], declined.ToString());
+                Assert.Equal("error", (string)Ajax(portal, Portal, "BalanceCharge", "amount", "7", "nonce", "fake-valid-nonce")["msg_state"]);
+                Assert.Equal((string)offered["balance"], (string)Ajax(portal, Portal, "BalanceGetValues")["balance"]);
+            });
+        }
+
+        [Fact]
+        public void AQueueChosenOnTheUserportalTabTakesUploads()
+        {
+            AsProPortalUser("uwe", (admin, portal) =>
+            {
+                var monitor = DataBase.MonitorFactory.Create("upload-host", "127.0.0.5", FreePort());
+                string hall = DataBase.QueueFactory.Create(monitor, "Upload hall", QueueType.Virtual).Oid.ToString();
+                Assert.Equal("error", (string)Ajax(admin, Management, "SettingDoChange", "name", "userportal.userportal.upload_queues", "value", "no-such-queue")["msg_state"]);
+                Assert.Empty(Ajax(portal, Portal, "UploadGetData")["queues"]);
+
+                Ajax(admin, Management, "SettingDoChange", "name", "userportal.userportal.upload_queues", "value", hall);
+                Assert.Equal(hall, (string)Ajax(admin, Management, "SettingGetAll", "oid", "userportal")["userportal"]["upload_queues"].Single()["oid"]);
+                Assert.Equal(hall, (string)Ajax(portal, Portal, "UploadGetData")["queues"].Single()["oid"]);
+                Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", monitor.Oid.ToString());
+            });
         }
     }
 }

@@ -116,9 +116,9 @@ namespace WebServer.Tests
             return port;
         }
 
-        public static void WaitForPort(int port)
+        public static void WaitForPort(int port, int seconds = 30)
         {
-            var deadline = DateTime.Now.AddSeconds(30);
+            var deadline = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < deadline)
             {
                 try
