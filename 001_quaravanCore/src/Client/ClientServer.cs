@@ -91,25 +91,19 @@ namespace quaravan.Core.Client
                     foreach (StartupInfoData startupInfoData in ToolBox.Cloud.CloudManager.StartupInfo.SmallBusinessDatas)
                     {
                         ClientOperationsSmallBusiness[startupInfoData.Uid].Clear();
-                        ClientOperationsSmallBusiness[startupInfoData.Uid] = null;
 
                         ClientCancellationTokensSmallBusiness[startupInfoData.Uid].Clear();
-                        ClientCancellationTokensSmallBusiness[startupInfoData.Uid] = null;
 
                         ClientOperationStatesSmallBusiness[startupInfoData.Uid].Clear();
-                        ClientOperationStatesSmallBusiness[startupInfoData.Uid] = null;
                     }
                 }
                 else
                 {
                     ClientOperations.Clear();
-                    ClientOperations = null;
 
                     ClientCancellationTokens.Clear();
-                    ClientCancellationTokens = null;
 
                     ClientOperationStates.Clear();
-                    ClientOperationStates = null;
                 }
 
                 Logger.System().Info("STOP listening server 'Client'");

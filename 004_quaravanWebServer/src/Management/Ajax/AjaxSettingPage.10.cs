@@ -635,12 +635,12 @@ namespace quaravan.WebServer.Management.Ajax
           restart(ServerController.Controller);
 
         object stored = mask != null && !string.IsNullOrEmpty((string)property.GetValue(null)) ? mask : property.GetValue(null);
-        return new JObject { { "value", stored == null ? JValue.CreateNull() : stored is Enum || stored is Lang ? new JValue(stored.ToString()) : JToken.FromObject(stored) } };
+        return new JObject { { "value", stored == null ? JValue.CreateNull() : stored is Enum || stored is Lang || stored is System.Net.Mail.MailAddress || stored is OID ? new JValue(stored.ToString()) : JToken.FromObject(stored) } };
       }
       catch (Exception ex)
       {
         Logger.Management().Error(ex);
-        return WebTools.CreateErrorJson(ex.Message);
+        return WebTools.CreateErrorJson((ex as TargetInvocationException)?.InnerException?.Message ?? ex.Message);
       }
     }
 
