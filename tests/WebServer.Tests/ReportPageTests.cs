@@ -29,7 +29,7 @@ namespace WebServer.Tests
             var admin = Admin();
             string page = Get(admin, Management, "/?page=report");
             string form = Regex.Match(page, "<form data-query=\"ReportGenerate\"[\\s\\S]*?</form>").Value;
-            string template = (string)Ajax(admin, Management, "ReportGetAll")["user"]["reports"].First(r => (string)r["name"] == "User detailed")["oid"];
+            string template = (string)Ajax(admin, Management, "ReportGetAll")["user"]["reports"].First(r => (string)r["name"] == "Users, detailed")["oid"];
             JObject selection = Ajax(admin, Management, Regex.Match(form, "data-fill=\"(\\w+)\"").Groups[1].Value, "oid", template);
 
             var post = Regex.Matches(form, "name=\"(\\w+)\" data-from=\"([\\w.]+)\"").Cast<Match>().SelectMany(m =>
