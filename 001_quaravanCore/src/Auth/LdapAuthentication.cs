@@ -309,7 +309,7 @@ namespace quaravan.Core.Auth
             {
                 IUser user = UserFactory.FindByNameOrAliasOrUpn(username, true);
 
-                if ((user == null) || (user.Login.Type != LoginType.Domain))
+                if ((user == null) || (user.Login.Type != LoginType.Ldap))
                     throw AuthException.UserNotFound;
 
                 IDomain domain = DomainFactory.FindByName(user.Login.DomainName);
