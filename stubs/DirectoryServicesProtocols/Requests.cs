@@ -163,10 +163,11 @@ namespace System.DirectoryServices.Protocols
 
         public string[] Attributes { get; }
 
+        /// <summary>No size limit, as the framework's SizeLimit 0 (Novell's default of 1000 made the server ignore a page of that size).</summary>
         internal override DirectoryResponse Send(N.LdapConnection connection, int timeLimit)
         {
             N.LdapSearchResults results = connection.Search(DistinguishedName ?? string.Empty, (int)Scope, Filter ?? "(objectClass=*)",
-                Attributes != null && Attributes.Length > 0 ? Attributes : null, false, Constraints(new N.LdapSearchConstraints(), timeLimit));
+                Attributes != null && Attributes.Length > 0 ? Attributes : null, false, Constraints(new N.LdapSearchConstraints { MaxResults = 0 }, timeLimit));
             SearchResultEntryCollection entries = new SearchResultEntryCollection();
             while (results.hasMore())
             {
