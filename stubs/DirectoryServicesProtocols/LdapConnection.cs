@@ -66,6 +66,8 @@ namespace System.DirectoryServices.Protocols
 
         public LdapSessionOptions SessionOptions { get; } = new LdapSessionOptions();
 
+        /// <summary>Kept, not applied: Novell's per-request time limit runs a timer thread that Mono 6.8 aborts with a
+        /// runtime crash now and then; requests wait for the server's answer.</summary>
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(30);
 
         public void Bind()
@@ -85,8 +87,7 @@ namespace System.DirectoryServices.Protocols
                     connection = opened;
                 }
                 bool basic = AuthType == AuthType.Basic && newCredential != null;
-                connection.Bind(SessionOptions.ProtocolVersion, basic ? newCredential.UserName : null, basic ? newCredential.Password : null,
-                    new N.LdapConstraints { TimeLimit = (int)Timeout.TotalMilliseconds });
+                connection.Bind(SessionOptions.ProtocolVersion, basic ? newCredential.UserName : null, basic ? newCredential.Password : null);
                 bound = true;
             }
             catch (N.LdapException e)
@@ -104,7 +105,7 @@ namespace System.DirectoryServices.Protocols
             }
             try
             {
-                return request.Send(connection, (int)Timeout.TotalMilliseconds);
+                return request.Send(connection);
             }
             catch (N.LdapException e)
             {
@@ -118,8 +119,9 @@ namespace System.DirectoryServices.Protocols
             {
                 connection?.Disconnect();
             }
-            catch (N.LdapException)
+            catch (Exception)
             {
+                // Novell's shutdown now and then trips over its own reader thread (NullReferenceException); the socket is closed.
             }
             connection = null;
         }

@@ -135,11 +135,10 @@ namespace System.DirectoryServices.Protocols
     {
         public DirectoryControlCollection Controls { get; } = new DirectoryControlCollection();
 
-        internal abstract DirectoryResponse Send(N.LdapConnection connection, int timeLimit);
+        internal abstract DirectoryResponse Send(N.LdapConnection connection);
 
-        internal T Constraints<T>(T constraints, int timeLimit) where T : N.LdapConstraints
+        internal T Constraints<T>(T constraints) where T : N.LdapConstraints
         {
-            constraints.TimeLimit = timeLimit;
             constraints.setControls(Controls.ToNovell());
             return constraints;
         }
@@ -164,10 +163,10 @@ namespace System.DirectoryServices.Protocols
         public string[] Attributes { get; }
 
         /// <summary>No size limit, as the framework's SizeLimit 0 (Novell's default of 1000 made the server ignore a page of that size).</summary>
-        internal override DirectoryResponse Send(N.LdapConnection connection, int timeLimit)
+        internal override DirectoryResponse Send(N.LdapConnection connection)
         {
             N.LdapSearchResults results = connection.Search(DistinguishedName ?? string.Empty, (int)Scope, Filter ?? "(objectClass=*)",
-                Attributes != null && Attributes.Length > 0 ? Attributes : null, false, Constraints(new N.LdapSearchConstraints { MaxResults = 0 }, timeLimit));
+                Attributes != null && Attributes.Length > 0 ? Attributes : null, false, Constraints(new N.LdapSearchConstraints { MaxResults = 0 }));
             SearchResultEntryCollection entries = new SearchResultEntryCollection();
             while (results.hasMore())
             {
@@ -203,14 +202,14 @@ namespace System.DirectoryServices.Protocols
 
         public string DistinguishedName { get; set; }
 
-        internal override DirectoryResponse Send(N.LdapConnection connection, int timeLimit)
+        internal override DirectoryResponse Send(N.LdapConnection connection)
         {
             N.LdapAttribute attribute = new N.LdapAttribute(attributeName);
             foreach (object value in values)
             {
                 attribute.addValue((string)value);
             }
-            connection.Modify(DistinguishedName, new N.LdapModification((int)operation, attribute), Constraints(new N.LdapConstraints(), timeLimit));
+            connection.Modify(DistinguishedName, new N.LdapModification((int)operation, attribute), Constraints(new N.LdapConstraints()));
             return new ModifyResponse(new DirectoryControl[0]);
         }
     }
