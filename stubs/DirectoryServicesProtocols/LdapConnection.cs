@@ -140,6 +140,8 @@ namespace System.DirectoryServices.Protocols
                 case N.LdapException.SERVER_DOWN:
                 case N.LdapException.CONNECT_ERROR:
                     return new LdapException(81, "The LDAP server is unavailable.", e.LdapErrorMessage);
+                case N.LdapException.FILTER_ERROR:
+                    return new LdapException(87, "The search filter is invalid.", e.LdapErrorMessage);
                 case N.LdapException.Ldap_TIMEOUT:
                     return new LdapException(85, "The operation was aborted because the client side timeout limit was exceeded.", e.LdapErrorMessage);
             }
