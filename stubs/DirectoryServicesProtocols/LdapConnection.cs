@@ -2,6 +2,7 @@
 // NotImplementedException: the connection, its identifier, credential, bind and errors, as 001 calls them. The work
 // is handed to Mono's own LDAP client Novell.Directory.Ldap.
 using System.Net;
+using System.Threading;
 using N = Novell.Directory.Ldap;
 
 namespace System.DirectoryServices.Protocols
@@ -113,10 +114,22 @@ namespace System.DirectoryServices.Protocols
             }
         }
 
+        /// <summary>
+        /// Unbinds and waits for the server to close the connection, so that Novell's reader thread ends by itself:
+        /// Novell's Disconnect aborts a running reader thread, which now and then crashes Mono 6.8's runtime.
+        /// </summary>
         public void Dispose()
         {
             try
             {
+                if (connection != null && connection.Connected)
+                {
+                    connection.SendRequest(new N.LdapUnbindRequest(null), null);
+                    for (int i = 0; i < 200 && connection.Connected; i++)
+                    {
+                        Thread.Sleep(5);
+                    }
+                }
                 connection?.Disconnect();
             }
             catch (Exception)
