@@ -199,6 +199,7 @@ namespace DataManager.Tests
                 Assert.False(Listens(db.Ldap), "the LDAP server is switched off");
                 // The defaults the scheduler runs were created at start.
                 Assert.NotEmpty(new TaskFactory().GetAll());
+                Assert.Equal("Default", new PriceTableFactory().GetDefault()?.Name);
             }
             finally
             {

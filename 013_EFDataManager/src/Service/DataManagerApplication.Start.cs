@@ -43,6 +43,9 @@ namespace EF.DataManager.Service
 				try { Installation.GetInstance().InitAndCheck(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.TaskFactory.CreateDefaults(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.ReportFactory.CreateDefaults(); } catch (Exception ex) { Logger.System().Error(ex); }
+				try { DataBase.PriceTableFactory.CreateDefault(); } catch (Exception ex) { Logger.System().Error(ex); }
+				try { DataBase.RuleFactory.InitScript(); } catch (Exception ex) { Logger.System().Error(ex); }
+				if (Config.CloudMode) try { DataBase.DeviceFactory.InitializeNameForReportForCloud(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.UserFactory.InitSortFields(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { if (!Config.NameShortGenerated) DataBase.UserFactory.GenerateNameShortForAllUsers(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.StatFactory.MigrateActiveSerialNumbers(); } catch (Exception ex) { Logger.System().Error(ex); }
