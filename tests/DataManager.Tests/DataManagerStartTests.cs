@@ -22,7 +22,7 @@ namespace DataManager.Tests
     /// -mongodb=...`) and as a service (mono-service), on its database server (the MongoDB
     /// stand-in) on a free loopback port, with its ports set in the database beforehand.
     /// </summary>
-    public class DataManagerStartTests : IClassFixture<DataManagerStartTests.DatabaseFixture>
+    public partial class DataManagerStartTests : IClassFixture<DataManagerStartTests.DatabaseFixture>
     {
         private static int FreePort()
         {

@@ -3,6 +3,7 @@ using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.Client;
 using quaravan.Core.DB;
+using quaravan.Core.FilePrint;
 using quaravan.Core.Gateway;
 using quaravan.Core.Hp;
 using quaravan.Core.Log;
@@ -53,6 +54,8 @@ namespace EF.DataManager.Service
 				try { DataBase.QueueFactory.RemoveUnassignedEbxQueues(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.WixInstallerFactory.DeleteWrongUpgradeCodes(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.TerminalSessionFactory.ClearSessionsWithBudgetZero(); } catch (Exception ex) { Logger.System().Error(ex); }
+				// Mail print per tenant (its threads carry the tenant in their names).
+				try { if (Config.CloudMode) CloudAsposeWorker.StartMailPrint(); else AsposeWorker.StartMailPrint(); } catch (Exception ex) { Logger.System().Error(ex); }
 			}
 
 			if (!System) return;

@@ -40,7 +40,7 @@ namespace Aspose.Email
 
         public string Name { get; private set; }
 
-        /// <summary>Writes the attachment's decoded content.</summary>
+        /// <summary>Writes the attachment's decoded content; the stream is left at its start for the converters.</summary>
         public void Save(Stream stream)
         {
             var part = entity as MimePart;
@@ -48,6 +48,8 @@ namespace Aspose.Email
                 part.Content.DecodeTo(stream);
             else if (entity is MessagePart)
                 ((MessagePart)entity).Message.WriteTo(stream);
+            if (stream.CanSeek)
+                stream.Position = 0;
         }
     }
 
@@ -177,6 +179,8 @@ namespace Aspose.Email.Clients.Imap
     {
         private string folderName = "INBOX";
         private IMailFolder folder;
+        // The messages of the last listing by its sequence numbers: a delete there does not shift the others.
+        private List<UniqueId> listed = new List<UniqueId>();
 
         protected override MailKit.Net.Imap.ImapClient Create()
         {
@@ -204,26 +208,28 @@ namespace Aspose.Email.Clients.Imap
         {
             var result = new ImapMessageInfoCollection();
             var f = Folder();
+            listed = new List<UniqueId>();
             if (f.Count == 0)
                 return result;
-            foreach (var summary in f.Fetch(0, -1, MessageSummaryItems.Envelope | MessageSummaryItems.Size))
+            foreach (var summary in f.Fetch(0, -1, MessageSummaryItems.UniqueId | MessageSummaryItems.Envelope | MessageSummaryItems.Size))
             {
+                listed.Add(summary.UniqueId);
                 var sender = summary.Envelope.From.Mailboxes.FirstOrDefault();
                 MailAddress from = null;
                 try { from = sender == null ? null : new MailAddress(sender.Address, sender.Name); } catch (FormatException) { }
-                result.Add(new ImapMessageInfo { SequenceNumber = summary.Index + 1, Subject = summary.Envelope.Subject ?? string.Empty, From = from, Size = summary.Size ?? 0 });
+                result.Add(new ImapMessageInfo { SequenceNumber = listed.Count, Subject = summary.Envelope.Subject ?? string.Empty, From = from, Size = summary.Size ?? 0 });
             }
             return result;
         }
 
         public MailMessage FetchMessage(int sequenceNumber)
         {
-            return new MailMessage(Folder().GetMessage(sequenceNumber - 1));
+            return new MailMessage(Folder().GetMessage(listed[sequenceNumber - 1]));
         }
 
         public void DeleteMessage(int sequenceNumber)
         {
-            Folder().AddFlags(sequenceNumber - 1, MessageFlags.Deleted, true);
+            Folder().AddFlags(listed[sequenceNumber - 1], MessageFlags.Deleted, true);
         }
 
         public void CommitDeletes()
