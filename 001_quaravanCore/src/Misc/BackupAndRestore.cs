@@ -61,6 +61,12 @@ namespace quaravan.Core.Misc
             
         }
         /// <summary>
+        /// A path for Mono's process start, whose native code MONO_IOMAP does not reach (as in 012's MongoDbServer): the
+        /// tool's folder (its libraries) is taken from the program's path, and a working folder with a backslash fails.
+        /// </summary>
+        private static string NativePath(string path) => Path.DirectorySeparatorChar == '/' ? path.Replace('\\', '/') : path;
+
+        /// <summary>
         /// Sets the running flag first and must clear it on every exit. The early return for an
         /// existing file clears it by hand because it comes before the try; every later exit goes
         /// through finally.
@@ -120,8 +126,8 @@ namespace quaravan.Core.Misc
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = false;
             startInfo.RedirectStandardError = true;
-            startInfo.WorkingDirectory = backupUrl;
-            startInfo.FileName = Application.MongoDump;
+            startInfo.WorkingDirectory = NativePath(backupUrl);
+            startInfo.FileName = NativePath(Application.MongoDump);
             // The archive path is quoted so a backup folder containing spaces stays one argument.
             startInfo.Arguments = "--port=" + Config.MongoDbPort.ToString() + " --db " + Convert.ToString(dbName) + " " + "--archive=\"" + Path.Combine(backupUrl, archivePath) + "\"";
 
@@ -244,8 +250,8 @@ namespace quaravan.Core.Misc
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = false;
             startInfo.RedirectStandardError = true;
-            startInfo.WorkingDirectory = backupUrl;
-            startInfo.FileName = Application.MongoDump;
+            startInfo.WorkingDirectory = NativePath(backupUrl);
+            startInfo.FileName = NativePath(Application.MongoDump);
             
 
             string dbName;
@@ -464,7 +470,8 @@ namespace quaravan.Core.Misc
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = false;
             startInfo.FileName = "regedit.exe";
-            startInfo.Arguments = "/e \"" + Path.Combine(backupUrl, fileName + "_dm.reg") + "\" " + "\"" + Application.RegistryDirectoryDM + "\"";
+            // The key goes without its closing backslash, which would escape the closing quote of the argument.
+            startInfo.Arguments = "/e \"" + Path.Combine(backupUrl, fileName + "_dm.reg") + "\" " + "\"" + Application.RegistryDirectoryDM.TrimEnd('\\') + "\"";
 
             proc.StartInfo = startInfo;
 
@@ -476,7 +483,7 @@ namespace quaravan.Core.Misc
                 proc.WaitForExit();
 
                 //pm
-                proc.StartInfo.Arguments = "/e " + "\"" + Path.Combine(backupUrl, fileName + "_pm.reg") + "\" " + "\"" + Application.RegistryDirectoryPM + "\"";
+                proc.StartInfo.Arguments = "/e " + "\"" + Path.Combine(backupUrl, fileName + "_pm.reg") + "\" " + "\"" + Application.RegistryDirectoryPM.TrimEnd('\\') + "\"";
                 proc.Start();
                 proc.WaitForExit();
 
@@ -533,7 +540,7 @@ namespace quaravan.Core.Misc
             startInfo.UseShellExecute = false;
             startInfo.RedirectStandardError = true;
 
-            startInfo.FileName = Application.MongoRestore;
+            startInfo.FileName = NativePath(Application.MongoRestore);
             startInfo.Arguments = "--port " + Config.MongoDbPort.ToString() + " --nsFrom $prefix$.$suffix$ --nsTo " + dbName + ".$suffix$ " + "--archive=\"" + Path.Combine(restoreUrl, archivePath) + "\" --drop";
 
             Logger.System().Info("Restore started: " + startInfo.FileName + " " + startInfo.Arguments);
@@ -664,7 +671,7 @@ namespace quaravan.Core.Misc
             startInfo.UseShellExecute = false;
             startInfo.RedirectStandardError = true;
 
-            startInfo.FileName = Application.MongoRestore;
+            startInfo.FileName = NativePath(Application.MongoRestore);
             string archivePath = Path.Combine(restoreUrl, archivePathInitial);
 
             // The records collection keeps its name and is written into the current database.
@@ -811,7 +818,7 @@ namespace quaravan.Core.Misc
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.UseShellExecute = false;
             startInfo.FileName = "regedit.exe";
-            startInfo.Arguments = "/s " + "\"" + Path.Combine(restoreUrl, fileName + "_dm.reg") + "\" " + "\"" + Application.RegistryDirectoryDM + "\"";
+            startInfo.Arguments = "/s " + "\"" + Path.Combine(restoreUrl, fileName + "_dm.reg") + "\" " + "\"" + Application.RegistryDirectoryDM.TrimEnd('\\') + "\"";
 
             proc.StartInfo = startInfo;
 
@@ -822,7 +829,7 @@ namespace quaravan.Core.Misc
                 proc.WaitForExit();
 
                 //pm
-                proc.StartInfo.Arguments = "/s " + "\"" + Path.Combine(restoreUrl, fileName + "_pm.reg") + "\" " + "\"" + Application.RegistryDirectoryPM + "\"";
+                proc.StartInfo.Arguments = "/s " + "\"" + Path.Combine(restoreUrl, fileName + "_pm.reg") + "\" " + "\"" + Application.RegistryDirectoryPM.TrimEnd('\\') + "\"";
                 proc.Start();
                 proc.WaitForExit();
 
