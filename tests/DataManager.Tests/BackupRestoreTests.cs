@@ -19,7 +19,7 @@ namespace DataManager.Tests
         [Fact]
         public void SettingsPage_BackupThenRestore_BringsBackAUserRemovedAfterTheBackup()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "dm-backup-" + Guid.NewGuid().ToString("N")) + "/";
+            string run = Guid.NewGuid().ToString("N").Substring(0, 8), folder = Path.Combine(Path.GetTempPath(), "dm-backup-" + run) + "/";
             Config.AdminName = "backup-admin";
             Config.AdminPassword = "backup-pw-1";
             Config.BackupPath = folder;
@@ -32,15 +32,15 @@ namespace DataManager.Tests
                 string inner = Convert.ToBase64String(Encoding.UTF8.GetBytes("12backup-adminbackup-pw-1"));
                 Assert.NotNull(Ajax(browser, "DoLogin", "auth", Convert.ToBase64String(Encoding.UTF8.GetBytes("x" + inner + "x")))["sid"]);
                 string password = Convert.ToBase64String(Encoding.UTF8.GetBytes("Backed-up-1"));
-                string oid = (string)Ajax(browser, "UserAddUser", "name", "backed-up", "fullname", "Backed Up", "pass", password, "confirm", password)["oid"];
+                string oid = (string)Ajax(browser, "UserAddUser", "name", "backed-up-" + run, "fullname", "Backed Up", "pass", password, "confirm", password)["oid"];
 
                 Assert.Null(Ajax(browser, "SettingDoDbBackup", "fileName", "before")["msg_state"]);
                 Assert.Equal("before", (string)Ajax(browser, "SettingGetRestoreFiles")["files"][0]["name"]);
                 Ajax(browser, "UserBatchDeleteUsers", "oids", oid);
-                Assert.Equal(0, (int)Ajax(browser, "UserGetAll", "limit", "10", "pattern", "backed-up")["maxEntries"]);
+                Assert.Equal(0, (int)Ajax(browser, "UserGetAll", "limit", "10", "pattern", "backed-up-" + run)["maxEntries"]);
 
                 Assert.Null(Ajax(browser, "SettingDoDbRestore", "file", "before")["msg_state"]);
-                Assert.Equal(oid, (string)Ajax(browser, "UserGetAll", "limit", "10", "pattern", "backed-up")["values"][0]["oid"]);
+                Assert.Equal(oid, (string)Ajax(browser, "UserGetAll", "limit", "10", "pattern", "backed-up-" + run)["values"][0]["oid"]);
             }
             finally
             {

@@ -10,7 +10,9 @@ using MimeKit;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.MailPrint;
+using quaravan.Core.PrinterManager;
 using quaravan.ToolBox.Misc;
+using quaravan.WebServer;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Writer;
 using Xunit;
@@ -29,7 +31,8 @@ namespace DataManager.Tests
         [Fact]
         public void MailPrint_MailedPdfsBecomeHeldJobsOfTheirSenders_OverImapAndPop3()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "mailprint-" + Guid.NewGuid().ToString("N"));
+            string run = Guid.NewGuid().ToString("N").Substring(0, 8), known = "known-" + run + "@mail.test";
+            string dir = Path.Combine(Path.GetTempPath(), "mailprint-" + run);
             int imapPort = FreePort(), pop3Port = FreePort();
             Directory.CreateDirectory(Path.Combine(dir, "mail"));
             Process.Start("chmod", "1777 \"" + Path.Combine(dir, "mail") + "\"").WaitForExit();
@@ -50,23 +53,22 @@ namespace DataManager.Tests
             {
                 WaitFor(() => Listens(imapPort) && Listens(pop3Port), 30, "dovecot to listen");
                 app.RegisterFactories();
-                IUser known = DB.UserFactory.Create("mail-known", UserCreatorType.INTERNAL);
-                known.PrimaryEmail = "known@mail.test";
+                DB.UserFactory.Create("mail-" + run, UserCreatorType.INTERNAL).PrimaryEmail = known;
                 foreach (string box in new[] { "imapbox", "popbox" })
                 {
-                    Deliver(imapPort, box, "known@mail.test", Pdf(2));
-                    Deliver(imapPort, box, "stranger-" + box + "@mail.test", Pdf(3));
-                    Deliver(imapPort, box, "known@mail.test", null);
-                    Deliver(imapPort, box, "known@mail.test", Pdf(1));
+                    Deliver(imapPort, box, known, Pdf(2));
+                    Deliver(imapPort, box, "stranger-" + box + run + "@mail.test", Pdf(3));
+                    Deliver(imapPort, box, known, null);
+                    Deliver(imapPort, box, known, Pdf(1));
                 }
 
                 IMonitor monitor = DB.MonitorFactory.Create("localhost", DB.MonitorFactory.LocalHostIp, 9100);
-                IQueue imapQueue = DB.QueueFactory.Create(monitor, "Mail-IMAP", QueueType.Virtual);
-                IQueue pop3Queue = DB.QueueFactory.Create(monitor, "Mail-POP3", QueueType.Virtual);
-                imap = DB.MailPrintFactory.Create("imap-box", MailPrintProtocol.IMAP, imapQueue);
+                IQueue imapQueue = DB.QueueFactory.Create(monitor, "Mail-IMAP-" + run, QueueType.Virtual);
+                IQueue pop3Queue = DB.QueueFactory.Create(monitor, "Mail-POP3-" + run, QueueType.Virtual);
+                imap = DB.MailPrintFactory.Create("imap-" + run, MailPrintProtocol.IMAP, imapQueue);
                 imap.Imap.Hostname = "127.0.0.1"; imap.Imap.Port = imapPort; imap.Imap.Username = "imapbox"; imap.Imap.Password = "pw-imap";
                 // unknown senders: refused on IMAP (the default), made users on POP3
-                pop3 = DB.MailPrintFactory.Create("pop3-box", MailPrintProtocol.POP3, pop3Queue);
+                pop3 = DB.MailPrintFactory.Create("pop3-" + run, MailPrintProtocol.POP3, pop3Queue);
                 pop3.Pop3.Hostname = "127.0.0.1"; pop3.Pop3.Port = pop3Port; pop3.Pop3.Username = "popbox"; pop3.Pop3.Password = "pw-pop";
                 pop3.CreateNewUser = true;
                 imap.Enabled = pop3.Enabled = true;
@@ -81,17 +83,18 @@ namespace DataManager.Tests
 
                 WaitFor(() => DB.JobFactory.GetAllForQueue(imapQueue).Count == 2 && DB.JobFactory.GetAllForQueue(pop3Queue).Count == 3
                     && Count(imapPort, "imapbox") == 0 && Count(imapPort, "popbox") == 0, 90, "the mails to become jobs and leave the mailboxes");
-                Assert.Equal(new[] { "mail-known:1", "mail-known:2" }, Jobs(imapQueue));
-                Assert.Null(DB.UserFactory.FindByMailAddress("stranger-imapbox@mail.test"));
-                IUser stranger = DB.UserFactory.FindByMailAddress("stranger-popbox@mail.test");
-                Assert.Equal(new[] { "mail-known:1", "mail-known:2", stranger.Name + ":3" }.OrderBy(s => s), Jobs(pop3Queue));
+                Assert.Equal(new[] { "mail-" + run + ":1", "mail-" + run + ":2" }, Jobs(imapQueue));
+                Assert.Null(DB.UserFactory.FindByMailAddress("stranger-imapbox" + run + "@mail.test"));
+                IUser stranger = DB.UserFactory.FindByMailAddress("stranger-popbox" + run + "@mail.test");
+                Assert.Equal(new[] { "mail-" + run + ":1", "mail-" + run + ":2", stranger.Name + ":3" }.OrderBy(s => s), Jobs(pop3Queue));
             }
             finally
             {
                 if (imap != null) imap.Enabled = false;
                 if (pop3 != null) pop3.Enabled = false;
-                try { app.Stop(); app.StopHpService(); } catch (Exception) { }
-                db.EnsureRunning();
+                // the servers on the fixture's ports (Stop() also shuts the database down, and its process search now
+                // and then crashed the test host with a stack overflow in Mono)
+                try { WebServers.GetInstance().Stop(); PrinterManagerRequestHandler.GetInstance().Stop(); app.StopPopupServer(); app.StopCardServer(); app.StopHpService(); } catch (Exception) { }
                 Process.Start("kill", "-TERM " + dovecot.Id).WaitForExit();
                 dovecot.WaitForExit(10000);
                 try { Directory.Delete(dir, true); } catch (Exception) { }
