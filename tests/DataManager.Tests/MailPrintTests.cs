@@ -90,13 +90,13 @@ namespace DataManager.Tests
             }
             finally
             {
+                Process.Start("kill", "-TERM " + dovecot.Id).WaitForExit();
+                dovecot.WaitForExit(10000);
                 if (imap != null) imap.Enabled = false;
                 if (pop3 != null) pop3.Enabled = false;
                 // the servers on the fixture's ports (Stop() also shuts the database down, and its process search now
                 // and then crashed the test host with a stack overflow in Mono)
                 try { WebServers.GetInstance().Stop(); PrinterManagerRequestHandler.GetInstance().Stop(); app.StopPopupServer(); app.StopCardServer(); app.StopHpService(); } catch (Exception) { }
-                Process.Start("kill", "-TERM " + dovecot.Id).WaitForExit();
-                dovecot.WaitForExit(10000);
                 try { Directory.Delete(dir, true); } catch (Exception) { }
             }
         }
