@@ -3,6 +3,7 @@ using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.Client;
 using quaravan.Core.DB;
+using quaravan.Core.FilePrint;
 using quaravan.Core.Gateway;
 using quaravan.Core.Hp;
 using quaravan.Core.Log;
@@ -43,6 +44,9 @@ namespace EF.DataManager.Service
 				try { Installation.GetInstance().InitAndCheck(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.TaskFactory.CreateDefaults(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.ReportFactory.CreateDefaults(); } catch (Exception ex) { Logger.System().Error(ex); }
+				try { DataBase.PriceTableFactory.CreateDefault(); } catch (Exception ex) { Logger.System().Error(ex); }
+				try { DataBase.RuleFactory.InitScript(); } catch (Exception ex) { Logger.System().Error(ex); }
+				if (Config.CloudMode) try { DataBase.DeviceFactory.InitializeNameForReportForCloud(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.UserFactory.InitSortFields(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { if (!Config.NameShortGenerated) DataBase.UserFactory.GenerateNameShortForAllUsers(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.StatFactory.MigrateActiveSerialNumbers(); } catch (Exception ex) { Logger.System().Error(ex); }
@@ -50,6 +54,8 @@ namespace EF.DataManager.Service
 				try { DataBase.QueueFactory.RemoveUnassignedEbxQueues(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.WixInstallerFactory.DeleteWrongUpgradeCodes(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.TerminalSessionFactory.ClearSessionsWithBudgetZero(); } catch (Exception ex) { Logger.System().Error(ex); }
+				// Mail print per tenant (its threads carry the tenant in their names).
+				try { if (Config.CloudMode) CloudAsposeWorker.StartMailPrint(); else AsposeWorker.StartMailPrint(); } catch (Exception ex) { Logger.System().Error(ex); }
 			}
 
 			if (!System) return;
