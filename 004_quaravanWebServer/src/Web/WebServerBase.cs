@@ -188,6 +188,11 @@ namespace quaravan.WebServer.Web
                 url = url.Substring("/ewb".Length);
                 return Application.EwbDirectory;
             }
+            if (url.StartsWith("/download/"))
+            {
+                url = url.Substring("/download".Length);
+                return Application.DownloadDirectory;
+            }
             switch (request.SourceType)
             {
                 case WebRequestSource.Userportal:
