@@ -55,7 +55,7 @@ namespace Mobile.Tests
     /// The test calls the service as the app does. The database is answered by the factories the
     /// DataManager registers, here in memory: user anna, her held job J1 in the queue "Secure"
     /// (monitored by the PrinterManager above) and the mobile release "Lobby" (release code r1)
-    /// whose target queue "Floor2" prints locally on the device "floor2-mfp".
+    /// whose target queue "Floor2" (EbxDirect) releases on the device "floor2-mfp".
     /// </summary>
     [Collection("Config")]
     public class MobileServiceTests : IClassFixture<MobileServer>
@@ -99,7 +99,7 @@ namespace Mobile.Tests
             var device = new Fake<IDevice>().Set("Oid", new Id("d1")).Set("UniqueIdentifier", "floor2-mfp").Set("IpAddress", "127.0.0.1").Set("License", true);
             device.On("IsLicensedOrTrial", a => device.Object.License);
             var a4 = new Fake<IDirectQueuePrice>().Set("BlackSimplex", 10).Set("ColorSimplex", 50).Object;
-            floor2 = new Fake<IQueue>().Set("Oid", new Id("q2")).Set("Name", "Floor2").Set("Type", QueueType.LocalDirect).Set("TargetDeviceID", new Id("d1"))
+            floor2 = new Fake<IQueue>().Set("Oid", new Id("q2")).Set("Name", "Floor2").Set("Type", QueueType.EbxDirect).Set("TargetDeviceID", new Id("d1"))
                 .Set("DirectOrNull", new Fake<IDirectQueue>().Set("Prices", new SortedList<PaperFormat, IDirectQueuePrice> { { PaperFormat.A4, a4 } }).Object);
             queues["q1"] = new Fake<IQueue>().Set("Oid", new Id("q1")).Set("Name", "Secure").Set("Type", QueueType.Virtual).Set("MonitorID", new Id("m1")).Object;
             queues["q2"] = floor2.Object;
@@ -134,7 +134,7 @@ namespace Mobile.Tests
                 .On("GetAllForMobileService", a => new List<IMobileRelease> { lobby.Object });
             var queueFactory = new Fake<IQueueFactory>().On("FindByOID", a => a[0] != null && queues.ContainsKey(a[0].ToString()) ? queues[a[0].ToString()] : null)
                 .On("GetAll", a => queues.Values.ToList());
-            var permissions = new Fake<IPermissionFactory>().On("HasUserDirectPrintPermissions", a => printPermission);
+            var permissions = new Fake<IPermissionFactory>().On("HasUserDirectPrintPermissions", a => printPermission).On("HasUserEbxPermission", a => printPermission);
             DataBase.RegisterFactories(new Fake<OIDFactory>().On("Parse", a => new Id((string)a[0])).Object, null, null, null, null, null,
                 new Fake<IDepartmentFactory>().On("FindByOID", a => department).Object,
                 new Fake<IDeviceFactory>().On("FindByOID", a => device.Object.Oid.Equals(a[0]) ? device.Object : null).Object,
@@ -223,6 +223,7 @@ namespace Mobile.Tests
         [Fact]
         public void BalanceUserSeesHerBalanceAndEachJobsPriceAtTheTargetQueue()
         {
+            floor2.Set("Type", QueueType.IppDirect); // a direct queue's own rates
             anna.Set("AccountingType", UserAccType.Balance).Set("Balance", new Fake<IBalance>().Set("Value", 15).Object);
             job.Set("Color", true).Set("PagesBw", 1).Set("PagesColor", 1);
 
@@ -241,6 +242,7 @@ namespace Mobile.Tests
         [Fact]
         public void RefusedReleaseAnswersTheErrorKindAndReleasesNothing()
         {
+            floor2.Set("Type", QueueType.IppDirect);
             anna.Set("AccountingType", UserAccType.Balance).Set("Balance", new Fake<IBalance>().Set("Value", 15).Object);
             var answer = Release("r1");
             Assert.Equal("Error", (string)answer["ResponseString"]);
@@ -290,7 +292,7 @@ namespace Mobile.Tests
             var queue = JObject.Parse(Get("GetQueues"))["Queues"].Single();
             Assert.Equal("q2", (string)queue["Oid"]);
             Assert.Equal("Floor2", (string)queue["Name"]);
-            Assert.Equal((int)QueueType.LocalDirect, (int)queue["Type"]);
+            Assert.Equal((int)QueueType.EbxDirect, (int)queue["Type"]);
         }
 
         // Deleted jobs are removed at the PrinterManager holding them and from the database; a list

@@ -390,7 +390,7 @@ namespace quaravan.Core.PrinterManager
 
                     if (hiddenJobFound == false)
                     {
-                        if ((queue.Type == QueueType.LocalDirect) ||
+                        if ((queue.Type == QueueType.IppDirect) ||
                             (queue.Type == QueueType.EbxDirect) ||
                             (queue.Type == QueueType.Direct))
                         {// WIN-Queue
@@ -589,7 +589,7 @@ namespace quaravan.Core.PrinterManager
 
                     switch (queue.Type)
                     {
-                        case QueueType.LocalDirect:
+                        case QueueType.IppDirect:
                         case QueueType.Direct:
 
                             if (Installation.LicenseMode == Installation.Mode.Demo &&
@@ -648,7 +648,7 @@ namespace quaravan.Core.PrinterManager
                                 IQueue ruleQueue = DataBase.QueueFactory.FindByOID(ruleJob.QueueId);
                                 if (ruleQueue != null && (ruleQueue.Oid.Equals(queue.Oid) == false))
                                 {
-                                    if ((ruleQueue.Type == QueueType.LocalDirect) ||
+                                    if ((ruleQueue.Type == QueueType.IppDirect) ||
                                         (ruleQueue.Type == QueueType.Direct))
                                     {
                                         result.MoveToDirectQueue = ruleQueue.Name;
@@ -780,7 +780,7 @@ namespace quaravan.Core.PrinterManager
                                         result.MoveToVirtualJobId = directJob.JobId;
                                     }
                                 }
-                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.LocalDirect) ||
+                                else if ((jobCheckerResult.MoveToQueue.Type == QueueType.IppDirect) ||
                                          (jobCheckerResult.MoveToQueue.Type == QueueType.Direct))
                                 {
                                     if (directRawPrintOrIppPrint)

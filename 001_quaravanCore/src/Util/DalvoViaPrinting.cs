@@ -85,7 +85,7 @@ namespace quaravan.Core.Util
                 List<IJob> printJobs = entry.Value;
 
                 // For Direct and Exchange targets, each batch goes to the owning print manager. A
-                // Printer target with a device releases locally on that device. Any other case
+                // EbxDirect target with a device releases locally on that device. Any other case
                 // releases nothing.
                 if (issuedQueue.Type == QueueType.Direct || issuedQueue.Type == QueueType.IppDirect)
                 {
@@ -102,7 +102,7 @@ namespace quaravan.Core.Util
                     printManagerConnector.PrintAndAccountVirtualJobsToDirectQueue(printJobs, issuedQueue);
                 }
 
-                else if (issuedQueue.Type == QueueType.LocalDirect && issuedQueue.TargetDeviceID != null)
+                else if (issuedQueue.Type == QueueType.EbxDirect && issuedQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(issuedQueue.TargetDeviceID);
 

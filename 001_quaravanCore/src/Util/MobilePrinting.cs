@@ -73,7 +73,7 @@ namespace quaravan.Core.Util
                 string address = pair.Key;
                 List<IJob> jobList = pair.Value;
                 // Direct and follow targets are handed to the PrinterManager of the jobs' source
-                // monitor. Local targets with a device are released through Printing. Any other
+                // monitor. EbxDirect targets with a device are released through Printing. Any other
                 // target type releases nothing.
                 if (targetQueue.Type == QueueType.Direct || targetQueue.Type == QueueType.IppDirect)
                 {
@@ -87,7 +87,7 @@ namespace quaravan.Core.Util
                     });
                     printerManager.PrintAndAccountVirtualJobsToDirectQueue(jobList, targetQueue);
                 }
-                else if (targetQueue.Type == QueueType.LocalDirect && targetQueue.TargetDeviceID != null)
+                else if (targetQueue.Type == QueueType.EbxDirect && targetQueue.TargetDeviceID != null)
                 {
                     IDevice dbDevice = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
                     // Every job's print object is pointed at the local target device before

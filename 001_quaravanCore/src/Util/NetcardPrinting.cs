@@ -71,7 +71,7 @@ namespace quaravan.Core.Util
                 string address = pair.Key;
                 List<IJob> jobList = pair.Value;
                 // Direct and follow targets are handed to the source monitor's PrinterManager.
-                // Local targets with a device are released through Printing. Other types release
+                // EbxDirect targets with a device are released through Printing. Other types release
                 // nothing.
                 if (targetQueue.Type == QueueType.Direct || targetQueue.Type == QueueType.IppDirect)
                 {
@@ -85,7 +85,7 @@ namespace quaravan.Core.Util
                     });
                     printerManager.PrintAndAccountVirtualJobsToDirectQueue(jobList, targetQueue);
                 }
-                else if (targetQueue.Type == QueueType.LocalDirect && targetQueue.TargetDeviceID != null)
+                else if (targetQueue.Type == QueueType.EbxDirect && targetQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
                     jobList.ForEach(job => job.PrintOrNull.SetDevice(device));

@@ -10,8 +10,6 @@ namespace quaravan.ToolBox.Misc
         EbxDirect = 2,
         IppVirtual = 3,
         IppDirect = 4,
-        LocalDirect = 8,
-        Raw = 10,
         OneWayWithOxPdOrDefault = 13,
     }
 }

@@ -225,9 +225,9 @@ namespace quaravan.WebServer.Management.Ajax
                 if (!string.IsNullOrEmpty(oidStr)) {
             	    q = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(oidStr));
                     if (q != null) {
-                        // Only the two virtual direct types qualify. Any other type gets the "not
+                        // Only the two direct types (Direct, IppDirect) qualify. Any other type gets the "not
                         // direct" error even when DirectOrNull is set.
-                        if (q.Type == QueueType.Virtual || q.Type == QueueType.Virtual) {
+                        if (q.Type == QueueType.Direct || q.Type == QueueType.IppDirect) {
                             if (q.DirectOrNull != null) {
                                 JArray lstFormats = new JArray();
                                 SortedList<PaperFormat, IDirectQueuePrice> lstPrices = q.DirectOrNull.Prices;
@@ -362,10 +362,10 @@ namespace quaravan.WebServer.Management.Ajax
 						        return WebTools.CreateErrorJson(Text.GetText("queue.box.add.type.no.more.license", lang) + " (DEMO)");
                             }
                             // Licenses are refreshed and queues recounted for every entry, so the
-                            // limit is checked again before each creation. Only VIRTUAL_DIRECT and
-                            // VIRTUAL_DIRECT_SECONDARY queues count toward it.
+                            // limit is checked again before each creation. Only Direct and
+                            // IppDirect queues count toward it.
                             DataBase.QueueFactory.UpdateLicenses();
-                            int queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Virtual, QueueType.Virtual).Count();
+                            int queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect).Count();
                             int licQueues = Installation.LicenseMode == Installation.Mode.Licensed ? Installation.Queues : Installation.MaxQueuesInTrial;
             				// For example, 25 licensed and 25 counted gives 0 free slots and the
             				// request is refused. A count above the licence gives a negative
@@ -374,7 +374,7 @@ namespace quaravan.WebServer.Management.Ajax
                             if (slotCalc <= 0) {
                                 return WebTools.CreateErrorJson(Text.GetText("queue.box.add.type.no.more.license"));
                             }
-                            IQueue newQ = DataBase.QueueFactory.Create(monitor, queueName, QueueType.Virtual);
+                            IQueue newQ = DataBase.QueueFactory.Create(monitor, queueName, QueueType.EbxDirect);
                             newQueues.Add(newQ);
                             newQ.TargetDeviceID = q.Oid;
                             newQ.DirectOrNull.FallbackQueueID = q.FallbackQueueID;

@@ -240,7 +240,7 @@ namespace quaravan.WebServer.Management.Ajax
                             // Only these three queue types are checked for mobile release, netcard
                             // and DalvoVia references. Queues of any other type are removed without
                             // the check.
-                            if (queue.Type == QueueType.EbxDirect || queue.Type == QueueType.Raw || queue.Type == QueueType.EbxDirect)
+                            if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
                             {
                                 mobileRelease = DataBase.MobileReleaseFactory.FindOneByTargetqueue(queue.Oid);
                                 isMobileRelease = mobileRelease != null;
@@ -318,12 +318,12 @@ namespace quaravan.WebServer.Management.Ajax
 
 
         /// <summary>
-        /// Only EbicenterDrucksystem and RawPrintingReal queues are switched. EbxDrucksystem queues
+        /// Only Direct and IppDirect queues are switched. EbxDirect queues
         /// keep their setting.
         /// </summary>
         public JObject QueueEnableSnmpForAll(WebRequestArguments webargs)
         {
-            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.EbxDirect || q.Type == QueueType.Raw)))
+            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.Direct || q.Type == QueueType.IppDirect)))
             {
                 queue.DirectOrNull.IsSnmpAccounted = true;
             }
@@ -334,7 +334,7 @@ namespace quaravan.WebServer.Management.Ajax
 
         public JObject QueueDisableSnmpForAll(WebRequestArguments webargs)
         {
-            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.EbxDirect || q.Type == QueueType.Raw)))
+            foreach (var queue in DataBase.QueueFactory.GetAll().FindAll(q => (q.Type == QueueType.Direct || q.Type == QueueType.IppDirect)))
             {
                 queue.DirectOrNull.IsSnmpAccounted = false;
             }

@@ -74,7 +74,7 @@ namespace quaravan.Terminal.Misc
                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Terminal\\Misc\\TerminalPrinting.cs", 74).Info(dalvoVia.TerminalIp, "Sending CopyJobsToDirectQueue with {0} printJobs to PrinterManager {1}:{2}", new object[] { printJobs.Count, server, port });
                     pm.PrintAndAccountVirtualJobsToDirectQueue(printJobs, targetQueue);
                 }
-                else if (targetQueue.Type == quaravan.ToolBox.Misc.QueueType.LocalDirect && targetQueue.TargetDeviceID != null)
+                else if (targetQueue.Type == quaravan.ToolBox.Misc.QueueType.EbxDirect && targetQueue.TargetDeviceID != null)
                 {
                     IDevice device = DataBase.DeviceFactory.FindByOID(targetQueue.TargetDeviceID);
 
