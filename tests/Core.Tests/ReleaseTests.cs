@@ -80,6 +80,38 @@ namespace Core.Tests
         {
             this.server = server;
             monitor = new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Set("Port", server.Port).Object;
+            server.Side.Released.Clear();
+        }
+
+        /// <summary>A card reader's or a terminal's release to its EbxDirect target queue (issue 38): the held job goes to the queue's device.</summary>
+        [Theory]
+        [InlineData("netcard")]
+        [InlineData("dalvovia")]
+        public void HeldJobsReleasedToAnEbxDirectTargetQueueGoToItsDevice(string via)
+        {
+            TestConfigFactory.Register();
+            var targetOid = new Fake<OID>().Object;
+            var held = new Fake<IQueue>().Set("MonitorID", new Fake<OID>().Object).Object;
+            var target = new Fake<IQueue>().Set("Type", QueueType.EbxDirect).Set("TargetDeviceID", new Fake<OID>().Object).Object;
+            var device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "10.1.2.4").On("IsLicensedOrTrial", a => true).Object;
+            var anna = new Fake<IUser>().Set("Name", "anna").Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
+            var print = new Fake<IPrint>().Object;
+            var job = new Fake<IJob>().Set("JobId", "J5").Set("Copies", 1).Set("PrintOrNull", print).On("CreatePrintObject", a => print).Object;
+            SchedulerTests.Register(
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => ReferenceEquals(a[0], targetOid) ? target : held).Object),
+                ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
+                ("deviceFactory", new Fake<IDeviceFactory>().On("FindByOID", a => device).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => (string)a[0] == "J5" ? job : null).Object),
+                ("userFactory", new Fake<IUserFactory>().Object));
+
+            if (via == "netcard")
+                new NetcardPrinting(new Fake<INetcard>().Set("Targetqueue", targetOid).Object, anna).ReleaseJobs(new List<IJob> { job });
+            else
+                new DalvoViaPrinting(new Fake<quaravan.Core.DB.Terminal.IDalvoVia>().Set("TargetQueue", targetOid).Object, anna).ReleaseJobs(new List<IJob> { job });
+
+            var released = Assert.Single(server.Side.Released);
+            Assert.Equal("J5.SPL", released.FileName);
+            Assert.Equal("10.1.2.4", released.DeviceIP);
         }
 
         [Fact]

@@ -23,28 +23,14 @@ namespace PrinterManager.Tests
             Spool.Init();
             string ippServer = @"HKEY_LOCAL_MACHINE\SOFTWARE" + (IntPtr.Size == 8 ? @"\Wow6432Node" : "") + @"\bririTo\PrinterManager\IPPServer";
             string queue = "ipp-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            string id = "J" + new Random().Next(1000000, 9999999);
             Registry.SetValue(ippServer + @"\Queues", queue, QueueType.Virtual.ToString());
-
-            // As the IPP server stores a Print-Job: the document encrypted, its attributes as JSON.
             byte[] data = JobAnalysisTests.PclXlJob();
-            FileStream file;
-            using (var cs = Crypter.GetCsEncrypt(SpoolDir.GetVirtualSpoolDirectory() + "\\" + id + ".ipp", out file))
-                cs.Write(data, 0, data.Length);
-            file.Dispose();
-            string json = JsonConvert.SerializeObject(new Dictionary<string, object>
-            {
-                { "job-name", "slides" }, { "attributes-charset", "utf-8" }, { "job-printer-uri", "ipp://127.0.0.1:631/" + queue },
-                { "requesting-user-name", "bob" }, { "attributes-natural-language", "en" }, { "sender-ip-address", "127.0.0.1" },
-                { "submission-time", DateTime.Now.ToString("o") }, { "size", data.Length }, { "duplex", "two-sided-long-edge" },
-                { "copies", "2" }, { "color-mode", "monochrome" }, { "pages-count", 2 }
-            });
-            Registry.SetValue(ippServer + @"\Jobs", id, new[] { json }, RegistryValueKind.MultiString);
+            IppJob ippJob = Store(queue, "bob", data, out string id);
 
             var dataManager = link.Use();
             dataManager.MoveTo = "V" + id;
             // What IppServerHandler does for each job it finds in the server's list.
-            JobHandler.ProcessNewIppJob(IppJob.ParseFromDb(id, json));
+            JobHandler.ProcessNewIppJob(ippJob);
 
             Assert.NotNull(dataManager.NewJob);
             var job = dataManager.NewJob.JobInfo;
@@ -54,9 +40,30 @@ namespace PrinterManager.Tests
             Assert.True(job.IsDuplex);
             Assert.Equal(data.Length, job.Size);
 
+            FileStream file;
             Assert.Equal(data, Crypter.GetDecryptedCryptoStreamAsMemoryStream(Crypter.GetCsDecrypt(SpoolDir.GetVirtualSpoolDirectory() + "\\V" + id + ".IPP", out file)).ToArray());
             file.Dispose();
             Assert.Null(Registry.GetValue(ippServer + @"\Jobs", id, null));
+        }
+
+        /// <summary>As the IPP server stores a Print-Job: the document encrypted, its attributes as JSON.</summary>
+        internal static IppJob Store(string queue, string owner, byte[] data, out string id)
+        {
+            string ippServer = @"HKEY_LOCAL_MACHINE\SOFTWARE" + (IntPtr.Size == 8 ? @"\Wow6432Node" : "") + @"\bririTo\PrinterManager\IPPServer";
+            id = "J" + new Random().Next(1000000, 9999999);
+            FileStream file;
+            using (var cs = Crypter.GetCsEncrypt(SpoolDir.GetVirtualSpoolDirectory() + "\\" + id + ".ipp", out file))
+                cs.Write(data, 0, data.Length);
+            file.Dispose();
+            string json = JsonConvert.SerializeObject(new Dictionary<string, object>
+            {
+                { "job-name", "slides" }, { "attributes-charset", "utf-8" }, { "job-printer-uri", "ipp://127.0.0.1:631/" + queue },
+                { "requesting-user-name", owner }, { "attributes-natural-language", "en" }, { "sender-ip-address", "127.0.0.1" },
+                { "submission-time", DateTime.Now.ToString("o") }, { "size", data.Length }, { "duplex", "two-sided-long-edge" },
+                { "copies", "2" }, { "color-mode", "monochrome" }, { "pages-count", 2 }
+            });
+            Registry.SetValue(ippServer + @"\Jobs", id, new[] { json }, RegistryValueKind.MultiString);
+            return IppJob.ParseFromDb(id, json);
         }
     }
 }

@@ -136,6 +136,27 @@ namespace PrinterManager.Tests
             Assert.Empty(DB.JobFactory.FindAllForUser(alice, 0, 10));
         }
 
+        /// <summary>An IppDirect queue (issue 38): its IPP job is printed raw to its printer and booked.</summary>
+        [Fact]
+        public void AnIppDirectQueuesJobIsPrintedToItsPrinterAndBooked()
+        {
+            IUser carol = DB.UserFactory.Create("carol", UserCreatorType.INTERNAL);
+            carol.IsActivated = true;
+            IQueue queue = DB.QueueFactory.Create(dm.Monitor, "ipp-direct-" + Guid.NewGuid().ToString("N").Substring(0, 6), QueueType.IppDirect);
+            queue.DirectOrNull.AddFormat(PaperFormat.Unknown, 0, 0, 0, 0);
+            queue.DirectOrNull.IpAddress = "127.0.27.6";
+            queue.DirectOrNull.RawPrint = true;
+            new PrinterManagerConnector(dm.Monitor.IpAddress, dm.Monitor.Port).UpdateIppQueues();
+            byte[] data = JobAnalysisTests.PclXlJob();
+
+            JobHandler.ProcessNewIppJob(IppJobTests.Store(queue.Name, "carol", data, out string id));
+
+            Assert.Contains("HP-PCL XL", Printed());
+            IRecord record = Assert.Single(DB.RecordFactory.FindForUser(carol, 0, 10, false));
+            Assert.Equal("slides", record.DocumentName);
+            Assert.Equal(2, record.PrintPages);
+        }
+
         [Fact]
         public void AVirtualQueuesJobIsHeldForItsUserAndPrintedWhenReleasedAnUnknownUsersJobIsDeleted()
         {
