@@ -43,5 +43,49 @@ namespace WebServer.Tests
             Assert.Equal(moid, (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["monitor"]);
             Assert.DoesNotContain(moid, Ajax(admin, Management, "QueueGetMonitors").ToString());
         }
+
+        /// <summary>
+        /// The queue page's actions on direct and Ebx queues (issue 38): SNMP accounting switched on for all reaches a
+        /// Direct queue, its formats not yet priced are offered, its monitor stays while the queue is a card reader's
+        /// target; behind the licence check (a trial installation, set by the test) a queue added for an Ebx device is an
+        /// EbxDirect queue listed for that device.
+        /// </summary>
+        [Fact]
+        public void TheQueuePagesActionsOnDirectAndEbxQueues()
+        {
+            WaitForPort(fixture.PrinterManagerPort);
+            string host = Dns.GetHostEntry(Dns.GetHostName()).HostName;
+            IMonitor monitor = DataBase.MonitorFactory.Create(host, "127.0.0.1", fixture.PrinterManagerPort);
+            string moid = monitor.Oid.ToString();
+            IQueue counter = DataBase.QueueFactory.Create(monitor, "Counter", QueueType.Direct);
+            var admin = Admin();
+
+            Ajax(admin, Management, "QueueEnableSnmpForAll");
+            Assert.True(DataBase.QueueFactory.FindByOID(counter.Oid).DirectOrNull.IsSnmpAccounted);
+            Assert.Contains("A4", Ajax(admin, Management, "QueueGetAvailableFormats", "oid", counter.Oid.ToString())["formats"].Select(f => (string)f));
+
+            string reader = (string)Ajax(admin, Management, "NetcardCreateNetcard", "ip", "127.0.0.9", "description", "door")["oid"];
+            Ajax(admin, Management, "NetcardChangeSetting", "oid", reader, "name", "targetqueue", "value", counter.Oid.ToString());
+            Assert.Equal("error", (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["msg_state"]);
+            Assert.NotNull(DataBase.QueueFactory.FindByOID(counter.Oid));
+            Ajax(admin, Management, "NetcardRemoveNetcard", "oid", reader);
+
+            var installation = quaravan.Core.App.Installation.GetInstance();
+            var mode = typeof(quaravan.Core.App.Installation).GetField("mode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object was = mode.GetValue(installation);
+            mode.SetValue(installation, quaravan.Core.App.Installation.Mode.Trial);
+            try
+            {
+                IDevice mfp = DataBase.DeviceFactory.Create("127.0.0.8", DeviceType.Ebx);
+                JToken listed = Ajax(admin, Management, "QueueDoAddEbxQueue", "oid", mfp.Oid.ToString(), "names", host + "\\Ebx1")["queues"].Single();
+                Assert.Equal("Ebx1", (string)listed["name"]);
+                Assert.Equal(QueueType.EbxDirect, DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse((string)listed["oid"])).Type);
+            }
+            finally
+            {
+                mode.SetValue(installation, was);
+            }
+            Assert.Equal(moid, (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["monitor"]);
+        }
     }
 }
