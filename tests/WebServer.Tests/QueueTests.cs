@@ -64,7 +64,7 @@ namespace WebServer.Tests
             Assert.True(DataBase.QueueFactory.FindByOID(counter.Oid).DirectOrNull.IsSnmpAccounted);
             Assert.Contains("A4", Ajax(admin, Management, "QueueGetAvailableFormats", "oid", counter.Oid.ToString())["formats"].Select(f => (string)f));
 
-            string reader = (string)Ajax(admin, Management, "NetcardCreateNetcard", "ip", "127.0.0.9", "description", "door")["oid"];
+            string reader = (string)Ajax(admin, Management, "NetcardCreateNetcard", "ip", "127.0.38.9", "description", "door")["oid"];
             Ajax(admin, Management, "NetcardChangeSetting", "oid", reader, "name", "targetqueue", "value", counter.Oid.ToString());
             Assert.Equal("error", (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["msg_state"]);
             Assert.NotNull(DataBase.QueueFactory.FindByOID(counter.Oid));
@@ -76,7 +76,7 @@ namespace WebServer.Tests
             mode.SetValue(installation, quaravan.Core.App.Installation.Mode.Trial);
             try
             {
-                IDevice mfp = DataBase.DeviceFactory.Create("127.0.0.8", DeviceType.Ebx);
+                IDevice mfp = DataBase.DeviceFactory.Create("127.0.38.8", DeviceType.Ebx);
                 JToken listed = Ajax(admin, Management, "QueueDoAddEbxQueue", "oid", mfp.Oid.ToString(), "names", host + "\\Ebx1")["queues"].Single();
                 Assert.Equal("Ebx1", (string)listed["name"]);
                 Assert.Equal(QueueType.EbxDirect, DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse((string)listed["oid"])).Type);
