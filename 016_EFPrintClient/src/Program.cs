@@ -45,8 +45,8 @@ namespace EF.PrintClient
 		public static string noConnection = "No connection to server.";
 		public static string contextInfo = "Info";
 		public static string contextExit = "Exit";
-		public static string contextSavejobs = "Don't show Pop-Up for the next {0} minutes.";
-		public static string contextSavetime = "Don't show Pop-Up for the next {0} jobs.";
+		public static string contextSavejobs = "Don't show Pop-Up for the next {0} jobs.";
+		public static string contextSavetime = "Don't show Pop-Up for the next {0} minutes.";
 		public static string contextSaveuserdata = "Don't ask for user credentials.";
 		public static string balloonTitle = "bririTo Pop-Up";
 		public static string balloonStart = "Pop-Up started";
@@ -185,8 +185,8 @@ namespace EF.PrintClient
 					noConnection = "Keine Verbindung zum Server.";
 					contextInfo = "Info";
 					contextExit = "Beenden";
-					contextSavejobs = "Pop Up für die nächsten {0} Minuten nicht anzeigen.";
-					contextSavetime = "Pop Up für die nächsten {0} Jobs nicht anzeigen.";
+					contextSavejobs = "Pop Up für die nächsten {0} Jobs nicht anzeigen.";
+					contextSavetime = "Pop Up für die nächsten {0} Minuten nicht anzeigen.";
 					contextSaveuserdata = "Benutzerdaten nicht mehr abfragen.";
 					balloonTitle = "bririTo Pop Up";
 					balloonStart = "Pop Up gestartet";
@@ -199,8 +199,8 @@ namespace EF.PrintClient
 					noConnection = "No connection to server.";
 					contextInfo = "Info";
 					contextExit = "Exit";
-					contextSavejobs = "Don't show Pop-Up for the next {0} minutes.";
-					contextSavetime = "Don't show Pop-Up for the next {0} jobs.";
+					contextSavejobs = "Don't show Pop-Up for the next {0} jobs.";
+					contextSavetime = "Don't show Pop-Up for the next {0} minutes.";
 					contextSaveuserdata = "Don't ask for user credentials.";
 					balloonTitle = "bririTo Pop-Up";
 					balloonStart = "Pop-Up started";
