@@ -92,6 +92,27 @@ namespace Core.Tests
             text = PlaceholderReplacer.ReplaceDefaultPlaceholder(text);
             Assert.Equal("Context description error snmp error: 3 pages, version 5.7.3", text);
         }
+
+        [Fact]
+        public void EveryLanguageHasItsOwnTableWithTheSameKeys()
+        {
+            TestConfigFactory.Register();
+
+            // A language without a table of its own would fall back to the English text.
+            string english = Text.GetText("menu.user", Languages.English);
+            foreach (Lang lang in Text.GetAvailableLanguagesWithoutCheck())
+            {
+                string text = Text.GetText("menu.user", lang);
+                Assert.NotEqual("menu.user", text);
+                if (lang != Languages.English)
+                    Assert.NotEqual(english, text);
+            }
+
+            // The language check writes every key one table lacks into a file of the target folder.
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-languages-" + Guid.NewGuid().ToString("N"));
+            Text.CheckLanguages(dir);
+            Assert.Empty(System.IO.Directory.GetFiles(dir));
+        }
     }
 
     [Collection("Config")]
