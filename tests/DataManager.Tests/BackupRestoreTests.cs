@@ -45,7 +45,7 @@ namespace DataManager.Tests
             finally
             {
                 Kill(dataManager);
-                Directory.Delete(folder, true);
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
 

@@ -35,6 +35,9 @@ namespace PrinterManager.Tests
         public TrialDataManager()
         {
             typeof(Installation).GetField("mode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Installation.GetInstance(), Installation.Mode.Trial);
+            // A trial runs as Pro (Installation.InitAndCheck); the PrinterManager learns it from the heartbeat's answer.
+            typeof(Installation).GetField("pro", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Installation.GetInstance(), true);
+            PmConfig.ProVersion = true;
             DmConfig.DataManagerPort = Spool.FreePort();
             DmConfig.AddMonitorOnRequest = true;
             PrinterManagerRequestHandler.GetInstance().Start();
