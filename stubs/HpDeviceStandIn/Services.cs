@@ -444,7 +444,18 @@ namespace HpDeviceStandIn
             }
         }
 
-        public CopyOptionsProfile GetCopyOptionsProfile() { return new CopyOptionsProfile { optionDefinitions = new OXPd.Domain.Options.OptionDefinition[0] }; }
+        /// <summary>As a colour duplex device lists them: every option of the copy ticket, an enum option with its values but Other, any other with no list (any value).</summary>
+        public CopyOptionsProfile GetCopyOptionsProfile()
+        {
+            return new CopyOptionsProfile
+            {
+                optionDefinitions = typeof(CopyOptions).GetProperties().Where(p => p.Name != "Any").Select(p => new OXPd.Domain.Options.OptionDefinition
+                {
+                    optionName = p.Name,
+                    allowedValues = p.PropertyType.IsEnum ? Enum.GetNames(p.PropertyType).Where(n => n != "Other").ToArray() : null,
+                }).ToArray()
+            };
+        }
 
         public CopyOptions GetDefaultCopyOptions() { return new CopyOptions(); }
 
@@ -561,7 +572,14 @@ namespace HpDeviceStandIn
 
         public ScanTicketValidation ValidateScanTicket(ScanTicket scanTicket) { return new ScanTicketValidation { isScanTicketValid = scanTicket != null && scanTicket.basicOptions != null }; }
 
-        public BasicOptionsProfile2 GetBasicOptionsProfile2(TransmissionMode transmissionMode) { return new BasicOptionsProfile2(); }
+        /// <summary>Every value of each listed scan option (media sizes and custom size limits not listed).</summary>
+        public BasicOptionsProfile2 GetBasicOptionsProfile2(TransmissionMode transmissionMode)
+        {
+            var profile = new BasicOptionsProfile2();
+            foreach (var p in typeof(BasicOptionsProfile2).GetProperties().Where(p => p.PropertyType.IsArray && p.PropertyType.GetElementType().IsEnum))
+                p.SetValue(profile, Enum.GetValues(p.PropertyType.GetElementType()));
+            return profile;
+        }
 
         public BasicOptions2 GetDefaultBasicOptions2(TransmissionMode transmissionMode) { return new BasicOptions2(); }
 

@@ -297,6 +297,21 @@ namespace Hp.Tests
             Assert.True(Within(20, () => { lock (hp.HpJobs) return !hp.HpJobs.ContainsKey("scan-cancelled"); }));
         }
 
+        // The copy page's options (HpCopyGetBasicOptions), read from the device at auto-configuration: a user without colour
+        // copy permission is offered the device's colour modes but Auto and Color (default the first left), a user with it all of them.
+        [Fact]
+        public void CopyOptionsOfferColourOnlyWithThePermission()
+        {
+            hp.GrantedKeys.Clear();
+            Newtonsoft.Json.Linq.JObject options = new HpConnector(hp.DeviceRecord.Object).CopyGetDeviceOptions(hp.Session.Object, hp.DeviceRecord.Object);
+            Assert.Equal(new[] { "Black", "Gray" }, Newtonsoft.Json.Linq.JObject.Parse((string)options["copyOptionsProfile"])["colorMode"].Select(m => (string)m));
+            Assert.Equal("Black", (string)Newtonsoft.Json.Linq.JObject.Parse((string)options["defaultCopyOptions"])["colorMode"]);
+
+            hp.GrantedKeys.Add("make_a_color_copy");
+            options = new HpConnector(hp.DeviceRecord.Object).CopyGetDeviceOptions(hp.Session.Object, hp.DeviceRecord.Object);
+            Assert.Contains("Color", Newtonsoft.Json.Linq.JObject.Parse((string)options["copyOptionsProfile"])["colorMode"].Select(m => (string)m));
+        }
+
         // Authorization: the device's permissions are read back from the device and each one the
         // user's rights allow (mapped to the product's permission keys) is answered by its id.
         [Fact]
