@@ -572,7 +572,7 @@ namespace HpDeviceStandIn
 
         public ScanTicketValidation ValidateScanTicket(ScanTicket scanTicket) { return new ScanTicketValidation { isScanTicketValid = scanTicket != null && scanTicket.basicOptions != null }; }
 
-        /// <summary>Every value of each listed scan option (media sizes and custom size limits not listed).</summary>
+        /// <summary>Every value of each scan option the profile lists (no custom size limits).</summary>
         public BasicOptionsProfile2 GetBasicOptionsProfile2(TransmissionMode transmissionMode)
         {
             var profile = new BasicOptionsProfile2();
