@@ -13,7 +13,7 @@ namespace WebServer.Tests
         /// <summary>
         /// The queue page against the PrinterManager of this host (without Pro the page shows only that monitor): its
         /// printers not yet managed are offered, a queue already stored for it is listed and removed (the PrinterManager
-        /// told to stop monitoring it), the monitor is removed, and a new direct queue stays refused in demo mode.
+        /// told to stop monitoring it), the monitor is removed, and a new Direct or IppDirect queue stays refused in demo mode.
         /// </summary>
         [Fact]
         public void TheQueuePageShowsAMonitorsPrintersAndRemovesItsQueue()
@@ -23,7 +23,7 @@ namespace WebServer.Tests
             WaitForPort(pmPort);
             IMonitor monitor = DataBase.MonitorFactory.Create(Dns.GetHostEntry(Dns.GetHostName()).HostName, "127.0.0.1", pmPort);
             string moid = monitor.Oid.ToString();
-            IQueue hall = DataBase.QueueFactory.Create(monitor, "Hall", QueueType.IppVirtual);
+            IQueue hall = DataBase.QueueFactory.Create(monitor, "Hall", QueueType.Virtual);
             var admin = Admin();
 
             Assert.Contains("data-list=\"QueueGetMonitors\"", Get(admin, Management, "/?page=queue"));
@@ -33,6 +33,7 @@ namespace WebServer.Tests
             JObject refused = Ajax(admin, Management, "QueueDoAddQueue", "monitor", moid, "type", "Direct", "names", "Office");
             Assert.Equal("error", (string)refused["msg_state"]);
             Assert.Contains("(DEMO)", refused.ToString());
+            Assert.Contains("(DEMO)", Ajax(admin, Management, "QueueDoAddQueue", "monitor", moid, "type", "IppDirect", "names", "Office").ToString());
 
             Assert.Contains("Hall", Ajax(admin, Management, "QueueGetQueuesForMonitor", "filterMonitor", moid).ToString());
             JObject removed = Ajax(admin, Management, "QueueDoRemoveQueue", "filterMonitor", moid, "oids", hall.Oid.ToString());
@@ -47,8 +48,9 @@ namespace WebServer.Tests
         /// <summary>
         /// The queue page's actions on direct and Ebx queues (issue 38): SNMP accounting switched on for all reaches a
         /// Direct queue, its formats not yet priced are offered, its monitor stays while the queue is a card reader's
-        /// target; behind the licence check (a trial installation, set by the test) a queue added for an Ebx device is an
-        /// EbxDirect queue listed for that device.
+        /// target; an IppDirect queue shows its direct settings and its jobs, is kept while a card reader targets it and
+        /// loses its fallback to the Direct queue when that one's SNMP is switched off; behind the licence check (a trial
+        /// installation, set by the test) a queue added for an Ebx device is an EbxDirect queue listed for that device.
         /// </summary>
         [Fact]
         public void TheQueuePagesActionsOnDirectAndEbxQueues()
@@ -68,6 +70,16 @@ namespace WebServer.Tests
             Ajax(admin, Management, "NetcardChangeSetting", "oid", reader, "name", "targetqueue", "value", counter.Oid.ToString());
             Assert.Equal("error", (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["msg_state"]);
             Assert.NotNull(DataBase.QueueFactory.FindByOID(counter.Oid));
+            IQueue lobby = DataBase.QueueFactory.Create(monitor, "Lobby", QueueType.IppDirect);
+            lobby.DirectOrNull.FallbackQueueID = counter.Oid;
+            Assert.NotNull(Ajax(admin, Management, "QueueGetQueue", "monitor", moid, "queueOid", lobby.Oid.ToString())["direct"]);
+            Assert.NotNull(Ajax(admin, Management, "QueueGetJobsForQueue", "oid", lobby.Oid.ToString())["jobs"]);
+            Ajax(admin, Management, "NetcardChangeSetting", "oid", reader, "name", "targetqueue", "value", lobby.Oid.ToString());
+            Assert.Contains("127.0.38.9", Ajax(admin, Management, "QueueDoRemoveQueue", "filterMonitor", moid, "filterPrinters", "true", "oids", lobby.Oid.ToString()).ToString());
+            quaravan.Core.App.Config.AllowRedirectToDirectOrEbx = true;
+            Ajax(admin, Management, "QueueDoChangeQueue", "oid", counter.Oid.ToString(), "name", "direct.snmpEnabled", "value", "false");
+            quaravan.Core.App.Config.AllowRedirectToDirectOrEbx = false;
+            Assert.True(DataBase.QueueFactory.FindByOID(lobby.Oid).DirectOrNull.FallbackQueueID.IsNull);
             Ajax(admin, Management, "NetcardRemoveNetcard", "oid", reader);
 
             var installation = quaravan.Core.App.Installation.GetInstance();

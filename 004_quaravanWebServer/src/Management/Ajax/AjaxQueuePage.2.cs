@@ -176,7 +176,7 @@ namespace quaravan.WebServer.Management.Ajax
 					// read before this update.
 					new Thread(() => { try { UpdateMonitorIppAndIppsPort(monitor); } catch (Exception) { } }) { Name = SmallBusiness.GetNameForThread(nameof(QueueGetQueue)) }.Start();
 
-					if (queueForEdit.Type == QueueType.Direct || queueForEdit.Type == QueueType.Direct)
+					if (queueForEdit.Type == QueueType.Direct || queueForEdit.Type == QueueType.IppDirect)
 					{
 						if (queueForEdit.DirectOrNull != null)
 						{

@@ -23,8 +23,8 @@ namespace quaravan.WebServer.Management.Ajax
 	internal sealed partial class AjaxQueuePage
 	{
 		/// <summary>
-		/// Returns one page of jobs for the queue named by "oid". Virtual and EWBSinglePrint queues
-		/// get one row layout, and Normal, Secure and Print queues get another. Any other queue
+		/// Returns one page of jobs for the queue named by "oid". Virtual and EbxDirect queues
+		/// get one row layout, and Direct, IppVirtual and IppDirect queues get another. Any other queue
 		/// type gets error JSON. A missing or unknown queue gets an empty object.
 		/// </summary>
 		public JObject QueueGetJobsForQueue(WebRequestArguments args)
@@ -117,7 +117,7 @@ namespace quaravan.WebServer.Management.Ajax
 								{ "jobs", jobs }
 							};
 						}
-						if (queue.Type == QueueType.Direct || queue.Type == QueueType.Virtual || queue.Type == QueueType.Direct)
+						if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppVirtual || queue.Type == QueueType.IppDirect)
 						{
 							JArray pullJobs = new JArray();
 							// This branch asks only for pull-print jobs and passes 0 as the limit,

@@ -41,7 +41,7 @@ namespace quaravan.WebServer.Management.Ajax
 							Logger.Management().Error($"[{execUser}] queue array was empty: {array}", Array.Empty<object>());
 							return WebTools.CreateErrorJson("No valid queue names found");
 						}
-						if (queue_type == QueueType.Direct || queue_type == QueueType.Virtual)
+						if (queue_type == QueueType.Direct || queue_type == QueueType.IppDirect)
 						{
 							// Demo installations may not add direct or mobile queues, except for
 							// the online product.
@@ -51,7 +51,7 @@ namespace quaravan.WebServer.Management.Ajax
 								return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license", language) + " (DEMO)");
 							}
 							DataBase.QueueFactory.UpdateLicenses();
-							int num = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual).Count<IQueue>();
+							int num = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect).Count<IQueue>();
 							// Free slots are the licensed count (or the trial maximum when not
 							// licensed) minus the direct and mobile queues that already exist. The
 							// result is clamped to zero below, because it goes negative when more
@@ -94,7 +94,7 @@ namespace quaravan.WebServer.Management.Ajax
 						{
 							IQueue nqueue = DataBase.QueueFactory.Create(monitor, text2, queue_type);
 							list.Add(nqueue);
-							if (queue_type == QueueType.Direct || queue_type == QueueType.Virtual)
+							if (queue_type == QueueType.Direct || queue_type == QueueType.IppDirect)
 							{
 								string @string = args.GetString("ippUrl");
 								if (!string.IsNullOrEmpty(@string))
@@ -132,7 +132,7 @@ namespace quaravan.WebServer.Management.Ajax
 							// Only the first created queue's oid is returned.
 							return new JObject { { "queue", new JValue(list.First<IQueue>().Oid.ToString()) } };
 						}
-						else if (num3 <= 0 && (queue_type == QueueType.Direct || queue_type == QueueType.Virtual))
+						else if (num3 <= 0 && (queue_type == QueueType.Direct || queue_type == QueueType.IppDirect))
 						{
 							Logger.Management().Info($"[{execUser}] not enough licenses", Array.Empty<object>());
 							return new JObject(WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license", language)));
@@ -218,7 +218,7 @@ namespace quaravan.WebServer.Management.Ajax
 						return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.add.name_forbidden"), new object[0]));
 					}
 					// Inserter and follow queues skip the report-name rules.
-					if (queueType != QueueType.Direct && queueType != QueueType.Virtual && quaravan.Core.App.Config.ReportUseNameForReportQueue)
+					if (queueType != QueueType.IppVirtual && queueType != QueueType.Virtual && quaravan.Core.App.Config.ReportUseNameForReportQueue)
 					{
 						if (string.IsNullOrWhiteSpace(stringValue3))
 						{
@@ -256,7 +256,7 @@ namespace quaravan.WebServer.Management.Ajax
 							return WebTools.CreateErrorJson("Can not resolve IP-Address from monitor's hostname" + ((ex != null) ? ex.ToString() : null));
 						}
 					}
-					if (queueType == QueueType.Virtual || queueType == QueueType.Direct)
+					if (queueType == QueueType.IppDirect || queueType == QueueType.EbxDirect)
 					{
 						if (quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.Demo)
 						{
@@ -265,17 +265,17 @@ namespace quaravan.WebServer.Management.Ajax
 						}
 						DataBase.QueueFactory.UpdateLicenses();
 						
-						int num = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual).Count<IQueue>();
+						int num = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect).Count<IQueue>();
 						
-						// Only direct and mobile queues are counted, yet a free slot is also
-						// required for NETCARD_V2 queues.
+						// Only Direct and IppDirect queues are counted, yet a free slot is also
+						// required for EbxDirect queues.
 						if (((quaravan.Core.App.Installation.LicenseMode == quaravan.Core.App.Installation.Mode.Licensed) ? quaravan.Core.App.Installation.Queues : quaravan.Core.App.Installation.MaxQueuesInTrial) - num <= 0)
 						{
 							return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license"));
 						}
 						IDevice device;
 						queue2 = DataBase.QueueFactory.Create(monitor, stringValue2, queueType);
-						if (queueType == QueueType.Virtual)
+						if (queueType == QueueType.IppDirect)
 						{
 							string string2 = args.GetStringValue("ip");
 							string string3 = args.GetStringValue("desc");
@@ -320,7 +320,7 @@ namespace quaravan.WebServer.Management.Ajax
 							return WebTools.CreateErrorJson("unknown device");
 						}
 					}
-					else if (queueType == QueueType.Direct)
+					else if (queueType == QueueType.IppVirtual)
 					{
 						queue2 = DataBase.QueueFactory.Create(monitor, stringValue2, queueType);
 						UpdateMonitorIppAndIppsPort(monitor);
@@ -358,7 +358,7 @@ namespace quaravan.WebServer.Management.Ajax
 							IDalvoVia dalvoVia = null;
 							// Only these types are checked for use by a mobile release, a network
 							// card or a terminal.
-							if (queueFactory.Type == QueueType.Direct || queueFactory.Type == QueueType.Virtual || queueFactory.Type == QueueType.Direct)
+							if (queueFactory.Type == QueueType.Direct || queueFactory.Type == QueueType.IppDirect || queueFactory.Type == QueueType.EbxDirect)
 							{
 								mobileRelease = DataBase.MobileReleaseFactory.FindOneByTargetqueue(queueFactory.Oid);
 								flag2 = (mobileRelease != null);
@@ -388,7 +388,7 @@ namespace quaravan.WebServer.Management.Ajax
 									// monitor's IPP queue list is refreshed. All other types have
 									// monitoring stopped and are collected for a single delete
 									// after the loop.
-									if (queueFactory.Type == QueueType.Virtual || queueFactory.Type == QueueType.Direct)
+									if (queueFactory.Type == QueueType.IppDirect || queueFactory.Type == QueueType.IppVirtual)
 									{
 										DataBase.QueueFactory.Delete(new List<OID> { queueFactory.Oid });
 										new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
@@ -454,7 +454,7 @@ namespace quaravan.WebServer.Management.Ajax
 				{
 					if ((queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
 					{
-						if (queue.Type == QueueType.Direct || queue.Type == QueueType.Virtual)
+						if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
 						{
 							// Only formats that already have a price entry can be changed.
 							// Otherwise an empty object is returned without an error.

@@ -399,8 +399,8 @@ namespace quaravan.WebServer.Management.Ajax
 			List<IQueue> list = (from q in (from q in DataBase.QueueFactory.GetAllForTypes(new QueueType[]
 			{
 				QueueType.Direct,
-				QueueType.Direct,
-				QueueType.Virtual
+				QueueType.IppDirect,
+				QueueType.EbxDirect
 			})
 			where !q.DirectOrNull.FallbackQueueID.IsNull
 			select q)

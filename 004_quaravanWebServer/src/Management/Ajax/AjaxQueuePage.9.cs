@@ -115,13 +115,13 @@ namespace quaravan.WebServer.Management.Ajax {
                             queue2.IsSnmpAccounted = false;
 
                             // After SNMP is turned off, this queue can no longer serve as a
-                            // fallback. Every general, ticket machine or virtual queue pointing to
+                            // fallback. Every Direct, IppDirect or EbxDirect queue pointing to
                             // it loses that link.
                             if (Config.AllowRedirectToDirectOrEbx)
                             {
                                 // The IsNull filter runs before Equals, so only queues that have a
                                 // fallback set are compared with this queue's Oid.
-                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
+                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect, QueueType.EbxDirect)
                                     .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid)).ToList();
 
                                 if (queues.Count > 0)
@@ -136,10 +136,10 @@ namespace quaravan.WebServer.Management.Ajax {
                                     {
                                         q.DirectOrNull.RemoveFallbackQueue();
 
-                                        // A virtual queue also has the fallback stored on its
+                                        // An EbxDirect queue also has the fallback stored on its
                                         // target device, so the device link is cleared as well. A
                                         // missing device is skipped.
-                                        if (q.Type == QueueType.Virtual)
+                                        if (q.Type == QueueType.EbxDirect)
                                         {
                                             var device = DataBase.DeviceFactory.FindByOID(q.TargetDeviceID);
                                             if (device != null)
@@ -230,7 +230,7 @@ namespace quaravan.WebServer.Management.Ajax {
                         // links.
                         if (!queue2.IppPrint && !queue2.RawPrint && Config.AllowRedirectToDirectOrEbx)
                         {
-                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
+                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect, QueueType.EbxDirect)
                                 .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid))
                                 .ToList();
                             if (queues.Count > 0)
@@ -274,14 +274,14 @@ namespace quaravan.WebServer.Management.Ajax {
                         {
                             queue2.RawPrint = true;
                         }
-                        if (this.queue.Type == QueueType.Virtual && queue2.IppPrint == false)
+                        if (this.queue.Type == QueueType.IppDirect && queue2.IppPrint == false)
                         {
                             queue2.RawPrint = true;
                         }
 
                         if (queue2.IppPrint == false && queue2.RawPrint == false && Config.AllowRedirectToDirectOrEbx)
                         {
-                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
+                            var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect, QueueType.EbxDirect)
                                 .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(queue.Oid))
                                 .ToList();
                             if (queues.Count > 0)
@@ -391,7 +391,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             // turned off.
                             if (Config.AllowRedirectToDirectOrEbx && useSnmpAccounted)
                             {
-                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.Virtual, QueueType.Virtual)
+                                var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect, QueueType.EbxDirect)
                                     .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid)).ToList();
 
                                 if (queues.Count > 0)
@@ -402,7 +402,7 @@ namespace quaravan.WebServer.Management.Ajax {
                                     {
                                         q.DirectOrNull.RemoveFallbackQueue();
 
-                                        if (q.Type == QueueType.Virtual)
+                                        if (q.Type == QueueType.EbxDirect)
                                         {
                                             var device = DataBase.DeviceFactory.FindByOID(q.TargetDeviceID);
                                             if (device != null)

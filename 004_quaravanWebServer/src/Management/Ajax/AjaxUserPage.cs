@@ -142,7 +142,7 @@ namespace quaravan.WebServer.Management.Ajax
                         IDomain domainLogin = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
                         strLoginType = string.Format(strLoginType, (domainLogin == null ? "---" : domainLogin.Name));
                     }
-                    else if (user.Login.Type == LoginType.Domain)
+                    else if (user.Login.Type == LoginType.Ldap)
                     {
                         IDomain domainLogin = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
                         strLoginType = string.Format(strLoginType, (domainLogin == null ? "---" : domainLogin.Name));
