@@ -48,7 +48,8 @@ namespace WebServer.Tests
         /// <summary>
         /// The queue page's actions on direct and Ebx queues (issue 38): SNMP accounting switched on for all reaches a
         /// Direct queue, its formats not yet priced are offered, its monitor stays while the queue is a card reader's
-        /// target; an IppDirect queue shows its direct settings and its jobs, is kept while a card reader targets it and
+        /// target; an IppDirect queue shows its direct settings and its jobs, is offered to card readers and permissions (a
+        /// Direct one is no virtual queue for mobile release), is kept while a card reader targets it and
         /// loses its fallback to the Direct queue when that one's SNMP is switched off; behind the licence check (a trial
         /// installation, set by the test) a queue added for an Ebx device is an EbxDirect queue listed for that device.
         /// </summary>
@@ -74,6 +75,9 @@ namespace WebServer.Tests
             lobby.DirectOrNull.FallbackQueueID = counter.Oid;
             Assert.NotNull(Ajax(admin, Management, "QueueGetQueue", "monitor", moid, "queueOid", lobby.Oid.ToString())["direct"]);
             Assert.NotNull(Ajax(admin, Management, "QueueGetJobsForQueue", "oid", lobby.Oid.ToString())["jobs"]);
+            Assert.Contains("Lobby", Ajax(admin, Management, "NetcardGetNetcard", "oid", reader).ToString());
+            Assert.Contains("Lobby", Ajax(admin, Management, "PermissionGetDirectList").ToString());
+            Assert.DoesNotContain("Counter", Ajax(admin, Management, "MobilePrint_MobileReleaseGetAllVirtualQueues").ToString());
             Ajax(admin, Management, "NetcardChangeSetting", "oid", reader, "name", "targetqueue", "value", lobby.Oid.ToString());
             Assert.Contains("127.0.38.9", Ajax(admin, Management, "QueueDoRemoveQueue", "filterMonitor", moid, "filterPrinters", "true", "oids", lobby.Oid.ToString()).ToString());
             quaravan.Core.App.Config.AllowRedirectToDirectOrEbx = true;

@@ -148,9 +148,9 @@ namespace quaravan.WebServer.Management.Ajax
                 try {
                     JArray jVirtualQueues = new JArray();
                     List<IMonitor> monitors = DataBase.MonitorFactory.GetAll();
-                    // Only service and group queues are offered as virtual queues. Device queues
+                    // Only Virtual and IppVirtual queues are offered as virtual queues. Device queues
                     // are never in this list.
-                    IEnumerable<IQueue> virtualQueues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct,  QueueType.Virtual});
+                    IEnumerable<IQueue> virtualQueues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Virtual,  QueueType.IppVirtual});
                     foreach (IQueue queue in virtualQueues)
                     {
                         JObject jVirtualQueue = new JObject();

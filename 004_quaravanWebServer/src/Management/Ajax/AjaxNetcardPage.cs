@@ -59,10 +59,10 @@ namespace quaravan.WebServer.Management.Ajax
 				JArray directQueues = new JArray();
 
 				List<IMonitor> monitors = DataBase.MonitorFactory.GetAll();
-				// Normal and appointment queues come first and virtual queues are appended after
+				// Direct and IppDirect queues come first and EbxDirect queues are appended after
 				// them, so the list stays grouped by kind.
-				List<IQueue> queues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct, QueueType.Virtual });
-                queues.AddRange(DataBase.QueueFactory.GetAllForType(QueueType.Virtual));
+				List<IQueue> queues = DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct, QueueType.IppDirect });
+                queues.AddRange(DataBase.QueueFactory.GetAllForType(QueueType.EbxDirect));
 
 				foreach (IQueue queue in queues)
 				{

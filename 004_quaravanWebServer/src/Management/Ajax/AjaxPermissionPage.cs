@@ -609,7 +609,7 @@ namespace quaravan.WebServer.Management.Ajax
 		}
 
 		/// <summary>
-		/// Queues of type Queue or External that have no permission yet, offered for adding. When
+		/// Queues of type Direct or IppDirect that have no permission yet, offered for adding. When
 		/// there are none, the response carries a localized message under "none" instead of
 		/// "queues", and the page tells the two apart by key.
 		/// </summary>
@@ -623,7 +623,7 @@ namespace quaravan.WebServer.Management.Ajax
 				var monitors = DataBase.MonitorFactory.GetAll();
 				var list = new JArray();
 
-				foreach (var queue in DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct, QueueType.Direct }))
+				foreach (var queue in DataBase.QueueFactory.GetAllForTypes(new QueueType[] { QueueType.Direct, QueueType.IppDirect }))
 				{
 					if (usedOids.Contains(queue.Oid))
 						continue;
