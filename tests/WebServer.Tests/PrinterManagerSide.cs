@@ -7,19 +7,23 @@ namespace WebServer.Tests
 {
     /// <summary>
     /// A PrinterManager's listener as the queue page reaches it through its monitor record: answers the printers it
-    /// has and records which queues the DataManager hands it; every other request is refused.
+    /// has, its IPP port (whose /isalive answers ok) and records which queues the DataManager hands it; every other
+    /// request is refused.
     /// </summary>
     public sealed class PrinterManagerSide : DataManagerRequestHandlerBase
     {
         public readonly List<string> Printers = new List<string> { "Hall", "Office" };
         public readonly List<string> Stopped = new List<string>();
+        public readonly List<string> IppQueues = new List<string>();
+        private System.Net.HttpListener ipp;
+        private int ippPort;
 
         public override GetQueueListResponse OnGetQueueList(GetQueueListRequest request) => new GetQueueListResponse { QueueList = new List<string>(Printers) };
         public override ChangeMonitoringResponse OnChangeMonitoring(ChangeMonitoringRequest request) => throw new NotSupportedException();
         public override TestIppResponse OnTestIpp(TestIppRequest request) => throw new NotSupportedException();
         public override IppServerHealthStatusResponse OnIppServerHealthStatus(IppServerHealthStatusRequest request) => throw new NotSupportedException();
         public override StopMonitoringResponse OnStopMonitoring(StopMonitoringRequest request) { request.Queues.ForEach(q => Stopped.Add(q.Name)); return new StopMonitoringResponse(); }
-        public override UpdateIppQueuesResponse OnUpdateIppQueues(UpdateIppQueuesRequest request) => throw new NotSupportedException();
+        public override UpdateIppQueuesResponse OnUpdateIppQueues(UpdateIppQueuesRequest request) { request.Queues.ForEach(q => IppQueues.Add(q.Name + " " + q.Type)); return new UpdateIppQueuesResponse(); }
         public override ChangePortResponse OnChangePort(ChangePortRequest request) => throw new NotSupportedException();
         public override UpdateTimeZoneResponse OnUpdateTimeZone(UpdateTimeZoneRequest request) => throw new NotSupportedException();
         public override RestartPMResponse OnRestartPM(RestartPMRequest request) => throw new NotSupportedException();
@@ -33,7 +37,18 @@ namespace WebServer.Tests
         public override ResumeDirectJobResponse OnResumeDirectJob(ResumeDirectJobRequest request) => throw new NotSupportedException();
         public override MoveDirectJobToVirualQueueResponse OnMoveDirectJobToVirualQueue(MoveDirectJobToVirualQueueRequest request) => throw new NotSupportedException();
         public override CancelDirectJobResponse OnCancelDirectJob(CancelDirectJobRequest request) => throw new NotSupportedException();
-        public override GetParameterResponse OnGetParameter(GetParameterRequest request) => throw new NotSupportedException();
+        public override GetParameterResponse OnGetParameter(GetParameterRequest request)
+        {
+            if (ipp == null)
+            {
+                ippPort = WebServerFixture.FreePort();
+                ipp = new System.Net.HttpListener();
+                ipp.Prefixes.Add("http://127.0.0.1:" + ippPort + "/");
+                ipp.Start();
+                new System.Threading.Thread(() => { while (true) { var c = ipp.GetContext(); using (var w = new System.IO.StreamWriter(c.Response.OutputStream)) w.Write("ok"); } }) { IsBackground = true }.Start();
+            }
+            return new GetParameterResponse { Value = ippPort };
+        }
         public override SetParameterResponse OnSetParameter(SetParameterRequest request) => throw new NotSupportedException();
         public override GetAllParametersResponse OnGetAllParameters(GetAllParametersRequest request) => throw new NotSupportedException();
         public override SearchIppDevicesResponse OnSearchIppDevices(SearchIppDevicesRequest request) => throw new NotSupportedException();

@@ -51,7 +51,8 @@ namespace WebServer.Tests
         /// target; an IppDirect queue shows its direct settings and its jobs, is offered to card readers and permissions (a
         /// Direct one is no virtual queue for mobile release), is kept while a card reader targets it and
         /// loses its fallback to the Direct queue when that one's SNMP is switched off; behind the licence check (a trial
-        /// installation, set by the test) a queue added for an Ebx device is an EbxDirect queue listed for that device.
+        /// installation, set by the test) a queue added for an Ebx device is an EbxDirect queue listed for that device, and (Pro)
+        /// an IPP queue added as IppDirect forwards to its printer's IPP address and is handed to the PrinterManager.
         /// </summary>
         [Fact]
         public void TheQueuePagesActionsOnDirectAndEbxQueues()
@@ -89,6 +90,8 @@ namespace WebServer.Tests
             var installation = quaravan.Core.App.Installation.GetInstance();
             var mode = typeof(quaravan.Core.App.Installation).GetField("mode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             object was = mode.GetValue(installation);
+            var pro = typeof(quaravan.Core.App.Installation).GetField("pro", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object wasPro = pro.GetValue(installation);
             mode.SetValue(installation, quaravan.Core.App.Installation.Mode.Trial);
             try
             {
@@ -96,10 +99,15 @@ namespace WebServer.Tests
                 JToken listed = Ajax(admin, Management, "QueueDoAddEbxQueue", "oid", mfp.Oid.ToString(), "names", host + "\\Ebx1")["queues"].Single();
                 Assert.Equal("Ebx1", (string)listed["name"]);
                 Assert.Equal(QueueType.EbxDirect, DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse((string)listed["oid"])).Type);
+                pro.SetValue(installation, true);
+                string desk = (string)Ajax(admin, Management, "QueueDoAddIppQueue", "monitor", moid, "type", "IppDirect", "name", "Desk", "nameForReport", "Desk", "printerIpp", "ipp://127.0.38.7/ipp/print")["queue"];
+                Assert.Equal("ipp://127.0.38.7/ipp/print", DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(desk)).DirectOrNull.IppPrinterUrl);
+                Assert.Contains("Desk IppDirect", fixture.PrinterManager.IppQueues);
             }
             finally
             {
                 mode.SetValue(installation, was);
+                pro.SetValue(installation, wasPro);
             }
             Assert.Equal(moid, (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["monitor"]);
         }
