@@ -383,7 +383,7 @@ namespace quaravan.Core.App
 
         public static string BackupPath
         {
-            get { return GetDb("BackupPath", string.Empty); }
+            get { return GetDb("BackupPath", Application.MongoDbDefaultBackupDirectory); }
             set { SetDb("BackupPath", value ?? string.Empty); }
         }
 
@@ -2762,7 +2762,7 @@ namespace quaravan.Core.App
 
         public static string RecordsBackupPath
         {
-            get { return GetDb("RecordsBackupPath", string.Empty); }
+            get { return GetDb("RecordsBackupPath", Application.MongoDbDefaultRecordsBackupDirectory); }
             set { SetDb("RecordsBackupPath", value ?? string.Empty); }
         }
 
