@@ -1,8 +1,7 @@
 // Stand-in for Windows' regedit.exe, the two calls 001's BackupAndRestore makes, on Mono's registry:
 //   regedit /e <file> <key>     writes the key with its values and subkeys to <file> as a .reg file (UTF-16)
 //   regedit /s <file> [<key>]   imports a .reg file silently (the key argument is ignored, as regedit does)
-// Values: strings, dword, hex(b) qword, hex binary, hex(7) multi-string, hex(2) expandable string; "=-" and
-// "[-key]" delete. Mono finds the program on PATH or in the current folder (regedit.exe is started by name).
+// Values: strings and dwords, the kinds the product writes. Mono finds the program on PATH or in the current folder (regedit.exe is started by name).
 using System;
 using System.IO;
 using System.Linq;
@@ -63,17 +62,8 @@ namespace Regedit
             text.Append("\r\n[" + key.Name + "]\r\n");
             foreach (string name in key.GetValueNames())
             {
-                object value = key.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
-                string data;
-                switch (key.GetValueKind(name))
-                {
-                    case RegistryValueKind.DWord: data = "dword:" + ((int)value).ToString("x8"); break;
-                    case RegistryValueKind.QWord: data = "hex(b):" + Hex(BitConverter.GetBytes((long)value)); break;
-                    case RegistryValueKind.Binary: data = "hex:" + Hex((byte[])value); break;
-                    case RegistryValueKind.MultiString: data = "hex(7):" + Hex(Encoding.Unicode.GetBytes(string.Concat(((string[])value).Select(s => s + "\0")) + "\0")); break;
-                    case RegistryValueKind.ExpandString: data = "hex(2):" + Hex(Encoding.Unicode.GetBytes(value + "\0")); break;
-                    default: data = Quote(value.ToString()); break;
-                }
+                object value = key.GetValue(name);
+                string data = key.GetValueKind(name) == RegistryValueKind.DWord ? "dword:" + ((int)value).ToString("x8") : Quote(value.ToString());
                 text.Append((name.Length == 0 ? "@" : Quote(name)) + "=" + data + "\r\n");
             }
             foreach (string name in key.GetSubKeyNames())
@@ -88,13 +78,7 @@ namespace Regedit
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith(";")) continue;
-                if (line.StartsWith("[-"))
-                {
-                    RegistryKey root = Root(line.Substring(2, line.Length - 3), out string path);
-                    root.DeleteSubKeyTree(path, false);
-                    key = null;
-                }
-                else if (line.StartsWith("["))
+                if (line.StartsWith("["))
                 {
                     key?.Close();
                     key = Open(line.Substring(1, line.Length - 2), true);
@@ -104,25 +88,12 @@ namespace Regedit
                     int at = 0;
                     string name = line.StartsWith("@") ? "" : Unquote(line, ref at);
                     string data = line.Substring(line.IndexOf('=', name.Length == 0 ? 0 : at) + 1);
-                    if (data == "-") key.DeleteValue(name, false);
-                    else if (data.StartsWith("\"")) { at = 0; key.SetValue(name, Unquote(data, ref at), RegistryValueKind.String); }
+                    if (data.StartsWith("\"")) { at = 0; key.SetValue(name, Unquote(data, ref at), RegistryValueKind.String); }
                     else if (data.StartsWith("dword:")) key.SetValue(name, unchecked((int)Convert.ToUInt32(data.Substring(6), 16)), RegistryValueKind.DWord);
-                    else if (data.StartsWith("hex(b):")) key.SetValue(name, BitConverter.ToInt64(Bytes(data), 0), RegistryValueKind.QWord);
-                    else if (data.StartsWith("hex(7):")) key.SetValue(name, Encoding.Unicode.GetString(Bytes(data)).TrimEnd('\0').Split('\0').Where(s => s.Length > 0).ToArray(), RegistryValueKind.MultiString);
-                    else if (data.StartsWith("hex(2):")) key.SetValue(name, Encoding.Unicode.GetString(Bytes(data)).TrimEnd('\0'), RegistryValueKind.ExpandString);
-                    else if (data.StartsWith("hex:")) key.SetValue(name, Bytes(data), RegistryValueKind.Binary);
                     else throw new InvalidDataException("Unknown value " + line);
                 }
             }
             key?.Close();
-        }
-
-        private static string Hex(byte[] bytes) => string.Join(",", bytes.Select(b => b.ToString("x2")));
-
-        private static byte[] Bytes(string data)
-        {
-            string list = data.Substring(data.IndexOf(':') + 1);
-            return list.Length == 0 ? new byte[0] : list.Split(',').Select(h => Convert.ToByte(h.Trim(), 16)).ToArray();
         }
 
         private static string Quote(string s) => "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";

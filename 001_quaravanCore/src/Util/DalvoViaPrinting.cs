@@ -84,7 +84,7 @@ namespace quaravan.Core.Util
                 string connectionAddress = entry.Key;
                 List<IJob> printJobs = entry.Value;
 
-                // For Direct and Exchange targets, each batch goes to the owning print manager. A
+                // For Direct and IppDirect targets, each batch goes to the owning print manager. An
                 // EbxDirect target with a device releases locally on that device. Any other case
                 // releases nothing.
                 if (issuedQueue.Type == QueueType.Direct || issuedQueue.Type == QueueType.IppDirect)

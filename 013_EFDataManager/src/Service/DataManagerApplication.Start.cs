@@ -97,7 +97,7 @@ namespace EF.DataManager.Service
 			if (Config.StartLexmarkService) try { StartLexmarkService(); } catch (Exception ex) { Logger.System().Error(ex); }
 			if (Config.StartTrapReceiver) try { StartTrapServer(); } catch (Exception ex) { Logger.System().Error(ex); }
 			if (Config.StartCardServer) try { StartCardServer(); } catch (Exception ex) { Logger.System().Error(ex); }
-			if (ClientTools.IsClientServiceEnabled()) try { StartClientServer(); } catch (Exception ex) { Logger.System().Error(ex); }
+			if (Config.StartClientServer && ClientTools.IsClientServiceEnabled()) try { StartClientServer(); } catch (Exception ex) { Logger.System().Error(ex); }
 			if (GatewayTools.IsGatewayEnabled()) try { StartGatewayServer(); } catch (Exception ex) { Logger.System().Error(ex); }
 			try { StartHpService(); } catch (Exception ex) { Logger.System().Error(ex); }
 			// The terminal servers belonging to the running product, as Stop() stops them.
