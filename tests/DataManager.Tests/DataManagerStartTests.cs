@@ -62,6 +62,12 @@ namespace DataManager.Tests
             return process;
         }
 
+        /// <summary>What the program wrote so far (its output threads append under the same lock).</summary>
+        private static string Text(StringBuilder output)
+        {
+            lock (output) return output.ToString();
+        }
+
         private static void Kill(Process process)
         {
             try
@@ -167,7 +173,7 @@ namespace DataManager.Tests
             string page = null;
             WaitFor(() =>
             {
-                Assert.False(dataManager.HasExited, "DataManager exited with " + (dataManager.HasExited ? dataManager.ExitCode : 0) + ":\n" + output);
+                Assert.False(dataManager.HasExited, "DataManager exited with " + (dataManager.HasExited ? dataManager.ExitCode : 0) + ":\n" + Text(output));
                 using (var web = new WebClient())
                 {
                     page = web.DownloadString("http://127.0.0.1:" + httpPort + "/");
@@ -221,7 +227,7 @@ namespace DataManager.Tests
 
                 // the service manager's stop
                 Process.Start("kill", "-TERM " + service.Id).WaitForExit(10000);
-                Assert.True(service.WaitForExit(30000), "the service did not end after the stop:\n" + output);
+                Assert.True(service.WaitForExit(30000), "the service did not end after the stop:\n" + Text(output));
                 Assert.False(Listens(db.Http) || Listens(db.PrinterManagerLink) || Listens(db.Popup) || Listens(db.Card));
             }
             finally

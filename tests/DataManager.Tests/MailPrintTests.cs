@@ -81,7 +81,7 @@ namespace DataManager.Tests
                 typeof(Installation).GetField("mode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(installation, Installation.Mode.Trial);
                 typeof(Installation).GetField("pro", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(installation, true);
 
-                WaitFor(() => DB.JobFactory.GetAllForQueue(imapQueue).Count == 2 && DB.JobFactory.GetAllForQueue(pop3Queue).Count == 3
+                WaitFor(() => DB.JobFactory.GetAllForQueue(imapQueue).Count(j => j.Pages > 0) == 2 && DB.JobFactory.GetAllForQueue(pop3Queue).Count(j => j.Pages > 0) == 3
                     && Count(imapPort, "imapbox") == 0 && Count(imapPort, "popbox") == 0, 90, "the mails to become jobs and leave the mailboxes");
                 Assert.Equal(new[] { "mail-" + run + ":1", "mail-" + run + ":2" }, Jobs(imapQueue));
                 Assert.Null(DB.UserFactory.FindByMailAddress("stranger-imapbox" + run + "@mail.test"));
