@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using Microsoft.Win32;
 
 namespace PrinterManager.Tests
 {
@@ -19,8 +18,7 @@ namespace PrinterManager.Tests
             Dir = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
             Environment.SetEnvironmentVariable("QUARAVAN_SPOOL_DIR", Dir);
-            string software = @"HKEY_LOCAL_MACHINE\SOFTWARE" + (IntPtr.Size == 8 ? @"\Wow6432Node" : "");
-            Registry.SetValue(software + @"\bririTo\DataManager\Config", "CryptDataPrinterManagerCommunication", 0, RegistryValueKind.DWord);
+            quaravan.PmBridge.Misc.Config.CryptDataPrinterManagerCommunication = false;
         }
 
         public static void Init() { }
