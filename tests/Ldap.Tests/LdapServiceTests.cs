@@ -57,7 +57,6 @@ namespace Ldap.Tests
         {
             TestConfigFactory.Register();
             Config.LdapPortNoSsl = port;
-            Config.LdapAdminName = "cn=admin";
             Config.LdapAdminPass = "adminpw";
             Config.WrongAuthMaxTries = 2;
             Config.WrongAuthMaxTime = 5;

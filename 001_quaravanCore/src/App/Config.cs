@@ -2222,7 +2222,7 @@ namespace quaravan.Core.App
 
         public static string LdapAdminName
         {
-            get { return GetDb("LdapAdminName", string.Empty); }
+            get { return GetDb("LdapAdminName", "cn=admin"); }
             set { SetDb("LdapAdminName", value ?? string.Empty); }
         }
 
