@@ -77,14 +77,15 @@ namespace PrinterManager.Tests
             dm.Virtual = AddQueue(QueueType.Virtual);
         }
 
-        /// <summary>What the console's QueueDoAddQueue does for one name (a Direct queue prints raw to its printer's address).</summary>
-        IQueue AddQueue(QueueType type)
+        /// <summary>What the console's QueueDoAddQueue does for one name (a Direct queue prints raw to its printer's address, else through the spooler queue's port).</summary>
+        IQueue AddQueue(QueueType type, string port = "file:///tmp", bool rawPrint = true)
         {
             string name = type + "-" + Guid.NewGuid().ToString("N").Substring(0, 6);
-            FolderSpooler.AddQueue(name, "file:///tmp");
+            FolderSpooler.AddQueue(name, port);
             IQueue queue = DB.QueueFactory.Create(dm.Monitor, name, type);
             queue.DirectOrNull.AddFormat(PaperFormat.Unknown, 0, 0, 0, 0);
             queue.DirectOrNull.IpAddress = "127.0.27.6";
+            queue.DirectOrNull.RawPrint = rawPrint;
             new PrinterManagerConnector(dm.Monitor.IpAddress, dm.Monitor.Port).ChangeMonitoring(new List<IQueue> { queue });
             return queue;
         }
@@ -181,6 +182,45 @@ namespace PrinterManager.Tests
             WaitGone(dm.Virtual, unknown);
             Assert.Null(DB.UserFactory.FindByName("mallory", true));
             Assert.Empty(DB.JobFactory.GetAllForQueue(dm.Virtual));
+        }
+
+        static string Log()
+        {
+            using (var log = new FileStream(quaravan.ToolBox.Logger.Log.CurrentLogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                return new StreamReader(log).ReadToEnd();
+        }
+
+        /// <summary>
+        /// Issue 43: a held job released to a Direct queue that does not print raw is handed to PrintJobMove.exe, which the
+        /// PrinterManager starts by name (README: out/bin on PATH); a queue the spooler does not know gets nothing.
+        /// </summary>
+        [Fact]
+        public void AJobMovedToADirectQueueWithoutRawPrintIsAddedAsTheMovedJobPrintedToItsPortAndBookedAnUnknownQueueGetsNothing()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "out", "bin", "PrintJobMove.exe")))
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(root, "out", "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            IUser dave = DB.UserFactory.Create("dave", UserCreatorType.INTERNAL);
+            dave.IsActivated = true;
+            IQueue direct = AddQueue(QueueType.Direct, "socket://127.0.27.6:9100", false);
+            IQueue unknown = DB.QueueFactory.Create(dm.Monitor, "gone-" + Guid.NewGuid().ToString("N").Substring(0, 6), QueueType.Direct);
+            unknown.DirectOrNull.RawPrint = false;
+            byte[] ps = Encoding.ASCII.GetBytes("\x1b%-12345X@PJL JOB NAME=\"moved\"\r\n@PJL ENTER LANGUAGE=POSTSCRIPT\r\n%!PS-Adobe-3.0\n%%Pages: 1\nshowpage\n\x1b%-12345X");
+            WaitGone(dm.Virtual, Submit(dm.Virtual, "dave", ps, 1));
+            IJob held = Assert.Single(DB.JobFactory.FindAllForUser(dave, 0, 10));
+            var connector = new PrinterManagerConnector(dm.Monitor.IpAddress, dm.Monitor.Port);
+
+            Assert.True(connector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { held }, unknown));
+            Assert.Contains("Spool file copy process failed. - An exception occurred while creating the PrintQueue object. Printer name: '" + unknown.Name + "'", Log());
+            Assert.Single(DB.JobFactory.FindAllForUser(dave, 0, 10));
+
+            Assert.True(connector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { held }, direct));
+            Assert.Contains("%!PS-Adobe-3.0\n%%Pages: 1\nshowpage", Printed());
+            Assert.Contains("job.Name=" + held.DocumentName + "_#JOBID#_" + held.JobId + " Queue: " + direct.Name, Log());
+            IRecord record = Assert.Single(DB.RecordFactory.FindForUser(dave, 0, 10, false));
+            Assert.Equal(held.DocumentName, record.DocumentName);
+            Assert.Empty(DB.JobFactory.FindAllForUser(dave, 0, 10));
         }
     }
 }
