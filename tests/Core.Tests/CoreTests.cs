@@ -125,6 +125,19 @@ namespace Core.Tests
                     Assert.NotEqual(english, text);
             }
 
+            // The eco and the balance report label their rows and columns with "report.table.header." and
+            // the lowercased name of each EcoReportField and BalanceReportField they use (the ReportField
+            // columns are checked above): none is left as a raw key, and the check below holds every
+            // table to the same keys.
+            SchedulerTests.Register(("userFactory", new Fake<IUserFactory>().On("GetAllOids", a => new List<OID>()).Object));
+            quaravan.Core.Report.ReportBase.ReportSubDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
+            IReport eco = new Fake<IReport>().Set("Category", ReportCategory.Eco).Set("GroupByFirst", ReportField.Unused).Object;
+            IReport balance = new Fake<IReport>().Set("Category", ReportCategory.Balance).Object;
+            foreach (var file in new[] {
+                new quaravan.Core.Report.CsvReport(eco, new List<IRecord>(), ReportField.Unused, false).CreateFile("Eco", "", new List<ReportField>(), true),
+                new quaravan.Core.Report.CsvReport(balance, new List<IUser>(), ReportField.Unused, false).CreateFile("Balance", "", new List<ReportField>(), true) })
+                Assert.DoesNotContain("report.table.header.", System.IO.File.ReadAllText(file.FullName));
+
             // The language check writes every key one table lacks into a file of the target folder.
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-languages-" + Guid.NewGuid().ToString("N"));
             Text.CheckLanguages(dir);
