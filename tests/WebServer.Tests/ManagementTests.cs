@@ -238,6 +238,52 @@ namespace WebServer.Tests
             Assert.DoesNotContain("Lobby", Ajax(admin, Management, "MobilePrint_MobileReleaseGetAll").ToString());
         }
 
+        /// <summary>
+        /// A mail print account's connection test against a POP3 mailbox (Debian's dovecot) holding one mail: behind the
+        /// licence check (Pro, set by the test; Demo refuses new accounts) the answer tells the count after one full
+        /// stop (issue 44).
+        /// </summary>
+        [Fact]
+        public void AMailPrintAccountsConnectionTestCountsTheMailboxsMessages()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "webserver-mail-" + System.Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "mail", "popbox", "new"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "mail", "popbox", "new", "1.mail"), "From: anna@mail.test\r\nSubject: plan\r\n\r\nplease print\r\n");
+            System.Diagnostics.Process.Start("chmod", "-R 1777 \"" + System.IO.Path.Combine(dir, "mail") + "\"").WaitForExit();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "users"), "popbox:{PLAIN}pw-pop\n");
+            int port = FreePort();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "dovecot.conf"), string.Join("\n",
+                "base_dir = " + dir + "/run", "state_dir = " + dir + "/state", "log_path = " + dir + "/dovecot.log",
+                "protocols = pop3", "listen = 127.0.0.1", "ssl = no", "disable_plaintext_auth = no",
+                "mail_location = maildir:" + dir + "/mail/%u", "pop3_uidl_format = %08Xu%08Xv",
+                "passdb {", "driver = passwd-file", "args = scheme=PLAIN " + dir + "/users", "}",
+                "userdb {", "driver = static", "args = uid=nobody gid=nogroup home=" + dir + "/mail/%u", "}",
+                "service pop3-login {", "chroot =", "inet_listener pop3 {", "port = " + port, "}", "inet_listener pop3s {", "port = 0", "}", "}",
+                "service anvil {", "chroot =", "}", ""));
+            var dovecot = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dovecot", "-F -c \"" + System.IO.Path.Combine(dir, "dovecot.conf") + "\"") { UseShellExecute = false });
+            var installation = quaravan.Core.App.Installation.GetInstance();
+            var pro = typeof(quaravan.Core.App.Installation).GetField("pro", BindingFlags.NonPublic | BindingFlags.Instance);
+            pro.SetValue(installation, true);
+            try
+            {
+                WaitForPort(port);
+                var admin = Admin();
+                string oid = (string)Ajax(admin, Management, "MobilePrint_MailPrintCreateOne", "name", "Print inbox", "protocol", "POP3")["oid"];
+                foreach (var (name, value) in new[] { ("pop3.hostname", "127.0.0.1"), ("pop3.port", port.ToString()), ("pop3.username", "popbox"), ("pop3.password", B64("pw-pop")) })
+                    Ajax(admin, Management, "MobilePrint_MailPrintDoChange", "oid", oid, "name", name, "value", value);
+
+                Assert.Equal("The connection test succeeded. Count of messages: 1", (string)Ajax(admin, Management, "MobilePrint_MailPrintTestConnection", "oid", oid)["msg_text"]);
+                Ajax(admin, Management, "MobilePrint_MailPrintRemoveOne", "oid", oid);
+            }
+            finally
+            {
+                pro.SetValue(installation, false);
+                dovecot.Kill();
+                dovecot.WaitForExit(10000);
+                try { System.IO.Directory.Delete(dir, true); } catch (System.Exception) { }
+            }
+        }
+
         /// <summary>The browser extension's endpoint: closed until switched on, then it answers a known user's print identity.</summary>
         [Fact]
         public void TheBrowserExtensionEndpointAnswersAKnownUserOnceSwitchedOn()

@@ -7,14 +7,15 @@ namespace WebServer.Tests
 {
     /// <summary>
     /// A PrinterManager's listener as the queue page reaches it through its monitor record: answers the printers it
-    /// has, its IPP port (whose /isalive answers ok) and records which queues the DataManager hands it; every other
-    /// request is refused.
+    /// has, its IPP port (whose /isalive answers ok) and records which queues and released jobs the DataManager hands
+    /// it; every other request is refused.
     /// </summary>
     public sealed class PrinterManagerSide : DataManagerRequestHandlerBase
     {
         public readonly List<string> Printers = new List<string> { "Hall", "Office" };
         public readonly List<string> Stopped = new List<string>();
         public readonly List<string> IppQueues = new List<string>();
+        public readonly List<string> Released = new List<string>();
         private System.Net.HttpListener ipp;
         private int ippPort;
 
@@ -29,7 +30,7 @@ namespace WebServer.Tests
         public override RestartPMResponse OnRestartPM(RestartPMRequest request) => throw new NotSupportedException();
         public override ChangeIppSettingResponse OnChangeIppSetting(ChangeIppSettingRequest request) => throw new NotSupportedException();
         public override SetDataManagerAddressResponse OnSetDataManagerAddress(SetDataManagerAddressRequest request) => throw new NotSupportedException();
-        public override ReleaseJobsResponse OnReleaseJobs(ReleaseJobsRequest request) => throw new NotSupportedException();
+        public override ReleaseJobsResponse OnReleaseJobs(ReleaseJobsRequest request) { request.Jobs.ForEach(j => Released.Add(j.NewJobName + " " + j.DeviceIP)); return new ReleaseJobsResponse { Result = true }; }
         public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request) => throw new NotSupportedException();
         public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) => throw new NotSupportedException();
         public override CopyJobsToDirectQueueResponse OnCopyJobsToDirectQueue(CopyJobsToDirectQueueRequest request) => throw new NotSupportedException();

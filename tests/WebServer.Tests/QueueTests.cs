@@ -111,5 +111,47 @@ namespace WebServer.Tests
             }
             Assert.Equal(moid, (string)Ajax(admin, Management, "QueueDoRemoveMonitor", "oid", moid)["monitor"]);
         }
+
+        /// <summary>
+        /// Held jobs released from the queue page to an Ebx device (issue 44): the answer counts the jobs released to
+        /// the device; a job whose owner is no longer known stays held and is not counted. In demo mode the device
+        /// releases nothing (0 of 3); behind the licence check (a trial installation, set by the test) the
+        /// PrinterManager is handed the two jobs of known owners (2 of 3).
+        /// </summary>
+        [Fact]
+        public void HeldJobsReleasedToAnEbxDeviceAreCountedInTheAnswer()
+        {
+            WaitForPort(fixture.PrinterManagerPort);
+            IQueue held = DataBase.QueueFactory.Create(DataBase.MonitorFactory.Create("release-host", "127.0.0.1", fixture.PrinterManagerPort), "Held", QueueType.Virtual);
+            IDevice mfp = DataBase.DeviceFactory.Create("127.0.44.8", DeviceType.Ebx);
+            var jobs = new[] { "nina", "omar", "gone" }.Select(name =>
+            {
+                IUser owner = DataBase.UserFactory.Create(name, UserCreatorType.INTERNAL);
+                IJob job = DataBase.JobFactory.Create(owner, held, new PrintJobInfo { DocumentName = name + ".pdf", JobOwner = name, Pages = 2, PagesBw = 2 }, CreatorType.WIN_SPOOLER);
+                return job.Oid;
+            }).ToList();
+            DataBase.UserFactory.FindByName("gone", true).Name = "renamed";
+            var admin = Admin();
+            string elements = string.Join(",", jobs.Select(j => j.ToString()));
+
+            Assert.Equal("0 of 3 jobs were released to the device.", (string)Ajax(admin, Management, "QueueDoBatchPrintEb", "target", mfp.Oid.ToString(), "elements", elements)["message"]);
+            Assert.Empty(fixture.PrinterManager.Released);
+
+            var installation = quaravan.Core.App.Installation.GetInstance();
+            var mode = typeof(quaravan.Core.App.Installation).GetField("mode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object was = mode.GetValue(installation);
+            mode.SetValue(installation, quaravan.Core.App.Installation.Mode.Trial);
+            try
+            {
+                Assert.Equal("2 of 3 jobs were released to the device.", (string)Ajax(admin, Management, "QueueDoBatchPrintEb", "target", mfp.Oid.ToString(), "elements", elements)["message"]);
+            }
+            finally
+            {
+                mode.SetValue(installation, was);
+            }
+            Assert.Equal(new[] { "nina.pdf", "omar.pdf" }, fixture.PrinterManager.Released.Select(r => r.Split('_')[0]).OrderBy(n => n));
+            Assert.All(fixture.PrinterManager.Released, r => Assert.EndsWith(" 127.0.44.8", r));
+            Assert.Null(DataBase.JobFactory.FindByOID(jobs[2]).PrintOrNull);
+        }
     }
 }

@@ -32,6 +32,8 @@ namespace WebServer.Tests
 
         public WebServerFixture()
         {
+            // The bridge to the PrinterManager unencrypted, as the README's first start sets it.
+            quaravan.PmBridge.Misc.Config.CryptDataPrinterManagerCommunication = false;
             PrinterManager.Start(PrinterManagerPort);
             Directory.CreateDirectory(dbPath);
             int dbPort = FreePort();

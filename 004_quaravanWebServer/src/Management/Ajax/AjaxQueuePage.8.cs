@@ -133,12 +133,18 @@ namespace quaravan.WebServer.Management.Ajax
 										new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);
 									}
 									new Printing(device, user).ReleaseJobs(keyValuePair.Value);
+									// Printing releases nothing to a device that is neither
+									// licensed nor in trial (Demo), so those jobs are not counted.
+									if (device.IsLicensedOrTrial())
+									{
+										num += keyValuePair.Value.Count;
+									}
 								}
 							}
 						}
 						JObject jobject = new JObject();
-						// The message depends on the number of requested ids, not on how many jobs
-						// were actually released.
+						// The message tells how many of the requested jobs were released; the
+						// single-job text is chosen by the number of requested ids.
 						bool flag6 = list.Count == 1;
 						if (flag6)
 						{
