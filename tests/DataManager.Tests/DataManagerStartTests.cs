@@ -242,13 +242,15 @@ namespace DataManager.Tests
         public void BundledDatabase_StartedByTheDataManagerOnItsPortAndFolder()
         {
             db.ShutDown();
-            File.WriteAllText(db.StartConfig, "StartMongoDB=1" + Environment.NewLine + "MongoDbPort=" + db.Port + Environment.NewLine);
+            // the port named by -dbport alone (the start file holds none: the default is another)
+            File.WriteAllText(db.StartConfig, "StartMongoDB=1" + Environment.NewLine);
             var output = new StringBuilder();
-            Process dataManager = Run(Path.Combine(db.Bin, "DataManager.exe"), "-noservice", output);
+            Process dataManager = Run(Path.Combine(db.Bin, "DataManager.exe"), "-noservice -dbport=" + db.Port, output);
             try
             {
                 Assert.Contains("<html", WaitForConsole(dataManager, output, db.Http), StringComparison.OrdinalIgnoreCase);
                 Assert.True(Listens(db.Port));
+                Assert.Contains("MongoDbPort=" + db.Port, File.ReadAllText(db.StartConfig));
                 // the database the fixture wrote before: the ports the console runs on
                 Assert.Equal(db.Http, Config.HttpPort);
             }

@@ -1236,11 +1236,12 @@ namespace quaravan.Core.App
             set { SetDb("CloudIppPrintPreviewAddress", value ?? string.Empty); }
         }
 
-        public static bool CloudMode
-        {
-            get { return GetDb("CloudMode", 0) == 1; }
-            set { SetDb("CloudMode", value ? 1 : 0); }
-        }
+        /// <summary>
+        /// Held in memory (off unless set), as the PrinterManager's: the start-config path depends on it, so
+        /// neither the start file nor the database (whose errors are logged, and logging reads the start file)
+        /// can hold it without the one read calling itself.
+        /// </summary>
+        public static bool CloudMode { get; set; }
 
         public static string CloudReportGeneratorAddress
         {
