@@ -133,10 +133,12 @@ namespace Core.Tests
             quaravan.Core.Report.ReportBase.ReportSubDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-reports-" + Guid.NewGuid().ToString("N"));
             IReport eco = new Fake<IReport>().Set("Category", ReportCategory.Eco).Set("GroupByFirst", ReportField.Unused).Object;
             IReport balance = new Fake<IReport>().Set("Category", ReportCategory.Balance).Object;
-            foreach (var file in new[] {
-                new quaravan.Core.Report.CsvReport(eco, new List<IRecord>(), ReportField.Unused, false).CreateFile("Eco", "", new List<ReportField>(), true),
+            var ecoFile = new quaravan.Core.Report.CsvReport(eco, new List<IRecord>(), ReportField.Unused, false).CreateFile("Eco", "", new List<ReportField>(), true);
+            foreach (var file in new[] { ecoFile,
                 new quaravan.Core.Report.CsvReport(balance, new List<IUser>(), ReportField.Unused, false).CreateFile("Balance", "", new List<ReportField>(), true) })
                 Assert.DoesNotContain("report.table.header.", System.IO.File.ReadAllText(file.FullName));
+            // the eco report has a row per field (on one line the PDF showed only a heading)
+            Assert.True(System.IO.File.ReadAllLines(ecoFile.FullName).Length > 1);
 
             // The language check writes every key one table lacks into a file of the target folder.
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-languages-" + Guid.NewGuid().ToString("N"));

@@ -327,15 +327,13 @@ namespace quaravan.Core.Report
 
             var result = new StringBuilder();
 
-            // Each field writes its localized label cell followed by one output per group, so each
-            // field's cells run together on one line and only one line break comes at the end.
+            // Each field writes a line: its localized label cell followed by one output per group.
             foreach (var field in reportFields)
             {
                 result.AppendFormat(FORMAT, Text.GetText("report.table.header." + field.ToString().ToLower(), language));
                 GroupAndAppend((recs, _) => CreateEcoSummaryRow(recs, field), (row) => result.Append(row));
+                result.AppendLine();
             }
-
-            result.AppendLine();
 
             return result.ToString();
         }
