@@ -56,6 +56,7 @@ namespace Ldap.Tests
         public LdapServiceTests()
         {
             TestConfigFactory.Register();
+            Config.CloudMode = false;
             Config.LdapPortNoSsl = port;
             Config.LdapAdminPass = "adminpw";
             Config.WrongAuthMaxTries = 2;
