@@ -712,14 +712,11 @@ namespace quaravan.WebServer.Management.Ajax
                     case "expert":
                         var servers = new JArray();
                         var list = MonitorFactory.GetAll();
-                        // At least one monitor is required. The first monitor is listed twice:
-                        // once as the DataManager with the fixed oid "dm" and once as a
-                        // PrinterManager with its own oid. The remaining monitors follow in list
-                        // order.
-                        servers.Add(new JObject() { { "name", "DataManager " + list[0].HostName + " (" + list[0].IpAddress + ") " }, { "oid", "dm" } });
-                        servers.Add(new JObject() { { "name", "PrinterManager " + list[0].HostName + " (" + list[0].IpAddress + ") " }, { "oid", list[0].Oid.ToString() } });
-                        // Skip(1) avoids listing the first monitor a third time.
-                        foreach (IMonitor m in list.Skip(1))
+                        // The DataManager comes first with the fixed oid "dm", named after the first
+                        // (local) monitor, or this host while no PrinterManager has asked yet (a new
+                        // installation has no monitor). Then every monitor as a PrinterManager.
+                        servers.Add(new JObject() { { "name", "DataManager " + (list.Count > 0 ? list[0].HostName + " (" + list[0].IpAddress + ") " : System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).HostName + " (" + MonitorFactory.LocalHostIp + ") ") }, { "oid", "dm" } });
+                        foreach (IMonitor m in list)
                         {
                             servers.Add(new JObject() { { "name", "PrinterManager " + m.HostName + " (" + m.IpAddress + ") " }, { "oid", m.Oid.ToString() } });
                         }
