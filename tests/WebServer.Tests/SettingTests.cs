@@ -47,9 +47,11 @@ namespace WebServer.Tests
         public void EveryValueATabShowsIsTakenBackUnchangedUnderTheNameItShows()
         {
             var admin = Admin();
-            // A new installation has no monitor until its PrinterManager asks: the expert tab answers all the same.
+            // A new installation has no monitor until its PrinterManager asks: the expert and chrome tabs answer all the same.
             JObject expert = Ajax(admin, Management, "SettingGetAll", "oid", "expert");
             Assert.Equal("dm", (string)expert.SelectToken("expert_servers[0].oid") ?? (string)expert["msg_text"]);
+            JObject chrome = Ajax(admin, Management, "SettingGetAll", "oid", "chrome");
+            Assert.Equal("", (string)chrome["msg_text"] ?? "");
             // The expert and chrome tabs list this host's monitor.
             var monitor = quaravan.Core.DB.DataBase.MonitorFactory.Create(System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).HostName, "127.0.0.1", fixture.PrinterManagerPort);
             var refused = new List<string>();

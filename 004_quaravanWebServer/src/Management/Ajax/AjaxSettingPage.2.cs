@@ -343,10 +343,10 @@ namespace quaravan.WebServer.Management.Ajax
 
                     #region chrome
                     case "chrome":
-                        // The query is deferred. It runs when the JArray below enumerates it,
-                        // which is still inside the try. A monitor lookup that returns null for
-                        // the local IP throws there and fails the tab.
-                        var ippQueues = from queue in QueueFactory.GetAllIppQueuesForMonitor(MonitorFactory.FindByIP(MonitorFactory.LocalHostIp).Oid)
+                        // The IPP queues of this host's monitor; none while no PrinterManager has
+                        // asked yet (a new installation has no monitor).
+                        var localMonitor = MonitorFactory.FindByIP(MonitorFactory.LocalHostIp);
+                        var ippQueues = from queue in (localMonitor == null ? new List<IQueue>() : QueueFactory.GetAllIppQueuesForMonitor(localMonitor.Oid))
                                         where queue.IsShownInChrome
                                         select new JObject() { { "oid", queue.Oid.ToString() }, { "name", queue.Name } };
                         var multiUsersAccounts = new List<JObject>();
