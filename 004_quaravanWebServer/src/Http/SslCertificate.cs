@@ -75,8 +75,9 @@ namespace quaravan.WebServer.Http
         if (Config.WebSslCertificate == null)
         {
           Logger.System().Info("Generating new WebServer certificate...");
-          certificate = SslCertificateBuilder.Build(Config.IpAddress, "", Config.IpAddressExternal == "" ? (string) null : Config.IpAddressExternal);
-          Config.WebSslCertificate = certificate.Export(X509ContentType.Pfx, "");
+          // The builder's own PFX is kept: Mono's Export pads the key's integers to full length (non-DER),
+          // and Mono reloads such a PFX without its private key (no TLS handshake).
+          Config.WebSslCertificate = SslCertificateBuilder.Build(Config.IpAddress, "", Config.IpAddressExternal == "" ? (string) null : Config.IpAddressExternal);
         }
         certificate = new X509Certificate2(Config.WebSslCertificate, "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
       }
@@ -226,7 +227,7 @@ namespace quaravan.WebServer.Http
         private readonly Org.BouncyCastle.Security.SecureRandom random;
         private readonly Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair subjectKeyPair;
 
-        internal static X509Certificate2 Build(string subject, string password, string externalName = null)
+        internal static byte[] Build(string subject, string password, string externalName = null)
         {
             return new SslCertificateBuilder().CreateCertificate(subject, password, externalName);
         }
@@ -242,7 +243,7 @@ namespace quaravan.WebServer.Http
             subjectKeyPair = keyPairGenerator.GenerateKeyPair();
         }
 
-        private X509Certificate2 CreateCertificate(string commonName, string password, string externalName = null)
+        private byte[] CreateCertificate(string commonName, string password, string externalName = null)
         {
             var certGenerator = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
             Org.BouncyCastle.Math.BigInteger serialNumber = Org.BouncyCastle.Utilities.BigIntegers.CreateRandomInRange(Org.BouncyCastle.Math.BigInteger.One, Org.BouncyCastle.Math.BigInteger.ValueOf(Int64.MaxValue), random);
@@ -269,9 +270,9 @@ namespace quaravan.WebServer.Http
             certGenerator.SetPublicKey(subjectKeyPair.Public);
             certGenerator.AddExtension(Org.BouncyCastle.Asn1.X509.X509Extensions.BasicConstraints.Id, false, new Org.BouncyCastle.Asn1.X509.BasicConstraints(false));
             var certificate = certGenerator.Generate(subjectKeyPair.Private, random);
-            return ConvertToX509Certificate2(certificate, password);
+            return ConvertToPfx(certificate, password);
         }
-        private X509Certificate2 ConvertToX509Certificate2(Org.BouncyCastle.X509.X509Certificate certificate, string password)
+        private byte[] ConvertToPfx(Org.BouncyCastle.X509.X509Certificate certificate, string password)
         {
             var store = new Org.BouncyCastle.Pkcs.Pkcs12Store();
             string friendlyName = certificate.SubjectDN.ToString();
@@ -281,7 +282,7 @@ namespace quaravan.WebServer.Http
             using (var stream = new System.IO.MemoryStream())
             {
                 store.Save(stream, password.ToCharArray(), random);
-                return new X509Certificate2(stream.ToArray(), password, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+                return stream.ToArray();
             }
         }
     }
