@@ -20,9 +20,8 @@ namespace Mobile.Tests
             Directory.CreateDirectory(Application.WebDirectory);
 
             var first = new SslCertificate().CreateCertificate();
-            // Not asserted: under Mono 6.8 the reload of the stored PFX (MachineKeySet | PersistKeySet) now and
-            // then yields no private key (a runtime fault, README "Known faults under Mono").
             Assert.Equal("CN=127.0.0.1", first.Subject);
+            Assert.True(first.HasPrivateKey);
             Assert.NotNull(Config.MobileSslCertificate);
 
             var again = new SslCertificate().CreateCertificate();

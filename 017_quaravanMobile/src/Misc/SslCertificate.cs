@@ -33,9 +33,9 @@ namespace quaravan.Mobile.Misc
                         "Generating new Mobile certificate..."
                         );
 
-                    serverCertificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
-
-                    Config.MobileSslCertificate = serverCertificate.Export(X509ContentType.Pfx, "");
+                    // The builder's own PFX is kept: Mono's Export pads the key's integers to full length (non-DER),
+                    // and Mono reloads such a PFX without its private key (no TLS handshake).
+                    Config.MobileSslCertificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
                 }
 
                 serverCertificate = new X509Certificate2(
@@ -122,7 +122,7 @@ namespace quaravan.Mobile.Misc
             {
                 // Mono's HTTP listener takes the port's certificate from its own store, filled by httpcfg.
                 var pfx = Path.Combine(Path.GetTempPath(), "mobile-" + port.ToString() + ".pfx");
-                System.IO.File.WriteAllBytes(pfx, certificate.Export(X509ContentType.Pfx, ""));
+                System.IO.File.WriteAllBytes(pfx, Config.MobileSslCertificate); // the stored PFX, not a Mono re-export
                 startInfo.FileName = "httpcfg";
                 startInfo.Arguments = "-add -port " + port.ToString() + " -p12 \"" + pfx + "\" -pwd \"\"";
             }

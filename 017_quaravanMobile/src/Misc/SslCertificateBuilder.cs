@@ -22,7 +22,7 @@ namespace quaravan.Mobile.Misc
         readonly SecureRandom random;
         readonly AsymmetricCipherKeyPair subjectKeyPair;
 
-        internal static X509Certificate2 Build(string subjectName, string password)
+        internal static byte[] Build(string subjectName, string password)
         {
             return new SslCertificateBuilder().CreateCertificate(subjectName, password);
         }
@@ -42,7 +42,7 @@ namespace quaravan.Mobile.Misc
             subjectKeyPair = keyPairGenerator.GenerateKeyPair();
         }
 
-        X509Certificate2 CreateCertificate(string subjectName, string password)
+        byte[] CreateCertificate(string subjectName, string password)
         {
             var generator = new X509V3CertificateGenerator();
             var serialNumber = BigIntegers.CreateRandomInRange(BigInteger.One, BigInteger.ValueOf(Int64.MaxValue), random);
@@ -60,10 +60,10 @@ namespace quaravan.Mobile.Misc
             generator.AddExtension(X509Extensions.BasicConstraints.Id, true, new BasicConstraints(true));
 
             var bouncyCert = generator.Generate(subjectKeyPair.Private, random);
-            return ConvertToX509Certificate2(bouncyCert, password);
+            return ConvertToPfx(bouncyCert, password);
         }
 
-        X509Certificate2 ConvertToX509Certificate2(Org.BouncyCastle.X509.X509Certificate certificate, string password)
+        byte[] ConvertToPfx(Org.BouncyCastle.X509.X509Certificate certificate, string password)
         {
             var store = new Pkcs12Store();
             var friendlyName = certificate.SubjectDN.ToString();
@@ -74,10 +74,7 @@ namespace quaravan.Mobile.Misc
             using (var stream = new MemoryStream())
             {
                 store.Save(stream, password.ToCharArray(), random);
-                return new X509Certificate2(stream.ToArray(),
-                                            password,
-                                            X509KeyStorageFlags.Exportable |
-                                            X509KeyStorageFlags.PersistKeySet);
+                return stream.ToArray();
             }
         }
     }
