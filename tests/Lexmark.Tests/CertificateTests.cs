@@ -25,15 +25,10 @@ namespace Lexmark.Tests
             Config.IpAddress = "127.0.0.1";
             Directory.CreateDirectory(Application.WebDirectory);
 
-            // Under Mono 6.8 about one new certificate in fifteen comes back from its PFX without the private
-            // key (a runtime fault, README "Known faults under Mono"); such a one is let go and made anew.
-            X509Certificate2 first = null;
-            for (int i = 0; i < 4 && (first == null || !first.HasPrivateKey); i++)
-            {
-                Config.LexmarkSslCertificate = null;
-                first = new SslCertificate().CreateCertificate();
-            }
+            Config.LexmarkSslCertificate = null;
+            var first = new SslCertificate().CreateCertificate();
             Assert.Equal("CN=127.0.0.1", first.Subject);
+            Assert.True(first.HasPrivateKey);
             Assert.NotNull(Config.LexmarkSslCertificate);
             var again = new SslCertificate().CreateCertificate();
             Assert.Equal(first.Thumbprint, again.Thumbprint);

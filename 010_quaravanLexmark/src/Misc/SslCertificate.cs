@@ -40,8 +40,9 @@ namespace quaravan.Lexmark.Misc
                 // Otherwise the stored PFX, with an empty password, is reloaded.
                 if (Config.LexmarkSslCertificate == null) {
                     Logger.System().Info("Generating new eSF certificate...");
-                    certificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
-                    Config.LexmarkSslCertificate = certificate.Export(X509ContentType.Pfx, "");
+                    // The builder's own PFX is kept: Mono's Export pads the key's integers to full length (non-DER),
+                    // and Mono reloads such a PFX without its private key.
+                    Config.LexmarkSslCertificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
                 }
                 // MachineKeySet and PersistKeySet keep the private key in the machine store. This
                 // lets the HTTP binding made in InstallCertificate use it.
@@ -121,7 +122,9 @@ namespace quaravan.Lexmark.Misc
             if (System.Environment.OSVersion.Platform == System.PlatformID.Unix) {
                 // Mono's HTTP listener takes the port's certificate from its own store, filled by httpcfg.
                 string pfx = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "esf-" + port + ".pfx");
-                System.IO.File.WriteAllBytes(pfx, certificate.Export(X509ContentType.Pfx, ""));
+                // The stored PFX the certificate was loaded from: Mono's Export of it is padded again (see
+                // CreateCertificate), and httpcfg would load that without its private key.
+                System.IO.File.WriteAllBytes(pfx, Config.LexmarkSslCertificate);
                 httpcfg.FileName = "httpcfg";
                 httpcfg.Arguments = "-add -port " + port + " -p12 \"" + pfx + "\" -pwd \"\"";
             } else if (System.Environment.OSVersion.Version.Major < 6) {

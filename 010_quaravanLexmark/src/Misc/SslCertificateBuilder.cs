@@ -24,7 +24,7 @@ namespace quaravan.Lexmark.Misc {
         private readonly SecureRandom random;
         private readonly AsymmetricCipherKeyPair subjectKeyPair;
 
-        internal static X509Certificate2 Build(string subjectName, string password) {
+        internal static byte[] Build(string subjectName, string password) {
             var certificate = new SslCertificateBuilder().CreateCertificate(subjectName, password);
 
             return certificate;
@@ -42,7 +42,7 @@ namespace quaravan.Lexmark.Misc {
             this.subjectKeyPair = keyPairGenerator.GenerateKeyPair();
         }
 
-        private X509Certificate2 CreateCertificate(string subjectName, string password) {
+        private byte[] CreateCertificate(string subjectName, string password) {
             var certificateGenerator = new X509V3CertificateGenerator();
 
             var serialNumber =
@@ -64,10 +64,10 @@ namespace quaravan.Lexmark.Misc {
                 X509Extensions.BasicConstraints.Id, true, new BasicConstraints(true));
 
             var certificate = certificateGenerator.Generate(this.subjectKeyPair.Private, random);
-            return ConvertToX509Certificate2(certificate, password);
+            return ConvertToPfx(certificate, password);
         }
 
-        private X509Certificate2 ConvertToX509Certificate2(
+        private byte[] ConvertToPfx(
             Org.BouncyCastle.X509.X509Certificate certificate, string password) {
             var pkcs12Store = new Pkcs12Store();
             var certificateEntry = new X509CertificateEntry(certificate);
@@ -82,15 +82,7 @@ namespace quaravan.Lexmark.Misc {
             using (var stream = new MemoryStream()) {
                 pkcs12Store.Save(stream, password.ToCharArray(), this.random);
 
-                return new X509Certificate2(
-                    stream.ToArray(),
-                    password,
-#if DEBUG
-             X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet
-#else
-             X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet
-#endif
-                    );
+                return stream.ToArray();
             }
         }
     }
