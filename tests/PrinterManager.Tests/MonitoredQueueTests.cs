@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Printing;
@@ -99,7 +100,9 @@ namespace PrinterManager.Tests
             return id;
         }
 
-        string Printed()
+        string Printed() => Encoding.ASCII.GetString(PrintedBytes());
+
+        byte[] PrintedBytes()
         {
             var accept = dm.Printer.AcceptTcpClientAsync();
             Assert.True(accept.Wait(30000), "the printer received nothing");
@@ -107,7 +110,7 @@ namespace PrinterManager.Tests
             using (var ms = new MemoryStream())
             {
                 client.GetStream().CopyTo(ms);
-                return Encoding.ASCII.GetString(ms.ToArray());
+                return ms.ToArray();
             }
         }
 
@@ -182,6 +185,29 @@ namespace PrinterManager.Tests
             WaitGone(dm.Virtual, unknown);
             Assert.Null(DB.UserFactory.FindByName("mallory", true));
             Assert.Empty(DB.JobFactory.GetAllForQueue(dm.Virtual));
+        }
+
+        /// <summary>
+        /// Issue 48: a held PDF released to an Ebx device (what the console's QueueDoBatchPrintEb does) arrives unchanged
+        /// inside its PJL wrapper, its bytes above 127 too.
+        /// </summary>
+        [Fact]
+        public void AHeldPdfReleasedToAnEbxDeviceArrivesUnchangedInItsPjlWrapper()
+        {
+            IUser erin = DB.UserFactory.Create("erin", UserCreatorType.INTERNAL);
+            erin.IsActivated = true;
+            byte[] pdf = TwoPagePdf();
+            Assert.Contains(pdf, b => b > 127);
+            IQueue secure = AddQueue(QueueType.Virtual); // a released job stays in its queue (status Printed)
+            WaitGone(secure, Submit(secure, "erin", pdf, 2));
+            IJob held = Assert.Single(DB.JobFactory.FindAllForUser(erin, 0, 10));
+            IDevice mfp = DB.DeviceFactory.Create("127.0.27.6", DeviceType.Ebx);
+            held.CreatePrintObject(mfp, erin);
+
+            new quaravan.Core.Util.Printing(mfp, erin).ReleaseJobs(new List<IJob> { held });
+
+            byte[] pjl = Encoding.ASCII.GetBytes("\x1b%-12345X@PJL ENTER LANGUAGE=PDF\r\n"), uel = Encoding.ASCII.GetBytes("\x1b%-12345X");
+            Assert.Equal(pjl.Concat(pdf).Concat(uel).ToArray(), PrintedBytes());
         }
 
         static string Log()

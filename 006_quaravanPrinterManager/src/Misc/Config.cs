@@ -75,8 +75,8 @@ namespace quaravan.PrinterManager.Misc
         //CloudMode
         public static bool CloudMode
         {
-            // Always false, so AzureMode is always false and EnvironmentDefaultEncoding always
-            // uses Encoding.Default.
+            // Always false, so AzureMode is always false and EnvironmentDefaultEncoding uses
+            // Encoding.Default on Windows.
             get { return false; }
         }
 
@@ -662,10 +662,10 @@ namespace quaravan.PrinterManager.Misc
 
         public static System.Text.Encoding EnvironmentDefaultEncoding
         {
-            // Code page 1252 is requested explicitly in cloud mode so the result does not depend
-            // on the host's ANSI code page. Encoding.Default on .NET Framework follows the system
-            // locale.
-            get { return CloudMode ? System.Text.Encoding.GetEncoding(1252) : System.Text.Encoding.Default; }
+            // Code page 1252 is requested explicitly in cloud mode and off Windows (Mono's Encoding.Default
+            // is UTF-8 or ASCII), so every byte maps to one char and back. On Windows Encoding.Default
+            // follows the system locale.
+            get { return CloudMode || System.Environment.OSVersion.Platform != System.PlatformID.Win32NT ? System.Text.Encoding.GetEncoding(1252) : System.Text.Encoding.Default; }
         }
 
         //CloudPJAModuleAddress
