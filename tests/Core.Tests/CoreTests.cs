@@ -113,7 +113,7 @@ namespace Core.Tests
         [Fact]
         public void EveryLanguageHasItsOwnTableWithTheSameKeys()
         {
-            TestConfigFactory.Register();
+            TestConfigFactory config = TestConfigFactory.Register();
 
             // A language without a table of its own would fall back to the English text.
             string english = Text.GetText("menu.user", Languages.English);
@@ -137,8 +137,22 @@ namespace Core.Tests
             foreach (var file in new[] { ecoFile,
                 new quaravan.Core.Report.CsvReport(balance, new List<IUser>(), ReportField.Unused, false).CreateFile("Balance", "", new List<ReportField>(), true) })
                 Assert.DoesNotContain("report.table.header.", System.IO.File.ReadAllText(file.FullName));
-            // the eco report has a row per field (on one line the PDF showed only a heading)
+            // the eco report has a row per field (on one line the PDF showed only a heading), and with
+            // records no empty line between them
             Assert.True(System.IO.File.ReadAllLines(ecoFile.FullName).Length > 1);
+            var printed = new List<IRecord> { new Fake<IRecord>().Set("Type", RecordType.Print).Set("Prints", new List<IRecordPrint>()).Object };
+            Assert.DoesNotContain("", System.IO.File.ReadAllLines(new quaravan.Core.Report.CsvReport(eco, printed, ReportField.Unused, false).CreateFile("Eco", "", new List<ReportField>(), true).FullName));
+
+            // The Hungarian eco and balance PDFs keep their ő (text read back by Ghostscript).
+            config.Values["Language"] = "hu";
+            string noChart = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "no-chart.png");
+            var users = new List<IUser> { new Fake<IUser>().Set("Name", "anna").Set("AccountingType", UserAccType.Protocol).Object };
+            foreach (var (pdf, text) in new[] {
+                (new quaravan.Core.Report.PdfReport(eco, printed, ReportField.Unused, false, noChart).CreateFile("Eco", "", new List<ReportField>(), true), "Törölhető kék"),
+                (new quaravan.Core.Report.PdfReport(balance, users, ReportField.Unused, false, noChart).CreateFile("Balance", "", new List<ReportField>(), true), "Nem érhető el") })
+                using (var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- \"" + pdf.FullName + "\"")
+                    { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 }))
+                    Assert.Contains(text, gs.StandardOutput.ReadToEnd());
 
             // The language check writes every key one table lacks into a file of the target folder.
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-languages-" + Guid.NewGuid().ToString("N"));

@@ -327,7 +327,7 @@ namespace quaravan.Core.Report
 
             var result = new StringBuilder();
 
-            // Each field writes a line: its localized label cell followed by one output per group.
+            // Each field writes one line: its localized label cell, each group's cells, then the line break.
             foreach (var field in reportFields)
             {
                 result.AppendFormat(FORMAT, Text.GetText("report.table.header." + field.ToString().ToLower(), language));
@@ -488,8 +488,6 @@ namespace quaravan.Core.Report
                     result.Append(FORMAT);
                     break;
             }
-
-            result.AppendLine();
 
             return result.ToString();
         }

@@ -43,10 +43,11 @@ namespace quaravan.Core.Report
             List<string[]> rows = table.CreateRows(caption, infoLine, reportFields, proVersion);
             int columns = rows.Count == 0 ? 1 : rows.Max(row => row.Length);
 
-            var captionFont = FontFactory.GetFont(FontFactory.HELVETICA, BaseFont.CP1252, true, 14f, Font.BOLDITALIC);
-            var infoFont = FontFactory.GetFont(FontFactory.HELVETICA, BaseFont.CP1252, true, 10f, Font.ITALIC);
-            var headFont = FontFactory.GetFont(FontFactory.HELVETICA, BaseFont.CP1252, true, 9f, Font.NORMAL, BaseColor.White);
-            var cellFont = FontFactory.GetFont(FontFactory.HELVETICA, BaseFont.CP1252, true, 8f, Font.NORMAL);
+            string encoding = language == Languages.Hungarian ? BaseFont.CP1250 : BaseFont.CP1252;
+            var captionFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 14f, Font.BOLDITALIC);
+            var infoFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 10f, Font.ITALIC);
+            var headFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 9f, Font.NORMAL, BaseColor.White);
+            var cellFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 8f, Font.NORMAL);
 
             FileInfo file = GetFileName("pdf");
             using (var stream = new FileStream(file.FullName, FileMode.Create))
