@@ -150,14 +150,28 @@ namespace Core.Tests
             foreach (var (pdf, text) in new[] {
                 (new quaravan.Core.Report.PdfReport(eco, printed, ReportField.Unused, false, noChart).CreateFile("Eco", "", new List<ReportField>(), true), "Törölhető kék"),
                 (new quaravan.Core.Report.PdfReport(balance, users, ReportField.Unused, false, noChart).CreateFile("Balance", "", new List<ReportField>(), true), "Nem érhető el") })
-                using (var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- \"" + pdf.FullName + "\"")
-                    { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 }))
-                    Assert.Contains(text, gs.StandardOutput.ReadToEnd());
+                Assert.Contains(text, ReadBack(pdf));
+            // "auto" on a Hungarian host gives Hungarian texts, so the PDF keeps its ő as well
+            config.Values["Language"] = "auto";
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
+            try
+            {
+                Assert.Contains("Törölhető kék", ReadBack(new quaravan.Core.Report.PdfReport(eco, printed, ReportField.Unused, false, noChart).CreateFile("Eco", "", new List<ReportField>(), true)));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 
             // The language check writes every key one table lacks into a file of the target folder.
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-tests-languages-" + Guid.NewGuid().ToString("N"));
             Text.CheckLanguages(dir);
             Assert.Empty(System.IO.Directory.GetFiles(dir));
+
+            string ReadBack(System.IO.FileInfo pdf)
+            {
+                using (var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- \"" + pdf.FullName + "\"")
+                    { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = System.Text.Encoding.UTF8 }))
+                    return gs.StandardOutput.ReadToEnd();
+            }
         }
     }
 

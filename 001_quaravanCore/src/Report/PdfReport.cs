@@ -3,6 +3,7 @@ using iTextSharp.text.pdf;
 using quaravan.Core.DB;
 using quaravan.ToolBox.Misc;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -43,7 +44,7 @@ namespace quaravan.Core.Report
             List<string[]> rows = table.CreateRows(caption, infoLine, reportFields, proVersion);
             int columns = rows.Count == 0 ? 1 : rows.Max(row => row.Length);
 
-            string encoding = language == Languages.Hungarian ? BaseFont.CP1250 : BaseFont.CP1252;
+            string encoding = (language == Languages.Auto ? (Lang)CultureInfo.CurrentCulture.Name.Substring(0, 2) : language) == Languages.Hungarian ? BaseFont.CP1250 : BaseFont.CP1252;
             var captionFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 14f, Font.BOLDITALIC);
             var infoFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 10f, Font.ITALIC);
             var headFont = FontFactory.GetFont(FontFactory.HELVETICA, encoding, true, 9f, Font.NORMAL, BaseColor.White);
