@@ -90,9 +90,11 @@ namespace System.Printing
         {
             var tmp = file + ".tmp";
             File.WriteAllLines(tmp, values.Select(kv => kv.Key + "=" + kv.Value));
+            // replaced in one step: a reader without the lock never finds a live job's record missing
             if (File.Exists(file))
-                File.Delete(file);
-            File.Move(tmp, file);
+                File.Replace(tmp, file, null);
+            else
+                File.Move(tmp, file);
         }
 
         public static string Get(Dictionary<string, string> d, string key, string def = "")
