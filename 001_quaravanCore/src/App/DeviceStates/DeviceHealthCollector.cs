@@ -79,7 +79,7 @@ namespace quaravan.Core.App.DeviceStates
                         }
                     }
                 }))
-                { Name = SmallBusiness.GetNameForThread() };
+                { Name = SmallBusiness.GetNameForThread(), IsBackground = true };
                 thread.Start();
             }
         }
