@@ -151,6 +151,7 @@ namespace quaravan.Core.App.SecurityGroups
                     catch (Exception e)
                     {
                         Logger.System().Error(e.Message);
+                        continue;
                     }
                     finally
                     {
@@ -209,7 +210,7 @@ namespace quaravan.Core.App.SecurityGroups
                             {
                                 // no groups recorded for domain - open new context and search the groups
                                 this.RefreshCache();
-                                result.AddRange(groupCacheSmallBusiness[SmallBusiness.StaticUid][domainIdentifier]);
+                                result.AddRange(groupCacheSmallBusiness[SmallBusiness.StaticUid][domainIdentifier] ?? new List<SecurityGroup>());
                             }
                         }
                     }
@@ -225,7 +226,8 @@ namespace quaravan.Core.App.SecurityGroups
                             {
                                 // no groups recorded for domain - open new context and search the groups
                                 this.RefreshCache();
-                                result.AddRange(groupCache[domainIdentifier]);
+                                // a domain that could not be read is not cached: it is left out now and read again next time
+                                result.AddRange(groupCache[domainIdentifier] ?? new List<SecurityGroup>());
                             }
                         }
                     }
@@ -257,12 +259,15 @@ namespace quaravan.Core.App.SecurityGroups
                     {
                         using (GroupPrincipal gPrinc = GroupPrincipal.FindByIdentity(principalContext, groupName))
                         {
-                            foreach (Principal p in gPrinc.GetMembers(true))
+                            if (gPrinc != null)
                             {
-                                var u = quaravan.Core.DB.DataBase.UserFactory.FindByGuid(domain, p.Guid.Value);
-                                if (u != null)
+                                foreach (Principal p in gPrinc.GetMembers(true))
                                 {
-                                    result.Add(u);
+                                    var u = quaravan.Core.DB.DataBase.UserFactory.FindByGuid(domain, p.Guid.Value);
+                                    if (u != null)
+                                    {
+                                        result.Add(u);
+                                    }
                                 }
                             }
                         }
@@ -416,7 +421,7 @@ namespace quaravan.Core.App.SecurityGroups
                                         /* Cache refreshment addition 2016-09-01, for new security groups. */
                                         if (sgroup == null && checkDomainRefresh)
                                         {
-                                            GetAllGroups(domain);
+                                            this.RefreshCache();
                                             checkDomainRefresh = false;
                                             sgroup = this.GetFor(domainGuid);
                                         }
