@@ -494,7 +494,8 @@ namespace quaravan.Core.Auth
 					"usageLocation," +
 					"userIdentities," +
 					"userPrincipalName," +
-					"userTypebusinessPhones" +
+					"userType," +
+					"businessPhones," +
 					"facsimileTelephoneNumber," +
 					"homePhone," +
 					"ipPhone," +
