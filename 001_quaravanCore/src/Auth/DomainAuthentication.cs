@@ -1047,6 +1047,10 @@ namespace quaravan.Core.Auth
 						{
 							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 720).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", user5.UserPrincipalName, all.Name, all.Host), new object[0]);
 							this.SynchronizeUserAzureAd(all, user5, ref user6);
+							if (user6 == null)
+							{
+								continue;
+							}
 							if (!user6.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
@@ -1175,6 +1179,10 @@ namespace quaravan.Core.Auth
 								MaskPin(pin)
 							}), new object[0]);
 							this.SynchronizeUserAzureAd(all, user5, ref user6);
+							if (user6 == null)
+							{
+								continue;
+							}
 							if (!user6.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
@@ -1304,6 +1312,10 @@ namespace quaravan.Core.Auth
 								cardNumber
 							}), new object[0]);
 							this.SynchronizeUserAzureAd(all, user5, ref user6);
+							if (user6 == null)
+							{
+								continue;
+							}
 							if (!user6.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
