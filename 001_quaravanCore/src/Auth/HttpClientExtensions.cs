@@ -1,5 +1,6 @@
 using quaravan.Core.Log;
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -21,7 +22,7 @@ namespace quaravan.Core.Auth
                 Content = iContent
             };
 
-            var response = new HttpResponseMessage();
+            var response = new HttpResponseMessage(HttpStatusCode.RequestTimeout);
             try
             {
                 try
