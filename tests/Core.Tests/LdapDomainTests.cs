@@ -71,6 +71,32 @@ namespace Core.Tests
             }
         }
 
+        /// <summary>An alias field naming an attribute no other field names (sn): the user read alone and the users read
+        /// all together come with their alias.</summary>
+        [Fact]
+        public void AnLdapUserComesWithTheAliasOfItsOwnAttribute()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "slapd-" + Guid.NewGuid().ToString("N"));
+            int port = PrinterManagerRequestTests.FreePort();
+            Process slapd = StartSlapd(dir, port);
+            try
+            {
+                TestConfigFactory.Register();
+                IDomain domain = new Fake<IDomain>().Set("Name", "ldap-alias").Set("Host", "127.0.0.1").Set("Type", DomainType.Ldap)
+                    .Set("Credential", new Fake<quaravan.Core.DB.ICredentials>().Set("Username", Admin).Set("Password", "adminpw").Object)
+                    .Set("Ldap", new Fake<ILdap>().Set("Port", port).Set("BaseDn", "dc=example,dc=org").Set("UserFilter", "(objectClass=person)").Set("Uid", "uid").Object)
+                    .Set("Fields", Fields(new Fake<IFields>().Set("Fullname", "cn").Set("Email", "mail").Set("Alias", "sn"))).Object;
+                Assert.Equal("Able", LdapAuthentication.GetUser(domain, "alice").Alias);
+                Assert.Equal(new[] { "Able", "Baker" }, LdapAuthentication.GetAllUsers(domain).ConvertAll(u => u.Alias).ToArray());
+            }
+            finally
+            {
+                slapd.Kill();
+                slapd.WaitForExit(10000);
+                Directory.Delete(dir, true);
+            }
+        }
+
         /// <summary>The other fields unset, as the database gives them (empty).</summary>
         private static IFields Fields(Fake<IFields> fields)
         {

@@ -907,7 +907,7 @@ namespace quaravan.Core.Auth
 				if (!alwaysOverwrite && !string.IsNullOrEmpty(oldPins) && !Config.PinUpdateOverwritesOldPin)
 				{
 					Logger.General().Info(userWithDomain, "OldPin found. Will not be overwritten.");
-					EventLogger.Info("event.pin.update_ad.overwritten", new string[] { pin, userWithDomain, oldPins });
+					EventLogger.Info("event.pin.update_ad.overwritten", new string[] { "****", userWithDomain, "****" });
 					return oldPins;
 				}
 
@@ -924,12 +924,14 @@ namespace quaravan.Core.Auth
 				{
 					Logger.General().Info(userWithDomain, "New Pin set in " + sw.ElapsedMilliseconds + " ms. Overwritten old Pin.");
 				}
-				EventLogger.Info("event.pin.update_ad.success", new string[] { pin, userWithDomain });
+				EventLogger.Info("event.pin.update_ad.success", new string[] { "****", userWithDomain });
 			}
 			catch (Exception ex)
 			{
 				Logger.General().Error(userWithDomain, "Error while updateding Pin for user " + userWithDomain + ". Error:" + ex);
-				EventLogger.Error("event.pin.update_ad.error", new string[] { pin, userWithDomain, ex.Message });
+				EventLogger.Error("event.pin.update_ad.error", new string[] { "****", userWithDomain, ex.Message });
+				// the directory was not changed: the pin in effect stays the user's current one
+				return user.Pin;
 			}
 
 			return pin;

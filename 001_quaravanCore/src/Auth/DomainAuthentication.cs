@@ -1408,7 +1408,7 @@ namespace quaravan.Core.Auth
 		/// <summary>
 		/// Writes a pin to the domain's pin attribute. It returns the pin now expected to be in
 		/// effect: the old one when it is kept, otherwise the requested one. After a caught
-		/// failure, the requested pin is still returned, although the directory may be unchanged.
+		/// failure, the user's current pin is returned.
 		/// </summary>
 		public string UpdatePin(IUser user, IDomain domain, string pin, bool alwaysOverwrite)
 		{
@@ -1471,6 +1471,7 @@ namespace quaravan.Core.Auth
 			{
 				quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 966).Error(text, string.Concat(new string[] { "Error while updateding Pin to '", MaskPin(pin), "' for user ", text, ". Error:", (exception != null ? exception.ToString() : null) }), new object[0]);
 				EventLogger.Error("event.pin.update_ad.error", new string[] { MaskPin(pin), text, exception.Message });
+				return user.Pin;
 			}
 			return pin;
 		}

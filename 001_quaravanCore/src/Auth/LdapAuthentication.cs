@@ -134,6 +134,12 @@ namespace quaravan.Core.Auth
                         attributesToLoad[attributesToLoad.Length - 1] = domain.Fields.Company;
                     }
 
+                    if (!string.IsNullOrEmpty(domain.Fields.Alias))
+                    {
+                        Array.Resize(ref attributesToLoad, attributesToLoad.Length + 1);
+                        attributesToLoad[attributesToLoad.Length - 1] = domain.Fields.Alias;
+                    }
+
                     foreach (SearchResultEntryCollection resultCollection in PagedSearch(ldapConnection, domain.Ldap.BaseDn, filter, attributesToLoad))
                     {
                         foreach (SearchResultEntry result in resultCollection)
@@ -230,6 +236,12 @@ namespace quaravan.Core.Auth
                         domain.Fields.Pin,
                     };
 
+                    if (!string.IsNullOrEmpty(domain.Fields.Alias))
+                    {
+                        Array.Resize(ref attributesToLoad, attributesToLoad.Length + 1);
+                        attributesToLoad[attributesToLoad.Length - 1] = domain.Fields.Alias;
+                    }
+
                     Logger.General().Info(domain.Name, "Searching Attributes. Filter=" + filter);
 
                     foreach (SearchResultEntryCollection resultCollection in PagedSearch(ldapConnection, domain.Ldap.BaseDn, filter, attributesToLoad))
@@ -325,7 +337,7 @@ namespace quaravan.Core.Auth
                 if (string.IsNullOrEmpty(password))
                     throw AuthException.WrongPassword;
 
-                string dn = GetDnForUser(domain, username);
+                string dn = GetDnForUser(domain, user.Name);
 
                 if (string.IsNullOrEmpty(dn))
                     throw AuthException.UserNotFound;
@@ -693,7 +705,7 @@ namespace quaravan.Core.Auth
                     if (!alwayOverwrite && !string.IsNullOrEmpty(oldPIN) && !App.Config.PinUpdateOverwritesOldPin)
                     {
                         Logger.General().Info(domainUser, "OldPin found. Will not be overwritten.");
-                        EventLogger.Info("event.pin.update_ad.overwritten", pin, domainUser, oldPIN);
+                        EventLogger.Info("event.pin.update_ad.overwritten", "****", domainUser, "****");
                         return oldPIN;
                     }
 
@@ -704,7 +716,7 @@ namespace quaravan.Core.Auth
                     if (modifyResponse.ResultCode != 0)
                     {
                         Logger.General().Error(domainUser, "ResultCode=" + modifyResponse.ResultCode + " ErrorMessage=" + modifyResponse.ErrorMessage);
-                        EventLogger.Error("event.pin.update_ad.error", pin, domainUser, "ResultCode=" + modifyResponse.ResultCode + " ErrorMessage=" + modifyResponse.ErrorMessage);
+                        EventLogger.Error("event.pin.update_ad.error", "****", domainUser, "ResultCode=" + modifyResponse.ResultCode + " ErrorMessage=" + modifyResponse.ErrorMessage);
                     }
                 }
 
@@ -713,12 +725,14 @@ namespace quaravan.Core.Auth
                 else
                     Logger.General().Info(domainUser, "New Pin set in " + sw.ElapsedMilliseconds + " ms. Old Pin replaced.");
 
-                EventLogger.Info("event.pin.update_ad.success", pin, domainUser);
+                EventLogger.Info("event.pin.update_ad.success", "****", domainUser);
             }
             catch (Exception e)
             {
                 Logger.General().Error(domainUser, "Error while updateding Pin. Error:" + e.ToString());
-                EventLogger.Error("event.pin.update_ad.error", pin, domainUser, e.Message);
+                EventLogger.Error("event.pin.update_ad.error", "****", domainUser, e.Message);
+                // the directory was not changed: the pin in effect stays the user's current one
+                return user.Pin;
             }
 
             return pin;
