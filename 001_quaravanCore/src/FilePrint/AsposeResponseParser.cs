@@ -31,6 +31,7 @@ namespace quaravan.Core.FilePrint
             long jsonSize = BitConverter.ToInt64(buffer, 0);
             Stream configStream = new MemoryStream();
             Helper.CopyTo(outputStream, configStream, jsonSize);
+            configStream.Position = 0;
             StreamReader sbJson = new StreamReader(configStream);
             string responseObject = sbJson.ReadToEnd();
             sbJson.Close();
