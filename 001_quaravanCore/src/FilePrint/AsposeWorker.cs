@@ -68,6 +68,7 @@ namespace quaravan.Core.FilePrint
 				{
 					Logger.System().Error("No MailPrint activity for at least 30 minutes. Starting MailPrintThread.");
 					activeSlots = 0;
+					lastMailPrintAction = DateTime.Now;
 					StartMailPrint();
 				}
 				Thread.Sleep(10000);
@@ -109,6 +110,7 @@ namespace quaravan.Core.FilePrint
 						{
 							num = Environment.ProcessorCount;
 						}
+						lastMailPrintAction = DateTime.Now;
 						foreach (IMailPrint item in list)
 						{
 							lastMailPrintAction = DateTime.Now;
