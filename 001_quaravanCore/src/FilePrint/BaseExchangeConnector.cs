@@ -65,7 +65,7 @@ namespace quaravan.Core.FilePrint
                     }
 
                     // if configured mail is deleted
-                    if (App.Config.MailPrintDeleteMail)
+                    if (message != null && App.Config.MailPrintDeleteMail)
                     {
                         client.DeleteItem(messageInfo.UniqueUri, DeletionOptions.Default);
                     }
