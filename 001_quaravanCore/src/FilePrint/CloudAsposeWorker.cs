@@ -170,7 +170,12 @@ namespace quaravan.Core.FilePrint
                         {
                             mp = DataBase.MailPrintFactory.FindByOID(mailPrint.Oid);
                         }
-                        catch { } // just keep it null
+                        catch
+                        {
+                            // the record could not be read now, try again later
+                            WaitTimeout(stopWatch);
+                            continue;
+                        }
 
                         if (mp == null)
                         {
@@ -503,7 +508,8 @@ namespace quaravan.Core.FilePrint
                         {
                             user = DataBase.UserFactory.FindByOID(mailPrint.UserID);
                         }
-                        else
+
+                        if (user == null)
                         {
                             Logger.System().Error("Can't find user for mailAddress. From: " + mailAddress + " Subject: " + mailSubject);
                             EventLogger.Error("event.mailprint.user.error", new[] { mailPrint.Name, mailAddress, mailSubject });

@@ -87,7 +87,7 @@ namespace quaravan.Core.FilePrint
 						{
 							user = DataBase.UserFactory.FindByOID(mailPrint.UserID);
 						}
-						else
+						if (user == null)
 						{
 							Log.Logger.System().Error("Can't find user for mailAddress. From: " + text + " Subject: " + text2);
 							EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, text, text2 });
