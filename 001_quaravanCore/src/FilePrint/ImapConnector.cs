@@ -124,11 +124,14 @@ namespace quaravan.Core.FilePrint
                     if (Config.MailPrintDeleteMail)
                     {
                         client.DeleteMessage(info.SequenceNumber);
-                        client.CommitDeletes();
                     }
 
                     if (maxAttachmentCount > 0 && count >= maxAttachmentCount)
                         break;
+                }
+                if (Config.MailPrintDeleteMail)
+                {
+                    client.CommitDeletes();
                 }
                 client.Dispose();
             }
