@@ -36,7 +36,9 @@ namespace quaravan.Core.FilePrint {
         builder.PageSetup.PaperSize = size;
       }
       double imageHeight, imageWidth;
+      long startPosition = stream.Position;
       Image img = Image.FromStream(stream);
+      stream.Position = startPosition;
       CalculateImageSize(builder, img, out imageHeight, out imageWidth); 
       Aspose.Words.Drawing.Shape imgPic = builder.InsertImage(stream, imageWidth, imageHeight);
       imgPic.WrapType = Aspose.Words.Drawing.WrapType.Inline;
