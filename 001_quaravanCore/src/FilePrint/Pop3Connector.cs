@@ -153,6 +153,9 @@ namespace quaravan.Core.FilePrint
 
 				try { client.Dispose(); } catch (Exception) { }
 
+				// Messages already fetched and deleted from the mailbox are returned so they are not lost.
+				if (Config.MailPrintDeleteMail && mailMessages.Count > 0) { return mailMessages; }
+
 				// The client is already disposed, so the connector cannot be reused after an
 				// error.
 				throw ex;
