@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -47,6 +48,7 @@ namespace quaravan.Core.FilePrint
 
 		public void ThreadCallback()
 		{
+			List<Thread> attachmentThreads = new List<Thread>();
 			try
 			{
 				bool mailPrintExtraLogging = App.Config.MailPrintExtraLogging;
@@ -175,11 +177,13 @@ namespace quaravan.Core.FilePrint
 				{
 					if (mailPrintMultiThread)
 					{
-						new Thread(PrintAttachmentCallback)
+						Thread attachmentThread = new Thread(PrintAttachmentCallback)
 						{
 							Name = SmallBusiness.GetNameForThread(),
 							Priority = ThreadPriority.BelowNormal
-						}.Start(attachment);
+						};
+						attachmentThreads.Add(attachmentThread);
+						attachmentThread.Start(attachment);
 					}
 					else
 					{
@@ -202,6 +206,10 @@ namespace quaravan.Core.FilePrint
 			{
 				try
 				{
+					foreach (Thread attachmentThread in attachmentThreads)
+					{
+						attachmentThread.Join();
+					}
 					AsposeWorker.ActiveSlots -= usedSlots;
 					message.Dispose();
 				}
@@ -364,7 +372,7 @@ namespace quaravan.Core.FilePrint
 			{
 				try
 				{
-					usedSlots--;
+					Interlocked.Decrement(ref usedSlots);
 					AsposeWorker.ActiveSlots--;
 				}
 				catch (Exception)
