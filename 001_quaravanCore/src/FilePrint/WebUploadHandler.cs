@@ -44,14 +44,16 @@ namespace quaravan.Core.FilePrint
                 return;
             }
 
-            lock (handlerQueueLock)
-                handlerQueue.Enqueue(item);
-
             // If a worker is already running, the new item is picked up by its loop instead of a
             // new thread.
             bool proc = false;
             lock (processingLock)
+            {
+                lock (handlerQueueLock)
+                    handlerQueue.Enqueue(item);
                 proc = processing;
+                processing = true;
+            }
 
             if (!proc)
             {
@@ -66,6 +68,18 @@ namespace quaravan.Core.FilePrint
         /// </summary>
         public static string WorkflowId { get; private set; } = string.Empty;
 
+        private bool HasQueuedItems()
+        {
+            lock (processingLock)
+            {
+                lock (handlerQueueLock)
+                    if (handlerQueue.Count > 0)
+                        return true;
+                processing = false;
+                return false;
+            }
+        }
+
         /// <summary>
         /// currentItem is used only in cloud mode. In queue mode, items come from the queue.
         /// </summary>
@@ -79,7 +93,7 @@ namespace quaravan.Core.FilePrint
                         processing = true;
                 // Cloud mode handles exactly one item, breaking at the end of the loop. Queue mode
                 // runs until the queue is empty.
-                while ((!Core.App.Config.CloudMode && handlerQueue.Count > 0) || Core.App.Config.CloudMode)
+                while ((!Core.App.Config.CloudMode && HasQueuedItems()) || Core.App.Config.CloudMode)
                 {
                     if (Core.App.Config.CloudMode)
                         WorkflowId = currentItem.GetHashCode().ToString();
@@ -145,9 +159,6 @@ namespace quaravan.Core.FilePrint
                     if (Core.App.Config.CloudMode)
                         break;
                 }
-                if (!Core.App.Config.CloudMode)
-                    lock (processingLock)
-                        processing = false;
             }
             catch (Exception e)
             {
