@@ -105,25 +105,25 @@ namespace quaravan.Core.Gateway
 					foreach (StartupInfoData data in CloudManager.StartupInfo.SmallBusinessDatas)
 					{
 						GatewayOperationsSmallBusiness[data.Uid].Clear();
-						GatewayOperationsSmallBusiness[data.Uid] = null;
+						GatewayOperationsSmallBusiness[data.Uid] = new ConcurrentDictionary<string, ConcurrentQueue<GatewayOperation>>();
 
 						GatewayCancellationTokensSmallBusiness[data.Uid].Clear();
-						GatewayCancellationTokensSmallBusiness[data.Uid] = null;
+						GatewayCancellationTokensSmallBusiness[data.Uid] = new ConcurrentDictionary<string, CancellationTokenSource>();
 
 						GatewayOperationStatesSmallBusiness[data.Uid].Clear();
-						GatewayOperationStatesSmallBusiness[data.Uid] = null;
+						GatewayOperationStatesSmallBusiness[data.Uid] = new ConcurrentDictionary<string, List<GatewayOperationState>>();
 					}
 				}
 				else
 				{
 					GatewayOperations.Clear();
-					GatewayOperations = null;
+					GatewayOperations = new ConcurrentDictionary<string, ConcurrentQueue<GatewayOperation>>();
 
 					GatewayCancellationTokens.Clear();
-					GatewayCancellationTokens = null;
+					GatewayCancellationTokens = new ConcurrentDictionary<string, CancellationTokenSource>();
 
 					GatewayOperationStates.Clear();
-					GatewayOperationStates = null;
+					GatewayOperationStates = new ConcurrentDictionary<string, List<GatewayOperationState>>();
 				}
 				
                 Log.Logger.System().Info($"STOP listening server 'Gateway'");
@@ -744,8 +744,8 @@ namespace quaravan.Core.Gateway
 				{
 					string gatewayId = onkelBob.Key;
 					var gateway = GatewayFactory.FindByGatewayId(gatewayId);
-					result += gateway == null ? "null" : gateway.HostName;
-					result += " (" + gatewayId + ")<br>";
+					result += gateway == null ? "null" : WebUtility.HtmlEncode(gateway.HostName);
+					result += " (" + WebUtility.HtmlEncode(gatewayId) + ")<br>";
 				}
 				result += "<br>";
 
@@ -755,7 +755,7 @@ namespace quaravan.Core.Gateway
 					GatewayOperation peekResult;
 					if (onkelBob.Value.TryPeek(out peekResult))
 					{
-						result += onkelBob.Key + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
+						result += WebUtility.HtmlEncode(onkelBob.Key) + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
 					}
 				}
 				result += "<br>";
@@ -765,7 +765,7 @@ namespace quaravan.Core.Gateway
 				{
 					foreach (GatewayOperationState opState in onkelBob.Value)
 					{
-						result += onkelBob.Key + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
+						result += WebUtility.HtmlEncode(onkelBob.Key) + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
 					}
 				}
 
@@ -779,8 +779,8 @@ namespace quaravan.Core.Gateway
 			{
 				string gatewayId = onkelBob.Key;
 				var gateway = GatewayFactory.FindByGatewayId(gatewayId);
-				result_ += gateway == null ? "null" : gateway.HostName;
-				result_ += " (" + gatewayId + ")<br>";
+				result_ += gateway == null ? "null" : WebUtility.HtmlEncode(gateway.HostName);
+				result_ += " (" + WebUtility.HtmlEncode(gatewayId) + ")<br>";
 			}
 			result_ += "<br>";
 
@@ -790,7 +790,7 @@ namespace quaravan.Core.Gateway
 				GatewayOperation peekResult;
 				if (onkelBob.Value.TryPeek(out peekResult))
 				{
-					result_ += onkelBob.Key + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
+					result_ += WebUtility.HtmlEncode(onkelBob.Key) + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
 				}
 			}
 			result_ += "<br>";
@@ -800,7 +800,7 @@ namespace quaravan.Core.Gateway
 			{
 				foreach (GatewayOperationState opState in onkelBob.Value)
 				{
-					result_ += onkelBob.Key + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
+					result_ += WebUtility.HtmlEncode(onkelBob.Key) + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
 				}
 			}
 
