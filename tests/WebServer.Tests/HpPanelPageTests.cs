@@ -47,6 +47,8 @@ namespace WebServer.Tests
             string user = (string)Ajax(admin, Management, "UserAddUser", "name", "henrik", "fullname", "Henrik H", "pass", B64("henrik-pass-1"), "confirm", B64("henrik-pass-1"), "email", "henrik@example.org")["oid"];
             Ajax(admin, Management, "UserChangeSetting", "oid", user, "type", "pin", "value", "2468");
             Ajax(admin, Management, "UserChangeSetting", "oid", user, "type", "project.use", "value", "true");
+            // No balance accounting: a balance of 0 would put a message page on the device, which does not answer here.
+            Ajax(admin, Management, "UserChangeSetting", "oid", user, "type", "accounting_type", "value", "Protocol");
 
             var calls = new List<(string page, string query, Dictionary<string, string> args)>();
             foreach (string page in Directory.GetFiles(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "..", "etc", "hp", "html")))

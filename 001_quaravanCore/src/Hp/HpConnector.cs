@@ -832,6 +832,7 @@ namespace quaravan.Core.Hp
                 catch (Exception e)
                 {
                     Core.Log.Logger.General().Info(device.IpAddress, "Can't ReserveUIContext. " + e.Message);
+                    throw;
                 }
 
             }
@@ -938,7 +939,7 @@ namespace quaravan.Core.Hp
 
                 StatisticsAgentRecord[] agents = p.GetStatisticsAgentRecords();
 
-                foreach (StatisticsAgentRecord a in agents)
+                foreach (StatisticsAgentRecord a in agents ?? new StatisticsAgentRecord[0])
                 {
                     Core.Log.Logger.General().Info(device.IpAddress, "UnregisterStatisticsAgents " + a.name);
                     p.UnregisterStatisticsAgent(a.id);
@@ -957,7 +958,7 @@ namespace quaravan.Core.Hp
 
                 StatisticsAgentRecord[] agents = p.GetStatisticsAgentRecords();
 
-                foreach (StatisticsAgentRecord a in agents)
+                foreach (StatisticsAgentRecord a in agents ?? new StatisticsAgentRecord[0])
                 {
                     if (a.name.StartsWith(ApplicationInfo.Product.DisplayName))
                     {
