@@ -421,7 +421,6 @@ namespace quaravan.Core.Hp
             }
             else
             {
-                IsRunning = false;
                 throw HpPanelTestException.TestAlreadyRunningException;
             }
         }
