@@ -145,6 +145,7 @@ namespace quaravan.Core.Hp
           return PaperFormat.A2;
         case MediaSizeId.ISO_A3_297x420mm:
           return PaperFormat.A3;
+        case MediaSizeId.ISO_A4_210x297mm:
         case MediaSizeId.IsoA4Plus:
           return PaperFormat.A4;
         case MediaSizeId.ISO_A5_148x210mm:
