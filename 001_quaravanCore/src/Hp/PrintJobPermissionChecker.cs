@@ -14,10 +14,12 @@ namespace quaravan.Core.Hp
         public static void VerifyUserPermissions(IDevice device, IEbxSession session, ref JObject permissions)
         {
             IUser user = UserFactory.FindByOID(session.UserId);
-            // A missing user leaves every flag as passed in, including requested true ones.
+            // A missing user turns every flag false.
             if (user == null)
             {
                 Logger.General().Error(device.IpAddress, "Cant find user for HpOkSession");
+                foreach (var property in permissions)
+                    permissions[property.Key] = false;
                 return;
             }
 
