@@ -14,10 +14,12 @@ namespace quaravan.Core.Hp
         public static void VerifyUserScanPermissions(IDevice device, IEbxSession session, ref JObject permissions)
         {
             IUser user = UserFactory.FindByOID(session.UserId);
-            // A missing user leaves the flags as passed in.
+            // A missing user clears every flag.
             if (user == null)
             {
                 Logger.General().Error(device.IpAddress, "Cant find user for HpOkSession");
+                foreach (var property in permissions)
+                    permissions[property.Key] = false;
                 return;
             }
 
