@@ -154,10 +154,10 @@ namespace quaravan.Core.Hp
                         {
                             string host = uri.Host;
 
-                            // A host that differs from Config.IpAddress, or from a non-empty
-                            // Config.IpAddressExternal, is taken to mean another server configured
+                            // A host that matches neither Config.IpAddress nor a non-empty
+                            // Config.IpAddressExternal is taken to mean another server configured
                             // the device, so the welcome screen is turned off.
-                            if ((!string.IsNullOrEmpty(Config.IpAddressExternal) && Config.IpAddressExternal != host) || Config.IpAddress != host)
+                            if (Config.IpAddress != host && (string.IsNullOrEmpty(Config.IpAddressExternal) || Config.IpAddressExternal != host))
                             {
                                 if (device != null && device.HpOrNull != null)
                                 {
