@@ -24,6 +24,7 @@ namespace quaravan.Core.Hp
         private IDevice device;
         private bool isRunning;
         private bool stop;
+        private readonly object startLock = new object();
 
 
         private WelcomeScreen()
@@ -75,18 +76,23 @@ namespace quaravan.Core.Hp
 
             // Clearing the flag cancels a pending stop, so a loop still running keeps going
             // instead of a second one starting.
-            if (stop)
+            lock (startLock)
             {
-                stop = false;
-            }
-            if (isRunning)
-            {
-                return;
+                if (stop)
+                {
+                    stop = false;
+                }
+                if (isRunning)
+                {
+                    return;
+                }
+                isRunning = true;
             }
 
             new Thread(delegate ()
             {
                 string deviceIpAddress = string.Empty;
+                bool exitedOnStop = false;
                 try
                 {
                     isRunning = true;
@@ -172,6 +178,7 @@ namespace quaravan.Core.Hp
                             Thread.Sleep(500);
                         }
                     }
+                    exitedOnStop = true;
                 }
                 catch (Exception exc)
                 {
@@ -180,9 +187,27 @@ namespace quaravan.Core.Hp
                 finally
                 {
                     // Both flags are reset so a later Start can launch a fresh loop.
-                    isRunning = false;
-                    stop = false;
+                    bool restart;
+                    lock (startLock)
+                    {
+                        // A Start that cleared the flag after the loop left needs a new loop.
+                        restart = exitedOnStop && !stop;
+                        isRunning = false;
+                        stop = false;
+                    }
                     Logger.General().Info(deviceIpAddress, "WelcomeScreen stopped");
+                    if (restart)
+                    {
+                        // An exception must not leave this thread's finally.
+                        try
+                        {
+                            Start();
+                        }
+                        catch (Exception exc)
+                        {
+                            Logger.General().Error(deviceIpAddress, exc);
+                        }
+                    }
                 }
             })
             {
