@@ -340,8 +340,8 @@ namespace quaravan.Core.Misc
                 {
                 }
 
-                // DeleteOldRecords returns 0 both when nothing matched and when the delete threw.
-                // In either case the zip is discarded and the call fails. Compaction runs only
+                // DeleteOldRecords returns 0 when nothing matched; the zip is then discarded and
+                // the call fails. If the delete throws, the zip is kept. Compaction runs only
                 // when something was removed.
                 if (DeleteOldRecords(deleteDate) > 0)
                 {
@@ -437,7 +437,7 @@ namespace quaravan.Core.Misc
 
         /// <summary>
         /// Deletes every record from DateTime.MinValue up to the cutoff. Exceptions are logged and
-        /// swallowed, giving 0. The event log entry is written whatever the count.
+        /// rethrown. After a delete that did not throw, the event log entry is written whatever the count.
         /// </summary>
         private static long DeleteOldRecords(DateTime recordOldDate)
         {
@@ -450,6 +450,7 @@ namespace quaravan.Core.Misc
             catch (Exception ex)
             {
                 Logger.System().Error(ex);
+                throw;
             }
 
             Logger.System().Info(count.ToString() + " Documents affected");
