@@ -70,6 +70,19 @@ namespace Core.Tests
             Assert.Throws<FormatException>(() => CurrencyParser.ParseFromRequest("3 EUR", true));
             Assert.Equal(17, CurrencyParser.ParseFromRequest("17", false));
         }
+
+        [Fact]
+        public void WithAPeriodAsDecimalSymbolAStrayMinusBetweenDigitsIsRefused()
+        {
+            TestConfigFactory.Register();
+            Config.CurrencyDecimalSymbol = ".";
+            Config.CurrencyDigitsAfterDecimal = 2;
+            Config.CurrencyNegativePattern = 8; // leading minus
+
+            Assert.Equal(1250, CurrencyParser.ParseFromRequest("12.5", true));
+            // A typo is refused instead of being read as the negative amount -15.00.
+            Assert.Throws<FormatException>(() => CurrencyParser.ParseFromRequest("1-5", true));
+        }
     }
 
     [Collection("Config")]

@@ -14,12 +14,12 @@ namespace quaravan.Core.Misc.Currency {
             if (useCurrencyFormat) {
                 var dSymbol = Config.CurrencyDecimalSymbol;
                 var candidate = value.Trim();
-                var validValuePattern = "([0-9]*" + Config.CurrencyDecimalSymbol + "[0-9]+)|([0-9]+" + Config.CurrencyDecimalSymbol + "[0-9]*)|([0-9]+)";
+                var validValuePattern = "([0-9]*" + Regex.Escape(Config.CurrencyDecimalSymbol) + "[0-9]+)|([0-9]+" + Regex.Escape(Config.CurrencyDecimalSymbol) + "[0-9]*)|([0-9]+)";
                 // Accepts the number bare, in parentheses, or with a leading or trailing minus;
                 // ".5" and "5." also match.
                 var regex = new Regex(@"(^\((#)\)$)|(^\-(#)$)|(^(#)\-$)|(^(#)$)".Replace("#", validValuePattern));
                 if (regex.Match(candidate).Success) {
-                    var regexDigit = new Regex("([0-9]*" + Config.CurrencyDecimalSymbol + "[0-9]+)|([0-9]+" + Config.CurrencyDecimalSymbol + "[0-9]*)|(^[0-9]+$)");
+                    var regexDigit = new Regex("([0-9]*" + Regex.Escape(Config.CurrencyDecimalSymbol) + "[0-9]+)|([0-9]+" + Regex.Escape(Config.CurrencyDecimalSymbol) + "[0-9]*)|(^[0-9]+$)");
                     // Parentheses and minus are stripped so only the number is read; the sign is
                     // applied below.
                     price = ParseInt(regexDigit.Match(candidate.Replace("(", "").Replace(")", "").Replace("-", "")).Value, Config.CurrencyDecimalSymbol, Config.CurrencyDigitsAfterDecimal);
