@@ -504,7 +504,7 @@ namespace quaravan.Core.Misc
     //--------------------------------------------------------------------------
     public static string GetTextReport(string key, Lang language)
     {
-      return GetText(key, language).Replace("&apos;", "'").Replace("&quot", "\"");
+      return GetText(key, language).Replace("&apos;", "'").Replace("&quot;", "\"");
     }
 
     //--------------------------------------------------------------------------
