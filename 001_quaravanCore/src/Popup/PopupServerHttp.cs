@@ -849,7 +849,7 @@ namespace quaravan.Core.Popup
                     jobToPrint.PrintOrNull.FileName = jobToPrint.JobId + ".SPL";
                     var printerManagerInterface = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
                     Logger.General().Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
-                    printerManagerInterface.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, queue);
+                    printerManagerInterface.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { jobToPrint }, queue);
                 }
             }
             else if (queue.Type == QueueType.EbxDirect && queue.TargetDeviceID != null)

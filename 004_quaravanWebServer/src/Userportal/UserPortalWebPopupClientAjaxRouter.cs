@@ -890,7 +890,7 @@ namespace quaravan.WebServer.Userportal
                 // Needed for direct jobs from popup client (Windows).
                 newjob.PrintOrNull.FileName = (newjob.IsIpp) ? newjob.JobId + ".IPP" : newjob.JobId + ".SPL";
                 Logger.General(System.Reflection.MethodInfo.GetCurrentMethod().Name).Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
-                printMan.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, queue);
+                printMan.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { newjob }, queue);
             }
             else if (queue.Type == QueueType.Virtual && queue.TargetDeviceID != null)
             {
