@@ -189,6 +189,14 @@ namespace quaravan.Core.Popup
                 catch (Exception ignored)
                 {
                     Logger.System().Info("ConnectionHandler Exception: " + ignored);
+                    try
+                    {
+                        listener.BeginAcceptTcpClient(new AsyncCallback(ConnectionHandler), null);
+                    }
+                    catch (Exception exp)
+                    {
+                        Logger.System().Info("ConnectionHandler Exception: " + exp);
+                    }
                 }
             }
         }
@@ -1001,7 +1009,7 @@ namespace quaravan.Core.Popup
                 jobRelease.PrintOrNull.FileName = jobRelease.JobId + ".SPL";
                 PrinterManagerConnector pmConnector = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
                 Logger.General().Info(job.JobId, "Sending CopyJobsToDirectQueue with to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
-                pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { job }, queue);
+                pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { jobRelease }, queue);
             }
             else if (queue.Type == QueueType.EbxDirect && queue.TargetDeviceID != null)
             {
