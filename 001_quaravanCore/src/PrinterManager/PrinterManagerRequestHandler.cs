@@ -1474,8 +1474,8 @@ namespace quaravan.Core.PrinterManager
                     };
                 }
 
-                IDevice entryDevice = DataBase.DeviceFactory.FindByOID(job.PrintOrNull.DeviceID);
-                IUser entryUser = DataBase.UserFactory.FindByOID(job.PrintOrNull.PrintUserOid);
+                IDevice entryDevice = (job.PrintOrNull != null) ? DataBase.DeviceFactory.FindByOID(job.PrintOrNull.DeviceID) : null;
+                IUser entryUser = (job.PrintOrNull != null) ? DataBase.UserFactory.FindByOID(job.PrintOrNull.PrintUserOid) : null;
                 IQueue queue = DataBase.QueueFactory.FindByOID(job.QueueId);
 
                 if (job.PrintOrNull != null)
