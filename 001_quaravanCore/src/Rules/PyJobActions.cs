@@ -420,7 +420,7 @@ namespace quaravan.Core.Rules
                                                     // target queue, found from the host part above.
                                                     PrinterManagerConnector connector = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
                                                     Logger.General("MoveTo").Info(Job.JobId, "Sending PrintVirtualJobsToDirectQueue to PrinterManager " + monitor.IpAddress + ":" + monitor.Port);
-                                                    connector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { Job }, queue);
+                                                    connector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob> { usedJob }, queue);
                                                 }
                                                 else if (result.Delete)
                                                 {
