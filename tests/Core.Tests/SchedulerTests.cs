@@ -104,5 +104,22 @@ namespace Core.Tests
             System.IO.File.Delete(page("preview_KEEP0001_0001.jpg"));
             System.IO.File.Delete(page("preview_KEEP0001_0002.jpg"));
         }
+
+        [Fact]
+        public void ABalanceRunRecordsEachUsersBalanceBeforeAndAfterTheChange()
+        {
+            TestConfigFactory.Register();
+            var balance = new Fake<quaravan.Core.DB.NestedBson.IBalance>().Set("Value", 10).Object;
+            IUser user = new Fake<IUser>().Set("Name", "anna").Set("Balance", balance).Object;
+            var recorded = new List<string>();
+            Register(("userFactory", new Fake<IUserFactory>().On("FindByOID", a => user).On("MultipleAddBalance", a => { balance.Value += (int)a[2]; return 1L; }).Object),
+                ("activityFactory", new Fake<IActivityFactory>().On("Create", a => { recorded.Add("new " + a[3] + ", old " + a[4]); return null; }).Object));
+
+            object task = Activator.CreateInstance(typeof(Scheduler).Assembly.GetType("quaravan.Core.Schedules.BalanceTask"), true);
+            task.GetType().GetMethod("ChangeBalance", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(task, new object[] { new List<OID> { new Fake<OID>().Object }, ActivityType.AddBalance, 5 });
+
+            Assert.Equal(new[] { "new 15, old 10" }, recorded.ToArray());
+        }
     }
 }

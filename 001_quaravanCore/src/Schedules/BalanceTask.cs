@@ -77,6 +77,12 @@ namespace quaravan.Core.Schedules
         /// </summary>
         private void ChangeBalance(List<OID> userOids, ActivityType action, int value)
         {
+            var oldBalances = userOids.ConvertAll(oid =>
+            {
+                var oldUser = DataBase.UserFactory.FindByOID(oid);
+                return oldUser != null ? oldUser.Balance.Value : default;
+            });
+            var index = 0;
             switch (action)
             {
                 case ActivityType.SetBalance: DataBase.UserFactory.MultipleSetBalance(ExecUser, userOids, value); break;
@@ -87,9 +93,9 @@ namespace quaravan.Core.Schedules
             foreach (OID userOid in userOids)
             {
                 var user = DataBase.UserFactory.FindByOID(userOid);
-                // Both balance arguments take the value read after the bulk update. An OID that no
+                // The old balance is read before the bulk update, the new one after it. An OID that no
                 // longer resolves throws here and stops the records for the remaining users.
-                DataBase.ActivityFactory.Create(action, user, value, user.Balance.Value, user.Balance.Value, ExecUser + " - " + TaskName);
+                DataBase.ActivityFactory.Create(action, user, value, user.Balance.Value, oldBalances[index++], ExecUser + " - " + TaskName);
             }
         }
 
