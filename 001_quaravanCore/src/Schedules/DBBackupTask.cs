@@ -113,9 +113,10 @@ namespace quaravan.Core.Schedules
         public static void FixWrongSchedulesPath()
         {
             // Copies overwrite same-named files. The finally step empties and removes the old
-            // folder even if the copy failed.
+            // folder only when every copy succeeded.
             var oldPath = System.IO.Path.Combine(Config.BackupPath, "shedules\\");
             var newPath = System.IO.Path.Combine(Config.BackupPath, "schedules\\");
+            var copied = false;
 
             try
             {
@@ -133,6 +134,8 @@ namespace quaravan.Core.Schedules
                 {
                     System.IO.File.Copy(file, file.Replace(oldPath, newPath), true);
                 }
+
+                copied = true;
             }
             catch(Exception exc)
             {
@@ -140,14 +143,14 @@ namespace quaravan.Core.Schedules
             }
             finally
             {
-                if (System.IO.Directory.Exists(oldPath))
+                if (copied && System.IO.Directory.Exists(oldPath))
                 {
                     foreach (var file in System.IO.Directory.GetFiles(oldPath))
                     {
                         System.IO.File.Delete(file);
                     }
 
-                    System.IO.Directory.Delete(oldPath);
+                    System.IO.Directory.Delete(oldPath, true);
                 }
             }
         }
