@@ -67,6 +67,8 @@ namespace quaravan.Core.Schedules
                     // executeStartTime.
                     DateTime lastSync = DateTime.SpecifyKind(DateTime.Parse(args.GetStringValue("lastSync")), DateTimeKind.Utc);
                     int numRecords = 0;
+                    List<System.Threading.Thread> inserts = new List<System.Threading.Thread>();
+                    bool insertFailed = false;
                     try
                     {
                         bool recordsLeft = false;
@@ -96,7 +98,7 @@ namespace quaravan.Core.Schedules
                                         // records is declared inside the loop body, so each thread
                                         // captures its own block, and the next fetch does not
                                         // touch it.
-                                        new System.Threading.Thread(() =>
+                                        inserts.Add(new System.Threading.Thread(() =>
                                         {
                                             try
                                             {
@@ -106,11 +108,13 @@ namespace quaravan.Core.Schedules
                                             catch (Exception ex)
                                             {
                                                 Log.Logger.System().Error(ex);
+                                                insertFailed = true;
                                             }
                                         })
                                         {
                                             Name = ToolBox.Cloud.SmallBusiness.GetNameForThread("Execute")
-                                        }.Start();
+                                        });
+                                        inserts[inserts.Count - 1].Start();
                                         // numRecords counts records handed to the insert.
                                         numRecords += count;
 
@@ -145,7 +149,7 @@ namespace quaravan.Core.Schedules
                                     // fetch other records immediately
                                     lock (TSqlConnection.copyLock) // wait for previous call to complete
                                     {
-                                        new System.Threading.Thread(() =>
+                                        inserts.Add(new System.Threading.Thread(() =>
                                         {
                                             try
                                             {
@@ -155,11 +159,13 @@ namespace quaravan.Core.Schedules
                                             catch (Exception ex)
                                             {
                                                 Log.Logger.System().Error(ex);
+                                                insertFailed = true;
                                             }
                                         })
                                         {
                                             Name = ToolBox.Cloud.SmallBusiness.GetNameForThread("Execute")
-                                        }.Start();
+                                        });
+                                        inserts[inserts.Count - 1].Start();
                                         numRecords += count;
 
                                         continue;
@@ -181,6 +187,10 @@ namespace quaravan.Core.Schedules
                                 }
                             }
                         }
+                        foreach (System.Threading.Thread insert in inserts)
+                            insert.Join();
+                        if (insertFailed)
+                            return;
                     }
                     catch (Exception ex)
                     {
