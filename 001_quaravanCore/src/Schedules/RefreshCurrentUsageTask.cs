@@ -60,16 +60,21 @@ namespace quaravan.Core.Schedules
             else
             {
                 // The global uid is switched to each small business while its estimate is
-                // computed, then restored. If a call throws, the restore below does not run.
+                // computed, then restored, even if a call throws.
                 string uidOrig = ToolBox.Cloud.SmallBusiness.StaticUid;
 
-                foreach (var sbData in ToolBox.Cloud.CloudManager.StartupInfo.SmallBusinessDatas)
+                try
                 {
-                    ToolBox.Cloud.SmallBusiness.StaticUid = sbData.Uid;
-                    sbData.CurrentUsage.UploadJobSizeEstimated = DB.DataBase.StatFactory.GetEstimatedUploadJobSize(sbData);
+                    foreach (var sbData in ToolBox.Cloud.CloudManager.StartupInfo.SmallBusinessDatas)
+                    {
+                        ToolBox.Cloud.SmallBusiness.StaticUid = sbData.Uid;
+                        sbData.CurrentUsage.UploadJobSizeEstimated = DB.DataBase.StatFactory.GetEstimatedUploadJobSize(sbData);
+                    }
                 }
-
-                ToolBox.Cloud.SmallBusiness.StaticUid = uidOrig;
+                finally
+                {
+                    ToolBox.Cloud.SmallBusiness.StaticUid = uidOrig;
+                }
             }
         }
 
