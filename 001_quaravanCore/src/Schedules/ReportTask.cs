@@ -52,7 +52,7 @@ namespace quaravan.Core.Schedules
                             smtp.AddAttachement(file.FullName);
 
                             char[] splitChars = new char[] { ';', ' ' };
-                            foreach (string toRecipient in to.Split(splitChars))
+                            foreach (string toRecipient in to.Split(splitChars, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 // The configured footer follows the text after two HTML line
                                 // breaks.
