@@ -63,6 +63,7 @@ namespace quaravan.Core.Solvimex
         private sessionTokenType token;
         private IDevice device;
         private InnerOutputManagementClient client;
+        private Timer keepAliveTimer;
 
         /// <summary>
         /// Synchronized on a static method locks on the OutputManager type. Every GetInstance call
@@ -191,12 +192,13 @@ namespace quaravan.Core.Solvimex
 
         public static void RemoveInstance(IDevice device)
         {
-            // Only drops the cache entry; no logout happens here. Callers already holding the
-            // instance can keep using it, and the logout runs only in the finalizer.
+            // Drops the cache entry and stops its keep-alive timer; no logout happens here. Callers
+            // already holding the instance can keep using it, and the logout runs only in the finalizer.
             if (cache.ContainsKey(device.IpAddress))
             {
                 OutputManager outputManager;
-                cache.TryRemove(device.IpAddress, out outputManager);
+                if (cache.TryRemove(device.IpAddress, out outputManager) && outputManager.keepAliveTimer != null)
+                { outputManager.keepAliveTimer.Stop(); }
                 Logger.General(nameof(RemoveInstance)).Info(device.IpAddress, "Was removed from cache");
             }
         }
@@ -214,9 +216,10 @@ namespace quaravan.Core.Solvimex
             token = client.GetToken(device.EbxOrNull.AdminName, device.EbxOrNull.AdminPass);
             Logger.General(".ctor").Info(device.IpAddress, $"Login. Time to get Token {(DateTime.Now - time)}");
 
-            // Keep-alive every 45000 ms (45 s). The timer is not kept in a field; KeepAlive stops
-            // it through its source argument.
+            // Keep-alive every 45000 ms (45 s). The timer is kept in keepAliveTimer so RemoveInstance
+            // can stop it; KeepAlive stops it through its source argument.
             Timer timer = new Timer();
+            keepAliveTimer = timer;
             timer.Elapsed += KeepAlive;
             timer.Interval = 45000;
             timer.Enabled = true;
@@ -1543,7 +1546,7 @@ namespace quaravan.Core.Solvimex
             }
             try
             {
-                operationResultType operationResult = operationResultType.success;
+                operationResultType operationResult = operationResultType.unexpectedError;
                 try
                 {
                     operationResult = client.suspendWorkflow(token, workflowID);
