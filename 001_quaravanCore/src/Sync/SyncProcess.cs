@@ -196,9 +196,9 @@ namespace quaravan.Core.Sync
 				}
 				// Starts as every user of this domain in the DB. Each directory user matched by
 				// Guid is removed from the list below, and whatever is left at the end is deleted
-				// or deactivated. Users excluded by the OU or group filter, users without a Guid
-				// and users whose processing threw all stay in the list, so they are treated like
-				// users missing from the directory.
+				// or deactivated. Users excluded by the OU or group filter and users without a
+				// Guid stay in the list, so they are treated like users missing from the
+				// directory. A user whose processing threw is kept if its DB row can be found.
 				List<OID> remainingOids = DataBase.UserFactory.GetAllOidsForDomain(domain.Oid);
 				if (string.IsNullOrEmpty(domain.Credential.Username))
 				{
@@ -291,6 +291,7 @@ namespace quaravan.Core.Sync
 				}
 				foreach (UserPrincipal adUser in principalSearchResult)
 				{
+					IUser existingUser = null;
 					try
 					{
 						if (adUser == null)
@@ -405,7 +406,7 @@ namespace quaravan.Core.Sync
 						Logger.System(nameof(RunActiveDirectory)).Info("Import user " + adUser.SamAccountName);
 						// AD users are matched by object Guid, while LDAP and Azure AD users are
 						// matched by name.
-						IUser existingUser = DataBase.UserFactory.FindByGuid(domain, adUser.Guid.Value);
+						existingUser = DataBase.UserFactory.FindByGuid(domain, adUser.Guid.Value);
 						IUser sameNameUser = DataBase.UserFactory.FindByNameOrAlias(adUser.SamAccountName, ignoreCase: true);
 						if (existingUser != null)
 						{
@@ -476,6 +477,21 @@ namespace quaravan.Core.Sync
 						}
 						catch (Exception)
 						{
+						}
+						try
+						{
+							if (existingUser == null && adUser != null && adUser.Guid.HasValue)
+							{
+								existingUser = DataBase.UserFactory.FindByGuid(domain, adUser.Guid.Value);
+							}
+							if (existingUser != null)
+							{
+								remainingOids.Remove(existingUser.Oid);
+							}
+						}
+						catch (Exception lookupEx)
+						{
+							Logger.Management(nameof(RunActiveDirectory)).Error("Error while looking up user " + name + ": " + lookupEx);
 						}
 						Logger.Management(nameof(RunActiveDirectory)).Error("Error while synchronization of user " + name + ": " + ex);
 						EventLogger.Error("schedules.task.sync.fail", Name, "User: " + name + " " + ex.Message);
