@@ -85,10 +85,10 @@ namespace quaravan.Core.Util.Checker
             {
                 int price = new PriceCalculator().CalcPrice(user, device, job);
                 // The greedy pass keeps list order. A job that would drop the remainder below
-                // Limit is skipped and its price is given back, so a later, cheaper job can still
+                // zero is skipped and its price is given back, so a later, cheaper job can still
                 // fit. Example: remainder 10, Limit 0, prices 8, 5, 2 keeps the 8 and the 2.
                 balanceToUse = balanceToUse - price;
-                if (balanceToUse >= user.Balance.Limit)
+                if (balanceToUse >= 0)
                 {
                     jobsOk.Add(job);
                 }
