@@ -157,7 +157,7 @@ namespace quaravan.Core.Util
                         {
                             Finished = DateTime.MinValue;
                             EventLogger.Error("event.csv_project_import.canceled", new string[] { index.ToString() });
-                            break;
+                            return;
                         }
 
                         index++;

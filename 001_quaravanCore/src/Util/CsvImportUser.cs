@@ -121,7 +121,7 @@ namespace quaravan.Core.Util
                         {
                             Finished = DateTime.MinValue;
                             EventLogger.Error("event.csv_import.canceled", new string[] { index.ToString() });
-                            break;
+                            return;
                         }
 
                         index++;
