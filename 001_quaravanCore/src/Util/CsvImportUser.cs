@@ -29,6 +29,8 @@ namespace quaravan.Core.Util
 
         public static bool Cancel { get; internal set; }
 
+        private static readonly object runLock = new object();
+
         #endregion
 
         #region Methods
@@ -39,10 +41,14 @@ namespace quaravan.Core.Util
         /// </summary>
         public bool StartImport(string importFile, Separator separator, bool check, string execUser)
         {
-            if (IsRunning)
+            lock (runLock)
             {
-                //Already running
-                return false;
+                if (IsRunning)
+                {
+                    //Already running
+                    return false;
+                }
+                IsRunning = true;
             }
 
             // Array order must match the casts in StartImportThread, since the thread receives a
