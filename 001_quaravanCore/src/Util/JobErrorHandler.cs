@@ -257,8 +257,8 @@ namespace quaravan.Core.Util
 								PrinterManagerConnector pmConnector = new PrinterManagerConnector(pm2.IpAddress, pm2.Port);
 								Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 178)
 									.Info(job.JobId, "Sending PrintVirtualJobsToDirectQueue to PrinterManager " + pm2.IpAddress + ":" + pm2.Port, new object[] { });
-								// The list sent to the PrinterManager holds the job itself.
-								pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, fallbackQueue);
+								// The list sent to the PrinterManager holds the prepared job.
+								pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { usedJobForPmUpdateBackToPmDirect }, fallbackQueue);
 							}
 							else if (jobCheckerResultForDirectQueue.Delete)
 							{
@@ -449,7 +449,7 @@ namespace quaravan.Core.Util
 									PrinterManagerConnector pmConnector = new PrinterManagerConnector(pm.IpAddress, pm.Port);
 									Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 333)
 										.Info(job.JobId, "Sending PrintVirtualJobsToDirectQueue to PrinterManager " + pm.IpAddress + ":" + pm.Port, new object[] { });
-									pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { job }, fallbackQueue);
+									pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { usedJobForPmUpdateBackToPmDirect }, fallbackQueue);
 								}
 								else if (jobCheckerResultForDirectQueue.Delete)
 								{
