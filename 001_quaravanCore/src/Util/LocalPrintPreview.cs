@@ -278,6 +278,7 @@ namespace quaravan.Core.Util
                         p.StartInfo.RedirectStandardError = true;
                         p.StartInfo.RedirectStandardOutput = true;
                         p.Start();
+                        p.BeginErrorReadLine();
 
                         if (parsingParameters.DbJobPJL == PrintJobLanguage.PCL || parsingParameters.DbJobPJL == PrintJobLanguage.PCL)
                         {
@@ -336,9 +337,9 @@ namespace quaravan.Core.Util
                             // number can be filled in. For example, ".../preview_42_0003.jpg.enc"
                             // becomes ".../preview_42_%d%d%d%d.jpg.enc", and page 1 becomes
                             // ".../preview_42_0001.jpg.enc".
-                            var match = Regex.Match(previewFilePath, "_[0-9]{4}").Value;
+                            var match = Regex.Match(previewFilePath, @"_[0-9]{4,}(?=\.jpg(\.enc)?$)");
                             const string format = "_%d%d%d%d";
-                            var pathWithUnderline = previewFilePath.Replace(match, format);
+                            var pathWithUnderline = previewFilePath.Substring(0, match.Index) + format + previewFilePath.Substring(match.Index + match.Length);
                             // Writing always starts at page 1, whatever page was requested.
                             var csEncrypt = Crypter.GetCsEncrypt(pathWithUnderline.Replace(format, "_" + previewFileNumber.ToString("0000")), out var previewEncrypt);
                             var newLine = false;
@@ -375,6 +376,9 @@ namespace quaravan.Core.Util
                                     {
                                         lastPage = true; //don't open new file; previous page was last page
                                     }
+                                    buffer.Clear();
+                                    bufferString = null;
+                                    newLine = false;
                                     continue;
                                 }
                                 // A new page file is opened only when a chunk arrives after a
