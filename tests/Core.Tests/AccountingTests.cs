@@ -64,6 +64,17 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ACounterChangeIsChargedForEveryPageCategoryItHolds()
+        {
+            TestConfigFactory.Register();
+            var table = new Fake<quaravan.Core.DB.PriceTable.IPriceTable>().Set("PrintA4", 5).Set("PrintA4Color", 20).Set("CopyA3", 10).Object;
+            var change = new quaravan.Core.Util.Snmp.CounterResult { PRINT_A4 = 3, PRINT_A4_COLOR = 2, COPY_A3 = 1 };
+
+            // 3 black A4 prints, 2 colour A4 prints and 1 A3 copy: 3*5 + 2*20 + 1*10.
+            Assert.Equal(65, new PriceCalculator().GetPriceForSnmpAccountingTalleZo(table, change));
+        }
+
+        [Fact]
         public void ThePrintRecordOfAnEbxDeviceLeavesTheUserOutAsTheGlobalLogDataPrivacySettingSays()
         {
             TestConfigFactory.Register();

@@ -180,31 +180,31 @@ namespace quaravan.Core.Util
                 {
                     total += result.PRINT_A4 * priceTable.PrintA4;
                 }
-                else if (result.PRINT_A4_COLOR > 0)
+                if (result.PRINT_A4_COLOR > 0)
                 {
                     total += result.PRINT_A4_COLOR * priceTable.PrintA4Color;
                 }
-                else if (result.PRINT_A3 > 0)
+                if (result.PRINT_A3 > 0)
                 {
                     total += result.PRINT_A3 * priceTable.PrintA3;
                 }
-                else if (result.PRINT_A3_COLOR > 0)
+                if (result.PRINT_A3_COLOR > 0)
                 {
                     total += result.PRINT_A3_COLOR * priceTable.PrintA3Color;
                 }
-                else if (result.COPY_A4 > 0)
+                if (result.COPY_A4 > 0)
                 {
                     total += result.COPY_A4 * priceTable.CopyA4;
                 }
-                else if (result.COPY_A4_COLOR > 0)
+                if (result.COPY_A4_COLOR > 0)
                 {
                     total += result.COPY_A4_COLOR * priceTable.CopyA4Color;
                 }
-                else if (result.COPY_A3 > 0)
+                if (result.COPY_A3 > 0)
                 {
                     total += result.COPY_A3 * priceTable.CopyA3;
                 }
-                else if (result.COPY_A3_COLOR > 0)
+                if (result.COPY_A3_COLOR > 0)
                 {
                     total += result.COPY_A3_COLOR * priceTable.CopyA3Color;
                 }
@@ -415,7 +415,7 @@ namespace quaravan.Core.Util
                 {
                     // Erasable blue gets its own rate only on eco devices. Every other device
                     // charges it at the black rate.
-                    if (device.IsEco)
+                    if (device != null && device.IsEco)
                     {
                         if (largeFormat)
                         {
