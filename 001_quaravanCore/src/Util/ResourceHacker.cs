@@ -36,6 +36,8 @@ namespace quaravan.Core.Util
                 return resourceFileString;
             }
 
+            // Apostrophes inside the value are held as '\u0001' until the quote swap is undone.
+            replace = replace.Substring(0, 2) + replace.Substring(2, replace.Length - 3).Replace('\'', '\u0001') + replace.Substring(replace.Length - 1);
             int j = resourceFileString.IndexOf("\r\n", i);
             resourceFileString = resourceFileString.Substring(0, i + search.Length) + replace + resourceFileString.Substring(j, resourceFileString.Length - j);
 
@@ -62,8 +64,8 @@ namespace quaravan.Core.Util
             // after patching.
             File.Delete(versionInfo.ResourceFile);
             // Double quotes become single quotes so the search keys below need no escaping. The
-            // swap is undone before writing.
-            resourceFileString = resourceFileString.Replace('"', '\'');
+            // swap is undone before writing. Apostrophes already present are held as '\u0001' meanwhile.
+            resourceFileString = resourceFileString.Replace('\'', '\u0001').Replace('"', '\'');
 
             if (!String.IsNullOrEmpty(versionInfo.Comments))
             {
@@ -113,7 +115,7 @@ namespace quaravan.Core.Util
                 // This key contains a space, matching how the extracted .rc spells it.
                 resourceFileString = ReplaceInResourceFile(resourceFileString, "VALUE 'Assembly Version',", " '" + versionInfo.AssemblyVersion + "'");
             }
-            resourceFileString = resourceFileString.Replace('\'', '"');
+            resourceFileString = resourceFileString.Replace('\'', '"').Replace('\u0001', '\'');
             File.WriteAllText(versionInfo.ResourceFile, resourceFileString);
 
             VersionInfo xv = versionInfo;
