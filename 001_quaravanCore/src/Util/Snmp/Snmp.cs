@@ -1014,7 +1014,7 @@ namespace quaravan.Core.Util.Snmp
                 if (tonerLevels[5] == -1)
                 {
                     // Black + Already implemented
-                    _device.TonerBlack = tonerLevels[5];
+                    _device.TonerBlack = tonerLevels[0];
                     _device.TonerCyan = -1;
                     _device.TonerMagenta = -1;
                     _device.TonerYellow = -1;
@@ -1100,7 +1100,7 @@ namespace quaravan.Core.Util.Snmp
                 int drawerValue = snmp.Receive(MIB.Hp.LEVEL_FOR_DRAWER(drawerId)).AsInt(-1);
                 int drawerValueMax = snmp.Receive(MIB.Hp.MAX_LEVEL_FOR_DRAWER(drawerId)).AsInt(-1);
 
-                if (drawerValue >= 0)
+                if (drawerValue >= 0 && drawerValueMax > 0)
                 {
                     // The level is a truncated percentage of the drawer's maximum: 250 of 500
                     // gives 50.
