@@ -166,6 +166,7 @@ namespace quaravan.Core.Util
             Logger.General().Info("", "Running command " + startInfo.FileName + " " + startInfo.Arguments + " in directory " + startInfo.WorkingDirectory);
             process.Start();
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             DateTime beginTime = DateTime.Now;
             // Polls every 100 ms and kills the tool after five minutes. The exception then skips
             // the removal of the temporary .rc and .res files below.
@@ -276,6 +277,7 @@ namespace quaravan.Core.Util
             Logger.General().Info(logId, "Running command " + startInfo.FileName + " " + startInfo.Arguments + " in directory " + startInfo.WorkingDirectory);
             process.Start();
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             DateTime beginTime = DateTime.Now;
             // Same polling as in UpdateVersionInfo, but with a one-minute limit.
             while (!process.HasExited)
@@ -340,6 +342,7 @@ namespace quaravan.Core.Util
             Logger.General().Info(logId, "Running command " + startInfo.FileName + " " + startInfo.Arguments + " in directory " + startInfo.WorkingDirectory);
             process.Start();
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             DateTime beginTime = DateTime.Now;
             while (!process.HasExited)
             {

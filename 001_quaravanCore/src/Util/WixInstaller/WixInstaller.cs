@@ -87,7 +87,7 @@ namespace quaravan.Core.Util.WixInstaller
                     Name = queue.Name,
                     LocalPrinterName = queue.LocalPrinterName,
                     Port = queue.LocalPrintPort,
-                    PrinterDriver = queue.PrinterDriver + ".zip",
+                    PrinterDriver = string.IsNullOrEmpty(queue.PrinterDriver) ? null : queue.PrinterDriver + ".zip",
                     PrinterProperties = queue.IncludePropertiesFile ? Path.GetFileName(Core.App.Application.IppInstallerImportFilePath) : null,
                 };
                 printerNames.Add(queueConfig.Name);
@@ -478,6 +478,7 @@ namespace quaravan.Core.Util.WixInstaller
                 var process = new Process();
                 process.StartInfo = startInfo;
                 process.OutputDataReceived += (sender, args) => Core.Log.Logger.General().Info(wixConfig.InstallerFileName, "received output: " + args.Data);
+                process.ErrorDataReceived += (sender, args) => { if (args.Data != null) Core.Log.Logger.General().Error(wixConfig.InstallerFileName, "received error: " + args.Data); };
 
                 Core.Log.Logger.General().Info(wixConfig.InstallerFileName, "Running command " + startInfo.FileName + " " + startInfo.Arguments + " in directory " + startInfo.WorkingDirectory);
 
@@ -485,6 +486,7 @@ namespace quaravan.Core.Util.WixInstaller
                 // Asynchronous reading can only begin after Start. Each stdout line is then logged
                 // as it arrives.
                 process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 var lastTimeCheck = DateTime.Now;
                 while (!process.HasExited)
                 {
