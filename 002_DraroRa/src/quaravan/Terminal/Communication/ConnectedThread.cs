@@ -187,7 +187,7 @@ namespace quaravan.Terminal.Communication {
         /// <param name="length"> The mount of recived bytes</param>
         /// <returns> True if ACK false if error</returns>
         private bool ReadResponse(byte[] response, int length) {
-
+            bool result = false;
             for(int i = 0; i < length; i++) {
                 if(VCCPacket.isPacketComplete(response[i])) {
                     if(VCCPacket.verifyIncomingChecksum()) {
@@ -198,23 +198,23 @@ namespace quaravan.Terminal.Communication {
                             }
                             
                             ProcessAckReturn();
-                            return true;
+                            result = true;
                         } else {
                             if(Config.TerminalExtraLogging) {
                                 Logger.General().Info(ipAddress, "TerminalExtraLogging: Other than NETACK");
                                 Logger.General().Info(ipAddress, "TerminalExtraLogging: Received {0} bytes", VCCPacket.byteArrayToString(response, length));
                             }
                             ProcessOtherReturn();
-                            return false;
+                            result = false;
                         }
                     } else {
                         Logger.General().Error(ipAddress, "Checksum error...");
                         SendData(VCCPacket.SendAPIToPort(255, null));
-                        return false;
+                        result = false;
                     }
                 }
             }
-            return false;
+            return result;
         }
 
         /// <summary>
@@ -635,7 +635,9 @@ namespace quaravan.Terminal.Communication {
                     }
                     break;
                 case 17: // DC1
-                    welcomeTimer.Stop();
+                    if(welcomeTimer != null) {
+                        welcomeTimer.Stop();
+                    }
                     Logger.General().Info(ipAddress, "DC1, processing...");
                     resendcntr = 0;
                     ProcessDC1Command();
@@ -667,7 +669,9 @@ namespace quaravan.Terminal.Communication {
         }
 
         private void ProcessDC1Command() {
-            welcomeTimer.Stop();
+            if(welcomeTimer != null) {
+                welcomeTimer.Stop();
+            }
             byte[] tmpCmd = new byte[2];
             Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 0, tmpCmd, 0, 2);
 
@@ -691,7 +695,7 @@ namespace quaravan.Terminal.Communication {
                     loadUp = DataBase.LoadUpFactory.FindByIp(ipAddress);
                     if(bdalvovia ? dalvoVia != null && dalvoVia.IsActivated : loadUp != null && loadUp.IsActivated) {
                         if(VCCPacket.VCCPacketStruct.data[2] == 0x32) {
-                            if(!loadUp.EnableCardreader) {
+                            if(!bdalvovia && !loadUp.EnableCardreader) {
                                 break;
                             }
                             cardNumber = getCardNumber();
@@ -784,7 +788,7 @@ namespace quaravan.Terminal.Communication {
                             string[] tokens = Encoding.ASCII.GetString(tmpinput).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                             for(int i = 0; i < tokens.Length; i++) {
                                 int jobIndex = int.Parse(tokens[i].ToString());
-                                IJob job = jobs[jobIndex];
+                                IJob job = jobs[jobIndex - 1];
                                 if (Application.CSProduct == CSProduct.TALLEZO) {
                                     IPriceTable priceTableToUse = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
                                     price += new PriceCalculator().GetPrintPriceTallezo(priceTableToUse, job);
@@ -851,7 +855,7 @@ namespace quaravan.Terminal.Communication {
                             string[] tokens2 = Encoding.ASCII.GetString(tmpinput).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                             for(int i = 0; i < tokens2.Length; i++) {
                                 int jobIndex = int.Parse(tokens2[i].ToString());
-                                jobsToBeDeleted.Add(jobs[jobIndex]);
+                                jobsToBeDeleted.Add(jobs[jobIndex - 1]);
                             }
                             new JobRemover().DeleteJobsNoSourceLog(jobsToBeDeleted, EcoReason.DeletedByUser);
                             onOperation(COMMANDS.DISPLAYBUF, "92,Deleted " + jobsToBeDeleted.Count + " printjobs");
