@@ -148,18 +148,23 @@ namespace quaravan.Terminal.Misc
                 IMonitor monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID);
                 PrinterManagerConnector pmc = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
 
-                // With no stored IP, the print manager is asked for it. Only SocketException
-                // counts against the retries, with 20 tries at one-second intervals, so about 20
-                // seconds at most.
+                // With no stored IP, the print manager is asked for it. A SocketException or an
+                // empty answer counts against the retries, with 20 tries at one-second intervals,
+                // so about 20 seconds at most.
                 if (string.IsNullOrEmpty(queueip))
                 {
                     //read ip from printmanager:
                     int retries = 20;
-                    while (queueip == string.Empty && retries > 0)
+                    while (string.IsNullOrEmpty(queueip) && retries > 0)
                     {
                         try
                         {
                             queueip = pmc.GetIpsForQueues(new List<IQueue> { queue })[0];
+                            if (string.IsNullOrEmpty(queueip))
+                            {
+                                retries--;
+                                Thread.Sleep(1000);
+                            }
                         }
                         catch (SocketException e)
                         {
@@ -1003,6 +1008,7 @@ namespace quaravan.Terminal.Misc
                             catch (Exception)
                             {
                                 Logger.General().Info(queue.Name, "Error on stopSnmpAccounting, send logout");
+                                RemoveSnmpAccountingRunning(queue.Oid);
                                 // A failed final read tells the session to log out, using an empty
                                 // counter set.
                                 service.sendSessionNotification(queue, "logout", new SnmpCounter());
@@ -1013,9 +1019,14 @@ namespace quaravan.Terminal.Misc
                         Thread.Sleep(5000);
                     }
                 }
+                else
+                {
+                    RemoveSnmpAccountingRunning(queue.Oid);
+                }
             }
             catch (Exception e)
             {
+                RemoveSnmpAccountingRunning(queue.Oid);
                 Logger.General().Error("Error while snmp accounting for queue '" + queue.Name + "'");
                 Logger.General().Error(e);
                 // Any failure in the loop also ends the session with a logout notification.
