@@ -92,6 +92,8 @@ namespace quaravan.Terminal.Misc
                 return string.Empty;
             }
 
+            target.Close();
+
             // If result is null then agent didn't reply or we couldn't parse the reply.
             if (result == null)
             {
@@ -261,6 +263,10 @@ namespace quaravan.Terminal.Misc
                     throw se;
                 }
                 response[0] = 0xff;
+            }
+            finally
+            {
+                server.Close();
             }
 
             return parseResponse(response);
