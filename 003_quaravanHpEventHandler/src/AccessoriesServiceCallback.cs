@@ -219,8 +219,8 @@ namespace quaravan.Hp.EventHandler
         private static ConcurrentDictionary<string, List<HidReportEventData>> hidDict = new ConcurrentDictionary<string, List<HidReportEventData>>();
         private string ParseHidReport(HidReportEventData hidReportEventData)
         {
-            // The first event for a context is only stored and gives an empty result. Joining
-            // starts with the second event.
+            // The first event for a context is only stored and gives an empty result, unless it
+            // already holds a complete card number. Joining starts with the second event.
             if (hidDict.ContainsKey(hidReportEventData.serverContextId))
             {
                 var reportEventsForContext = hidDict[hidReportEventData.serverContextId];
@@ -266,6 +266,11 @@ namespace quaravan.Hp.EventHandler
             }
             else
             {
+                var parsedFirstEvent = ParseHidReportData(hidReportEventData);
+                if (parsedFirstEvent.EndsWith("\n"))
+                {
+                    return parsedFirstEvent.Replace("\n", "");
+                }
                 var reportEvents = new List<HidReportEventData>();
                 reportEvents.Add(hidReportEventData);
                 hidDict.TryAdd(hidReportEventData.serverContextId, reportEvents);
