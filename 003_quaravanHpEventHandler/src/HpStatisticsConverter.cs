@@ -69,7 +69,7 @@ namespace quaravan.Hp.EventHandler
                 {
                     jobStatisticsData.jobInfo.deviceJobName = jobStatisticsData.jobInfo.deviceJobName.Substring(0, jobStatisticsData.jobInfo.deviceJobName.Length - 1);
                 }
-                rd.DocumentName = jobStatisticsData.jobInfo.deviceJobName.Substring(0, jobStatisticsData.jobInfo.deviceJobName.Length - 9);
+                rd.DocumentName = jobStatisticsData.jobInfo.deviceJobName.Substring(0, Math.Max(0, jobStatisticsData.jobInfo.deviceJobName.Length - 9));
                 string jobId = jobStatisticsData.jobInfo.deviceJobName.Substring(jobStatisticsData.jobInfo.deviceJobName.Length - 8);
                 rd.JobId = jobId;
                 job = DataBase.JobFactory.FindByJobId(jobId);
@@ -119,10 +119,13 @@ namespace quaravan.Hp.EventHandler
             {
                 rd.DocumentName = jobStatisticsData.jobInfo.deviceJobName;
             }
-            // This overwrites any Project and Subproject taken from the matched job above, so the
-            // record always carries the user's last project settings.
-            rd.Project = user.ProjectSettings.LastProject;
-            rd.Subproject = user.ProjectSettings.LastSubproject;
+            // Without a matched job, or when the job carries no project, the record carries the
+            // user's last project settings.
+            if (job == null || string.IsNullOrEmpty(job.ProjectName))
+            {
+                rd.Project = user.ProjectSettings.LastProject;
+                rd.Subproject = user.ProjectSettings.LastSubproject;
+            }
 
             int cost = 0;
 
