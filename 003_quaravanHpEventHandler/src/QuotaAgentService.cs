@@ -113,6 +113,7 @@ namespace quaravan.Hp.EventHandler
                     // Without money mode, both impression credit limits are set to the largest
                     // possible value, so the device never stops the job for cost. No price table
                     // is sent.
+                    result.jobProcessingLimits = new JobProcessingLimits();
                     result.jobProcessingLimits.colorImpressionCredits = long.MaxValue;
                     result.jobProcessingLimits.monoImpressionCredits = long.MaxValue;
                     result.message = null;
