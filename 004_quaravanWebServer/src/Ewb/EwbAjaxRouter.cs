@@ -116,7 +116,7 @@ namespace quaravan.WebServer.Ewb
         } catch( Exception ex ) {
           Logger.General().Error( ipOrSerial, ex );
           response.Status = ResponseStatus.InternalServerError;
-          response.Message = JsonToString( WebTools.CreateErrorJson( "Error at " + query + ".<br>Exception= " + ex?.ToString() ) );
+          response.Message = JsonToString( WebTools.CreateErrorJson( "Error at " + query + "." ) );
         }
       } else {
         response.Status = ResponseStatus.BadRequest;
