@@ -113,8 +113,8 @@ namespace quaravan.WebServer.Ewb
                                 workflowIds = workflowIds.Substring(0, workflowIds.Length - 2);
                             }
 
-                            Logger.General().Info(device.UniqueIdentifier, "Start delete workflows " + workflowIds);
-                            var op = Core.Solvimex.OutputManager.GetInstance(device, "EbwMessage");
+                            Logger.General().Info(d.UniqueIdentifier, "Start delete workflows " + workflowIds);
+                            var op = Core.Solvimex.OutputManager.GetInstance(d, "EbwMessage");
                             foreach (var workflow in workflows)
                             {
                                 // A try per workflow, so one failing EndWorkflow is logged and the
@@ -125,13 +125,13 @@ namespace quaravan.WebServer.Ewb
                                 }
                                 catch (Exception e)
                                 {
-                                    Logger.General().Error(device.UniqueIdentifier, "Could not delete workflow: " + workflow.WorkflowId + " Exception:" + e);
+                                    Logger.General().Error(d.UniqueIdentifier, "Could not delete workflow: " + workflow.WorkflowId + " Exception:" + e);
                                 }
                             }
                         }
                         catch (Exception e)
                         {
-                            Logger.General().Error(device.UniqueIdentifier, "Error while deleting workflows. Exception: " + e);
+                            Logger.General().Error(d.UniqueIdentifier, "Error while deleting workflows. Exception: " + e);
                         }
                     }) { Name = ToolBox.Cloud.SmallBusiness.GetNameForThread() }.Start();
                 }
