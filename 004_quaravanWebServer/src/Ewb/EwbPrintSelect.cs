@@ -35,7 +35,10 @@ namespace quaravan.WebServer.Ewb
             int.TryParse(request.GetParam("page"), out page);
 
             int lines = 6;
-            int.TryParse(request.GetParam("lines"), out lines);
+            if (!int.TryParse(request.GetParam("lines"), out lines) || lines < 1)
+            {
+                lines = 6;
+            }
 
             string sortOrderParam = request.GetParam("sort_order");
 
