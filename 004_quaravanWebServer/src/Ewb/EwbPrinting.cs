@@ -712,7 +712,7 @@ namespace quaravan.WebServer.Ewb
                 if (job.PrintOrNull != null)
                 {
                     copies = job.PrintOrNull.SetCopies;
-                    color = !string.IsNullOrEmpty(job.PrintOrNull.SetColor) ? job.Color : false;
+                    color = string.IsNullOrEmpty(job.PrintOrNull.SetColor) ? job.Color : (job.PrintOrNull.SetColor != EbxRenderModes.GRAYSCALE && job.Color);
                 }
                 if (color)
                 {
