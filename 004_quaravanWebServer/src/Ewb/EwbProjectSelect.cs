@@ -128,7 +128,7 @@ namespace quaravan.WebServer.Ewb
         bottom = GetHeader(request) + "<body>" + new EwbHead().GetPage(request, false, true, true, true, false);
       }
       bottom += "<div id='div_searchmode' class='hidden'>" + searchMode.ToString() + "</div>";
-      bottom += "<div id='div_project_object_id' class='hidden'>" + projectObjectId + "</div>";
+      bottom += "<div id='div_project_object_id' class='hidden'>" + System.Net.WebUtility.HtmlEncode(projectObjectId) + "</div>";
       bottom += "<div id='div_main'>";
       bottom += "<div id='div_project_count_total' class='hidden'>" + projectCount.ToString() + "</div>";
       if (projectCount > countFull)
