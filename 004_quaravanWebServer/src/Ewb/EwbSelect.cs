@@ -275,7 +275,19 @@ namespace quaravan.WebServer.Ewb
                 bool.TryParse(request.GetParam("noSelect"), out noSelect);
                 string userBsonId = request.GetParam("userBsonId");
 
+                IDevice sessionDevice;
+                IUser sessionUser;
+                if (new EwbTools().CheckDeviceAndUser(request, out sessionDevice, out sessionUser).Length > 0 || sessionUser == null)
+                {
+                    myRes.Add("error", "access denied");
+                    return myRes;
+                }
                 IUser dbUser = Data.UserFactory.FindByOID(Data.Oid.Parse(userBsonId));
+                if (dbUser == null || dbUser.Name != sessionUser.Name)
+                {
+                    myRes.Add("error", "access denied");
+                    return myRes;
+                }
                 dbUser.Ewb.DirectlyToJoblist = noSelect;
             }
             catch (Exception ex)
@@ -298,7 +310,19 @@ namespace quaravan.WebServer.Ewb
                 bool.TryParse(request.GetParam("quickPrint"), out quickPrint);
                 string userBsonId = request.GetParam("userBsonId");
 
+                IDevice sessionDevice;
+                IUser sessionUser;
+                if (new EwbTools().CheckDeviceAndUser(request, out sessionDevice, out sessionUser).Length > 0 || sessionUser == null)
+                {
+                    myRes.Add("error", "access denied");
+                    return myRes;
+                }
                 IUser dbUser = Data.UserFactory.FindByOID(Data.Oid.Parse(userBsonId));
+                if (dbUser == null || dbUser.Name != sessionUser.Name)
+                {
+                    myRes.Add("error", "access denied");
+                    return myRes;
+                }
                 dbUser.Ewb.QuickPrint = quickPrint;
             }
             catch (Exception ex)
