@@ -1,7 +1,10 @@
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using quaravan.Core.DB;
+using quaravan.ToolBox.Misc;
 using Xunit;
 using static WebServer.Tests.WebServerFixture;
 
@@ -74,6 +77,34 @@ namespace WebServer.Tests
             noSelect.Content = new StringContent("query=EwbNoSelect&noSelect=true&userBsonId=" + user, Encoding.UTF8, "application/x-www-form-urlencoded");
             Assert.Empty(JObject.Parse(panel.SendAsync(noSelect).Result.Content.ReadAsStringAsync().Result));
             Assert.Contains("id='chk_no_select' checked", panel.SendAsync(FromPanel(HttpMethod.Get, "/ewb?op=select", "eva")).Result.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>
+        /// An e-BRIDGE cloud device's print log (as the EWB2 server creates the device) with an entry of the device's
+        /// guest, who is no user here, and one of a user: the guest's entry is skipped, the user's print is accounted
+        /// (behind the licence check: a trial installation, set by the test).
+        /// </summary>
+        [Fact]
+        public void AnEbCloudPrintLogWithAGuestEntryStillAccountsTheUsersPrint()
+        {
+            IUser ulla = DataBase.UserFactory.Create("ulla", UserCreatorType.INTERNAL);
+            ulla.AccountingType = UserAccType.Protocol;
+            IDevice device = DataBase.DeviceFactory.Create("EBC-0001", DeviceType.EbCloud);
+            device.CreateEbx();
+            JObject Entry(string name, string workflow) => new JObject { { "user_name", name }, { "job_type", "Print" }, { "workflow_id", workflow },
+                { "accepted_time", "08/23/2018 22:13:10" }, { "completed_time", "08/23/2018 22:13:43" }, { "process_error_code", "0" }, { "document_name", "memo" } };
+            var mode = typeof(quaravan.Core.App.Installation).GetField("mode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object was = mode.GetValue(quaravan.Core.App.Installation.GetInstance());
+            mode.SetValue(quaravan.Core.App.Installation.GetInstance(), quaravan.Core.App.Installation.Mode.Trial);
+            try
+            {
+                quaravan.WebServer.Ewb2.Ewb2Account.Accounting(device, new JObject { { "log_list", new JArray { Entry("Guest", "71"), Entry("ulla", "72") } } });
+            }
+            finally
+            {
+                mode.SetValue(quaravan.Core.App.Installation.GetInstance(), was);
+            }
+            Assert.Equal("72", DataBase.RecordFactory.FindForUser(ulla, 0, 10, false).Single().WorkflowID);
         }
     }
 }

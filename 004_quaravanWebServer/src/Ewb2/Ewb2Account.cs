@@ -38,10 +38,10 @@ namespace quaravan.WebServer.Ewb2
             {
                 IUser user;
                 var data = CreateDataFromPrintLogEntry(device, log, out user);
-                // Built before the null check, because a null data only skips this entry.
-                var accounting = new Core.Util.Accounting(user);
+                // A null data only skips this entry; its user may then be null.
                 if (data != null)
                 {
+                    var accounting = new Core.Util.Accounting(user);
                     if (Config.AccountPrintOpe)
                     {
                         // The log's user may have been replaced by the job's user while building
@@ -151,6 +151,12 @@ namespace quaravan.WebServer.Ewb2
 
                     user = DataBase.UserFactory.FindByNameOrAlias(jobUsername, true);
                 }
+            }
+
+            if (user == null)
+            {
+                Logger.General().Error(device.UniqueIdentifier, "Can't find user for print log. Entry will not be accounted.");
+                return null;
             }
 
             // Copies is always 1. Both times are parsed with en-US rules regardless of server
@@ -550,7 +556,12 @@ namespace quaravan.WebServer.Ewb2
                     var projectStr = (string)workflowObj["project"];
                     var subprojectStr = (string)workflowObj["subproject"];
 
-                    dict.Add(workflowId, new Tuple<string, string>(projectStr, subprojectStr));
+                    if (workflowId == null)
+                    {
+                        continue;
+                    }
+
+                    dict[workflowId] = new Tuple<string, string>(projectStr, subprojectStr);
                 }
             }
             return dict;
