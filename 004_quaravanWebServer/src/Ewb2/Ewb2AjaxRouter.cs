@@ -398,7 +398,7 @@ namespace quaravan.WebServer.Ewb2
 											AddSpecialResponseCommand(jsonResponse, commandJObjectEmpty);
 										}
 
-										if (setting.SettingValue.Contains(","))
+										if (setting.SettingValue?.Contains(",") == true)
 										{
 											// ",," marks a literal comma inside an element. It is
 											// swapped for a temporary marker before splitting on
@@ -460,10 +460,9 @@ namespace quaravan.WebServer.Ewb2
 							{
 								if (action.ActionName == "invokePatchLdapSslPort")
 								{
-									// A malformed AppVersion throws here. The catch logs it, and
-									// because the reassignment is never reached, the queue stays
-									// unchanged.
-									if (new Version(device.AppVersion) <= new Version(2, 4, 0))
+									// A missing or malformed AppVersion is treated like an old
+									// version, so this action stays queued.
+									if (!Version.TryParse(device.AppVersion, out var appVersion) || appVersion <= new Version(2, 4, 0))
 									{
 										reAddPatchLdapSslPort = true;
 									}
