@@ -36,7 +36,7 @@ namespace quaravan.WebServer.Ewb2
                         int drawerNumber = i + 1;
 
                         JObject drawerJObject = drawersJObject[drawerName] as JObject;
-                        if (drawerJObject.ContainsKey("remaining_paper_quantity"))
+                        if (drawerJObject != null && drawerJObject.ContainsKey("remaining_paper_quantity"))
                         {
                             int remainingPaperQuantity = (int)drawerJObject["remaining_paper_quantity"];
                             // A missing size or an unparsable value falls back to Other.
