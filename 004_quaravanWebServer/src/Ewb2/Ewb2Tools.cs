@@ -427,10 +427,10 @@ namespace quaravan.WebServer.Ewb2
             {
                 JObject json = JObject.Parse(request.GetParam("json"));
                 string jsonMsg = (string)json["msg"];
-                string[] msgParts = jsonMsg.Replace("[", "").Replace("]", "").Split(new string[] { " " }, 7, StringSplitOptions.None);
+                string[] msgParts = jsonMsg.Replace("][", " ").Replace("[", "").Replace("]", "").Split(new string[] { " " }, 6, StringSplitOptions.None);
                 if (msgParts.Length > 3) // [2018-08-25 20:58:36][NET0-TO][][00:03:51] 2 devices are still connected to the service.
                 {
-                    string state = msgParts[2];
+                    string state = msgParts[3];
                     switch (state)
                     {
                         case "CRITI":
