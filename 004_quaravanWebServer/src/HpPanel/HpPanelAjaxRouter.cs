@@ -230,7 +230,8 @@ namespace quaravan.WebServer.HpPanel {
 
 			var userOid = request.Parameters.GetOID("user_id");
 			var user = DataBase.UserFactory.FindByOID(userOid);
-			if (user != null) {
+			var ourSession = DataBase.EbxSessionFactory.FindHpOkSession(device);
+			if (user != null && (ourSession == null || Equals(ourSession.UserId, userOid))) {
 				HpTools.LogoutFromAllDevices(user, device);
 			}
 			return resp;
