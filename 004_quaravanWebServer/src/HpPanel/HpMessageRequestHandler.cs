@@ -19,7 +19,7 @@ internal class HpMessageRequestHandler
             return;
         }
 
-        html.AddPageParam("PAGE.MESSAGE.CONTEXT", context);
+        html.AddPageParam("PAGE.MESSAGE.CONTEXT", System.Net.WebUtility.HtmlEncode(context));
 
         switch (context)
         {

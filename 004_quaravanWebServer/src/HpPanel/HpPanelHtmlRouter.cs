@@ -284,10 +284,10 @@ namespace quaravan.WebServer.HpPanel
                     }
                 case "message":
                     {
-                        string type = request.Parameters.GetStringValue("message_type");
-                        string title = request.Parameters.GetStringValue("message_title");
-                        string message = request.Parameters.GetStringValue("message_label");
-                        string confirmLabel = request.Parameters.GetStringValue("message_ok");
+                        string type = System.Net.WebUtility.HtmlEncode(request.Parameters.GetStringValue("message_type"));
+                        string title = System.Net.WebUtility.HtmlEncode(request.Parameters.GetStringValue("message_title"));
+                        string message = System.Net.WebUtility.HtmlEncode(request.Parameters.GetStringValue("message_label"));
+                        string confirmLabel = System.Net.WebUtility.HtmlEncode(request.Parameters.GetStringValue("message_ok"));
                         int resetDelay = request.Parameters.GetInteger("message_reset", 0);
 
                         html.AddPageParam("PAGE.MESSAGE.TYPE", type);
@@ -353,7 +353,7 @@ namespace quaravan.WebServer.HpPanel
                         html.AddPageParam("PIN_REQUIRED", pinRequired ? "true" : "false");
                         if (pinRequired)
                         {
-                            string cardId = request.Parameters.GetStringValue("card_id");
+                            string cardId = System.Net.WebUtility.HtmlEncode(request.Parameters.GetStringValue("card_id"));
                             html.AddPageParam("CARD_ID", cardId);
                         }
 
@@ -384,7 +384,7 @@ namespace quaravan.WebServer.HpPanel
                     }
                 case "card_self_assignment":
                     {
-                        var cardId = request.Parameters.GetStringValue("card_id");
+                        var cardId = System.Net.WebUtility.HtmlEncode(request.Parameters.GetStringValue("card_id"));
 
                         html.AddIndexParam("PAGE.TITLE", Text.GetText("hp.card_self_assignment.page.title", lang) + devicePostfix);
                         html.AddIndexParam("PAGE.CSS", File.ReadAllText(Application.HpPanelDirectory + "/css/card_self_assignment.css"));
