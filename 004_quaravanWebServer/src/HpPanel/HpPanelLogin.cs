@@ -86,7 +86,7 @@ namespace quaravan.WebServer.HpPanel {
 					var nill = authString.Substring(pinlen + 2);
 
 					var user = new Authentication().AuthenticateByPin(pin);
-					if (!user.CardNumbers.Select(cardNumber => cardNumber.Card).Contains(cardId)) {
+					if (user == null || !user.CardNumbers.Select(cardNumber => cardNumber.Card).Contains(cardId)) {
 						return null;
 					}
 
