@@ -111,7 +111,7 @@ namespace quaravan.WebServer.HpPanel {
 						printJobs.Add("current_subproject", user.ProjectSettings.LastSubproject);						
 						return printJobs;
 					case "HpGetPrintJobPreview":
-						return new HpPanelPrinting().GetPrintJobPreview(request);
+						return new HpPanelPrinting().GetPrintJobPreview(request, device, user);
 					case "HpStartCopy":
 						if(device.HpOrNull.LogoutStarted) {
 							return WebTools.CreateErrorJson(Text.GetText("hp.panel.logout_started"));

@@ -265,7 +265,7 @@ namespace quaravan.WebServer.HpPanel {
                     if (lastStateAllSelected && deselectedJobIdsArray.Length > 0)
                     {
                         List<IJob> jobsComplete = JobFactory.GetAllForUsers(new List<OID> { user.Oid });
-                        jobsComplete.RemoveAll(job => deselectedJobIdsArray.Contains(job.JobId));
+                        jobsComplete.RemoveAll(job => deselectedJobIdsArray.Contains(job.JobId) || jobs.Any(j => j.JobId == job.JobId));
                         jobs.AddRange(jobsComplete);
                     }
                 }
@@ -692,7 +692,7 @@ namespace quaravan.WebServer.HpPanel {
             return json;
 		}
 
-        public JObject GetPrintJobPreview(WebRequest request)
+        public JObject GetPrintJobPreview(WebRequest request, IDevice device, IUser user)
         {
             JObject json = new JObject();
             string ipAddress = request.RemoteAddress;
@@ -702,7 +702,7 @@ namespace quaravan.WebServer.HpPanel {
             int.TryParse(request.GetParam("jobPage"), out jobPage);
 
             IJob job = JobFactory.FindByJobId(jobId);
-            if (job == null)
+            if (job == null || !new Printing(device, user).GetJobs(false).Any(j => j.JobId == jobId))
             {
                 return WebTools.CreateErrorJson(Text.GetText("hp.panel.printjobs.error.preview"));
             }
@@ -827,7 +827,7 @@ namespace quaravan.WebServer.HpPanel {
                 if (job.PrintOrNull != null)
                 {
                     copies = job.PrintOrNull.SetCopies;
-                    color = string.IsNullOrEmpty(job.PrintOrNull.SetColor) ? false : job.Color;
+                    color = string.IsNullOrEmpty(job.PrintOrNull.SetColor) ? job.Color : (job.PrintOrNull.SetColor != EbxRenderModes.GRAYSCALE && job.Color);
 
                 }
                 if (color)
