@@ -193,7 +193,7 @@ namespace quaravan.WebServer.Html
                 return false;
             }
 
-            return Directory.Exists(Path.Combine(Application.UserPortalDirectory, "css/style"));
+            return Directory.Exists(Path.Combine(Application.UserPortalDirectory, laf));
         }
     }
 }
