@@ -72,7 +72,7 @@ namespace quaravan.WebServer.Http
       X509Certificate2 certificate = (X509Certificate2) null;
       try
       {
-        if (Config.WebSslCertificate == null)
+        if (Config.WebSslCertificate == null || new X509Certificate2(Config.WebSslCertificate, "", X509KeyStorageFlags.MachineKeySet).NotAfter <= DateTime.Now)
         {
           Logger.System().Info("Generating new WebServer certificate...");
           // The builder's own PFX is kept: Mono's Export pads the key's integers to full length (non-DER),
@@ -235,7 +235,7 @@ namespace quaravan.WebServer.Http
         private SslCertificateBuilder()
         {
             activationDate = DateTime.UtcNow.Date.AddDays(-1);
-            expirationDate = new DateTime(2030, 1, 1, 00, 00, 00, DateTimeKind.Utc);
+            expirationDate = activationDate.AddYears(10);
             random = new Org.BouncyCastle.Security.SecureRandom(new Org.BouncyCastle.Crypto.Prng.CryptoApiRandomGenerator());
             var keyGenerationParameters = new Org.BouncyCastle.Crypto.KeyGenerationParameters(random, 2048);
             var keyPairGenerator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
