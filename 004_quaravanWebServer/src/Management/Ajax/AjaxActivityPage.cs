@@ -106,6 +106,9 @@ namespace quaravan.WebServer.Management.Ajax {
 
                 // load report from database
                 IReport observation = DataBase.ReportFactory.FindOneByName("transaction.summary");
+                if (observation == null) {
+                    observation = DataBase.ReportFactory.CreateTransactionReport();
+                }
 
                 // parse report filter
                 IReportFilter filter = ParseFilter(args);
@@ -188,6 +191,9 @@ namespace quaravan.WebServer.Management.Ajax {
                 string sortBy = args.GetStringValue("sortBy");
 
                 IReport observation = DataBase.ReportFactory.FindOneByName("transaction.summary");
+                if (observation == null) {
+                    observation = DataBase.ReportFactory.CreateTransactionReport();
+                }
                 // Export uses the filter saved on the report, not filter arguments from this
                 // request.
                 List<IActivity> activities = DataBase.ActivityFactory.GetActivitiesForExport(sort, sortBy, observation.Filter);
