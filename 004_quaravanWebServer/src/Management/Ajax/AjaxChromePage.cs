@@ -244,9 +244,11 @@ namespace quaravan.WebServer.Management.Ajax
             if (!string.IsNullOrEmpty(userName)) {
                 copyMultiUser = DataBase.UserFactory.FindByName(userName, false);
                 // Reuses the copy the client sent back as jobUserName. It is accepted only if it
-                // is a different user from the template and its name starts with the template's
-                // name, which every generated name + suffix does.
+                // is a different user from the template, is a multi-user copy that points back to
+                // this template, and its name starts with the template's name.
                 if (copyMultiUser != null && copyMultiUser.Oid.ToString() != user.Oid.ToString()
+                    && copyMultiUser.IsMultiUserCopy
+                    && Convert.ToString(copyMultiUser.MultiUserTemplate) == user.Oid.ToString()
                     && copyMultiUser.Name.StartsWith(user.Name)) {
                     return copyMultiUser;
                 }
