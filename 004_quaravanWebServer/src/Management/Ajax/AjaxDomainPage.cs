@@ -707,7 +707,7 @@ namespace quaravan.WebServer.Management.Ajax
                             // ldap changed but name not so update ldap name
                             if (domain.Name != name)
                             {
-                                LdapAuthentication.ChangeLdapName(domain, hostname);
+                                LdapAuthentication.ChangeLdapName(domain, name);
                             }
 
                             domain.Host = hostname;
@@ -1541,7 +1541,7 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         user = AzureAdAuthentication.GetUser(domain, username);
                     }
-                    catch (Exception)
+                    catch (Exception getUserError)
                     {
                         // try card number
                         try
@@ -1557,6 +1557,14 @@ namespace quaravan.WebServer.Management.Ajax
 
                                 if (user == null) throw e;
                             }
+                        }
+
+                        // card search found nothing without an error, so try pin
+                        if (user == null)
+                        {
+                            user = AzureAdAuthentication.SearchUser(domain, domain.Fields.Pin, username);
+
+                            if (user == null) throw getUserError;
                         }
                     }
 
