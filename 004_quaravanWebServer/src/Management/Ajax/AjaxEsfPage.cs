@@ -399,6 +399,7 @@ namespace quaravan.WebServer.Management.Ajax
                     // empty name back.
                     if (!string.IsNullOrEmpty(userOid) && (user = DataBase.UserFactory.FindByOID(DataBase.Oid.Parse(userOid))) != null) {
                         device.EsfOrNull.GuestUser = user.Oid;
+                        DataBase.DeviceFactory.SetEsfDeviceSettings(device);
                         Logger.Management().Info("[{0}] device {1}: Guest User > '{2}'", execUser, device.UniqueIdentifier, user.Fullname);
                         return new JObject { { "value", user.Fullname } };
                     } else {
@@ -938,6 +939,7 @@ namespace quaravan.WebServer.Management.Ajax
                             break;
                         case "SkipEmptyJoblist":
                             device.EsfOrNull.SkipEmptyJoblist = on == "true";
+                            DataBase.DeviceFactory.SetEsfDeviceSettings(device);
                             break;
                         // Unknown names return an error before the log line below, so only applied
                         // switches are logged.
@@ -1208,6 +1210,7 @@ namespace quaravan.WebServer.Management.Ajax
                     ret.Add("card_assign_pin_first", device.CardAssignPinFirst);
                     ret.Add("quick_print", device.QuickPrint);
                     ret.Add("quick_print_notify", device.QuickPrintNotify);
+                    device.CreateEsf();
                     ret.Add("skip_empty_joblist", device.EsfOrNull.SkipEmptyJoblist);
                     ret.Add("keep_default", device.KeepJobsAfterPrintingDefault);
                     ret.Add("keep_editable", device.KeepJobsAfterPrintingUserEditable);
