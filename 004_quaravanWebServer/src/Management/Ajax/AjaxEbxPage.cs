@@ -1391,7 +1391,10 @@ namespace quaravan.WebServer.Management.Ajax
                     // Each device that got its roles imported is taken out of this list. What is
                     // left afterwards are the devices that failed or are not EBX, and they are
                     // reported in the event log below.
-                    devices.Remove(device);
+                    lock (devices)
+                    {
+                        devices.Remove(device);
+                    }
                     return true;
                 }
                 return false;

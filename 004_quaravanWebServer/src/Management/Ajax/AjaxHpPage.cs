@@ -1002,8 +1002,8 @@ namespace quaravan.WebServer.Management.Ajax
 
                                 EventLogger.Info("hp.box.add.batch.add", ippDevice.Ip);
 
-                                // CreateDevice uses the request's 'ip' argument when present and
-                                // falls back to ippDevice.Ip only when 'ip' is empty.
+                                // CreateDevice uses the discovered ippDevice.Ip whenever an
+                                // ippDevice is passed, whatever the request's 'ip' argument holds.
                                 IDevice newDevice = CreateDevice(args, ippDevice);
 
                                 if (newDevice != null)
@@ -1412,7 +1412,10 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         new HpConnector(device).Install();
 
-                        devices.Remove(device);
+                        lock (devices)
+                        {
+                            devices.Remove(device);
+                        }
 
                         return true;
                     }
@@ -3254,16 +3257,15 @@ namespace quaravan.WebServer.Management.Ajax
         }
 
         /// <summary>
-        /// Creates an HP device record for the address in 'ip', or in ippDevice.Ip when 'ip' is
-        /// empty. Returns null when neither gives an address. With 'ip' empty, ippDevice must be
-        /// non-null.
+        /// Creates an HP device record for ippDevice.Ip when ippDevice is given, otherwise for the
+        /// address in 'ip'. Returns null when that gives no address.
         /// </summary>
         private IDevice CreateDevice(WebRequestArguments args, IppDevice ippDevice = null)
         {
             Lang lang = Config.Language;
             string devIP = args.GetStringValue("ip");
 
-            if (string.IsNullOrEmpty(devIP))
+            if (ippDevice != null)
             {
                 devIP = ippDevice.Ip;
             }
