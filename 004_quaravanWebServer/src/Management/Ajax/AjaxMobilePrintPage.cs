@@ -768,7 +768,7 @@ namespace quaravan.WebServer.Management.Ajax
                         return new JObject()
                         {
                             {"oid", mailPrint.QueueId.ToString() },
-                            {"name", queue.Name }
+                            {"name", queue != null ? queue.Name : string.Empty }
                         };
                     case "image-size-min":
                         // The client sends KiB and the value is stored in bytes. For example, 64
@@ -825,7 +825,7 @@ namespace quaravan.WebServer.Management.Ajax
                             return new JObject()
                             {
                                 {"oid", mailPrint.UserID.ToString() },
-                                {"name", user.Name }
+                                {"name", user != null ? user.Name : string.Empty }
                             };
                         }
                         return new JObject()
