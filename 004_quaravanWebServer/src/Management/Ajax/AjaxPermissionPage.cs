@@ -1181,8 +1181,8 @@ namespace quaravan.WebServer.Management.Ajax
 					else if (type == PermissionType.Hp)
 					{
 						perm = hpDevice == null
-							? DataBase.PermissionFactory.CreateAllEbx(execUser, securityGroup)
-							: DataBase.PermissionFactory.CreateEbx(execUser, hpDevice, securityGroup);
+							? DataBase.PermissionFactory.CreateAllHp(execUser, securityGroup)
+							: DataBase.PermissionFactory.CreateHp(execUser, hpDevice, securityGroup);
 					}
 
 					if (perm != null)
@@ -1286,8 +1286,8 @@ namespace quaravan.WebServer.Management.Ajax
 					else if (type == PermissionType.Hp)
 					{
 						perm = hpDevice == null
-							? DataBase.PermissionFactory.CreateAllEbx(execUser, azureAdGroup)
-							: DataBase.PermissionFactory.CreateEbx(execUser, hpDevice, azureAdGroup);
+							? DataBase.PermissionFactory.CreateAllHp(execUser, azureAdGroup)
+							: DataBase.PermissionFactory.CreateHp(execUser, hpDevice, azureAdGroup);
 					}
 
 					if (perm != null)
