@@ -384,7 +384,14 @@ namespace quaravan.WebServer.Management.Ajax
                             try {
                                 // A failure here is only logged. The queues stay created and the
                                 // reply below still lists them.
-                                new PrinterManagerConnector(monitor.IpAddress, monitor.Port).ChangeMonitoring(newQueues);
+                                foreach (var group in newQueues.GroupBy(nq => nq.MonitorID)) {
+                                    try {
+                                        IMonitor target = lstMonitors.FirstOrDefault(mon => mon.Oid.Equals(group.Key));
+                                        new PrinterManagerConnector(target.IpAddress, target.Port).ChangeMonitoring(group.ToList());
+                                    } catch(Exception ge) {
+                                        Logger.General().Error((string)null, ge);
+                                    }
+                                }
                             } catch(Exception e) {
                                 Logger.General().Error((string)null, e);
                             }
