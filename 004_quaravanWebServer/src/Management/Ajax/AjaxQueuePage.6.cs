@@ -317,6 +317,7 @@ namespace quaravan.WebServer.Management.Ajax
 								// the queue oid.
 								return new JObject{{"income_ipp_queue", new JValue(queue2.IppQueue)}};
 							}
+							DataBase.QueueFactory.Delete(new List<OID> { queue2.Oid });
 							return WebTools.CreateErrorJson("unknown device");
 						}
 					}
