@@ -99,6 +99,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             else
                             {
                                 queue2.IpAddress = autoDetectAddress;
+                                queue2.IsSnmpEnabled = true;
                             }
                         }
                         else if (isUseSnmpEnabled && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
