@@ -82,7 +82,7 @@ internal sealed class AjaxRulesPage
         Config.RulesWizardUsage = args.GetStringValue("value") == "true";
         Logger.Management().Info("[" + execUser + "] Rules wizard {0}", Config.RulesWizardUsage ? "activated" : "deactived");
         // The response includes a script freshly generated from the current rules.
-        return new JObject { { "value", Config.RulesActivated }, { "pyScript", PythonScript.GenerateScript() } };
+        return new JObject { { "value", Config.RulesWizardUsage }, { "pyScript", PythonScript.GenerateScript() } };
     }
 
     internal JObject RulesSaveScript(WebRequestArguments args)
