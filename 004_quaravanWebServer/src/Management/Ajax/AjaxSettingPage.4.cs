@@ -60,7 +60,7 @@ namespace quaravan.WebServer.Management.Ajax {
                 // fresh ports above it. With start 9100 and used {9100, 9102}: endPort = 9103, the
                 // range is 9100..9102, and the only gap is 9101. Three new queues get 9101, 9103
                 // and 9104.
-                int endPort = usedPorts.Any() ? usedPorts.Max() + 1 : startPort;
+                int endPort = usedPorts.Any() ? Math.Max(usedPorts.Max() + 1, startPort) : startPort;
                 var availablePorts = Enumerable.Range(startPort, endPort - startPort).Except(usedPorts)
                     .ToList();
 
@@ -600,11 +600,15 @@ namespace quaravan.WebServer.Management.Ajax {
 
                 if (!device.ServiceModeEnabled) {
                     // The device UI session is only ended when no user is logged in, so an active
-                    // user's screen is left alone. No catch is present here, so a connector error
-                    // stops the loop for the remaining devices.
-                    if (DataBase.EbxSessionFactory.FindHpOkSession(device) == null) {
-                        HpConnector hpConnector = new HpConnector(device);
-                        hpConnector.UiEndSession();
+                    // user's screen is left alone. Connector errors are swallowed so one
+                    // unreachable device does not stop the loop for the remaining devices.
+                    try {
+                        if (DataBase.EbxSessionFactory.FindHpOkSession(device) == null) {
+                            HpConnector hpConnector = new HpConnector(device);
+                            hpConnector.UiEndSession();
+                        }
+                    } catch {
+                        // ignored
                     }
                 }
 
