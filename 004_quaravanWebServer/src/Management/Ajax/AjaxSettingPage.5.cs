@@ -145,7 +145,10 @@ namespace quaravan.WebServer.Management.Ajax
 	                                                                                       var c = new HpConnector(device);
 	                                                                                       c.Install();
 
-	                                                                                       devices.Remove(device);
+	                                                                                       lock (devices)
+	                                                                                       {
+		                                                                                       devices.Remove(device);
+	                                                                                       }
 	                                                                                       return true;
                                                                                        }
                                                                                        catch (Exception ex)
@@ -396,7 +399,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
 
                 Logger.System().Info("Database backup '{0}' was copied to download directory.", fileName);
-                backupFile.Add("url", "/download/" + backupfileFull);
+                backupFile.Add("url", "/download/" + fileName);
 
                 return backupFile;
             }
