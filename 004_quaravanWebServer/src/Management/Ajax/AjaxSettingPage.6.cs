@@ -384,12 +384,12 @@ namespace quaravan.WebServer.Management.Ajax
           return WebTools.CreateWarningJson(Text.GetText("setting.box.db.records.upload.wrong_extension", Config.Language));
         }
 
-        if (!IsPathInsideDirectory(Path.Combine(Application.MongoDbDefaultRecordsBackupDirectory, fileName), Application.MongoDbDefaultRecordsBackupDirectory))
+        if (!IsPathInsideDirectory(Path.Combine(Config.RecordsBackupPath, fileName), Config.RecordsBackupPath))
         {
           return WebTools.CreateErrorJson(Text.GetText("setting.box.db.records.upload.file_upload_error", Config.Language));
         }
 
-        if (File.Exists(Path.Combine(Application.MongoDbDefaultRecordsBackupDirectory, fileName)))
+        if (File.Exists(Path.Combine(Config.RecordsBackupPath, fileName)))
         {
           return WebTools.CreateErrorJson(Text.GetText("setting.box.db.records.upload.file_already_exists", Config.Language));
         }
@@ -407,7 +407,7 @@ namespace quaravan.WebServer.Management.Ajax
         // Move file to destination
         try
         {
-          File.Move(uniqueFilePath, Path.Combine(Application.MongoDbDefaultRecordsBackupDirectory, fileName));
+          File.Move(uniqueFilePath, Path.Combine(Config.RecordsBackupPath, fileName));
         }
         catch (Exception ex)
         {
