@@ -99,7 +99,7 @@ namespace quaravan.WebServer.Misc
 
             frame.Add("number_of_favorites", favoriteProjects.Count);
 
-            int maxPage = (int)Math.Ceiling((double)foundProjects / projectsPerPage) - 1; // -1 because we want a zero index
+            int maxPage = projectsPerPage > 0 ? (int)Math.Ceiling((double)foundProjects / projectsPerPage) - 1 : 0; // -1 because we want a zero index
             frame.Add("projects", projectsJson);
             frame.Add("project_count", foundProjects);
             frame.Add("project_per_page", projectsPerPage);
