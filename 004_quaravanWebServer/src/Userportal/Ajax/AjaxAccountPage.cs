@@ -119,7 +119,7 @@ namespace quaravan.WebServer.Userportal.Ajax
                                 try
                                 {
                                     string linkUrlPath = Config.UserportalUseSSL ? "https://" : "http://";
-                                    string relativePath = $"/?page=authentication&email={validatedEMail}&code={token}";
+                                    string relativePath = $"/?page=authentication&email={Uri.EscapeDataString(validatedEMail)}&code={token}";
                                     string port = Config.HttpPortUserPortal.ToString();
                                     string ip = linkUrlPath + Config.IpAddress + ":" + port + relativePath;
                                     string ipExt = linkUrlPath + Config.IpAddressExternal + ":" + port + relativePath;
