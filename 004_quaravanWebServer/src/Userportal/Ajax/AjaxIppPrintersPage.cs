@@ -320,12 +320,12 @@ namespace quaravan.WebServer.Userportal.Ajax
                     // builder branch deletes afterwards. In Azure mode no certificate is ever
                     // included.
                     certificateFile = GetIppCertificate(monitor.IpAddress, monitor.Port, isExternal);
-                    urlCertificate = (App.Config.UseSSL ? "https://" : "http://") + App.Config.IpAddress + ":" + App.Config.HttpPort + "/ipp_server_certificate?monitor_ip=" + monitor.IpAddress + "&monitor_port=" + monitor.Port + "&is_external=" + isExternal.ToString();
+                    urlCertificate = (App.Config.UseSSL ? "https://" : "http://") + (isExternal ? App.Config.IpAddressExternal : App.Config.IpAddress) + ":" + App.Config.HttpPort + "/ipp_server_certificate?monitor_ip=" + monitor.IpAddress + "&monitor_port=" + monitor.Port + "&is_external=" + isExternal.ToString();
                 }
 
                 if (importPropertiesFile != null)
                 {
-                    urlImportFile = (App.Config.UseSSL ? "https://" : "http://") + App.Config.IpAddress + ":" + App.Config.HttpPort + "/printer_properties.txt";
+                    urlImportFile = (App.Config.UseSSL ? "https://" : "http://") + (isExternal ? App.Config.IpAddressExternal : App.Config.IpAddress) + ":" + App.Config.HttpPort + "/printer_properties.txt";
                 }
             }
 
