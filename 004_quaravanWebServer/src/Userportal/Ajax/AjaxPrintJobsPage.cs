@@ -121,6 +121,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 
 			SortHelper.SortJobList (allJobs, user.Ewb.JoblistSort);
 
+			skip = Math.Max (0, Math.Min (skip, allJobs.Count));
 			var jobCount = allJobs.Count;
 			allJobs = allJobs.GetRange (skip, (takeCount < allJobs.Count - skip) ? takeCount : allJobs.Count - skip);
 			int lastIndexInList = skip + ((allJobs.Count < takeCount) ? allJobs.Count : takeCount);
@@ -388,7 +389,7 @@ namespace quaravan.WebServer.Userportal.Ajax
 			var printQueue = DataBase.QueueFactory.FindByOID (releaseDevice.Targetqueue);
 
 			if (!forceBw) {
-				forceBw = printQueue.DirectOrNull.BwPrinter;
+				forceBw = printQueue != null && printQueue.DirectOrNull != null && printQueue.DirectOrNull.BwPrinter;
 			}
 
 			var mobileReleaseJobs = new List<MobileReleaseJob> ();
@@ -447,9 +448,10 @@ namespace quaravan.WebServer.Userportal.Ajax
 						}
 					});
 				} else {
+					var teamPrintUsers = GetTeamPrintUsers ();
 					jobIds.ForEach (jobId => {
 						var job = DataBase.JobFactory.FindByOID (jobId);
-						if (job != null) {
+						if (job != null && teamPrintUsers.Exists (tpu => tpu.Oid.Equals (job.UserOid))) {
 							DataBase.JobFactory.Delete (job);
 							deletedJobIdsAsJArray.Add (jobId.ToString ());
 							jobsToDelete.Add (job);
@@ -473,6 +475,9 @@ namespace quaravan.WebServer.Userportal.Ajax
 				var jobId = args.GetOID ("job_id");
 				var userId = args.GetOID ("new_user_id");
 				IJob job = DataBase.JobFactory.FindByOID (jobId);
+				if (job != null && !job.UserOid.Equals (user.Oid) && !GetTeamPrintUsers ().Exists (tpu => tpu.Oid.Equals (job.UserOid))) {
+					return WebTools.CreateErrorJson (Text.GetText ("userportal.print_jobs.error.job_not_found"));
+				}
 				IUser newUser = DataBase.UserFactory.FindByOID (userId);
 				if (job != null && newUser != null) {
 
@@ -539,7 +544,9 @@ namespace quaravan.WebServer.Userportal.Ajax
 					teamPrintUser.Add (user);
 					foreach (var teamprintUserOid in user.Teamprint.Users) {
 						var teamPrintUserObject = DataBase.UserFactory.FindByOID (teamprintUserOid);
-						teamPrintUser.Add (teamPrintUserObject);
+						if (teamPrintUserObject != null) {
+							teamPrintUser.Add (teamPrintUserObject);
+						}
 					}
 					foreach (var teamprintDeptOid in user.Teamprint.Departments) {
 						var allUsersForDep = DataBase.UserFactory.GetAllForDepartment (teamprintDeptOid);
