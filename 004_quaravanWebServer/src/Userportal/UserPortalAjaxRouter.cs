@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using System.Net;
+using System.Net.Sockets;
 using quaravan.WebServer.Web.Misc;
 using quaravan.Core.Misc;
 using CSProduct = quaravan.ToolBox.Misc.CSProduct;
@@ -25,7 +26,14 @@ namespace quaravan.WebServer.Userportal
 		internal override JObject GetResponseForQuery(string query, WebRequest request)
 		{
 			JObject retval = new JObject();
-			string host = Dns.GetHostEntry(request.RemoteAddress)?.HostName;
+			string host = null;
+			try
+			{
+				host = Dns.GetHostEntry(request.RemoteAddress)?.HostName;
+			}
+			catch (SocketException)
+			{
+			}
 			if (host != null)
 				retval.Add("hostname", "\\\\" + host);
 			return retval;
