@@ -487,7 +487,7 @@ namespace quaravan.WebServer.Web.Request {
                         Directory.CreateDirectory(Application.LanguageDirectory);
                     }
 
-                    if (filename.EndsWith(").txt") && filename.Length > 9 && filename[8] == '(') { // e.g. lang_en(69fasdfasdf).txt
+                    if (filename.EndsWith(").txt") && filename.Length > 9 && filename[7] == '(') { // e.g. lang_en(69fasdfasdf).txt
                         filename = filename.Substring(0, "lang_xx".Length);
                         filename += ".txt";
                     }
