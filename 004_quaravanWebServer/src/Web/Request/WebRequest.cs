@@ -165,8 +165,8 @@ namespace quaravan.WebServer.Web.Request
         }
 
         /// <summary>
-        /// Reads at most contentLength characters in blocks of up to 4096 and stops early if the
-        /// stream ends.
+        /// Reads characters until contentLength bytes are consumed, in blocks of up to 4096, and
+        /// stops early if the stream ends.
         /// </summary>
         private static string ReadBody(StreamReader streamReader, int contentLength)
         {
@@ -175,11 +175,11 @@ namespace quaravan.WebServer.Web.Request
             var remaining = contentLength;
             while (remaining > 0)
             {
-                var read = streamReader.ReadBlock(chunk, 0, Math.Min(chunk.Length, remaining));
+                var read = streamReader.Read(chunk, 0, Math.Min(chunk.Length, remaining));
                 if (read <= 0)
                     break;
                 body.Append(chunk, 0, read);
-                remaining -= read;
+                remaining -= streamReader.CurrentEncoding.GetByteCount(chunk, 0, read);
             }
             return body.ToString();
         }
@@ -208,7 +208,7 @@ namespace quaravan.WebServer.Web.Request
                     "The requested URL " + rawUrl + " was not found on this server.");
             }
 
-            var urlDecoded = HttpUtility.UrlDecode(rawUrl, Encoding.UTF8);
+            var urlDecoded = rawUrl;
 
             //  check for get params
             var indexOfQuestionMark = -1;
@@ -217,6 +217,7 @@ namespace quaravan.WebServer.Web.Request
                 Parameters = ParseUrlEncodedParams(urlDecoded.Substring(indexOfQuestionMark + 1));
                 urlDecoded = urlDecoded.Substring(0, indexOfQuestionMark);
             }
+            urlDecoded = HttpUtility.UrlDecode(urlDecoded, Encoding.UTF8);
 
             // Only the path is lowercased. Query keys and values keep their case.
             return urlDecoded.ToLower();
