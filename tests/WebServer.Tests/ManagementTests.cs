@@ -341,6 +341,18 @@ namespace WebServer.Tests
             Assert.Contains("Jon Imported", Ajax(admin, Management, "UserGetAll", "pattern", "jon").ToString());
         }
 
+        /// <summary>A file is uploaded as HttpClient sends it, the boundary quoted: the upload arrives.</summary>
+        [Fact]
+        public void AFileUploadWhoseBoundaryIsQuotedArrives()
+        {
+            var form = new System.Net.Http.MultipartFormDataContent("quoted-boundary");
+            form.Add(new System.Net.Http.StringContent("UserCsvImportUpload"), "\"query\"");
+            form.Add(new System.Net.Http.StringContent("users.csv"), "\"filename\"");
+            form.Add(new System.Net.Http.ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("eve;Eve Quoted\r\n")), "\"file\"", "\"users.csv\"");
+            JObject uploaded = JObject.Parse(Admin().PostAsync(Url(Management, "/ajax"), form).Result.Content.ReadAsStringAsync().Result);
+            Assert.False(string.IsNullOrEmpty((string)uploaded["uniqueFilePath"]), uploaded.ToString());
+        }
+
         /// <summary>An LDAP domain is stored only after its server answered: one that cannot be reached is refused.</summary>
         [Fact]
         public void AnLdapDomainWhoseServerCannotBeReachedIsRefusedAndNotStored()

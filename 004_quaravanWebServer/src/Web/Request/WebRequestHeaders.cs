@@ -189,8 +189,8 @@ namespace quaravan.WebServer.Web.Request
             private RequestContentType ParseContentType(string mimeTypeText)
             {
                 // Parameters after ";" are dropped, so "application/json; charset=utf-8" counts as
-                // Json. Matching is case-sensitive. Only the bare token "plain" gives Plain, and
-                // "text/plain" gives None.
+                // Json. Matching is case-sensitive. Both "text/plain" and the bare token "plain"
+                // give Plain.
                 var separatorIndex = mimeTypeText.IndexOf(';');
                 if (separatorIndex > -1)
                     mimeTypeText = mimeTypeText.Substring(0, separatorIndex);
@@ -200,7 +200,7 @@ namespace quaravan.WebServer.Web.Request
                     return RequestContentType.UrlEncoded;
                 if (mimeTypeText.Equals("multipart/form-data"))
                     return RequestContentType.FormData;
-                if (mimeTypeText.Equals("plain"))
+                if (mimeTypeText.Equals("text/plain") || mimeTypeText.Equals("plain"))
                     return RequestContentType.Plain;
                 if (mimeTypeText.Equals("application/json"))
                     return RequestContentType.Json;
@@ -210,13 +210,17 @@ namespace quaravan.WebServer.Web.Request
 
             private string ParseFormDataBoundary(string mimeTypeText)
             {
-                // Takes everything after "boundary=" and prefixes "--", as used between parts.
-                // Example: "multipart/form-data; boundary=abc" gives "--abc". Quotes or later
-                // parameters stay in the result.
+                // Takes the value after "boundary=" and prefixes "--", as used between parts.
+                // Example: "multipart/form-data; boundary=abc" gives "--abc". Surrounding quotes
+                // and later parameters are dropped.
                 var separatorIndex = mimeTypeText.IndexOf("boundary=");
                 if (separatorIndex > -1)
                 {
-                    return "--" + mimeTypeText.Substring(separatorIndex + "boundary=".Length);
+                    var boundary = mimeTypeText.Substring(separatorIndex + "boundary=".Length);
+                    var endIndex = boundary.IndexOf(';');
+                    if (endIndex > -1)
+                        boundary = boundary.Substring(0, endIndex);
+                    return "--" + boundary.Trim().Trim('"');
                 }
                 return string.Empty;
             }
