@@ -60,6 +60,7 @@ namespace quaravan.LdapProxy.Ldap
                     ControlValue [4]* null
                  */
                 var len = ReadLength(stream, ref count);
+                var seqEnd = count - len;
                 if (len > 0 && count > 0)
                 {
                     ident = ReadIdentifier(stream, ref count);
@@ -81,7 +82,8 @@ namespace quaravan.LdapProxy.Ldap
                         throw new InvalidDataException();
                     }
 
-                    if (count > 0)
+                    var pending = false;
+                    if (count > seqEnd)
                     {
                         ident = ReadIdentifier(stream, ref count);
                         if (ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 1) // 1 = BOOLEAN, Universal
@@ -93,11 +95,18 @@ namespace quaravan.LdapProxy.Ldap
                                 result.Criticality = val;
                             }
                         }
+                        else
+                        {
+                            pending = true;
+                        }
                     }
 
-                    if (count > 0)
+                    if (pending || count > seqEnd)
                     {
-                        ident = ReadIdentifier(stream, ref count);
+                        if (!pending)
+                        {
+                            ident = ReadIdentifier(stream, ref count);
+                        }
                         if (ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 4) // 4 = OCTET STRING, Universal
                         {
                             len = ReadLength(stream, ref count);
