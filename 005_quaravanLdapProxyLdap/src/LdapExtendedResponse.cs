@@ -51,9 +51,9 @@ namespace quaravan.LdapProxy.Ldap
 		public byte[] GetBytes()
 		{
 			byte[] bytesResponseName = String.IsNullOrEmpty(ResponseName) ?
-				new byte[0] : new LdapContextSpec(10, true).GetLdapValue(new LdapString(ResponseName).GetLdapValue());
+				new byte[0] : new LdapContextSpec(10, true).GetLdapValue(System.Text.Encoding.UTF8.GetBytes(ResponseName));
 			byte[] bytesResponse = String.IsNullOrEmpty(ResponseValue) ?
-				new byte[0] : new LdapContextSpec(11, true).GetLdapValue(new LdapString(ResponseValue).GetLdapValue());
+				new byte[0] : new LdapContextSpec(11, true).GetLdapValue(System.Text.Encoding.UTF8.GetBytes(ResponseValue));
 			byte[] bytesMatchedDN = new LdapString(String.Empty).GetLdapValue();
 			byte[] bytesResultCode = new LdapEnumeration((int)ErrorCode).GetLdapValue();
 			byte[] bytesErrorMessage = new LdapString(ErrorMessage ?? String.Empty).GetLdapValue();
