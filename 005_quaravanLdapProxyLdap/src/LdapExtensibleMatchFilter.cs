@@ -90,7 +90,7 @@ namespace quaravan.LdapProxy.Ldap {
 		/// </summary>
 		/// <returns>System.String.</returns>
 		public override string ToString() {
-			return String.Format("({0}:{1}:={2})", LdapFilterEscape.Escape(Type), LdapFilterEscape.Escape(MatchingRule), LdapFilterEscape.Escape(MatchValue));
+			return String.Format("({0}{1}{2}:={3})", LdapFilterEscape.Escape(Type), DnAttributes ? ":dn" : String.Empty, String.IsNullOrEmpty(MatchingRule) ? String.Empty : ":" + LdapFilterEscape.Escape(MatchingRule), LdapFilterEscape.Escape(MatchValue));
 		}
 	}
 }
