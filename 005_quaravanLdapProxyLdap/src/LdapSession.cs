@@ -34,6 +34,7 @@ namespace quaravan.LdapProxy.Ldap {
 
 		private List<SecurityGroup> userSecurityGroups = null;
 		private List<AzureAdGroup> azureAdGroups = null;
+		private string groupsUserName = null;
 		private static ConcurrentDictionary<string, DateTime> lastSSL = new ConcurrentDictionary<string, DateTime>();
 		private static List<LoginBuffer> loginBufferList = new List<LoginBuffer>();
 		private static object listLock = new object();
@@ -115,6 +116,14 @@ namespace quaravan.LdapProxy.Ldap {
 									return new LdapNoticeDisconnect("").GetBytes();
 
 								case 3: //search
+
+									if (State == LdapSessionState.None)
+									{
+										State = LdapSessionState.Close;
+										return new LdapExtendedResponse(messageId,
+												LdapResultCode.OperationsError, "Bind required")
+											.GetBytes();
+									}
 
 									var searchResponse = DoSearch(stream, messageId, ref remaining, ssl);
 									State = LdapSessionState.Search;
@@ -1261,8 +1270,10 @@ namespace quaravan.LdapProxy.Ldap {
 		private bool HasPermissionAndQuota(IUser user, IDevice device, EbxPermission permission, IEbxSession ebxSession)
 		{
 			var sw = new Stopwatch();
-			if (userSecurityGroups == null)
+			if (userSecurityGroups == null || groupsUserName != user.Name)
 			{
+				groupsUserName = user.Name;
+				azureAdGroups = null;
 				sw.Start();
 				ActiveDirectoryGroups ad = new ActiveDirectoryGroups();
 				userSecurityGroups = ad.GetSecurityGroupsForUser(user, true);
