@@ -43,7 +43,8 @@ namespace quaravan.Core.Schedules
         {
             try
             {
-                System.Threading.Thread.CurrentThread.Name = ToolBox.Cloud.SmallBusiness.GetNameForThread("OnTimer");
+                if (System.Threading.Thread.CurrentThread.Name == null)
+                    System.Threading.Thread.CurrentThread.Name = ToolBox.Cloud.SmallBusiness.GetNameForThread("OnTimer");
                 if (ToolBox.Cloud.CloudManager.StartupInfo.IsSmallBusinessHost)
                 {
                     // full schedule for every smallbusiness

@@ -37,8 +37,10 @@ namespace quaravan.PrinterManager.Misc {
 
 		private void Run(object source, System.Timers.ElapsedEventArgs e) {
 			try {
-				// Timer events run on pool threads, so the name is set on each call.
-				Thread.CurrentThread.Name = SmallBusiness.GetNameForThread();
+				// Timer events run on pool threads, so the name is set when the thread has none yet.
+				if (Thread.CurrentThread.Name == null) {
+					Thread.CurrentThread.Name = SmallBusiness.GetNameForThread();
+				}
 				var spoolDir = SpoolDir.GetVirtualSpoolDirectory();
 				var dirInfo = new System.IO.DirectoryInfo(spoolDir);
 				Logger.General().Info("HpIppFileCleaner Action. Cleaning now old IPP files.");

@@ -297,7 +297,11 @@ namespace quaravan.PrinterManager.Monitor
             {
                 SmallBusiness.StaticUid = "bririTo.system";
             }
-            Thread.CurrentThread.Name = SmallBusiness.GetNameForThread("Check");
+            // Check runs on a pool thread, which may already carry a name from earlier work.
+            if (string.IsNullOrEmpty(Thread.CurrentThread.Name))
+            {
+                Thread.CurrentThread.Name = SmallBusiness.GetNameForThread("Check");
+            }
 
             int counter = 0;
             while (true)
