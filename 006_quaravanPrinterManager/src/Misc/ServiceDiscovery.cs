@@ -18,7 +18,8 @@ namespace quaravan.PrinterManager.Misc
 		/// </summary>
 		public static async Task<List<SearchIppDevicesResponse.IppDevice>> EnumerateAllIppServices()
 		{
-			Thread.CurrentThread.Name = quaravan.ToolBox.Cloud.SmallBusiness.GetNameForThread(nameof(EnumerateAllIppServices), @"C:\workspace_vs\Projects\bririTo\PrinterManager\Misc\ServiceDiscovery.cs", 14);
+			if (Thread.CurrentThread.Name == null)
+				Thread.CurrentThread.Name = quaravan.ToolBox.Cloud.SmallBusiness.GetNameForThread(nameof(EnumerateAllIppServices), @"C:\workspace_vs\Projects\bririTo\PrinterManager\Misc\ServiceDiscovery.cs", 14);
 
 			var deviceList = new List<SearchIppDevicesResponse.IppDevice>();
 
