@@ -185,10 +185,10 @@ namespace quaravan.PrinterManager.Monitor
                                             if (element.HasElements && element.Descendants().First().HasAttributes)
                                             {
                                                 string s = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
-                                                // Any option containing "grayscale" marks the job
-                                                // black and white. Once set, the flag is never reset
-                                                // by a later colour option.
-                                                if (s.ToLower().Contains("grayscale"))
+                                                // Any option containing "grayscale" or "monochrome"
+                                                // marks the job black and white. Once set, the flag
+                                                // is never reset by a later colour option.
+                                                if (s.ToLower().Contains("grayscale") || s.ToLower().Contains("monochrome"))
                                                 {
                                                     isBw = true;
                                                 }
@@ -356,14 +356,15 @@ namespace quaravan.PrinterManager.Monitor
                             //analyze Printjob in converted PDF data
                             if (Config.AnalyzePdfAfterConvert)
                             {
-                                // Called before CopyTo. The stream's position after analysis
-                                // decides what CopyTo writes, so the result depends on where
-                                // AnalyzePdfStream leaves it.
+                                // Called before CopyTo. The stream is rewound before CopyTo,
+                                // so the whole PDF is written whatever position analysis
+                                // leaves it at.
                                 pjAnalysis = AnalyzePdfStream(jobIdentifierForLog, outputResultInMemory);
                             }
 
                             //write out result
                             ippJobSize = outputResultInMemory.Length; //stream needs to be written and not closed until here
+                            outputResultInMemory.Position = 0;
                             outputResultInMemory.CopyTo(cryptoStreamEncrypt);
                         }
                     }
