@@ -173,7 +173,7 @@ namespace quaravan.PrinterManager.Monitor
                 pjAnalysis.DuplexMode = EbxDuplexMode.Simplex;
                 Logger.General(nameof(AnalyzePclXlDuplex)).Info(jobIdForLog, "AnalyzePclXlDuplex-->DuplexMode=" + pjAnalysis.DuplexMode);
             }
-            else if (SearchFirstBytes(bytes, duplexBookBytes) != null)
+            else if (SearchFirstBytes(bytes, duplexBookBytes) != null && SearchFirstBytes(bytes, duplexCalendarBytes) == null)
             {
                 pjAnalysis.DuplexMode = EbxDuplexMode.DuplexBook;
                 Logger.General(nameof(AnalyzePclXlDuplex)).Info(jobIdForLog, "AnalyzePclXlDuplex-->DuplexMode=" + pjAnalysis.DuplexMode);
