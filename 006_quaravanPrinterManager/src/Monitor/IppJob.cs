@@ -37,8 +37,8 @@ namespace quaravan.PrinterManager.Monitor
 
         /// <summary>
         /// Unknown keys are ignored, and properties whose key is missing stay at their defaults
-        /// (null, 0 or DateTime.MinValue). Any parse failure is logged with the raw JSON and
-        /// rethrown.
+        /// (null, 0 or DateTime.MinValue). Any parse failure is logged with the JSON, user token
+        /// masked, and rethrown.
         /// </summary>
         public static IppJob ParseFromDb(string ippJobId, string jsonString)
         {
@@ -132,9 +132,29 @@ namespace quaravan.PrinterManager.Monitor
             }
             catch (Exception ex)
             {
-                Logger.General().Error(ippJobId, "Can't parse " + jsonString);
+                Logger.General().Error(ippJobId, "Can't parse " + MaskUserToken(jsonString));
                 Logger.General().Error(ippJobId, ex);
                 throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Returns the record with the user token value replaced by "***" for logging.
+        /// </summary>
+        private static string MaskUserToken(string jsonString)
+        {
+            try
+            {
+                var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonString);
+                if (data != null && data.ContainsKey(KEY_USER_TOKEN))
+                {
+                    data[KEY_USER_TOKEN] = "***";
+                }
+                return JsonConvert.SerializeObject(data);
+            }
+            catch (Exception)
+            {
+                return "(unreadable record)";
             }
         }
 
