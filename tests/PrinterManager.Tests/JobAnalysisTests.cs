@@ -68,6 +68,34 @@ namespace PrinterManager.Tests
         }
     
         [Fact]
+        public void PclXlJobWithSpacingArraysCountsItsOnePage()
+        {
+            // One page whose text spacing arrays (2- and 4-byte elements, one- and two-byte counts)
+            // hold the byte of EndPage (0x44) past their first two bytes.
+            var b = new List<byte>();
+            b.AddRange(Encoding.ASCII.GetBytes("\u001B%-12345X@PJL JOB NAME=\"test\"\r\n@PJL ENTER LANGUAGE=PCLXL\r\n) HP-PCL XL;2;0;Comment\r\n"));
+            b.AddRange(new byte[] { 0xC0, 0x00, 0xF8, 0x86, 0x41 });                    // BeginSession
+            b.AddRange(new byte[] { 0xC0, 0x00, 0xF8, 0x34, 0x43 });                    // SimplexPageMode, BeginPage
+            b.AddRange(new byte[] { 0xCB, 0xC0, 0x02, 0x10, 0x00, 0x44, 0x00, 0xF8, 0xAF });       // sint16 array, ubyte count
+            b.AddRange(new byte[] { 0xCB, 0xC1, 0x02, 0x00, 0x10, 0x00, 0x44, 0x00, 0xF8, 0xAF }); // sint16 array, uint16 count
+            b.AddRange(new byte[] { 0xCC, 0xC0, 0x01, 0x00, 0x00, 0x44, 0x00, 0xF8, 0xAF });       // sint32 array, ubyte count
+            b.AddRange(new byte[] { 0xCD, 0xC1, 0x01, 0x00, 0x00, 0x00, 0x44, 0x00, 0xF8, 0xAF }); // real32 array, uint16 count
+            b.AddRange(new byte[] { 0x44, 0x42 });                                      // EndPage, EndSession
+            b.AddRange(Encoding.ASCII.GetBytes("\u001B%-12345X@PJL EOJ\r\n\u001B%-12345X"));
+            string file = WriteJob(b.ToArray());
+            try
+            {
+                var job = new PrintJobInfo { IsIpp = false, Size = b.Count, WinSpoolerID = 8 };
+                var deep = new LocalDeepPclXlParser(file, job).GetDeepAnalysisResult();
+                Assert.Equal(1, deep.TotalPages);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void PdfJobGivesPagesFormatAndColour()
         {
             var builder = new PdfDocumentBuilder();

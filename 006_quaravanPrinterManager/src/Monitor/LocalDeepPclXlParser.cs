@@ -254,13 +254,13 @@ namespace quaravan.PrinterManager.Monitor
                         else if (foundArrayHeader16bit)
                         {
                             foundArrayHeader16bit = false;
-                            skipBytes = b;
+                            skipBytes = b * 2;
                             if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: C0 other array has size {sizeOfArray}");
                         }
                         else if (foundArrayHeader32bit)
                         {
                             foundArrayHeader32bit = false;
-                            skipBytes = b * 2;
+                            skipBytes = b * 4;
                             if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: C0 other array has size {sizeOfArray} (32bit elements)");
                         }
                         else // Unknown or unsupportet
@@ -293,15 +293,15 @@ namespace quaravan.PrinterManager.Monitor
                             else if (foundArrayElement16bit)
                             {
                                 foundArrayElement16bit = false;
-                                skipBytes = BitConverter.ToInt16(intArrayPixelBytes.ToArray(), 0);
+                                skipBytes = BitConverter.ToInt16(intArrayPixelBytes.ToArray(), 0) * 2;
                                 if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: C1 other array has size {skipBytes}");
                             }
                             else if (foundArrayElement32bit)
                             {
                                 foundArrayElement32bit = false;
-                                // For the multi-byte element types the skip is count times two, so
-                                // a count of 5 skips 10 bytes.
-                                skipBytes = BitConverter.ToInt16(intArrayPixelBytes.ToArray(), 0) * 2;
+                                // For the 32-bit element types the skip is count times four, so
+                                // a count of 5 skips 20 bytes.
+                                skipBytes = BitConverter.ToInt16(intArrayPixelBytes.ToArray(), 0) * 4;
                                 if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: C1 other array has size {skipBytes} (32bit elements)");
                             }
                             else // Unknown or unsupportet
@@ -388,13 +388,13 @@ namespace quaravan.PrinterManager.Monitor
 
                     }
                     // Start Int Array
-                    else if (b == 0xcb)   // Array Element 8bit Unsigned
+                    else if (b == 0xcb || b == 0xC9)   // Array Element 8bit Unsigned
                     {
                         foundArrayHeaderFirst16Bit = true;
                         if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} found array");
                     }
                     // Start Int Array
-                    else if (b == 0xC9 || b == 0xCA || b == 0xCC || b == 0xCD)   // Array Element
+                    else if (b == 0xCA || b == 0xCC || b == 0xCD)   // Array Element
                     {
                         foundArrayHeaderFirst32Bit = true;
                         if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} found array (32bit elements)");
