@@ -185,6 +185,7 @@ namespace quaravan.PrinterManager.Monitor
 				if (!analysis.Copies.HasValue || analysis.DuplexMode == EbxDuplexMode.None) {
 					if (streamLength > readFull) {
 						Logger.General().Info(jobInfo.JobIdForLog, "Could not analyse (copies=" + analysis.Copies + ", duplexMode="+analysis.DuplexMode + "). Trying again from end of file.");
+						PJAnalysis firstPass = analysis;
 						if (jobInfo.IsIpp) { //Encrypted
 							FileStream fs = null;
 							try {
@@ -195,8 +196,15 @@ namespace quaravan.PrinterManager.Monitor
 									Byte[] Bytes = new Byte[readFull];
 
 									//try to read from the end
-									cs.Seek(-Bytes.Length, SeekOrigin.End);
-									cs.Read(Bytes, 0, Bytes.Length);
+									long toSkip = jobInfo.Size - Bytes.Length;
+									int got;
+									while (toSkip > 0 && (got = cs.Read(Bytes, 0, (int)Math.Min(toSkip, Bytes.Length))) > 0) {
+										toSkip -= got;
+									}
+									int filled = 0;
+									while (filled < Bytes.Length && (got = cs.Read(Bytes, filled, Bytes.Length - filled)) > 0) {
+										filled += got;
+									}
 
 									String byteString = System.Text.Encoding.Default.GetString(Bytes);
 									analysis = AnalyzePostscript(jobInfo.JobIdForLog, byteString);
@@ -224,6 +232,12 @@ namespace quaravan.PrinterManager.Monitor
 								String byteString = System.Text.Encoding.Default.GetString(Bytes);
 								analysis = AnalyzePostscript(jobInfo.JobIdForLog, byteString);
 							}
+						}
+						if (!analysis.Copies.HasValue) {
+							analysis.Copies = firstPass.Copies;
+						}
+						if (analysis.DuplexMode == EbxDuplexMode.None) {
+							analysis.DuplexMode = firstPass.DuplexMode;
 						}
 					}
 				}
@@ -271,12 +285,18 @@ namespace quaravan.PrinterManager.Monitor
 			if (index > 0) {
 				index += targetString.Length;
 				int endOfLine = byteString.IndexOf("\n", index);
+				if (endOfLine < 0) { endOfLine = byteString.Length; }
 				String operatorValue = byteString.Substring(index, endOfLine - index).Trim();
+				bool duplexOn = operatorValue.StartsWith("true", StringComparison.OrdinalIgnoreCase);
 				index = byteString.IndexOf(targetString2);
-				if (index > 0) {
+				if (operatorValue.StartsWith("false", StringComparison.OrdinalIgnoreCase)) {
+					analysis.DuplexMode = EbxDuplexMode.Simplex;
+				}
+				else if (index > 0) {
 					index += targetString2.Length;
 
 					endOfLine = byteString.IndexOf("\n", index);
+					if (endOfLine < 0) { endOfLine = byteString.Length; }
 					operatorValue = byteString.Substring(index, endOfLine - index).Trim();
 
 					// Tumble true means short-edge binding. Tumble false means long-edge binding.
@@ -289,8 +309,8 @@ namespace quaravan.PrinterManager.Monitor
 						Logger.General().Info(jobIdForLog, "AnalyzePostscript-->DuplexMode=" + analysis.DuplexMode);
 					}
 				}
-				else { //if no "Tumble" set was found then the print is simplex (there is has not "Simplex" but had a "Duplex" to be here)
-					analysis.DuplexMode = EbxDuplexMode.Simplex;
+				else { //if no "Tumble" set was found then Duplex true binds on the long edge, otherwise the print is simplex
+					analysis.DuplexMode = duplexOn ? EbxDuplexMode.DuplexBook : EbxDuplexMode.Simplex;
 				}
 			}
 			return analysis;
