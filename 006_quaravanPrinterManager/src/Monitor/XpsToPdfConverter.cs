@@ -85,9 +85,10 @@ namespace quaravan.PrinterManager.Monitor
             }
             catch (System.Exception ex)
             {
-                // Failures are only logged, so the caller gets no exception and the output may be
-                // empty or partly written.
+                // Failures are logged and rethrown, so the caller does not take an empty or partly
+                // written output as a finished PDF.
                 Logger.System().Error("Exception: " + ex);
+                throw;
             }
         }        
     }
