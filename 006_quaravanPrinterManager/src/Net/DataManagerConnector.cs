@@ -331,7 +331,7 @@ namespace quaravan.PrinterManager.Net
                 {
                     int brStart = spoolerJob.Submitter.LastIndexOf(" (");
                     int brEnd = spoolerJob.Submitter.LastIndexOf(")");
-                    if (brStart < brEnd)
+                    if (brStart >= 0 && brStart < brEnd)
                     {
                         submitter = spoolerJob.Submitter.Substring(0, brStart);
                     }
