@@ -119,6 +119,14 @@ namespace quaravan.PrinterManager.Net
       {
         if (request.PrinterManagerPort > 0)
         {
+          // The handler binds its port on its own thread, so a port in use is found here,
+          // before the handler stops and the port is saved.
+          if (request.PrinterManagerPort != Misc.Config.Port)
+          {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, request.PrinterManagerPort);
+            probe.Start();
+            probe.Stop();
+          }
           DataManagerRequestHandler dataManagerRequestHandler = DataManagerRequestHandler.GetInstance();
           try { dataManagerRequestHandler.Stop(); } catch { }
           Misc.Config.Port = request.PrinterManagerPort;
@@ -278,11 +286,13 @@ namespace quaravan.PrinterManager.Net
           int copy = 1;
           if (!String.IsNullOrEmpty(job.SetCopies))
           {
-            Int32.TryParse(job.SetCopies, out copy);
+            if (!Int32.TryParse(job.SetCopies, out copy))
+              copy = 1;
           }
           else
           {
-            Int32.TryParse(job.Copies, out copy);
+            if (!Int32.TryParse(job.Copies, out copy))
+              copy = 1;
           }
           copies.Add(copy);
           setDrawer.Add(job.SetDrawer == null ? string.Empty : job.SetDrawer);
