@@ -72,6 +72,11 @@ namespace quaravan.PrinterManager.Printing
                         throw new Exception("IPPS printing. Timeout reached (" + Config.IppsPrintingTimeout + " ms) for " + filename);
                     }
                 }
+                if (proc.ExitCode != 0)
+                {
+                    Logger.General("Print").Error(ip, "IPPS printing of " + filename + " failed with exit code " + proc.ExitCode);
+                    throw new Exception("IPPS printing of " + filename + " failed with exit code " + proc.ExitCode);
+                }
             }
 
             Logger.General("Print").Info(ip, "IPPS Printing of " + filename + " to " + url + " done in " + sw.ElapsedMilliseconds + " ms");
@@ -130,6 +135,8 @@ namespace quaravan.PrinterManager.Printing
                             throw new Exception("IPPS testing. Timeout reached (" + Config.IppsPrintingTimeout + " ms) for testing " + url);
                         }
                     }
+                    // Waits until the asynchronous output handler has received end of stream.
+                    proc.WaitForExit();
                 }
 
                 if (!String.IsNullOrEmpty(result))
