@@ -205,6 +205,7 @@ namespace quaravan.PrinterManager.Monitor
             ippserver.StartInfo = startInfo;
             ippserver.Start();
             ippserver.BeginOutputReadLine();
+            ippserver.BeginErrorReadLine();
 
             // Set as soon as the process has started, before any health check has passed.
             isRunning = true;

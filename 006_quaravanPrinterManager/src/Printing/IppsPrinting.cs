@@ -42,7 +42,7 @@ namespace quaravan.PrinterManager.Printing
                 }
 
                 proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                // Standard error is redirected but never read, so its output is discarded.
+                // Standard error is redirected and drained unread, so its output is discarded.
                 proc.StartInfo.RedirectStandardError = true;
                 proc.StartInfo.RedirectStandardOutput = true;
                 proc.StartInfo.UseShellExecute = false;
@@ -58,6 +58,7 @@ namespace quaravan.PrinterManager.Printing
                 // Output lines arrive on a thread-pool thread through the handler above, while
                 // this thread only polls for exit.
                 proc.BeginOutputReadLine();
+                proc.BeginErrorReadLine();
 
                 DateTime start = DateTime.Now;
                 while (proc.HasExited == false)
@@ -123,6 +124,7 @@ namespace quaravan.PrinterManager.Printing
 
                     proc.Start();
                     proc.BeginOutputReadLine();
+                    proc.BeginErrorReadLine();
 
                     DateTime start = DateTime.Now;
                     while (proc.HasExited == false)

@@ -42,8 +42,9 @@ namespace quaravan.PrinterManager.Printing
                 {
                     Logger.General("CopyJobToDirectQueue").Info(fileName, "Process start: Copy spool file to queue");
                     process.Start();
-                    // Stdout is read to the end before WaitForExit, so a full pipe buffer cannot
-                    // block the child while this thread waits.
+                    // Stderr is drained asynchronously and stdout is read to the end before
+                    // WaitForExit, so a full pipe buffer cannot block the child while this thread waits.
+                    process.BeginErrorReadLine();
                     string result = process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                     // Any output at all is treated as failure; success is signalled by silence,
