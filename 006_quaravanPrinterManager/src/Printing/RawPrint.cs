@@ -393,6 +393,7 @@ namespace quaravan.PrinterManager.Printing
         DateTime lastReadDate = DateTime.MinValue;
         Boolean loop = true;
         Boolean enoughByteForCopies = false;
+        byte[] carryBytes = null;
 
         
         // DETECT READ until all changes have been made
@@ -419,8 +420,8 @@ namespace quaravan.PrinterManager.Printing
 
 
         // When the extended tail holds no copies sequence, the 4 extra bytes are dropped and the
-        // stream is moved back by 4. They are then read again at the start of the next buffer, so
-        // no byte is lost or sent twice.
+        // stream is moved back by 4, or kept aside for an encrypted stream. They are then read again
+        // at the start of the next buffer, so no byte is lost or sent twice.
         if (setCopies && enoughByteForCopies)
         {
           //Check if copies have been set
@@ -428,12 +429,17 @@ namespace quaravan.PrinterManager.Printing
           if (Monitor.PmUtils.CheckLast8BytesForCopiesPclXl(readerBuffer) == false)
           {
             //no copies found
+            if (ippsEncrypt)
+            {
+              carryBytes = new byte[4];
+              Array.Copy(readerBuffer, readerBytesRead - 4, carryBytes, 0, 4);
+            }
             Array.Resize(ref readerBuffer, bufferSize); 
             readerBytesRead -= 4; // we had read the 4 bytes and don't need them now 
             
             if (ippsEncrypt)
             {
-              cryptoDecrypt.Seek(-4, SeekOrigin.Current);
+              // the 4 bytes are kept in carryBytes for the next read
             }
             else
             {
@@ -674,7 +680,7 @@ namespace quaravan.PrinterManager.Printing
             
             if (ippsEncrypt)
             {
-              readerBytesRead = cryptoDecrypt.Read(readerBuffer, 0, readerBuffer.Length);
+              readerBytesRead = ReadWithCarry(cryptoDecrypt, readerBuffer, ref carryBytes);
             }
             else
             {
@@ -689,12 +695,17 @@ namespace quaravan.PrinterManager.Printing
             if (Monitor.PmUtils.CheckLast8BytesForCopiesPclXl(readerBuffer) == false)
             {
               //no copies found
+              if (ippsEncrypt)
+              {
+                carryBytes = new byte[4];
+                Array.Copy(readerBuffer, readerBytesRead - 4, carryBytes, 0, 4);
+              }
               Array.Resize(ref readerBuffer, bufferSize);
               readerBytesRead -= 4; // we had read the 4 bytes and don't need them now 
 
               if (ippsEncrypt)
               {
-                cryptoDecrypt.Seek(-4, SeekOrigin.Current);
+                // the 4 bytes are kept in carryBytes for the next read
               }
               else
               {
@@ -1468,6 +1479,11 @@ namespace quaravan.PrinterManager.Printing
       
       int[] pjlPositionStart = new int[pjlStrings.Length];
       int[] pjlPositionEnd = new int[pjlStrings.Length];
+
+      if (pjlStrings.Length == 0)
+      {
+        return bytes;
+      }
 
       int tempStart = 0;
       int tempEnd = 0;
@@ -2531,6 +2547,22 @@ namespace quaravan.PrinterManager.Printing
       }
       
       return -1;
+    }
+
+
+    /// <summary>
+    /// Reads from the decrypting stream, putting any bytes kept aside from the previous buffer first.
+    /// </summary>
+    private static int ReadWithCarry(CryptoStream cryptoDecrypt, byte[] buffer, ref byte[] carryBytes)
+    {
+      int offset = 0;
+      if (carryBytes != null)
+      {
+        Array.Copy(carryBytes, 0, buffer, 0, carryBytes.Length);
+        offset = carryBytes.Length;
+        carryBytes = null;
+      }
+      return offset + cryptoDecrypt.Read(buffer, offset, buffer.Length - offset);
     }
   }
 }
