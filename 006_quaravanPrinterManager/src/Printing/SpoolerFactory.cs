@@ -228,6 +228,12 @@ namespace quaravan.PrinterManager.Printing
                 catch (Exception e)
                 {
                     quaravan.PrinterManager.Log.Logger.General().Error(null, e);
+
+                    // The spooler stays registered for this IP, so a new worker thread keeps
+                    // draining its queue.
+                    System.Threading.Thread printThread = new System.Threading.Thread(ReleaseJobs);
+                    printThread.Name = SmallBusiness.GetNameForThread("AddJob");
+                    printThread.Start();
                 }
             }
         }
