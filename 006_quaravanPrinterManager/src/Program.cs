@@ -278,7 +278,7 @@ namespace quaravan.PrinterManager
                 }
                 else if (item.ToLower().StartsWith("-dbpass="))
                 {
-                    string[] cmd = item.Split("=".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    string[] cmd = item.Split("=".ToCharArray(), 2);
                     if (cmd.Length == 2)
                     {
                         dbpass = cmd[1];

@@ -145,7 +145,7 @@ namespace EF.DataManager
                     }
                     else if (arg.ToLower().StartsWith("-dbpass="))
                     {
-                        var splits = arg.Split("=".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                        var splits = arg.Split("=".ToCharArray(), 2);
                         if (splits.Length == 2)
                         {
                             password = splits[1];
