@@ -46,13 +46,14 @@ namespace quaravan.PmBridge.GetFromDM
                         byte[] enc = Crypter.Encrypt(request);
                         networkStream.Write(enc, 0, enc.Length);
                         string strBuf = string.Empty;
+                        int len;
                         do
                         {
                             byte[] buf = new byte[bufsize];
-                            int len = networkStream.Read(buf, 0, buf.Length);
+                            len = networkStream.Read(buf, 0, buf.Length);
                             strBuf += Encoding.Default.GetString(buf, 0, len);
                         }
-                        while (networkStream.DataAvailable);
+                        while (len > 0);
                         //-1 Close() being blocked for longer than the required time will cause an error of WSACancelBlockingCall to throw(think there might be code if the thread already exit while making blocking Close()).
                         client.Client.Close(CloseTimeoutGetter());
                         return strBuf;
