@@ -128,5 +128,51 @@ namespace PmBridge.Tests
                 server.Join(5000);
             }
         }
+
+        /// <summary>Writes the bytes in two parts with a pause between, as a slow link delivers them.</summary>
+        static void WriteInTwoParts(NetworkStream stream, byte[] data)
+        {
+            stream.Write(data, 0, data.Length / 2);
+            stream.Flush();
+            Thread.Sleep(500);
+            stream.Write(data, data.Length / 2, data.Length - data.Length / 2);
+        }
+
+        [Fact]
+        public void RequestArrivingInTwoPartsIsReadWhole()
+        {
+            int port = FreePort();
+            var handler = new DataManagerSide();
+            handler.Start(port);
+            try
+            {
+                var request = new SetJobStatusRequest { MonitorOid = "monitor-oid-1", Server = "pm-host", JobId = "job-18", Status = PrintJobStatus.Printed };
+                var watch = Stopwatch.StartNew();
+                TcpClient client = null;
+                while (client == null)
+                {
+                    try { client = new TcpClient("127.0.0.1", port); }
+                    catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(20)) { Thread.Sleep(200); }
+                }
+                string reply = string.Empty;
+                using (client)
+                using (NetworkStream stream = client.GetStream())
+                {
+                    WriteInTwoParts(stream, Crypter.Encrypt(request));
+                    var buffer = new byte[65536];
+                    int len;
+                    while ((len = stream.Read(buffer, 0, buffer.Length)) > 0) reply += Encoding.Default.GetString(buffer, 0, len);
+                }
+
+                var response = Crypter.ParseResponse<SetJobStatusResponse>(reply);
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.True(response.Ok);
+                Assert.Equal("job-18", handler.Received.JobId);
+            }
+            finally
+            {
+                handler.Stop();
+            }
+        }
     }
 }

@@ -110,13 +110,14 @@ namespace quaravan.PmBridge.GetFromDM
                     using (NetworkStream networkStream = client.GetStream())
                     {
                         string buffer = string.Empty;
+                        int len;
                         do
                         {
                             byte[] buf = new byte[bufsize];
-                            int len = networkStream.Read(buf, 0, buf.Length);
+                            len = networkStream.Read(buf, 0, buf.Length);
                             buffer += Encoding.Default.GetString(buf, 0, len);
                         }
-                        while (networkStream.DataAvailable);
+                        while (networkStream.DataAvailable || (len > 0 && !IsCompleteRequest(buffer)));
 
                         // get IP to determine translate IP to ID in monitor request
                         string ipAddress = ((System.Net.IPEndPoint)client.Client.RemoteEndPoint).Address.ToString();
@@ -129,6 +130,24 @@ namespace quaravan.PmBridge.GetFromDM
             catch (Exception ex)
             {
                 Logger.System().Error(ex);
+            }
+        }
+
+        internal static bool IsCompleteRequest(string reqString)
+        {
+            try
+            {
+                Crypter.ParseRequest(reqString.Trim());
+                return true;
+            }
+            catch (NotImplementedException)
+            {
+                // whole, but of a type not known here: handled as before
+                return true;
+            }
+            catch
+            {
+                return false;
             }
         }
 

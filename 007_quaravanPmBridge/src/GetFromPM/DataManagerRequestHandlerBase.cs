@@ -125,14 +125,15 @@ namespace quaravan.PmBridge.GetFromPM
 					using (NetworkStream stream = client.GetStream())
 					{
 						string reqString = string.Empty;
+						int count;
 
 						do
 						{
 							byte[] buffer = new byte[bufferSize];
-							int count = stream.Read(buffer, 0, buffer.Length);
+							count = stream.Read(buffer, 0, buffer.Length);
 							reqString = reqString + System.Text.Encoding.Default.GetString(buffer, 0, count);
 						}
-						while(stream.DataAvailable);
+						while(stream.DataAvailable || (count > 0 && !GetFromDM.PrinterManagerRequestHandlerBase.IsCompleteRequest(reqString)));
 
 						byte[] resAsBytes = Crypter.Encrypt(GetResponse(reqString.Trim()));
 						stream.Write(resAsBytes, 0, resAsBytes.Length);
