@@ -11,6 +11,7 @@ using quaravan.PmBridge.GetFromPM;
 using quaravan.PmBridge.GetFromPM.Data;
 using quaravan.PmBridge.Misc;
 using quaravan.ToolBox.Misc;
+using Crypter = quaravan.PmBridge.Misc.Crypter;
 using Xunit;
 
 namespace PmBridge.Tests
@@ -136,6 +137,40 @@ namespace PmBridge.Tests
             stream.Flush();
             Thread.Sleep(500);
             stream.Write(data, data.Length / 2, data.Length - data.Length / 2);
+        }
+
+        [Fact]
+        public void ReplyArrivingInTwoPartsIsReadWhole()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (NetworkStream stream = client.GetStream())
+                    {
+                        stream.Read(new byte[65536], 0, 65536);
+                        WriteInTwoParts(stream, Crypter.Encrypt(new GetQueueListResponse { QueueList = new List<string> { "Secure", "Direct Ä" } }));
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true };
+            server.Start();
+            try
+            {
+                var response = new PrinterManagerBridge("127.0.0.1", port).GetQueueList(new GetQueueListRequest());
+
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.Equal(new List<string> { "Secure", "Direct Ä" }, response.QueueList);
+            }
+            finally
+            {
+                listener.Stop();
+                server.Join(5000);
+            }
         }
 
         [Fact]

@@ -43,13 +43,14 @@ namespace quaravan.PmBridge.GetFromPM
                         stream.Write(dataToSend, 0, dataToSend.Length);
                         string responsData = string.Empty;
 
+                        int bytes;
                         do
                         {
                             byte[] buffer = new Byte[BUFFERSIZE];
-                            int bytes = stream.Read(buffer, 0, buffer.Length);
+                            bytes = stream.Read(buffer, 0, buffer.Length);
                             responsData = responsData + Encoding.Default.GetString(buffer, 0, bytes);
                         }
-                        while (stream.DataAvailable);
+                        while (bytes > 0);
                         client.Client.Close(CloseTimeoutGetter());
                         return responsData;
                     }
