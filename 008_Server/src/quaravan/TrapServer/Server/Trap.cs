@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using SnmpSharpNet;
 
 namespace quaravan.TrapServer.Server
@@ -687,6 +688,10 @@ namespace quaravan.TrapServer.Server
                         Log.Logger.General().Info(ip, "Parse Trap: unknown value '{0}'; oid '{1}'", value, oid); break;
                 }
             }
+            // Fields that were not received hold an empty string, so they are left out of the log lines.
+            foreach (PropertyInfo p in GetType().GetProperties())
+                if (p.PropertyType == typeof(string) && p.GetValue(this, null) == null)
+                    p.SetValue(this, "", null);
         }
 
         /// <summary>
