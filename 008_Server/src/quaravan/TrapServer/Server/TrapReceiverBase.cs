@@ -117,7 +117,7 @@ namespace quaravan.TrapServer.Server {
                     // InterNetwork.
                     string[] ay = inep.ToString().Split(':');
                     ip = ay[0];
-                    if(!string.IsNullOrEmpty(TrapFilter()) && TrapFilter().Contains(ip)) {
+                    if(!string.IsNullOrEmpty(TrapFilter()) && FilterContains(TrapFilter(), ip)) {
                         return;
                     }
 
@@ -163,6 +163,20 @@ namespace quaravan.TrapServer.Server {
             }
         }
 
+
+        static bool FilterContains(string filter, string ip) {
+            int i = filter.IndexOf(ip, StringComparison.Ordinal);
+            while(i >= 0) {
+                int end = i + ip.Length;
+                bool startOk = i == 0 || !(char.IsDigit(filter[i-1]) || filter[i-1] == '.');
+                bool endOk = end == filter.Length || !(char.IsDigit(filter[end]) || filter[end] == '.');
+                if(startOk && endOk) {
+                    return true;
+                }
+                i = filter.IndexOf(ip, i + 1, StringComparison.Ordinal);
+            }
+            return false;
+        }
 
         protected abstract int GetPort();
 
