@@ -59,11 +59,15 @@ namespace quaravan.Lexmark.Misc
             accountingData.SubmissionTime = FromUnixTime (jobStats.startTime);
             accountingData.FinishTime = FromUnixTime (jobStats.finishTime);
 
+            //User project & subproject
+            accountingData.Project = user.ProjectSettings.LastProject;
+            accountingData.Subproject = user.ProjectSettings.LastSubproject;
+
             //Find Job by JobId
-            if (jobStats.jobName != null && jobStats.jobName.Length > 9) {
+            if (jobStats.jobName != null && jobStats.jobName.Length > 9 && jobStats.jobName.Trim ('"').Length > 8) {
                 // Quotes are stripped first so the fixed-width id is cut from the real end of the
-                // name. The length check above runs before stripping, so a quoted name can end up
-                // shorter than 9.
+                // name. The length check above ignores the quotes, so the stripped name still
+                // holds the 9 characters cut below.
                 if (jobStats.jobName.StartsWith ("\"")) {
                     jobStats.jobName = jobStats.jobName.Substring (1);
                 }
@@ -110,8 +114,10 @@ namespace quaravan.Lexmark.Misc
                     }
 
                     accountingData.DocumentName = job.DocumentName;
-                    accountingData.Project = job.ProjectName;
-                    accountingData.Subproject = job.SubprojectName;
+                    if (!string.IsNullOrEmpty (job.ProjectName)) {
+                        accountingData.Project = job.ProjectName;
+                        accountingData.Subproject = job.SubprojectName;
+                    }
                     accountingData.ScriptConvertToDuplex = job.ScriptConvertToDuplex;
 
                     // The stored job is deleted once matched, so a second report for the same id
@@ -129,10 +135,6 @@ namespace quaravan.Lexmark.Misc
             } else {
                 accountingData.DocumentName = jobStats.jobName;
             }
-
-            //User project & subproject
-            accountingData.Project = user.ProjectSettings.LastProject;
-            accountingData.Subproject = user.ProjectSettings.LastSubproject;
 
             // Accumulated by ParsePrint for every side, including sides merged into an existing
             // entry.
