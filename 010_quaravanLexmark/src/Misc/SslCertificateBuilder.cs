@@ -52,7 +52,7 @@ namespace quaravan.Lexmark.Misc {
 
             certificateGenerator.SetSignatureAlgorithm("SHA256WithRSA");
 
-            certificateGenerator.SetIssuerDN(new X509Name(subjectName + ",O=Sample Print Solutions Ltd"));
+            certificateGenerator.SetIssuerDN(new X509Name(subjectName));
             certificateGenerator.SetSubjectDN(new X509Name(subjectName));
 
             certificateGenerator.SetNotBefore(this.activationDate);

@@ -52,7 +52,7 @@ namespace quaravan.Mobile.Misc
             const string signatureAlgorithm = "SHA256WithRSA";
             generator.SetSignatureAlgorithm(signatureAlgorithm);
 
-            generator.SetIssuerDN(new X509Name(subjectName + ",O=Example Org"));
+            generator.SetIssuerDN(new X509Name(subjectName));
             generator.SetSubjectDN(new X509Name(subjectName));
             generator.SetNotBefore(activationDate);
             generator.SetNotAfter(expirationDate);
