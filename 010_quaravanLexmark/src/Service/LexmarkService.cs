@@ -974,7 +974,11 @@ namespace quaravan.Lexmark.Service {
 
         LexmarkJobStatsConverter converter = new LexmarkJobStatsConverter(user, device);
 
-        TryGetProjectAndSubproject(user, jobStats.project, jobStats.subProject);
+        try {
+          TryGetProjectAndSubproject(user, jobStats.project, jobStats.subProject);
+        } catch (ProjectMissingException e) {
+          Logger.General().Error(ip, e);
+        }
 
         switch (esfJobType) {
           // print and staple
@@ -1318,7 +1322,7 @@ namespace quaravan.Lexmark.Service {
       } else if (!projectIdTransmitted && !user.ProjectSettings.Required) {
         return projectId;
       }
-      return project.Name;
+      return project != null ? project.Name : null;
     }
 
     private string ValidateSubprojectName(quaravan.Core.DB.IProject project, string subprojectNameCandidate) {
