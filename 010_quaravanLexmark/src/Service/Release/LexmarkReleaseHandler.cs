@@ -146,7 +146,7 @@ namespace quaravan.Lexmark.Service.Release
                     {
                         if (user.Ewb.WorkflowDeleteOnLogout || user.Ewb.WorkflowDeleteOnError)
                         {
-                            result.ResponseString = "SinglePrint";
+                            if (string.IsNullOrEmpty(errorInfo)) result.ResponseString = "SinglePrint";
 
                             List<IJob> singlePrintJobsWithError = DataBase.JobFactory.GetEwbSinglePrintJobs(device, user);
                             if (singlePrintJobsWithError.Count == 1)
@@ -160,7 +160,7 @@ namespace quaravan.Lexmark.Service.Release
                         }
                         else
                         {
-                            result.ResponseString = "Ok";
+                            if (string.IsNullOrEmpty(errorInfo)) result.ResponseString = "Ok";
                         }
                     }
                 }
