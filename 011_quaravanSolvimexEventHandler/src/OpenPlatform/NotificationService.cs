@@ -20,6 +20,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 		private ServiceHost? listener;
 
         private static ConcurrentDictionary<string, List<string>> WorkflowErrorDict = new ConcurrentDictionary<string, List<string>>();
+        private static readonly object WorkflowErrorLock = new object();
 
 		public static NotificationService GetInstance()
 		{
@@ -495,6 +496,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 											{
                                                 IEbxWorkflow workflow1 = workflow;
 
+                                                lock (WorkflowErrorLock)
                                                 if (WorkflowErrorDict.ContainsKey(deviceIp))
 												{
 													var activeThreads = WorkflowErrorDict[deviceIp];
@@ -523,7 +525,9 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                                                     Thread.Sleep(100);
 
 													// was canceled?
-													if (WorkflowErrorDict.ContainsKey(deviceIp) && !WorkflowErrorDict[deviceIp].Contains(workflowId))
+													bool canceled;
+													lock (WorkflowErrorLock) { canceled = WorkflowErrorDict.ContainsKey(deviceIp) && !WorkflowErrorDict[deviceIp].Contains(workflowId); }
+													if (canceled)
                                                     {
 														Logger.General().Info(deviceIp, "WorkflowDeleteOnError. Workflow Id " + workflowId + ". Removal was canceled.");
                                                         return;
@@ -537,12 +541,15 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 												{
 													var activeThreads = WorkflowErrorDict[deviceIp];
 
-													if (activeThreads.Contains(workflowId))
+													bool stillActive;
+													lock (WorkflowErrorLock) { stillActive = activeThreads.Contains(workflowId); }
+
+													if (stillActive)
 													{
 														DataBase.JobFactory.ResetEwbSinglePrint(device, user, "WorkflowDeleteOnError");
 														OutputManager.GetInstance(device, "NotificationService.workflowEventNotification").EndWorkflow(workflow1, "WorkflowDeleteOnError");
 
-														activeThreads.Remove(workflowId);
+														lock (WorkflowErrorLock) { activeThreads.Remove(workflowId); }
 													}
 												}
                                             }
@@ -556,6 +563,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 									{
 										var activeThreads = WorkflowErrorDict[device.IpAddress];
 
+										lock (WorkflowErrorLock)
 										if (activeThreads.Contains(workflowId))
 										{
 											activeThreads.Remove(workflowId);
