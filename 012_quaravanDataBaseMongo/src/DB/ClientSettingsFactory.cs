@@ -101,7 +101,7 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     // Removal matches by value, so this document has to equal the stored queue
                     // entry field for field.
-                    var bson = new BsonDocument { { "oid", queue.Oid.ToString() } };
+                    var bson = this.bson[Keys.QUEUES].AsBsonArray[Queues.FindIndex(c => c.Oid == queueOid)].AsBsonDocument;
 
                     this.bson[Keys.QUEUES].AsBsonArray.Remove(bson);
 
