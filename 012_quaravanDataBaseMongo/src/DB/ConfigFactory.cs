@@ -20,10 +20,10 @@ namespace quaravan.DataBase.Mongo.DB
         public static readonly string CollectionName = "config";
 
         /// <summary>
-        /// Static, while cache below is per instance: once one instance refreshes, other instances
-        /// keep their own cache until the TTL runs out again.
+        /// Per instance, like the cache below: each instance reloads its own cache once its TTL
+        /// runs out.
         /// </summary>
-        private static DateTime configCacheLastRead = DateTime.MinValue;
+        private DateTime configCacheLastRead = DateTime.MinValue;
         private static int configCacheTtl = 5000; //milliseconds
         private BsonDocument cache = null;
 
