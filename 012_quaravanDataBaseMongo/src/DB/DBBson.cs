@@ -257,7 +257,7 @@ namespace quaravan.DataBase.Mongo.DB {
             protected DBBson parent;
             private string bsonKey = string.Empty;
             public DBNestedBson(DBBson parent, string bsonKey)
-                : base((parent.bson.Contains(bsonKey) ? parent.bson[bsonKey].AsBsonDocument : new BsonDocument()), parent.collectionName) {
+                : base((parent.bson.Contains(bsonKey) && parent.bson[bsonKey].IsBsonDocument ? parent.bson[bsonKey].AsBsonDocument : new BsonDocument()), parent.collectionName) {
                 this.parent = parent;
                 this.bsonKey = bsonKey;
             }
@@ -383,10 +383,10 @@ namespace quaravan.DataBase.Mongo.DB {
             }
 
             /// <summary>
-            /// Unlike the other SetOID overrides, a null value is not replaced by BOID.Null here.
+            /// Like the other SetOID overrides, a null value is replaced by BOID.Null here.
             /// </summary>
             protected override void SetOID(string key, Core.DB.OID value) {
-                this.bson[key] = value.ToBoid();
+                this.bson[key] = (value == null ? BOID.Null : value).ToBoid();
                 this.parent.UpdateElement(this.arrKey + "." + this.position.ToString() + "." + key, this.bson[key]);
             }
 
