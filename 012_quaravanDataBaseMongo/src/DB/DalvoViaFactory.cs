@@ -365,10 +365,9 @@ namespace quaravan.DataBase.Mongo.DB {
 		}
 
 		public IMongoQuery CreateSearchQuery(string escapedSearchPattern, IEnumerable<string> searchFields) {
-			// The search runs on ip_sort rather than ip, so a pattern has to match the zero-padded
-			// form; terminals without a dot in their ip have no ip_sort and match only through
-			// description. searchFields is not used.
-			return Query.Or(Query.Matches("ip_sort", escapedSearchPattern), Query.Matches("description", escapedSearchPattern));
+			// The search runs on ip as well as ip_sort, so a pattern may match either the plain
+			// or the zero-padded form, or the description. searchFields is not used.
+			return Query.Or(Query.Matches("ip", escapedSearchPattern), Query.Matches("ip_sort", escapedSearchPattern), Query.Matches("description", escapedSearchPattern));
 		}
 
 		public SortByBuilder CreateSortByBuilder() {
