@@ -954,7 +954,7 @@ namespace quaravan.DataBase.Mongo.DB
         public List<IDomain> GetAll(DomainType type)
         {
             List<IDomain> domains = new List<IDomain>();
-            foreach (BsonDocument domainBson in new MongoDbClient().GetDatabase().GetCollection(CollectionName).FindAs(typeof(BsonDocument), Query.EQ(Domain.Keys.TYPE, type)))
+            foreach (BsonDocument domainBson in new MongoDbClient().GetDatabase().GetCollection(CollectionName).FindAs(typeof(BsonDocument), Query.EQ(Domain.Keys.TYPE, type.ToString())))
             {
                 domains.Add(new Domain(domainBson));
             }
