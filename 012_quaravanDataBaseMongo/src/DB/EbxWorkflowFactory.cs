@@ -236,11 +236,13 @@ namespace quaravan.DataBase.Mongo.DB
         {
             var workflows = new List<IEbxWorkflow>();
             // Uses the ascending order of marked_as_deleted timestamps, so the oldest marks come
-            // first. A document stays in the results if its field is null or is present holding
-            // DateTime.MinValue, since neither counts as an explicit BSON null.
+            // first. A document is left out of the results if its field is missing, null or
+            // holds DateTime.MinValue, since all of these mean "not marked".
             var bsons = new MongoDbClient().GetDatabase()
                 .GetCollection(CollectionName)
-                .FindAs<BsonDocument>(Query.NE(Keys.MARKED_AS_DELETED, BsonNull.Value));
+                .FindAs<BsonDocument>(Query.And(
+                    Query.NE(Keys.MARKED_AS_DELETED, BsonNull.Value),
+                    Query.NE(Keys.MARKED_AS_DELETED, DateTime.MinValue)));
 
             bsons.SetSortOrder(SortBy.Ascending(Keys.MARKED_AS_DELETED));
 
@@ -262,7 +264,9 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
                         Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString()),
-                        Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value)
+                        Query.Or(
+                            Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value),
+                            Query.EQ(Keys.MARKED_AS_DELETED, DateTime.MinValue))
                         )
                     ).Count();
 
@@ -280,7 +284,9 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.NE(Keys.DEVICE_ID, device.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
                         Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString()),
-                        Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value)
+                        Query.Or(
+                            Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value),
+                            Query.EQ(Keys.MARKED_AS_DELETED, DateTime.MinValue))
                         )
                     ).Count();
             return count > 0;
@@ -297,7 +303,9 @@ namespace quaravan.DataBase.Mongo.DB
                         Query.EQ(Keys.USER_ID, user.Oid.ToBoid()),
                         Query.NE(Keys.TYPE, WorkflowType.LogoutEvent.ToString()),
                         Query.NE(Keys.STATUS, WorkflowEventNameType.Complete.ToString()),
-                        Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value)
+                        Query.Or(
+                            Query.EQ(Keys.MARKED_AS_DELETED, BsonNull.Value),
+                            Query.EQ(Keys.MARKED_AS_DELETED, DateTime.MinValue))
                         )
                     );
 
