@@ -298,6 +298,7 @@ namespace quaravan.DataBase.Mongo.DB
                     };
 
                     collection.Insert(bsonDocument, WriteConcern.Acknowledged);
+                    return true;
                 }
                 else
                 {
