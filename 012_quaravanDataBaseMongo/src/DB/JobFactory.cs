@@ -1276,9 +1276,13 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public IJob Duplicate(IJob dbJob)
         {
+            object createLock = CloudManager.StartupInfo.IsSmallBusinessHost
+                ? createLockSmallBusiness[SmallBusiness.StaticUid]
+                : JobFactory.createLock;
             MongoDatabase db =
                   new MongoDbClient()
                   .GetDatabase();
+            lock (createLock)
             using (db.RequestStart())
             {
                 var col = db.GetCollection(CollectionName);
