@@ -77,16 +77,18 @@ namespace quaravan.DataBase.Mongo.DB {
         }
 
         /// <summary>
-        /// Returns false only for a disallowed context. The template is looked up again and its
+        /// Returns false for a disallowed context or a missing document. The template is looked up again and its
         /// fields are set through the DBBson setters; no write call on the collection appears here.
         /// </summary>
         public bool Update(IMailTemplate mailTemplate) {           
             if (!IsValidMailTemplateContext(mailTemplate.Context)) {
                 return false;
             }            
-            // Null when no document exists for the context, so the assignments below throw
-            // NullReferenceException in that case.
+            // Null when no document exists for the context, in which case nothing is updated.
             IMailTemplate template = FindByContext(mailTemplate.Context);
+            if (template == null) {
+                return false;
+            }
             template.IsEnabled = mailTemplate.IsEnabled;
             template.Subject = mailTemplate.Subject;
             template.HtmlData = mailTemplate.HtmlData;
