@@ -112,10 +112,18 @@ namespace quaravan.DataBase.Mongo.DB
                 return null;
             }
             SmallBusiness.StaticUid = "bririTo.system";
-            IMonitor monitor = FindByIP(LocalHostIp);
+            IMonitor monitor;
+            try
+            {
+                monitor = FindByIP(LocalHostIp);
+            }
+            finally
+            {
+                SmallBusiness.StaticUid = staticUid;
+            }
             if (monitor == null)
             {
-                // When no local monitor is found, StaticUid stays on the system uid.
+                // When no local monitor is found, StaticUid is back on the original uid.
                 return monitor;
             }
             SmallBusiness.StaticUid = staticUid;
