@@ -74,9 +74,8 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
         #endregion
 
         /// <summary>
-        /// Only the id lists, formats and roles are created here, so their setters can cast
-        /// bson[key] to BsonArray at once; the name lists, exec users, activity types and report
-        /// fields have no such guarantee before Set has run.
+        /// Every list key is created here if missing, so the list setters can cast bson[key] to
+        /// BsonArray at once, even before Set has run.
         /// </summary>
         internal ReportFilter(DBBson parent, string bsonKey) : base(parent, bsonKey)
         {
@@ -94,6 +93,21 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
 
             if (!bson.Contains(BaseKeys.FORMATS))
                 bson.Add(BaseKeys.FORMATS, new BsonArray());
+
+            if (!bson.Contains(BaseKeys.USERNAMES))
+                bson.Add(BaseKeys.USERNAMES, new BsonArray());
+            if (!bson.Contains(BaseKeys.DEPARTMENT_NAMES))
+                bson.Add(BaseKeys.DEPARTMENT_NAMES, new BsonArray());
+            if (!bson.Contains(BaseKeys.DEVICE_NAMES))
+                bson.Add(BaseKeys.DEVICE_NAMES, new BsonArray());
+            if (!bson.Contains(BaseKeys.PROJECT_NAMES))
+                bson.Add(BaseKeys.PROJECT_NAMES, new BsonArray());
+            if (!bson.Contains(BaseKeys.EXEC_USERS))
+                bson.Add(BaseKeys.EXEC_USERS, new BsonArray());
+            if (!bson.Contains(BaseKeys.ACTIVITY_TYPES))
+                bson.Add(BaseKeys.ACTIVITY_TYPES, new BsonArray());
+            if (!bson.Contains(BaseKeys.REPORT_FIELDS))
+                bson.Add(BaseKeys.REPORT_FIELDS, new BsonArray());
 
             if (!bson.Contains(BaseKeys.ROLES))
                 bson.Add(BaseKeys.ROLES, new BsonArray());            
@@ -142,8 +156,7 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
                     this.usernames = GetListOfStrings(BaseKeys.USERNAMES);
                 return usernames;
             }
-            // Needs an existing array under the key; the constructor does not create this one, so
-            // the first write depends on Set or stored data having added it.
+            // Needs an existing array under the key; the constructor creates it if missing.
             set
             {
                 string key = BaseKeys.USERNAMES;
@@ -442,9 +455,12 @@ namespace quaravan.DataBase.Mongo.DB.NestedBson
                 throw new MongoException(result.ErrorMessage);
             }
 
-            // Cached lists are cleared only after a successful write. The name-list caches are not
-            // reset here and can still hold values from before Set.
+            // Cached lists are cleared only after a successful write.
             users = null;
+            usernames = null;
+            departmentNames = null;
+            deviceNames = null;
+            projectNames = null;
             departments = null;
             devices = null;
             projects = null;
