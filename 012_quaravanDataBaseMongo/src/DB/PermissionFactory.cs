@@ -2314,9 +2314,9 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General().Error(device.UniqueIdentifier, "No license.");
                 EventLogger.Error("event.ldap.no_license", device.UniqueIdentifier);
             }
-            // This line logs device.UniqueIdentifier, so a null device gets past the NoDevice
-            // result from the checker and then fails here when the property is read.
-            Logger.General().Info(device.UniqueIdentifier, "user '" + user.Name + "' device '" + device.UniqueIdentifier + "' " + message);
+            // This line logs the device identifier when a device is present, so a NoDevice
+            // result from the checker for a missing device is logged here as well.
+            Logger.General().Info(device?.UniqueIdentifier, "user '" + user.Name + "' device '" + device?.UniqueIdentifier + "' " + message);
 
             return false;
         }
@@ -2347,7 +2347,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General().Error(device.UniqueIdentifier, "No license.");
                 EventLogger.Error("event.ldap.no_license", device.UniqueIdentifier);
             }
-            Logger.General().Info(null, "user '" + user.Name + "' device '" + device.UniqueIdentifier + "' " + message);
+            Logger.General().Info(null, "user '" + user.Name + "' device '" + device?.UniqueIdentifier + "' " + message);
             return false;
         }
 
