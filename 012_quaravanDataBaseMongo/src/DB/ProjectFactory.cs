@@ -708,13 +708,13 @@ namespace quaravan.DataBase.Mongo.DB
                 public string Name
                 {
                     get { return this.GetAsString(SubprojectBson.SubKeys.NAME); }
-                    set { this.SetString(SubprojectBson.SubKeys.NAME, value); }
+                    set { this.SetSortableString(SubprojectBson.SubKeys.NAME, value); }
                 }
 
                 public string Description
                 {
                     get { return this.GetAsString(SubKeys.DESCRIPTION); }
-                    set { this.SetString(SubprojectBson.SubKeys.DESCRIPTION, value); }
+                    set { this.SetSortableString(SubprojectBson.SubKeys.DESCRIPTION, value); }
                 }
 
                 public struct SubKeys
