@@ -1710,9 +1710,10 @@ namespace quaravan.DataBase.Mongo.DB
                 /// </summary>
                 public void SetAllFormats(SortedList<PaperFormat, IDirectQueuePrice> list)
                 {
-                    // Only the stored element is reset here; the following Add calls assume
-                    // bson[PRICES] then refers to the new empty array.
-                    UpdateElement(Keys.PRICES, new BsonArray());
+                    // Both the local copy and the stored element are reset here, so the following
+                    // Add calls start from the new empty array.
+                    bson[Keys.PRICES] = new BsonArray();
+                    UpdateElement(Keys.PRICES, bson[Keys.PRICES]);
 
                     foreach (var pair in list)
                     {
