@@ -108,6 +108,20 @@ namespace DataBase.Tests
             Assert.Contains(sessions.GetAll(), s => s.Oid.Equals(atHall.Oid));
             Assert.Equal(1, sessions.Delete(atHall.Oid));
         }
+
+        [Fact]
+        public void TerminalSession_LoginOnNewSession_StoresLoginTime()
+        {
+            ITerminalSessionFactory sessions = quaravan.Core.DB.DataBase.TerminalSessionFactory;
+            IDalvoVia entrance = quaravan.Core.DB.DataBase.DalvoViaFactory.Create("127.0.0.62", "entrance");
+            IUser user = quaravan.Core.DB.DataBase.UserFactory.Create("terminal-login-user", UserCreatorType.INTERNAL);
+            ITerminalSession session = sessions.Create(entrance, user);
+
+            session.Login("", "");
+
+            Assert.True(sessions.FindByOID(session.Oid).LoginTime > System.DateTime.Now.AddMinutes(-1));
+            Assert.Equal(1, sessions.Delete(session.Oid));
+        }
     }
 }
 

@@ -902,14 +902,15 @@ namespace quaravan.DataBase.Mongo.DB
 					bson[Keys.SUBPROJECT] = "";
 				}
 
-				// Only these five fields are written. Other in-memory changes, such as the budget
-				// or tokens, are not saved by Login.
+				// Only these fields are written, the status only when present. Other in-memory
+				// changes, such as the budget or tokens, are not saved by Login.
 				UpdateBuilder builder = Update
-				   .Set(Keys.STATUS, bson[Keys.STATUS])
 				   .Set(Keys.RIGHTS, bson[Keys.RIGHTS])
 				   .Set(Keys.LOGIN_TIME, bson[Keys.LOGIN_TIME])
 				   .Set(Keys.PROJECT, bson[Keys.PROJECT])
 				   .Set(Keys.SUBPROJECT, bson[Keys.SUBPROJECT]);
+				if (bson.Contains(Keys.STATUS))
+					builder = builder.Set(Keys.STATUS, bson[Keys.STATUS]);
 
 				MongoCollection<BsonDocument> collection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
 
