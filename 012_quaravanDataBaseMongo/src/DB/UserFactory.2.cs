@@ -294,7 +294,7 @@ namespace quaravan.DataBase.Mongo.DB
                         Logger.General("Create", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 682).Error(null, "Error: " + writeConcernResult.ErrorMessage, Array.Empty<object>());
                         throw new MongoException(writeConcernResult.ErrorMessage);
                     }
-                    Logger.General("Create", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 685).Info(null, string.Format("new user " + name + " (" + creatorType.ToString() + ") created", Array.Empty<object>()), Array.Empty<object>());
+                    Logger.General("Create", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 685).Info(null, string.Format("new user {0} ({1}) created", name, creatorType.ToString()), Array.Empty<object>());
                 }
                 result = new UserFactory.User(user);
             }
