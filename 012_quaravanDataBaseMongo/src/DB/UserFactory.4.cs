@@ -417,8 +417,8 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                     else
                     {
-                        EventLogger.Warning("event.domain.import.pin.exists", user.Pin, user.Name);
-                        Logger.System().Info("new pin '{0}' for user {1} is already in use", user.Pin, user.Name);
+                        EventLogger.Warning("event.domain.import.pin.exists", "****", user.Name);
+                        Logger.System().Info("new pin for user {0} is already in use", user.Name);
                     }
                 }
                 buffer.Put(document);

@@ -156,7 +156,7 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                     else
                     {
-                        EventLogger.Warning("event.domain.import.pin.exists", new string[] { syncUser.Pin, syncUser.Name });
+                        EventLogger.Warning("event.domain.import.pin.exists", new string[] { "****", syncUser.Name });
                         Log.Logger.System().Info("new pin for user {0} is already in use", syncUser.Name);
                     }
                 }
