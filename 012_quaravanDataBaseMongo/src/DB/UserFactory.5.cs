@@ -473,9 +473,9 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 				if (!string.IsNullOrEmpty(filterPrices))
 				{
 					if (filterPrices == "false")
-						queryAndCombiner.Add(Query.Or(Query.EQ("balance.ebx_limit_prices", BsonNull.Value), Query.EQ("balance.ebx_limit_prices", false)));
+						queryAndCombiner.Add(Query.Or(Query.EQ("balance.use_ebx_prices", BsonNull.Value), Query.EQ("balance.use_ebx_prices", false)));
 					else
-						queryAndCombiner.Add(Query.EQ("balance.ebx_limit_prices", true));
+						queryAndCombiner.Add(Query.EQ("balance.use_ebx_prices", true));
 				}
 			}
 			else if (parsedFilterAccType == UserAccType.Quota)
