@@ -406,11 +406,10 @@ namespace quaravan.DataBase.Mongo.DB
 
                     string upnEnhanced = upn + domain.AzureAd.Addition;
 
-                    // The retry with the suffix matches on name and name_sort, not on upn and
-                    // upn_sort as the first lookup does, so a principal name stored only in upn is
-                    // found here only without the suffix.
-                    if (ignoreCase) user = FindOne(Query.EQ("name_sort", upnEnhanced.ToLower()));
-                    else user = FindOne(Query.EQ("name", upnEnhanced));
+                    // The retry with the suffix matches on upn and upn_sort, as the first lookup
+                    // does.
+                    if (ignoreCase) user = FindOne(Query.EQ("upn_sort", upnEnhanced.ToLower()));
+                    else user = FindOne(Query.EQ("upn", upnEnhanced));
 
                     if (user != null)
                         return user;
@@ -513,9 +512,12 @@ namespace quaravan.DataBase.Mongo.DB
 
             foreach (BsonDocument item in cursor)
             {
-                // Every document needs a login.guid stored as a BSON guid; a missing field or
-                // another type throws, and a duplicate guid makes SortedList.Add throw.
-                result.Add(item.GetElement(paramGuid).Value.AsGuid, false);
+                // login.guid is stored as text, empty for a user from no directory; a document
+                // without a guid is skipped, and a duplicate guid makes SortedList.Add throw.
+                BsonValue login = item.GetValue("login", BsonNull.Value);
+                Guid guid;
+                if (login.IsBsonDocument && Guid.TryParse(login.AsBsonDocument.GetValue("guid", string.Empty).ToString(), out guid))
+                    result.Add(guid, false);
             }
 
             return result;
