@@ -24,6 +24,7 @@ namespace quaravan.DataBase.Mongo
 		private string exe = Application.MongodExe;
 		private string path = Application.MongoDbDirectory;
 		private bool isRunning;
+		private volatile bool stopRequested;
 
 		#endregion
 
@@ -70,14 +71,15 @@ namespace quaravan.DataBase.Mongo
         }
 
 		/// <summary>
-		/// Restarts mongod forever: StartProcess blocks until the process exits, then waits
-		/// RestartDelay (5 s) before the next start.
+		/// Restarts mongod until Stop is called: StartProcess blocks until the process exits,
+		/// then waits RestartDelay (5 s) before the next start.
 		/// </summary>
 		public void Start()
 		{
+			stopRequested = false;
 			new Thread(() => 
 			{
-				while (true)
+				while (!stopRequested)
 				{
 					try
 					{
@@ -272,6 +274,7 @@ namespace quaravan.DataBase.Mongo
         {
 			// The admin shutdown is attempted first; any matching process still alive after one
 			// second is killed.
+			stopRequested = true;
 			MongoDbClient.ShutDownServer();
 
 			Thread.Sleep(1000);
