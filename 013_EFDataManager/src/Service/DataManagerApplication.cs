@@ -99,6 +99,7 @@ namespace EF.DataManager.Service
 
 				//Installation
 				Installation.InitSmallBusiness();
+				ConfigFactory.InitSmallBusiness();
 
 				DeviceFactory.InitSmallBusiness();
 				ActiveDirectoryGroups.InitSmallBusiness();
