@@ -244,9 +244,8 @@ namespace OXPd.Helpers {
             if (value == null) {
                 return IppAttribute.IntToShortBytes(0);
             }
-            // value.Length equals the number of ASCII bytes, because each character encodes to
-            // exactly one byte.
-            return IppAttribute.IntToShortBytes(value.Length);
+            // The length is the number of ASCII bytes actually produced for the value.
+            return IppAttribute.IntToShortBytes(Encoding.ASCII.GetByteCount(value));
         }
         
         public override object GetValue() {
