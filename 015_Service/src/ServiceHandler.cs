@@ -73,13 +73,15 @@ namespace Service
       if (controller != null)
       {
         controller.Start();
-        // Polls every 500 ms with no timeout, so a service that never reaches Running keeps this
-        // loop going.
+        // Polls every 500 ms with no timeout until the service is Running, and gives up if it
+        // falls back to Stopped.
         while (controller.Status != ServiceControllerStatus.Running)
         {
           Thread.Sleep(500);
           // Status is cached by ServiceController and only changes after Refresh.
           controller.Refresh();
+          if (controller.Status == ServiceControllerStatus.Stopped)
+            break;
         }
       }
     }
