@@ -60,6 +60,9 @@ namespace EF.PrintClient
                     {
                         Program.infoFenster.addLog("DT01 Exception: " + e);
                         Program.infoFenster.ShowInfoFenster();
+                        Program.missedConnections++;
+                        Program.infoFenster.Connection = false;
+                        Thread.Sleep(10000);
                     }
                     finally
                     {
@@ -136,6 +139,9 @@ namespace EF.PrintClient
                 {
                     Program.infoFenster.addLog("DT01 Exception: " + e);
                     Program.infoFenster.ShowInfoFenster();
+                    Program.missedConnections++;
+                    Program.infoFenster.Connection = false;
+                    Thread.Sleep(10000);
                 }
                 finally
                 {
