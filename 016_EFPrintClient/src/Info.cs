@@ -26,7 +26,7 @@ namespace EF.PrintClient
         {
             // The window handle is created here so that InvokeRequired and Invoke work from worker
             // threads before the form has ever been shown.
-            CreateControl();
+            CreateHandle();
             InitializeComponent();
 
             Icon = Program.Product.TaskbarIcon;
@@ -212,6 +212,10 @@ namespace EF.PrintClient
         /// </summary>
         private void Form1_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+            }
             Hide();
         }
 
