@@ -51,7 +51,6 @@ namespace EF.PrintClient
 
                 if (popup.printjob_id != jobID)
                 {
-	                doCheck = false;
                     return;
                 }
 
