@@ -501,8 +501,9 @@ namespace EF.PrintClient
                     if (pnl_projectData.Visible)
                     {
                         Program.user.ProjectId = lst_projects.SelectedItems[0].SubItems[3].Text;
-                        if (lst_subProjects.SelectedItems.Count > 0)
-                            Program.user.SubProject = lst_subProjects.SelectedItems[0].Text;
+                        Program.user.SubProject = lst_subProjects.SelectedItems.Count > 0
+                            ? lst_subProjects.SelectedItems[0].Text
+                            : "";
                     }
 
                     try
@@ -528,8 +529,9 @@ namespace EF.PrintClient
                     if (pnl_projectData.Visible)
                     {
                         Program.user.ProjectId = lst_projects.SelectedItems[0].SubItems[3].Text;
-                        if (lst_subProjects.SelectedItems.Count > 0)
-                            Program.user.SubProject = lst_subProjects.SelectedItems[0].Text;
+                        Program.user.SubProject = lst_subProjects.SelectedItems.Count > 0
+                            ? lst_subProjects.SelectedItems[0].Text
+                            : "";
                     }
 
                     try
@@ -873,6 +875,10 @@ namespace EF.PrintClient
                 {
                     e.Cancel = true;
                     MessageBox.Show(Program.text[42, 1], Program.text[43, 1]);
+                    printjob_id = (string) data["job_id"];
+                    // The checker stopped on the cleared id; the open form's job is checked again.
+                    new System.Threading.Thread(new JobChecker().StartJobChecker).Start(new object[] {this, printjob_id});
+                    return;
                 }
             }
             printjob_id = string.Empty; // es darf kein check mehr gemacht werden
@@ -1096,7 +1102,8 @@ namespace EF.PrintClient
                 dontSearchSubProjectDesc = true;
                 txt_subProjectDescriptionSearch.Text = string.Empty;
             }
-            ProjectQuery(SUBPROJECT_QUERY, "", "");
+            if (lst_projects.SelectedItems.Count > 0)
+                ProjectQuery(SUBPROJECT_QUERY, "", "");
         }
 
         private void txt_subProjectDescriptionSearch_TextChanged(object sender, EventArgs e)
@@ -1117,7 +1124,8 @@ namespace EF.PrintClient
                 dontSearchSubProject = true;
                 txt_subProjectSearch.Text = string.Empty;
             }
-            ProjectQuery(SUBPROJECT_QUERY, "", "");
+            if (lst_projects.SelectedItems.Count > 0)
+                ProjectQuery(SUBPROJECT_QUERY, "", "");
         }
 
         private void project_minus_Click(object sender, EventArgs e)

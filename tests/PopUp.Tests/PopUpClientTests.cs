@@ -289,6 +289,70 @@ namespace PopUp.Tests
             Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
         }
 
+        [Fact]
+        public void ProjectJob_SubprojectSearchTypedBeforeAProjectIsChosen_GoesWithTheProjectsSubprojectQuery()
+        {
+            var job = new JObject
+            {
+                { "job_id", "J8" }, { "doc_name", "site.dwg" }, { "pages", 1 }, { "copies", 1 },
+                { "teamprint_private", false }, { "popup_type", "Project" },
+            };
+            var projects = new JObject
+            {
+                { "projects", new JArray { new JObject { { "id", "P1" }, { "name", "Alpha" }, { "description", "first" } }, new JObject { { "id", "P2" }, { "name", "Beta" }, { "description", "second" } } } },
+                { "project_count", 2 }, { "project_per_page", 20 },
+            };
+            var subprojects = new JObject { { "has_subprojects", "true" }, { "subprojects", new JArray { new JObject { { "name", "B-1" }, { "description", "one" } } } } };
+            ServeJobOnce(job, r =>
+                (string)r["op"] == "project_query" ? projects.ToString()
+                : (string)r["op"] == "subproject_query" ? subprojects.ToString()
+                : "ok");
+            bool addressValid = Program.isAddressValid;
+            Program.isAddressValid = true; // as after a start with -ip=
+            Dialog dialog = null;
+            try
+            {
+                Status.StatusAbfragen();
+                dialog = WaitFor(() => f.Dialogs().FirstOrDefault(d => d.printjob_id == "J8"));
+                Assert.NotNull(dialog);
+                Assert.NotNull(server.Next("project_query"));
+
+                f.OnUi(() =>
+                {
+                    var search = Control<TextBox>(dialog, "txt_subProjectSearch");
+                    search.Text = "b"; // typed key by key
+                    search.Text = "b-";
+                    return 0;
+                });
+                var list = Control<ListView>(dialog, "lst_projects");
+                f.OnUi(() => { list.Items.Cast<ListViewItem>().Single(i => i.SubItems[3].Text == "P2").Selected = true; return 0; });
+
+                JObject query = server.Next("subproject_query");
+                Assert.NotNull(query);
+                Assert.Equal("P2", (string)query["project_id"]);
+                Assert.Equal("b-", (string)query["search_subproject"]);
+                f.OnUi(() =>
+                {
+                    Control<ListView>(dialog, "lst_subProjects").Items[0].Selected = true;
+                    Control<Button>(dialog, "btn_submit").PerformClick();
+                    return 0;
+                });
+                Assert.Equal("B-1", (string)server.Next("job_answer")["subproject"]);
+                Assert.NotNull(WaitFor(() => f.Dialogs().Contains(dialog) ? null : "closed"));
+            }
+            finally
+            {
+                Program.isAddressValid = addressValid;
+                if (dialog != null && f.Dialogs().Contains(dialog))
+                {
+                    // no dialog or job check of this one left for the other tests
+                    f.OnUi(() => { dialog.JobCheckerClose(); return 0; });
+                    Thread.Sleep(1500);
+                    while (server.Requests.TryTake(out JObject _)) { }
+                }
+            }
+        }
+
         /// <summary>The program itself, started as a user starts it: options from "bririTo Popup.ini", the command line before them.</summary>
         [Fact]
         public void Program_StartsWithTheOptionsOfItsIniFileAndCommandLine_AndPollsTheServer()
