@@ -59,7 +59,7 @@ namespace EF.PrintClient
 					Program.infoFenster.addDebug("StatusAbfragen " + serversays);
 				}
 			}
-			catch (TimeoutException)
+			catch (Exception tex) when (tex is TimeoutException || tex is OperationCanceledException)
 			{
 				Program.missedConnections++;
 				Program.infoFenster.Connection = false;
