@@ -1096,6 +1096,7 @@ namespace quaravan.Mobile.Service
             catch (Exception exc)
             {
                 Log.Logger.System().Error(exc);
+                throw;
             }
 
             return fileName;
