@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -96,7 +97,8 @@ namespace Mobile.Tests
                 .Set("Quota", new QuotaChecker.Quota()).Set("Balance", new Fake<IBalance>().Object).Set("Ewb", new Fake<IUserEwbSettings>().Object)
                 .Set("Login", new Fake<ILogin>().Set("Type", LoginType.Internal).Set("Password", "secret").Object)
                 .Set("ProjectSettings", new Fake<IProjectSettings>().Object);
-            var device = new Fake<IDevice>().Set("Oid", new Id("d1")).Set("UniqueIdentifier", "floor2-mfp").Set("IpAddress", "127.0.0.1").Set("License", true);
+            var device = new Fake<IDevice>().Set("Oid", new Id("d1")).Set("UniqueIdentifier", "floor2-mfp").Set("IpAddress", "127.0.0.1").Set("License", true)
+                .Set("Prices", new Fake<IPrices>().Set("BlackSmall", 10).Set("FullColorSmall", 50).Object);
             device.On("IsLicensedOrTrial", a => device.Object.License);
             var a4 = new Fake<IDirectQueuePrice>().Set("BlackSimplex", 10).Set("ColorSimplex", 50).Object;
             floor2 = new Fake<IQueue>().Set("Oid", new Id("q2")).Set("Name", "Floor2").Set("Type", QueueType.EbxDirect).Set("TargetDeviceID", new Id("d1"))
@@ -139,7 +141,7 @@ namespace Mobile.Tests
                 new Fake<IDepartmentFactory>().On("FindByOID", a => department).Object,
                 new Fake<IDeviceFactory>().On("FindByOID", a => device.Object.Oid.Equals(a[0]) ? device.Object : null).Object,
                 new Fake<IDomainFactory>().On("GetAll", a => new List<IDomain>()).Object,
-                new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => new Fake<IEbxSession>().Object).Object, null, null,
+                new Fake<IEbxSessionFactory>().On("GetOrCreateSession", a => new Fake<IEbxSession>().Object).On("GetDevicesWithReservedBudgetInternal", a => new List<IDevice>()).Object, null, null,
                 jobs.Object, releases.Object, new Fake<IMonitorFactory>().Set("LocalHostIp", "127.0.0.1").On("FindByOID", a => new Id("m1").Equals(a[0]) ? monitor : null).Object, null,
                 permissions.Object, projects.Object, queueFactory.Object, null, null, null, null, null,
                 users.Object, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
@@ -264,6 +266,35 @@ namespace Mobile.Tests
             Assert.Equal(1, (int)Release("r1")["ErrorCode"]); // System: no target queue configured
 
             Assert.Empty(server.PrinterManager.Released);
+        }
+
+        // A release to the target queue's device with nothing changed on the phone is priced at the
+        // device's rates for the job as spooled: its own copies, its colour pages in colour. The
+        // balance must cover that (prices apply in the Pro version, set here).
+        [Fact]
+        public void DeviceReleaseWithoutChangesIsPricedAtTheJobsCopiesAndColour()
+        {
+            var installation = Installation.GetInstance();
+            var pro = typeof(Installation).GetField("pro", BindingFlags.NonPublic | BindingFlags.Instance);
+            object wasPro = pro.GetValue(installation);
+            pro.SetValue(installation, true);
+            try
+            {
+                job.Set("Copies", 2).Set("Color", true).Set("PagesBw", 1).Set("PagesColor", 1);
+                anna.Set("AccountingType", UserAccType.Balance).Set("Balance", new Fake<IBalance>().Set("Value", 119).Object);
+                var refused = Release("r1");
+                Assert.Equal("Error", (string)refused["ResponseString"]);
+                Assert.Equal(6, (int)refused["ErrorCode"]); // NotEnoughBalance: (10 + 50) x 2 copies cost 120
+                Assert.Empty(server.PrinterManager.Released);
+
+                anna.Set("Balance", new Fake<IBalance>().Set("Value", 120).Object);
+                Assert.Equal("Ok", (string)Release("r1")["ResponseString"]);
+                Assert.Equal("J1", server.PrinterManager.Released.Single().JobID);
+            }
+            finally
+            {
+                pro.SetValue(installation, wasPro);
+            }
         }
 
         // The release codes the user may pick (listed or scanned as QR code) are the mobile releases

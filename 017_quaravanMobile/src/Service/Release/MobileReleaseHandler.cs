@@ -346,7 +346,7 @@ namespace quaravan.Mobile.Service.Release
                 }
             }
 
-            if (mrJob.ChangedStatusErasableBlue)
+            if (mrJob.ChangedStatusErasableBlue && mrJob.ErasableBlue)
             {
                 print.SetColor = EbxRenderModes.ERASABLEBLUE;
             }
@@ -396,8 +396,11 @@ namespace quaravan.Mobile.Service.Release
 
                     if(job.PrintOrNull != null)
                     {
-                        copies = job.PrintOrNull.SetCopies;
-                        color = string.IsNullOrEmpty(job.PrintOrNull.SetColor) ? false : job.Color;
+                        if (job.PrintOrNull.SetCopies != 0)
+                        {
+                            copies = job.PrintOrNull.SetCopies;
+                        }
+                        color = string.IsNullOrEmpty(job.PrintOrNull.SetColor) ? job.Color : (job.PrintOrNull.SetColor != EbxRenderModes.GRAYSCALE && job.Color);
                     }
 
                     if (color)
