@@ -182,9 +182,10 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     ID = id.ToString()
                 }
             };
-            // The balance string from the device is parsed as an int, so a reply with a decimal
-            // part would throw a FormatException.
-            return int.Parse(client.getAllQuota(token, gaq).Quota.Total.Balance);
+            // The balance string from the device is in major units and is converted back to the
+            // smallest unit, matching what SetUserBalance sends.
+            decimal balance = decimal.Parse(client.getAllQuota(token, gaq).Quota.Total.Balance, NumberStyles.Number, CultureInfo.InvariantCulture);
+            return (int)Math.Round(balance * (decimal)Math.Pow(10, Math.Max(0, CurrencyDigitsAfterDecimal())));
         }
 
         /// <summary>

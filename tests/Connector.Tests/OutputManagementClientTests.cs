@@ -87,6 +87,18 @@ namespace Connector.Tests
         }
 
         [Fact]
+        public void BalanceSetOnTheDeviceIsReadBackInTheSmallestUnit()
+        {
+            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
+            client.CreateUser(token, "alice", "example");
+            int id = client.GetUserIdOnDevice(token, "alice", "example");
+
+            client.SetUserBalance(token, id, 1234);
+
+            Assert.Equal(1234, client.GetUserBalance(token, id));
+        }
+
+        [Fact]
         public void SoapFaultComesBackAsFaultExceptionWithTheDevicesMessage()
         {
             sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
