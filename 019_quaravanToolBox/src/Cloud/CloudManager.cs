@@ -22,7 +22,7 @@ namespace quaravan.ToolBox.Cloud
         private static readonly TimeSpan TokenWait = TimeSpan.FromHours(1);
         private static readonly TimeSpan TokenSleepInterval = TimeSpan.FromSeconds(20);
         /// <summary>
-        /// MaxValue keeps the update thread idle until the first successful fetch sets the next
+        /// MaxValue keeps the update thread idle until the first fetch sets the next
         /// hourly deadline.
         /// </summary>
         private static DateTime TokenNextUpdateUtcDateTime = DateTime.MaxValue;
@@ -74,9 +74,10 @@ namespace quaravan.ToolBox.Cloud
         public static void UpdateStartupInfo(bool firstStart, string uid, string otp, string token = null)
         {
             string currentUid = string.Empty;
-            // While the request runs, the shared uid is switched to the system identity. It is
-            // restored only at the end of the success path, so an exception leaves it switched.
-            if (StartupInfo.IsSmallBusinessHost)
+            // While the request runs, the shared uid is switched to the system identity. A uid
+            // switched here is restored at the end, after an error too.
+            bool uidSwitched = StartupInfo.IsSmallBusinessHost;
+            if (uidSwitched)
             {
                 currentUid = SmallBusiness.StaticUid;
                 SmallBusiness.StaticUid = "bririTo.system";
@@ -171,8 +172,8 @@ namespace quaravan.ToolBox.Cloud
 
                 Stopwatch sw = new Stopwatch();
                 // Only WebException is retried. A JSON parse error or any other failure leaves
-                // this loop and goes to the outer catch, which records the message without
-                // retrying.
+                // this loop and goes to the outer catch, which records the message; a first fetch
+                // leaves the next try to the hourly update.
                 while (!success)
                 {
                     try
@@ -239,7 +240,7 @@ namespace quaravan.ToolBox.Cloud
                     }
                 }
 
-                // The next hourly update is scheduled only after a successful response.
+                // The next hourly update is scheduled here after a successful response.
                 TokenNextUpdateUtcDateTime = DateTime.UtcNow + TokenWait;
                 // A missing error key clears any earlier error. Every other key that is absent
                 // keeps its previous value.
@@ -478,15 +479,22 @@ namespace quaravan.ToolBox.Cloud
                         ShutDown();
                     }
                 }
-                if (StartupInfo.IsSmallBusinessHost)
-                {
-                    SmallBusiness.StaticUid = currentUid;
-                }
             }
             catch (Exception exception)
             {
                 ToolBoxLogger.System().Error(exception);
                 StartupInfo.Error = exception.Message;
+                if (TokenNextUpdateUtcDateTime == DateTime.MaxValue)
+                {
+                    TokenNextUpdateUtcDateTime = DateTime.UtcNow + TokenWait;
+                }
+            }
+            finally
+            {
+                if (uidSwitched)
+                {
+                    SmallBusiness.StaticUid = currentUid;
+                }
             }
         }
 
