@@ -77,9 +77,9 @@ namespace quaravan.ToolBox.Common
             }
             else
             {
-                // OpenOrCreate does not truncate, so writing a shorter file over an existing one
-                // leaves its old tail in place.
-                fileStream = new FileStream(UniqueFilePath, FileMode.OpenOrCreate);
+                // Create truncates an existing file, so writing a shorter file over an existing one
+                // leaves none of its old content in place.
+                fileStream = new FileStream(UniqueFilePath, FileMode.Create);
                 fileStreamWriter = new StreamWriter(fileStream, Encoding.Default);
             }
             processFinished = true;
