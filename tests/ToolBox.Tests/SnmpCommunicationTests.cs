@@ -100,6 +100,19 @@ namespace ToolBox.Tests
         }
 
         [Fact]
+        public void RepeatedRawReadsAndSetsLeaveNoSocketOpen()
+        {
+            var snmp = new SnmpCommunication("127.0.0.1", agent.Port, 2000, "public");
+            var before = Directory.GetFiles("/proc/self/fd").Length;
+            for (var i = 0; i < 100; i++)
+            {
+                Assert.Equal("Printroom 42", snmp.Receive("1.3.6.1.2.1.1.6.0").AsString());
+                Assert.NotEqual(string.Empty, snmp.Send("1.3.6.1.2.1.1.7.0", "72", "public"));
+            }
+            Assert.True(Directory.GetFiles("/proc/self/fd").Length - before < 50);
+        }
+
+        [Fact]
         public void WrongCommunityOrSilentAgentTimesOut()
         {
             var wrongCommunity = new SnmpCommunication("127.0.0.1", agent.Port, 300, "not-public");

@@ -72,6 +72,10 @@ namespace quaravan.ToolBox.Misc.Snmp
             {
                 return string.Empty;
             }
+            finally
+            {
+                snmpTarget.Close();
+            }
 
             if (snmpV2Packet == null)
             {
@@ -214,6 +218,10 @@ namespace quaravan.ToolBox.Misc.Snmp
                 }
 
                 array[0] = 255;
+            }
+            finally
+            {
+                socket.Close();
             }
 
             return parseResponse(array);
