@@ -36,7 +36,12 @@ namespace quaravan.ToolBox.Misc
                 memoryStream.Position = 0L;
                 using (var gzipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
-                    gzipStream.Read(array2, 0, array2.Length);
+                    var offset = 0;
+                    int read;
+                    while (offset < array2.Length && (read = gzipStream.Read(array2, offset, array2.Length - offset)) > 0)
+                    {
+                        offset += read;
+                    }
                 }
 
                 return Encoding.UTF8.GetString(array2);
