@@ -65,7 +65,12 @@ namespace quaravan.ToolBox.Misc
                         using (var cryptoStream = new CryptoStream(memoryStream, tripleDESCryptoServiceProvider.CreateDecryptor(key, iv), CryptoStreamMode.Read))
                         {
                             var array2 = new byte[array.Length];
-                            var count = cryptoStream.Read(array2, 0, array2.Length);
+                            var count = 0;
+                            int read;
+                            while ((read = cryptoStream.Read(array2, count, array2.Length - count)) > 0)
+                            {
+                                count += read;
+                            }
                             return Encoding.UTF8.GetString(array2, 0, count - 1);
                         }
                     }
