@@ -46,7 +46,7 @@ namespace EF.PrintClient
 					return true;
 				}
 			}
-			catch (TimeoutException)
+			catch (Exception tex) when (tex is TimeoutException || tex is OperationCanceledException)
 			{
 			}
 			catch (Exception ex)
