@@ -50,7 +50,7 @@ namespace EF.PrintClient
                             return answer;
                         }
                     }
-                    catch (TimeoutException)
+                    catch (Exception tex) when (tex is TimeoutException || tex is OperationCanceledException)
                     {
                         Program.missedConnections++;
                         Program.infoFenster.Connection = false;
