@@ -80,22 +80,11 @@ namespace Connector.Tests
             client.SetUserBalance(token, id, 1234);
 
             Assert.Equal("12.34", device.UserBalance("alice"));
+            Assert.Equal(1234, client.GetUserBalance(token, id)); // read back in the smallest unit
 
             // At logout the balance on the device is switched off and emptied.
             client.DisableUserBalance(token, id);
             Assert.Equal("0.00", device.UserBalance("alice"));
-        }
-
-        [Fact]
-        public void BalanceSetOnTheDeviceIsReadBackInTheSmallestUnit()
-        {
-            sessionTokenType token = client.GetToken(device.AdminName, device.AdminPassword);
-            client.CreateUser(token, "alice", "example");
-            int id = client.GetUserIdOnDevice(token, "alice", "example");
-
-            client.SetUserBalance(token, id, 1234);
-
-            Assert.Equal(1234, client.GetUserBalance(token, id));
         }
 
         [Fact]
