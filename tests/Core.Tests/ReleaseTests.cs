@@ -83,7 +83,7 @@ namespace Core.Tests
             server.Side.Released.Clear();
         }
 
-        /// <summary>A card reader's or a terminal's release to its EbxDirect target queue (issue 38): the held job goes to the queue's device.</summary>
+        /// <summary>A card reader's or a terminal's release to its EbxDirect target queue: the held job goes to the queue's device.</summary>
         [Theory]
         [InlineData("netcard")]
         [InlineData("dalvovia")]

@@ -241,7 +241,7 @@ namespace WebServer.Tests
         /// <summary>
         /// A mail print account's connection test against a POP3 mailbox (Debian's dovecot) holding one mail: behind the
         /// licence check (Pro, set by the test; Demo refuses new accounts) the answer tells the count after one full
-        /// stop (issue 44).
+        /// stop.
         /// </summary>
         [Fact]
         public void AMailPrintAccountsConnectionTestCountsTheMailboxsMessages()

@@ -46,7 +46,7 @@ namespace WebServer.Tests
         }
 
         /// <summary>
-        /// The queue page's actions on direct and Ebx queues (issue 38): SNMP accounting switched on for all reaches a
+        /// The queue page's actions on direct and Ebx queues: SNMP accounting switched on for all reaches a
         /// Direct queue, its formats not yet priced are offered, its monitor stays while the queue is a card reader's
         /// target; an IppDirect queue shows its direct settings and its jobs, is offered to card readers and permissions (a
         /// Direct one is no virtual queue for mobile release), is kept while a card reader targets it and
@@ -113,7 +113,7 @@ namespace WebServer.Tests
         }
 
         /// <summary>
-        /// Held jobs released from the queue page to an Ebx device (issue 44): the answer counts the jobs released to
+        /// Held jobs released from the queue page to an Ebx device: the answer counts the jobs released to
         /// the device; a job whose owner is no longer known stays held and is not counted. In demo mode the device
         /// releases nothing (0 of 3); behind the licence check (a trial installation, set by the test) the
         /// PrinterManager is handed the two jobs of known owners (2 of 3).
