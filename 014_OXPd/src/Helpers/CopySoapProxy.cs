@@ -47,7 +47,7 @@ namespace OXPd.Helpers
             return new OXPd.Common.Binding[] { OXPd.Common.Binding.Soap12 };
         }
 
-        public void CancelCopyJob(string uiContextId, string scanJobId)
+        public void CancelCopyJob(string uiContextId, string copyJobId)
         {
 
             // The proxy is obtained outside the try, so a failure inside GetProxy propagates
@@ -55,7 +55,7 @@ namespace OXPd.Helpers
             ICopyService proxy = GetProxy(false);
             try
             {
-                proxy.CancelCopyJob(uiContextId, scanJobId);
+                proxy.CancelCopyJob(uiContextId, copyJobId);
                 ((ICommunicationObject)proxy).Close();
                 return;
             }
@@ -165,12 +165,12 @@ namespace OXPd.Helpers
             }
         }
 
-        public string ReleaseCopyJob(string uiContextId, string serverContextId, ReleaseCopyTicket copyTicket)
+        public string ReleaseCopyJob(string uiContextId, string serverContextId, ReleaseCopyTicket releaseCopyTicket)
         {
             ICopyService proxy = GetProxy(false);
             try
             {
-                string result = proxy.ReleaseCopyJob(uiContextId, serverContextId, copyTicket);
+                string result = proxy.ReleaseCopyJob(uiContextId, serverContextId, releaseCopyTicket);
                 ((ICommunicationObject)proxy).Close();
                 return result;
             }

@@ -19,7 +19,7 @@ namespace OXPd.Helpers
 		/// </summary>
 		string StartCopyJob(string uiContextId, string serverContextId, OXPd.Service.Copy.CopyTicket copyTicket, bool validate);		
 		OXPd.Service.Copy.CopyTicketValidation ValidateCopyTicket(OXPd.Service.Copy.CopyTicket copyTicket);		
-		string ReleaseCopyJob(string uiContextId, string serverContextId, OXPd.Service.Copy.ReleaseCopyTicket copyTicket);		
+		string ReleaseCopyJob(string uiContextId, string serverContextId, OXPd.Service.Copy.ReleaseCopyTicket releaseCopyTicket);		
 		/// <summary>
 		/// A stored job may carry a password, which must be given here to delete it.
 		/// </summary>
