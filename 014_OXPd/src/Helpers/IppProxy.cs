@@ -106,21 +106,21 @@ namespace OXPd.Helpers
             request.AddAttributeGroup(attributeGroup);
 
             // Job attributes
-            IppAttributeGroup attributeGroup2 = new IppAttributeGroup(IppConstants.IppTag.IPP_TAG_JOB);
-            attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_INTEGER, "copies", copies);
+            IppAttributeGroup jobAttributeGroup = new IppAttributeGroup(IppConstants.IppTag.IPP_TAG_JOB);
+            jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_INTEGER, "copies", copies);
             // Each copy is printed as a whole document before the next copy starts.
-            attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "multiple-document-handling", "separate-documents-collated-copies");
+            jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "multiple-document-handling", "separate-documents-collated-copies");
 
             if (duplex)
             {
-                attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "sides", "two-sided-long-edge");
+                jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "sides", "two-sided-long-edge");
             }
 
             // If the value is empty or not in ColorModes, the attribute is left out and the
             // printer uses its default.
             if (!String.IsNullOrEmpty(colorMode) && IppConstants.ColorMode.ColorModes.Contains(colorMode))
             {
-                attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "print-color-mode", colorMode.ToString());
+                jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "print-color-mode", colorMode);
             }
 
             // finishings
@@ -134,16 +134,16 @@ namespace OXPd.Helpers
                 {
                     if (i == 0)
                     {
-                        attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "finishings", finishingOptions[i]);
+                        jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "finishings", finishingOptions[i]);
                     }
                     else
                     {
-                        attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "0000", finishingOptions[i]);
+                        jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "0000", finishingOptions[i]);
                     }
                 }
             }
 
-            request.AddAttributeGroup(attributeGroup2);
+            request.AddAttributeGroup(jobAttributeGroup);
 
             // Send
             return this.SendRequest(request);
@@ -196,46 +196,46 @@ namespace OXPd.Helpers
                 }
                 else
                 {
-                    String tempString = cookie.Substring(0, 1023);
-                    IIppAttribute cookieAttribute = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, IppConstants.AttributeNamePrintUriCookie, tempString);
+                    String cookiePiece = cookie.Substring(0, 1023);
+                    IIppAttribute cookieAttribute = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, IppConstants.AttributeNamePrintUriCookie, cookiePiece);
                     attributeGroup.AddAttribute(cookieAttribute);
 
                     // Up to 2046 characters, the second piece is everything after the first 1023.
                     if (cookie.Length <= 1023+1023)
                     {
-                        String tempString2 = cookie.Substring(1023, cookie.Length - 1023);
-                        IIppAttribute cookieAttribute2 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, tempString2);
+                        String cookiePiece2 = cookie.Substring(1023, cookie.Length - 1023);
+                        IIppAttribute cookieAttribute2 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, cookiePiece2);
                         attributeGroup.AddAttribute(cookieAttribute2);
                     }
                     else
                     {
-                        String tempString2 = cookie.Substring(1023, 1023);
-                        IIppAttribute cookieAttribute2 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, tempString2);
+                        String cookiePiece2 = cookie.Substring(1023, 1023);
+                        IIppAttribute cookieAttribute2 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, cookiePiece2);
                         attributeGroup.AddAttribute(cookieAttribute2);
                         if (cookie.Length <= 1023+1023+1023)
                         {
-                            String tempString3 = cookie.Substring(1023 + 1023, cookie.Length - 1023 - 1023);
-                            IIppAttribute cookieAttribute3 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, tempString3);
+                            String cookiePiece3 = cookie.Substring(1023 + 1023, cookie.Length - 1023 - 1023);
+                            IIppAttribute cookieAttribute3 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, cookiePiece3);
                             attributeGroup.AddAttribute(cookieAttribute3);
                         }
                         else
                         {
-                            String tempString3 = cookie.Substring(1023 + 1023, 1023);
-                            IIppAttribute cookieAttribute3 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, tempString3);
+                            String cookiePiece3 = cookie.Substring(1023 + 1023, 1023);
+                            IIppAttribute cookieAttribute3 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, cookiePiece3);
                             attributeGroup.AddAttribute(cookieAttribute3);
 
                             // The fourth piece is the last. When the cookie has more than 4092
                             // characters, it is cut off at 4092.
                             if (cookie.Length <= 1023 + 1023 + 1023 + 1023)
                             {
-                                String tempString4 = cookie.Substring(1023 + 1023 + 1023, cookie.Length - 1023 - 1023 - 1023);
-                                IIppAttribute cookieAttribute4 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, tempString4);
+                                String cookiePiece4 = cookie.Substring(1023 + 1023 + 1023, cookie.Length - 1023 - 1023 - 1023);
+                                IIppAttribute cookieAttribute4 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, cookiePiece4);
                                 attributeGroup.AddAttribute(cookieAttribute4);
                             }
                             else
                             {
-                                String tempString4 = cookie.Substring(1023 + 1023 + 1023, 1023);
-                                IIppAttribute cookieAttribute4 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, tempString4);
+                                String cookiePiece4 = cookie.Substring(1023 + 1023 + 1023, 1023);
+                                IIppAttribute cookieAttribute4 = IppAttributeFactory.CreateIppAttribute(IppConstants.IppTag.IPP_TAG_TEXT, cookiePiece4);
                                 attributeGroup.AddAttribute(cookieAttribute4);
                             }
                         }
@@ -252,17 +252,17 @@ namespace OXPd.Helpers
             request.AddAttributeGroup(attributeGroup);
 
             // Job attributes
-            IppAttributeGroup attributeGroup2 = new IppAttributeGroup(IppConstants.IppTag.IPP_TAG_JOB);
-            attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_INTEGER, "copies", copies);
-            attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "multiple-document-handling", "separate-documents-collated-copies");
+            IppAttributeGroup jobAttributeGroup = new IppAttributeGroup(IppConstants.IppTag.IPP_TAG_JOB);
+            jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_INTEGER, "copies", copies);
+            jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "multiple-document-handling", "separate-documents-collated-copies");
 
             if (duplex)
             {
-                attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "sides", "two-sided-long-edge");
+                jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "sides", "two-sided-long-edge");
             }
             if (!String.IsNullOrEmpty(colorMode) && IppConstants.ColorMode.ColorModes.Contains(colorMode))
             {
-                attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "print-color-mode", colorMode.ToString());
+                jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_KEYWORD, "print-color-mode", colorMode);
             }
 
             // finishings
@@ -272,19 +272,19 @@ namespace OXPd.Helpers
                 {
                     if (i == 0)
                     {
-                        attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "finishings", finishingOptions[i]);
+                        jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "finishings", finishingOptions[i]);
                         System.Console.WriteLine(finishingOptions[i]);
                     }
                     else
                     {
-                        attributeGroup2.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "0000", finishingOptions[i]);
+                        jobAttributeGroup.AddAttribute(IppConstants.IppTag.IPP_TAG_ENUM, "0000", finishingOptions[i]);
                     }
                 }
 
-                System.Console.Write(attributeGroup2.ToString());
+                System.Console.Write(jobAttributeGroup.ToString());
             }
 
-            request.AddAttributeGroup(attributeGroup2);
+            request.AddAttributeGroup(jobAttributeGroup);
 
             return this.SendRequest(request);
         }
@@ -401,12 +401,12 @@ namespace OXPd.Helpers
                         byte[] buffer = new byte[2048];
 
                         // Read from the stream
-                        int n;
+                        int bytesRead;
                         // The body is read until the end of the stream because the response length
                         // is not read from a header.
-                        while ((n = respStream.Read(buffer, 0, buffer.Length)) > 0)
+                        while ((bytesRead = respStream.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            mStream.Write(buffer, 0, n);
+                            mStream.Write(buffer, 0, bytesRead);
                         }
                     }
 
