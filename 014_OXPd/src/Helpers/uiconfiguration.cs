@@ -419,18 +419,18 @@ namespace OXPd.Helpers
 
             // The target is built before the try, so nothing here is inside the abort path. Only
             // the remote call and Close are covered by it.
-            BrowserTarget bTarget = new BrowserTarget();
-            bTarget.initialPostQueryFormatString = null;
+            BrowserTarget browserTarget = new BrowserTarget();
+            browserTarget.initialPostQueryFormatString = null;
 
-            WebResource wr = new WebResource();
-            wr.binding = Binding.Plain;
-            wr.networkCredentials = null;
-            wr.uri = webApplicationUri;
+            WebResource webApplication = new WebResource();
+            webApplication.binding = Binding.Plain;
+            webApplication.networkCredentials = null;
+            webApplication.uri = webApplicationUri;
 
-            bTarget.webApplication = wr;
+            browserTarget.webApplication = webApplication;
             try
             {
-                retVal = proxy.ReserveUIContext(bTarget);
+                retVal = proxy.ReserveUIContext(browserTarget);
 
                 ((IChannel)proxy).Close();
             }
