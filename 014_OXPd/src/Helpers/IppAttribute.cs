@@ -105,7 +105,7 @@ namespace OXPd.Helpers {
         /// Gets a string representation of this attribute
         /// </summary>
         public override string ToString() {
-            System.Text.StringBuilder builder = new System.Text.StringBuilder(string.Format("[valueTag=0x{0:X2}, name=", (object) valueTag));
+            System.Text.StringBuilder builder = new System.Text.StringBuilder(string.Format("[valueTag=0x{0:X2}, name=", valueTag));
             if (name == null) {
                 builder.Append("null");
             } else {
@@ -116,12 +116,12 @@ namespace OXPd.Helpers {
                 // ASCII is appended only when every byte is in the range 32–126; a single control
                 // or high byte leaves only the hex form.
                 bool printable = true;
-                bool value = true;
+                bool firstByte = true;
                 foreach (byte b in GetValueBytes()) {
                     if (b < 32) printable = false;
                     if (b > 126) printable = false;
-                    if (value) {
-                        value = false;
+                    if (firstByte) {
+                        firstByte = false;
                     } else {
                         builder.Append(" ");
                     }
@@ -420,8 +420,7 @@ namespace OXPd.Helpers {
             List<byte> bytes = new List<byte>();
             bytes.Add(tag);
             foreach (IIppAttribute attribute in attributes) {
-                byte[] toAdd = attribute.GetBytes();
-                bytes.AddRange(toAdd);
+                bytes.AddRange(attribute.GetBytes());
             }
             return bytes.ToArray();
         }
