@@ -17,34 +17,34 @@ namespace quaravan.ToolBox.Misc
             }
 
             memoryStream.Position = 0L;
-            var array = new byte[memoryStream.Length];
-            memoryStream.Read(array, 0, array.Length);
-            var array2 = new byte[array.Length + 4];
-            Buffer.BlockCopy(array, 0, array2, 4, array.Length);
-            Buffer.BlockCopy(BitConverter.GetBytes(bytes.Length), 0, array2, 0, 4);
-            return Convert.ToBase64String(array2);
+            var compressed = new byte[memoryStream.Length];
+            memoryStream.Read(compressed, 0, compressed.Length);
+            var lengthAndCompressed = new byte[compressed.Length + 4];
+            Buffer.BlockCopy(compressed, 0, lengthAndCompressed, 4, compressed.Length);
+            Buffer.BlockCopy(BitConverter.GetBytes(bytes.Length), 0, lengthAndCompressed, 0, 4);
+            return Convert.ToBase64String(lengthAndCompressed);
         }
 
         public static string DecompressString(string compressedText)
         {
-            var array = Convert.FromBase64String(compressedText);
+            var lengthAndCompressed = Convert.FromBase64String(compressedText);
             using (var memoryStream = new MemoryStream())
             {
-                var num = global::System.BitConverter.ToInt32(array, 0);
-                memoryStream.Write(array, 4, array.Length - 4);
-                var array2 = new byte[num];
+                var length = BitConverter.ToInt32(lengthAndCompressed, 0);
+                memoryStream.Write(lengthAndCompressed, 4, lengthAndCompressed.Length - 4);
+                var bytes = new byte[length];
                 memoryStream.Position = 0L;
                 using (var gzipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
                     var offset = 0;
                     int read;
-                    while (offset < array2.Length && (read = gzipStream.Read(array2, offset, array2.Length - offset)) > 0)
+                    while (offset < bytes.Length && (read = gzipStream.Read(bytes, offset, bytes.Length - offset)) > 0)
                     {
                         offset += read;
                     }
                 }
 
-                return Encoding.UTF8.GetString(array2);
+                return Encoding.UTF8.GetString(bytes);
             }
         }
     }
