@@ -113,102 +113,101 @@ namespace quaravan.ToolBox.Misc.Snmp
 
         public SnmpResult Receive(string mibstring)
         {
-            var array = new byte[1024];
-            var array2 = new byte[1024];
-            var community = this.community;
-            var num = this.community.Length;
-            var array3 = mibstring.Split(new[]
+            var packet = new byte[1024];
+            var oidBytes = new byte[1024];
+            var communityLength = community.Length;
+            var oidParts = mibstring.Split(new[]
                                              {
                                                  '.'
                                              });
-            var num2 = array3.Length;
-            var num3 = 0;
-            for (var i = 0; i < array3.Length; i++)
+            var oidLength = oidParts.Length;
+            var oidByteIndex = 0;
+            for (var i = 0; i < oidParts.Length; i++)
             {
-                var num4 = Convert.ToInt32(array3[i]);
-                if (num4 > 32767)
+                var subIdentifier = Convert.ToInt32(oidParts[i]);
+                if (subIdentifier > 32767)
                 {
-                    array2[num3] = Convert.ToByte(128 | (266338304 & num4) >> 21);
-                    array2[num3 + 1] = Convert.ToByte(128 | (2080768 & num4) >> 14);
-                    array2[num3 + 2] = Convert.ToByte(128 | (16256 & num4) >> 7);
-                    array2[num3 + 3] = Convert.ToByte(127 & num4);
-                    num3 += 4;
-                    num2 += 3;
+                    oidBytes[oidByteIndex] = Convert.ToByte(128 | (266338304 & subIdentifier) >> 21);
+                    oidBytes[oidByteIndex + 1] = Convert.ToByte(128 | (2080768 & subIdentifier) >> 14);
+                    oidBytes[oidByteIndex + 2] = Convert.ToByte(128 | (16256 & subIdentifier) >> 7);
+                    oidBytes[oidByteIndex + 3] = Convert.ToByte(127 & subIdentifier);
+                    oidByteIndex += 4;
+                    oidLength += 3;
                 }
-                else if (num4 > 16383)
+                else if (subIdentifier > 16383)
                 {
-                    array2[num3] = Convert.ToByte(128 | (2080768 & num4) >> 14);
-                    array2[num3 + 1] = Convert.ToByte(128 | (16256 & num4) >> 7);
-                    array2[num3 + 2] = Convert.ToByte(127 & num4);
-                    num3 += 3;
-                    num2 += 2;
+                    oidBytes[oidByteIndex] = Convert.ToByte(128 | (2080768 & subIdentifier) >> 14);
+                    oidBytes[oidByteIndex + 1] = Convert.ToByte(128 | (16256 & subIdentifier) >> 7);
+                    oidBytes[oidByteIndex + 2] = Convert.ToByte(127 & subIdentifier);
+                    oidByteIndex += 3;
+                    oidLength += 2;
                 }
-                else if (num4 > 127)
+                else if (subIdentifier > 127)
                 {
-                    array2[num3] = Convert.ToByte(128 | num4 >> 7);
-                    array2[num3 + 1] = Convert.ToByte(127 & num4);
-                    num3 += 2;
-                    num2++;
+                    oidBytes[oidByteIndex] = Convert.ToByte(128 | subIdentifier >> 7);
+                    oidBytes[oidByteIndex + 1] = Convert.ToByte(127 & subIdentifier);
+                    oidByteIndex += 2;
+                    oidLength++;
                 }
                 else
                 {
-                    array2[num3] = Convert.ToByte(num4);
-                    num3++;
+                    oidBytes[oidByteIndex] = Convert.ToByte(subIdentifier);
+                    oidByteIndex++;
                 }
             }
 
-            var num5 = 29 + num + num2 - 1;
-            var num6 = 0;
-            array[num6++] = 48;
-            array[num6++] = Convert.ToByte(num5 - 2);
-            array[num6++] = 2;
-            array[num6++] = 1;
-            array[num6++] = 0;
-            array[num6++] = 4;
-            array[num6++] = Convert.ToByte(num);
+            var packetLength = 29 + communityLength + oidLength - 1;
+            var position = 0;
+            packet[position++] = 48;
+            packet[position++] = Convert.ToByte(packetLength - 2);
+            packet[position++] = 2;
+            packet[position++] = 1;
+            packet[position++] = 0;
+            packet[position++] = 4;
+            packet[position++] = Convert.ToByte(communityLength);
             var bytes = Encoding.ASCII.GetBytes(community);
             for (var j = 0; j < bytes.Length; j++)
             {
-                array[num6++] = bytes[j];
+                packet[position++] = bytes[j];
             }
 
-            array[num6++] = 160;
-            array[num6++] = Convert.ToByte(20 + num2 - 1);
-            array[num6++] = 2;
-            array[num6++] = 4;
-            array[num6++] = 0;
-            array[num6++] = 0;
-            array[num6++] = 0;
-            array[num6++] = 1;
-            array[num6++] = 2;
-            array[num6++] = 1;
-            array[num6++] = 0;
-            array[num6++] = 2;
-            array[num6++] = 1;
-            array[num6++] = 0;
-            array[num6++] = 48;
-            array[num6++] = Convert.ToByte(6 + num2 - 1);
-            array[num6++] = 48;
-            array[num6++] = Convert.ToByte(6 + num2 - 1 - 2);
-            array[num6++] = 6;
-            array[num6++] = Convert.ToByte(num2 - 1);
-            array[num6++] = 43;
-            for (var k = 2; k < num2; k++)
+            packet[position++] = 160;
+            packet[position++] = Convert.ToByte(20 + oidLength - 1);
+            packet[position++] = 2;
+            packet[position++] = 4;
+            packet[position++] = 0;
+            packet[position++] = 0;
+            packet[position++] = 0;
+            packet[position++] = 1;
+            packet[position++] = 2;
+            packet[position++] = 1;
+            packet[position++] = 0;
+            packet[position++] = 2;
+            packet[position++] = 1;
+            packet[position++] = 0;
+            packet[position++] = 48;
+            packet[position++] = Convert.ToByte(6 + oidLength - 1);
+            packet[position++] = 48;
+            packet[position++] = Convert.ToByte(6 + oidLength - 1 - 2);
+            packet[position++] = 6;
+            packet[position++] = Convert.ToByte(oidLength - 1);
+            packet[position++] = 43;
+            for (var k = 2; k < oidLength; k++)
             {
-                array[num6++] = Convert.ToByte(array2[k]);
+                packet[position++] = oidBytes[k];
             }
 
-            array[num6++] = 5;
-            array[num6++] = 0;
+            packet[position++] = 5;
+            packet[position++] = 0;
             var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, timeout);
             var ipEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
             EndPoint endPoint = ipEndPoint;
-            socket.SendTo(array, num5, SocketFlags.None, ipEndPoint);
+            socket.SendTo(packet, packetLength, SocketFlags.None, ipEndPoint);
             try
             {
-                var received = socket.ReceiveFrom(array, ref endPoint);
-                Array.Resize(ref array, received);
+                var received = socket.ReceiveFrom(packet, ref endPoint);
+                Array.Resize(ref packet, received);
             }
             catch (SocketException ex)
             {
@@ -217,14 +216,14 @@ namespace quaravan.ToolBox.Misc.Snmp
                     throw ex;
                 }
 
-                array[0] = 255;
+                packet[0] = 255;
             }
             finally
             {
                 socket.Close();
             }
 
-            return parseResponse(array);
+            return parseResponse(packet);
         }
 
         private SnmpResult parseResponse(byte[] response)
@@ -239,27 +238,27 @@ namespace quaravan.ToolBox.Misc.Snmp
                 return SnmpResult.Empty;
             }
 
-            var num = Convert.ToInt16(response[6]);
-            if (23 + num >= response.Length)
+            var communityLength = Convert.ToInt16(response[6]);
+            if (23 + communityLength >= response.Length)
             {
                 return SnmpResult.Empty;
             }
 
-            var num2 = Convert.ToInt16(response[23 + num]);
-            if (25 + num + num2 >= response.Length)
+            var oidLength = Convert.ToInt16(response[23 + communityLength]);
+            if (25 + communityLength + oidLength >= response.Length)
             {
                 return SnmpResult.Empty;
             }
 
-            var num3 = Convert.ToInt16(response[24 + num + num2]);
-            var num4 = Convert.ToInt16(response[25 + num + num2]);
-            var num5 = 26 + num + num2;
-            if (num5 >= response.Length || num5 + num4 > response.Length)
+            var valueType = Convert.ToInt16(response[24 + communityLength + oidLength]);
+            var valueLength = Convert.ToInt16(response[25 + communityLength + oidLength]);
+            var valueStart = 26 + communityLength + oidLength;
+            if (valueStart >= response.Length || valueStart + valueLength > response.Length)
             {
                 return SnmpResult.Empty;
             }
 
-            return new SnmpResult(BitConverter.ToString(response, num5, num4));
+            return new SnmpResult(BitConverter.ToString(response, valueStart, valueLength));
         }
 
         private readonly string ip;
