@@ -49,13 +49,13 @@ namespace quaravan.ToolBox.Misc.Snmp
 
         public string AsString()
         {
-            var array = new byte[hexResult.Length / 2];
-            for (var i = 0; i < array.Length; i++)
+            var bytes = new byte[hexResult.Length / 2];
+            for (var i = 0; i < bytes.Length; i++)
             {
-                array[i] = Convert.ToByte(hexResult.Substring(i * 2, 2), 16);
+                bytes[i] = Convert.ToByte(hexResult.Substring(i * 2, 2), 16);
             }
 
-            return Encoding.ASCII.GetString(array);
+            return Encoding.ASCII.GetString(bytes);
         }
     }
 }
