@@ -129,34 +129,34 @@ namespace quaravan.ToolBox.Misc
 
         public JObject GetDmStatsForCloudManager()
         {
-            JObject obj = new JObject();
-            obj.Add("dm_cpu_average", GetAverageCpuLoad(false, false));
-            obj.Add("dm_cpu_max", GetMaxCpuLoad(false, false));
-            obj.Add("dm_mem_average", GetAverageMemory(false, false));
-            obj.Add("dm_mem_max", GetMaxMemory(false, false));
+            JObject stats = new JObject();
+            stats.Add("dm_cpu_average", GetAverageCpuLoad(false, false));
+            stats.Add("dm_cpu_max", GetMaxCpuLoad(false, false));
+            stats.Add("dm_mem_average", GetAverageMemory(false, false));
+            stats.Add("dm_mem_max", GetMaxMemory(false, false));
 
-            obj.Add("mongo_cpu_average", GetAverageCpuLoad(false, true));
-            obj.Add("mongo_cpu_max", GetMaxCpuLoad(false, true));
-            obj.Add("mongo_mem_average", GetAverageMemory(false, true));
-            obj.Add("mongo_mem_max", GetMaxMemory(false, true));
+            stats.Add("mongo_cpu_average", GetAverageCpuLoad(false, true));
+            stats.Add("mongo_cpu_max", GetMaxCpuLoad(false, true));
+            stats.Add("mongo_mem_average", GetAverageMemory(false, true));
+            stats.Add("mongo_mem_max", GetMaxMemory(false, true));
 
-            return obj;
+            return stats;
         }
 
         public JObject GetPmStatsForCloudManager()
         {
-            JObject obj = new JObject();
-            obj.Add("pm_cpu_average", GetAverageCpuLoad(false, false));
-            obj.Add("pm_cpu_max", GetMaxCpuLoad(false, false));
-            obj.Add("pm_mem_average", GetAverageMemory(false, false));
-            obj.Add("pm_mem_max", GetMaxMemory(false, false));
+            JObject stats = new JObject();
+            stats.Add("pm_cpu_average", GetAverageCpuLoad(false, false));
+            stats.Add("pm_cpu_max", GetMaxCpuLoad(false, false));
+            stats.Add("pm_mem_average", GetAverageMemory(false, false));
+            stats.Add("pm_mem_max", GetMaxMemory(false, false));
 
-            obj.Add("ipp_cpu_average", GetAverageCpuLoad(true, false));
-            obj.Add("ipp_cpu_max", GetMaxCpuLoad(true, false));
-            obj.Add("ipp_mem_average", GetAverageMemory(true, false));
-            obj.Add("ipp_mem_max", GetMaxMemory(true, false));
+            stats.Add("ipp_cpu_average", GetAverageCpuLoad(true, false));
+            stats.Add("ipp_cpu_max", GetMaxCpuLoad(true, false));
+            stats.Add("ipp_mem_average", GetAverageMemory(true, false));
+            stats.Add("ipp_mem_max", GetMaxMemory(true, false));
 
-            return obj;
+            return stats;
         }
 
         /// <summary>
@@ -434,24 +434,24 @@ namespace quaravan.ToolBox.Misc
         {
             try
             {
-                ManagementObjectSearcher Mo = new ManagementObjectSearcher("select * from Win32_Processor");
+                ManagementObjectSearcher processorSearcher = new ManagementObjectSearcher("select * from Win32_Processor");
                 // Only the first processor object is read, so on multi-socket machines the core
                 // counts describe one socket.
-                ManagementObject mymo = Mo.Get().Cast<ManagementObject>().First();
+                ManagementObject processor = processorSearcher.Get().Cast<ManagementObject>().First();
 
-                string name = (string)mymo["Name"];
+                string name = (string)processor["Name"];
                 //remove duplicate space to show CPU name
                 name = Regex.Replace(name, @"\s+", " ");
                 // The clock speed is appended only when the name does not already carry a GHz
                 // figure.
                 if (!name.ToLower().Contains("ghz"))
                 {
-                    name += " " + mymo["MaxClockSpeed"] + "MHz";
+                    name += " " + processor["MaxClockSpeed"] + "MHz";
                 }
 
-                cpuString = name + " " + mymo["NumberOfCores"] + "(" + mymo["NumberOfLogicalProcessors"] + ") Cores";
+                cpuString = name + " " + processor["NumberOfCores"] + "(" + processor["NumberOfLogicalProcessors"] + ") Cores";
 
-                logicalCores = (uint)mymo["NumberOfLogicalProcessors"];
+                logicalCores = (uint)processor["NumberOfLogicalProcessors"];
             }
             catch (Exception ex)
             {
@@ -527,17 +527,17 @@ namespace quaravan.ToolBox.Misc
 
                         // Stays 0 when the process is disabled or not found, and that 0 is what
                         // gets logged.
-                        long privateMemoryPm = 0;
+                        long privateMemoryIpp = 0;
                         if (WithIppServer)
                         {
                             System.Diagnostics.Process ippProc = GetIppServerProcess();
                             if (ippProc != null)
                             {
-                                privateMemoryPm = ippProc.PrivateMemorySize64 / 1024 / 1024;
-                                ippMemorySum = ippMemorySum + privateMemoryPm;
+                                privateMemoryIpp = ippProc.PrivateMemorySize64 / 1024 / 1024;
+                                ippMemorySum = ippMemorySum + privateMemoryIpp;
                                 ippMemoryPassesCount = ippMemoryPassesCount + 1;
                                 Array.Copy(ippMemoryLastTen, 0, ippMemoryLastTen, 1, 9);
-                                ippMemoryLastTen[0] = privateMemoryPm;
+                                ippMemoryLastTen[0] = privateMemoryIpp;
                                 if (ippMemoryLastTen.Sum() > ippMemoryTopTen.Sum())
                                 {
                                     ippMemoryTopTenTime = DateTime.Now;
@@ -596,7 +596,7 @@ namespace quaravan.ToolBox.Misc
                         }
 
                         decimal cpuLoadDm = 0;
-                        decimal cpuLoadPm = 0;
+                        decimal cpuLoadIpp = 0;
                         decimal cpuLoadDb = 0;
 
                         try
@@ -630,22 +630,22 @@ namespace quaravan.ToolBox.Misc
                                 System.Diagnostics.Process ippProc = GetIppServerProcess();
                                 if (ippProc != null)
                                 {
-                                    System.Diagnostics.PerformanceCounter pcPm = new System.Diagnostics.PerformanceCounter(
+                                    System.Diagnostics.PerformanceCounter ippCounter = new System.Diagnostics.PerformanceCounter(
                                     "Process",
                                     "% Processor Time",
                                     ippProc.ProcessName,
                                     true);
 
-                                    pcPm.NextValue();
+                                    ippCounter.NextValue();
                                     System.Threading.Thread.Sleep(1000);
                                     // The cast to int drops the fraction before dividing, and the
                                     // division of int by uint is integer division, so 190 on 8
                                     // cores gives 23, not 23.75.
-                                    cpuLoadPm = (int)pcPm.NextValue() / logicalCores;
-                                    ippCpuLoadSum = ippCpuLoadSum + cpuLoadPm;
+                                    cpuLoadIpp = (int)ippCounter.NextValue() / logicalCores;
+                                    ippCpuLoadSum = ippCpuLoadSum + cpuLoadIpp;
                                     ippCpuPassedCount = ippCpuPassedCount + 1;
                                     Array.Copy(ippCpuLastTen, 0, ippCpuLastTen, 1, 9);
-                                    ippCpuLastTen[0] = cpuLoadPm;
+                                    ippCpuLastTen[0] = cpuLoadIpp;
                                     if (ippCpuLastTen.Sum() > ippCpuTopTen.Sum())
                                     {
                                         ippCpuTopTenTime = DateTime.Now;
@@ -690,8 +690,8 @@ namespace quaravan.ToolBox.Misc
                         
                         if (WithIppServer)
                         {
-                            ToolBoxLogger.System("StartWriteToLog").Info("IppServer Memory: Free/Private/Average->" + totalMemory + "/" + privateMemoryPm + "/" + GetAverageMemory(true, false) + "MB. CPU: Load/Average-> "
-                            + Decimal.Round(cpuLoadPm, 1) + "/" + GetAverageCpuLoad(true, false) + "% ");
+                            ToolBoxLogger.System("StartWriteToLog").Info("IppServer Memory: Free/Private/Average->" + totalMemory + "/" + privateMemoryIpp + "/" + GetAverageMemory(true, false) + "MB. CPU: Load/Average-> "
+                            + Decimal.Round(cpuLoadIpp, 1) + "/" + GetAverageCpuLoad(true, false) + "% ");
                         }
                         if (WithMongoDb)
                         {
