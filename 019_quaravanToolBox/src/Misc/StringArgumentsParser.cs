@@ -56,15 +56,15 @@ namespace quaravan.ToolBox.Misc
         public static Dictionary<EPrintKey, string> GetFlagsFromString(string input)
         {
             var dictionary = new Dictionary<EPrintKey, string>();
-            var regex = new Regex("[\\s]{2,}");
-            input = regex.Replace(input, " ");
-            var regex2 = new Regex("\\s-");
-            input = regex2.Replace(input, "-");
+            var repeatedWhitespace = new Regex("[\\s]{2,}");
+            input = repeatedWhitespace.Replace(input, " ");
+            var spaceBeforeDash = new Regex("\\s-");
+            input = spaceBeforeDash.Replace(input, "-");
             foreach (Match match in Regex.Matches(input, "(-[\\w]{1,}\\s{1}[\\w]{0,})|(-[\\w]{1,})"))
             {
-                var list = match.ToString().Split(new[] { ' ' }).ToList();
+                var keyAndValue = match.ToString().Split(new[] { ' ' }).ToList();
                 EPrintKey ePrintKey;
-                if (list.Count <= 0 || !IsValidKey(list[0], out ePrintKey))
+                if (keyAndValue.Count <= 0 || !IsValidKey(keyAndValue[0], out ePrintKey))
                 {
                     continue;
                 }
@@ -74,15 +74,15 @@ namespace quaravan.ToolBox.Misc
                     dictionary.Add(ePrintKey, "true");
                 }
 
-                if (list.Count == 2 && IsValidValueForKey(ePrintKey, list[1]))
+                if (keyAndValue.Count == 2 && IsValidValueForKey(ePrintKey, keyAndValue[1]))
                 {
                     if (dictionary.ContainsKey(ePrintKey))
                     {
-                        dictionary[ePrintKey] = list[1];
+                        dictionary[ePrintKey] = keyAndValue[1];
                     }
                     else
                     {
-                        dictionary.Add(ePrintKey, list[1]);
+                        dictionary.Add(ePrintKey, keyAndValue[1]);
                     }
                 }
             }
