@@ -450,12 +450,12 @@ namespace quaravan.ToolBox.Logger
         {
             if (line != null && args != null && args.Length > 0)
             {
-                var p = new string[args.Length];
+                var argTexts = new string[args.Length];
                 for (int i = 0; i < args.Length; i++)
                 {
-                    p[i] = args[i] == null ? "<NULL>" : args[i].ToString();
+                    argTexts[i] = args[i] == null ? "<NULL>" : args[i].ToString();
                 }
-                line = string.Format(line, p);
+                line = string.Format(line, argTexts);
             }
             
             return new List<string>() { line ?? string.Empty };
