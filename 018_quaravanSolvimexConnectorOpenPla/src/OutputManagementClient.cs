@@ -155,12 +155,12 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         /// <returns></returns>
         public List<basicUserInfoType> GetUsersOnDevice(sessionTokenType token)
         {
-            List<basicUserInfoType> response = new List<basicUserInfoType>();
+            List<basicUserInfoType> users = new List<basicUserInfoType>();
             foreach (basicUserInfoType bui in client.getUserList(token, new getUserList()).UserList)
             {
-                response.Add(bui);
+                users.Add(bui);
             }
-            return response;
+            return users;
         }
 
         #endregion
@@ -911,7 +911,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             // These defaults of 1 and 2 are kept when no directory service with the given name is
             // found.
             int ldapId = 1;
-            int ldapIdSsl = 2;
+            int ldapIdRbac = 2;
             getNetworkSetting gns = new getNetworkSetting();
             gns.NameList = new string[] { "DirectoryServiceList" };
             directoryServiceListType[] ngns = Array.ConvertAll<abstractNetworkSettingType, directoryServiceListType>(client.getNetworkSetting(token, gns), item => (directoryServiceListType)item);
@@ -926,7 +926,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 if (dsp.Name == ldapNameRbac)
                 {
                     Logger.General().Info(ip, "Found " + ldapNameRbac + " at ID " + dsp.ID + ". Will use now this ID for RBAC.");
-                    ldapIdSsl = dsp.ID;
+                    ldapIdRbac = dsp.ID;
                 }
             }
             #endregion
@@ -966,14 +966,14 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             auths[0].UserAuthentication.RoleBasedAccess = new roleAuthenticationSettingType();
             auths[0].UserAuthentication.RoleBasedAccess.Enable = true;
             // When rbacSsl is true, role-based access uses the primary directory ID (ldapId);
-            // otherwise it uses the ID found for ldapNameRbac (ldapIdSsl).
+            // otherwise it uses the ID found for ldapNameRbac (ldapIdRbac).
             if (rbacSsl)
             {
                 auths[0].UserAuthentication.RoleBasedAccess.LDAPServer = ldapId;
             }
             else
             {
-                auths[0].UserAuthentication.RoleBasedAccess.LDAPServer = ldapIdSsl;
+                auths[0].UserAuthentication.RoleBasedAccess.LDAPServer = ldapIdRbac;
             }
             auths[0].UserAuthentication.RoleBasedAccess.LDAPServerSpecified = true;
 
@@ -1173,18 +1173,18 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             }
             else
             {
-                bool containsIp = false;
+                bool containsUrl = false;
                 foreach (string line in trustedServerList)
                 {
                     if (line == ewbUrl)
                     {
-                        containsIp = true;
+                        containsUrl = true;
                         break;
                     }
                 }
                 // The URL is appended only when it is missing, so repeated calls do not add
                 // duplicate entries to the trusted server list.
-                if (!containsIp)
+                if (!containsUrl)
                 {
                     Array.Resize<string>(ref trustedServerList, trustedServerList.Length + 1);
                     trustedServerList[trustedServerList.Length - 1] = ewbUrl;
@@ -1348,7 +1348,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             Logger.General().Info(ip, "Setting HomeScreen");
 
             // find a free button id
-            int ButtonID = 0;
+            int buttonId = 0;
             bool foundBririto = false;
             getHomeButton ghb = new getHomeButton();
             ghb.Target = "Public";
@@ -1367,12 +1367,12 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     {
                         Logger.General().Info(ip, ObjectToXml(response.HomeButtonList));
                     }
-                    // The loop leaves ButtonID at the ID of the last button read, or at the first
+                    // The loop leaves buttonId at the ID of the last button read, or at the first
                     // URL button. If no URL button is found, the ID is increased by one further
                     // down, which gives the next slot after the last button.
                     foreach (abstractHomeButtonType hb in response.HomeButtonList)
                     {
-                        ButtonID = hb.ButtonID;
+                        buttonId = hb.ButtonID;
                         if (hb is uRLHomeButtonType)
                         {
                             foundBririto = true;
@@ -1386,13 +1386,13 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 }
             }
 
-            // Example: public buttons with IDs 1 to 3 and no URL button give ButtonID 4. A URL
+            // Example: public buttons with IDs 1 to 3 and no URL button give buttonId 4. A URL
             // button with ID 2 is reused as 2.
-            if (!foundBririto) { ButtonID++; }
+            if (!foundBririto) { buttonId++; }
             // The debug3 option skips the lookup and always writes to button 16 with target
             // "User".
-            if (debug3) { ButtonID = 16; }
-            Logger.General().Info(ip, "bririTo ButtonID=" + ButtonID.ToString());
+            if (debug3) { buttonId = 16; }
+            Logger.General().Info(ip, "bririTo ButtonID=" + buttonId.ToString());
 
             try
             {
@@ -1427,7 +1427,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 shb.Target = (debug3) ? "User" : "Public";
                 shb.HomeButtonList = new uRLHomeButtonType[1];
                 uRLHomeButtonType urlHomeButton = new uRLHomeButtonType();
-                urlHomeButton.ButtonID = ButtonID;
+                urlHomeButton.ButtonID = buttonId;
                 urlHomeButton.IconID = imageId;
                 urlHomeButton.IconIDSpecified = true;
                 urlHomeButton.URL = ewbUrl;
@@ -1435,7 +1435,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 urlHomeButton.Name2 = homeScreenText2;
                 shb.HomeButtonList[0] = urlHomeButton;
 
-                shb.HomeButtonList[0].ButtonID = ButtonID;
+                shb.HomeButtonList[0].ButtonID = buttonId;
                 if (extraLogging)
                 {
                     Logger.General().Info(ip, ObjectToXml(shb));
@@ -1499,15 +1499,15 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         private string FormatCurrency(int value)
         {
             // Correct negative values
-            int CurrencyDigitsAfterDecimal = this.CurrencyDigitsAfterDecimal();
+            int digitsAfterDecimal = this.CurrencyDigitsAfterDecimal();
             // A negative digit count from CurrencyDigitsAfterDecimal is clamped to 0, so Math.Pow
             // and the '0' padding never get a negative count.
-            CurrencyDigitsAfterDecimal = CurrencyDigitsAfterDecimal < 0 ? 0 : CurrencyDigitsAfterDecimal;
+            digitsAfterDecimal = digitsAfterDecimal < 0 ? 0 : digitsAfterDecimal;
 
             // Dividing by this double turns minor units into major units, for example 10^2 = 100
             // so 250 cents becomes 2.5 before formatting.
-            double decadeConverter = Math.Pow(10, CurrencyDigitsAfterDecimal);
-            string roundingFormat = "{0:0." + new StringBuilder().Append('0', CurrencyDigitsAfterDecimal) + "}";
+            double decadeConverter = Math.Pow(10, digitsAfterDecimal);
+            string roundingFormat = "{0:0." + new StringBuilder().Append('0', digitsAfterDecimal) + "}";
 
             // Converts minor units to a fixed-decimal string in invariant culture, so the
             // separator is always '.'. Example: with 2 digits, 1234 becomes 12.34 using format
