@@ -756,38 +756,38 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         public void SetDirectoryService(sessionTokenType token, string name, int id, string serverIp, int serverLdapPort, int sslPort, bool enableSsl, string searchBase, string userName, string password, bool extraLogging)
         {
             Logger.General().Info(ip, "Setting directoryService");
-            getNetworkSetting gns = new getNetworkSetting();
-            gns.NameList = new string[] { "DirectoryServiceList" };
-            directoryServiceListType[] ngns = Array.ConvertAll<abstractNetworkSettingType, directoryServiceListType>(client.getNetworkSetting(token, gns), item => (directoryServiceListType)item);
-            directoryServiceType[] dst = ngns[0].DirectoryService;
-            Logger.General().Info(ip, "Found " + dst.Length + " existing directory service(s).");
+            getNetworkSetting networkSettingRequest = new getNetworkSetting();
+            networkSettingRequest.NameList = new string[] { "DirectoryServiceList" };
+            directoryServiceListType[] directoryServiceLists = Array.ConvertAll<abstractNetworkSettingType, directoryServiceListType>(client.getNetworkSetting(token, networkSettingRequest), item => (directoryServiceListType)item);
+            directoryServiceType[] directoryServices = directoryServiceLists[0].DirectoryService;
+            Logger.General().Info(ip, "Found " + directoryServices.Length + " existing directory service(s).");
 
             #region get correct id from existing directory services by name if exists 
             // currentId is the ID written into the entry, and id is the array slot it is stored
             // in; they start equal but diverge when an entry with the same name already exists.
             int currentId = id;
-            int count = 0;
-            foreach (directoryServiceType dsp in dst)
+            int position = 0;
+            foreach (directoryServiceType directoryService in directoryServices)
             {
-                if (dsp.Name == name)
+                if (directoryService.Name == name)
                 {
-                    Logger.General().Info(ip, "Found " + name + " at ID " + dsp.ID + ". Will use now this ID");
-                    currentId = dsp.ID;
+                    Logger.General().Info(ip, "Found " + name + " at ID " + directoryService.ID + ". Will use now this ID");
+                    currentId = directoryService.ID;
                     // From here on id is the array position of the existing entry, while currentId
                     // keeps the device-side ID, so the entry is overwritten in place rather than
                     // appended.
-                    id = count;
+                    id = position;
                 }
-                count++;
+                position++;
             }
             #endregion
 
             #region resize of directoryServiceType when not found
             // When the name was not found, id is the caller's slot index and the array is grown to
             // hold it; the new slots between the old length and id stay null.
-            if (dst.Length < (id + 1))
+            if (directoryServices.Length < (id + 1))
             {
-                Array.Resize(ref dst, id + 1);
+                Array.Resize(ref directoryServices, id + 1);
             }
             #endregion
 
@@ -818,8 +818,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             dstentry.SearchAttribute.EMailAddress = "mail";
             #endregion
 
-            dst[id] = dstentry;
-            ngns[0].DirectoryService = dst;
+            directoryServices[id] = dstentry;
+            directoryServiceLists[0].DirectoryService = directoryServices;
 
             #region debug logging
             if (extraLogging)
@@ -827,7 +827,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 // The password is masked only for the log output and restored straight after,
                 // because dstentry is the same object that is sent to the device.
                 dstentry.Password = "*****";
-                Logger.General().Info(ip, ObjectToXml(ngns));
+                Logger.General().Info(ip, ObjectToXml(directoryServiceLists));
                 dstentry.Password = password;
             }
             #endregion
@@ -836,33 +836,34 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             setNetworkSettingResponse response = null;
             try
             {
-                response = client.setNetworkSetting(token, ngns);
+                response = client.setNetworkSetting(token, directoryServiceLists);
 
             }
-            catch (Exception axce)
+            catch (Exception ex)
             {
-                Logger.General().Error(ip, "Error at setting directory service " + axce);
+                Logger.General().Error(ip, "Error at setting directory service " + ex);
                 Logger.General().Error(ip, "Trying again without WindowsServerSpecified and AuthAttribute");
-                // d1, d2 and d1WorkArround are the same objects as dstentry, dst and ngns, so this
-                // retry changes the original request rather than a copy.
-                directoryServiceType d1 = dstentry;
+                // retryEntry, retryServices and retryLists are the same objects as dstentry,
+                // directoryServices and directoryServiceLists, so this retry changes the original
+                // request rather than a copy.
+                directoryServiceType retryEntry = dstentry;
                 // The retry drops WindowsServerSpecified and AuthAttribute, so both are left out
                 // of the second request.
-                d1.WindowsServerSpecified = false;
-                d1.AuthAttribute = null;
-                directoryServiceType[] d2 = dst;
-                d2[id] = d1;
-                directoryServiceListType[] d1WorkArround = ngns;
-                d1WorkArround[0].DirectoryService = d2;
+                retryEntry.WindowsServerSpecified = false;
+                retryEntry.AuthAttribute = null;
+                directoryServiceType[] retryServices = directoryServices;
+                retryServices[id] = retryEntry;
+                directoryServiceListType[] retryLists = directoryServiceLists;
+                retryLists[0].DirectoryService = retryServices;
 
                 if (extraLogging)
                 {
-                    d1.Password = "*****";
-                    Logger.General().Info(ip, "d1WorkArround=" + ObjectToXml(d1WorkArround));
-                    d1.Password = password;
+                    retryEntry.Password = "*****";
+                    Logger.General().Info(ip, "d1WorkArround=" + ObjectToXml(retryLists));
+                    retryEntry.Password = password;
                 }
 
-                response = client.setNetworkSetting(token, d1WorkArround);
+                response = client.setNetworkSetting(token, retryLists);
             }
 
             if (response.Result == operationResultType.OperationFailed)
@@ -912,21 +913,21 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             // found.
             int ldapId = 1;
             int ldapIdRbac = 2;
-            getNetworkSetting gns = new getNetworkSetting();
-            gns.NameList = new string[] { "DirectoryServiceList" };
-            directoryServiceListType[] ngns = Array.ConvertAll<abstractNetworkSettingType, directoryServiceListType>(client.getNetworkSetting(token, gns), item => (directoryServiceListType)item);
-            foreach (directoryServiceType dsp in ngns[0].DirectoryService)
+            getNetworkSetting networkSettingRequest = new getNetworkSetting();
+            networkSettingRequest.NameList = new string[] { "DirectoryServiceList" };
+            directoryServiceListType[] directoryServiceLists = Array.ConvertAll<abstractNetworkSettingType, directoryServiceListType>(client.getNetworkSetting(token, networkSettingRequest), item => (directoryServiceListType)item);
+            foreach (directoryServiceType directoryService in directoryServiceLists[0].DirectoryService)
             {
-                if (dsp.Name == ldapName)
+                if (directoryService.Name == ldapName)
                 {
-                    Logger.General().Info(ip, "Found " + ldapName + " at ID " + dsp.ID + ". Will use now this ID.");
-                    ldapId = dsp.ID;
+                    Logger.General().Info(ip, "Found " + ldapName + " at ID " + directoryService.ID + ". Will use now this ID.");
+                    ldapId = directoryService.ID;
                 }
 
-                if (dsp.Name == ldapNameRbac)
+                if (directoryService.Name == ldapNameRbac)
                 {
-                    Logger.General().Info(ip, "Found " + ldapNameRbac + " at ID " + dsp.ID + ". Will use now this ID for RBAC.");
-                    ldapIdRbac = dsp.ID;
+                    Logger.General().Info(ip, "Found " + ldapNameRbac + " at ID " + directoryService.ID + ". Will use now this ID for RBAC.");
+                    ldapIdRbac = directoryService.ID;
                 }
             }
             #endregion
@@ -1068,14 +1069,14 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             auths[0].ExtendedPermissions.UsbDirectPrint = true;
             auths[0].ExtendedPermissions.UsbDirectPrintSpecified = true;
 
-            setSecuritySetting sss = new setSecuritySetting();
-            sss.SecuritySetting = auths[0];
+            setSecuritySetting request = new setSecuritySetting();
+            request.SecuritySetting = auths[0];
             #endregion
 
             #region debug logging
             if (extraLogging)
             {
-                Logger.General().Info(ip, ObjectToXml(sss));
+                Logger.General().Info(ip, ObjectToXml(request));
             }
             #endregion
 
@@ -1083,33 +1084,33 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             setSecuritySettingResponse response = null;
             try
             {
-                response = client.setSecuritySetting(token, sss);
+                response = client.setSecuritySetting(token, request);
             }
-            catch (Exception d10)
+            catch (Exception ex)
             {
-                Logger.General().Error(ip, "Error at setting securtiy " + d10);
+                Logger.General().Error(ip, "Error at setting securtiy " + ex);
                 Logger.General().Error(ip, "Trying again without AutoChangeLoginUser, EnableCardID, EnableGuidanceScreen, EmailAddressAuthenticationSetting, EwbAccess, UsbDirectPrint");
-                setSecuritySetting d11 = new setSecuritySetting();
-                // auths1 is the same object as auths[0], so the retry sends the first request with
-                // these fields removed rather than a separate copy.
-                authenticationSettingType auths1 = auths[0];
-                auths1.CardAuthentication.AutoChangeLoginUserSpecified = false;
-                auths1.CardAuthentication.EnableCardIDSpecified = false;
-                auths1.CardAuthentication.EnableGuidanceScreenSpecified = false;
-                auths1.ExtendedPermissions.EwbAccessSpecified = false;
-                auths1.ExtendedPermissions.UsbDirectPrintSpecified = false;
+                setSecuritySetting retryRequest = new setSecuritySetting();
+                // retrySetting is the same object as auths[0], so the retry sends the first request
+                // with these fields removed rather than a separate copy.
+                authenticationSettingType retrySetting = auths[0];
+                retrySetting.CardAuthentication.AutoChangeLoginUserSpecified = false;
+                retrySetting.CardAuthentication.EnableCardIDSpecified = false;
+                retrySetting.CardAuthentication.EnableGuidanceScreenSpecified = false;
+                retrySetting.ExtendedPermissions.EwbAccessSpecified = false;
+                retrySetting.ExtendedPermissions.UsbDirectPrintSpecified = false;
                 // The retry leaves out the card flags, the extended permissions and the whole
                 // e-mail address section, so the second request differs from the first only in
                 // these settings.
-                auths1.EmailAddressAuthenticationSetting = null;
-                d11.SecuritySetting = auths1;
+                retrySetting.EmailAddressAuthenticationSetting = null;
+                retryRequest.SecuritySetting = retrySetting;
 
                 if (extraLogging)
                 {
-                    Logger.General().Info(ip, "secWorkarround=" + ObjectToXml(d11));
+                    Logger.General().Info(ip, "secWorkarround=" + ObjectToXml(retryRequest));
                 }
 
-                response = client.setSecuritySetting(token, d11);
+                response = client.setSecuritySetting(token, retryRequest);
             }
 
             if (response.Result == operationResultType.OperationFailed)
