@@ -87,8 +87,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             // a client that is closed or has faulted.
             if (client != null && token != null && client.State == System.ServiceModel.CommunicationState.Opened)
             {
-                keepSessionAlive k = new keepSessionAlive();
-                client.keepSessionAlive(token, k);
+                keepSessionAlive request = new keepSessionAlive();
+                client.keepSessionAlive(token, request);
             }
         }
 
@@ -113,8 +113,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         /// <param name="domain">The domain (cn) of our user on the external LDAP directory service</param>
         public void CreateUser(sessionTokenType token, string name, string domain)
         {
-            createUser c = new createUser() { UserInfo = new userInfoType() { Name = name, Domain = domain, ServerTypeSpecified = true, ServerType = serverTypeNameType.LDAP } };
-            createUserResponse result = client.createUser(token, c);
+            createUser request = new createUser() { UserInfo = new userInfoType() { Name = name, Domain = domain, ServerTypeSpecified = true, ServerType = serverTypeNameType.LDAP } };
+            createUserResponse result = client.createUser(token, request);
             if (result.Result == operationResultType.OperationFailed)
             {
                 throw new Exception("CreateUser: " + result.Result.ToString());
@@ -135,13 +135,13 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             if (response == null) { Logger.General().Error(ip, "response == null userName=" + userName); }
             if (response.UserList == null) { Logger.General().Error(ip, "response.UserList == null userName=" + userName); }
             int userId = 0;
-            foreach (basicUserInfoType bui in response.UserList)
+            foreach (basicUserInfoType userInfo in response.UserList)
             {
                 // The name and domain comparison ignores case. The first match wins, and 0 is
                 // returned when no user matches or the ID cannot be parsed.
-                if (bui.Name.ToLower() == userName.ToLower() && bui.Domain.ToLower() == domain.ToLower())
+                if (userInfo.Name.ToLower() == userName.ToLower() && userInfo.Domain.ToLower() == domain.ToLower())
                 {
-                    int.TryParse(bui.UserID, out userId);
+                    int.TryParse(userInfo.UserID, out userId);
                     break;
                 }
             }
@@ -156,9 +156,9 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         public List<basicUserInfoType> GetUsersOnDevice(sessionTokenType token)
         {
             List<basicUserInfoType> users = new List<basicUserInfoType>();
-            foreach (basicUserInfoType bui in client.getUserList(token, new getUserList()).UserList)
+            foreach (basicUserInfoType userInfo in client.getUserList(token, new getUserList()).UserList)
             {
-                users.Add(bui);
+                users.Add(userInfo);
             }
             return users;
         }
@@ -175,7 +175,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         /// <returns></returns>
         public int GetUserBalance(sessionTokenType token, int id)
         {
-            getAllQuota gaq = new getAllQuota()
+            getAllQuota request = new getAllQuota()
             {
                 Owner = new ownerUserType()
                 {
@@ -184,7 +184,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             };
             // The balance string from the device is in major units and is converted back to the
             // smallest unit, matching what SetUserBalance sends.
-            decimal balance = decimal.Parse(client.getAllQuota(token, gaq).Quota.Total.Balance, NumberStyles.Number, CultureInfo.InvariantCulture);
+            decimal balance = decimal.Parse(client.getAllQuota(token, request).Quota.Total.Balance, NumberStyles.Number, CultureInfo.InvariantCulture);
             return (int)Math.Round(balance * (decimal)Math.Pow(10, Math.Max(0, CurrencyDigitsAfterDecimal())));
         }
 
@@ -196,15 +196,15 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         /// <param name="balance">The balance you want to set (in cents)</param>
         public void SetUserBalance(sessionTokenType token, int id, int balance)
         {
-            setAllQuota sa = new setAllQuota()
+            setAllQuota request = new setAllQuota()
             {
                 Owner = new ownerUserType() { ID = id.ToString() },
                 Quota = new quotaCategoryType() { Total = new quotaType() { Enable = true, Balance = FormatCurrency(balance), Quota = FormatCurrency(0) } }
             };
-            setAllQuotaResponse r = client.setAllQuota(token, sa);
-            if (r.Result == operationResultType.OperationFailed)
+            setAllQuotaResponse response = client.setAllQuota(token, request);
+            if (response.Result == operationResultType.OperationFailed)
             {
-                throw new Exception("SetUserBalance: " + r.Result.ToString());
+                throw new Exception("SetUserBalance: " + response.Result.ToString());
             }
         }
 
@@ -215,15 +215,15 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         /// <param name="id">The UserId</param>
         public void DisableUserBalance(sessionTokenType token, int id)
         {
-            setAllQuota sa = new setAllQuota()
+            setAllQuota request = new setAllQuota()
             {
                 Owner = new ownerUserType() { ID = id.ToString() },
                 Quota = new quotaCategoryType() { Total = new quotaType() { Enable = false, Balance = FormatCurrency(0), Quota = FormatCurrency(0) } }
             };
-            setAllQuotaResponse r = client.setAllQuota(token, sa);
-            if (r.Result == operationResultType.OperationFailed)
+            setAllQuotaResponse response = client.setAllQuota(token, request);
+            if (response.Result == operationResultType.OperationFailed)
             {
-                throw new Exception("DiasbleUserBalance: " + r.Result.ToString());
+                throw new Exception("DiasbleUserBalance: " + response.Result.ToString());
             }
         }
 
@@ -239,7 +239,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 Logger.General().Info(ip, "Setting prices");
             }
 
-            setQuotaManagementSetting sqms = new setQuotaManagementSetting()
+            setQuotaManagementSetting request = new setQuotaManagementSetting()
             {
                 QuotaManagementSetting = new quotaManagementSettingType()
                 {
@@ -281,10 +281,10 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 }
             };
 
-            setQuotaManagementSettingResponse r = client.setQuotaManagementSetting(token, sqms);
-            if (r.Result == operationResultType.OperationFailed)
+            setQuotaManagementSettingResponse response = client.setQuotaManagementSetting(token, request);
+            if (response.Result == operationResultType.OperationFailed)
             {
-                throw new Exception("SetPrices failed. " + r.Result.ToString());
+                throw new Exception("SetPrices failed. " + response.Result.ToString());
             }
 
             if (isAutoConfig)
@@ -302,7 +302,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         {
             Logger.General().Info(ip, "Setting prices (eco)");
 
-            setQuotaManagementSetting sqms = new setQuotaManagementSetting()
+            setQuotaManagementSetting request = new setQuotaManagementSetting()
             {
                 QuotaManagementSetting = new quotaManagementSettingType()
                 {
@@ -349,10 +349,10 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 }
             };
 
-            setQuotaManagementSettingResponse r = client.setQuotaManagementSetting(token, sqms);
-            if (r.Result == operationResultType.OperationFailed)
+            setQuotaManagementSettingResponse response = client.setQuotaManagementSetting(token, request);
+            if (response.Result == operationResultType.OperationFailed)
             {
-                throw new Exception("SetPrices (eco) failed. " + r.Result.ToString());
+                throw new Exception("SetPrices (eco) failed. " + response.Result.ToString());
             }
             Logger.General().Info(ip, "Setting prices (eco) done");
         }
@@ -390,12 +390,12 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         public int RemoveAllRoles(sessionTokenType token)
         {
             int count = 0;
-            foreach (string s in client.getRoleNames(token, new getRoleNames()).NameList)
+            foreach (string roleName in client.getRoleNames(token, new getRoleNames()).NameList)
             {
                 try
                 {
-                    Logger.General().Info(ip, "Removing now " + s);
-                    client.deleteRole(token, new deleteRole() { RoleName = s });
+                    Logger.General().Info(ip, "Removing now " + roleName);
+                    client.deleteRole(token, new deleteRole() { RoleName = roleName });
                 }
                 catch
                 {
@@ -417,11 +417,11 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         {
             // All existing roles are deleted first, so afterwards only the roles created below
             // remain.
-            foreach (string s in client.getRoleNames(token, new getRoleNames()).NameList)
+            foreach (string roleName in client.getRoleNames(token, new getRoleNames()).NameList)
             {
                 try
                 {
-                    client.deleteRole(token, new deleteRole() { RoleName = s });
+                    client.deleteRole(token, new deleteRole() { RoleName = roleName });
                 }
                 catch
                 {
@@ -429,7 +429,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             }
             Logger.General().Info(ip, "all old roles deleted");
 
-            foreach (string s in allPermissions)
+            foreach (string permission in allPermissions)
             {
                 try
                 {
@@ -437,9 +437,9 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     {
                         // On black-and-white devices the ColorPrint permission gets no role; every
                         // other permission still does.
-                        if (s != "ColorPrint")
+                        if (permission != "ColorPrint")
                         {
-                            CreateRole(token, s);
+                            CreateRole(token, permission);
                         }
                         else
                         {
@@ -448,12 +448,12 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     }
                     else
                     {
-                        CreateRole(token, s);
+                        CreateRole(token, permission);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logger.General().Error(ip, "can not create role '{0}' > {1}", s, ex.Message);
+                    Logger.General().Error(ip, "can not create role '{0}' > {1}", permission, ex.Message);
                 }
             }
 
@@ -467,7 +467,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         {
             nameEnableType permissionObj = new nameEnableType() { Name = permission.ToString(), Enable = true };
 
-            createRole cr = new createRole()
+            createRole request = new createRole()
             {
                 RoleSetting = new roleSettingType()
                 {
@@ -476,7 +476,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 }
             };
 
-            createRoleResponse result = client.createRole(token, cr);
+            createRoleResponse result = client.createRole(token, request);
             if (result.Result == operationResultType.OperationFailed)
             {
                 throw new Exception(result.Result.ToString());
@@ -485,14 +485,14 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         private bool SetLdapRoleMapping(sessionTokenType token)
         {
-            importRoleInfoFile iri = new importRoleInfoFile()
+            importRoleInfoFile request = new importRoleInfoFile()
             {
                 FileName = "LDAP_Role.xml",
                 MethodType = importMethodNameType.Overwrite,
                 RoleInfo = Encoding.Default.GetBytes(Storage.LDAP_Role_Mapping)
             };
 
-            importRoleInfoFileResponse result = client.importRoleInfoFile(token, iri);
+            importRoleInfoFileResponse result = client.importRoleInfoFile(token, request);
             if (result.Result == operationResultType.OperationFailed)
             {
                 Logger.General().Error(ip, "import of role mapping file is failed");
@@ -538,23 +538,23 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public workflowType[] GetWorkflow(sessionTokenType token, string workflowID)
         {
-            getWorkflow gwf = new getWorkflow();
-            gwf.WorkflowId = workflowID;
-            return client.getWorkflow(token, gwf).WorkflowList;
+            getWorkflow request = new getWorkflow();
+            request.WorkflowId = workflowID;
+            return client.getWorkflow(token, request).WorkflowList;
         }
 
         public operationResultType endWorkflow(sessionTokenType token, string workflowID)
         {
-            endWorkflow ewf = new endWorkflow();
-            ewf.WorkflowId = workflowID;
-            return client.endWorkflow(token, ewf).Result;
+            endWorkflow request = new endWorkflow();
+            request.WorkflowId = workflowID;
+            return client.endWorkflow(token, request).Result;
         }
 
         public operationResultType suspendWorkflow(sessionTokenType token, string workflowID)
         {
-            suspendWorkflow swf = new suspendWorkflow();
-            swf.WorkflowId = workflowID;
-            return client.suspendWorkflow(token, swf).Result;
+            suspendWorkflow request = new suspendWorkflow();
+            request.WorkflowId = workflowID;
+            return client.suspendWorkflow(token, request).Result;
         }
 
         public operationLogType GetLogsForId(sessionTokenType token, int idStart, int? idEnd)
@@ -659,8 +659,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void SubscribeDeviceEvents(sessionTokenType token, string[] addressList)
         {
-            subscribeDeviceEvent s = new subscribeDeviceEvent() { EventNameList = deviceEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
-            if (client.subscribeDeviceEvent(token, s).Result == operationResultType.OperationFailed)
+            subscribeDeviceEvent request = new subscribeDeviceEvent() { EventNameList = deviceEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
+            if (client.subscribeDeviceEvent(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to subscribe device events");
             }
@@ -668,8 +668,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void SubscribeUserEvents(sessionTokenType token, string[] addressList)
         {
-            subscribeUserEvent s = new subscribeUserEvent() { EventNameList = userEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
-            if (client.subscribeUserEvent(token, s).Result == operationResultType.OperationFailed)
+            subscribeUserEvent request = new subscribeUserEvent() { EventNameList = userEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
+            if (client.subscribeUserEvent(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to subscribe user events");
             }
@@ -677,8 +677,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void SubscribeWorkflowEvents(sessionTokenType token, string[] addressList)
         {
-            subscribeWorkflowEvent s = new subscribeWorkflowEvent() { EventNameList = workflowEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
-            if (client.subscribeWorkflowEvent(token, s).Result == operationResultType.OperationFailed)
+            subscribeWorkflowEvent request = new subscribeWorkflowEvent() { EventNameList = workflowEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
+            if (client.subscribeWorkflowEvent(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to subscribe workflow events");
             }
@@ -686,8 +686,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void RenewDeviceEventsSubscription(sessionTokenType token, string[] addressList)
         {
-            renewDeviceEventSubscription s = new renewDeviceEventSubscription() { EventNameList = deviceEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
-            if (client.renewDeviceEventSubscription(token, s).Result == operationResultType.OperationFailed)
+            renewDeviceEventSubscription request = new renewDeviceEventSubscription() { EventNameList = deviceEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
+            if (client.renewDeviceEventSubscription(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to renew subscription of device events");
             }
@@ -695,8 +695,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void RenewUserEventsSubscription(sessionTokenType token, string[] addressList)
         {
-            renewUserEventSubscription s = new renewUserEventSubscription() { EventNameList = userEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
-            if (client.renewUserEventSubscription(token, s).Result == operationResultType.OperationFailed)
+            renewUserEventSubscription request = new renewUserEventSubscription() { EventNameList = userEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
+            if (client.renewUserEventSubscription(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to renew subscription of user events");
             }
@@ -704,8 +704,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void RenewWorkflowEventsSubscription(sessionTokenType token, string[] addressList)
         {
-            renewWorkflowEventSubscription s = new renewWorkflowEventSubscription() { EventNameList = workflowEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
-            if (client.renewWorkflowEventSubscription(token, s).Result == operationResultType.OperationFailed)
+            renewWorkflowEventSubscription request = new renewWorkflowEventSubscription() { EventNameList = workflowEvents, SubscriptionInfo = new subscriptionInfoType() { AddressList = addressList } };
+            if (client.renewWorkflowEventSubscription(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to renew subscription of workflow events");
             }
@@ -713,8 +713,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void UnsubscribeDeviceEvents(sessionTokenType token, string[] addressList)
         {
-            unsubscribeDeviceEvent s = new unsubscribeDeviceEvent() { AddressList = addressList };
-            if (client.unsubscribeDeviceEvent(token, s).Result == operationResultType.OperationFailed)
+            unsubscribeDeviceEvent request = new unsubscribeDeviceEvent() { AddressList = addressList };
+            if (client.unsubscribeDeviceEvent(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to unsubscribe device events");
             }
@@ -722,8 +722,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void UnsubscribeUserEvents(sessionTokenType token, string[] addressList)
         {
-            unsubscribeUserEvent s = new unsubscribeUserEvent() { AddressList = addressList };
-            if (client.unsubscribeUserEvent(token, s).Result == operationResultType.OperationFailed)
+            unsubscribeUserEvent request = new unsubscribeUserEvent() { AddressList = addressList };
+            if (client.unsubscribeUserEvent(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to unsubscribe user events");
             }
@@ -731,8 +731,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public void UnsubscribeWorkflowEvents(sessionTokenType token, string[] addressList)
         {
-            unsubscribeWorkflowEvent s = new unsubscribeWorkflowEvent() { AddressList = addressList };
-            if (client.unsubscribeWorkflowEvent(token, s).Result == operationResultType.OperationFailed)
+            unsubscribeWorkflowEvent request = new unsubscribeWorkflowEvent() { AddressList = addressList };
+            if (client.unsubscribeWorkflowEvent(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to unsubscribe workflow events");
             }
@@ -881,11 +881,11 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         public void DisabledMDS(sessionTokenType token)
         {
             Logger.General().Info(ip, "Disable MDS mode");
-            setMDSSetting s = new setMDSSetting();
-            s.MDSSetting = new mDSSettingType();
-            s.MDSSetting.Enable = false;
-            s.MDSSetting.EnableDisplayVisualization = false;
-            if (client.setMDSSetting(token, s).Result == operationResultType.OperationFailed)
+            setMDSSetting request = new setMDSSetting();
+            request.MDSSetting = new mDSSettingType();
+            request.MDSSetting.Enable = false;
+            request.MDSSetting.EnableDisplayVisualization = false;
+            if (client.setMDSSetting(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("Disable MDS mode failed");
             }
@@ -1129,7 +1129,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             Logger.General().Info(ip, "Setting ewb (ewbUrl=" + ewbUrl + ")");
 
             #region prepare bririTo ewburl as first entry
-            uRLSettingType bririto = new uRLSettingType()
+            uRLSettingType bririToUrl = new uRLSettingType()
             {
                 Address = ewbUrl,
                 Name = "bririTo",
@@ -1166,7 +1166,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     urlList[i + 1] = existingUrlList[i];
                 }
             }
-            urlList[0] = bririto;
+            urlList[0] = bririToUrl;
 
             if (trustedServerList == null)
             {
@@ -1175,9 +1175,9 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             else
             {
                 bool containsUrl = false;
-                foreach (string line in trustedServerList)
+                foreach (string trustedServer in trustedServerList)
                 {
-                    if (line == ewbUrl)
+                    if (trustedServer == ewbUrl)
                     {
                         containsUrl = true;
                         break;
@@ -1207,19 +1207,19 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             ewbSetting.MDS = new eWBMDSSettingType();
             ewbSetting.MDS.BootUpURL = string.Empty;
 
-            setApplicationEnvironmentSetting ses = new setApplicationEnvironmentSetting();
-            ses.ApplicationEnvironmentSetting = ewbSetting;
+            setApplicationEnvironmentSetting request = new setApplicationEnvironmentSetting();
+            request.ApplicationEnvironmentSetting = ewbSetting;
             #endregion
 
             #region debug logging
             if (extraLogging)
             {
-                Logger.General().Info(ip, ObjectToXml(ses));
+                Logger.General().Info(ip, ObjectToXml(request));
             }
             #endregion
 
             #region execute update
-            if (client.setApplicationEnvironmentSetting(token, ses).Result == operationResultType.OperationFailed)
+            if (client.setApplicationEnvironmentSetting(token, request).Result == operationResultType.OperationFailed)
             {
                 throw new Exception("failed to set ewb");
             }
@@ -1241,63 +1241,63 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             string ewbUrl = (useSsl ? "https://" : "http://") + serverIp + ":" + serverPort.ToString() + "/ewb";
             Logger.General().Info(ip, "Setting panel (ewbUrl=" + ewbUrl + ")");
 
-            setPanelManagementSetting s = new setPanelManagementSetting();
-            s.PanelManagementSetting = new panelManagementSettingType();
+            setPanelManagementSetting request = new setPanelManagementSetting();
+            request.PanelManagementSetting = new panelManagementSettingType();
 
             if (!string.IsNullOrEmpty(defaultScreen))
             {
-                s.PanelManagementSetting.DefaultScreen = defaultScreen;
+                request.PanelManagementSetting.DefaultScreen = defaultScreen;
             }
 
             // ProgrammableKey is created only when at least one key is given; otherwise the two
             // blocks below would dereference null.
             if (!string.IsNullOrEmpty(functionKey1) || !string.IsNullOrEmpty(functionKey2))
             {
-                s.PanelManagementSetting.ProgrammableKey = new programmableKeySettingType();
+                request.PanelManagementSetting.ProgrammableKey = new programmableKeySettingType();
             }
 
             if (!string.IsNullOrEmpty(functionKey1))
             {
-                s.PanelManagementSetting.ProgrammableKey.ProgrammableKey1 = new programmableKeyType();
+                request.PanelManagementSetting.ProgrammableKey.ProgrammableKey1 = new programmableKeyType();
                 // The value "bririto" is matched without regard to case and is mapped to a URL key
                 // that points at the bririTo browser address. Any other value is passed through
                 // as the function name.
                 if (functionKey1.ToLower() == "bririto")
                 {
-                    s.PanelManagementSetting.ProgrammableKey.ProgrammableKey1.Function = "URL";
-                    s.PanelManagementSetting.ProgrammableKey.ProgrammableKey1.Details = ewbUrl;
+                    request.PanelManagementSetting.ProgrammableKey.ProgrammableKey1.Function = "URL";
+                    request.PanelManagementSetting.ProgrammableKey.ProgrammableKey1.Details = ewbUrl;
                 }
                 else
                 {
-                    s.PanelManagementSetting.ProgrammableKey.ProgrammableKey1.Function = functionKey1;
+                    request.PanelManagementSetting.ProgrammableKey.ProgrammableKey1.Function = functionKey1;
                 }
             }
 
             if (!string.IsNullOrEmpty(functionKey2))
             {
-                s.PanelManagementSetting.ProgrammableKey.ProgrammableKey2 = new programmableKeyType();
+                request.PanelManagementSetting.ProgrammableKey.ProgrammableKey2 = new programmableKeyType();
                 if (functionKey2.ToLower() == "bririto")
                 {
-                    s.PanelManagementSetting.ProgrammableKey.ProgrammableKey2.Function = "URL";
-                    s.PanelManagementSetting.ProgrammableKey.ProgrammableKey2.Details = ewbUrl;
+                    request.PanelManagementSetting.ProgrammableKey.ProgrammableKey2.Function = "URL";
+                    request.PanelManagementSetting.ProgrammableKey.ProgrammableKey2.Details = ewbUrl;
                 }
                 else
                 {
-                    s.PanelManagementSetting.ProgrammableKey.ProgrammableKey2.Function = functionKey2;
+                    request.PanelManagementSetting.ProgrammableKey.ProgrammableKey2.Function = functionKey2;
                 }
             }
 
             #region debug logging
             if (extraLogging)
             {
-                Logger.General().Info(ip, ObjectToXml(s));
+                Logger.General().Info(ip, ObjectToXml(request));
             }
             #endregion
 
             #region execute update
             try
             {
-                if (client.setPanelManagementSetting(token, s).Result == operationResultType.OperationFailed)
+                if (client.setPanelManagementSetting(token, request).Result == operationResultType.OperationFailed)
                 {
                     throw new Exception("failed to set panel");
                 }
@@ -1322,19 +1322,19 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         private int GetImageId(sessionTokenType token, string ip, string imagePng)
         {
-            getHomeScreenFileList ghsfl = new getHomeScreenFileList();
-            ghsfl.ImageType = "Icon";
-            getHomeScreenFileListResponse fl = client.getHomeScreenFileList(token, ghsfl);
+            getHomeScreenFileList request = new getHomeScreenFileList();
+            request.ImageType = "Icon";
+            getHomeScreenFileListResponse response = client.getHomeScreenFileList(token, request);
             // -1 means no imported icon with that name exists; SetHomeScreen uploads the image
             // when it sees this value.
             int imageId = -1;
-            foreach (imageFileType f in fl.FileList)
+            foreach (imageFileType file in response.FileList)
             {
                 // Matches the name without extension, so "bririTo_512x512.png" is found as
                 // "bririTo_512x512". Only images marked as imported count.
-                if (f.Imported && f.FileName == Path.GetFileNameWithoutExtension(imagePng))
+                if (file.Imported && file.FileName == Path.GetFileNameWithoutExtension(imagePng))
                 {
-                    imageId = f.ImageID;
+                    imageId = file.ImageID;
                     break;
                 }
             }
@@ -1351,18 +1351,18 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             // find a free button id
             int buttonId = 0;
             bool foundBririto = false;
-            getHomeButton ghb = new getHomeButton();
-            ghb.Target = "Public";
+            getHomeButton getRequest = new getHomeButton();
+            getRequest.Target = "Public";
             if (!debug3)
             {
                 try
                 {
                     if (extraLogging)
                     {
-                        Logger.General().Info(ip, ObjectToXml(ghb));
+                        Logger.General().Info(ip, ObjectToXml(getRequest));
                     }
 
-                    var response = client.getHomeButton(token, ghb);
+                    var response = client.getHomeButton(token, getRequest);
 
                     if (extraLogging)
                     {
@@ -1371,10 +1371,10 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     // The loop leaves buttonId at the ID of the last button read, or at the first
                     // URL button. If no URL button is found, the ID is increased by one further
                     // down, which gives the next slot after the last button.
-                    foreach (abstractHomeButtonType hb in response.HomeButtonList)
+                    foreach (abstractHomeButtonType homeButton in response.HomeButtonList)
                     {
-                        buttonId = hb.ButtonID;
-                        if (hb is uRLHomeButtonType)
+                        buttonId = homeButton.ButtonID;
+                        if (homeButton is uRLHomeButtonType)
                         {
                             foundBririto = true;
                             break;
@@ -1407,16 +1407,16 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                     Logger.General().Info(ip, "Found no image. Uploading " + imagePng);
                     // The file path is used only in the failure log message; the uploaded data
                     // comes from the embedded resource.
-                    string file = Path.Combine(logoDir, "etc", imagePng);
+                    string logoPath = Path.Combine(logoDir, "etc", imagePng);
 
-                    importHomeScreenFile ihsf = new importHomeScreenFile();
-                    ihsf.FileName = imagePng;
-                    ihsf.ImageType = "Icon";
-                    ihsf.Data = png;
+                    importHomeScreenFile importRequest = new importHomeScreenFile();
+                    importRequest.FileName = imagePng;
+                    importRequest.ImageType = "Icon";
+                    importRequest.Data = png;
 
-                    if (client.importHomeScreenFile(token, ihsf).Result == operationResultType.OperationFailed)
+                    if (client.importHomeScreenFile(token, importRequest).Result == operationResultType.OperationFailed)
                     {
-                        Logger.General().Info(ip, "Upload of " + file + " failed");
+                        Logger.General().Info(ip, "Upload of " + logoPath + " failed");
                     }
 
                     // find image id again after upload
@@ -1424,9 +1424,9 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 }
 
                 string ewbUrl = (useSsl ? "https://" : "http://") + serverIp + ":" + serverPort.ToString() + "/ewb";
-                setHomeButton shb = new setHomeButton();
-                shb.Target = (debug3) ? "User" : "Public";
-                shb.HomeButtonList = new uRLHomeButtonType[1];
+                setHomeButton setRequest = new setHomeButton();
+                setRequest.Target = (debug3) ? "User" : "Public";
+                setRequest.HomeButtonList = new uRLHomeButtonType[1];
                 uRLHomeButtonType urlHomeButton = new uRLHomeButtonType();
                 urlHomeButton.ButtonID = buttonId;
                 urlHomeButton.IconID = imageId;
@@ -1434,14 +1434,14 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 urlHomeButton.URL = ewbUrl;
                 urlHomeButton.Name1 = homeScreenText1;
                 urlHomeButton.Name2 = homeScreenText2;
-                shb.HomeButtonList[0] = urlHomeButton;
+                setRequest.HomeButtonList[0] = urlHomeButton;
 
-                shb.HomeButtonList[0].ButtonID = buttonId;
+                setRequest.HomeButtonList[0].ButtonID = buttonId;
                 if (extraLogging)
                 {
-                    Logger.General().Info(ip, ObjectToXml(shb));
+                    Logger.General().Info(ip, ObjectToXml(setRequest));
                 }
-                if (client.setHomeButton(token, shb).Result == operationResultType.OperationFailed)
+                if (client.setHomeButton(token, setRequest).Result == operationResultType.OperationFailed)
                 {
                     throw new Exception("failed to home screen");
                 }
@@ -1472,11 +1472,11 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
             {
                 Logger.General().Info(ip, "Setting Energy Settings");
 
-                setEnergySaveSetting ess = new setEnergySaveSetting();
-                ess.EnergySaveSetting = new energySaveSettingType();
-                ess.EnergySaveSetting.AutoClear = value;
-                ess.EnergySaveSetting.AutoClearSpecified = true;
-                if (client.setEnergySaveSetting(token, ess).Result == operationResultType.OperationFailed)
+                setEnergySaveSetting request = new setEnergySaveSetting();
+                request.EnergySaveSetting = new energySaveSettingType();
+                request.EnergySaveSetting.AutoClear = value;
+                request.EnergySaveSetting.AutoClearSpecified = true;
+                if (client.setEnergySaveSetting(token, request).Result == operationResultType.OperationFailed)
                 {
                     throw new Exception("failed to energy settings");
                 }
@@ -1486,8 +1486,8 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
 
         public int getEnergySaveSetting(sessionTokenType token)
         {
-            getEnergySaveSetting ess = new getEnergySaveSetting();
-            return this.client.getEnergySaveSetting(token, ess).EnergySaveSetting.AutoClear;
+            getEnergySaveSetting request = new getEnergySaveSetting();
+            return this.client.getEnergySaveSetting(token, request).EnergySaveSetting.AutoClear;
         }
 
         #region Private Helpers
