@@ -27,18 +27,18 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
         {
             this.ip = ip;
 
-            BasicHttpBinding myBinding = new BasicHttpBinding();
-            myBinding.Security.Mode = ssl ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None;
+            BasicHttpBinding binding = new BasicHttpBinding();
+            binding.Security.Mode = ssl ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None;
             // Replies of up to 4 MiB (4194304 bytes) are accepted, and streaming with MTOM is used
             // for large replies such as logs and files.
-            myBinding.MaxReceivedMessageSize = 4194304;
-            myBinding.MaxBufferSize = 4194304;
-            myBinding.TransferMode = TransferMode.Streamed;
-            myBinding.MessageEncoding = WSMessageEncoding.Mtom;
-            myBinding.ReaderQuotas = new System.Xml.XmlDictionaryReaderQuotas();
-            myBinding.ReaderQuotas.MaxNameTableCharCount = 32768;
-            myBinding.CloseTimeout = new TimeSpan(0, 10, 0);
-            myBinding.OpenTimeout = new TimeSpan(0, 10, 0);
+            binding.MaxReceivedMessageSize = 4194304;
+            binding.MaxBufferSize = 4194304;
+            binding.TransferMode = TransferMode.Streamed;
+            binding.MessageEncoding = WSMessageEncoding.Mtom;
+            binding.ReaderQuotas = new System.Xml.XmlDictionaryReaderQuotas();
+            binding.ReaderQuotas.MaxNameTableCharCount = 32768;
+            binding.CloseTimeout = new TimeSpan(0, 10, 0);
+            binding.OpenTimeout = new TimeSpan(0, 10, 0);
             if (ssl)
             {
                 // Devices answer with their own self-signed certificate, which is accepted as the
@@ -46,7 +46,7 @@ namespace quaravan.Solvimex.Connector.OpenPlatform
                 ServicePointManager.ServerCertificateValidationCallback -= AcceptDeviceCertificate;
                 ServicePointManager.ServerCertificateValidationCallback += AcceptDeviceCertificate;
             }
-            client = new OutputManagementServicePortTypeClient(myBinding, new EndpointAddress(string.Format("{0}://{1}:{2}/OutputManagementService/", ssl ? "https" : "http", this.ip, port)));
+            client = new OutputManagementServicePortTypeClient(binding, new EndpointAddress(string.Format("{0}://{1}:{2}/OutputManagementService/", ssl ? "https" : "http", this.ip, port)));
             client.Open();
         }
 
