@@ -98,11 +98,11 @@ namespace quaravan.Core.Util
             }
             try
             {
-                // Team jobs are gathered in list2 and added only after every team source succeeds.
+                // Team jobs are gathered in teamJobs and added only after every team source succeeds.
                 // An exception in any source drops all team jobs, but the user's own jobs stay.
                 if (this.user.Teamprint.IsTeamPrintActive)
                 {
-                    List<IJob> list2 = new List<IJob>();
+                    List<IJob> teamJobs = new List<IJob>();
                     foreach (OID db_uid in this.user.Teamprint.Users)
                     {
                         // The user's own jobs were already read above, so the user is skipped as a
@@ -112,7 +112,7 @@ namespace quaravan.Core.Util
                             IUser teamUser = UserFactory.FindByOID(db_uid);
                             if (teamUser != null)
                             {
-                                list2.AddRange(JobFactory.GetAllForUserAndQueues(teamUser.Oid, queueIds, 0, 0, hideColor, true, teamUser.PopupMandatory, sortOrder));
+                                teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(teamUser.Oid, queueIds, 0, 0, hideColor, true, teamUser.PopupMandatory, sortOrder));
                             }
                             else
                             {
@@ -129,7 +129,7 @@ namespace quaravan.Core.Util
                                 IUser user4 = UserFactory.FindByOID(user3.Oid);
                                 if (user4 != null)
                                 {
-                                    list2.AddRange(JobFactory.GetAllForUserAndQueues(user4.Oid, queueIds, 0, 0, hideColor, true, user3.PopupMandatory, sortOrder));
+                                    teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(user4.Oid, queueIds, 0, 0, hideColor, true, user3.PopupMandatory, sortOrder));
                                 }
                                 else
                                 {
@@ -152,11 +152,11 @@ namespace quaravan.Core.Util
                             Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 174).Info(devId, "User=" + this.user.Name + " Getting group members for security group " + group.LongName, Array.Empty<object>());
                             List<IUser> groupMembers = groups.GetGroupMembers(group.Domain, group.Name);
                             Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 176).Info(devId, "User=" + this.user.Name + " Found " + groupMembers.Count.ToString() + " users (" + stopwatch2.ElapsedMilliseconds.ToString() + " ms)", Array.Empty<object>());
-                            foreach (IUser user5 in groupMembers)
+                            foreach (IUser groupMember in groupMembers)
                             {
-                                if (!user5.Oid.Equals(this.user.Oid))
+                                if (!groupMember.Oid.Equals(this.user.Oid))
                                 {
-                                    list2.AddRange(JobFactory.GetAllForUserAndQueues(user5.Oid, queueIds, 0, 0, hideColor, true, user5.PopupMandatory, sortOrder));
+                                    teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(groupMember.Oid, queueIds, 0, 0, hideColor, true, groupMember.PopupMandatory, sortOrder));
                                 }
                             }
                         }
@@ -186,7 +186,7 @@ namespace quaravan.Core.Util
                         Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 195).Info(devId, "User=" + this.user.Name + " Getting group members for " + this.user.Teamprint.EntraIdGroups.Count.ToString() + " Entra ID groups", Array.Empty<object>());
                         // All Entra ID group lookups use the domain of the logged-in user.
                         IDomain domain = DomainFactory.FindByOID(this.user.Login.DomainId);
-                        List<IUser> list4 = new List<IUser>();
+                        List<IUser> entraIdUsers = new List<IUser>();
                         Stopwatch stopwatch3 = new Stopwatch();
                         stopwatch3.Start();
                         Stopwatch stopwatch4 = new Stopwatch();
@@ -203,17 +203,17 @@ namespace quaravan.Core.Util
                                 // so a user in two groups is queried once. Security group members
                                 // are not deduplicated here; their repeated jobs are removed by
                                 // Oid at the end.
-                                if (tmpUser != null && !list4.Any((IUser u) => u.Oid == tmpUser.Oid))
+                                if (tmpUser != null && !entraIdUsers.Any((IUser u) => u.Oid == tmpUser.Oid))
                                 {
-                                    list4.Add(tmpUser);
+                                    entraIdUsers.Add(tmpUser);
                                 }
                             }
                         }
-                        foreach (IUser user2 in list4)
+                        foreach (IUser entraIdUser in entraIdUsers)
                         {
-                            if (!user2.Oid.Equals(this.user.Oid))
+                            if (!entraIdUser.Oid.Equals(this.user.Oid))
                             {
-                                list2.AddRange(JobFactory.GetAllForUserAndQueues(user2.Oid, queueIds, 0, 0, hideColor, true, user2.PopupMandatory, sortOrder));
+                                teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(entraIdUser.Oid, queueIds, 0, 0, hideColor, true, entraIdUser.PopupMandatory, sortOrder));
                             }
                         }
                         stopwatch3.Stop();
@@ -234,7 +234,7 @@ namespace quaravan.Core.Util
                             });
                         }
                     }    
-                    jobs.AddRange(list2);
+                    jobs.AddRange(teamJobs);
                 }
             }
             catch (Exception ex)
@@ -370,28 +370,28 @@ namespace quaravan.Core.Util
                 }
             }
             string ldapName = Config.LdapName;
-            Dictionary<string, List<ReleaseJobInfo>> dictionary = new Dictionary<string, List<ReleaseJobInfo>>();
-            Dictionary<string, List<ReleaseJobInfo>> dictionary2 = new Dictionary<string, List<ReleaseJobInfo>>();
+            Dictionary<string, List<ReleaseJobInfo>> printServerJobs = new Dictionary<string, List<ReleaseJobInfo>>();
+            Dictionary<string, List<ReleaseJobInfo>> clientJobs = new Dictionary<string, List<ReleaseJobInfo>>();
             Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 306).Info(device.UniqueIdentifier, "Number of jobs to release=" + jobs.Count.ToString(), Array.Empty<object>());
-            int num = 0;
-            int num2 = 0;
-            string text = string.Empty;
-            int num3 = 0;
-            // flag turns on single-print queueing. HP money mode forces it on and is also passed
+            int unknownClientJobs = 0;
+            int unreachableJobs = 0;
+            string clientHostNames = string.Empty;
+            int failedJobs = 0;
+            // singlePrintQueueing turns on single-print queueing. HP money mode forces it on and is also passed
             // to HP printing as MoneyMode.
-            bool flag = this.user.Ewb.WorkflowDeleteOnLogout || this.user.Ewb.WorkflowDeleteOnError;
+            bool singlePrintQueueing = this.user.Ewb.WorkflowDeleteOnLogout || this.user.Ewb.WorkflowDeleteOnError;
             bool isUserPrinting = false;
-            bool flag2 = false;
+            bool moneyMode = false;
             if (device.Type == DeviceType.Hp && HpTools.IsMoneyModeEnabled(device, user))
             {
-                flag = true;
-                flag2 = true;
+                singlePrintQueueing = true;
+                moneyMode = true;
             }
             // On a Solvimex device set not to store log data, one ClientService job disables
             // queueing for the whole batch.
-            if (flag && device.Type == DeviceType.Ebx && device.EbxOrNull.LogDataPrivacySetting == LogDataPrivacy.NotToStore && jobs.Any((IJob j) => j.Creator == CreatorType.CLIENT_SERVICE))
+            if (singlePrintQueueing && device.Type == DeviceType.Ebx && device.EbxOrNull.LogDataPrivacySetting == LogDataPrivacy.NotToStore && jobs.Any((IJob j) => j.Creator == CreatorType.CLIENT_SERVICE))
             {
-                flag = false;
+                singlePrintQueueing = false;
                 Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 327).Warning(device.UniqueIdentifier, "LogDataPrivacy.NotToStore is set for this device and ClientService job found. EwbSinglePrint is disabled.", Array.Empty<object>());
             }
             foreach (IJob ojob in jobs)
@@ -413,7 +413,7 @@ namespace quaravan.Core.Util
                             // A job already marked for single print is the one whose turn has
                             // come, so it prints now. isUserPrinting then stays true for the rest
                             // of the batch, and no later job in this call is queued.
-                            if (flag && ojob.PrintOrNull.EwbSinglePrint)
+                            if (singlePrintQueueing && ojob.PrintOrNull.EwbSinglePrint)
                             {
                                 job = ojob;
                                 Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 348).Info(device.UniqueIdentifier, "EwbSinglePrint data found for job " + job.JobId + ". Job will be printed now. User=" + user.Name, Array.Empty<object>());
@@ -439,7 +439,7 @@ namespace quaravan.Core.Util
                             // Single-print queueing only runs for embedded releases. If no job is
                             // queued for this device and user, the job starts now at position 0.
                             // Otherwise it takes position last + 1 and is skipped in this call.
-                            if (flag && isEwbPrint && !isUserPrinting)
+                            if (singlePrintQueueing && isEwbPrint && !isUserPrinting)
                             {
                                 int? lastQueuePosition = JobFactory.GetLastQueuePosition(device, user);
                                 job.PrintOrNull.EwbSinglePrint = true;
@@ -453,19 +453,19 @@ namespace quaravan.Core.Util
                                     job.PrintOrNull.QueuePosition = lastQueuePosition.Value + 1;
                                     job.PrintOrNull.Status = PrintJobStatus.Printed;
                                     List<IJob> ewbSinglePrintJobs = JobFactory.GetEwbSinglePrintJobs(device, user);
-                                    string text2 = string.Empty;
+                                    string firstQueuedJob = string.Empty;
                                     if (ewbSinglePrintJobs != null && ewbSinglePrintJobs.Count > 0)
                                     {
-                                        text2 = text2 + "JobId=" + ewbSinglePrintJobs[0].JobId;
+                                        firstQueuedJob = firstQueuedJob + "JobId=" + ewbSinglePrintJobs[0].JobId;
                                         if (ewbSinglePrintJobs[0].PrintOrNull != null)
                                         {
-                                            text2 = text2 + " Status=" + ewbSinglePrintJobs[0].PrintOrNull.Status.ToString();
+                                            firstQueuedJob = firstQueuedJob + " Status=" + ewbSinglePrintJobs[0].PrintOrNull.Status.ToString();
                                         }
                                     }
                                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 380).Info(device.UniqueIdentifier, string.Concat(new string[]
                                     {
                                         "EwbSinglePrint Jobs found for device. First Job in Queue is ",
-                                        text2,
+                                        firstQueuedJob,
                                         ". Job ",
                                         job.JobId,
                                         " will be queued. user=",
@@ -558,14 +558,14 @@ namespace quaravan.Core.Util
                             {
                                 releaseJobInfo.SetCopies = releaseJobInfo.Copies;
                             }
-                            IDevice device2 = DeviceFactory.FindByOID(job.PrintOrNull.DeviceID);
-                            releaseJobInfo.DeviceIP = device2.IpAddress;
-                            releaseJobInfo.DeviceSerial = device2.SerialNumber;
+                            IDevice jobDevice = DeviceFactory.FindByOID(job.PrintOrNull.DeviceID);
+                            releaseJobInfo.DeviceIP = jobDevice.IpAddress;
+                            releaseJobInfo.DeviceSerial = jobDevice.SerialNumber;
                             // In cloud mode the connection type is Cloud whatever the device
                             // record says.
-                            releaseJobInfo.ConnectionType = (Config.CloudMode ? DeviceConnectionType.Cloud : device2.ConnectionType);
-                            releaseJobInfo.RawPort = device2.RawPort;
-                            releaseJobInfo.IppUrl = device2.IppUrl;
+                            releaseJobInfo.ConnectionType = (Config.CloudMode ? DeviceConnectionType.Cloud : jobDevice.ConnectionType);
+                            releaseJobInfo.RawPort = jobDevice.RawPort;
+                            releaseJobInfo.IppUrl = jobDevice.IppUrl;
                             releaseJobInfo.JobID = job.JobId;
                             releaseJobInfo.FileName = job.PrintOrNull.FileName;
                             releaseJobInfo.WinspoolerId = job.WinspoolerId;
@@ -573,14 +573,14 @@ namespace quaravan.Core.Util
                             releaseJobInfo.SetPaperSize = queue.SetPaperSize;
                             releaseJobInfo.SetPaperType = queue.SetPaperType;
                             releaseJobInfo.SetScalingType = queue.SetScalingType;
-                            if (device2.ConnectionType == DeviceConnectionType.Cloud)
+                            if (jobDevice.ConnectionType == DeviceConnectionType.Cloud)
                             {
                                 releaseJobInfo.Hp = new ReleaseJobInfo.HpPrintParameters();
-                                releaseJobInfo.Hp.HpAdminPass = device2.HpOrNull.AdminPass;
+                                releaseJobInfo.Hp.HpAdminPass = jobDevice.HpOrNull.AdminPass;
                                 releaseJobInfo.Hp.HpOxpPort = (short)Config.HpOxpPort;
                                 releaseJobInfo.Hp.HpOxpSsl = Config.HpOxpSsl;
-                                releaseJobInfo.Hp.uiContextId = device2.HpOrNull.UIContextIdNoRefresh;
-                                releaseJobInfo.Hp.PrintOverHttps = device2.HpOrNull.PrintOverHttps;
+                                releaseJobInfo.Hp.uiContextId = jobDevice.HpOrNull.UIContextIdNoRefresh;
+                                releaseJobInfo.Hp.PrintOverHttps = jobDevice.HpOrNull.PrintOverHttps;
                                 // This reads ebxSession.Oid, so this path needs the session
                                 // obtained above. If the session is no longer found, the job is
                                 // still added, just without an HP print record.
@@ -593,23 +593,23 @@ namespace quaravan.Core.Util
                                 {
                                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 479).Error(device.UniqueIdentifier, "session == null. Cancel printing", Array.Empty<object>());
                                 }
-                                releaseJobInfo.Hp.MoneyMode = flag2;
+                                releaseJobInfo.Hp.MoneyMode = moneyMode;
                             }
                             // Client-service jobs go to the client PC that spooled them, grouped
                             // by client id. All other jobs go to their print server, grouped by
                             // address and port. Each group is sent once.
                             if (ojob.Creator == CreatorType.CLIENT_SERVICE)
                             {
-                                releaseJobInfo.LocalIpAddress = device2.LocalIpAddress;
-                                releaseJobInfo.LocalHostName = device2.LocalHostname;
+                                releaseJobInfo.LocalIpAddress = jobDevice.LocalIpAddress;
+                                releaseJobInfo.LocalHostName = jobDevice.LocalHostname;
                                 // If the device has no IP, the local IP from the device record is
                                 // used instead.
                                 if (string.IsNullOrEmpty(releaseJobInfo.DeviceIP))
                                 {
-                                    releaseJobInfo.DeviceIP = device2.LocalIpAddress;
+                                    releaseJobInfo.DeviceIP = jobDevice.LocalIpAddress;
                                 }
                                 IClient client = ClientFactory.FindByClientId(ojob.ClientId);
-                                // For an unknown client the job is not sent. It is counted in num
+                                // For an unknown client the job is not sent. It is counted in unknownClientJobs
                                 // and reported in clientErrorMessage.
                                 if (client == null)
                                 {
@@ -618,7 +618,7 @@ namespace quaravan.Core.Util
                                         ojob.ClientId,
                                         ojob.DocumentName + " [" + ojob.JobId + "]"
                                     });
-                                    num++;
+                                    unknownClientJobs++;
                                 }
                                 else
                                 {
@@ -636,15 +636,15 @@ namespace quaravan.Core.Util
                                         releaseJobInfo.FileName,
                                         keepLogInfo
                                     });
-                                    if (dictionary2.ContainsKey(ojob.ClientId)) {
-                                        List<ReleaseJobInfo> jobInfo2 = dictionary2[ojob.ClientId];
+                                    if (clientJobs.ContainsKey(ojob.ClientId)) {
+                                        List<ReleaseJobInfo> jobInfo2 = clientJobs[ojob.ClientId];
                                         Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 499).Info(device.UniqueIdentifier, logLine, Array.Empty<object>());
                                         jobInfo2.Add(releaseJobInfo);
                                     } else {
                                         List<ReleaseJobInfo> jobInfo2 = new List<ReleaseJobInfo>();
                                         jobInfo2.Add(releaseJobInfo);
                                         Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 504).Info(device.UniqueIdentifier, logLine, Array.Empty<object>());
-                                        dictionary2.Add(ojob.ClientId, jobInfo2);
+                                        clientJobs.Add(ojob.ClientId, jobInfo2);
                                     }
                                 }
                             }
@@ -666,15 +666,15 @@ namespace quaravan.Core.Util
                                     releaseJobInfo.WinspoolerId.ToString(),
                                     keepLogInfo
                                 });
-                                if(dictionary.ContainsKey(monitor.IpAddress + "\u0004" + monitor.Port.ToString())) {
-                                    List<ReleaseJobInfo> jobInfo = dictionary[monitor.IpAddress + "\u0004" + monitor.Port.ToString()];
+                                if(printServerJobs.ContainsKey(monitor.IpAddress + "\u0004" + monitor.Port.ToString())) {
+                                    List<ReleaseJobInfo> jobInfo = printServerJobs[monitor.IpAddress + "\u0004" + monitor.Port.ToString()];
                                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 511).Info(device.UniqueIdentifier, logLine, Array.Empty<object>());
                                     jobInfo.Add(releaseJobInfo);
                                 } else {
                                     List<ReleaseJobInfo> jobInfo = new List<ReleaseJobInfo>();
                                     jobInfo.Add(releaseJobInfo);
                                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 516).Info(device.UniqueIdentifier, logLine, Array.Empty<object>());
-                                    dictionary.Add(monitor.IpAddress + "\u0004" + monitor.Port.ToString(), jobInfo);
+                                    printServerJobs.Add(monitor.IpAddress + "\u0004" + monitor.Port.ToString(), jobInfo);
                                 }
                             }
                         }
@@ -685,9 +685,9 @@ namespace quaravan.Core.Util
                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 523).Error(device.UniqueIdentifier, "Can't find queue for job=" + ojob.JobId, Array.Empty<object>());
                 }
             }
-            if (dictionary.Count > 0)
+            if (printServerJobs.Count > 0)
             {
-                foreach (KeyValuePair<string, List<ReleaseJobInfo>> record in dictionary)
+                foreach (KeyValuePair<string, List<ReleaseJobInfo>> record in printServerJobs)
                 {
                     string devId = device.UniqueIdentifier;
                     string[] ipPort = record.Key.Split(new char[]{ '\u0004' });
@@ -714,9 +714,9 @@ namespace quaravan.Core.Util
                     {
                         try
                         {
-                            IJob job3 = JobFactory.FindByJobId(releaseJob.JobID);
-                            job3.PrintOrNull.Status = PrintJobStatus.PrinterManager;
-                            job3.PrintOrNull.LastOk = DateTime.Now;
+                            IJob sentJob = JobFactory.FindByJobId(releaseJob.JobID);
+                            sentJob.PrintOrNull.Status = PrintJobStatus.PrinterManager;
+                            sentJob.PrintOrNull.LastOk = DateTime.Now;
                         }
                         catch (Exception ex)
                         {
@@ -725,12 +725,12 @@ namespace quaravan.Core.Util
                     }
                 }
             }
-            if (dictionary2.Count > 0)
+            if (clientJobs.Count > 0)
             {
-                foreach (KeyValuePair<string, List<ReleaseJobInfo>> record2 in dictionary2)
+                foreach (KeyValuePair<string, List<ReleaseJobInfo>> record2 in clientJobs)
                 {
                     string devId2 = device.UniqueIdentifier;
-                    IClient client2 = ClientFactory.FindByClientId(record2.Key);
+                    IClient targetClient = ClientFactory.FindByClientId(record2.Key);
                     List<ReleaseJobInfo> value = record2.Value;
                     List<string> jobIDs = new List<string>();
                     foreach (ReleaseJobInfo releaseJobInfo2 in value)
@@ -745,16 +745,16 @@ namespace quaravan.Core.Util
                         " printjobs (",
                         string.Join(", ", jobIDs),
                         ") to Client PC ",
-                        client2.HostName,
+                        targetClient.HostName,
                         " Id=",
-                        client2.Id,
+                        targetClient.Id,
                         " @",
                         ticks.ToString()
                     }), Array.Empty<object>());
                     int errorNotReachable;
                     int errorPrinting;
                     List<string> releaseOkJobs;
-                    Core.Client.ClientServer.ReleaseJobsFromClient(client2, value, out releaseOkJobs, out errorNotReachable, out errorPrinting);
+                    Core.Client.ClientServer.ReleaseJobsFromClient(targetClient, value, out releaseOkJobs, out errorNotReachable, out errorPrinting);
                     Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 572).Info(devId2, string.Concat(new string[]
                     {
                         "ReleaseJob result: errorNotReachable=",
@@ -766,51 +766,51 @@ namespace quaravan.Core.Util
                         " (",
                         string.Join(", ", releaseOkJobs),
                         ")  from Client PC ",
-                        client2.HostName,
+                        targetClient.HostName,
                         " Id=",
-                        client2.Id,
+                        targetClient.Id,
                         " @",
                         ticks.ToString()
                     }), Array.Empty<object>());
-                    num2 += errorNotReachable;
+                    unreachableJobs += errorNotReachable;
                     // Every contacted client is added to the host list once, whether or not it
                     // failed.
-                    if (!text.Contains(client2.HostName + ", "))
+                    if (!clientHostNames.Contains(targetClient.HostName + ", "))
                     {
-                        text = text + client2.HostName + ", ";
+                        clientHostNames = clientHostNames + targetClient.HostName + ", ";
                     }
-                    num3 += errorPrinting;
+                    failedJobs += errorPrinting;
                     foreach (ReleaseJobInfo releaseJobInfo3 in value)
                     {
                         try
                         {
-                            IJob job4 = JobFactory.FindByJobId(releaseJobInfo3.JobID);
-                            if (job4 != null && job4.PrintOrNull != null)
+                            IJob sentJob = JobFactory.FindByJobId(releaseJobInfo3.JobID);
+                            if (sentJob != null && sentJob.PrintOrNull != null)
                             {
-                                if (releaseOkJobs.Contains(job4.JobId))
+                                if (releaseOkJobs.Contains(sentJob.JobId))
                                 {
                                     // LocalJobApi and Tested are kept as they are; any other
                                     // status becomes Done.
-                                    if (job4.PrintOrNull.Status != PrintJobStatus.LocalJobApi && job4.PrintOrNull.Status != PrintJobStatus.Tested)
+                                    if (sentJob.PrintOrNull.Status != PrintJobStatus.LocalJobApi && sentJob.PrintOrNull.Status != PrintJobStatus.Tested)
                                     {
-                                        job4.PrintOrNull.Status = PrintJobStatus.Printed;
-                                        Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 588).Info(devId2, "Job " + job4.JobId + " was ok. Status set to " + job4.PrintOrNull.Status.ToString(), Array.Empty<object>());
+                                        sentJob.PrintOrNull.Status = PrintJobStatus.Printed;
+                                        Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 588).Info(devId2, "Job " + sentJob.JobId + " was ok. Status set to " + sentJob.PrintOrNull.Status.ToString(), Array.Empty<object>());
                                     }
                                     else
                                     {
-                                        Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 590).Info(devId2, "Job " + job4.JobId + " was ok. Status was already set to " + job4.PrintOrNull.Status.ToString(), Array.Empty<object>());
+                                        Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 590).Info(devId2, "Job " + sentJob.JobId + " was ok. Status was already set to " + sentJob.PrintOrNull.Status.ToString(), Array.Empty<object>());
                                     }
-                                    job4.PrintOrNull.LastOk = DateTime.Now;
+                                    sentJob.PrintOrNull.LastOk = DateTime.Now;
                                 }
-                                else if (job4.PrintOrNull.Keep)
+                                else if (sentJob.PrintOrNull.Keep)
                                 {
-                                    JobFactory.Delete(job4);
-                                    Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 596).Warning(devId2, "Job " + job4.JobId + " was not ok. Keep -> deleted job duplicate in DB", Array.Empty<object>());
+                                    JobFactory.Delete(sentJob);
+                                    Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 596).Warning(devId2, "Job " + sentJob.JobId + " was not ok. Keep -> deleted job duplicate in DB", Array.Empty<object>());
                                 }
                                 else
                                 {
-                                    job4.RemovePrintObject();
-                                    Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 599).Warning(devId2, "Job " + job4.JobId + " was not ok. No keep -> RemovePrintObject", Array.Empty<object>());
+                                    sentJob.RemovePrintObject();
+                                    Logger.General("ReleaseJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 599).Warning(devId2, "Job " + sentJob.JobId + " was not ok. No keep -> RemovePrintObject", Array.Empty<object>());
                                 }
                             }
                         }
@@ -823,21 +823,21 @@ namespace quaravan.Core.Util
             }
             // Format arguments: {0} jobs affected, {1} all jobs in this call, {2} client host
             // names. Example: 2 of 5 jobs, clients PC1 and PC2, gives 2, 5, "PC1, PC2".
-            if (num > 0)
+            if (unknownClientJobs > 0)
             {
-                clientErrorMessage += string.Format(Text.GetText("client_service.ewb.unknown_client.printing"), num, jobs.Count);
+                clientErrorMessage += string.Format(Text.GetText("client_service.ewb.unknown_client.printing"), unknownClientJobs, jobs.Count);
             }
-            if (num2 > 0)
+            if (unreachableJobs > 0)
             {
-                if (text.EndsWith(", "))
+                if (clientHostNames.EndsWith(", "))
                 {
-                    text = text.Substring(0, text.Length - 2);
+                    clientHostNames = clientHostNames.Substring(0, clientHostNames.Length - 2);
                 }
-                clientErrorMessage += string.Format(Text.GetText("client_service.ewb.client_not_reachable.printing"), num2, jobs.Count, text);
+                clientErrorMessage += string.Format(Text.GetText("client_service.ewb.client_not_reachable.printing"), unreachableJobs, jobs.Count, clientHostNames);
             }
-            if (num3 > 0)
+            if (failedJobs > 0)
             {
-                clientErrorMessage += string.Format(Text.GetText("client_service.ewb.error.printing"), num3, jobs.Count, text);
+                clientErrorMessage += string.Format(Text.GetText("client_service.ewb.error.printing"), failedJobs, jobs.Count, clientHostNames);
             }
             // Any client error while the current single-print job is in this batch resets single
             // print for this device and user.
@@ -918,25 +918,25 @@ namespace quaravan.Core.Util
                 print.Status = PrintJobStatus.Transfer;
                 print.StartTime = DateTime.Now;
                 print.LastError = "";
-                string text = string.Empty;
-                string text2 = string.Empty;
+                string colorReason = string.Empty;
+                string duplexReason = string.Empty;
                 // Defaults come first so the forced settings below can override them. The log
                 // keeps only the last colour reason and the last duplex reason.
                 if (PrintSettingsChecker.CheckDefaultMono(job, this.device))
                 {
                     print.SetColor = EbxRenderModes.GRAYSCALE;
-                    text = "PrintBwByDefault active. Changed to GRAYSCALE.";
+                    colorReason = "PrintBwByDefault active. Changed to GRAYSCALE.";
                 }
                 EbxDuplexMode ebxDuplexMode = PrintSettingsChecker.CheckDefaultDuplexMode(job, this.device);
                 if (ebxDuplexMode == EbxDuplexMode.DuplexBook)
                 {
                     print.SetDuplex = EbxDuplexMode.DuplexBook;
-                    text2 = "PrintDuplexByDefault active. Changed to DuplexBook.";
+                    duplexReason = "PrintDuplexByDefault active. Changed to DuplexBook.";
                 }
                 if (ebxDuplexMode == EbxDuplexMode.Simplex)
                 {
                     print.SetDuplex = EbxDuplexMode.Simplex;
-                    text2 = "PrintSimplexByDefault active. Changed to Simplex.";
+                    duplexReason = "PrintSimplexByDefault active. Changed to Simplex.";
                 }
                 // Forced and script duplex only change simplex jobs.
                 if (job.DuplexMode == EbxDuplexMode.Simplex)
@@ -944,12 +944,12 @@ namespace quaravan.Core.Util
                     if (PrintSettingsChecker.CheckForceDuplex(job, this.device))
                     {
                         print.SetDuplex = EbxDuplexMode.DuplexBook;
-                        text2 = "force_duplex active. Changed to DuplexBook.";
+                        duplexReason = "force_duplex active. Changed to DuplexBook.";
                     }
                     if (job.ScriptConvertToDuplex)
                     {
                         print.SetDuplex = EbxDuplexMode.DuplexBook;
-                        text2 = "ScriptConvertToDuplex active. Changed to DuplexBook.";
+                        duplexReason = "ScriptConvertToDuplex active. Changed to DuplexBook.";
                     }
                 }
                 // Forced mono and script BW only touch jobs that are not already grayscale.
@@ -958,19 +958,19 @@ namespace quaravan.Core.Util
                     if (PrintSettingsChecker.CheckForceMono(job, this.device))
                     {
                         print.SetColor = EbxRenderModes.GRAYSCALE;
-                        text = "force_mono active. Changed to GRAYSCALE.";
+                        colorReason = "force_mono active. Changed to GRAYSCALE.";
                     }
                     if (job.ScriptConvertToBW)
                     {
                         print.SetColor = EbxRenderModes.GRAYSCALE;
-                        text = "ScriptConvertToBW active. Changed to GRAYSCALE.";
+                        colorReason = "ScriptConvertToBW active. Changed to GRAYSCALE.";
                     }
                 }
                 // A missing colour right overrides the colour choices above.
                 if (ebxSession.Rights[EbxPermission.ColorPrint] != EbxRightStatus.OK)
                 {
                     print.SetColor = EbxRenderModes.GRAYSCALE;
-                    text = "No color rights. Changed to GRAYSCALE";
+                    colorReason = "No color rights. Changed to GRAYSCALE";
                 }
                 // The erasable blue steps come last, so they override even a missing colour right.
                 // Example: a COLOR job with no colour right and force_erasable_blue ends
@@ -980,26 +980,26 @@ namespace quaravan.Core.Util
                     if (PrintSettingsChecker.CheckForceErasableBlue(job, this.device))
                     {
                         print.SetColor = EbxRenderModes.ERASABLEBLUE;
-                        text = "force_erasable_blue active. Changed to Erasable Blue.";
+                        colorReason = "force_erasable_blue active. Changed to Erasable Blue.";
                     }
                     if (job.ScriptConvertToEB)
                     {
                         print.SetColor = EbxRenderModes.ERASABLEBLUE;
-                        text = "ScriptConvertToEB active. Changed to Erasable Blue.";
+                        colorReason = "ScriptConvertToEB active. Changed to Erasable Blue.";
                     }
                 }
-                string text3 = string.Empty;
-                if (!string.IsNullOrEmpty(text))
+                string reasonLog = string.Empty;
+                if (!string.IsNullOrEmpty(colorReason))
                 {
-                    text3 = text3 + " " + text;
+                    reasonLog = reasonLog + " " + colorReason;
                 }
-                if (!string.IsNullOrEmpty(text2))
+                if (!string.IsNullOrEmpty(duplexReason))
                 {
-                    text3 = text3 + " " + text2;
+                    reasonLog = reasonLog + " " + duplexReason;
                 }
-                if (!string.IsNullOrEmpty(text3))
+                if (!string.IsNullOrEmpty(reasonLog))
                 {
-                    Logger.General("QuickPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 744).Info(uniqueIdentifier, job.JobId + " " + text3, Array.Empty<object>());
+                    Logger.General("QuickPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 744).Info(uniqueIdentifier, job.JobId + " " + reasonLog, Array.Empty<object>());
                 }
                 // Without a popup, project and subproject come from the session.
                 if (ebxSession != null && job.PopupType == PopupType.None)
@@ -1013,9 +1013,9 @@ namespace quaravan.Core.Util
             {
                 // Blocks the calling thread for QuickPrintWait milliseconds before the release.
                 Thread.Sleep(this.device.QuickPrintWait);
-                string text4;
+                string unusedClientErrorMessage;
                 // An embedded release; its client error text is not used here.
-                this.ReleaseJobsEmbedded(list, out text4);
+                this.ReleaseJobsEmbedded(list, out unusedClientErrorMessage);
             }
         }
         #endregion
