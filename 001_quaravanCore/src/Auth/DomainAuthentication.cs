@@ -97,8 +97,8 @@ namespace quaravan.Core.Auth
 					// leads to a lookup for an empty name.
 					foreach (SearchResult all in directorySearcher.FindAll())
 					{
-						string text = (all.Properties.Contains("samaccountname") ? all.Properties["samaccountname"][0].ToString() : "");
-						return this.FindBySamAccountName(domain, text);
+						string samAccountName = (all.Properties.Contains("samaccountname") ? all.Properties["samaccountname"][0].ToString() : "");
+						return this.FindBySamAccountName(domain, samAccountName);
 					}
 				}
 				catch
@@ -145,8 +145,8 @@ namespace quaravan.Core.Auth
 					}
 					foreach (SearchResult all in directorySearcher.FindAll())
 					{
-						string text = (all.Properties.Contains("samaccountname") ? all.Properties["samaccountname"][0].ToString() : "");
-						return this.FindBySamAccountName(domain, text);
+						string samAccountName = (all.Properties.Contains("samaccountname") ? all.Properties["samaccountname"][0].ToString() : "");
+						return this.FindBySamAccountName(domain, samAccountName);
 					}
 				}
 				catch
@@ -257,14 +257,14 @@ namespace quaravan.Core.Auth
 		/// </summary>
 		private AuthException IsUserEnabled(UserPrincipal user)
 		{
-			bool flag = true;
+			bool isEnabled = true;
 			try
 			{
 				// The log below reports an account as disabled when bit value 2 of
 				// useraccountcontrol is set. For example, 514 has that bit and counts as disabled,
-				// and 512 does not. If the attribute cannot be read, flag stays true and the
+				// and 512 does not. If the attribute cannot be read, isEnabled stays true and the
 				// account counts as enabled; the failure is only logged.
-				flag = !Convert.ToBoolean((int)((DirectoryEntry)user.GetUnderlyingObject()).Properties["useraccountcontrol"].Value & 2);
+				isEnabled = !Convert.ToBoolean((int)((DirectoryEntry)user.GetUnderlyingObject()).Properties["useraccountcontrol"].Value & 2);
 			}
 			catch (Exception exception)
 			{
@@ -281,7 +281,7 @@ namespace quaravan.Core.Auth
 					Thread.Sleep(Config.DomainAuthenticationDebugSleep);
 				}
 			}
-			if (!flag)
+			if (!isEnabled)
 			{
 				quaravan.Core.Log.Logger.System("IsUserEnabled", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 128).Info("User " + user.UserPrincipalName + " is disabled.", new object[0]);
 				return AuthException.DomainUserNotEnabled;
@@ -448,7 +448,7 @@ namespace quaravan.Core.Auth
 					string homeDirectory2 = domain.Fields.HomeDirectory;
 					// An empty attribute name when department sync is off skips the department
 					// block below.
-					string text = (Config.DomainUserSyncDept ? domain.Fields.Department : string.Empty);
+					string departmentAttribute = (Config.DomainUserSyncDept ? domain.Fields.Department : string.Empty);
 					DirectoryEntry directoryEntry = userPrincipal.GetUnderlyingObject() as DirectoryEntry;
 					if (Config.DomainAuthenticationExtraLogging)
 					{
@@ -489,25 +489,25 @@ namespace quaravan.Core.Auth
 					// department North give "Sales / North" described as "North". Without a
 					// company, the name is the department and the description is the localized
 					// text. A missing department is created once and reused afterwards.
-					if (!string.IsNullOrEmpty(text) && directoryEntry.Properties.Contains(text))
+					if (!string.IsNullOrEmpty(departmentAttribute) && directoryEntry.Properties.Contains(departmentAttribute))
 					{
-						string text2 = directoryEntry.Properties[text].Value.ToString();
-						string text3 = Text.GetText("department.desc.created.synch");
+						string departmentName = directoryEntry.Properties[departmentAttribute].Value.ToString();
+						string departmentDescription = Text.GetText("department.desc.created.synch");
 						if (Config.DomainUseCompany && !string.IsNullOrEmpty(domain.Fields.Company) && directoryEntry.Properties.Contains(domain.Fields.Company))
 						{
-							string text4 = directoryEntry.Properties[domain.Fields.Company].Value.ToString();
-							if (!string.IsNullOrEmpty(text4))
+							string company = directoryEntry.Properties[domain.Fields.Company].Value.ToString();
+							if (!string.IsNullOrEmpty(company))
 							{
-								text3 = text2;
-								text2 = text4 + " / " + text2;
+								departmentDescription = departmentName;
+								departmentName = company + " / " + departmentName;
 							}
 						}
-						IDepartment departmentFactory = DataBase.DepartmentFactory.FindByName(text2, true);
-						if (departmentFactory == null)
+						IDepartment department = DataBase.DepartmentFactory.FindByName(departmentName, true);
+						if (department == null)
 						{
-							departmentFactory = DataBase.DepartmentFactory.Create(text2, DepartmentType.OrgUnit, text3);
+							department = DataBase.DepartmentFactory.Create(departmentName, DepartmentType.OrgUnit, departmentDescription);
 						}
-						user.SetDepartment(departmentFactory);
+						user.SetDepartment(department);
 						return;
 					}
 				}
@@ -604,19 +604,19 @@ namespace quaravan.Core.Auth
 					user.DistinguishedName = ldapUser.DistinguishedName;
 					if (Config.DomainUserSyncDept && !string.IsNullOrEmpty(ldapUser.Department))
 					{
-						string text5 = ldapUser.Department;
-						string text6 = Text.GetText("department.desc.created.synch");
+						string departmentName = ldapUser.Department;
+						string departmentDescription = Text.GetText("department.desc.created.synch");
 						if (Config.DomainUseCompany && !string.IsNullOrEmpty(ldapUser.Company))
 						{
-							text6 = ldapUser.Department;
-							text5 = ldapUser.Company + " / " + ldapUser.Department;
+							departmentDescription = ldapUser.Department;
+							departmentName = ldapUser.Company + " / " + ldapUser.Department;
 						}
-						IDepartment departmentFactory2 = DataBase.DepartmentFactory.FindByName(text5, true);
-						if (departmentFactory2 == null)
+						IDepartment department = DataBase.DepartmentFactory.FindByName(departmentName, true);
+						if (department == null)
 						{
-							departmentFactory2 = DataBase.DepartmentFactory.Create(text5, DepartmentType.OrgUnit, text6);
+							department = DataBase.DepartmentFactory.Create(departmentName, DepartmentType.OrgUnit, departmentDescription);
 						}
-						user.SetDepartment(departmentFactory2);
+						user.SetDepartment(department);
 						return;
 					}
 				}
@@ -718,19 +718,19 @@ namespace quaravan.Core.Auth
 					}
 					if (Config.DomainUserSyncDept && !string.IsNullOrEmpty(azureAdUser.Department))
 					{
-						string text7 = azureAdUser.Department;
-						string text8 = Text.GetText("department.desc.created.synch");
+						string departmentName = azureAdUser.Department;
+						string departmentDescription = Text.GetText("department.desc.created.synch");
 						if (Config.DomainUseCompany && !string.IsNullOrEmpty(azureAdUser.Company))
 						{
-							text8 = azureAdUser.Department;
-							text7 = azureAdUser.Company + " / " + azureAdUser.Department;
+							departmentDescription = azureAdUser.Department;
+							departmentName = azureAdUser.Company + " / " + azureAdUser.Department;
 						}
-						IDepartment departmentFactory3 = DataBase.DepartmentFactory.FindByName(text7, true);
-						if (departmentFactory3 == null)
+						IDepartment department = DataBase.DepartmentFactory.FindByName(departmentName, true);
+						if (department == null)
 						{
-							departmentFactory3 = DataBase.DepartmentFactory.Create(text7, DepartmentType.OrgUnit, text8);
+							department = DataBase.DepartmentFactory.Create(departmentName, DepartmentType.OrgUnit, departmentDescription);
 						}
-						user.SetDepartment(departmentFactory3);
+						user.SetDepartment(department);
 						return;
 					}
 				}
@@ -745,25 +745,25 @@ namespace quaravan.Core.Auth
 		/// Re-checks the password of a known local user against the domain stored on that user.
 		/// When the typed name equals the stored UPN ignoring case, the bind uses the UPN.
 		/// Otherwise it uses the stored name, so a typed alias still binds as the account's
-		/// SamAccountName. flag2 only affects the log text.
+		/// SamAccountName. isAlias only affects the log text.
 		/// </summary>
 		internal IUser ValidateInDomain(string userName, string password, IUser user)
 		{
 			IDomain domain = DataBase.DomainFactory.FindByOID(user.Login.DomainId);
 			if (domain != null)
 			{
-				bool flag = userName.ToLower() == user.UserPrincipalName.ToLower();
-				bool flag2 = user.Aliases.Contains(userName);
-				UserPrincipal userPrincipal = this.ValidateUserWithPassword(domain, (flag ? user.UserPrincipalName : user.Name), password, flag);
+				bool byUserPrincipalName = userName.ToLower() == user.UserPrincipalName.ToLower();
+				bool isAlias = user.Aliases.Contains(userName);
+				UserPrincipal userPrincipal = this.ValidateUserWithPassword(domain, (byUserPrincipalName ? user.UserPrincipalName : user.Name), password, byUserPrincipalName);
 				if (userPrincipal != null)
 				{
-					if (flag)
+					if (byUserPrincipalName)
 					{
 						quaravan.Core.Log.Logger.General("ValidateInDomain", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 533).Info(null, string.Format("User '{0}' authenticated by UserPrincipalName '{1}'", user.Name, user.UserPrincipalName), new object[0]);
 					}
 					else
 					{
-						quaravan.Core.Log.Logger.General("ValidateInDomain", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 535).Info(null, string.Format("User '{0}'{1} authenticated by SamAccountName", user.Name, (flag2 ? ("(alias '" + userName + "')") : "")), new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateInDomain", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 535).Info(null, string.Format("User '{0}'{1} authenticated by SamAccountName", user.Name, (isAlias ? ("(alias '" + userName + "')") : "")), new object[0]);
 					}
 					AuthException authException = this.IsUserEnabled(userPrincipal);
 					if (authException == null)
@@ -813,10 +813,10 @@ namespace quaravan.Core.Auth
 					}
 					if (userPrincipal != null)
 					{
-						IUser user2 = DataBase.UserFactory.FindByName(userPrincipal.SamAccountName, true);
+						IUser localUser = DataBase.UserFactory.FindByName(userPrincipal.SamAccountName, true);
 						// A local user with the same name that belongs to another domain blocks
 						// this one; it is logged and the next domain is tried.
-						if (user2 == null || user2.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
 							// A disabled, locked or expired account is skipped without a log line,
 							// and the next domain is tried.
@@ -824,14 +824,14 @@ namespace quaravan.Core.Auth
 							{
 								continue;
 							}
-							this.SynchronizeUserAD(all, userPrincipal, ref user2);
-							if (!user2.IsActivated)
+							this.SynchronizeUserAD(all, userPrincipal, ref localUser);
+							if (!localUser.IsActivated)
 							{
 								// No try surrounds this throw, so a deactivated local user ends
 								// the whole search here and later domains are not tried.
 								throw AuthException.UserNotAllowed;
 							}
-							return user2;
+							return localUser;
 						}
 						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 581).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
 					}
@@ -844,19 +844,19 @@ namespace quaravan.Core.Auth
 						// Any existing local user with this name ends the attempt for this domain,
 						// including one already owned by it. Only names not yet in the database
 						// are created and returned here.
-						IUser user3 = DataBase.UserFactory.FindByName(userName, true);
-						if (user3 == null)
+						IUser localUser = DataBase.UserFactory.FindByName(userName, true);
+						if (localUser == null)
 						{
-							LdapAuthentication.LdapUser user4 = LdapAuthentication.GetUser(all, userName);
-							this.SynchronizeUserLdap(all, user4, ref user3);
+							LdapAuthentication.LdapUser ldapUser = LdapAuthentication.GetUser(all, userName);
+							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
 							// This throw is inside the try, so the AuthException handler below
 							// logs it and the loop moves on to the next domain. The call can then
 							// return null instead of UserNotAllowed.
-							if (!user3.IsActivated)
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							return user3;
+							return localUser;
 						}
 						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 598).Error(all.Name, string.Format("User '{0}' exists in DB but for another ldap-domain > authentication failed", userName), new object[0]);
 					}
@@ -877,16 +877,16 @@ namespace quaravan.Core.Auth
 						// Domains later in the list, and the database lookup below, see that name,
 						// not the typed one.
 						userName = AzureAdAuthentication.ValidateUnknownUser(all, userName, password);
-						IUser user3 = DataBase.UserFactory.FindByName(userName, true);
-						if (user3 == null)
+						IUser localUser = DataBase.UserFactory.FindByName(userName, true);
+						if (localUser == null)
 						{
-							AzureAdAuthentication.AzureAdUser user5 = AzureAdAuthentication.GetUser(all, userName);
-							this.SynchronizeUserAzureAd(all, user5, ref user3);
-							if (!user3.IsActivated)
+							AzureAdAuthentication.AzureAdUser azureAdUser = AzureAdAuthentication.GetUser(all, userName);
+							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							return user3;
+							return localUser;
 						}
 						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 619).Error(all.Name, string.Format("User '{0}' exists in DB but for another AzureAd > authentication failed", userName), new object[0]);
 					}
@@ -910,7 +910,6 @@ namespace quaravan.Core.Auth
 		/// </summary>
 		internal IUser ValidateBySamAccountName(IUser user)
 		{
-			IUser user2;
 			if (Config.CheckUserInDomainAtEveryLogin)
 			{
 				Stopwatch stopwatch = new Stopwatch();
@@ -924,14 +923,13 @@ namespace quaravan.Core.Auth
 						AuthException authException = this.IsUserEnabled(userPrincipal);
 						if (authException == null)
 						{
-							IUser user3 = user;
+							IUser syncedUser = user;
 							// The sync updates the same object that user refers to, so returning
 							// user returns the synced record.
-							this.SynchronizeUserAD(domain, userPrincipal, ref user3);
+							this.SynchronizeUserAD(domain, userPrincipal, ref syncedUser);
 							stopwatch.Stop();
 							quaravan.Core.Log.Logger.System("ValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 653).Info("Checked user '" + user.Name + "' in " + stopwatch.ElapsedMilliseconds + " ms", new object[0]);
-							user2 = user;
-							return user2;
+							return user;
 						}
 						else
 						{
@@ -948,8 +946,7 @@ namespace quaravan.Core.Auth
 					throw AuthException.InternalError;
 				}
 			}
-			user2 = user;
-			return user2;
+			return user;
 		}
 
 		/// <summary>
@@ -978,8 +975,7 @@ namespace quaravan.Core.Auth
 								{
 									throw AuthException.UserNotAllowed;
 								}
-								IUser user2 = user;
-								return user2;
+								return user;
 							}
 						}
 						else
@@ -990,10 +986,10 @@ namespace quaravan.Core.Auth
 				}
 				else if (all.Type == DomainType.Ldap)
 				{
-					LdapAuthentication.LdapUser user3 = null;
+					LdapAuthentication.LdapUser ldapUser = null;
 					try
 					{
-						user3 = LdapAuthentication.GetUser(all, userName);
+						ldapUser = LdapAuthentication.GetUser(all, userName);
 					}
 					catch (AuthException authException)
 					{
@@ -1003,34 +999,33 @@ namespace quaravan.Core.Auth
 					{
 						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 692).Error(all.Name, exception);
 					}
-					if (user3 != null)
+					if (ldapUser != null)
 					{
-						IUser user4 = DataBase.UserFactory.FindByName(user3.Name, true);
-						if (user4 == null || user4.Login.DomainId.Equals(all.Oid))
+						IUser localUser = DataBase.UserFactory.FindByName(ldapUser.Name, true);
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 697).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", user3.Name, all.Name, all.Host), new object[0]);
-							this.SynchronizeUserLdap(all, user3, ref user4);
-							if (!user4.IsActivated)
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 697).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", ldapUser.Name, all.Name, all.Host), new object[0]);
+							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							if (!localUser.IsActivated)
 							{
 								// This throw is outside the try, so here a deactivated user stops
 								// the search instead of falling through to the next domain.
 								throw AuthException.UserNotAllowed;
 							}
-							IUser user2 = user4;
-							return user2;
+							return localUser;
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 705).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", user3.Name), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 705).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
 						}
 					}
 				}
 				else if (all.Type == DomainType.AzureAd)
 				{
-					AzureAdAuthentication.AzureAdUser user5 = null;
+					AzureAdAuthentication.AzureAdUser azureAdUser = null;
 					try
 					{
-						user5 = AzureAdAuthentication.GetUser(all, userName);
+						azureAdUser = AzureAdAuthentication.GetUser(all, userName);
 					}
 					catch (AuthException authException)
 					{
@@ -1040,27 +1035,26 @@ namespace quaravan.Core.Auth
 					{
 						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 715).Error(all.Name, exception);
 					}
-					if (user5 != null)
+					if (azureAdUser != null)
 					{
-						IUser user6 = DataBase.UserFactory.FindByName(user5.UserPrincipalName, true);
-						if (user6 == null || user6.Login.DomainId.Equals(all.Oid))
+						IUser localUser = DataBase.UserFactory.FindByName(azureAdUser.UserPrincipalName, true);
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 720).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", user5.UserPrincipalName, all.Name, all.Host), new object[0]);
-							this.SynchronizeUserAzureAd(all, user5, ref user6);
-							if (user6 == null)
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 720).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", azureAdUser.UserPrincipalName, all.Name, all.Host), new object[0]);
+							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							if (localUser == null)
 							{
 								continue;
 							}
-							if (!user6.IsActivated)
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							IUser user2 = user6;
-							return user2;
+							return localUser;
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 728).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", user5.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 728).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
 						}
 					}
 				}
@@ -1100,8 +1094,7 @@ namespace quaravan.Core.Auth
 								{
 									throw AuthException.UserNotAllowed;
 								}
-								IUser user2 = user;
-								return user2;
+								return user;
 							}
 						}
 						else
@@ -1112,10 +1105,10 @@ namespace quaravan.Core.Auth
 				}
 				else if (all.Type == DomainType.Ldap)
 				{
-					LdapAuthentication.LdapUser user3 = null;
+					LdapAuthentication.LdapUser ldapUser = null;
 					try
 					{
-						user3 = LdapAuthentication.FindByPin(all, pin);
+						ldapUser = LdapAuthentication.FindByPin(all, pin);
 					}
 					catch (AuthException authException)
 					{
@@ -1125,38 +1118,37 @@ namespace quaravan.Core.Auth
 					{
 						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 765).Error(all.Name, exception);
 					}
-					if (user3 != null)
+					if (ldapUser != null)
 					{
-						IUser user4 = DataBase.UserFactory.FindByName(user3.Name, true);
-						if (user4 == null || user4.Login.DomainId.Equals(all.Oid))
+						IUser localUser = DataBase.UserFactory.FindByName(ldapUser.Name, true);
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
 							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 770).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
 							{
-								user3.Name,
+								ldapUser.Name,
 								all.Name,
 								all.Host,
 								MaskPin(pin)
 							}), new object[0]);
-							this.SynchronizeUserLdap(all, user3, ref user4);
-							if (!user4.IsActivated)
+							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							IUser user2 = user4;
-							return user2;
+							return localUser;
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 778).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", user3.Name), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 778).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
 						}
 					}
 				}
 				else if (all.Type == DomainType.AzureAd)
 				{
-					AzureAdAuthentication.AzureAdUser user5 = null;
+					AzureAdAuthentication.AzureAdUser azureAdUser = null;
 					try
 					{
-						user5 = AzureAdAuthentication.FindByPin(all, pin);
+						azureAdUser = AzureAdAuthentication.FindByPin(all, pin);
 					}
 					catch (AuthException authException)
 					{
@@ -1166,33 +1158,32 @@ namespace quaravan.Core.Auth
 					{
 						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 788).Error(all.Name, exception);
 					}
-					if (user5 != null)
+					if (azureAdUser != null)
 					{
-						IUser user6 = DataBase.UserFactory.FindByName(user5.UserPrincipalName, true);
-						if (user6 == null || user6.Login.DomainId.Equals(all.Oid))
+						IUser localUser = DataBase.UserFactory.FindByName(azureAdUser.UserPrincipalName, true);
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
 							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 793).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
 							{
-								user5.UserPrincipalName,
+								azureAdUser.UserPrincipalName,
 								all.Name,
 								all.Host,
 								MaskPin(pin)
 							}), new object[0]);
-							this.SynchronizeUserAzureAd(all, user5, ref user6);
-							if (user6 == null)
+							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							if (localUser == null)
 							{
 								continue;
 							}
-							if (!user6.IsActivated)
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							IUser user2 = user6;
-							return user2;
+							return localUser;
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 801).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", user5.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 801).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
 						}
 					}
 				}
@@ -1233,8 +1224,7 @@ namespace quaravan.Core.Auth
 								{
 									throw AuthException.UserNotAllowed;
 								}
-								IUser user2 = user;
-								return user2;
+								return user;
 							}
 						}
 						else
@@ -1245,10 +1235,10 @@ namespace quaravan.Core.Auth
 				}
 				else if (all.Type == DomainType.Ldap)
 				{
-					LdapAuthentication.LdapUser user3 = null;
+					LdapAuthentication.LdapUser ldapUser = null;
 					try
 					{
-						user3 = LdapAuthentication.FindByCardNumber(all, cardNumber);
+						ldapUser = LdapAuthentication.FindByCardNumber(all, cardNumber);
 					}
 					catch (AuthException authException)
 					{
@@ -1258,38 +1248,37 @@ namespace quaravan.Core.Auth
 					{
 						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 838).Error(all.Name, exception);
 					}
-					if (user3 != null)
+					if (ldapUser != null)
 					{
-						IUser user4 = DataBase.UserFactory.FindByName(user3.Name, true);
-						if (user4 == null || user4.Login.DomainId.Equals(all.Oid))
+						IUser localUser = DataBase.UserFactory.FindByName(ldapUser.Name, true);
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
 							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 843).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
 							{
-								user3.Name,
+								ldapUser.Name,
 								all.Name,
 								all.Host,
 								cardNumber
 							}), new object[0]);
-							this.SynchronizeUserLdap(all, user3, ref user4);
-							if (!user4.IsActivated)
+							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							IUser user2 = user4;
-							return user2;
+							return localUser;
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 851).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", user3.Name), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 851).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
 						}
 					}
 				}
 				else if (all.Type == DomainType.AzureAd)
 				{
-					AzureAdAuthentication.AzureAdUser user5 = null;
+					AzureAdAuthentication.AzureAdUser azureAdUser = null;
 					try
 					{
-						user5 = AzureAdAuthentication.FindByCardNumber(all, cardNumber);
+						azureAdUser = AzureAdAuthentication.FindByCardNumber(all, cardNumber);
 					}
 					catch (AuthException authException)
 					{
@@ -1299,33 +1288,32 @@ namespace quaravan.Core.Auth
 					{
 						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 861).Error(all.Name, exception);
 					}
-					if (user5 != null)
+					if (azureAdUser != null)
 					{
-						IUser user6 = DataBase.UserFactory.FindByName(user5.UserPrincipalName, true);
-						if (user6 == null || user6.Login.DomainId.Equals(all.Oid))
+						IUser localUser = DataBase.UserFactory.FindByName(azureAdUser.UserPrincipalName, true);
+						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
 						{
 							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 866).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
 							{
-								user5.UserPrincipalName,
+								azureAdUser.UserPrincipalName,
 								all.Name,
 								all.Host,
 								cardNumber
 							}), new object[0]);
-							this.SynchronizeUserAzureAd(all, user5, ref user6);
-							if (user6 == null)
+							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							if (localUser == null)
 							{
 								continue;
 							}
-							if (!user6.IsActivated)
+							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
-							IUser user2 = user6;
-							return user2;
+							return localUser;
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 874).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", user5.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 874).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
 						}
 					}
 				}
@@ -1335,35 +1323,35 @@ namespace quaravan.Core.Auth
 
 		/// <summary>
 		/// Writes a card ID to the domain's card attribute for this user. Failures never reach the
-		/// caller; they are logged and reported as an error event. text is set before the try so
+		/// caller; they are logged and reported as an error event. userAtDomain is set before the try so
 		/// the handler can name the user, and it stays empty if the failure comes earlier.
 		/// </summary>
 		public void UpdateCardId(string ipOrSerial, IUser user, IDomain domain, string cardId)
 		{
-			string text = string.Empty;
+			string userAtDomain = string.Empty;
 			try
 			{
 				Stopwatch stopwatch = new Stopwatch();
 				stopwatch.Start();
-				text = user.Name + "@" + domain.Name;
-				quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 889).Info(ipOrSerial, "UpdateCardId for user " + text + " to cardId='" + cardId + "' started.", new object[0]);
+				userAtDomain = user.Name + "@" + domain.Name;
+				quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 889).Info(ipOrSerial, "UpdateCardId for user " + userAtDomain + " to cardId='" + cardId + "' started.", new object[0]);
 				UserPrincipal userPrincipal = this.FindBySamAccountName(domain, user.Name);
 				DirectoryEntry directoryEntry = userPrincipal.GetUnderlyingObject() as DirectoryEntry;
-				string text2 = string.Empty;
+				string oldCardId = string.Empty;
 				try
 				{
 					// A missing attribute makes Value null and ToString throw. The empty catch
 					// turns that into "no old card", so the write goes ahead.
-					text2 = directoryEntry.Properties[domain.Fields.CardNumber].Value.ToString();
+					oldCardId = directoryEntry.Properties[domain.Fields.CardNumber].Value.ToString();
 				}
 				catch (Exception)
 				{
 				}
 				// An existing card is kept unless CardAssignOverwritesOldCardIds is set. In that
 				// case nothing is written and no event is raised.
-				if (!string.IsNullOrEmpty(text2) && !Config.CardAssignOverwritesOldCardIds)
+				if (!string.IsNullOrEmpty(oldCardId) && !Config.CardAssignOverwritesOldCardIds)
 				{
-					quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 899).Info(ipOrSerial, "OldCardId '" + text2 + "' for user " + text + " found. Will not be overwritten with " + cardId, new object[0]);
+					quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 899).Info(ipOrSerial, "OldCardId '" + oldCardId + "' for user " + userAtDomain + " found. Will not be overwritten with " + cardId, new object[0]);
 				}
 				else
 				{
@@ -1387,21 +1375,21 @@ namespace quaravan.Core.Auth
 					{
 						Thread.Sleep(Config.DomainAuthenticationDebugSleep);
 					}
-					if (string.IsNullOrEmpty(text2))
+					if (string.IsNullOrEmpty(oldCardId))
 					{
-						quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 914).Info(ipOrSerial, "New CardId for user " + text + ": '" + cardId + "' set in " + stopwatch.ElapsedMilliseconds + " ms", new object[0]);
+						quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 914).Info(ipOrSerial, "New CardId for user " + userAtDomain + ": '" + cardId + "' set in " + stopwatch.ElapsedMilliseconds + " ms", new object[0]);
 					}
 					else
 					{
-						quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 916).Info(ipOrSerial, "New CardId for user " + text + ": '" + cardId + "' set in " + stopwatch.ElapsedMilliseconds + " ms. Overwritten old CardId: '" + text2 + "'", new object[0]);
+						quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 916).Info(ipOrSerial, "New CardId for user " + userAtDomain + ": '" + cardId + "' set in " + stopwatch.ElapsedMilliseconds + " ms. Overwritten old CardId: '" + oldCardId + "'", new object[0]);
 					}
-					EventLogger.Info("event.card_assign.update_ad.success", new string[] { cardId, text });
+					EventLogger.Info("event.card_assign.update_ad.success", new string[] { cardId, userAtDomain });
 				}
 			}
 			catch (Exception exception)
 			{
-				quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 920).Error(ipOrSerial, string.Concat(new string[] { "Error while updateding CardId to '", cardId, "' for user ", text, ". Error:", (exception != null ? exception.ToString() : null) }), new object[0]);
-				EventLogger.Error("event.card_assign.update_ad.error", new string[] { cardId, text, exception.Message });
+				quaravan.Core.Log.Logger.General("UpdateCardId", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 920).Error(ipOrSerial, string.Concat(new string[] { "Error while updateding CardId to '", cardId, "' for user ", userAtDomain, ". Error:", (exception != null ? exception.ToString() : null) }), new object[0]);
+				EventLogger.Error("event.card_assign.update_ad.error", new string[] { cardId, userAtDomain, exception.Message });
 			}
 		}
 
@@ -1412,32 +1400,32 @@ namespace quaravan.Core.Auth
 		/// </summary>
 		public string UpdatePin(IUser user, IDomain domain, string pin, bool alwaysOverwrite)
 		{
-			string text = string.Empty;
+			string userAtDomain = string.Empty;
 			try
 			{
 				Stopwatch stopwatch = new Stopwatch();
 				stopwatch.Start();
-				text = user.Name + "@" + domain.Name;
-				quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 932).Info(text, "UpdatePin to pin='" + MaskPin(pin) + "' started.", new object[0]);
+				userAtDomain = user.Name + "@" + domain.Name;
+				quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 932).Info(userAtDomain, "UpdatePin to pin='" + MaskPin(pin) + "' started.", new object[0]);
 				UserPrincipal userPrincipal = this.FindBySamAccountName(domain, user.Name);
 				DirectoryEntry directoryEntry = userPrincipal.GetUnderlyingObject() as DirectoryEntry;
-				string text2 = string.Empty;
+				string oldPin = string.Empty;
 				try
 				{
-					// As in UpdateCardId, a missing attribute leaves text2 empty and counts as "no
+					// As in UpdateCardId, a missing attribute leaves oldPin empty and counts as "no
 					// old pin".
-					text2 = directoryEntry.Properties[domain.Fields.Pin].Value.ToString();
+					oldPin = directoryEntry.Properties[domain.Fields.Pin].Value.ToString();
 				}
 				catch (Exception)
 				{
 				}
 				// alwaysOverwrite bypasses PinUpdateOverwritesOldPin. Without either one, an
 				// existing pin wins and is returned.
-				if (!alwaysOverwrite && !string.IsNullOrEmpty(text2) && !Config.PinUpdateOverwritesOldPin)
+				if (!alwaysOverwrite && !string.IsNullOrEmpty(oldPin) && !Config.PinUpdateOverwritesOldPin)
 				{
-					quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 943).Info(text, "OldPin '" + MaskPin(text2) + "' found. Will not be overwritten with " + MaskPin(pin), new object[0]);
-					EventLogger.Info("event.pin.update_ad.overwritten", new string[] { MaskPin(pin), text, MaskPin(text2) });
-					return text2;
+					quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 943).Info(userAtDomain, "OldPin '" + MaskPin(oldPin) + "' found. Will not be overwritten with " + MaskPin(pin), new object[0]);
+					EventLogger.Info("event.pin.update_ad.overwritten", new string[] { MaskPin(pin), userAtDomain, MaskPin(oldPin) });
+					return oldPin;
 				}
 				// An empty pin clears the attribute.
 				if (string.IsNullOrEmpty(pin))
@@ -1457,20 +1445,20 @@ namespace quaravan.Core.Auth
 				{
 					Thread.Sleep(Config.DomainAuthenticationDebugSleep);
 				}
-				if (string.IsNullOrEmpty(text2))
+				if (string.IsNullOrEmpty(oldPin))
 				{
-					quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 960).Info(text, "New Pin '" + MaskPin(pin) + "' set in " + stopwatch.ElapsedMilliseconds + " ms", new object[0]);
+					quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 960).Info(userAtDomain, "New Pin '" + MaskPin(pin) + "' set in " + stopwatch.ElapsedMilliseconds + " ms", new object[0]);
 				}
 				else
 				{
-					quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 962).Info(text, "New Pin '" + MaskPin(pin) + "' set in " + stopwatch.ElapsedMilliseconds + " ms. Overwritten old Pin: '" + MaskPin(text2) + "'", new object[0]);
+					quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 962).Info(userAtDomain, "New Pin '" + MaskPin(pin) + "' set in " + stopwatch.ElapsedMilliseconds + " ms. Overwritten old Pin: '" + MaskPin(oldPin) + "'", new object[0]);
 				}
-				EventLogger.Info("event.pin.update_ad.success", new string[] { MaskPin(pin), text });
+				EventLogger.Info("event.pin.update_ad.success", new string[] { MaskPin(pin), userAtDomain });
 			}
 			catch (Exception exception)
 			{
-				quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 966).Error(text, string.Concat(new string[] { "Error while updateding Pin to '", MaskPin(pin), "' for user ", text, ". Error:", (exception != null ? exception.ToString() : null) }), new object[0]);
-				EventLogger.Error("event.pin.update_ad.error", new string[] { MaskPin(pin), text, exception.Message });
+				quaravan.Core.Log.Logger.General("UpdatePin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 966).Error(userAtDomain, string.Concat(new string[] { "Error while updateding Pin to '", MaskPin(pin), "' for user ", userAtDomain, ". Error:", (exception != null ? exception.ToString() : null) }), new object[0]);
+				EventLogger.Error("event.pin.update_ad.error", new string[] { MaskPin(pin), userAtDomain, exception.Message });
 				return user.Pin;
 			}
 			return pin;
