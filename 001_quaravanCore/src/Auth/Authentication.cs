@@ -69,8 +69,8 @@ namespace quaravan.Core.Auth
                     return AzureAdAuthentication.Validate(user.Name, password);
                 }
 
-                DomainAuthentication domain = new DomainAuthentication();
-                return domain.ValidateInDomain(userName, password, user);
+                DomainAuthentication domainAuth = new DomainAuthentication();
+                return domainAuth.ValidateInDomain(userName, password, user);
             }
 
             if (isRadiusAuth)
@@ -130,8 +130,8 @@ namespace quaravan.Core.Auth
 
                 if (user.Login.Type == LoginType.Domain)
                 {
-                    DomainAuthentication domain = new DomainAuthentication();
-                    return domain.ValidateBySamAccountName(user);
+                    DomainAuthentication domainAuth = new DomainAuthentication();
+                    return domainAuth.ValidateBySamAccountName(user);
                 }
 
                 if (user.Login.Type == LoginType.Ldap)
@@ -228,8 +228,8 @@ namespace quaravan.Core.Auth
 
                 if (user.Login.Type == LoginType.Domain)
                 {
-                    DomainAuthentication domain = new DomainAuthentication();
-                    return domain.ValidateBySamAccountName(user);
+                    DomainAuthentication domainAuth = new DomainAuthentication();
+                    return domainAuth.ValidateBySamAccountName(user);
                 }
 
                 if (user.Login.Type == LoginType.Ldap)
@@ -282,8 +282,8 @@ namespace quaravan.Core.Auth
 
                 if (user.Login.Type == LoginType.Domain)
                 {
-                    DomainAuthentication domain = new DomainAuthentication();
-                    return domain.ValidateBySamAccountName(user);
+                    DomainAuthentication domainAuth = new DomainAuthentication();
+                    return domainAuth.ValidateBySamAccountName(user);
                 }
 
                 if (user.Login.Type == LoginType.Ldap)
@@ -393,8 +393,8 @@ namespace quaravan.Core.Auth
                 {
                     try
                     {
-                        LdapAuthentication domainAuth = new LdapAuthentication();
-                        domainAuth.UpdateCardId(ipOrSerial, user, domain, cardId);
+                        LdapAuthentication ldapAuth = new LdapAuthentication();
+                        ldapAuth.UpdateCardId(ipOrSerial, user, domain, cardId);
 
                         return true;
                     }
@@ -411,8 +411,8 @@ namespace quaravan.Core.Auth
                     {
                         try
                         {
-                            LdapAuthentication domainAuth = new LdapAuthentication();
-                            domainAuth.UpdateCardId(ipOrSerial, user, domain, cardId);
+                            LdapAuthentication ldapAuth = new LdapAuthentication();
+                            ldapAuth.UpdateCardId(ipOrSerial, user, domain, cardId);
                         }
                         catch (Exception ex)
                         {
@@ -508,8 +508,8 @@ namespace quaravan.Core.Auth
 
             if (user.Login.Type == LoginType.Ldap)
             {
-                LdapAuthentication domainAuth = new LdapAuthentication();
-                return domainAuth.UpdatePin(user, domain, pin, alwaysOverwrite);
+                LdapAuthentication ldapAuth = new LdapAuthentication();
+                return ldapAuth.UpdatePin(user, domain, pin, alwaysOverwrite);
             }
 
             if (user.Login.Type == LoginType.AzureAd)
