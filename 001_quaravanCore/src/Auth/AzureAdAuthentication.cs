@@ -414,8 +414,7 @@ namespace quaravan.Core.Auth
 			if (jObject == null)
 				throw AuthException.UserNotFound;
 
-			var azureAdUser = JObjectToAzureAdUser(domain, jObject);
-			return azureAdUser;
+			return JObjectToAzureAdUser(domain, jObject);
 		}
 
 		public static string GetAllUserAttributes(IDomain domain, string username)
@@ -590,46 +589,46 @@ namespace quaravan.Core.Auth
 				attributesPart += "," + domain.Fields.Company;
 			}
 
-			JObject jObject = null;
-			var jObject2 = GetDataFromGraphApi(domain, GRAPH_API_USER_FILTER, where, search, attributesPart);
-			if (jObject2 != null)
+			JObject userJson = null;
+			var graphResponse = GetDataFromGraphApi(domain, GRAPH_API_USER_FILTER, where, search, attributesPart);
+			if (graphResponse != null)
 			{
-				var result = (JArray)jObject2["value"];
+				var result = (JArray)graphResponse["value"];
 				if (result == null || result.Count == 0)
 					throw AuthException.UserNotFound;
 
-				jObject = (JObject)result.First;
+				userJson = (JObject)result.First;
 			}
 			else
 			{
-				jObject2 = GetDataFromGraphApi(domain, GRAPH_API_USER_SEARCH, where, search, attributesPart);
-				if (jObject2 != null)
+				graphResponse = GetDataFromGraphApi(domain, GRAPH_API_USER_SEARCH, where, search, attributesPart);
+				if (graphResponse != null)
 				{
-					var result = (JArray)jObject2["value"];
+					var result = (JArray)graphResponse["value"];
 					if (result == null || result.Count == 0)
 						throw AuthException.UserNotFound;
 
 					foreach (var item in result)
 					{
-						var jObject3 = (JObject)item;
-						if (jObject3.ContainsKey(where))
+						var candidate = (JObject)item;
+						if (candidate.ContainsKey(where))
 						{
-							if (jObject3[where].ToString() == search)
+							if (candidate[where].ToString() == search)
 							{
-								jObject = jObject3;
+								userJson = candidate;
 								break;
 							}
 							else
 							{
 								try
 								{
-									if (jObject3[where].Type == JTokenType.Array)
+									if (candidate[where].Type == JTokenType.Array)
 									{
-										var array = (JArray)jObject3[where];
-										var value = array.First().ToString();
+										var values = (JArray)candidate[where];
+										var value = values.First().ToString();
 										if (value == search)
 										{
-											jObject = jObject3;
+											userJson = candidate;
 											break;
 										}
 									}
@@ -644,11 +643,10 @@ namespace quaravan.Core.Auth
 				}
 			}
 
-			if (jObject == null)
+			if (userJson == null)
 				throw AuthException.UserNotFound;
 
-			var azureAdUser = JObjectToAzureAdUser(domain, jObject);
-			return azureAdUser;
+			return JObjectToAzureAdUser(domain, userJson);
 		}
 
 		public static List<AzureAdUser> GetAllUsers(IDomain domain)
@@ -1358,19 +1356,19 @@ namespace quaravan.Core.Auth
 				}
 				while (!string.IsNullOrEmpty(nextLink))
 				{
-					var jObject2 = GetData(token, nextLink);
-					if (jObject2.ContainsKey("@odata.nextLink"))
+					var nextPage = GetData(token, nextLink);
+					if (nextPage.ContainsKey("@odata.nextLink"))
 					{
-						nextLink = jObject2["@odata.nextLink"].ToString();
+						nextLink = nextPage["@odata.nextLink"].ToString();
 					}
 					else
 					{
 						nextLink = null;
 					}
 
-					var jArray1 = (JArray)jObject["value"];
-					var jArray2 = (JArray)jObject2["value"];
-					jArray1.Merge(jArray2);
+					var pageValues = (JArray)jObject["value"];
+					var nextPageValues = (JArray)nextPage["value"];
+					pageValues.Merge(nextPageValues);
 				}
 
 				return jObject;
@@ -1505,19 +1503,19 @@ namespace quaravan.Core.Auth
 				}
 				while (!string.IsNullOrEmpty(nextLink))
 				{
-					var jObject2 = GetData(token, nextLink);
-					if (jObject2.ContainsKey("@odata.nextLink"))
+					var nextPage = GetData(token, nextLink);
+					if (nextPage.ContainsKey("@odata.nextLink"))
 					{
-						nextLink = jObject2["@odata.nextLink"].ToString();
+						nextLink = nextPage["@odata.nextLink"].ToString();
 					}
 					else
 					{
 						nextLink = null;
 					}
 
-					var jArray1 = (JArray)jObject["value"];
-					var jArray2 = (JArray)jObject2["value"];
-					jArray1.Merge(jArray2);
+					var pageValues = (JArray)jObject["value"];
+					var nextPageValues = (JArray)nextPage["value"];
+					pageValues.Merge(nextPageValues);
 				}
 
 				return jObject;
@@ -1583,10 +1581,10 @@ namespace quaravan.Core.Auth
 				else
 				{
 					Logger.System().Error("Failed to call the web API (" + webApiUrl + "): " + response.StatusCode);
-					var content2 = response.Content.ReadAsStringAsync().Result;
-					Logger.System().Error("Content (" + webApiUrl + "): " + content2);
+					var errorContent = response.Content.ReadAsStringAsync().Result;
+					Logger.System().Error("Content (" + webApiUrl + "): " + errorContent);
 
-					throw new Exception(response.StatusCode + " " + content2);
+					throw new Exception(response.StatusCode + " " + errorContent);
 				}
 			}
 
