@@ -52,15 +52,15 @@ namespace quaravan.Core.FilePrint
 			try
 			{
 				bool mailPrintExtraLogging = App.Config.MailPrintExtraLogging;
-				string text = string.Empty;
-				string text2 = string.Empty;
+				string fromAddress = string.Empty;
+				string subject = string.Empty;
 				if (message.From == null || message.From.Address == null)
 				{
 					Log.Logger.System().Error("Can't get message.From");
 				}
 				else
 				{
-					text = message.From.Address;
+					fromAddress = message.From.Address;
 				}
 				if (message.Subject == null)
 				{
@@ -68,18 +68,18 @@ namespace quaravan.Core.FilePrint
 				}
 				else
 				{
-					text2 = message.Subject;
+					subject = message.Subject;
 				}
 				queue = DataBase.QueueFactory.FindByOID(mailPrint.QueueId);
 				if (queue == null)
 				{
-					Log.Logger.System().Error("Can't find queue. From: " + text + " Subject: " + text2);
+					Log.Logger.System().Error("Can't find queue. From: " + fromAddress + " Subject: " + subject);
 					EventLogger.Error("event.mailprint.queue.error", new string[1] { mailPrint.Name });
 					return;
 				}
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(fromAddress))
 				{
-					user = DataBase.UserFactory.FindByMailAddress(text);
+					user = DataBase.UserFactory.FindByMailAddress(fromAddress);
 				}
 				if (user == null)
 				{
@@ -91,38 +91,38 @@ namespace quaravan.Core.FilePrint
 						}
 						if (user == null)
 						{
-							Log.Logger.System().Error("Can't find user for mailAddress. From: " + text + " Subject: " + text2);
-							EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, text, text2 });
+							Log.Logger.System().Error("Can't find user for mailAddress. From: " + fromAddress + " Subject: " + subject);
+							EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, fromAddress, subject });
 							return;
 						}
 					}
 					else if (mailPrint.CreateNewUser)
 					{
-						user = DataBase.UserFactory.FindByMailAddress(text);
+						user = DataBase.UserFactory.FindByMailAddress(fromAddress);
 						if (user == null)
 						{
-							user = DataBase.UserFactory.Create(text, UserCreatorType.MAIL_PRINT);
-							user.Fullname = text;
+							user = DataBase.UserFactory.Create(fromAddress, UserCreatorType.MAIL_PRINT);
+							user.Fullname = fromAddress;
 							user.Login.Type = LoginType.Internal;
 							user.Pin = DataBase.UserFactory.GenerateRandomPinAndWriteToDirectory(user, mailPrint.PinLength);
 							user.AllowMobilePinLogin = mailPrint.AllowMobilePinLogin;
-							user.PrimaryEmail = text;
+							user.PrimaryEmail = fromAddress;
 							user.Login.Password = user.Pin;
 						}
 					}
 					else
 					{
-						Log.Logger.System().Error("Can't find user for mailAddress. From:" + text + " Subject:" + text2);
-						EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, text, text2 });
+						Log.Logger.System().Error("Can't find user for mailAddress. From:" + fromAddress + " Subject:" + subject);
+						EventLogger.Error("event.mailprint.user.error", new string[3] { mailPrint.Name, fromAddress, subject });
 						return;
 					}
 				}
-				Log.Logger.General().Info(mailPrint.Name, "Converting email. User:" + user.Name + " From:" + text + " Subject:" + text2 + " Attachments:" + message.Attachments.Count);
+				Log.Logger.General().Info(mailPrint.Name, "Converting email. User:" + user.Name + " From:" + fromAddress + " Subject:" + subject + " Attachments:" + message.Attachments.Count);
 				EventLogger.Info("event.mailprint", new string[4]
 				{
 					mailPrint.Name,
-					text,
-					text2,
+					fromAddress,
+					subject,
 					message.Attachments.Count.ToString()
 				});
 				if (mailPrint.PrintBody)
@@ -139,31 +139,31 @@ namespace quaravan.Core.FilePrint
 							Aspose.Words.Saving.PdfSaveOptions pdfSaveOptions = new Aspose.Words.Saving.PdfSaveOptions();
 							MemoryStream memoryStream2 = new MemoryStream();
 							document.Save(memoryStream2, pdfSaveOptions);
-							string text4 = text2;
-							if (string.IsNullOrWhiteSpace(text4))
+							string safeSubject = subject;
+							if (string.IsNullOrWhiteSpace(safeSubject))
 							{
-								text4 = Text.GetText("event.mailprint.no_subject");
+								safeSubject = Text.GetText("event.mailprint.no_subject");
 							}
-							string text5 = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
-							for (int i = 0; i < text5.Length; i++)
+							string invalidChars = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
+							for (int i = 0; i < invalidChars.Length; i++)
 							{
-								char c = text5[i];
-								text4 = text4.Replace(c.ToString(), "");
+								char c = invalidChars[i];
+								safeSubject = safeSubject.Replace(c.ToString(), "");
 							}
 							PrintJobInfo printJobInfo = new PrintJobInfo();
-							printJobInfo.DocumentName = text4;
+							printJobInfo.DocumentName = safeSubject;
 							printJobInfo.SubmissionTime = DateTime.Now;
 							printJobInfo.JobOwner = user.Name;
-							printJobInfo.SendingHost = text;
+							printJobInfo.SendingHost = fromAddress;
 							IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInfo, CreatorType.EMAIL);
 							string documentName = printJobInfo.DocumentName + Common.SplitterBetweenNameAndJobId + job.JobId;
 							PrintPdf.Print(queue, memoryStream2, documentName);
-							Log.Logger.General().Info(mailPrint.Name, "Convert and print body done. User:" + user.Name + " From:" + text + " Subject:" + text2);
+							Log.Logger.General().Info(mailPrint.Name, "Convert and print body done. User:" + user.Name + " From:" + fromAddress + " Subject:" + subject);
 						}
 						catch (Exception ex)
 						{
-							Log.Logger.General().Error(mailPrint.Name, "Error while printing email body. From:" + text + " Subject:" + text2 + " " + ex);
-							EventLogger.Error("event.mailprint.print_attachment.exception", new string[4] { mailPrint.Name, ex.Message, text, text2 });
+							Log.Logger.General().Error(mailPrint.Name, "Error while printing email body. From:" + fromAddress + " Subject:" + subject + " " + ex);
+							EventLogger.Error("event.mailprint.print_attachment.exception", new string[4] { mailPrint.Name, ex.Message, fromAddress, subject });
 						}
 					}
 					finally
@@ -240,13 +240,13 @@ namespace quaravan.Core.FilePrint
 				IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInformation, CreatorType.EMAIL);
 				string fileName_ = attachment.Name + Common.SplitterBetweenNameAndJobId + job.JobId;
 				bool dontRecordDocumentNames = App.Config.DontRecordDocumentNames;
-				string text = (dontRecordDocumentNames ? "***" : fileName_);
+				string loggedFileName = (dontRecordDocumentNames ? "***" : fileName_);
 				dontRecordDocumentNames = App.Config.DontRecordUserNames;
-				string text2 = (dontRecordDocumentNames ? "*" : user.Name);
-				string text3 = attachment.Name.Split('.').Last().ToUpperInvariant();
+				string loggedUserName = (dontRecordDocumentNames ? "*" : user.Name);
+				string extension = attachment.Name.Split('.').Last().ToUpperInvariant();
 				converter = new LocalConverter();
 				Func<Stream, string, Stream> convert = null;
-				switch (text3)
+				switch (extension)
 				{
 				case "PDF":
 					convert = converter.ConvertPdf;
@@ -308,32 +308,32 @@ namespace quaravan.Core.FilePrint
 				}
 				if (convert == null)
 				{
-					Log.Logger.General().Error(mailPrint.Name, "Unknown extension:" + text3 + " " + empty);
+					Log.Logger.General().Error(mailPrint.Name, "Unknown extension:" + extension + " " + empty);
 					EventLogger.Error("event.mailprint.unknown.extension", new string[4] { mailPrint.Name, attachment.Name, message.From.Address, message.Subject });
 					return;
 				}
 				IMonitor monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID);
 				try
 				{
-					using (Stream stream2 = convert(stream, fileName_))
+					using (Stream convertedStream = convert(stream, fileName_))
 					{
-						if (stream2 != null && stream2.Length > 0)
+						if (convertedStream != null && convertedStream.Length > 0)
 						{
 							if (queue.Type == QueueType.Virtual && monitor?.IpAddress == DataBase.MonitorFactory.LocalHostIp)
 							{
-								AsposeCloudProtocol.DocumentAnalyzeData documentMetaData = SimplePrint.GetDocumentMetaData(stream2);
-								IJob job2 = SimplePrint.CreatePrintJob(user, queue, printJobInformation, stream2, CreatorType.EMAIL, -1L, -1L, mailPrint.Name, documentMetaData);
-								fileName_ = fileName_ + Common.SplitterBetweenNameAndJobId + job2.JobId;
+								AsposeCloudProtocol.DocumentAnalyzeData documentMetaData = SimplePrint.GetDocumentMetaData(convertedStream);
+								IJob convertedJob = SimplePrint.CreatePrintJob(user, queue, printJobInformation, convertedStream, CreatorType.EMAIL, -1L, -1L, mailPrint.Name, documentMetaData);
+								fileName_ = fileName_ + Common.SplitterBetweenNameAndJobId + convertedJob.JobId;
 								dontRecordDocumentNames = App.Config.DontRecordDocumentNames;
-								text = (dontRecordDocumentNames ? "***" : fileName_);
+								loggedFileName = (dontRecordDocumentNames ? "***" : fileName_);
 								dontRecordDocumentNames = App.Config.DontRecordUserNames;
-								text2 = (dontRecordDocumentNames ? "*" : user.Name);
-								Log.Logger.General().Info(mailPrint.Name, "[{0}] convert and print '{1}'", text2, text);
+								loggedUserName = (dontRecordDocumentNames ? "*" : user.Name);
+								Log.Logger.General().Info(mailPrint.Name, "[{0}] convert and print '{1}'", loggedUserName, loggedFileName);
 							}
 							else
 							{
-								PrintPdf.Print(queue, stream2, fileName_);
-								Log.Logger.General().Info(mailPrint.Name, "[{0}] convert and print '{1}'", text2, text);
+								PrintPdf.Print(queue, convertedStream, fileName_);
+								Log.Logger.General().Info(mailPrint.Name, "[{0}] convert and print '{1}'", loggedUserName, loggedFileName);
 							}
 						}
 						else
