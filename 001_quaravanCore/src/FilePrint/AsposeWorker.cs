@@ -82,33 +82,33 @@ namespace quaravan.Core.FilePrint
 				AsposeLicense.Init();
 				Logger.System().Info("START AsposeWorker");
 				DateTime minValue = DateTime.MinValue;
-				bool flag = true;
+				bool verboseLogging = true;
 				while (true)
 				{
 					try
 					{
 						if (minValue.AddMinutes(10.0) < DateTime.Now)
 						{
-							flag = true;
+							verboseLogging = true;
 							minValue = DateTime.Now;
 						}
 						else
 						{
-							flag = false;
+							verboseLogging = false;
 						}
 						if (App.Config.MailPrintExtraLogging)
 						{
-							flag = true;
+							verboseLogging = true;
 						}
 						List<IMailPrint> list = new List<IMailPrint>();
 						if (App.Installation.ProVersion || App.Application.CSProduct == CSProduct.Standard || App.Application.CSProduct == CSProduct.Enterprise)
 						{
 							list = DataBase.MailPrintFactory.GetAll();
 						}
-						int num = App.Config.MailPrintMaxSlots;
-						if (num == 0)
+						int maxSlots = App.Config.MailPrintMaxSlots;
+						if (maxSlots == 0)
 						{
-							num = Environment.ProcessorCount;
+							maxSlots = Environment.ProcessorCount;
 						}
 						lastMailPrintAction = DateTime.Now;
 						foreach (IMailPrint item in list)
@@ -118,7 +118,7 @@ namespace quaravan.Core.FilePrint
 							{
 								continue;
 							}
-							if (flag)
+							if (verboseLogging)
 							{
 								Logger.General().Info(item.Name, "Getting Emails from server.");
 							}
@@ -129,7 +129,7 @@ namespace quaravan.Core.FilePrint
 									if (App.Config.MailPrintUseThreadsForMainLoop)
 									{
 										DateTime now = DateTime.Now;
-										while (ActiveSlots >= num)
+										while (ActiveSlots >= maxSlots)
 										{
 											Thread.Sleep(100);
 											if ((DateTime.Now - now).TotalMilliseconds >= (double)App.Config.MailPrintBlockWait)
@@ -144,7 +144,7 @@ namespace quaravan.Core.FilePrint
 									stopwatch.Start();
 									List<Aspose.Email.MailMessage> messages = GetMessages(item, 0);
 									stopwatch.Stop();
-									if (messages.Count > 0 || flag)
+									if (messages.Count > 0 || verboseLogging)
 									{
 										Logger.General().Info(item.Name, "Read " + messages.Count + " messages in " + stopwatch.ElapsedMilliseconds + "ms.");
 									}
@@ -177,14 +177,14 @@ namespace quaravan.Core.FilePrint
 										}
 									}
 								}
-								else if (flag)
+								else if (verboseLogging)
 								{
 									Logger.General().Error(item.Name, "Skipping server. Missing parameters.");
 								}
 							}
 							catch (Exception ex)
 							{
-								if (flag)
+								if (verboseLogging)
 								{
 									Logger.General().Error(item.Name, ex);
 									EventLogger.Error("event.mailprint.exception", new string[2] { item.Name, ex.Message });
