@@ -25,8 +25,8 @@ namespace quaravan.Core.Hp
   {
     public static string GetServiceAddress()
     {
-      string text = Config.HpServiceHttps ? "https" : "http";
-      return text + "://" + Config.IpAddress + ":" + Config.HpServicePort.ToString();
+      string scheme = Config.HpServiceHttps ? "https" : "http";
+      return scheme + "://" + Config.IpAddress + ":" + Config.HpServicePort.ToString();
     }
 
     /// <summary>
@@ -35,8 +35,8 @@ namespace quaravan.Core.Hp
     /// </summary>
     public static string GetWebServerAddress()
     {
-      string text = Config.HpPanelHttps ? "https" : "http";
-      return text + "://" + Config.IpAddress + ":" + Config.HpPanelPort.ToString();
+      string scheme = Config.HpPanelHttps ? "https" : "http";
+      return scheme + "://" + Config.IpAddress + ":" + Config.HpPanelPort.ToString();
     }
 
     /// <summary>
@@ -314,19 +314,19 @@ namespace quaravan.Core.Hp
       // and starts its thread. Any other login type changes nothing.
       if (device.HpOrNull.LoginType == EHpPanelLoginType.Embedded)
       {
-        ISmartOne ofTargetDevice = DataBase.SmartOneFactory.FindOneByTargetDevice(device.Oid);
-        if (ofTargetDevice != null)
-          ofTargetDevice.IsActivated = false;
+        ISmartOne smartOne = DataBase.SmartOneFactory.FindOneByTargetDevice(device.Oid);
+        if (smartOne != null)
+          smartOne.IsActivated = false;
       }
       else
       {
         if (device.HpOrNull.LoginType != EHpPanelLoginType.Smartone)
           return;
-        ISmartOne ofTargetDevice = DataBase.SmartOneFactory.FindOneByTargetDevice(device.Oid);
-        if (ofTargetDevice != null)
+        ISmartOne smartOne = DataBase.SmartOneFactory.FindOneByTargetDevice(device.Oid);
+        if (smartOne != null)
         {
-          ofTargetDevice.IsActivated = true;
-          DataBase.SmartOneFactory.StartSmartOneThread(ofTargetDevice);
+          smartOne.IsActivated = true;
+          DataBase.SmartOneFactory.StartSmartOneThread(smartOne);
         }
       }
     }
@@ -355,23 +355,23 @@ namespace quaravan.Core.Hp
     {
       new Thread(new ThreadStart(() =>
       {
-        bool flag = false;
+        bool reserved = false;
         HpConnector hpConnector = new HpConnector(device);
         hpConnector.UiEndSession();
         device.HpOrNull.LastPage = HpPage.CARD_SELF_ASSIGNMENT;
-        while (!flag)
+        while (!reserved)
         {
           try
           {
             hpConnector.UiReserveContext(HpTools.GetWebServerAddress() + "/?page=card_self_assignment&card_id=" + cardId);
-            flag = true;
+            reserved = true;
           }
           catch (Exception ex)
           {
             Logger.General().Info(device.IpAddress, "UiEndSession-->" + ex?.ToString());
             hpConnector.UiEndSession();
             Thread.Sleep(500);
-            flag = false;
+            reserved = false;
           }
         }
       })){Name = SmallBusiness.GetNameForThread()}.Start();
@@ -516,8 +516,7 @@ namespace quaravan.Core.Hp
     /// </summary>
     public static string ConvertDeviceOptionsToJson(string str)
     {
-      string pattern1 = Regex.Replace(Regex.Replace(Regex.Replace(str.Replace("[", "#").Replace("{", "[").Replace("#", "{").Replace("]", "#").Replace("}", "]").Replace("#", "}").Replace("=", ":"), "(\\d),(?=\\d)", "$1."), "([a-zA-Z0-9\\._]+)", "'$1'"), "'", "\"");
-      return pattern1;
+      return Regex.Replace(Regex.Replace(Regex.Replace(str.Replace("[", "#").Replace("{", "[").Replace("#", "{").Replace("]", "#").Replace("}", "]").Replace("#", "}").Replace("=", ":"), "(\\d),(?=\\d)", "$1."), "([a-zA-Z0-9\\._]+)", "'$1'"), "'", "\"");
     }
 
     public static class Base64Image
