@@ -368,7 +368,7 @@ namespace quaravan.Core.PrinterManager
                 return false;
             }
 
-            var list = new Dictionary<string, List<ReleaseJobInfo>>();
+            var jobsByMonitor = new Dictionary<string, List<ReleaseJobInfo>>();
             foreach (var job in jobs)
             {
                 var queue = Core.DB.DataBase.QueueFactory.FindByOID(job.QueueId);
@@ -427,15 +427,15 @@ namespace quaravan.Core.PrinterManager
                             Core.DB.DataBase.JobFactory.Delete(job);
                         }
 
-                        if (list.ContainsKey(monitor.IpAddress + delimiter + monitor.Port))
+                        if (jobsByMonitor.ContainsKey(monitor.IpAddress + delimiter + monitor.Port))
                         {
-                            list[monitor.IpAddress + delimiter + monitor.Port].Add(info);
+                            jobsByMonitor[monitor.IpAddress + delimiter + monitor.Port].Add(info);
                         }
                         else
                         {
-                            var list2 = new List<ReleaseJobInfo>();
-                            list2.Add(info);
-                            list.Add(monitor.IpAddress + delimiter + monitor.Port, list2);
+                            var monitorJobs = new List<ReleaseJobInfo>();
+                            monitorJobs.Add(info);
+                            jobsByMonitor.Add(monitor.IpAddress + delimiter + monitor.Port, monitorJobs);
                         }
                     }
                 }
@@ -444,26 +444,26 @@ namespace quaravan.Core.PrinterManager
                     Logger.General().Error(job.JobId, "Can't find queue for job=" + job.JobId);
                 }
             }
-            foreach (var item in list)
+            foreach (var item in jobsByMonitor)
             {
                 string key = item.Key;
                 List<ReleaseJobInfo> jobInfos = item.Value;
 
                 // int.Parse cannot fail here, because the key was built from an int port above.
-                string[] oA = key.Split(delimiter.ToCharArray());
-                string ip = oA[0];
-                int port = int.Parse(oA[1]);
+                string[] ipAndPort = key.Split(delimiter.ToCharArray());
+                string ip = ipAndPort[0];
+                int port = int.Parse(ipAndPort[1]);
 
                 PrinterManagerConnector pmCon = new PrinterManagerConnector(ip, port);
 
-                string jobs1 = string.Empty;
+                string jobsLog = string.Empty;
                 foreach (ReleaseJobInfo info in jobInfos)
                 {
-                    jobs1 += "[ID: " + info.JobID + ", " + info.FileName + ", " + (info.Keep ? "keep" : "no keep") + "] ";
+                    jobsLog += "[ID: " + info.JobID + ", " + info.FileName + ", " + (info.Keep ? "keep" : "no keep") + "] ";
                 }
 
                 Logger.General().Info(ip, "Sending releaseJobs with " + jobInfos.Count() + " printJobs to PrinterManager " + ip + ":" + port);
-                Logger.General().Info(ip, jobs1);
+                Logger.General().Info(ip, jobsLog);
 
                 // A PM error throws out of this method. Monitor groups not yet sent are then never
                 // released, and their jobs keep their current print status.
