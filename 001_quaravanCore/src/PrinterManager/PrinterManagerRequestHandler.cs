@@ -512,7 +512,7 @@ namespace quaravan.Core.PrinterManager
                     }
 
                     IUser user = null;
-                    IJob job2 = null;
+                    IJob unknownUserJob = null;
                     try
                     {
                         user = new Authentication().AuthenticateByName(decryptedUsername, false);
@@ -532,20 +532,20 @@ namespace quaravan.Core.PrinterManager
                             if (hiddenJobFound == false && ebxJob == null)
                             {
                                 IUser tmpUnknownUser = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + Guid.NewGuid().ToString(), UserCreatorType.INTERNAL);
-                                job2 = DataBase.JobFactory.Create(tmpUnknownUser, queue, pi, CreatorType.POPUP_UNKNOWN_USER, false);
+                                unknownUserJob = DataBase.JobFactory.Create(tmpUnknownUser, queue, pi, CreatorType.POPUP_UNKNOWN_USER, false);
 
-                                user = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + pi.SendingHost + "_" + job2.JobId, UserCreatorType.INTERNAL);
-                                user.PopupUnknownUserJobId = job2.JobId;
+                                user = DataBase.UserFactory.Create(CreatorType.POPUP_UNKNOWN_USER + "_" + pi.SendingHost + "_" + unknownUserJob.JobId, UserCreatorType.INTERNAL);
+                                user.PopupUnknownUserJobId = unknownUserJob.JobId;
                                 user.PopupType = App.Config.UnknownUserPopupType;
                                 user.Login.Type = LoginType.Internal;
                                 user.Login.Password = Tools.GetUniqueKey(16);
                                 user.AccountingType = UserAccType.None;
                                 user.IsActivated = false;
 
-                                job2.ChangeUser(user);
+                                unknownUserJob.ChangeUser(user);
 
-                                job2.PopupType = App.Config.UnknownUserPopupType;
-                                Logger.General().Info(pi.JobIdForLog, CreatorType.POPUP_UNKNOWN_USER + " Created job for " + job2.UserName);
+                                unknownUserJob.PopupType = App.Config.UnknownUserPopupType;
+                                Logger.General().Info(pi.JobIdForLog, CreatorType.POPUP_UNKNOWN_USER + " Created job for " + unknownUserJob.UserName);
                                 DataBase.UserFactory.Delete(new List<OID> { tmpUnknownUser.Oid });
                             }
                             else
@@ -690,9 +690,9 @@ namespace quaravan.Core.PrinterManager
                             if (user.PopupMandatory && ((creatorType == CreatorType.UNKNOWN) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
                                 IJob job;
-                                if (job2 != null)
+                                if (unknownUserJob != null)
                                 {
-                                    job = job2;
+                                    job = unknownUserJob;
                                 }
                                 else
                                 {
@@ -706,9 +706,9 @@ namespace quaravan.Core.PrinterManager
                             else
                             {
                                 IJob directJob;
-                                if (job2 != null)
+                                if (unknownUserJob != null)
                                 {
-                                    directJob = job2;
+                                    directJob = unknownUserJob;
                                 }
                                 else
                                 {
@@ -809,50 +809,50 @@ namespace quaravan.Core.PrinterManager
                                 JobRemover jr = new JobRemover();
                                 jr.DeleteJobsNoSourceLog(new List<IJob>() { ebxJob }, EcoReason.Empty); // hidden job alten löschen. Neuer wird erzeugt im folgenden Code-Abschnitt
                             }
-                            IJob job4;
-                            if (job2 != null)
+                            IJob ebxDirectJob;
+                            if (unknownUserJob != null)
                             {
-                                job4 = job2;
+                                ebxDirectJob = unknownUserJob;
                             }
                             else
                             {
-                                job4 = DataBase.JobFactory.Create(user, queue, pi, creatorType, false);
+                                ebxDirectJob = DataBase.JobFactory.Create(user, queue, pi, creatorType, false);
                             }
                             if (ebxJob != null)
                             {
-                                job4.RuleCounter = ebxJob.RuleCounter;
+                                ebxDirectJob.RuleCounter = ebxJob.RuleCounter;
                             }
                             // popup
                             if (user.PopupMandatory && ((creatorType == CreatorType.UNKNOWN) || (creatorType == CreatorType.WIN_SPOOLER)))
                             {
-                                job4.PopupDirect = true;
-                                Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + job4.JobId + ") created (Popup)");
-                                result.EbxDirectPopupJobID = job4.JobId;
+                                ebxDirectJob.PopupDirect = true;
+                                Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + ebxDirectJob.JobId + ") created (Popup)");
+                                result.EbxDirectPopupJobID = ebxDirectJob.JobId;
                             }
                             else
                             {
-                                Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + job4.JobId + ") created");
-                                result.JobID = job4.JobId;
+                                Logger.General().Info(pi.JobIdForLog, "New EbxDirect Job (" + ebxDirectJob.JobId + ") created");
+                                result.JobID = ebxDirectJob.JobId;
                             }
                             break;
                         case QueueType.Virtual:
                         case QueueType.IppVirtual:
-                            IJob job5;
-                            if (job2 != null)
+                            IJob virtualJob;
+                            if (unknownUserJob != null)
                             {
-                                job5 = job2;
+                                virtualJob = unknownUserJob;
                             }
                             else
                             {
-                                job5 = DataBase.JobFactory.Create(user, queue, pi, creatorType, false);
+                                virtualJob = DataBase.JobFactory.Create(user, queue, pi, creatorType, false);
                             }
                             if (ebxJob != null)
                             {
-                                job5.RuleCounter = ebxJob.RuleCounter;
+                                virtualJob.RuleCounter = ebxJob.RuleCounter;
                             }
-                            Logger.General().Info(pi.JobIdForLog, "New Virtual Job (" + job5.JobId + ") created");
-                            result.JobID = job5.JobId;
-                            result.InstantPrint = CheckForInstantPrint(job5, user, queue, result);
+                            Logger.General().Info(pi.JobIdForLog, "New Virtual Job (" + virtualJob.JobId + ") created");
+                            result.JobID = virtualJob.JobId;
+                            result.InstantPrint = CheckForInstantPrint(virtualJob, user, queue, result);
                             break;
                     }
 
@@ -1272,41 +1272,41 @@ namespace quaravan.Core.PrinterManager
 
                     ReadyToPrintInstantResponse response = new ReadyToPrintInstantResponse();
 
-                    IJob job3 = DataBase.JobFactory.FindByJobId(jobId);
-                    if (job3 == null)
+                    IJob reloadedJob = DataBase.JobFactory.FindByJobId(jobId);
+                    if (reloadedJob == null)
                     {
                         response.Delete = false;
                         return response;
                     }
-                    if (job3.PrintOrNull != null)
+                    if (reloadedJob.PrintOrNull != null)
                     {
                         response.Delete = false;
                         return response;
                     }
 
-                    IUser user3 = DataBase.UserFactory.FindByOID(job3.UserOid);
-                    JobCheckerResult jobCheckerResult3 = new JobChecker().CheckInstantPrintJobAndHandleError(user3, device, job3, queue);
-                    if (jobCheckerResult3.Reason == JobErrorReason.Ok)
+                    IUser jobUser = DataBase.UserFactory.FindByOID(reloadedJob.UserOid);
+                    JobCheckerResult jobCheckerResult = new JobChecker().CheckInstantPrintJobAndHandleError(jobUser, device, reloadedJob, queue);
+                    if (jobCheckerResult.Reason == JobErrorReason.Ok)
                     {
                         if (device.Type != DeviceType.EbCloud)
                         {
-                            new LoginInitProcess().ProcessAtNewJob(device, user3, user3.Name);
+                            new LoginInitProcess().ProcessAtNewJob(device, jobUser, jobUser.Name);
                         }
-                        job3.CreatePrintObject(device, user3);
-                        job3.PrintOrNull.Keep = false;
+                        reloadedJob.CreatePrintObject(device, jobUser);
+                        reloadedJob.PrintOrNull.Keep = false;
                         // No popup
                         if (user.PopupType == PopupType.None ||
                             user.PopupType == PopupType.Done)
                         {
-                            Printing printing3 = new Printing(device, user3);
-                            printing3.ReleaseJobs(new List<IJob>() { job3 });
+                            Printing printing = new Printing(device, jobUser);
+                            printing.ReleaseJobs(new List<IJob>() { reloadedJob });
                         }
                         else
                         {
-                            job3.PopupDirect = true;
+                            reloadedJob.PopupDirect = true;
                         }
                     }
-                    response.Delete = jobCheckerResult3.Delete;
+                    response.Delete = jobCheckerResult.Delete;
                     return response;
                 }
                 catch (Exception ex)
