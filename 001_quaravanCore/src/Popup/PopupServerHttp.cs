@@ -323,11 +323,11 @@ namespace quaravan.Core.Popup
                         if (notification != null)
                         {
                             JObject j = new JObject();
-                            JObject j2 = new JObject();
-                            j2.Add("message_head", notification.MessageHead.Replace("&apos;", "'").Replace("&quot;", "\""));
-                            j2.Add("message", notification.Message.Replace("&apos;", "'").Replace("&quot;", "\""));
-                            j2.Add("ok_button", notification.OkButton);
-                            j.Add("notification", j2);
+                            JObject notificationJson = new JObject();
+                            notificationJson.Add("message_head", notification.MessageHead.Replace("&apos;", "'").Replace("&quot;", "\""));
+                            notificationJson.Add("message", notification.Message.Replace("&apos;", "'").Replace("&quot;", "\""));
+                            notificationJson.Add("ok_button", notification.OkButton);
+                            j.Add("notification", notificationJson);
                             bw.Write(j.ToString());
 
                             if (Config.PopupExtraLogging)
@@ -506,11 +506,11 @@ namespace quaravan.Core.Popup
                         JArray projectArray = new JArray();
                         foreach (IProject tempProject in projects_normal)
                         {
-                            JObject jPro2 = new JObject();
-                            jPro2.Add("id", tempProject.Oid.ToString());
-                            jPro2.Add("name", tempProject.Name);
-                            jPro2.Add("description", tempProject.Description);
-                            projectArray.Add(jPro2);
+                            JObject projectJson = new JObject();
+                            projectJson.Add("id", tempProject.Oid.ToString());
+                            projectJson.Add("name", tempProject.Name);
+                            projectJson.Add("description", tempProject.Description);
+                            projectArray.Add(projectJson);
                         }
                         jPro.Add("projects", projectArray);
 
@@ -519,11 +519,11 @@ namespace quaravan.Core.Popup
                             JArray projectArray_fav = new JArray();
                             foreach (IProject tempProject in projects_fav)
                             {
-                                JObject jPro2 = new JObject();
-                                jPro2.Add("id", tempProject.Oid.ToString());
-                                jPro2.Add("name", tempProject.Name);
-                                jPro2.Add("description", tempProject.Description);
-                                projectArray_fav.Add(jPro2);
+                                JObject projectJson = new JObject();
+                                projectJson.Add("id", tempProject.Oid.ToString());
+                                projectJson.Add("name", tempProject.Name);
+                                projectJson.Add("description", tempProject.Description);
+                                projectArray_fav.Add(projectJson);
                             }
                             jPro.Add("favorites", projectArray_fav);
 
@@ -538,11 +538,11 @@ namespace quaravan.Core.Popup
                         break;
 
                     case "subproject_query":
-                        string jobId2 = (string)productJson["project_id"];
+                        string queryProjectId = (string)productJson["project_id"];
                         string text_subsearch = (string)productJson["search_subproject"];
                         string text_subsearch_desc = (string)productJson["search_subproject_desc"];
 
-                        IProject project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(jobId2));
+                        IProject project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(queryProjectId));
                         JArray subprojectArray = new JArray();
                         string hasSubprojects = "false";
 
@@ -566,10 +566,10 @@ namespace quaravan.Core.Popup
                                 }
                                 if (toAdd)
                                 {
-                                    JObject sPro2 = new JObject();
-                                    sPro2.Add("name", temp.Name);
-                                    sPro2.Add("description", temp.Description);
-                                    subprojectArray.Add(sPro2);
+                                    JObject subprojectJson = new JObject();
+                                    subprojectJson.Add("name", temp.Name);
+                                    subprojectJson.Add("description", temp.Description);
+                                    subprojectArray.Add(subprojectJson);
                                 }
                             }
                         }
@@ -584,39 +584,39 @@ namespace quaravan.Core.Popup
                     case "job_answer":
                         string username = (string)productJson["username"];
                         string password = (string)productJson["password"];
-                        string jobId3 = (string)productJson["job_id"];
+                        string answerJobId = (string)productJson["job_id"];
                         string projectId = (string)productJson["project_id"];
                         string subproject = (string)productJson["subproject"];
                         JToken teamprintPrivateTemp = productJson["chk_teamprint_private"];
                         bool teamprintPrivate = teamprintPrivateTemp != null ? (bool)teamprintPrivateTemp : false;
-                        IJob answerJob = DataBase.JobFactory.FindByJobId(jobId3);
-                        IUser user3 = null;
+                        IJob answerJob = DataBase.JobFactory.FindByJobId(answerJobId);
+                        IUser answerUser = null;
                         if (!string.IsNullOrEmpty(password) && !string.IsNullOrEmpty(username))
                         {
-                            try { user3 = new Authentication().AuthenticateByNameAndPass(username, password, true); }
+                            try { answerUser = new Authentication().AuthenticateByNameAndPass(username, password, true); }
                             catch (Exception e) { bw.Write("error:" + Text.GetText("popup.error.wrong_password", App.Config.Language) + " (" + e.Message + ")"); break; }
                         }
                         else if (!string.IsNullOrEmpty(username))
                         {
-                            try { user3 = new Authentication().AuthenticateByName(username, true); }
+                            try { answerUser = new Authentication().AuthenticateByName(username, true); }
                             catch (Exception e) { bw.Write("error:" + Text.GetText("popup.error.unknown_user", App.Config.Language) + " (" + e.Message + ")"); break; }
                         }
-                        if (user3 != null)
+                        if (answerUser != null)
                         {
-                            JObject check = CheckJob(answerJob, user3);
+                            JObject check = CheckJob(answerJob, answerUser);
                             if (check != null)
                             {
                                 bw.Write(check.ToString());
                                 break;
                             }
-                            else answerJob.ChangeUser(user3);
+                            else answerJob.ChangeUser(answerUser);
                         }
                         
                         if (answerJob.PopupDirect)
                         {
                             JObject to_bw = new JObject();
-                            if (user3 == null) user3 = DataBase.UserFactory.FindByOID(answerJob.UserOid);
-                            to_bw = CheckJob(answerJob, user3);
+                            if (answerUser == null) answerUser = DataBase.UserFactory.FindByOID(answerJob.UserOid);
+                            to_bw = CheckJob(answerJob, answerUser);
                             if (to_bw != null)
                             {
                                 bw.Write(to_bw.ToString());
@@ -660,7 +660,7 @@ namespace quaravan.Core.Popup
                             Thread direct = new Thread(AccountAndReleaseJob);
                             object[] closureObject = new object[2];
                             closureObject[0] = answerJob;
-                            closureObject[1] = user3;
+                            closureObject[1] = answerUser;
                             direct.Name = SmallBusiness.GetNameForThread();
                             direct.Start(closureObject);
                         }
@@ -669,8 +669,8 @@ namespace quaravan.Core.Popup
                         break;
 
                     case "job_cancel":
-                        string jobId4 = (string)productJson["job_id"];
-                        IJob bJob = DataBase.JobFactory.FindByJobId(jobId4);
+                        string cancelJobId = (string)productJson["job_id"];
+                        IJob bJob = DataBase.JobFactory.FindByJobId(cancelJobId);
                         if(bJob != null)
                             new JobRemover().DeleteJobsNoSourceLog(new List<IJob>() { bJob }, EcoReason.DeletedByUser);
 
@@ -693,9 +693,9 @@ namespace quaravan.Core.Popup
                         break;
 
                     case "job_check":
-                        string jobId5 = (string)productJson["job_id"];
+                        string checkJobId = (string)productJson["job_id"];
                         Lang language = (Lang)(string)productJson["language"];
-                        IJob cJob = DataBase.JobFactory.FindByJobId(jobId5);
+                        IJob cJob = DataBase.JobFactory.FindByJobId(checkJobId);
                         if (cJob == null) { bw.Write(Text.GetText("popup.checker.null", language)); }
                         else if (cJob.PopupType == PopupType.Done && !string.IsNullOrEmpty(cJob.ProjectName))
                         {
@@ -751,21 +751,21 @@ namespace quaravan.Core.Popup
             {
                 object[] closureObject = (object[])o;
                 IJob answerJob = (IJob)closureObject[0];
-                IUser user3 = (IUser)closureObject[1];
+                IUser answerUser = (IUser)closureObject[1];
 
                 IQueue queue = DataBase.QueueFactory.FindByOID(answerJob.QueueId);
                 if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
                 {
                     if (!queue.DirectOrNull.RawPrint && !queue.DirectOrNull.IppPrint)
                     {
-                        AccountDirectJob(answerJob, user3);
+                        AccountDirectJob(answerJob, answerUser);
                     }
 
-                    ReleaseDirectJob(answerJob, user3);
+                    ReleaseDirectJob(answerJob, answerUser);
                 }
                 else
                 {
-                    ReleaseEbxDirectJob(answerJob, user3, queue);
+                    ReleaseEbxDirectJob(answerJob, answerUser, queue);
                 }
             }
             catch (Exception ex)
