@@ -233,8 +233,8 @@ namespace quaravan.Core.Client
 
             try
             {
-                Stopwatch sw2 = new Stopwatch();
-                sw2.Start();
+                Stopwatch stopwatch = new Stopwatch();
+                stopwatch.Start();
 
                 using (Stream receiveStream = context.Request.InputStream)
                 {
@@ -1018,39 +1018,39 @@ namespace quaravan.Core.Client
         {
             if (CloudManager.StartupInfo.IsSmallBusinessHost)
             {
-                int count1 = ClientCancellationTokensSmallBusiness[SmallBusiness.StaticUid].Count;
+                int tokenCount = ClientCancellationTokensSmallBusiness[SmallBusiness.StaticUid].Count;
 
-                int count2 = 0;
-                foreach (var ddd in ClientOperationsSmallBusiness[SmallBusiness.StaticUid])
+                int operationCount = 0;
+                foreach (var entry in ClientOperationsSmallBusiness[SmallBusiness.StaticUid])
                 {
-                    count2 += ddd.Value.Count;
+                    operationCount += entry.Value.Count;
                 }
 
-                int count3 = 0;
-                foreach (var ddd in ClientOperationStatesSmallBusiness[SmallBusiness.StaticUid])
+                int operationStateCount = 0;
+                foreach (var entry in ClientOperationStatesSmallBusiness[SmallBusiness.StaticUid])
                 {
-                    count3 += ddd.Value.Count;
+                    operationStateCount += entry.Value.Count;
                 }
 
-                return Tuple.Create(count1, count2, count3);
+                return Tuple.Create(tokenCount, operationCount, operationStateCount);
             }
             else
             {
-                int count1 = ClientCancellationTokens.Count;
+                int tokenCount = ClientCancellationTokens.Count;
 
-                int count2 = 0;
-                foreach (var ddd in ClientOperations)
+                int operationCount = 0;
+                foreach (var entry in ClientOperations)
                 {
-                    count2 += ddd.Value.Count;
+                    operationCount += entry.Value.Count;
                 }
 
-                int count3 = 0;
-                foreach (var ddd in ClientOperationStates)
+                int operationStateCount = 0;
+                foreach (var entry in ClientOperationStates)
                 {
-                    count3 += ddd.Value.Count;
+                    operationStateCount += entry.Value.Count;
                 }
 
-                return Tuple.Create(count1, count2, count3);
+                return Tuple.Create(tokenCount, operationCount, operationStateCount);
             }
         }
 
