@@ -705,14 +705,14 @@ namespace quaravan.Core.Gateway
 			{
 				int cancelationTokenCount = GatewayCancellationTokensSmallBusiness[SmallBusiness.StaticUid].Count;
 				int operationsCount = 0;
-				foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> onkelBob in GatewayOperationsSmallBusiness[SmallBusiness.StaticUid])
+				foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> entry in GatewayOperationsSmallBusiness[SmallBusiness.StaticUid])
 				{
-					operationsCount += onkelBob.Value.Count;
+					operationsCount += entry.Value.Count;
 				}
 				int operationStatesCount = 0;
-				foreach (KeyValuePair<string, List<GatewayOperationState>> onkelBob in GatewayOperationStatesSmallBusiness[SmallBusiness.StaticUid])
+				foreach (KeyValuePair<string, List<GatewayOperationState>> entry in GatewayOperationStatesSmallBusiness[SmallBusiness.StaticUid])
 				{
-					operationStatesCount += onkelBob.Value.Count;
+					operationStatesCount += entry.Value.Count;
 				}
 				return Tuple.Create(cancelationTokenCount, operationsCount, operationStatesCount);
 			}
@@ -720,14 +720,14 @@ namespace quaravan.Core.Gateway
 
 			int cancelationTokenCount_ = GatewayCancellationTokens.Count;
 			int operationsCount_ = 0;
-			foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> onkelBob in GatewayOperations)
+			foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> entry in GatewayOperations)
 			{
-				operationsCount_ += onkelBob.Value.Count;
+				operationsCount_ += entry.Value.Count;
 			}
 			int operationStatesCount_ = 0;
-			foreach (KeyValuePair<string, List<GatewayOperationState>> onkelBob in GatewayOperationStates)
+			foreach (KeyValuePair<string, List<GatewayOperationState>> entry in GatewayOperationStates)
 			{
-				operationStatesCount_ += onkelBob.Value.Count;
+				operationStatesCount_ += entry.Value.Count;
 			}
 			return Tuple.Create(cancelationTokenCount_, operationsCount_, operationStatesCount_);
         }
@@ -740,9 +740,9 @@ namespace quaravan.Core.Gateway
 
 				string result = string.Empty;
 				result += "<br><b>GatewayCancellationTokens</b><br>";
-				foreach (KeyValuePair<string, CancellationTokenSource> onkelBob in GatewayCancellationTokensSmallBusiness[SmallBusiness.StaticUid])
+				foreach (KeyValuePair<string, CancellationTokenSource> entry in GatewayCancellationTokensSmallBusiness[SmallBusiness.StaticUid])
 				{
-					string gatewayId = onkelBob.Key;
+					string gatewayId = entry.Key;
 					var gateway = GatewayFactory.FindByGatewayId(gatewayId);
 					result += gateway == null ? "null" : WebUtility.HtmlEncode(gateway.HostName);
 					result += " (" + WebUtility.HtmlEncode(gatewayId) + ")<br>";
@@ -750,22 +750,22 @@ namespace quaravan.Core.Gateway
 				result += "<br>";
 
 				result += "<b>GatewayOperations</b><br>";
-				foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> onkelBob in GatewayOperationsSmallBusiness[SmallBusiness.StaticUid])
+				foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> entry in GatewayOperationsSmallBusiness[SmallBusiness.StaticUid])
 				{
 					GatewayOperation peekResult;
-					if (onkelBob.Value.TryPeek(out peekResult))
+					if (entry.Value.TryPeek(out peekResult))
 					{
-						result += WebUtility.HtmlEncode(onkelBob.Key) + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
+						result += WebUtility.HtmlEncode(entry.Key) + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
 					}
 				}
 				result += "<br>";
 
 				result += "<b>GatewayOperationStates</b><br>";
-				foreach (KeyValuePair<string, List<GatewayOperationState>> onkelBob in GatewayOperationStatesSmallBusiness[SmallBusiness.StaticUid])
+				foreach (KeyValuePair<string, List<GatewayOperationState>> entry in GatewayOperationStatesSmallBusiness[SmallBusiness.StaticUid])
 				{
-					foreach (GatewayOperationState opState in onkelBob.Value)
+					foreach (GatewayOperationState opState in entry.Value)
 					{
-						result += WebUtility.HtmlEncode(onkelBob.Key) + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
+						result += WebUtility.HtmlEncode(entry.Key) + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
 					}
 				}
 
@@ -775,9 +775,9 @@ namespace quaravan.Core.Gateway
 
 			string result_ = string.Empty;
 			result_ += "<br><b>GatewayCancellationTokens</b><br>";
-			foreach (KeyValuePair<string, CancellationTokenSource> onkelBob in GatewayCancellationTokens)
+			foreach (KeyValuePair<string, CancellationTokenSource> entry in GatewayCancellationTokens)
 			{
-				string gatewayId = onkelBob.Key;
+				string gatewayId = entry.Key;
 				var gateway = GatewayFactory.FindByGatewayId(gatewayId);
 				result_ += gateway == null ? "null" : WebUtility.HtmlEncode(gateway.HostName);
 				result_ += " (" + WebUtility.HtmlEncode(gatewayId) + ")<br>";
@@ -785,22 +785,22 @@ namespace quaravan.Core.Gateway
 			result_ += "<br>";
 
 			result_ += "<b>GatewayOperations</b><br>";
-			foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> onkelBob in GatewayOperations)
+			foreach (KeyValuePair<string, ConcurrentQueue<GatewayOperation>> entry in GatewayOperations)
 			{
 				GatewayOperation peekResult;
-				if (onkelBob.Value.TryPeek(out peekResult))
+				if (entry.Value.TryPeek(out peekResult))
 				{
-					result_ += WebUtility.HtmlEncode(onkelBob.Key) + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
+					result_ += WebUtility.HtmlEncode(entry.Key) + " --> Next=" + peekResult.GetType().Name + " Id=" + peekResult.OperationId + "<br>";
 				}
 			}
 			result_ += "<br>";
 
 			result_ += "<b>GatewayOperationStates</b><br>";
-			foreach (KeyValuePair<string, List<GatewayOperationState>> onkelBob in GatewayOperationStates)
+			foreach (KeyValuePair<string, List<GatewayOperationState>> entry in GatewayOperationStates)
 			{
-				foreach (GatewayOperationState opState in onkelBob.Value)
+				foreach (GatewayOperationState opState in entry.Value)
 				{
-					result_ += WebUtility.HtmlEncode(onkelBob.Key) + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
+					result_ += WebUtility.HtmlEncode(entry.Key) + " --> OperationId=" + opState.OperationId + " Type=" + opState.ErrorType + "<br>";
 				}
 			}
 
