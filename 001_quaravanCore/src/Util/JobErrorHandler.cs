@@ -131,8 +131,8 @@ namespace quaravan.Core.Util
 						case QueueType.EbxDirect:
 							Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 91)
 								.Info(job.JobId, $"MoveTo EbxDirect queue '{fallbackQueue.Name}'", new object[] { });
-							IDevice device2 = DataBase.DeviceFactory.FindByOID(fallbackQueue.TargetDeviceID);
-							if (device2 == null)
+							IDevice fallbackDevice = DataBase.DeviceFactory.FindByOID(fallbackQueue.TargetDeviceID);
+							if (fallbackDevice == null)
 							{
 								Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 95)
 									.Error(job.JobId, $"Can't move Jobs to queue '{fallbackQueue.Name}' because no Solvimex device was found for this queue",
@@ -151,7 +151,7 @@ namespace quaravan.Core.Util
 							}
 							else
 							{
-								JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device2, job, fallbackQueue);
+								JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, fallbackDevice, job, fallbackQueue);
 								// When the parent is a PmDirect or Unknown queue, the checker
 								// result decides the outcome. On success the job changes queue,
 								// otherwise it is deleted or redirected. If none of these applies,
@@ -175,23 +175,23 @@ namespace quaravan.Core.Util
 								else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 								{
 									// Initialize device if necessary
-									if (device2.Type != DeviceType.None)
+									if (fallbackDevice.Type != DeviceType.None)
 									{
-										new LoginInitProcess().ProcessAtNewJob(device2, user, user.Name);
+										new LoginInitProcess().ProcessAtNewJob(fallbackDevice, user, user.Name);
 									}
 
 									// If there is already a PrintObject the job will be send to the Printer
 									if (job.PrintOrNull == null)
 									{
-										job.CreatePrintObject(device2, user);
+										job.CreatePrintObject(fallbackDevice, user);
 									}
 									else
 									{
-										job.PrintOrNull.SetDevice(device2);
+										job.PrintOrNull.SetDevice(fallbackDevice);
 									}
 									// Keep is cleared before release, whatever its earlier value.
 									job.PrintOrNull.Keep = false;
-									new Printing(device2, user).ReleaseJobs(new List<IJob>() { job });
+									new Printing(fallbackDevice, user).ReleaseJobs(new List<IJob>() { job });
 								}
 							}
 							break;
@@ -201,7 +201,7 @@ namespace quaravan.Core.Util
 								.Info(job.JobId, $"MoveTo direct queue '{fallbackQueue.Name}'", new object[] { });
 							// The monitor is looked up before the checker runs, but only the
 							// success path below uses it.
-							IMonitor pm2 = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
+							IMonitor fallbackMonitor = DataBase.MonitorFactory.FindByOID(fallbackQueue.MonitorID);
 
 							JobCheckerResult jobCheckerResultForDirectQueue = new JobChecker().CheckDirektJobAndHandleError(user, fallbackQueue, job);
 							if ((parentQueue.Type == QueueType.Direct ||
@@ -254,9 +254,9 @@ namespace quaravan.Core.Util
 									? usedJobForPmUpdateBackToPmDirect.JobId + ".IPP"
 									: usedJobForPmUpdateBackToPmDirect.JobId + ".SPL";
 
-								PrinterManagerConnector pmConnector = new PrinterManagerConnector(pm2.IpAddress, pm2.Port);
+								PrinterManagerConnector pmConnector = new PrinterManagerConnector(fallbackMonitor.IpAddress, fallbackMonitor.Port);
 								Logger.General("HandleErrorDirectPrint", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 178)
-									.Info(job.JobId, "Sending PrintVirtualJobsToDirectQueue to PrinterManager " + pm2.IpAddress + ":" + pm2.Port, new object[] { });
+									.Info(job.JobId, "Sending PrintVirtualJobsToDirectQueue to PrinterManager " + fallbackMonitor.IpAddress + ":" + fallbackMonitor.Port, new object[] { });
 								// The list sent to the PrinterManager holds the prepared job.
 								pmConnector.PrintAndAccountVirtualJobsToDirectQueue(new List<IJob>() { usedJobForPmUpdateBackToPmDirect }, fallbackQueue);
 							}
@@ -339,8 +339,8 @@ namespace quaravan.Core.Util
 							case QueueType.EbxDirect:
 								Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 249)
 									.Info(job.JobId, $"MoveTo EbxDirect queue '{fallbackQueue.Name}'", new object[] { });
-								IDevice device2 = DataBase.DeviceFactory.FindByOID(fallbackQueue.TargetDeviceID);
-								if (device2 == null)
+								IDevice fallbackDevice = DataBase.DeviceFactory.FindByOID(fallbackQueue.TargetDeviceID);
+								if (fallbackDevice == null)
 								{
 									Logger.General("HandleError", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\JobErrorHandling.cs", 253)
 										.Error(device.UniqueIdentifier, $"Can't move Jobs to queue '{fallbackQueue.Name}' because no Solvimex device was found for this queue",
@@ -358,7 +358,7 @@ namespace quaravan.Core.Util
 								}
 								else
 								{
-									JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, device2, job, fallbackQueue);
+									JobCheckerResult jobCheckerResult = new JobChecker().CheckEbxDirektJobAndHandleError(user, fallbackDevice, job, fallbackQueue);
 									if (queue.Type == QueueType.Direct ||
 										queue.Type == QueueType.IppDirect)
 									{
@@ -378,22 +378,22 @@ namespace quaravan.Core.Util
 									else if (jobCheckerResult.Reason == JobErrorReason.Ok)
 									{
 										// Initialize device if necessary
-										if (device2.Type != DeviceType.None)
+										if (fallbackDevice.Type != DeviceType.None)
 										{
-											new LoginInitProcess().ProcessAtNewJob(device2, user, user.Name);
+											new LoginInitProcess().ProcessAtNewJob(fallbackDevice, user, user.Name);
 										}
 
 										// If there is already a PrintObject the job will be send to the Printer
 										if (job.PrintOrNull == null)
 										{
-											job.CreatePrintObject(device2, user);
+											job.CreatePrintObject(fallbackDevice, user);
 										}
 										else
 										{
-											job.PrintOrNull.SetDevice(device2);
+											job.PrintOrNull.SetDevice(fallbackDevice);
 										}
 										job.PrintOrNull.Keep = false;
-										new Printing(device2, user).ReleaseJobs(new List<IJob>() { job });
+										new Printing(fallbackDevice, user).ReleaseJobs(new List<IJob>() { job });
 									}
 								}
 								break;
