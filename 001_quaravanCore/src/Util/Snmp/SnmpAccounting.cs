@@ -199,14 +199,14 @@ namespace quaravan.Core.Util.Snmp
                         job.SnmpAccountingStatus = SnmpAccountingStatus.Started;
 
                         DateTime startTime = DateTime.Now;
-                        int consoleCount2 = consoleCount;
+                        int pollsUntilLog = consoleCount;
                         bool jobDeleted = false;
 
                         // The second argument is true on the first poll and then once every
                         // consoleCount polls, when the counter is reset. Example: SnmpLogCount =
                         // 10 with 500 ms sleeps gives one such poll and one log line about every 5
                         // s.
-                        while ( ! snmp.IsDeviceReady(snmpDeviceBrand, consoleCount2 == consoleCount, true) )
+                        while ( ! snmp.IsDeviceReady(snmpDeviceBrand, pollsUntilLog == consoleCount, true) )
                         {
                             // A job removed from the database elsewhere while waiting ends the
                             // wait without cancelling or charging it.
@@ -218,10 +218,10 @@ namespace quaravan.Core.Util.Snmp
 
                             Thread.Sleep(500);
 
-                            consoleCount2--;
-                            if ( consoleCount2 <= 0 )
+                            pollsUntilLog--;
+                            if ( pollsUntilLog <= 0 )
                             {
-                                consoleCount2 = consoleCount;
+                                pollsUntilLog = consoleCount;
                                 Logger.General().Info(queue.Name, "Before job start. Waiting for device is ready." + jobNameString);
                             }
 
@@ -325,7 +325,7 @@ namespace quaravan.Core.Util.Snmp
                                     bool snmpCountersReaded = false;
                                     SnmpCounter snmpCountersBefore = null;
 
-                                    // Task #24886 Touch zero-cost mono print
+                                    // Touch zero-cost mono print
                                     if ( Application.CSProduct == CSProduct.TALLEZO
                                       && Config.UseDalvoViaCommunicationProtocol
                                     )
@@ -349,7 +349,7 @@ namespace quaravan.Core.Util.Snmp
                                     if ( snmpCountersReaded )
                                     {
                                         startTime = DateTime.Now;
-                                        consoleCount2 = consoleCount;
+                                        pollsUntilLog = consoleCount;
 
                                         // After release this waits for the print to begin. That is
                                         // either the device leaving the ready state or a counter
@@ -360,10 +360,10 @@ namespace quaravan.Core.Util.Snmp
                                         {
                                             if ( DataBase.JobFactory.FindByOID(job.Oid) == null ) { jobDeleted = true; break; }
 
-                                            consoleCount2--;
-                                            if ( consoleCount2 <= 0 )
+                                            pollsUntilLog--;
+                                            if ( pollsUntilLog <= 0 )
                                             {
-                                                consoleCount2 = consoleCount;
+                                                pollsUntilLog = consoleCount;
 
                                                 if ( snmpWaitForDeviceNotReadyBeforeJobStart )
                                                     Logger.General().Info(queue.Name, "Waiting for Device is not ready." + jobNameString);
@@ -374,7 +374,7 @@ namespace quaravan.Core.Util.Snmp
                                             if ( snmpWaitForDeviceNotReadyBeforeJobStart )
                                             {
                                                 //QUARAVAN-55383-CR-11 (print slider menu snmp) - since counter polling interferes with the device taking time to enter a print job into its job queue, with performance concerns in mind, instead poll once
-                                                if ( ! snmp.IsDeviceReady(snmpDeviceBrand, consoleCount2 == consoleCount, false) ) // If there is a kyocera source communicator, we have to check the queue id for ready state.
+                                                if ( ! snmp.IsDeviceReady(snmpDeviceBrand, pollsUntilLog == consoleCount, false) ) // If there is a kyocera source communicator, we have to check the queue id for ready state.
                                                 {
                                                     Logger.General().Info(queue.Name, "Device not ready. Printing started." + jobNameString);
                                                     break;
@@ -440,7 +440,7 @@ namespace quaravan.Core.Util.Snmp
                                         jobDeleted = false;
 
                                         startTime = DateTime.Now;
-                                        consoleCount2 = consoleCount;
+                                        pollsUntilLog = consoleCount;
 
                                         bool consoleCount2doubleChecked = false;
 
@@ -452,7 +452,7 @@ namespace quaravan.Core.Util.Snmp
 
                                             // The device must report ready again, meaning printing
                                             // is finished, before the final counters are read.
-                                            while ( ! snmp.IsDeviceReady(snmpDeviceBrand, consoleCount2 == consoleCount, true) )
+                                            while ( ! snmp.IsDeviceReady(snmpDeviceBrand, pollsUntilLog == consoleCount, true) )
                                             {
                                                 if ( DataBase.JobFactory.FindByOID(job.Oid) == null )
                                                 {
@@ -462,10 +462,10 @@ namespace quaravan.Core.Util.Snmp
 
                                                 Thread.Sleep(500);
 
-                                                consoleCount2--;
-                                                if ( consoleCount2 <= 0 )
+                                                pollsUntilLog--;
+                                                if ( pollsUntilLog <= 0 )
                                                 {
-                                                    consoleCount2 = consoleCount;
+                                                    pollsUntilLog = consoleCount;
                                                     Logger.General().Info(queue.Name, "After job start. Waiting for device is ready." + jobNameString);
                                                 }
 
@@ -571,7 +571,7 @@ namespace quaravan.Core.Util.Snmp
                                                 int snmpPageCountChangesColor = c.getColorPages();
                                                 // Cost was already computed above from c, so this
                                                 // only affects the print lines that are recorded.
-                                                if ( queue.DirectOrNull.BwPrinter ) snmpPageCountChangesColor = 0; // issue 44544
+                                                if ( queue.DirectOrNull.BwPrinter ) snmpPageCountChangesColor = 0; // a BW printer prints no colour pages
 
                                                 if ( snmpPageCountChangesBw > 0 )
                                                 {
@@ -623,7 +623,7 @@ namespace quaravan.Core.Util.Snmp
                                                 // Applied before the cost is computed, so a BW
                                                 // printer is never charged for colour pages in this
                                                 // branch.
-                                                if ( queue.DirectOrNull.BwPrinter ) snmpPageCountChangesColor = 0; // issue 44544
+                                                if ( queue.DirectOrNull.BwPrinter ) snmpPageCountChangesColor = 0; // a BW printer prints no colour pages
 
                                                 directRecordData.Cost = new PriceCalculator().GetDirectPrintPriceForSnmpAccounting(queue, snmpPageCountChangesBw, snmpPageCountChangesColor, job.Duplex, job.Format);
                                                 directRecordData.Copies = 1;
