@@ -107,7 +107,6 @@ namespace quaravan.Core.Schedules
         }
 
         /// <summary>
-        /// Bug ED-1479
         /// In versions prior to 5.7.2.2 the work directory was set wrong. This got fixed in version 5.7.2.2. This functions reads all files from the old folder and copys them to the new one.
         /// </summary>
         public static void FixWrongSchedulesPath()
