@@ -52,19 +52,19 @@ namespace quaravan.Core.Hp
             {
                 if (hpj.Type == HpJobType.PRINT)
                 {
-                    string logData2 = string.Empty;
+                    string jobLogData = string.Empty;
                     // A print job with no stored job still gets a bare "STOP PRINT - " line.
                     IJob foundJob = JobFactory.FindByJobId(hpj.JobId);
                     if (foundJob != null)
                     {
-                        logData2 = logData2 + "HpStatus=" + hpj.Status.ToString() + " ";
-                        logData2 = logData2 + "JobID=" + foundJob.JobId + " ";
-                        logData2 = logData2 + "Name=" + foundJob.DocumentName + " ";
-                        logData2 = logData2 + "Page=" + foundJob.Pages.ToString() + " ";
+                        jobLogData = jobLogData + "HpStatus=" + hpj.Status.ToString() + " ";
+                        jobLogData = jobLogData + "JobID=" + foundJob.JobId + " ";
+                        jobLogData = jobLogData + "Name=" + foundJob.DocumentName + " ";
+                        jobLogData = jobLogData + "Page=" + foundJob.Pages.ToString() + " ";
                         if (foundJob.PrintOrNull != null)
-                            logData2 = logData2 + "Status=" + foundJob.PrintOrNull.Status.ToString();
+                            jobLogData = jobLogData + "Status=" + foundJob.PrintOrNull.Status.ToString();
                     }
-                    logData += "STOP PRINT - " + logData2 + Environment.NewLine;
+                    logData += "STOP PRINT - " + jobLogData + Environment.NewLine;
                 }
                 else
                 {
