@@ -218,8 +218,7 @@ namespace quaravan.Core.Util.Snmp
             if (place == -1)
                 return source;
 
-            string result = source.Remove(place, find.Length).Insert(place, replace);
-            return result;
+            return source.Remove(place, find.Length).Insert(place, replace);
         }
 
         /// <summary>
