@@ -231,8 +231,7 @@ namespace quaravan.Core.Misc
             // Matches "::" followed by one or more letters, digits or underscores, taken greedily.
             // The list keeps duplicates and document order. \w follows Unicode, so non-ASCII
             // letters also extend a token.
-            List<string> allPlaceholder = Regex.Matches(text.ToLower(), "::[\\d\\w]+").Cast<Match>().Select(match => match.Value).ToList();
-            return allPlaceholder;
+            return Regex.Matches(text.ToLower(), "::[\\d\\w]+").Cast<Match>().Select(match => match.Value).ToList();
         }
 
         /// <summary>
