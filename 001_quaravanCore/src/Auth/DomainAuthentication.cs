@@ -95,9 +95,9 @@ namespace quaravan.Core.Auth
 					// Only the first result is used. If several accounts carry the same card
 					// value, the one the server returns first wins. A hit without samaccountname
 					// leads to a lookup for an empty name.
-					foreach (SearchResult all in directorySearcher.FindAll())
+					foreach (SearchResult searchResult in directorySearcher.FindAll())
 					{
-						string samAccountName = (all.Properties.Contains("samaccountname") ? all.Properties["samaccountname"][0].ToString() : "");
+						string samAccountName = (searchResult.Properties.Contains("samaccountname") ? searchResult.Properties["samaccountname"][0].ToString() : "");
 						return this.FindBySamAccountName(domain, samAccountName);
 					}
 				}
@@ -143,9 +143,9 @@ namespace quaravan.Core.Auth
 							Password = domain.Credential.Password
 						};
 					}
-					foreach (SearchResult all in directorySearcher.FindAll())
+					foreach (SearchResult searchResult in directorySearcher.FindAll())
 					{
-						string samAccountName = (all.Properties.Contains("samaccountname") ? all.Properties["samaccountname"][0].ToString() : "");
+						string samAccountName = (searchResult.Properties.Contains("samaccountname") ? searchResult.Properties["samaccountname"][0].ToString() : "");
 						return this.FindBySamAccountName(domain, samAccountName);
 					}
 				}
@@ -794,29 +794,29 @@ namespace quaravan.Core.Auth
 		internal IUser ValidateTryInAllDomains(string userName, string password)
 		{
 			quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 555).Info(null, string.Format("Try to find user for name '{0}' in the domains", userName), new object[0]);
-			foreach (IDomain all in DataBase.DomainFactory.GetAll())
+			foreach (IDomain domain in DataBase.DomainFactory.GetAll())
 			{
-				if (all.Type == DomainType.ActiveDirectory)
+				if (domain.Type == DomainType.ActiveDirectory)
 				{
-					UserPrincipal userPrincipal = this.ValidateUserWithPassword(all, userName, password, false);
+					UserPrincipal userPrincipal = this.ValidateUserWithPassword(domain, userName, password, false);
 					if (userPrincipal == null)
 					{
-						userPrincipal = this.ValidateUserWithPassword(all, userName, password, true);
+						userPrincipal = this.ValidateUserWithPassword(domain, userName, password, true);
 						if (userPrincipal != null)
 						{
-							quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 565).Info(all.Name, string.Format("User '{0}' authenticated by UserPrincipalName '{1}'", userPrincipal.SamAccountName, userPrincipal.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 565).Info(domain.Name, string.Format("User '{0}' authenticated by UserPrincipalName '{1}'", userPrincipal.SamAccountName, userPrincipal.UserPrincipalName), new object[0]);
 						}
 					}
 					else
 					{
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 567).Info(all.Name, string.Format("User '{0}' authenticated by SamAccountName", userPrincipal.SamAccountName), new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 567).Info(domain.Name, string.Format("User '{0}' authenticated by SamAccountName", userPrincipal.SamAccountName), new object[0]);
 					}
 					if (userPrincipal != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(userPrincipal.SamAccountName, true);
 						// A local user with the same name that belongs to another domain blocks
 						// this one; it is logged and the next domain is tried.
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
 							// A disabled, locked or expired account is skipped without a log line,
 							// and the next domain is tried.
@@ -824,7 +824,7 @@ namespace quaravan.Core.Auth
 							{
 								continue;
 							}
-							this.SynchronizeUserAD(all, userPrincipal, ref localUser);
+							this.SynchronizeUserAD(domain, userPrincipal, ref localUser);
 							if (!localUser.IsActivated)
 							{
 								// No try surrounds this throw, so a deactivated local user ends
@@ -833,22 +833,22 @@ namespace quaravan.Core.Auth
 							}
 							return localUser;
 						}
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 581).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 581).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
 					}
 				}
-				else if (all.Type == DomainType.Ldap)
+				else if (domain.Type == DomainType.Ldap)
 				{
 					try
 					{
-						LdapAuthentication.ValidateUnknownUser(all, userName, password);
+						LdapAuthentication.ValidateUnknownUser(domain, userName, password);
 						// Any existing local user with this name ends the attempt for this domain,
 						// including one already owned by it. Only names not yet in the database
 						// are created and returned here.
 						IUser localUser = DataBase.UserFactory.FindByName(userName, true);
 						if (localUser == null)
 						{
-							LdapAuthentication.LdapUser ldapUser = LdapAuthentication.GetUser(all, userName);
-							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							LdapAuthentication.LdapUser ldapUser = LdapAuthentication.GetUser(domain, userName);
+							this.SynchronizeUserLdap(domain, ldapUser, ref localUser);
 							// This throw is inside the try, so the AuthException handler below
 							// logs it and the loop moves on to the next domain. The call can then
 							// return null instead of UserNotAllowed.
@@ -858,45 +858,45 @@ namespace quaravan.Core.Auth
 							}
 							return localUser;
 						}
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 598).Error(all.Name, string.Format("User '{0}' exists in DB but for another ldap-domain > authentication failed", userName), new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 598).Error(domain.Name, string.Format("User '{0}' exists in DB but for another ldap-domain > authentication failed", userName), new object[0]);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 601).Info(all.Name, userName + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 601).Info(domain.Name, userName + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 603).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 603).Error(domain.Name, exception);
 					}
 				}
-				else if (all.Type == DomainType.AzureAd)
+				else if (domain.Type == DomainType.AzureAd)
 				{
 					try
 					{
 						// The name Azure AD returns replaces userName for the rest of this call.
 						// Domains later in the list, and the database lookup below, see that name,
 						// not the typed one.
-						userName = AzureAdAuthentication.ValidateUnknownUser(all, userName, password);
+						userName = AzureAdAuthentication.ValidateUnknownUser(domain, userName, password);
 						IUser localUser = DataBase.UserFactory.FindByName(userName, true);
 						if (localUser == null)
 						{
-							AzureAdAuthentication.AzureAdUser azureAdUser = AzureAdAuthentication.GetUser(all, userName);
-							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							AzureAdAuthentication.AzureAdUser azureAdUser = AzureAdAuthentication.GetUser(domain, userName);
+							this.SynchronizeUserAzureAd(domain, azureAdUser, ref localUser);
 							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
 							}
 							return localUser;
 						}
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 619).Error(all.Name, string.Format("User '{0}' exists in DB but for another AzureAd > authentication failed", userName), new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 619).Error(domain.Name, string.Format("User '{0}' exists in DB but for another AzureAd > authentication failed", userName), new object[0]);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 622).Info(all.Name, userName + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 622).Info(domain.Name, userName + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 624).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("ValidateTryInAllDomains", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 624).Error(domain.Name, exception);
 					}
 				}
 			}
@@ -957,20 +957,20 @@ namespace quaravan.Core.Auth
 		internal IUser TryValidateBySamAccountName(string userName)
 		{
 			quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 664).Info(null, string.Format("Try to find user for name '{0}' in the domains", userName), new object[0]);
-			foreach (IDomain all in DataBase.DomainFactory.GetAll())
+			foreach (IDomain domain in DataBase.DomainFactory.GetAll())
 			{
-				if (all.Type == DomainType.ActiveDirectory)
+				if (domain.Type == DomainType.ActiveDirectory)
 				{
-					UserPrincipal userPrincipal = this.FindBySamAccountName(all, userName);
+					UserPrincipal userPrincipal = this.FindBySamAccountName(domain, userName);
 					if (userPrincipal != null)
 					{
 						IUser user = DataBase.UserFactory.FindByName(userPrincipal.SamAccountName, true);
-						if (user == null || user.Login.DomainId.Equals(all.Oid))
+						if (user == null || user.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 672).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", userPrincipal.SamAccountName, all.Name, all.Host), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 672).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", userPrincipal.SamAccountName, domain.Name, domain.Host), new object[0]);
 							if (this.IsUserEnabled(userPrincipal) == null)
 							{
-								this.SynchronizeUserAD(all, userPrincipal, ref user);
+								this.SynchronizeUserAD(domain, userPrincipal, ref user);
 								if (!user.IsActivated)
 								{
 									throw AuthException.UserNotAllowed;
@@ -980,32 +980,32 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 682).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 682).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
 						}
 					}
 				}
-				else if (all.Type == DomainType.Ldap)
+				else if (domain.Type == DomainType.Ldap)
 				{
 					LdapAuthentication.LdapUser ldapUser = null;
 					try
 					{
-						ldapUser = LdapAuthentication.GetUser(all, userName);
+						ldapUser = LdapAuthentication.GetUser(domain, userName);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 690).Info(all.Name, userName + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 690).Info(domain.Name, userName + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 692).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 692).Error(domain.Name, exception);
 					}
 					if (ldapUser != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(ldapUser.Name, true);
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 697).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", ldapUser.Name, all.Name, all.Host), new object[0]);
-							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 697).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", ldapUser.Name, domain.Name, domain.Host), new object[0]);
+							this.SynchronizeUserLdap(domain, ldapUser, ref localUser);
 							if (!localUser.IsActivated)
 							{
 								// This throw is outside the try, so here a deactivated user stops
@@ -1016,32 +1016,32 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 705).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 705).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
 						}
 					}
 				}
-				else if (all.Type == DomainType.AzureAd)
+				else if (domain.Type == DomainType.AzureAd)
 				{
 					AzureAdAuthentication.AzureAdUser azureAdUser = null;
 					try
 					{
-						azureAdUser = AzureAdAuthentication.GetUser(all, userName);
+						azureAdUser = AzureAdAuthentication.GetUser(domain, userName);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 713).Info(all.Name, userName + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 713).Info(domain.Name, userName + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 715).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 715).Error(domain.Name, exception);
 					}
 					if (azureAdUser != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(azureAdUser.UserPrincipalName, true);
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 720).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", azureAdUser.UserPrincipalName, all.Name, all.Host), new object[0]);
-							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 720).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}'", azureAdUser.UserPrincipalName, domain.Name, domain.Host), new object[0]);
+							this.SynchronizeUserAzureAd(domain, azureAdUser, ref localUser);
 							if (localUser == null)
 							{
 								continue;
@@ -1054,7 +1054,7 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 728).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateBySamAccountName", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 728).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
 						}
 					}
 				}
@@ -1069,27 +1069,27 @@ namespace quaravan.Core.Auth
 		internal IUser TryValidateByPin(string pin)
 		{
 			quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 737).Info(null, string.Format("Try to find user for pin '{0}' in the domains", MaskPin(pin)), new object[0]);
-			foreach (IDomain all in DataBase.DomainFactory.GetAll())
+			foreach (IDomain domain in DataBase.DomainFactory.GetAll())
 			{
-				if (all.Type == DomainType.ActiveDirectory)
+				if (domain.Type == DomainType.ActiveDirectory)
 				{
-					UserPrincipal userPrincipal = this.FindByPin(all, pin);
+					UserPrincipal userPrincipal = this.FindByPin(domain, pin);
 					if (userPrincipal != null)
 					{
 						IUser user = DataBase.UserFactory.FindByName(userPrincipal.SamAccountName, true);
-						if (user == null || user.Login.DomainId.Equals(all.Oid))
+						if (user == null || user.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 745).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 745).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
 							{
 								userPrincipal.SamAccountName,
-								all.Name,
-								all.Host,
+								domain.Name,
+								domain.Host,
 								MaskPin(pin)
 							}), new object[0]);
 							if (this.IsUserEnabled(userPrincipal) == null)
 							{
 								// The pin is passed on so that a newly created record stores it.
-								this.SynchronizeUserAD(all, userPrincipal, null, pin, ref user);
+								this.SynchronizeUserAD(domain, userPrincipal, null, pin, ref user);
 								if (!user.IsActivated)
 								{
 									throw AuthException.UserNotAllowed;
@@ -1099,38 +1099,38 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 755).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 755).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
 						}
 					}
 				}
-				else if (all.Type == DomainType.Ldap)
+				else if (domain.Type == DomainType.Ldap)
 				{
 					LdapAuthentication.LdapUser ldapUser = null;
 					try
 					{
-						ldapUser = LdapAuthentication.FindByPin(all, pin);
+						ldapUser = LdapAuthentication.FindByPin(domain, pin);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 763).Info(all.Name, MaskPin(pin) + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 763).Info(domain.Name, MaskPin(pin) + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 765).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 765).Error(domain.Name, exception);
 					}
 					if (ldapUser != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(ldapUser.Name, true);
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 770).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 770).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
 							{
 								ldapUser.Name,
-								all.Name,
-								all.Host,
+								domain.Name,
+								domain.Host,
 								MaskPin(pin)
 							}), new object[0]);
-							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							this.SynchronizeUserLdap(domain, ldapUser, ref localUser);
 							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
@@ -1139,38 +1139,38 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 778).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 778).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
 						}
 					}
 				}
-				else if (all.Type == DomainType.AzureAd)
+				else if (domain.Type == DomainType.AzureAd)
 				{
 					AzureAdAuthentication.AzureAdUser azureAdUser = null;
 					try
 					{
-						azureAdUser = AzureAdAuthentication.FindByPin(all, pin);
+						azureAdUser = AzureAdAuthentication.FindByPin(domain, pin);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 786).Info(all.Name, MaskPin(pin) + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 786).Info(domain.Name, MaskPin(pin) + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 788).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 788).Error(domain.Name, exception);
 					}
 					if (azureAdUser != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(azureAdUser.UserPrincipalName, true);
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 793).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 793).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for pin > '{3}'", new object[]
 							{
 								azureAdUser.UserPrincipalName,
-								all.Name,
-								all.Host,
+								domain.Name,
+								domain.Host,
 								MaskPin(pin)
 							}), new object[0]);
-							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							this.SynchronizeUserAzureAd(domain, azureAdUser, ref localUser);
 							if (localUser == null)
 							{
 								continue;
@@ -1183,7 +1183,7 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 801).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByPin", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 801).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
 						}
 					}
 				}
@@ -1198,28 +1198,28 @@ namespace quaravan.Core.Auth
 		internal IUser TryValidateByCardNumber(string cardNumber)
 		{
 			quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 810).Info(null, string.Format("Try to find user for card '{0}' in the domains", cardNumber), new object[0]);
-			foreach (IDomain all in DataBase.DomainFactory.GetAll())
+			foreach (IDomain domain in DataBase.DomainFactory.GetAll())
 			{
-				if (all.Type == DomainType.ActiveDirectory)
+				if (domain.Type == DomainType.ActiveDirectory)
 				{
-					UserPrincipal userPrincipal = this.FindByCardNumber(all, cardNumber);
+					UserPrincipal userPrincipal = this.FindByCardNumber(domain, cardNumber);
 					if (userPrincipal != null)
 					{
 						IUser user = DataBase.UserFactory.FindByName(userPrincipal.SamAccountName, true);
-						if (user == null || user.Login.DomainId.Equals(all.Oid))
+						if (user == null || user.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 818).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 818).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
 							{
 								userPrincipal.SamAccountName,
-								all.Name,
-								all.Host,
+								domain.Name,
+								domain.Host,
 								cardNumber
 							}), new object[0]);
 							if (this.IsUserEnabled(userPrincipal) == null)
 							{
 								// The card number is passed on so that a newly created record gets
 								// it added.
-								this.SynchronizeUserAD(all, userPrincipal, cardNumber, null, ref user);
+								this.SynchronizeUserAD(domain, userPrincipal, cardNumber, null, ref user);
 								if (!user.IsActivated)
 								{
 									throw AuthException.UserNotAllowed;
@@ -1229,38 +1229,38 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 828).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 828).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", userPrincipal.SamAccountName), new object[0]);
 						}
 					}
 				}
-				else if (all.Type == DomainType.Ldap)
+				else if (domain.Type == DomainType.Ldap)
 				{
 					LdapAuthentication.LdapUser ldapUser = null;
 					try
 					{
-						ldapUser = LdapAuthentication.FindByCardNumber(all, cardNumber);
+						ldapUser = LdapAuthentication.FindByCardNumber(domain, cardNumber);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 836).Info(all.Name, cardNumber + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 836).Info(domain.Name, cardNumber + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 838).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 838).Error(domain.Name, exception);
 					}
 					if (ldapUser != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(ldapUser.Name, true);
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 843).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 843).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
 							{
 								ldapUser.Name,
-								all.Name,
-								all.Host,
+								domain.Name,
+								domain.Host,
 								cardNumber
 							}), new object[0]);
-							this.SynchronizeUserLdap(all, ldapUser, ref localUser);
+							this.SynchronizeUserLdap(domain, ldapUser, ref localUser);
 							if (!localUser.IsActivated)
 							{
 								throw AuthException.UserNotAllowed;
@@ -1269,38 +1269,38 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 851).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 851).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", ldapUser.Name), new object[0]);
 						}
 					}
 				}
-				else if (all.Type == DomainType.AzureAd)
+				else if (domain.Type == DomainType.AzureAd)
 				{
 					AzureAdAuthentication.AzureAdUser azureAdUser = null;
 					try
 					{
-						azureAdUser = AzureAdAuthentication.FindByCardNumber(all, cardNumber);
+						azureAdUser = AzureAdAuthentication.FindByCardNumber(domain, cardNumber);
 					}
 					catch (AuthException authException)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 859).Info(all.Name, cardNumber + "-->" + authException.Message, new object[0]);
+						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 859).Info(domain.Name, cardNumber + "-->" + authException.Message, new object[0]);
 					}
 					catch (Exception exception)
 					{
-						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 861).Error(all.Name, exception);
+						quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 861).Error(domain.Name, exception);
 					}
 					if (azureAdUser != null)
 					{
 						IUser localUser = DataBase.UserFactory.FindByName(azureAdUser.UserPrincipalName, true);
-						if (localUser == null || localUser.Login.DomainId.Equals(all.Oid))
+						if (localUser == null || localUser.Login.DomainId.Equals(domain.Oid))
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 866).Info(all.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 866).Info(domain.Name, string.Format("User '{0}' found in domain '{1}' on '{2}' for card > '{3}'", new object[]
 							{
 								azureAdUser.UserPrincipalName,
-								all.Name,
-								all.Host,
+								domain.Name,
+								domain.Host,
 								cardNumber
 							}), new object[0]);
-							this.SynchronizeUserAzureAd(all, azureAdUser, ref localUser);
+							this.SynchronizeUserAzureAd(domain, azureAdUser, ref localUser);
 							if (localUser == null)
 							{
 								continue;
@@ -1313,7 +1313,7 @@ namespace quaravan.Core.Auth
 						}
 						else
 						{
-							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 874).Error(all.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
+							quaravan.Core.Log.Logger.General("TryValidateByCardNumber", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Auth\\DomainAuthentication.cs", 874).Error(domain.Name, string.Format("User '{0}' exists in DB but for another domain > authentication failed", azureAdUser.UserPrincipalName), new object[0]);
 						}
 					}
 				}
