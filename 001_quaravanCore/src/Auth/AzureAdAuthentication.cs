@@ -162,19 +162,19 @@ namespace quaravan.Core.Auth
 			var groups = new List<AzureAdGroup>();
 
 			var jObject = GetDataFromGraphApi(domain, GRAPH_API_GROUPS);
-			foreach (JObject jObject2 in (JArray)jObject["value"])
+			foreach (JObject groupJson in (JArray)jObject["value"])
 			{
 				var group = new AzureAdGroup();
 				group.Domain = domain;
-				group.ObjectId = jObject2["id"].ToString();
+				group.ObjectId = groupJson["id"].ToString();
 
-				if (jObject2["displayName"] == null)
+				if (groupJson["displayName"] == null)
 				{
 					group.DisplayName = string.Empty;
 				}
 				else
 				{
-					group.DisplayName = jObject2["displayName"].ToString();
+					group.DisplayName = groupJson["displayName"].ToString();
 				}
 
 				groups.Add(group);
@@ -186,19 +186,19 @@ namespace quaravan.Core.Auth
 		public static AzureAdGroup GetGroupByObjectId(IDomain domain, string objectId)
 		{
 			var jObject = GetDataFromGraphApi(domain, GRAPH_API_GROUPS, objectId);
-			foreach (JObject jObject2 in (JArray)jObject["value"])
+			foreach (JObject groupJson in (JArray)jObject["value"])
 			{
 				var group = new AzureAdGroup();
 				group.Domain = domain;
-				group.ObjectId = jObject2["id"].ToString();
+				group.ObjectId = groupJson["id"].ToString();
 
-				if (jObject2["displayName"] == null)
+				if (groupJson["displayName"] == null)
 				{
 					group.DisplayName = string.Empty;
 				}
 				else
 				{
-					group.DisplayName = jObject2["displayName"].ToString();
+					group.DisplayName = groupJson["displayName"].ToString();
 				}
 
 				if (group.ObjectId == objectId)
@@ -235,19 +235,19 @@ namespace quaravan.Core.Auth
 			sw.Start();
 			var groups = new List<AzureAdGroup>();
 			var jObject = GetDataFromGraphApi(domain, GRAPH_API_MEMBER_OF, user.AzureAdObjectId);
-			foreach (JObject jObject2 in (JArray)jObject["value"])
+			foreach (JObject groupJson in (JArray)jObject["value"])
 			{
 				var group = new AzureAdGroup();
 				group.Domain = domain;
-				group.ObjectId = jObject2["id"].ToString();
+				group.ObjectId = groupJson["id"].ToString();
 
-				if (jObject2["displayName"] == null)
+				if (groupJson["displayName"] == null)
 				{
 					group.DisplayName = string.Empty;
 				}
 				else
 				{
-					group.DisplayName = jObject2["displayName"].ToString();
+					group.DisplayName = groupJson["displayName"].ToString();
 				}
 
 				groups.Add(group);
@@ -261,11 +261,11 @@ namespace quaravan.Core.Auth
 			var groups = new List<string>();
 
 			var jObject = GetDataFromGraphApi(domain, GRAPH_API_MEMBER_OF, azureAdUser.ObjectId);
-			foreach (JObject jObject2 in (JArray)jObject["value"])
+			foreach (JObject groupJson in (JArray)jObject["value"])
 			{
-				if (jObject2["displayName"] != null && !string.IsNullOrEmpty(jObject2["displayName"].ToString()))
+				if (groupJson["displayName"] != null && !string.IsNullOrEmpty(groupJson["displayName"].ToString()))
 				{
-					groups.Add(jObject2["displayName"].ToString());
+					groups.Add(groupJson["displayName"].ToString());
 				}
 			}
 
@@ -364,9 +364,9 @@ namespace quaravan.Core.Auth
 			var results = new List<string>();
 
 			var jObject = GetDataFromGraphApi(domain, GRAPH_API_GROUP_MEMBERS_RECURSIVE, azureAdGroup.ObjectId);
-			foreach (JObject jObject2 in (JArray)jObject["value"])
+			foreach (JObject memberJson in (JArray)jObject["value"])
 			{
-				results.Add(jObject2["id"].ToString());
+				results.Add(memberJson["id"].ToString());
 			}
 
 			return results;
@@ -688,9 +688,9 @@ namespace quaravan.Core.Auth
 			}
 
 			var jObject = GetDataFromGraphApi(domain, GRAPH_API_USERS, attributesPart);
-			foreach (JObject jObject2 in (JArray)jObject["value"])
+			foreach (JObject userJson in (JArray)jObject["value"])
 			{
-				var azureAdUser = JObjectToAzureAdUser(domain, jObject2);
+				var azureAdUser = JObjectToAzureAdUser(domain, userJson);
 				azureAdUsers.Add(azureAdUser);
 			}
 
