@@ -111,20 +111,20 @@ namespace quaravan.Core.FilePrint
 							maxSlots = Environment.ProcessorCount;
 						}
 						lastMailPrintAction = DateTime.Now;
-						foreach (IMailPrint item in list)
+						foreach (IMailPrint mailPrint in list)
 						{
 							lastMailPrintAction = DateTime.Now;
-							if (!item.Enabled)
+							if (!mailPrint.Enabled)
 							{
 								continue;
 							}
 							if (verboseLogging)
 							{
-								Logger.General().Info(item.Name, "Getting Emails from server.");
+								Logger.General().Info(mailPrint.Name, "Getting Emails from server.");
 							}
 							try
 							{
-								if (MailConnector.CheckMailPrintParameters(item))
+								if (MailConnector.CheckMailPrintParameters(mailPrint))
 								{
 									if (App.Config.MailPrintUseThreadsForMainLoop)
 									{
@@ -135,18 +135,18 @@ namespace quaravan.Core.FilePrint
 											if ((DateTime.Now - now).TotalMilliseconds >= (double)App.Config.MailPrintBlockWait)
 											{
 												ActiveSlots = 0;
-												Logger.General().Info(item.Name, "BlockCount reached. Active slots set to 0");
+												Logger.General().Info(mailPrint.Name, "BlockCount reached. Active slots set to 0");
 												break;
 											}
 										}
 									}
 									Stopwatch stopwatch = new Stopwatch();
 									stopwatch.Start();
-									List<Aspose.Email.MailMessage> messages = GetMessages(item, 0);
+									List<Aspose.Email.MailMessage> messages = GetMessages(mailPrint, 0);
 									stopwatch.Stop();
 									if (messages.Count > 0 || verboseLogging)
 									{
-										Logger.General().Info(item.Name, "Read " + messages.Count + " messages in " + stopwatch.ElapsedMilliseconds + "ms.");
+										Logger.General().Info(mailPrint.Name, "Read " + messages.Count + " messages in " + stopwatch.ElapsedMilliseconds + "ms.");
 									}
 									if (messages.Count <= 0)
 									{
@@ -154,9 +154,9 @@ namespace quaravan.Core.FilePrint
 									}
 									if (App.Config.MailPrintUseThreadsForMainLoop)
 									{
-										foreach (Aspose.Email.MailMessage item2 in messages)
+										foreach (Aspose.Email.MailMessage message in messages)
 										{
-											PrintAttachments printAttachments = new PrintAttachments(item2, item);
+											PrintAttachments printAttachments = new PrintAttachments(message, mailPrint);
 											printAttachments.ReserveSlots();
 											new Thread((ThreadStart)delegate
 											{
@@ -170,24 +170,24 @@ namespace quaravan.Core.FilePrint
 									}
 									else
 									{
-										foreach (Aspose.Email.MailMessage item3 in messages)
+										foreach (Aspose.Email.MailMessage message in messages)
 										{
-											PrintAttachments printAttachments2 = new PrintAttachments(item3, item);
-											printAttachments2.ThreadCallback();
+											PrintAttachments printAttachments = new PrintAttachments(message, mailPrint);
+											printAttachments.ThreadCallback();
 										}
 									}
 								}
 								else if (verboseLogging)
 								{
-									Logger.General().Error(item.Name, "Skipping server. Missing parameters.");
+									Logger.General().Error(mailPrint.Name, "Skipping server. Missing parameters.");
 								}
 							}
 							catch (Exception ex)
 							{
 								if (verboseLogging)
 								{
-									Logger.General().Error(item.Name, ex);
-									EventLogger.Error("event.mailprint.exception", new string[2] { item.Name, ex.Message });
+									Logger.General().Error(mailPrint.Name, ex);
+									EventLogger.Error("event.mailprint.exception", new string[2] { mailPrint.Name, ex.Message });
 								}
 							}
 						}
