@@ -137,8 +137,8 @@ namespace quaravan.Core.FilePrint
 							loadOptions.LoadFormat = LoadFormat.Mhtml;
 							Document document = new Document(memoryStream, loadOptions);
 							Aspose.Words.Saving.PdfSaveOptions pdfSaveOptions = new Aspose.Words.Saving.PdfSaveOptions();
-							MemoryStream memoryStream2 = new MemoryStream();
-							document.Save(memoryStream2, pdfSaveOptions);
+							MemoryStream pdfStream = new MemoryStream();
+							document.Save(pdfStream, pdfSaveOptions);
 							string safeSubject = subject;
 							if (string.IsNullOrWhiteSpace(safeSubject))
 							{
@@ -157,7 +157,7 @@ namespace quaravan.Core.FilePrint
 							printJobInfo.SendingHost = fromAddress;
 							IJob job = DataBase.JobFactory.CreateHidden(user, queue, printJobInfo, CreatorType.EMAIL);
 							string documentName = printJobInfo.DocumentName + Common.SplitterBetweenNameAndJobId + job.JobId;
-							PrintPdf.Print(queue, memoryStream2, documentName);
+							PrintPdf.Print(queue, pdfStream, documentName);
 							Log.Logger.General().Info(mailPrint.Name, "Convert and print body done. User:" + user.Name + " From:" + fromAddress + " Subject:" + subject);
 						}
 						catch (Exception ex)
