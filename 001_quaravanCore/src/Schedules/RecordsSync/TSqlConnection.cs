@@ -309,10 +309,10 @@ IF EXISTS (
 					object result = createTableCommand.ExecuteScalar();
 					// The batch selects an int literal, so unboxing to int holds. Null maps to 0,
 					// which leads to the "could not create" exception.
-					int num = result == null ? 0 : (int)result;
-					if (num != 1)
+					int tableStatus = result == null ? 0 : (int)result;
+					if (tableStatus != 1)
 					{
-						if (num == 2)
+						if (tableStatus == 2)
 						{
 							Logger.System().Info("Created new records table '{0}.{1}.{2}'",
 								DatabaseName,
@@ -410,10 +410,10 @@ IF EXISTS (
 
 					object result = dropTableCommand.ExecuteScalar();
 					// Null when the table did not exist, so nothing is logged.
-					int num = result == null ? 0 : (int)result;
+					int tableStatus = result == null ? 0 : (int)result;
 
 					//if 2 is returned the table was dropped
-					if (num == 2)
+					if (tableStatus == 2)
 					{
 						Logger.System().Info("Dropped table '{0}.{1}.{2}'",
 							DatabaseName,
@@ -836,17 +836,17 @@ IF EXISTS (
 				using (SqlCommand selectHasPermision = connection.CreateCommand())
 				{
 					selectHasPermision.CommandText = permissionQuery;
-					SqlDataReader blah = selectHasPermision.ExecuteReader();
-					while (blah.Read())
+					SqlDataReader permissionReader = selectHasPermision.ExecuteReader();
+					while (permissionReader.Read())
 					{
-						switch (blah[0].ToString())
+						switch (permissionReader[0].ToString())
 						{
 							case "CREATE TABLE": { create = true; break; }
 							case "SELECT": { select = true; break; }
 							case "INSERT": { insert = true; break; }
 						}
 					}
-					blah.Close();
+					permissionReader.Close();
 					// All three permissions are required; missing any one returns false.
 					return (select && insert && create);
 				}
