@@ -122,14 +122,14 @@ namespace quaravan.Core.Util
                     }
                     foreach (OID did_uid in this.user.Teamprint.Departments)
                     {
-                        foreach (IUser user3 in UserFactory.GetAllForDepartment(did_uid))
+                        foreach (IUser departmentMember in UserFactory.GetAllForDepartment(did_uid))
                         {
-                            if (!user3.Oid.Equals(this.user.Oid))
+                            if (!departmentMember.Oid.Equals(this.user.Oid))
                             {
-                                IUser user4 = UserFactory.FindByOID(user3.Oid);
-                                if (user4 != null)
+                                IUser storedMember = UserFactory.FindByOID(departmentMember.Oid);
+                                if (storedMember != null)
                                 {
-                                    teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(user4.Oid, queueIds, 0, 0, hideColor, true, user3.PopupMandatory, sortOrder));
+                                    teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(storedMember.Oid, queueIds, 0, 0, hideColor, true, departmentMember.PopupMandatory, sortOrder));
                                 }
                                 else
                                 {
@@ -144,14 +144,14 @@ namespace quaravan.Core.Util
                         Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 164).Info(devId, "User=" + this.user.Name + " Getting group members for " + this.user.Teamprint.SecurityGroups.Count.ToString() + " securityGroups", Array.Empty<object>());
                         Stopwatch stopwatch = new Stopwatch();
                         stopwatch.Start();
-                        Stopwatch stopwatch2 = new Stopwatch();
+                        Stopwatch groupStopwatch = new Stopwatch();
                         foreach (DomainGuid guid in this.user.Teamprint.SecurityGroups)
                         {
                             SecurityGroup group = groups.GetFor(guid);
-                            stopwatch2.Restart();
+                            groupStopwatch.Restart();
                             Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 174).Info(devId, "User=" + this.user.Name + " Getting group members for security group " + group.LongName, Array.Empty<object>());
                             List<IUser> groupMembers = groups.GetGroupMembers(group.Domain, group.Name);
-                            Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 176).Info(devId, "User=" + this.user.Name + " Found " + groupMembers.Count.ToString() + " users (" + stopwatch2.ElapsedMilliseconds.ToString() + " ms)", Array.Empty<object>());
+                            Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 176).Info(devId, "User=" + this.user.Name + " Found " + groupMembers.Count.ToString() + " users (" + groupStopwatch.ElapsedMilliseconds.ToString() + " ms)", Array.Empty<object>());
                             foreach (IUser groupMember in groupMembers)
                             {
                                 if (!groupMember.Oid.Equals(this.user.Oid))
@@ -187,15 +187,15 @@ namespace quaravan.Core.Util
                         // All Entra ID group lookups use the domain of the logged-in user.
                         IDomain domain = DomainFactory.FindByOID(this.user.Login.DomainId);
                         List<IUser> entraIdUsers = new List<IUser>();
-                        Stopwatch stopwatch3 = new Stopwatch();
-                        stopwatch3.Start();
-                        Stopwatch stopwatch4 = new Stopwatch();
+                        Stopwatch entraIdStopwatch = new Stopwatch();
+                        entraIdStopwatch.Start();
+                        Stopwatch entraIdGroupStopwatch = new Stopwatch();
                         foreach (AzureAdAuthentication.AzureAdGroup azureAdGroup in this.user.Teamprint.EntraIdGroups)
                         {
-                            stopwatch4.Restart();
+                            entraIdGroupStopwatch.Restart();
                             Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 205).Info(devId, "User=" + this.user.Name + " Getting group members for Entra ID group " + azureAdGroup.DisplayName + " (" + azureAdGroup.ObjectId + ")", Array.Empty<object>());
                             List<string> groupMemberIds = AzureAdAuthentication.GetGroupMemberIds(domain, azureAdGroup);
-                            Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 207).Info(devId, "User=" + this.user.Name + " Found " + groupMemberIds.Count.ToString() + " group members (" + stopwatch4.ElapsedMilliseconds.ToString() + " ms)", Array.Empty<object>());
+                            Logger.General("GetJobs", "C:\\workspace_vs\\Projects\\bririTo\\Core\\Util\\Printing.cs", 207).Info(devId, "User=" + this.user.Name + " Found " + groupMemberIds.Count.ToString() + " group members (" + entraIdGroupStopwatch.ElapsedMilliseconds.ToString() + " ms)", Array.Empty<object>());
                             foreach (string text in groupMemberIds)
                             {
                                 IUser tmpUser = UserFactory.FindByAzureAdObjectId(text);
@@ -216,21 +216,21 @@ namespace quaravan.Core.Util
                                 teamJobs.AddRange(JobFactory.GetAllForUserAndQueues(entraIdUser.Oid, queueIds, 0, 0, hideColor, true, entraIdUser.PopupMandatory, sortOrder));
                             }
                         }
-                        stopwatch3.Stop();
-                        if (stopwatch3.ElapsedMilliseconds > 50000L)
+                        entraIdStopwatch.Stop();
+                        if (entraIdStopwatch.ElapsedMilliseconds > 50000L)
                         {
                             EventLogger.Error("event.ewb.user.login.timeout", new string[]
                             {
                                 this.user.Name,
-                                stopwatch3.ElapsedMilliseconds.ToString()
+                                entraIdStopwatch.ElapsedMilliseconds.ToString()
                             });
                         }
-                        else if (stopwatch3.ElapsedMilliseconds > 20000L)
+                        else if (entraIdStopwatch.ElapsedMilliseconds > 20000L)
                         {
                             EventLogger.Warning("event.ewb.user.login.timeout", new string[]
                             {
                                 this.user.Name,
-                                stopwatch3.ElapsedMilliseconds.ToString()
+                                entraIdStopwatch.ElapsedMilliseconds.ToString()
                             });
                         }
                     }    
