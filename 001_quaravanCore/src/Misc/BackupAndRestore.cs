@@ -144,7 +144,7 @@ namespace quaravan.Core.Misc
 
                 Logger.System().Info("Mongodump started.");
 
-                var list = new List<string>();
+                var stderrLines = new List<string>();
                 int lineCnt = 0;
                 // All of stderr is read before WaitForExit, because a child that fills a
                 // redirected pipe nobody drains would block. The terminating null is stored too,
@@ -152,10 +152,10 @@ namespace quaravan.Core.Misc
                 do
                 {
                     string st = dumpProc.StandardError.ReadLine();
-                    list.Add(st);
+                    stderrLines.Add(st);
                     if (st != null) Console.WriteLine(st);
                     lineCnt++;
-                } while (list[lineCnt - 1] != null);
+                } while (stderrLines[lineCnt - 1] != null);
 
                 dumpProc.WaitForExit();
 
@@ -164,17 +164,17 @@ namespace quaravan.Core.Misc
                 // Success is judged only from the tool's stderr text. Lines are split on tabs, and
                 // a second field starting with "Failed" counts as a failure. For example
                 // "stamp\tFailed: ..." fails, but a line without a tab is ignored.
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < stderrLines.Count; i++)
                 {
-                    if (list[i] == null) continue;
+                    if (stderrLines[i] == null) continue;
 
-                    var arr = list[i].Split('\t');
+                    var fields = stderrLines[i].Split('\t');
 
-                    if (arr.Length > 1)
+                    if (fields.Length > 1)
                     {
-                        if (arr[1].StartsWith("Failed"))
+                        if (fields[1].StartsWith("Failed"))
                         {
-                            Logger.System().Error("Database backup failed. Message - " + arr[1]);
+                            Logger.System().Error("Database backup failed. Message - " + fields[1]);
                             errStr = Text.GetText("setting.box.db.backup.failed.text", Config.Language);
                             return false;
                         }
@@ -286,31 +286,31 @@ namespace quaravan.Core.Misc
 
                 Logger.System().Info("Mongodump started.");
 
-                var list = new List<string>();
+                var stderrLines = new List<string>();
                 int lineCnt = 0;
                 do
                 {
                     string st = dumpProc.StandardError.ReadLine();
-                    list.Add(st);
+                    stderrLines.Add(st);
                     if (st != null) Console.WriteLine(st);
                     lineCnt++;
-                } while (list[lineCnt - 1] != null);
+                } while (stderrLines[lineCnt - 1] != null);
 
                 dumpProc.WaitForExit();
 
                 Logger.System().Info("Mongodump finished.");
 
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < stderrLines.Count; i++)
                 {
-                    if (list[i] == null) continue;
+                    if (stderrLines[i] == null) continue;
 
-                    var arr = list[i].Split('\t');
+                    var fields = stderrLines[i].Split('\t');
 
-                    if (arr.Length > 1)
+                    if (fields.Length > 1)
                     {
-                        if (arr[1].StartsWith("Failed"))
+                        if (fields[1].StartsWith("Failed"))
                         {
-                            Logger.System().Error("Old records backup failed. Message - " + arr[1]);
+                            Logger.System().Error("Old records backup failed. Message - " + fields[1]);
                             errStr = Text.GetText("setting.box.db.records.backup.failed.text", Config.Language);
                             return false;
                         }
@@ -546,7 +546,7 @@ namespace quaravan.Core.Misc
 
             Logger.System().Info("Restore started: " + startInfo.FileName + " " + startInfo.Arguments);
 
-            var list = new List<string>();
+            var stderrLines = new List<string>();
             var restoreProc = new Process
             {
                 StartInfo = startInfo
@@ -567,10 +567,10 @@ namespace quaravan.Core.Misc
                 do
                 {
                     string st = restoreProc.StandardError.ReadLine();
-                    list.Add(st);
+                    stderrLines.Add(st);
                     if (st != null) Console.WriteLine(st);
                     lineCnt++;
-                } while (list[lineCnt - 1] != null);
+                } while (stderrLines[lineCnt - 1] != null);
 
                 restoreProc.WaitForExit();
 
@@ -578,17 +578,17 @@ namespace quaravan.Core.Misc
 
                 Logger.System().Info("Mongorestore finished.");
 
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < stderrLines.Count; i++)
                 {
-                    if (list[i] == null) continue;
+                    if (stderrLines[i] == null) continue;
 
-                    var arr = list[i].Split('\t');
+                    var fields = stderrLines[i].Split('\t');
 
-                    if (arr.Length > 1)
+                    if (fields.Length > 1)
                     {
-                        if (arr[1].StartsWith("Failed"))
+                        if (fields[1].StartsWith("Failed"))
                         {
-                            Logger.System().Error("Database restore failed. Message - " + arr[1]);
+                            Logger.System().Error("Database restore failed. Message - " + fields[1]);
                             errStr = Text.GetText("setting.box.db.restore.failed.text", Config.Language);
                             return false;
                         }
@@ -681,7 +681,7 @@ namespace quaravan.Core.Misc
 
             Logger.System().Info("Restore records started: " + startInfo.FileName + " " + startInfo.Arguments);
 
-            var list = new List<string>();
+            var stderrLines = new List<string>();
             var restoreProc = new Process
             {
                 StartInfo = startInfo
@@ -699,10 +699,10 @@ namespace quaravan.Core.Misc
                 do
                 {
                     string st = restoreProc.StandardError.ReadLine();
-                    list.Add(st);
+                    stderrLines.Add(st);
                     if (st != null) Console.WriteLine(st);
                     lineCnt++;
-                } while (list[lineCnt - 1] != null);
+                } while (stderrLines[lineCnt - 1] != null);
 
                 restoreProc.WaitForExit();
 
@@ -710,17 +710,17 @@ namespace quaravan.Core.Misc
 
                 Logger.System().Info("Mongorestore finished.");
 
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < stderrLines.Count; i++)
                 {
-                    if (list[i] == null) continue;
+                    if (stderrLines[i] == null) continue;
 
-                    var arr = list[i].Split('\t');
+                    var fields = stderrLines[i].Split('\t');
 
-                    if (arr.Length > 1)
+                    if (fields.Length > 1)
                     {
-                        if (arr[1].StartsWith("Failed"))
+                        if (fields[1].StartsWith("Failed"))
                         {
-                            Logger.System().Error("Old records restore failed. Message - " + arr[1]);
+                            Logger.System().Error("Old records restore failed. Message - " + fields[1]);
                             errStr = Text.GetText("setting.box.db.records.restore.failed.text", Config.Language);
                             return false;
                         }
@@ -1125,14 +1125,14 @@ namespace quaravan.Core.Misc
         public static List<Tuple<string, long> > GetBackupFiles()
         {
             string backupDir = Config.BackupPath;
-            List<Tuple<string, long>> list = new List<Tuple<string, long>>();
+            List<Tuple<string, long>> backupFiles = new List<Tuple<string, long>>();
             List<string> directoryList = new List<string>();
             directoryList.Add(backupDir);
 
             if (!Directory.Exists(backupDir))
             {
                 Directory.CreateDirectory(backupDir);
-                return list;
+                return backupFiles;
             }
 
             var excludedDirectories = new List<string> { "records" };
@@ -1155,16 +1155,16 @@ namespace quaravan.Core.Misc
                     var name = splittedName[splittedName.Length - 1];
                     if (name.EndsWith(".archive"))
                     {
-                        list.Add(Tuple.Create(Path.GetFileNameWithoutExtension(name), new FileInfo(filename).Length));
+                        backupFiles.Add(Tuple.Create(Path.GetFileNameWithoutExtension(name), new FileInfo(filename).Length));
                     }
                 }
             }
 
             // Names from one prefix sort in time order because the zero-padded stamp runs from
             // year to minute.
-            list = list.OrderBy(f => f.Item1).ToList();
+            backupFiles = backupFiles.OrderBy(f => f.Item1).ToList();
 
-            return list;
+            return backupFiles;
         }
 
         /// <summary>
@@ -1174,14 +1174,14 @@ namespace quaravan.Core.Misc
         public static List<Tuple<string, long>> GetRecordsBackupFiles()
         {
             string backupDir = Config.RecordsBackupPath;
-            List<Tuple<string, long>> list = new List<Tuple<string, long>>();
+            List<Tuple<string, long>> backupFiles = new List<Tuple<string, long>>();
             List<string> directoryList = new List<string>();
             directoryList.Add(backupDir);
 
             if (!Directory.Exists(backupDir))
             {
                 Directory.CreateDirectory(backupDir);
-                return list;
+                return backupFiles;
             }
 
             foreach (string directoryPath in Directory.GetDirectories(backupDir))
@@ -1196,14 +1196,14 @@ namespace quaravan.Core.Misc
                     var name = splittedName[splittedName.Length - 1];
                     if (name.EndsWith(".archive.zip"))
                     {
-                        list.Add(Tuple.Create(Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(name)), new FileInfo(filename).Length));
+                        backupFiles.Add(Tuple.Create(Path.GetFileNameWithoutExtension(Path.GetFileNameWithoutExtension(name)), new FileInfo(filename).Length));
                     }
                 }
             }
 
-            list = list.OrderBy(f => f.Item1).ToList();
+            backupFiles = backupFiles.OrderBy(f => f.Item1).ToList();
 
-            return list;
+            return backupFiles;
         }
 
         public static bool HasDirectoryExceededSize(out long size)
