@@ -1073,9 +1073,9 @@ namespace quaravan.Core.Util.Checker
                     // anything on the print itself. Zero or negative copies count as one. Example:
                     // two prints of 3 and 4 pages with Copies 2 give pages 14, and color 6 if only
                     // the first is color.
-                    var x = p.Pages * GetQuotaWeight(p.Format) * (data.Copies < 1 ? 1 : data.Copies);
-                    pages += x;
-                    if (p.Color) color += x;
+                    var weightedPages = p.Pages * GetQuotaWeight(p.Format) * (data.Copies < 1 ? 1 : data.Copies);
+                    pages += weightedPages;
+                    if (p.Color) color += weightedPages;
                     if (p.Duplex)
                     {
                         duplex = true;
@@ -1109,13 +1109,13 @@ namespace quaravan.Core.Util.Checker
 
                 if (user != null && user.AccountingType == UserAccType.Quota)
                 {
-                    var x = ReduceHelper(user.Quota, type, pages, color);
-                    if (x.Count > 0)
+                    var reducedQuotas = ReduceHelper(user.Quota, type, pages, color);
+                    if (reducedQuotas.Count > 0)
                     {
                         Logger.General().Info(id: devid,
                                               line: string.Format("user '{0}': reduce quotas '{1}' by {2} pages",
                                                                      user.Name,
-                                                                     String.Join("', '", x.ToArray()),
+                                                                     String.Join("', '", reducedQuotas.ToArray()),
                                                                      pages));
                     }
                     else
@@ -1132,13 +1132,13 @@ namespace quaravan.Core.Util.Checker
                     // Print, Copy, Scan or Fax, whatever the job type. Balance users of other
                     // reduce types and users of other accounting types keep their user limits
                     // untouched.
-                    var x = ReduceHelper(user.Quota, QuotaTypes.Total, pages, color);
-                    if (x.Count > 0)
+                    var reducedQuotas = ReduceHelper(user.Quota, QuotaTypes.Total, pages, color);
+                    if (reducedQuotas.Count > 0)
                     {
                         Logger.General().Info(id: devid,
                                               line: string.Format("user '{0}': reduce quotas '{1}' by {2} pages",
                                                                      user.Name,
-                                                                     String.Join("', '", x.ToArray()),
+                                                                     String.Join("', '", reducedQuotas.ToArray()),
                                                                      pages));
                     }
                     else
@@ -1153,12 +1153,12 @@ namespace quaravan.Core.Util.Checker
                 // three levels take the same (possibly halved) page count.
                 if (device != null && device.UseQuota)
                 {
-                    var x = ReduceHelper(device.Quota, type, pages, color);
-                    if (x.Count > 0)
+                    var reducedQuotas = ReduceHelper(device.Quota, type, pages, color);
+                    if (reducedQuotas.Count > 0)
                     {
                         Logger.General().Info(id: device.UniqueIdentifier,
                                               line: string.Format("reduce device quotas '{0}' by {1} pages",
-                                                                     String.Join("', '", x.ToArray()),
+                                                                     String.Join("', '", reducedQuotas.ToArray()),
                                                                      pages));
                     }
                     else
@@ -1173,13 +1173,13 @@ namespace quaravan.Core.Util.Checker
                 var department = (user == null ? null : DataBase.DepartmentFactory.FindByOID(user.DepartmentId));
                 if (department != null && department.UseQuota)
                 {
-                    var x = ReduceHelper(department.Quota, type, pages, color);
-                    if (x.Count > 0)
+                    var reducedQuotas = ReduceHelper(department.Quota, type, pages, color);
+                    if (reducedQuotas.Count > 0)
                     {
                         Logger.General().Info(id: devid,
                                               line: string.Format("department '{0}': reduce quotas '{1}' by {2} pages",
                                                                      department.Name,
-                                                                     String.Join("', '", x.ToArray()),
+                                                                     String.Join("', '", reducedQuotas.ToArray()),
                                                                      pages));
                     }
                     else
