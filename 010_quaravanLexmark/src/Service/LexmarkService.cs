@@ -197,14 +197,14 @@ namespace quaravan.Lexmark.Service {
         List<quaravan.Core.DB.IJob> jobs = new List<quaravan.Core.DB.IJob>();
 
         foreach (LexmarkDeleteJob jobToDelete in jobsToDelete) {
-          quaravan.Core.DB.IJob jobex = quaravan.Core.DB.DataBase.JobFactory.FindByJobId(jobToDelete.JobId);
+          quaravan.Core.DB.IJob job = quaravan.Core.DB.DataBase.JobFactory.FindByJobId(jobToDelete.JobId);
 
-          if (jobex != null) {
-            jobs.Add(jobex);
+          if (job != null) {
+            jobs.Add(job);
           } else {
             Logger.General().Error(ip, "No job found in database for jobID=" + jobToDelete.JobId);
             responseString.ResponseString = "Error";
-            responseString.ErrorCode = 9;
+            responseString.ErrorCode = (int)LexmarkReleaseErrorType.JobNotFound;
             responseString.ErrorInfo = "No job found in database for jobID = " + jobToDelete.JobId;
             return responseString;
           }
@@ -215,7 +215,7 @@ namespace quaravan.Lexmark.Service {
       } catch (Exception e) {
         Logger.General().Error(ip, e);
         responseString.ResponseString = "Error";
-        responseString.ErrorCode = 1;
+        responseString.ErrorCode = (int)LexmarkReleaseErrorType.System;
         responseString.ErrorInfo = e.Message;
       }
 
@@ -237,7 +237,7 @@ namespace quaravan.Lexmark.Service {
         quaravan.ToolBox.Cloud.SmallBusiness.SetUidFromHost(OperationContext.Current.RequestContext.RequestMessage.Headers.To.ToString());
       }
 
-      LexmarkJobsJson job = new LexmarkJobsJson();
+      LexmarkJobsJson jobsJson = new LexmarkJobsJson();
       List<LexmarkJob> webJobs = new List<LexmarkJob>();
       string ip = GetClientIp();
       quaravan.Core.DB.IDevice device = null;
@@ -280,21 +280,21 @@ namespace quaravan.Lexmark.Service {
           }
 
           if (user.AccountingType == UserAccType.Balance) {
-            job.Balance = new BalanceChecker().GetBalanceEsf(user, device);
-            job.Limit = user.Balance.Limit;
-            job.Prices = prices;
+            jobsJson.Balance = new BalanceChecker().GetBalanceEsf(user, device);
+            jobsJson.Limit = user.Balance.Limit;
+            jobsJson.Prices = prices;
           } else if (user.AccountingType == UserAccType.Quota) {
-            job.Quota = webQuota;
+            jobsJson.Quota = webQuota;
           } else if (user.AccountingType == UserAccType.QuotaAndBalance) {
             LexmarkQuota newQuota = new LexmarkQuota();
             newQuota.Total = quota.Total;
-            job.Balance = new BalanceChecker().GetBalanceEsf(user, device);
-            job.Limit = user.Balance.Limit;
-            job.Quota = newQuota;
-            job.Prices = prices;
+            jobsJson.Balance = new BalanceChecker().GetBalanceEsf(user, device);
+            jobsJson.Limit = user.Balance.Limit;
+            jobsJson.Quota = newQuota;
+            jobsJson.Prices = prices;
           }          
           
-          job.QuickPrint = device.QuickPrint;
+          jobsJson.QuickPrint = device.QuickPrint;
 
           bool hideColor = false;
           List<SecurityGroup> securityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
@@ -331,9 +331,9 @@ namespace quaravan.Lexmark.Service {
         Logger.General().Error(ip, e);
       }
 
-      job.UserName = username;
-      job.Jobs = webJobs;
-      return job;
+      jobsJson.UserName = username;
+      jobsJson.Jobs = webJobs;
+      return jobsJson;
     }
 
     public ProjectsLexmarkJson GetProjects (string username, int searchId, string pattern, int skip, int limit) {
@@ -747,13 +747,13 @@ namespace quaravan.Lexmark.Service {
           return new LexmarkReleaseHandler().ReleaseJobs(username, device, projectId, subprojectName, jobsToRelease);
         } else {
           responseString.ResponseString = "Error";
-          responseString.ErrorCode = 2;
+          responseString.ErrorCode = (int)LexmarkReleaseErrorType.UserNotFound;
           responseString.ErrorInfo = "User or Device not found";
         }
       } catch (Exception e) {
         Logger.General().Error(ip, e);
         responseString.ResponseString = "Error";
-        responseString.ErrorCode = 1;
+        responseString.ErrorCode = (int)LexmarkReleaseErrorType.System;
         responseString.ErrorInfo = e.Message;
       }
 
@@ -878,8 +878,8 @@ namespace quaravan.Lexmark.Service {
         ForceDuplex = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckForceDuplex(user, device)
       };
 
-      bool userControlHasColorPermission = !quaravan.Core.DB.DataBase.PermissionFactory.HasUserEsfPermission(user, device, securityGroups, EsfPermission.ColorPrint);
-      releaseDevice.ForceMono = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckForceMono(user, device) | userControlHasColorPermission;
+      bool lacksColorPermission = !quaravan.Core.DB.DataBase.PermissionFactory.HasUserEsfPermission(user, device, securityGroups, EsfPermission.ColorPrint);
+      releaseDevice.ForceMono = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckForceMono(user, device) | lacksColorPermission;
 
       releaseDevice.KeepJobsAfterPrintingDefault = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckKeepJobAfterPrintingDefault(user, device);
       releaseDevice.KeepJobsAfterPrintingUserEditable = quaravan.Core.Util.Checker.PrintSettingsChecker.CheckKeepJobsAfterPrintingUserEditable(user, device);
@@ -1284,9 +1284,9 @@ namespace quaravan.Lexmark.Service {
 
       var project = quaravan.Core.DB.DataBase.ProjectFactory.FindByName(projectId, true);
       if (project != null) {
-        var str = ValidateSubprojectName(project, subprojectNameCandidate);
+        var validSubprojectName = ValidateSubprojectName(project, subprojectNameCandidate);
         if (project.SubprojectCount() > 0) {
-          subprojectName = str;
+          subprojectName = validSubprojectName;
         }
       }
 
