@@ -71,7 +71,7 @@ namespace quaravan.Lexmark.Service.Release
                         {
                             Logger.General().Error(device.UniqueIdentifier, "No job found in database for jobID=" + job.JobId);
                             result.ResponseString = "Error";
-                            result.ErrorCode = 9;
+                            result.ErrorCode = (int)LexmarkReleaseErrorType.JobNotFound;
                             result.ErrorInfo = "No job found in database for jobID = " + job.JobId;
                             return result;
                         }
@@ -130,7 +130,7 @@ namespace quaravan.Lexmark.Service.Release
                     if (!string.IsNullOrEmpty(errorInfo))
                     {
                         result.ResponseString = "Error";
-                        result.ErrorCode = 11;
+                        result.ErrorCode = (int)LexmarkReleaseErrorType.ClientServiceException;
                         result.ErrorInfo = Regex.Replace(errorInfo, "<br\\s*/?>", string.Empty, RegexOptions.IgnoreCase);
                     }
 
@@ -170,7 +170,7 @@ namespace quaravan.Lexmark.Service.Release
                     jobs.ForEach(job => job.RemovePrintObject());
                     Logger.General().Error(device.UniqueIdentifier, e.Message);
                     result.ResponseString = "Error";
-                    result.ErrorCode = 10;
+                    result.ErrorCode = (int)LexmarkReleaseErrorType.LexmarkReleaseException;
                     result.ErrorInfo = e.Message;
                 }
             }
@@ -178,7 +178,7 @@ namespace quaravan.Lexmark.Service.Release
             {
                 Logger.General().Error(device.UniqueIdentifier, e);
                 result.ResponseString = "Error";
-                result.ErrorCode = 1;
+                result.ErrorCode = (int)LexmarkReleaseErrorType.System;
                 result.ErrorInfo = e.Message;
             }
 
@@ -196,10 +196,10 @@ namespace quaravan.Lexmark.Service.Release
 
         private void TryGetProjectAndSubproject(string projectId, string subprojectNameCandidate ) 
         {
-            string project = string.Empty;
-            string esubproject = string.Empty;
+            string projectName = string.Empty;
+            string subprojectName = string.Empty;
 
-            project = TryGetProject(projectId);
+            projectName = TryGetProject(projectId);
             this.project = DataBase.ProjectFactory.FindByName(projectId, true);
 
             if (this.project != null)
@@ -207,12 +207,12 @@ namespace quaravan.Lexmark.Service.Release
                 ValidateSubprojectName(subprojectNameCandidate);
                 if (this.project.SubprojectCount() > 0)
                 {
-                    esubproject = validatedSubprojectName;
+                    subprojectName = validatedSubprojectName;
                 }
             }
 
-            user.ProjectSettings.LastProject = project;
-            user.ProjectSettings.LastSubproject = esubproject;
+            user.ProjectSettings.LastProject = projectName;
+            user.ProjectSettings.LastSubproject = subprojectName;
         }
 
         private string TryGetProject(string projectId)
