@@ -107,9 +107,9 @@ namespace quaravan.Lexmark.Misc
                         accountingData.Username = user.Name;
                         accountingData.UserFullname = user.Fullname;
                         accountingData.Department = user.DepartmentName;
-                        IDomain domainOpe = DataBase.DomainFactory.FindByOID (user.Login.DomainId);
-                        if (domainOpe != null) {
-                            accountingData.DomainName = domainOpe.Name;
+                        IDomain ownerDomain = DataBase.DomainFactory.FindByOID (user.Login.DomainId);
+                        if (ownerDomain != null) {
+                            accountingData.DomainName = ownerDomain.Name;
                         }
                     }
 
@@ -149,19 +149,19 @@ namespace quaravan.Lexmark.Misc
                 print = ParsePrint (printside, prices, ref totalCost);
 
                 //Merge prices if the same
-                bool mergedPrice = false;
+                bool merged = false;
                 foreach (RecordData.Print p in accountingData.Prints) {
                     if (p.Color == print.Color
                         && p.ColorMode == print.ColorMode
                         && p.Duplex == print.Duplex
                         && p.Format == print.Format) {
                         p.Pages += print.Pages;
-                        mergedPrice = true;
+                        merged = true;
                         break;
                     }
                 }
 
-                if (!mergedPrice) {
+                if (!merged) {
                     accountingData.Prints.Add (print);
                 }
             }
@@ -216,19 +216,19 @@ namespace quaravan.Lexmark.Misc
                     print = ParsePrint (printside, prices, ref totalCost);
 
                     //Merge prices if the same
-                    bool mergedPrice = false;
+                    bool merged = false;
                     foreach (RecordData.Print p in accountingData.Prints) {
                         if (p.Color == print.Color
                             && p.ColorMode == print.ColorMode
                             && p.Duplex == print.Duplex
                             && p.Format == print.Format) {
                             p.Pages += print.Pages;
-                            mergedPrice = true;
+                            merged = true;
                             break;
                         }
                     }
 
-                    if (!mergedPrice) {
+                    if (!merged) {
                         accountingData.Prints.Add (print);
                     }
                 }
@@ -440,52 +440,52 @@ namespace quaravan.Lexmark.Misc
         /// </summary>
         private RecordData.Print ParsePrint (LexmarkPrintSide printSide, Prices prices, ref int cost)
         {
-            RecordData.Print accountingPrice = new RecordData.Print ();
+            RecordData.Print print = new RecordData.Print ();
 
-            accountingPrice.Pages = 1;
-            accountingPrice.Format = ConvertPaperSize (printSide.mediaSize, device.UniqueIdentifier);
+            print.Pages = 1;
+            print.Format = ConvertPaperSize (printSide.mediaSize, device.UniqueIdentifier);
             // Unknown media sizes fall back to the configured default format, so they are still
             // priced and merged.
-            if (accountingPrice.Format == PaperFormat.Unknown) {
-                accountingPrice.Format = Config.DefaultPaperFormat;
+            if (print.Format == PaperFormat.Unknown) {
+                print.Format = Config.DefaultPaperFormat;
             }
             // Monochrome devices are always charged black, whatever the coverage reports.
             if (device.IsColor) {
-                accountingPrice.ColorMode = ConvertPrintSideColorMode (printSide.coverageInfo);
+                print.ColorMode = ConvertPrintSideColorMode (printSide.coverageInfo);
             } else {
-                accountingPrice.ColorMode = RecordColorMode.Monochrome;
+                print.ColorMode = RecordColorMode.Monochrome;
             }
 
             //colormod sometimes Unknown when pages are black, so we force it to fullcolor
-            if (accountingPrice.ColorMode == RecordColorMode.Unknown) {
+            if (print.ColorMode == RecordColorMode.Unknown) {
                 Logger.System().Info("Colormode \"Unknown\" will be changed to \"FullColor\"");
-                accountingPrice.ColorMode = RecordColorMode.FullColor;
+                print.ColorMode = RecordColorMode.FullColor;
             }
 
-            accountingPrice.Duplex = printSide.isDuplex;
-			bool format180 = Config.EsfLargeFormats.Contains(accountingPrice.Format);
-			switch (accountingPrice.ColorMode) {
+            print.Duplex = printSide.isDuplex;
+			bool largeFormat = Config.EsfLargeFormats.Contains(print.Format);
+			switch (print.ColorMode) {
                 case RecordColorMode.Monochrome:
                 case RecordColorMode.GrayScale8bit:
                 case RecordColorMode.GrayScale4bit:
-					cost += format180 ? prices.BlackLarge : prices.BlackSmall;
+					cost += largeFormat ? prices.BlackLarge : prices.BlackSmall;
                     break;
                 case RecordColorMode.TwinColor:
                 case RecordColorMode.MonoColor:
-					cost += format180 ? prices.TwinColorLarge : prices.TwinColorSmall;
+					cost += largeFormat ? prices.TwinColorLarge : prices.TwinColorSmall;
                     break;
                 default:
                     // FullColor and all other colormodes
-					cost += format180 ? prices.FullColorLarge : prices.FullColorSmall;
+					cost += largeFormat ? prices.FullColorLarge : prices.FullColorSmall;
                     break;
             }
 
-            return accountingPrice;
+            return print;
         }
 
         /// <summary>
         /// Maps the device's media size names to PaperFormat. Any other value is logged against the
-        /// device and returns NoFormat.
+        /// device and returns Unknown.
         /// </summary>
         private PaperFormat ConvertPaperSize (string paperSize, string ipOrSerial )
         {
