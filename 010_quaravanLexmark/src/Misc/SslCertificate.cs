@@ -133,14 +133,14 @@ namespace quaravan.Lexmark.Misc
             } else {
                 // http://msdn.microsoft.com/en-us/library/ms733791(v=vs.110).aspx
 
-                string guidAttribute = ((System.Runtime.InteropServices.GuidAttribute)Assembly.GetExecutingAssembly().GetCustomAttributes
+                string assemblyGuid = ((System.Runtime.InteropServices.GuidAttribute)Assembly.GetExecutingAssembly().GetCustomAttributes
                   (typeof(System.Runtime.InteropServices.GuidAttribute), true)[0]).Value;
 
                 httpcfg.FileName = "netsh";
                 httpcfg.Arguments = "http add sslcert"
                 + " ipport=0.0.0.0:" + port + " certhash="
                 + certificate.Thumbprint + " appid="
-                + "\"{" + guidAttribute.ToString() + "}\"";
+                + "\"{" + assemblyGuid + "}\"";
             }
 
             using (Process p = Process.Start(httpcfg)) {
@@ -149,8 +149,8 @@ namespace quaravan.Lexmark.Misc
                     // Output is read fully before waiting for the exit code. This avoids blocking
                     // on a full output pipe.
                     while (!r.EndOfStream) {
-                        string l = r.ReadLine();
-                        error += l;
+                        string line = r.ReadLine();
+                        error += line;
                     }
 
                     r.Close();
@@ -189,8 +189,8 @@ namespace quaravan.Lexmark.Misc
                 string error = string.Empty;
                 using (StreamReader r = p.StandardOutput) {
                     while (!r.EndOfStream) {
-                        string l = r.ReadLine();
-                        error += l;
+                        string line = r.ReadLine();
+                        error += line;
                     }
 
                     r.Close();
