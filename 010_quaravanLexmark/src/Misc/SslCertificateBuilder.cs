@@ -25,9 +25,7 @@ namespace quaravan.Lexmark.Misc {
         private readonly AsymmetricCipherKeyPair subjectKeyPair;
 
         internal static byte[] Build(string subjectName, string password) {
-            var certificate = new SslCertificateBuilder().CreateCertificate(subjectName, password);
-
-            return certificate;
+            return new SslCertificateBuilder().CreateCertificate(subjectName, password);
         }
 
         private SslCertificateBuilder() {
