@@ -66,7 +66,7 @@ namespace quaravan.Terminal.Communication {
         private const int PORT1234 = 1234;
         private const int PORT1235 = 1235;
         private Timer welcomeTimer = null;
-        public bool bdalvovia;
+        public bool isDalvoVia;
         private TcpClient client1234, client1235;
         private COMMANDS lastcmdsent;
         private readonly ToolBox.Misc.Lang language = Config.Language;
@@ -168,7 +168,7 @@ namespace quaravan.Terminal.Communication {
                     Logger.General().Error("Invalid Operation Exception bei SendData: {0}", e);
                 } catch(IOException e) {
                     Logger.General().Error("IOException bei SendData seems there is no connection to the Terminal, check the cable: {0}", e);
-                    EventLogger.Error("event.user.login.terminal.connection_error", "LoadUp", bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
+                    EventLogger.Error("event.user.login.terminal.connection_error", "LoadUp", isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
                 }
 
                 VCCPacket.lastPacket = data;
@@ -191,7 +191,7 @@ namespace quaravan.Terminal.Communication {
             for(int i = 0; i < length; i++) {
                 if(VCCPacket.isPacketComplete(response[i])) {
                     if(VCCPacket.verifyIncomingChecksum()) {
-                        if(VCCPacket.VCCPacketStruct.cmd == 6) {
+                        if(VCCPacket.VCCPacketStruct.cmd == VCCPacket.NETACK) {
                             if(Config.TerminalExtraLogging) {
                                 Logger.General().Info(ipAddress, "TerminalExtraLogging: COMMAND ACCEPTED");
                                 Logger.General().Info(ipAddress, "TerminalExtraLogging: Received {0} bytes", VCCPacket.byteArrayToString(response, length));
@@ -209,7 +209,7 @@ namespace quaravan.Terminal.Communication {
                         }
                     } else {
                         Logger.General().Error(ipAddress, "Checksum error...");
-                        SendData(VCCPacket.SendAPIToPort(255, null));
+                        SendData(VCCPacket.SendAPIToPort(VCCPacket.CHECKSUMERROR, null));
                         result = false;
                     }
                 }
@@ -244,7 +244,7 @@ namespace quaravan.Terminal.Communication {
 
             } catch(IOException e) {
                 Logger.General().Error("IOException bei ReceiveResponse seems there is no connection to the Terminal, check the cable: {0}", e.Message);
-                EventLogger.Error("event.user.login.terminal.connection_error", "LoadUp", bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
+                EventLogger.Error("event.user.login.terminal.connection_error", "LoadUp", isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
             } catch(ObjectDisposedException e) {
                 Logger.General().Error("ObjectDisposedException bei ReceiveResponse: {0}", e.Message);
             } catch(InvalidOperationException e) {
@@ -283,19 +283,19 @@ namespace quaravan.Terminal.Communication {
             new Thread(ReceiveResponse) { Name = SmallBusiness.GetNameForThread("OperateTerminal"), IsBackground = true, Priority = ThreadPriority.Lowest }.Start();  
             onOperation(COMMANDS.EMBEDDED_ID, string.Empty);
             Thread.Sleep(200);
-            if(bdalvovia) {
+            if(isDalvoVia) {
                 dalvoVia = DataBase.DalvoViaFactory.FindByIp(ipAddress);
             } else {
                 loadUp = DataBase.LoadUpFactory.FindByIp(ipAddress);
             }
-            if(dalvoVia == null && bdalvovia) {
+            if(dalvoVia == null && isDalvoVia) {
                 dalvoVia = DataBase.DalvoViaFactory.Create(ipAddress, "machine ID: " + machineID);
             }
-            if(loadUp == null && !bdalvovia) {
+            if(loadUp == null && !isDalvoVia) {
                 loadUp = DataBase.LoadUpFactory.Create(ipAddress,machineID);
             }
             initDisplayBuffer();
-            if(!bdalvovia) {
+            if(!isDalvoVia) {
                 if(loadUp.IsActivated) {
                     onOperation(COMMANDS.GLOBALS, "23");
                     startWelcomeTimer(58 * 1000);
@@ -318,32 +318,32 @@ namespace quaravan.Terminal.Communication {
 
         #region SetupStartScreen
         private void SetupStartScreen() {
-            StringBuilder @return = new StringBuilder();
+            StringBuilder welcomeParameters = new StringBuilder();
             if (Application.CSProduct == CSProduct.MOPS) {
-                @return.Append("0032322060");
-                if(!bdalvovia) {
+                welcomeParameters.Append("0032322060");
+                if(!isDalvoVia) {
                     if(!loadUp.UsePin) {
-                        @return.Replace('0', '1', 0, 1);
+                        welcomeParameters.Replace('0', '1', 0, 1);
                     }
                     if (loadUp.EnableCardreader) {
-                        @return.Replace('0', '1', 1, 1);
+                        welcomeParameters.Replace('0', '1', 1, 1);
                     }
-                    onOperation(COMMANDS.WELCOME, @return.ToString());
+                    onOperation(COMMANDS.WELCOME, welcomeParameters.ToString());
                 }
             } else if (Application.CSProduct == CSProduct.TALLEZO) {
-                @return.Append("0060,0,0");
-                if(!bdalvovia) {
+                welcomeParameters.Append("0060,0,0");
+                if(!isDalvoVia) {
                     if (loadUp.EnableCustomWelcome) {
-                        @return.Replace('0', '4', 0, 1);
+                        welcomeParameters.Replace('0', '4', 0, 1);
                         if (!loadUp.EnableCardreader) {
-                            @return.Replace('0', '1', 1, 1);
+                            welcomeParameters.Replace('0', '1', 1, 1);
                         }
                     } else if (!loadUp.EnableCardreader) {
-                        @return.Replace('0', '1', 0, 1);
-                        @return.Replace('0', '1', 1, 1);
+                        welcomeParameters.Replace('0', '1', 0, 1);
+                        welcomeParameters.Replace('0', '1', 1, 1);
                     }
                 }
-                onOperation(COMMANDS.WELCOMEOLD, @return.ToString());
+                onOperation(COMMANDS.WELCOMEOLD, welcomeParameters.ToString());
             }
         }
         #endregion SetupStartScreen
@@ -392,7 +392,7 @@ namespace quaravan.Terminal.Communication {
                     SendData(VCCPacket.SendAPIToPort(130, BytearrData));
                     break;
                 case COMMANDS.COPIER:
-                    if(bdalvovia) { 
+                    if(isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(133, BytearrData));
                     }
                     break;
@@ -403,12 +403,12 @@ namespace quaravan.Terminal.Communication {
                     SendData(VCCPacket.SendAPIToPort(134, BytearrData));
                     break;
                 case COMMANDS.ADDVALUE:
-                    if(!bdalvovia) { 
+                    if(!isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(194, BytearrData));
                     }
                     break;
                 case COMMANDS.ADDVALUEOLD:
-                    if(!bdalvovia) { 
+                    if(!isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(160, BytearrData));
                     }
                     break;
@@ -431,12 +431,12 @@ namespace quaravan.Terminal.Communication {
                     SendData(VCCPacket.SendAPIToPort(179, BytearrData));
                     break;
                 case COMMANDS.STATUS:
-                    if(bdalvovia) { 
+                    if(isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(138, BytearrData));
                     }
                     break;
                 case COMMANDS.AV_STATUS:
-                    if(!bdalvovia) { 
+                    if(!isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(162, BytearrData));
                     }
                     break;
@@ -444,22 +444,22 @@ namespace quaravan.Terminal.Communication {
                     SendData(VCCPacket.SendAPIToPort(148, BytearrData));
                     break;
                 case COMMANDS.DISPENSE:
-                    if(!bdalvovia) {
+                    if(!isDalvoVia) {
                         SendData(VCCPacket.SendAPIToPort(174, BytearrData));
                     }
                     break;
                 case COMMANDS.DISP_STATUS:
-                    if(!bdalvovia) { 
+                    if(!isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(175, BytearrData));
                     }
                     break;
                 case COMMANDS.VENDING:
-                    if(bdalvovia) { 
+                    if(isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(144, BytearrData));
                     }
                     break;
                 case COMMANDS.PRICES:
-                    if(bdalvovia) { 
+                    if(isDalvoVia) { 
                         SendData(VCCPacket.SendAPIToPort(132, BytearrData));
                     }
                     break;
@@ -536,7 +536,7 @@ namespace quaravan.Terminal.Communication {
                         Logger.General().Info(ipAddress, "Last session status: Server closed session");
                     } else if(VCCPacket.VCCPacketStruct.data[0] == 0x34) {
                         Logger.General().Info(ipAddress, "Last session status: Power failure during cycle");
-                        EventLogger.Error("event.terminal.connection.power_failure", bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
+                        EventLogger.Error("event.terminal.connection.power_failure", isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
                     } else if(VCCPacket.VCCPacketStruct.data[0] == 0x35) {
                         Logger.General().Info(ipAddress, "Last session status: Corrupt data");
                     }
@@ -544,12 +544,12 @@ namespace quaravan.Terminal.Communication {
                 case COMMANDS.EMBEDDED_ID:
                     packetIndex = 0;
                     getStringFromPacket();
-                    int str = Int32.Parse(getStringFromPacket());
-                    if((str & 0x30) != 0) {
-                        bdalvovia = false;
+                    int embeddedId = Int32.Parse(getStringFromPacket());
+                    if((embeddedId & 0x30) != 0) {
+                        isDalvoVia = false;
                         Logger.General().Info(ipAddress, "Found LoadUP");             
                     } else {
-                        bdalvovia = true;
+                        isDalvoVia = true;
                         Logger.General().Info(ipAddress, "Found DalvoVia");
                     }
                     break;
@@ -587,7 +587,7 @@ namespace quaravan.Terminal.Communication {
         /// </summary>
         private void ProcessOtherReturn() {
             switch(VCCPacket.VCCPacketStruct.cmd) {
-                case 21: // NAK
+                case VCCPacket.NETNAK:
                     if(resendcntr < 3) {
                         Logger.General().Info(ipAddress, "NAK received, will try to resend");
                         Logger.General().Info(ipAddress, "Last packet: {0} ", VCCPacket.byteArrayToString(VCCPacket.lastPacket, VCCPacket.lastPacket.Length));
@@ -599,7 +599,7 @@ namespace quaravan.Terminal.Communication {
                         resendcntr = 0;
                     }
                     break;
-                case 253: // INCOMPLETE
+                case VCCPacket.INCOMPLETE:
                     if(resendcntr < 3) {
                         Logger.General().Info(ipAddress, "INCOMPLETE received, will try to resend");
                         Logger.General().Info(ipAddress, "Last packet: {0} ", VCCPacket.byteArrayToString(VCCPacket.lastPacket, VCCPacket.lastPacket.Length));
@@ -611,7 +611,7 @@ namespace quaravan.Terminal.Communication {
                         resendcntr = 0;
                     }
                     break;
-                case 255: // CHECKSUMERROR
+                case VCCPacket.CHECKSUMERROR:
                     if(resendcntr < 3) {
                         Logger.General().Info(ipAddress, "CHECKSUMERROR received, will try to resend");
                         Logger.General().Info(ipAddress, "Last packet: {0} ", VCCPacket.byteArrayToString(VCCPacket.lastPacket, VCCPacket.lastPacket.Length));
@@ -623,7 +623,7 @@ namespace quaravan.Terminal.Communication {
                         resendcntr = 0;
                     }
                     break;
-                case 254: // Unrecognized command
+                case VCCPacket.UNRECOGNIZED: // Unrecognized command
                     if(resendcntr < 3) {
                         Logger.General().Info(ipAddress, "Unrecognized command, restarting...");
                         SendData(VCCPacket.lastPacket);
@@ -634,7 +634,7 @@ namespace quaravan.Terminal.Communication {
                         resendcntr = 0;
                     }
                     break;
-                case 17: // DC1
+                case VCCPacket.DC1:
                     if(welcomeTimer != null) {
                         welcomeTimer.Stop();
                     }
@@ -642,7 +642,7 @@ namespace quaravan.Terminal.Communication {
                     resendcntr = 0;
                     ProcessDC1Command();
                     break;
-                case 18: // DC2
+                case VCCPacket.DC2:
                     if (user != null) {
                         user.IsActivated = true;
                     }
@@ -652,7 +652,7 @@ namespace quaravan.Terminal.Communication {
                     startWelcomeTimer(58 * 1000);
                     SetupStartScreen();
                     break;
-                case 19: // DC3
+                case VCCPacket.DC3:
                     if(user != null) {
                         user.IsActivated = true;
                     }
@@ -672,10 +672,10 @@ namespace quaravan.Terminal.Communication {
             if(welcomeTimer != null) {
                 welcomeTimer.Stop();
             }
-            byte[] tmpCmd = new byte[2];
-            Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 0, tmpCmd, 0, 2);
+            byte[] commandBytes = new byte[2];
+            Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 0, commandBytes, 0, 2);
 
-            String dc1cmd = Encoding.ASCII.GetString(tmpCmd);
+            String dc1cmd = Encoding.ASCII.GetString(commandBytes);
             Logger.General().Info(ipAddress, "DC1 Command {0} ", dc1cmd);
             int previousBalance = 0;
             switch(dc1cmd) {
@@ -693,18 +693,18 @@ namespace quaravan.Terminal.Communication {
                 case "B4":
                     dalvoVia = DataBase.DalvoViaFactory.FindByIp(ipAddress);
                     loadUp = DataBase.LoadUpFactory.FindByIp(ipAddress);
-                    if(bdalvovia ? dalvoVia != null && dalvoVia.IsActivated : loadUp != null && loadUp.IsActivated) {
+                    if(isDalvoVia ? dalvoVia != null && dalvoVia.IsActivated : loadUp != null && loadUp.IsActivated) {
                         if(VCCPacket.VCCPacketStruct.data[2] == 0x32) {
-                            if(!bdalvovia && !loadUp.EnableCardreader) {
+                            if(!isDalvoVia && !loadUp.EnableCardreader) {
                                 break;
                             }
                             cardNumber = getCardNumber();
-                            ICardProfile cardProfile = DataBase.CardProfileFactory.FindByOID(bdalvovia ? dalvoVia.CardProfileID : loadUp.CardProfileID);
-                            if((bdalvovia ? dalvoVia.CardProfileID != null && cardProfile != null : loadUp.CardProfileID != null && cardProfile != null)) {
-                                cardNumber = cardProfile.PrepareCardID(bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, cardNumber);
-                                Logger.General().Info(bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, "Changed CardNumber to '{0}' with cardProfile '{1}'", cardNumber, cardProfile.Name);
+                            ICardProfile cardProfile = DataBase.CardProfileFactory.FindByOID(isDalvoVia ? dalvoVia.CardProfileID : loadUp.CardProfileID);
+                            if((isDalvoVia ? dalvoVia.CardProfileID != null && cardProfile != null : loadUp.CardProfileID != null && cardProfile != null)) {
+                                cardNumber = cardProfile.PrepareCardID(isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, cardNumber);
+                                Logger.General().Info(isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, "Changed CardNumber to '{0}' with cardProfile '{1}'", cardNumber, cardProfile.Name);
                             } else {
-                                cardNumber = DataBase.CardProfileFactory.PrepareDefaultCardID(bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, cardNumber);
+                                cardNumber = DataBase.CardProfileFactory.PrepareDefaultCardID(isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, cardNumber);
                             }
                             handleAuthentication(GetUserByCard(cardNumber));
                         } else if(loadUp.UsePin){
@@ -781,11 +781,11 @@ namespace quaravan.Terminal.Communication {
                     switch(VCCPacket.VCCPacketStruct.data[2]) {
                         case 0x50:
                             bool canPrint = true;
-                            byte[] tmpinput = new byte[VCCPacket.VCCPacketStruct.data.Length - 3];
-                            Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, tmpinput, 0, VCCPacket.VCCPacketStruct.data.Length - 3);
+                            byte[] selectionBytes = new byte[VCCPacket.VCCPacketStruct.data.Length - 3];
+                            Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, selectionBytes, 0, VCCPacket.VCCPacketStruct.data.Length - 3);
                             List<IJob> jobsToBePrinted = new List<IJob>();
                             int price = 0;
-                            string[] tokens = Encoding.ASCII.GetString(tmpinput).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                            string[] tokens = Encoding.ASCII.GetString(selectionBytes).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                             for(int i = 0; i < tokens.Length; i++) {
                                 int jobIndex = int.Parse(tokens[i].ToString());
                                 IJob job = jobs[jobIndex - 1];
@@ -849,12 +849,12 @@ namespace quaravan.Terminal.Communication {
                             SetupStartScreen();
                             break;
                         case 0x44:
-                            tmpinput = new byte[VCCPacket.VCCPacketStruct.data.Length - 3];
-                            Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, tmpinput, 0, VCCPacket.VCCPacketStruct.data.Length - 3);
+                            selectionBytes = new byte[VCCPacket.VCCPacketStruct.data.Length - 3];
+                            Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, selectionBytes, 0, VCCPacket.VCCPacketStruct.data.Length - 3);
                             List<IJob> jobsToBeDeleted = new List<IJob>();
-                            string[] tokens2 = Encoding.ASCII.GetString(tmpinput).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-                            for(int i = 0; i < tokens2.Length; i++) {
-                                int jobIndex = int.Parse(tokens2[i].ToString());
+                            string[] deleteTokens = Encoding.ASCII.GetString(selectionBytes).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                            for(int i = 0; i < deleteTokens.Length; i++) {
+                                int jobIndex = int.Parse(deleteTokens[i].ToString());
                                 jobsToBeDeleted.Add(jobs[jobIndex - 1]);
                             }
                             new JobRemover().DeleteJobsNoSourceLog(jobsToBeDeleted, EcoReason.DeletedByUser);
@@ -989,23 +989,23 @@ namespace quaravan.Terminal.Communication {
 
                     
         
-                    byte[] data1 = new byte[VCCPacket.VCCPacketStruct.data_len - 5];
-                    Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, data1, 0, VCCPacket.VCCPacketStruct.data_len - 5);
+                    byte[] balanceDigits = new byte[VCCPacket.VCCPacketStruct.data_len - 5];
+                    Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, balanceDigits, 0, VCCPacket.VCCPacketStruct.data_len - 5);
          
-                    byte[] data2 = new byte[1];
-                    Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 4 + data1.Length, data2, 0, 1);
+                    byte[] signByte = new byte[1];
+                    Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 4 + balanceDigits.Length, signByte, 0, 1);
                     Thread.Sleep(100);
-                    string data2string = VCCPacket.byteArrayToString(data2, 1);
-                    if(data2string == "30") {
-                        data2string = "-";
-                    } else if(data2string == "31") {
-                        data2string = "+";
+                    string sign = VCCPacket.byteArrayToString(signByte, 1);
+                    if(sign == "30") {
+                        sign = "-";
+                    } else if(sign == "31") {
+                        sign = "+";
                     }
-                    int newBalance2 = Int32.Parse(data2string + Encoding.ASCII.GetString(data1));
-                    Logger.General().Info(ipAddress, "The new balance of user {0} is {1} old balance is {2} ", user.Fullname, newBalance2, user.Balance.Value);
-                    addedValue = newBalance2 - user.Balance.Value;
+                    int signedBalance = Int32.Parse(sign + Encoding.ASCII.GetString(balanceDigits));
+                    Logger.General().Info(ipAddress, "The new balance of user {0} is {1} old balance is {2} ", user.Fullname, signedBalance, user.Balance.Value);
+                    addedValue = signedBalance - user.Balance.Value;
                     previousBalance = user.Balance.Value;
-                    user.SetBalance(newBalance2);
+                    user.SetBalance(signedBalance);
                     if(addedValue > 0) {
                         loadUp.TransactionID++;
                         DataBase.ActivityFactory.Create(ActivityType.AddBalance, user, addedValue, user.Balance.Value, previousBalance, "Load UP - " + loadUp.IpAddress);
@@ -1065,9 +1065,9 @@ namespace quaravan.Terminal.Communication {
                         loadUp.TransactionID++;
                         DataBase.ActivityFactory.Create(ActivityType.BuyCard, user, loadUp.CardPrice, user.Balance.Value, user.Balance.Value, "Load UP - " + loadUp.IpAddress);
                     }
-                    byte[] data3 = new byte[VCCPacket.VCCPacketStruct.data_len - 3];
-                    Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, data3, 0, VCCPacket.VCCPacketStruct.data_len - 3);
-                    int credit = Int32.Parse(Encoding.ASCII.GetString(data3));
+                    byte[] escrowDigits = new byte[VCCPacket.VCCPacketStruct.data_len - 3];
+                    Buffer.BlockCopy(VCCPacket.VCCPacketStruct.data, 3, escrowDigits, 0, VCCPacket.VCCPacketStruct.data_len - 3);
+                    int credit = Int32.Parse(Encoding.ASCII.GetString(escrowDigits));
                     Logger.General().Info(ipAddress, "Escrow LEFT {0}", credit);
                     previousBalance = user.Balance.Value;
                     if(credit > 0) {
@@ -1096,7 +1096,7 @@ namespace quaravan.Terminal.Communication {
 
                 user = new Authentication().AuthenticateByPin(pin);
                 Logger.General().Info(ipAddress, "Login success: " + user.Name);
-                EventLogger.Info("event.user.login.terminal", user.Name, bdalvovia ? "DalvoVia" : "LoadUp", bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
+                EventLogger.Info("event.user.login.terminal", user.Name, isDalvoVia ? "DalvoVia" : "LoadUp", isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
             } catch (AuthException e1) {
                 Logger.General().Error(ipAddress, "Login failed for user Exception: " + e1.Message);
             } catch (Exception e) {
@@ -1113,7 +1113,7 @@ namespace quaravan.Terminal.Communication {
             try {
                 user = new Authentication().AuthenticateByNameAndPass(username, pass, false);
                 Logger.General().Info(ipAddress, "Login success: " + user.Name);
-                EventLogger.Info("event.user.login.terminal", user.Name, bdalvovia ? "DalvoVia" : "LoadUp", bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
+                EventLogger.Info("event.user.login.terminal", user.Name, isDalvoVia ? "DalvoVia" : "LoadUp", isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
             } catch (AuthException e1) {
                 Logger.General().Error(ipAddress, "Login failed for user Exception: " + e1.Message);
             } catch (Exception e) {
@@ -1132,7 +1132,7 @@ namespace quaravan.Terminal.Communication {
             try {
                 user = new Authentication().AuthenticateByCard(cardNumber);
                 Logger.General().Info(ipAddress, "Login success: " + user.Name);
-                EventLogger.Info("event.user.login.terminal", user.Name, bdalvovia ? "DalvoVia" : "LoadUp", bdalvovia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
+                EventLogger.Info("event.user.login.terminal", user.Name, isDalvoVia ? "DalvoVia" : "LoadUp", isDalvoVia ? dalvoVia.TerminalIp : loadUp.IpAddress, machineID);
             } catch (AuthException e1) {
                 Logger.General().Error(ipAddress, "Login failed for user Exception: " + e1.Message);
             } catch (Exception e) {
@@ -1248,7 +1248,7 @@ namespace quaravan.Terminal.Communication {
         /// <param name="userExists"> Indecator if user is logged in</param>
         private void handleAuthentication(bool userExists) {
             if(userExists) {
-                if(bdalvovia) {
+                if(isDalvoVia) {
                     jobs = new DalvoViaPrinting(dalvoVia, user).GetJobs(false);
                     onOperation(COMMANDS.DISPLAYBUF, "100," + Text.GetText("load_up.terminal.welcome", language) + user.Fullname);
                     if(dalvoVia.CopyPrint == DalvoViaFunctions.Copy) {
