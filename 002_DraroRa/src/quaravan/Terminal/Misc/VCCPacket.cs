@@ -71,7 +71,7 @@ namespace quaravan.Terminal.Misc
 
                 for (int i = 0; i < VCCPacketStruct.length; i++)
                 {
-                    checksum ^= (byte)VCCPacketStruct.data[i];
+                    checksum ^= VCCPacketStruct.data[i];
                 }
 
                 checksum ^= VCCPacketStruct.etx;
@@ -99,32 +99,32 @@ namespace quaravan.Terminal.Misc
             switch (VCCPacketStruct.state)
             {
                 case XRXMACH_STATE_STX:
-                    if (rx_byte == 0x02)
+                    if (rx_byte == NETSTX)
                     {
-                        VCCPacketStruct.stx = (byte)rx_byte;
+                        VCCPacketStruct.stx = rx_byte;
                         VCCPacketStruct.state = XRXMACH_STATE_ADDR;
                     }
                     break;
 
                 // process the bus address
                 case XRXMACH_STATE_ADDR:
-                    VCCPacketStruct.addr = (byte)rx_byte;
+                    VCCPacketStruct.addr = rx_byte;
                     VCCPacketStruct.state = XRXMACH_STATE_CMD_RSP;
                     break;
 
                 // process the command
                 case XRXMACH_STATE_CMD_RSP:
-                    VCCPacketStruct.cmd = (byte)rx_byte;
+                    VCCPacketStruct.cmd = rx_byte;
                     VCCPacketStruct.state = XRXMACH_STATE_LEN;
                     break;
 
                 // process the length
                 case XRXMACH_STATE_LEN:
-                    VCCPacketStruct.length = (byte)rx_byte;
+                    VCCPacketStruct.length = rx_byte;
                     if (rx_byte > 0)
                     {
                         VCCPacketStruct.data = new byte[VCCPacketStruct.length];
-                        VCCPacketStruct.data_len = (byte)rx_byte;
+                        VCCPacketStruct.data_len = rx_byte;
                         VCCPacketStruct.data_pos = 0;
                         VCCPacketStruct.state = XRXMACH_STATE_DATA;
                     }
@@ -136,7 +136,7 @@ namespace quaravan.Terminal.Misc
 
                 // process the data
                 case XRXMACH_STATE_DATA:
-                    VCCPacketStruct.data[VCCPacketStruct.data_pos] = (byte)rx_byte;
+                    VCCPacketStruct.data[VCCPacketStruct.data_pos] = rx_byte;
                     VCCPacketStruct.data_pos += 1;
                     if (VCCPacketStruct.data_pos >= VCCPacketStruct.data_len)
                     {
@@ -146,13 +146,13 @@ namespace quaravan.Terminal.Misc
 
                 // process the end character
                 case XRXMACH_STATE_ETX:
-                    VCCPacketStruct.etx = 0x03;
+                    VCCPacketStruct.etx = NETETX;
                     VCCPacketStruct.state = XRXMACH_STATE_CHK;
                     break;
 
                 // process the checksum
                 case XRXMACH_STATE_CHK:
-                    VCCPacketStruct.chk = (byte)rx_byte;
+                    VCCPacketStruct.chk = rx_byte;
                     returnValue = true;
                     VCCPacketStruct.state = XRXMACH_STATE_STX;
                     break;
