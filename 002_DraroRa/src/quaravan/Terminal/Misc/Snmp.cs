@@ -206,7 +206,7 @@ namespace quaravan.Terminal.Misc
         /// </summary>
         public string GetModelName()
         {
-            return snmp.GetAsString("1.3.6.1.2.1.25.3.2.1.5.1");
+            return snmp.GetAsString(MIB.DEVICE_STATE);
         }
 
         public string GetDeviceLocation()
@@ -234,12 +234,12 @@ namespace quaravan.Terminal.Misc
                     return DeviceStatus.Error;
                 }
 
-                string printerType = snmp.Receive(MIB.S_ERROR).AsHex();
+                string errorState = snmp.Receive(MIB.S_ERROR).AsHex();
 
                 // Only whole-octet values are matched here. A value combining these flags with
                 // other bits, or a two-byte value, falls through to the ready or not-ready
                 // decision.
-                switch (printerType)
+                switch (errorState)
                 {
                     case "40":
                     case "48":
@@ -502,7 +502,7 @@ namespace quaravan.Terminal.Misc
             if (sqlTable != null)
             {
                 //TOTAL | PRINT_A4 
-                raw.TOTAL =          snmp.GetAsInt("1.3.6.1.2.1.43.10.2.1.4.1.1",-1);
+                raw.TOTAL =          snmp.GetAsInt(MIB.General.TOTAL,-1);
                 raw.PRINT_A4 =       snmp.GetAsInt(sqlTable.PrintA4,-1);
                 raw.PRINT_A4_COLOR = snmp.GetAsInt(sqlTable.PrintA4Color,-1);
                 raw.PRINT_A3 =       snmp.GetAsInt(sqlTable.PrintA3,-1);
@@ -545,14 +545,13 @@ namespace quaravan.Terminal.Misc
         }
 
 
-        public Dictionary<string, int> GetChangedCounters(SnmpCounter counters1, SnmpCounter tmpCounters)
+        public Dictionary<string, int> GetChangedCounters(SnmpCounter baseCounters, SnmpCounter currentCounters)
         {
-            Dictionary<string, int> counters1Dict = counters1.countersDictionary;
+            Dictionary<string, int> baseDictionary = baseCounters.countersDictionary;
             // Returns the entries of the second counter set whose values differ from the first.
             // The indexer throws KeyNotFoundException if the first dictionary lacks a key that the
             // second one has.
-            var foundCounters = tmpCounters.countersDictionary.Where( entry => counters1Dict[entry.Key] != entry.Value).ToDictionary( entry => entry.Key,entry => entry.Value);
-            return foundCounters;
+            return currentCounters.countersDictionary.Where( entry => baseDictionary[entry.Key] != entry.Value).ToDictionary( entry => entry.Key,entry => entry.Value);
         }
 
 
