@@ -44,9 +44,9 @@ namespace quaravan.Terminal.Communication
                 {
                     try
                     {
-                        var x = currentAction.ToArray();
-                        Array.Reverse(x);
-                        return string.Join(Environment.NewLine, x);
+                        var actions = currentAction.ToArray();
+                        Array.Reverse(actions);
+                        return string.Join(Environment.NewLine, actions);
                     }
                     catch (Exception e)
                     {
@@ -90,11 +90,11 @@ namespace quaravan.Terminal.Communication
             {
                 if (!SmartOneStati.ContainsKey(ip))
                 {
-                    var ss = new SmartOneStatus();
-                    ss.IsConnected = false;
-                    ss.IsRunning = false;
+                    var status = new SmartOneStatus();
+                    status.IsConnected = false;
+                    status.IsRunning = false;
 
-                    SmartOneStati.TryAdd(ip, ss);
+                    SmartOneStati.TryAdd(ip, status);
                 }
             }
             catch (Exception e)
@@ -779,11 +779,11 @@ namespace quaravan.Terminal.Communication
                     catch (Exception e)
                     {
                         Logger.General().Error(inputIp, "Exception: " + e);
-                        var si2 = GetSmartOneStatus(inputIp);
-                        if (si2 != null)
+                        var status = GetSmartOneStatus(inputIp);
+                        if (status != null)
                         {
-                            si2.CurrentAction = "CheckCard->Exception: " + e.Message;
-                            si2.IsConnected = false;
+                            status.CurrentAction = "CheckCard->Exception: " + e.Message;
+                            status.IsConnected = false;
                         }
                         if (si != null)
                         {
@@ -808,11 +808,10 @@ namespace quaravan.Terminal.Communication
 
         private string GetServiceAddress(string ip)
         {
-            var si = SmartOneFactory.FindByIp(ip);
-            var proto = si.EnableSsl ? "https" : "http";
-            var port = si.EnableSsl ? si.PortSsl : si.Port;
-            var serviceAddres = proto + "://" + si.IpAddress + ":" + port;
-            return serviceAddres;
+            var smartOne = SmartOneFactory.FindByIp(ip);
+            var proto = smartOne.EnableSsl ? "https" : "http";
+            var port = smartOne.EnableSsl ? smartOne.PortSsl : smartOne.Port;
+            return proto + "://" + smartOne.IpAddress + ":" + port;
         }
     }
 }
