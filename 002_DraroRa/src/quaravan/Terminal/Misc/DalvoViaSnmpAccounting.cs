@@ -205,22 +205,22 @@ namespace quaravan.Terminal.Misc
 
                 // Only the touch-on entry that targets this queue is used. Without one, the method
                 // ends here without running the session loop.
-                IDalvoVia dalvoViaSnmpAccounting = DataBase.DalvoViaFactory.FindOneByTargetqueue(queue.Oid);
-                if (dalvoViaSnmpAccounting != null)
+                IDalvoVia dalvoVia = DataBase.DalvoViaFactory.FindOneByTargetqueue(queue.Oid);
+                if (dalvoVia != null)
                 {
-                    ITerminalSession session = DataBase.TerminalSessionFactory.FindSession(dalvoViaSnmpAccounting);
+                    ITerminalSession session = DataBase.TerminalSessionFactory.FindSession(dalvoVia);
 
-                    bool success = false;
-                    // Baseline for copy accounting when no job is waiting. `success` is set only
+                    bool countersBeforeRead = false;
+                    // Baseline for copy accounting when no job is waiting. `countersBeforeRead` is set only
                     // by this first read, and the copy path later relies on it.
-                    SnmpCounter countersBefore = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out success);
+                    SnmpCounter countersBefore = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out countersBeforeRead);
 
                     // The loop condition sees the session read on the previous pass, because it is
                     // refreshed at the top of the body. After the flag is switched off, the
                     // current pass still finishes.
                     while (session.ActiveSnmpAccounting)
                     {
-                        session = DataBase.TerminalSessionFactory.FindSession(dalvoViaSnmpAccounting);
+                        session = DataBase.TerminalSessionFactory.FindSession(dalvoVia);
                         //Job evtl. schon im DB vorhanden. Job vom User suchen.
                         if ((job = DataBase.JobFactory.FindOneForSnmpAccounting(queue.Oid)) != null)
                         {
@@ -244,12 +244,12 @@ namespace quaravan.Terminal.Misc
                             // queue resets this to None.
                             job.SnmpAccountingStatus = SnmpAccountingStatus.Started;
                             DateTime deviceNotReadyStart = DateTime.Now;
-                            int counter2 = count;
+                            int logCountdown = count;
                             bool deleteJob = false;
                             // The second argument is true on the first poll and then once every
                             // `count` polls, in step with the progress log line. For example, with
                             // SnmpLogCount 10 and 500 ms sleeps, that is every 5 seconds.
-                            while (!snmp.IsDeviceReady(deviceType, counter2 == count, true))
+                            while (!snmp.IsDeviceReady(deviceType, logCountdown == count, true))
                             {
                                 // A job deleted from the DB by someone else ends the wait and
                                 // skips accounting for it.
@@ -259,10 +259,10 @@ namespace quaravan.Terminal.Misc
                                     break;
                                 }
                                 Thread.Sleep(500);
-                                counter2--;
-                                if (counter2 <= 0)
+                                logCountdown--;
+                                if (logCountdown <= 0)
                                 {
-                                    counter2 = count;
+                                    logCountdown = count;
                                     Logger.General().Info(queue.Name, "Before job start. Waiting for device is ready." + jobDebug);
                                 }
                                 // Once the device has not become ready within the timeout, the job
@@ -367,7 +367,7 @@ namespace quaravan.Terminal.Misc
                                     accountingData.DocumentName = accountingData.DocumentName.Split(new string[] { Common.SplitterBetweenNameAndJobId }, StringSplitOptions.None)[0];
                                 }
 
-                                bool success2 = false;
+                                bool countersRead = false;
                                 SnmpCounter countersAfter;
                                 // TALLEZO reads counters by SNMP table ID and other products by
                                 // device brand. The same choice is repeated at every later read so
@@ -377,11 +377,11 @@ namespace quaravan.Terminal.Misc
                                     // Baseline taken right after release. Everything later is
                                     // measured against it, so the order matters: read it after the
                                     // release but before waiting.
-                                    countersAfter = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out success2);
+                                    countersAfter = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out countersRead);
                                 }
                                 else
                                 {
-                                    countersAfter = snmp.GetCounters(deviceType, out success2);
+                                    countersAfter = snmp.GetCounters(deviceType, out countersRead);
                                 }
                                 // This selects between two ways of detecting that printing has
                                 // started. One waits for the device to report not ready. The other
@@ -391,10 +391,10 @@ namespace quaravan.Terminal.Misc
                                 // When the baseline read fails, the waiting and counter-based
                                 // pricing are skipped, and the job is priced from its own data
                                 // below.
-                                if (success2)
+                                if (countersRead)
                                 {
                                     deviceNotReadyStart = DateTime.Now;
-                                    counter2 = count;
+                                    logCountdown = count;
                                     while (true)
                                     {
                                         if (DataBase.JobFactory.FindByOID(job.Oid) == null) //job has been deleted -> stop accounting
@@ -402,10 +402,10 @@ namespace quaravan.Terminal.Misc
                                             deleteJob = true;
                                             break;
                                         }
-                                        counter2--;
-                                        if (counter2 <= 0)
+                                        logCountdown--;
+                                        if (logCountdown <= 0)
                                         {
-                                            counter2 = count;
+                                            logCountdown = count;
                                             if (counterForPriceCalculationWaitNotReady)
                                             {
                                                 Logger.General().Info(queue.Name, "Waiting for Device is not ready." + jobDebug);
@@ -417,7 +417,7 @@ namespace quaravan.Terminal.Misc
                                         }
                                         if (counterForPriceCalculationWaitNotReady)
                                         {
-                                            if (!snmp.IsDeviceReady(deviceType, counter2 == count, false))
+                                            if (!snmp.IsDeviceReady(deviceType, logCountdown == count, false))
                                             {
                                                 Logger.General().Info(queue.Name, "Device not ready. Printing started." + jobDebug);
                                                 break;
@@ -433,11 +433,11 @@ namespace quaravan.Terminal.Misc
                                         {
                                             if (Application.CSProduct == CSProduct.TALLEZO)
                                             {
-                                                SnmpCounter counters = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out success2);
+                                                SnmpCounter counters = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out countersRead);
                                                 // Only a rise in TOTAL counts as a change. A failed
                                                 // read or an unchanged total keeps polling until the
                                                 // timeout.
-                                                if (success2 && counters.TOTAL > countersAfter.TOTAL)
+                                                if (countersRead && counters.TOTAL > countersAfter.TOTAL)
                                                 {
                                                     var changedCounters = snmp.GetChangedCounters(countersAfter, counters);
                                                     Logger.Test().Info("ACCOUNTING . SNMP counters have changed. \n" + string.Join("; \n", changedCounters.Select(x => x.Key + " = " + x.Value.ToString()).ToArray()));
@@ -464,8 +464,8 @@ namespace quaravan.Terminal.Misc
                                             }
                                             else
                                             {
-                                                SnmpCounter counters = snmp.GetCounters(deviceType, out success2);
-                                                if (success2)
+                                                SnmpCounter counters = snmp.GetCounters(deviceType, out countersRead);
+                                                if (countersRead)
                                                 {
                                                     if (counters.BW > countersAfter.BW || counters.COLOR > countersAfter.COLOR)
                                                     {
@@ -492,7 +492,7 @@ namespace quaravan.Terminal.Misc
                                     deleteJob = false;
 
                                     deviceNotReadyStart = DateTime.Now;
-                                    counter2 = count;
+                                    logCountdown = count;
                                     bool deviceIsReady = false;
                                     // The device must be ready after printing before the final
                                     // read, so it runs again until the double check passes. A
@@ -502,7 +502,7 @@ namespace quaravan.Terminal.Misc
                                     do
                                     {
                                         bool wasTimeOut = false;
-                                        while (!snmp.IsDeviceReady(deviceType, counter2 == count, true))
+                                        while (!snmp.IsDeviceReady(deviceType, logCountdown == count, true))
                                         {
                                             if (DataBase.JobFactory.FindByOID(job.Oid) == null) //job has been deleted -> stop accounting
                                             {
@@ -510,10 +510,10 @@ namespace quaravan.Terminal.Misc
                                                 break;
                                             }
                                             Thread.Sleep(500);
-                                            counter2--;
-                                            if (counter2 <= 0)
+                                            logCountdown--;
+                                            if (logCountdown <= 0)
                                             {
-                                                counter2 = count;
+                                                logCountdown = count;
                                                 Logger.General().Info(queue.Name, "After job start. Waiting for device is ready." + jobDebug);
                                             }
                                             if (deviceNotReadyStart.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyAfterJobStartTimeout) <= DateTime.Now)
@@ -555,11 +555,11 @@ namespace quaravan.Terminal.Misc
                                     }
 
                                     deleteJob = false;
-                                    bool success3 = false;
+                                    bool finalCountersRead = false;
                                     if (Application.CSProduct == CSProduct.TALLEZO)
                                     {
-                                        SnmpCounter countersAfter2 = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out success3);
-                                        if (success3)
+                                        SnmpCounter finalCounters = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out finalCountersRead);
+                                        if (finalCountersRead)
                                         {
                                             // Set only when the final read succeeds. Otherwise the
                                             // job-based pricing below is used.
@@ -567,18 +567,18 @@ namespace quaravan.Terminal.Misc
                                             CounterResult counters = new CounterResult();
                                             // Pages for this job are final minus the post-release
                                             // baseline, per counter.
-                                            counters.PRINT_A4 = countersAfter2.PRINT_A4 - countersAfter.PRINT_A4;
-                                            counters.PRINT_A4_COLOR = countersAfter2.PRINT_A4_COLOR - countersAfter.PRINT_A4_COLOR;
-                                            counters.PRINT_A3 = countersAfter2.PRINT_A3 - countersAfter.PRINT_A3;
-                                            counters.PRINT_A3_COLOR = countersAfter2.PRINT_A3_COLOR - countersAfter.PRINT_A3_COLOR;
-                                            counters.COPY_A4 = countersAfter2.COPY_A4 - countersAfter.COPY_A4;
-                                            counters.COPY_A4_COLOR = countersAfter2.COPY_A4_COLOR - countersAfter.COPY_A4_COLOR;
-                                            counters.COPY_A3 = countersAfter2.COPY_A3 - countersAfter.COPY_A3;
-                                            counters.COPY_A3_COLOR = countersAfter2.COPY_A3_COLOR - countersAfter.COPY_A3_COLOR;
-                                            counters.RECEIVEFAX = countersAfter2.RECEIVEFAX - countersAfter.RECEIVEFAX;
-                                            counters.SCAN4NET = countersAfter2.SCAN4NET - countersAfter.SCAN4NET;
-                                            counters.SCAN4MAIL = countersAfter2.SCAN4MAIL - countersAfter.SCAN4MAIL;
-                                            counters.SENDFAX = countersAfter2.SENDFAX - countersAfter.SENDFAX;
+                                            counters.PRINT_A4 = finalCounters.PRINT_A4 - countersAfter.PRINT_A4;
+                                            counters.PRINT_A4_COLOR = finalCounters.PRINT_A4_COLOR - countersAfter.PRINT_A4_COLOR;
+                                            counters.PRINT_A3 = finalCounters.PRINT_A3 - countersAfter.PRINT_A3;
+                                            counters.PRINT_A3_COLOR = finalCounters.PRINT_A3_COLOR - countersAfter.PRINT_A3_COLOR;
+                                            counters.COPY_A4 = finalCounters.COPY_A4 - countersAfter.COPY_A4;
+                                            counters.COPY_A4_COLOR = finalCounters.COPY_A4_COLOR - countersAfter.COPY_A4_COLOR;
+                                            counters.COPY_A3 = finalCounters.COPY_A3 - countersAfter.COPY_A3;
+                                            counters.COPY_A3_COLOR = finalCounters.COPY_A3_COLOR - countersAfter.COPY_A3_COLOR;
+                                            counters.RECEIVEFAX = finalCounters.RECEIVEFAX - countersAfter.RECEIVEFAX;
+                                            counters.SCAN4NET = finalCounters.SCAN4NET - countersAfter.SCAN4NET;
+                                            counters.SCAN4MAIL = finalCounters.SCAN4MAIL - countersAfter.SCAN4MAIL;
+                                            counters.SENDFAX = finalCounters.SENDFAX - countersAfter.SENDFAX;
 
                                             ISnmpTable snmpTable = DataBase.SnmpTableFactory.FindByOID(queue.DirectOrNull.SnmpTableID);
                                             // Only for an SNMP table whose name contains "mx6070",
@@ -645,14 +645,14 @@ namespace quaravan.Terminal.Misc
                                     }
                                     else
                                     {
-                                        SnmpCounter countersAfter2 = snmp.GetCounters(deviceType, out success3);
-                                        if (success3)
+                                        SnmpCounter finalCounters = snmp.GetCounters(deviceType, out finalCountersRead);
+                                        if (finalCountersRead)
                                         {
                                             countServiceMessageSend = true;
                                             // Without a SNMP table, only the overall BW and COLOR
                                             // counters are compared.
-                                            int bw = countersAfter2.BW - countersAfter.BW;
-                                            int color = countersAfter2.COLOR - countersAfter.COLOR;
+                                            int bw = finalCounters.BW - countersAfter.BW;
+                                            int color = finalCounters.COLOR - countersAfter.COLOR;
                                             // With brand Unknown, the whole change is taken from the
                                             // BW counter. For a colour job it is booked as colour
                                             // instead.
@@ -732,7 +732,7 @@ namespace quaravan.Terminal.Misc
                             // With no known job, any change in the counters is treated as copying
                             // by the session user. The 3-second sleep also limits how often this
                             // branch polls.
-                            Logger.General().Info(dalvoViaSnmpAccounting.TerminalIp, "Snmp Accounting active on terminal. No jobs for snmpAccounting received. Checking counters for Copy.");
+                            Logger.General().Info(dalvoVia.TerminalIp, "Snmp Accounting active on terminal. No jobs for snmpAccounting received. Checking counters for Copy.");
                             Thread.Sleep(3000);
                             //Es gibt keinen job von denen wir wissen also ist es evtl. ein Copy vom Bediener.
                             int count = Config.SnmpLogCount;
@@ -746,15 +746,15 @@ namespace quaravan.Terminal.Misc
                             }
                             string jobDebug = " User: '" + u.Name;
                             DateTime deviceNotReadyStart = DateTime.Now;
-                            int counter2 = count;
+                            int logCountdown = count;
                             bool deleteJob = false;
-                            while (!snmp.IsDeviceReady(deviceType, counter2 == count, true))
+                            while (!snmp.IsDeviceReady(deviceType, logCountdown == count, true))
                             {
                                 Thread.Sleep(500);
-                                counter2--;
-                                if (counter2 <= 0)
+                                logCountdown--;
+                                if (logCountdown <= 0)
                                 {
-                                    counter2 = count;
+                                    logCountdown = count;
                                     Logger.General().Info(queue.Name, "Before job start. Waiting for device is ready." + jobDebug);
                                 }
                                 // Here a timeout only skips the copy check for this pass. There is
@@ -772,19 +772,19 @@ namespace quaravan.Terminal.Misc
                                 RecordData accountingData = new Accounting(u).CreateCopyData(queue);
                                 // jetzt kommt der Part der SMNP
                                 bool counterForPriceCalculationWaitNotReady = Config.SnmpWaitForDeviceNotReadyBeforeJobStart;
-                                // `success` comes from the very first counter read before the
+                                // `countersBeforeRead` comes from the very first counter read before the
                                 // loop. If that failed, copies are never accounted during the
                                 // session.
-                                if (success)
+                                if (countersBeforeRead)
                                 {
                                     deviceNotReadyStart = DateTime.Now;
-                                    counter2 = count;
+                                    logCountdown = count;
                                     while (true)
                                     {
-                                        counter2--;
-                                        if (counter2 <= 0)
+                                        logCountdown--;
+                                        if (logCountdown <= 0)
                                         {
-                                            counter2 = count;
+                                            logCountdown = count;
                                             if (counterForPriceCalculationWaitNotReady)
                                             {
                                                 Logger.General().Info(queue.Name, "Waiting for Device is not ready." + jobDebug);
@@ -796,7 +796,7 @@ namespace quaravan.Terminal.Misc
                                         }
                                         if (counterForPriceCalculationWaitNotReady)
                                         {
-                                            if (!snmp.IsDeviceReady(deviceType, counter2 == count, false))
+                                            if (!snmp.IsDeviceReady(deviceType, logCountdown == count, false))
                                             {
                                                 Logger.General().Info(queue.Name, "Device not ready. Printing started." + jobDebug);
                                                 break;
@@ -810,11 +810,11 @@ namespace quaravan.Terminal.Misc
                                         }
                                         else
                                         {
-                                            bool success2 = false;
+                                            bool countersRead = false;
                                             // This always reads by SNMP table ID, even for other
                                             // products.
-                                            SnmpCounter counters = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out success2);
-                                            if (success2)
+                                            SnmpCounter counters = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out countersRead);
+                                            if (countersRead)
                                             {
                                                 // A successful read ends the wait whether or not
                                                 // TOTAL rose. Only failed reads keep polling until
@@ -863,18 +863,18 @@ namespace quaravan.Terminal.Misc
                                     deleteJob = false;
 
                                     deviceNotReadyStart = DateTime.Now;
-                                    counter2 = count;
+                                    logCountdown = count;
                                     bool deviceIsReady = false;
                                     do
                                     {
                                         bool wasTimeOut = false;
-                                        while (!snmp.IsDeviceReady(deviceType, counter2 == count, true))
+                                        while (!snmp.IsDeviceReady(deviceType, logCountdown == count, true))
                                         {
                                             Thread.Sleep(500);
-                                            counter2--;
-                                            if (counter2 <= 0)
+                                            logCountdown--;
+                                            if (logCountdown <= 0)
                                             {
-                                                counter2 = count;
+                                                logCountdown = count;
                                                 Logger.General().Info(queue.Name, "After job start. Waiting for device is ready." + jobDebug);
                                             }
                                             if (deviceNotReadyStart.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyAfterJobStartTimeout) <= DateTime.Now)
@@ -905,25 +905,25 @@ namespace quaravan.Terminal.Misc
                                     }
 
                                     deleteJob = false;
-                                    bool success3 = false;
-                                    SnmpCounter countersAfter2 = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out success3);
-                                    if (success3)
+                                    bool finalCountersRead = false;
+                                    SnmpCounter finalCounters = snmp.GetCounters(queue.DirectOrNull.SnmpTableID, out finalCountersRead);
+                                    if (finalCountersRead)
                                     {
                                         countServiceMessageSend = true;
                                         CounterResult counters = new CounterResult();
                                         // Copy pages are the final counters minus countersBefore.
-                                        counters.PRINT_A4 = countersAfter2.PRINT_A4 - countersBefore.PRINT_A4;
-                                        counters.PRINT_A4_COLOR = countersAfter2.PRINT_A4_COLOR - countersBefore.PRINT_A4_COLOR;
-                                        counters.PRINT_A3 = countersAfter2.PRINT_A3 - countersBefore.PRINT_A3;
-                                        counters.PRINT_A3_COLOR = countersAfter2.PRINT_A3_COLOR - countersBefore.PRINT_A3_COLOR;
-                                        counters.COPY_A4 = countersAfter2.COPY_A4 - countersBefore.COPY_A4;
-                                        counters.COPY_A4_COLOR = countersAfter2.COPY_A4_COLOR - countersBefore.COPY_A4_COLOR;
-                                        counters.COPY_A3 = countersAfter2.COPY_A3 - countersBefore.COPY_A3;
-                                        counters.COPY_A3_COLOR = countersAfter2.COPY_A3_COLOR - countersBefore.COPY_A3_COLOR;
-                                        counters.RECEIVEFAX = countersAfter2.RECEIVEFAX - countersBefore.RECEIVEFAX;
-                                        counters.SCAN4NET = countersAfter2.SCAN4NET - countersBefore.SCAN4NET;
-                                        counters.SCAN4MAIL = countersAfter2.SCAN4MAIL - countersBefore.SCAN4MAIL;
-                                        counters.SENDFAX = countersAfter2.SENDFAX - countersBefore.SENDFAX;
+                                        counters.PRINT_A4 = finalCounters.PRINT_A4 - countersBefore.PRINT_A4;
+                                        counters.PRINT_A4_COLOR = finalCounters.PRINT_A4_COLOR - countersBefore.PRINT_A4_COLOR;
+                                        counters.PRINT_A3 = finalCounters.PRINT_A3 - countersBefore.PRINT_A3;
+                                        counters.PRINT_A3_COLOR = finalCounters.PRINT_A3_COLOR - countersBefore.PRINT_A3_COLOR;
+                                        counters.COPY_A4 = finalCounters.COPY_A4 - countersBefore.COPY_A4;
+                                        counters.COPY_A4_COLOR = finalCounters.COPY_A4_COLOR - countersBefore.COPY_A4_COLOR;
+                                        counters.COPY_A3 = finalCounters.COPY_A3 - countersBefore.COPY_A3;
+                                        counters.COPY_A3_COLOR = finalCounters.COPY_A3_COLOR - countersBefore.COPY_A3_COLOR;
+                                        counters.RECEIVEFAX = finalCounters.RECEIVEFAX - countersBefore.RECEIVEFAX;
+                                        counters.SCAN4NET = finalCounters.SCAN4NET - countersBefore.SCAN4NET;
+                                        counters.SCAN4MAIL = finalCounters.SCAN4MAIL - countersBefore.SCAN4MAIL;
+                                        counters.SENDFAX = finalCounters.SENDFAX - countersBefore.SENDFAX;
 
                                         ISnmpTable snmpTable = DataBase.SnmpTableFactory.FindByOID(queue.DirectOrNull.SnmpTableID);
                                         if (snmpTable != null && snmpTable.Name.ToLowerInvariant().Contains("mx6070"))
