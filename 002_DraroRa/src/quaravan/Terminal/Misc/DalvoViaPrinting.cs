@@ -11,9 +11,9 @@ namespace quaravan.Terminal.Misc
         private quaravan.Core.DB.IUser user;
 
 
-        public DalvoViaPrinting(quaravan.Core.DB.Terminal.IDalvoVia dalvoViarelease, quaravan.Core.DB.IUser dbUser)
+        public DalvoViaPrinting(quaravan.Core.DB.Terminal.IDalvoVia dalvoVia, quaravan.Core.DB.IUser dbUser)
         {
-            dalvoVia = dalvoViarelease;
+            this.dalvoVia = dalvoVia;
             user = dbUser;
         }
 
@@ -80,8 +80,8 @@ namespace quaravan.Terminal.Misc
 
                     printJobs.ForEach(j => j.PrintOrNull.SetDevice(device));
 
-                    var p = new quaravan.Core.Util.Printing(device, user);
-                    p.ReleaseJobs(printJobs);
+                    var printing = new quaravan.Core.Util.Printing(device, user);
+                    printing.ReleaseJobs(printJobs);
                 }
             }
         }
