@@ -95,11 +95,11 @@ namespace quaravan.Terminal.Communication
             }
         }
 
-        private void Process(byte[] indata, IPEndPoint ipep)
+        private void Process(byte[] indata, IPEndPoint sender)
         {
             if (indata == null || indata.Length < 256)
             {
-                Logger.General("Process", "C:\\workspace_vs\\Projects\\bririTo\\Terminal\\Communication\\BootMonitorLoadUp.cs", 75).Info("BootMonitor", "Ignoring broadcast of {0} bytes from {1}", new object[] { indata == null ? 0 : indata.Length, ipep.ToString() });
+                Logger.General("Process", "C:\\workspace_vs\\Projects\\bririTo\\Terminal\\Communication\\BootMonitorLoadUp.cs", 75).Info("BootMonitor", "Ignoring broadcast of {0} bytes from {1}", new object[] { indata == null ? 0 : indata.Length, sender.ToString() });
                 return;
             }
 
@@ -113,7 +113,7 @@ namespace quaravan.Terminal.Communication
             {
                 try
                 {
-                    new ConnectedThread(ipep.Address, mac);
+                    new ConnectedThread(sender.Address, mac);
                 }
                 catch (Exception e)
                 {
@@ -141,13 +141,13 @@ namespace quaravan.Terminal.Communication
 
         private string ConvertByteArrayToString(byte[] byteArray, int index)
         {
-            var hexString = new StringBuilder(byteArray.Length * 2);
-            hexString.AppendFormat("{0}", byteArray[index++].ToString());
-            hexString.AppendFormat(".{0}", byteArray[index++].ToString());
-            hexString.AppendFormat(".{0}", byteArray[index++].ToString());
-            hexString.AppendFormat(".{0}", byteArray[index].ToString());
+            var address = new StringBuilder(byteArray.Length * 2);
+            address.AppendFormat("{0}", byteArray[index++].ToString());
+            address.AppendFormat(".{0}", byteArray[index++].ToString());
+            address.AppendFormat(".{0}", byteArray[index++].ToString());
+            address.AppendFormat(".{0}", byteArray[index].ToString());
 
-            return hexString.ToString();
+            return address.ToString();
         }
     }
 }
