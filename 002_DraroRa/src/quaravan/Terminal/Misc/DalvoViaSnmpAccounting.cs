@@ -70,11 +70,11 @@ namespace quaravan.Terminal.Misc
         /// Thread entry point, whose argument must be an IQueue. Exceptions are logged here because
         /// an unhandled exception on a plain .NET Framework thread ends the whole process.
         /// </summary>
-        public static void StartSnmpAccountingThread(object o)
+        public static void StartSnmpAccountingThread(object queue)
         {
             try
             {
-                new DalvoViaSnmpAccounting((IQueue)o).StartSnmpAccounting();
+                new DalvoViaSnmpAccounting((IQueue)queue).StartSnmpAccounting();
             }
             catch (Exception e)
             {
@@ -225,11 +225,11 @@ namespace quaravan.Terminal.Misc
                         if ((job = DataBase.JobFactory.FindOneForSnmpAccounting(queue.Oid)) != null)
                         {
                             int count = Config.SnmpLogCount;
-                            IUser u = DataBase.UserFactory.FindByOID(job.UserOid);
+                            IUser user = DataBase.UserFactory.FindByOID(job.UserOid);
                             // A job without a user cannot be accounted. It is cancelled at the
                             // print manager and deleted from the DB so it is not picked up again
                             // on the next pass.
-                            if (u == null)
+                            if (user == null)
                             {
                                 Logger.General().Error(queue.Name, "Can't find user for job '" + job.DocumentName + "' " + job.JobId + ". Will delete job now.");
                                 EventLogger.Error("event.snmp_accounting", queue.Name + " ("+ queueip +") Can't find user for job '" + job.DocumentName + "' " + job.JobId + ". Will delete job now.");
@@ -237,8 +237,8 @@ namespace quaravan.Terminal.Misc
                                 DataBase.JobFactory.Delete(job);
                                 continue;
                             }
-                            string jobDebug = " User: '" + u.Name + "' Docname: '" + job.DocumentName + "'";
-                            string eventText = "User: '" + u.Name + "' Docname: '" + job.DocumentName + "' Queue: '" + queue.Name + "' (" + queueip + ")";
+                            string jobDebug = " User: '" + user.Name + "' Docname: '" + job.DocumentName + "'";
+                            string eventText = "User: '" + user.Name + "' Docname: '" + job.DocumentName + "' Queue: '" + queue.Name + "' (" + queueip + ")";
 
                             // The job is marked Started while the device is polled. A move to another
                             // queue resets this to None.
@@ -272,7 +272,7 @@ namespace quaravan.Terminal.Misc
                                 if (deviceNotReadyStart.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now)
                                 {
                                     IQueue newQueue = null;
-                                    if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, job, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), out newQueue))
+                                    if (new JobErrorHandler().HandleErrorDirectPrint(queue, user, job, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), out newQueue))
                                     {
                                         Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will be deleted." + jobDebug);
                                         EventLogger.Error("event.snmp_accounting.before_job_start", eventText);
@@ -299,7 +299,7 @@ namespace quaravan.Terminal.Misc
                                             if (j.Created.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now)
                                             {
                                                 newQueue = null;
-                                                if (new JobErrorHandler().HandleErrorDirectPrint(queue, u, j, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), out newQueue))
+                                                if (new JobErrorHandler().HandleErrorDirectPrint(queue, user, j, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueip), out newQueue))
                                                 {
                                                     Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be deleted." + jobDebug);
                                                     EventLogger.Error("event.snmp_accounting.before_job_start", eventText);
@@ -329,7 +329,7 @@ namespace quaravan.Terminal.Misc
                                 // A final job check runs before release. The job can still be
                                 // deleted or moved at this point, and in both cases the next pass
                                 // starts.
-                                JobCheckerResult jobCheckerResult = new JobChecker().CheckDirektJobAndHandleError(u, queue, job);
+                                JobCheckerResult jobCheckerResult = new JobChecker().CheckDirektJobAndHandleError(user, queue, job);
                                 if (jobCheckerResult.Delete)
                                 {
                                     pmc.CancelDirectJob(job, queue);
@@ -358,7 +358,7 @@ namespace quaravan.Terminal.Misc
 
                                 bool countServiceMessageSend = false;
 
-                                RecordData accountingData = new Accounting(u).CreateDirectPrintDataFromDBJob(job, queue);
+                                RecordData accountingData = new Accounting(user).CreateDirectPrintDataFromDBJob(job, queue);
                                 // Anything from the splitter on is cut from the recorded name. For
                                 // example, "Report.pdf" + splitter + "123" is recorded as
                                 // "Report.pdf".
@@ -723,7 +723,7 @@ namespace quaravan.Terminal.Misc
 
                                 // The job is deleted only after the accounting has been recorded,
                                 // so a failure while recording leaves the job in the DB.
-                                new Accounting(u).RecordPrintDirect(accountingData, true);
+                                new Accounting(user).RecordPrintDirect(accountingData, true);
                                 DataBase.JobFactory.Delete(job);
                             }
                         }
@@ -738,13 +738,13 @@ namespace quaravan.Terminal.Misc
                             int count = Config.SnmpLogCount;
                             // The session's user ID is used for the copy path, since there is no
                             // job to take it from.
-                            IUser u = DataBase.UserFactory.FindByOID(session.UserId);   //session.UserId ist die DB-ID vom User
-                            if (u == null)
+                            IUser user = DataBase.UserFactory.FindByOID(session.UserId);   //session.UserId ist die DB-ID vom User
+                            if (user == null)
                             {
                                 Logger.General().Error(queue.Name, "Can't find user for session");
                                 continue;
                             }
-                            string jobDebug = " User: '" + u.Name;
+                            string jobDebug = " User: '" + user.Name;
                             DateTime deviceNotReadyStart = DateTime.Now;
                             int logCountdown = count;
                             bool deleteJob = false;
@@ -769,7 +769,7 @@ namespace quaravan.Terminal.Misc
                             {
                                 deleteJob = false;
                                 bool countServiceMessageSend = false;
-                                RecordData accountingData = new Accounting(u).CreateCopyData(queue);
+                                RecordData accountingData = new Accounting(user).CreateCopyData(queue);
                                 // jetzt kommt der Part der SMNP
                                 bool counterForPriceCalculationWaitNotReady = Config.SnmpWaitForDeviceNotReadyBeforeJobStart;
                                 // `countersBeforeRead` comes from the very first counter read before the
