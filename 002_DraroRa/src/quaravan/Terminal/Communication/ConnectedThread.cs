@@ -1419,10 +1419,9 @@ namespace quaravan.Terminal.Communication {
             try {
                 String ascii = string.Empty;
                 for(int i = 0; i < hexString.Length; i += 2) {
-                    String hs = string.Empty;
-                    hs = hexString.Substring(i, 2);
-                    uint decval = System.Convert.ToUInt32(hs, 16);
-                    char character = System.Convert.ToChar(decval);
+                    String hexPair = hexString.Substring(i, 2);
+                    uint charCode = System.Convert.ToUInt32(hexPair, 16);
+                    char character = System.Convert.ToChar(charCode);
                     ascii += character;
                 }
                 return ascii;
@@ -1439,21 +1438,21 @@ namespace quaravan.Terminal.Communication {
             return new QuotaChecker().PreDirectPrintReleaseCheck(user, jobs, out message);
         }
         private bool CheckBalance(List<IJob> jobs) {
-            int mFullPrice = 0;
+            int fullPrice = 0;
             foreach (IJob job in jobs) {
-                int mNumberCopies = job.Copies < 1 ? 1 : job.Copies;
+                int copies = job.Copies < 1 ? 1 : job.Copies;
                 if (job.PrintOrNull != null && job.PrintOrNull.SetCopies != 0) {
-                    mNumberCopies *= job.PrintOrNull.SetCopies;
+                    copies *= job.PrintOrNull.SetCopies;
                 }
                 if (Application.CSProduct == CSProduct.TALLEZO) {
                     IPriceTable priceTableToUse = DataBase.PriceTableFactory.GetForQueueOrDefault(queue);
-                    mFullPrice += new PriceCalculator().GetPrintPriceTallezo(priceTableToUse, job.Pages, job.PagesBw, job.PagesColor, mNumberCopies, job.Color, job.Format);
+                    fullPrice += new PriceCalculator().GetPrintPriceTallezo(priceTableToUse, job.Pages, job.PagesBw, job.PagesColor, copies, job.Color, job.Format);
                 } else {
-                    mFullPrice += new PriceCalculator().GetDirectPrintPrice(queue, job.Pages, job.PagesBw, job.PagesColor, mNumberCopies, job.Color, job.Duplex, job.Format);
+                    fullPrice += new PriceCalculator().GetDirectPrintPrice(queue, job.Pages, job.PagesBw, job.PagesColor, copies, job.Color, job.Duplex, job.Format);
                 }
                  
             }
-            return new BalanceChecker().HasUserEnoughBalance(user,mFullPrice);
+            return new BalanceChecker().HasUserEnoughBalance(user,fullPrice);
         }
         #endregion Checker
         #endregion TERMINALSECTION
