@@ -244,17 +244,17 @@ namespace quaravan.Terminal.Misc
             response[j++] = 0x05;
             response[j++] = 0x00;
 
-            Socket server = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, timeout);
+            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, timeout);
             IPEndPoint iep = new IPEndPoint(IPAddress.Parse(ip), port);
-            EndPoint ep = (EndPoint)iep;
+            EndPoint ep = iep;
 
-            server.SendTo(response, currPkgLength, SocketFlags.None, iep);
+            socket.SendTo(response, currPkgLength, SocketFlags.None, iep);
 
             try
             {
 
-                server.ReceiveFrom(response, ref ep);
+                socket.ReceiveFrom(response, ref ep);
             }
             catch (SocketException se)
             {
@@ -266,7 +266,7 @@ namespace quaravan.Terminal.Misc
             }
             finally
             {
-                server.Close();
+                socket.Close();
             }
 
             return parseResponse(response);
