@@ -34,9 +34,9 @@ namespace quaravan.DataBase.Mongo.DB
                 "name_sort",
                 "name"
             }));
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                users.Add(new UserFactory.User(current));
+                users.Add(new UserFactory.User(userBson));
             }
             return users;
         }
@@ -53,9 +53,9 @@ namespace quaravan.DataBase.Mongo.DB
                 "name_sort",
                 "name"
             }));
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                oids.Add(new BOID(ObjectId.Parse(current["_id"].ToString())));
+                oids.Add(new BOID(ObjectId.Parse(userBson["_id"].ToString())));
             }
             return oids;
         }
@@ -72,9 +72,9 @@ namespace quaravan.DataBase.Mongo.DB
                 "name_sort",
                 "name"
             }));
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                oids.Add(new BOID(ObjectId.Parse(current["_id"].ToString())));
+                oids.Add(new BOID(ObjectId.Parse(userBson["_id"].ToString())));
             }
             return oids;
         }
@@ -94,9 +94,9 @@ namespace quaravan.DataBase.Mongo.DB
                 "name_sort",
                 "name"
             }));
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                oids.Add(new BOID(ObjectId.Parse(current["_id"].ToString())));
+                oids.Add(new BOID(ObjectId.Parse(userBson["_id"].ToString())));
             }
             return oids;
         }
@@ -116,9 +116,9 @@ namespace quaravan.DataBase.Mongo.DB
                 "name_sort",
                 "name"
             }));
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                oids.Add(new BOID(ObjectId.Parse(current["_id"].ToString())));
+                oids.Add(new BOID(ObjectId.Parse(userBson["_id"].ToString())));
             }
             return oids;
         }
@@ -141,31 +141,31 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 // Ids from filter.Users are resolved to names and merged with filter.UserNames
                 // without duplicates, because the query matches on name, not on id.
-                List<string> listFirstNames = (from user in new UserFactory().GetAllForOIDs(filter.Users)
+                List<string> userNames = (from user in new UserFactory().GetAllForOIDs(filter.Users)
                 select user.Name).ToList<string>();
                 foreach (string userName in filter.UserNames)
                 {
-                    if (!listFirstNames.Contains(userName))
+                    if (!userNames.Contains(userName))
                     {
-                        listFirstNames.Add(userName);
+                        userNames.Add(userName);
                     }
                 }
-                queryAndCombiner.Add(Query.In("name", new BsonArray(listFirstNames)));
+                queryAndCombiner.Add(Query.In("name", new BsonArray(userNames)));
             }
             if (filter.Departments.Count > 0 || filter.DeviceNames.Count > 0)
             {
                 // Department ids are resolved to names and merged with filter.DeviceNames, and the
                 // result is matched against department_name on the user document.
-                List<string> listFirstNames2 = (from dept in new DepartmentFactory().GetAllForOIDs(filter.Departments)
+                List<string> departmentNames = (from dept in new DepartmentFactory().GetAllForOIDs(filter.Departments)
                 select dept.Name).ToList<string>();
                 foreach (string deviceName in filter.DeviceNames)
                 {
-                    if (!listFirstNames2.Contains(deviceName))
+                    if (!departmentNames.Contains(deviceName))
                     {
-                        listFirstNames2.Add(deviceName);
+                        departmentNames.Add(deviceName);
                     }
                 }
-                queryAndCombiner.Add(Query.In("department_name", new BsonArray(listFirstNames2)));
+                queryAndCombiner.Add(Query.In("department_name", new BsonArray(departmentNames)));
             }
             // Falls back to sorting by name when there is no direction or no sort key. Any key
             // other than "department" also ends up sorting by name.
@@ -194,16 +194,16 @@ namespace quaravan.DataBase.Mongo.DB
             }
             MongoCursor<BsonDocument> mongoCursor = collection.FindAs<BsonDocument>(queryAndCombiner.CombinedQuery);
             mongoCursor.SetSortOrder(sortByBuilder);
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                users.Add(new UserFactory.User(current));
+                users.Add(new UserFactory.User(userBson));
             }
             return users;
         }
 
         public long GetTotalCount()
         {
-            IMongoQuery iMongoQuery = Query.And(new IMongoQuery[]
+            IMongoQuery countQuery = Query.And(new IMongoQuery[]
             {
                 Query.NE("name", Common.UnknownCard),
                 Query.NE("name", Common.NoUser)
@@ -211,7 +211,7 @@ namespace quaravan.DataBase.Mongo.DB
             MongoDbClient mongoDbClient = new MongoDbClient();
             MongoDatabase database = mongoDbClient.GetDatabase(null);
             MongoCollection collection = database.GetCollection(UserFactory.CollectionName);
-            return collection.Count(iMongoQuery);
+            return collection.Count(countQuery);
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         private long GetTotalCount(IMongoQuery query)
         {
-            IMongoQuery iMongoQuery = (query == null) ? Query.And(new IMongoQuery[]
+            IMongoQuery countQuery = (query == null) ? Query.And(new IMongoQuery[]
             {
                 Query.NE("name", Common.UnknownCard),
                 Query.NE("name", Common.NoUser)
@@ -233,7 +233,7 @@ namespace quaravan.DataBase.Mongo.DB
             MongoDbClient mongoDbClient = new MongoDbClient();
             MongoDatabase database = mongoDbClient.GetDatabase(null);
             MongoCollection collection = database.GetCollection(UserFactory.CollectionName);
-            return collection.Count(iMongoQuery);
+            return collection.Count(countQuery);
         }
 
         /// <summary>
@@ -243,19 +243,15 @@ namespace quaravan.DataBase.Mongo.DB
         public IUser GetOneForPasswordResetToken(string token)
         {
             IUser user = FindOne(Query.EQ("login.current_reset_password_request_token", token));
-            IUser result;
             if (user != null)
             {
                 if (!user.Login.IsValidResetPasswordRequestToken)
                 {
-                    result = null;
-                    return result;
+                    return null;
                 }
-                result = user;
-                return result;
+                return user;
             }
-            result = null;
-            return result;
+            return null;
         }
 
         /// <summary>
@@ -317,17 +313,17 @@ namespace quaravan.DataBase.Mongo.DB
             MongoDbClient mongoDbClient = new MongoDbClient();
             MongoDatabase database = mongoDbClient.GetDatabase(null);
             MongoCollection collection = database.GetCollection(UserFactory.CollectionName);
-            List<string> list = new List<string>();
+            List<string> userNames = new List<string>();
             // Names are read before the remove so the log line can list them. Ids with no matching
             // document add no name.
-            foreach (BsonDocument current in collection.FindAs<BsonDocument>(Query.In("_id", new BsonArray(oids))).SetFields(Fields.Include(new string[]
+            foreach (BsonDocument userBson in collection.FindAs<BsonDocument>(Query.In("_id", new BsonArray(oids))).SetFields(Fields.Include(new string[]
             {
                 "name"
             })))
             {
-                if (current.Contains("name"))
+                if (userBson.Contains("name"))
                 {
-                    list.Add(current["name"].AsString);
+                    userNames.Add(userBson["name"].AsString);
                 }
             }
             WriteConcernResult writeConcernResult = collection.Remove(Query.In("_id", new BsonArray(oids)), WriteConcern.Acknowledged);
@@ -336,7 +332,7 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General("Delete", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 710).Error(null, "Error: " + writeConcernResult.ErrorMessage, Array.Empty<object>());
                 throw new MongoException(writeConcernResult.ErrorMessage);
             }
-            Logger.General("Delete", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 713).Info(null, string.Format("{0} users deleted: '{1}'", oids.Count, string.Join("', '", list.ToArray())), Array.Empty<object>());
+            Logger.General("Delete", "C:\\workspace_vs\\Projects\\bririTo\\DataBase.Mongo\\DB\\User\\UserFactory.cs", 713).Info(null, string.Format("{0} users deleted: '{1}'", oids.Count, string.Join("', '", userNames.ToArray())), Array.Empty<object>());
             // Runs only after a successful remove. The copy cleanup in RemoveMultiUserCopies calls
             // back into Delete, so deleting a template also deletes its copies.
             Remover.DeleteUsers(execUser, oids);
@@ -570,9 +566,9 @@ namespace quaravan.DataBase.Mongo.DB
             MongoCollection collection = database.GetCollection(UserFactory.CollectionName);
             MongoCursor<BsonDocument> mongoCursor = collection.FindAs<BsonDocument>(Query.EQ("multi_user_template", userOid.ToBoid()));
             List<IUser> allUsers = new List<IUser>();
-            foreach (BsonDocument current in mongoCursor)
+            foreach (BsonDocument userBson in mongoCursor)
             {
-                allUsers.Add(new UserFactory.User(current));
+                allUsers.Add(new UserFactory.User(userBson));
             }
             if (allUsers.Count == 0)
             {
