@@ -113,11 +113,11 @@ namespace quaravan.DataBase.Mongo.DB
         {
             PaginatedListHandler paginatedListHandler = new PaginatedListHandler(this);
 
-            IMongoQuery query1 = paginatedListHandler.CreateBatchQuery(args);
+            IMongoQuery batchQuery = paginatedListHandler.CreateBatchQuery(args);
             List<OID> oidlist = new List<OID>();
 
             MongoCursor<BsonDocument> cursor = new MongoDbClient().GetDatabase().GetCollection(CollectionName)
-                .FindAs<BsonDocument>(Query.And(query1, Query.NE("name", Common.UnknownCard), Query.NE("name", Common.NoUser)));
+                .FindAs<BsonDocument>(Query.And(batchQuery, Query.NE("name", Common.UnknownCard), Query.NE("name", Common.NoUser)));
             // Only _id is fetched, since nothing else is read here.
             cursor.Fields = new FieldsBuilder().Include("_id");
             foreach (BsonDocument document in cursor)
@@ -247,7 +247,7 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 Logger.Management().Info(String.Join("", msgInfos.ToArray()));
             }
-            return (long)result.DocumentsAffected;
+            return result.DocumentsAffected;
         }
 
         public long MultipleDisable(string execUser, List<OID> oids, bool value)
@@ -327,8 +327,8 @@ namespace quaravan.DataBase.Mongo.DB
 
         public long MultipleSetSpecificPrices(string execUser, List<OID> oids, Map<string, string> prices)
         {
-            int tmp;
-            var use_currency = Config.CurrencyFormatUsage;
+            int price;
+            var useCurrencyFormat = Config.CurrencyFormatUsage;
 
             Map<string, BsonValue> updates = new Map<string, BsonValue>();
             // A negative parse result is taken as invalid input and the whole call returns -1
@@ -338,10 +338,10 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 if (prices[currencyKey] != null)
                 {
-                    tmp = Core.Misc.Currency.CurrencyParser.ParseFromRequest(prices.GetStringValue(currencyKey), use_currency);
-                    if (tmp < 0)
+                    price = Core.Misc.Currency.CurrencyParser.ParseFromRequest(prices.GetStringValue(currencyKey), useCurrencyFormat);
+                    if (price < 0)
                         return -1;
-                    updates.Put("balance.ebx_limit_prices." + currencyKey, tmp);
+                    updates.Put("balance.ebx_limit_prices." + currencyKey, price);
                     updates.Put("balance.use_ebx_prices", true);
                 }
             }
