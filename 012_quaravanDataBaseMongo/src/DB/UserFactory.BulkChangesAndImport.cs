@@ -119,14 +119,14 @@ namespace quaravan.DataBase.Mongo.DB
                     usernames.Add(row["name"].AsString);
                 }
             }
-            var list = new List<string>();
+            var logLines = new List<string>();
             if (add)
             {
-                list.Add(String.Format("[{0}] Multiple quota increment for {1} users: '{2}':", execUser, oids.Count, String.Join("', '", usernames.ToArray())));
+                logLines.Add(String.Format("[{0}] Multiple quota increment for {1} users: '{2}':", execUser, oids.Count, String.Join("', '", usernames.ToArray())));
             }
             else
             {
-                list.Add(String.Format("[{0}] Multiple quota update for {1} users: '{2}':", execUser, oids.Count, String.Join("', '", usernames.ToArray())));
+                logLines.Add(String.Format("[{0}] Multiple quota update for {1} users: '{2}':", execUser, oids.Count, String.Join("', '", usernames.ToArray())));
             }
             // Only keys known to Quota.BaseKeys are applied; anything else in args is ignored
             // silently.
@@ -141,19 +141,19 @@ namespace quaravan.DataBase.Mongo.DB
                 }
                 else
                 {
-                    var num = 0;
-                    // A value that does not parse leaves num at 0, so a set writes 0 and an
+                    var quotaValue = 0;
+                    // A value that does not parse leaves quotaValue at 0, so a set writes 0 and an
                     // increment changes nothing.
-                    Int32.TryParse(set.Value, out num);
+                    Int32.TryParse(set.Value, out quotaValue);
                     if (add)
                     {
-                        updateBuilder.Inc("quota." + set.Key, num);
-                        list.Add(String.Format("  '{0}' > (plus {1})", set.Key, num));
+                        updateBuilder.Inc("quota." + set.Key, quotaValue);
+                        logLines.Add(String.Format("  '{0}' > (plus {1})", set.Key, quotaValue));
                     }
                     else
                     {
-                        updateBuilder.Set("quota." + set.Key, num);
-                        list.Add(String.Format("  '{0}' > {1}", set.Key, num));
+                        updateBuilder.Set("quota." + set.Key, quotaValue);
+                        logLines.Add(String.Format("  '{0}' > {1}", set.Key, quotaValue));
                     }
                 }
                 // Each quota key is its own multi-update; if a later key fails, the earlier keys
@@ -171,8 +171,8 @@ namespace quaravan.DataBase.Mongo.DB
             }
             // Several keys are logged as separate lines, while a single key is joined onto the
             // header line. The disable branch adds no detail line.
-            if (wanted.Count() > 1) Logger.Management().Info(list);
-            else Logger.Management().Info(String.Join("", list.ToArray()));
+            if (wanted.Count() > 1) Logger.Management().Info(logLines);
+            else Logger.Management().Info(String.Join("", logLines.ToArray()));
         }
 
         /// <summary>
@@ -375,7 +375,7 @@ namespace quaravan.DataBase.Mongo.DB
             var buffer = new InsertBuffer(new MongoDbClient().GetDatabase().GetCollection(CollectionName));
             var cardIds = this.GetAllCardIds();
             var allPins = this.GetAllPins();
-            var users = String.Empty;
+            var importedNames = String.Empty;
             foreach (var user in syncUsers)
             {
                 var document = this.FromSyncUser(user);
@@ -422,13 +422,13 @@ namespace quaravan.DataBase.Mongo.DB
                     }
                 }
                 buffer.Put(document);
-                users = users + user.Name + ", ";
+                importedNames = importedNames + user.Name + ", ";
             }
             // Nothing reaches the collection until this call flushes the buffered documents.
             buffer.Write();
             // Strips the trailing separator; with no users the string stays empty.
-            if (users.EndsWith(", ")) users = users.Substring(0, users.Length - ", ".Length);
-            Logger.System().Info("Users imported: " + users);
+            if (importedNames.EndsWith(", ")) importedNames = importedNames.Substring(0, importedNames.Length - ", ".Length);
+            Logger.System().Info("Users imported: " + importedNames);
         }
     }
 }
