@@ -405,28 +405,28 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 
 				if (!string.IsNullOrEmpty(filterBalanceOp) && !string.IsNullOrEmpty(filterBalance))
 				{
-					var decimalValue = Core.Misc.Currency.CurrencyParser.ParseFromRequest(filterBalance, currencyFormatUsage);
+					var amount = Core.Misc.Currency.CurrencyParser.ParseFromRequest(filterBalance, currencyFormatUsage);
 					switch (filterBalanceOp)
 					{
 						case "eq":
 							// A zero filter also matches users whose balance.value is missing or
 							// null, so users never given a balance count as holding zero.
-							if (decimalValue == 0)
-								queryAndCombiner.Add(Query.Or(Query.EQ("balance.value", BsonNull.Value), Query.EQ("balance.value", decimalValue)));
+							if (amount == 0)
+								queryAndCombiner.Add(Query.Or(Query.EQ("balance.value", BsonNull.Value), Query.EQ("balance.value", amount)));
 							else
-								queryAndCombiner.Add(Query.EQ("balance.value", decimalValue));
+								queryAndCombiner.Add(Query.EQ("balance.value", amount));
 							break;
 						case "gt":
-							queryAndCombiner.Add(Query.GT("balance.value", decimalValue));
+							queryAndCombiner.Add(Query.GT("balance.value", amount));
 							break;
 						case "ge":
-							queryAndCombiner.Add(Query.GTE("balance.value", decimalValue));
+							queryAndCombiner.Add(Query.GTE("balance.value", amount));
 							break;
 						case "lt":
-							queryAndCombiner.Add(Query.LT("balance.value", decimalValue));
+							queryAndCombiner.Add(Query.LT("balance.value", amount));
 							break;
 						case "le":
-							queryAndCombiner.Add(Query.LTE("balance.value", decimalValue));
+							queryAndCombiner.Add(Query.LTE("balance.value", amount));
 							break;
 					}
 				}
@@ -436,26 +436,26 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 
 				if (!string.IsNullOrEmpty(filterLimitOp) && !string.IsNullOrEmpty(filterLimit))
 				{
-					var decimalValue = Core.Misc.Currency.CurrencyParser.ParseFromRequest(filterLimit, currencyFormatUsage);
+					var amount = Core.Misc.Currency.CurrencyParser.ParseFromRequest(filterLimit, currencyFormatUsage);
 					switch (filterLimitOp)
 					{
 						case "eq":
-							if (decimalValue == 0)
-								queryAndCombiner.Add(Query.Or(Query.EQ("balance.limit", BsonNull.Value), Query.EQ("balance.limit", decimalValue)));
+							if (amount == 0)
+								queryAndCombiner.Add(Query.Or(Query.EQ("balance.limit", BsonNull.Value), Query.EQ("balance.limit", amount)));
 							else
-								queryAndCombiner.Add(Query.EQ("balance.limit", decimalValue));
+								queryAndCombiner.Add(Query.EQ("balance.limit", amount));
 							break;
 						case "gt":
-							queryAndCombiner.Add(Query.GT("balance.limit", decimalValue));
+							queryAndCombiner.Add(Query.GT("balance.limit", amount));
 							break;
 						case "ge":
-							queryAndCombiner.Add(Query.GTE("balance.limit", decimalValue));
+							queryAndCombiner.Add(Query.GTE("balance.limit", amount));
 							break;
 						case "lt":
-							queryAndCombiner.Add(Query.LT("balance.limit", decimalValue));
+							queryAndCombiner.Add(Query.LT("balance.limit", amount));
 							break;
 						case "le":
-							queryAndCombiner.Add(Query.LTE("balance.limit", decimalValue));
+							queryAndCombiner.Add(Query.LTE("balance.limit", amount));
 							break;
 					}
 				}
