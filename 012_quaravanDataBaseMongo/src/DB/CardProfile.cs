@@ -94,36 +94,34 @@ namespace quaravan.DataBase.Mongo.DB
                 // An existing profile with the same exact-case name is returned unchanged instead
                 // of inserting a duplicate; the lookup and insert are separate calls, so two
                 // concurrent creates can both insert.
-                BsonDocument bsonDocument1 = cardProfileCollection.FindOneAs<BsonDocument>(Query.EQ("name", (BsonValue)name));
-                if (bsonDocument1 == (BsonDocument)null)
+                BsonDocument profileBson = cardProfileCollection.FindOneAs<BsonDocument>(Query.EQ("name", (BsonValue)name));
+                if (profileBson == null)
                 {
-                    BsonDocument bsonDocument2 = new BsonDocument();
-                    bsonDocument2.Add("name", (BsonValue)name);
+                    BsonDocument newProfileBson = new BsonDocument();
+                    newProfileBson.Add("name", (BsonValue)name);
                     // The lower-cased copy feeds the case-insensitive sort in GetAll and must be
                     // written alongside name.
-                    bsonDocument2.Add("name_sort", (BsonValue)name.ToLower());
-                    bsonDocument2.Add("skip_front", (BsonValue)0);
-                    bsonDocument2.Add("skip_rear", (BsonValue)0);
+                    newProfileBson.Add("name_sort", (BsonValue)name.ToLower());
+                    newProfileBson.Add("skip_front", (BsonValue)0);
+                    newProfileBson.Add("skip_rear", (BsonValue)0);
                     // New profiles start with a data length of 8, matching the default the
                     // DataLength getter uses when the field is missing.
-                    bsonDocument2.Add("data_length", (BsonValue)8);
-                    bsonDocument2.Add("reverse", (BsonValue)false);
-                    BsonDocument bsonDocument3 = bsonDocument2;
-                    string key1 = "converter";
+                    newProfileBson.Add("data_length", (BsonValue)8);
+                    newProfileBson.Add("reverse", (BsonValue)false);
+                    string converterKey = "converter";
                     CardProfileConvertType convertType = CardProfileConvertType.None;
-                    string str1 = convertType.ToString();
+                    string convertTypeName = convertType.ToString();
                     // Enums are stored by name, and the getters parse them back with NONE as the
                     // fallback, so renaming an enum member breaks reading of stored profiles.
-                    bsonDocument3.Add(key1, (BsonValue)str1);
-                    BsonDocument bsonDocument4 = bsonDocument2;
-                    string key2 = "formater";
+                    newProfileBson.Add(converterKey, (BsonValue)convertTypeName);
+                    string formaterKey = "formater";
                     CardProfileFormatType cardProfileFormatType = CardProfileFormatType.None;
-                    string str2 = cardProfileFormatType.ToString();
-                    bsonDocument4.Add(key2, (BsonValue)str2);
-                    bsonDocument2.Add("created", (BsonValue)DateTime.Now);
-                    bsonDocument2.Add("defaultprofile", (BsonValue)false);
-                    bsonDocument1 = bsonDocument2;
-                    WriteConcernResult writeConcernResult = cardProfileCollection.Insert<BsonDocument>(bsonDocument1, WriteConcern.Acknowledged);
+                    string formatTypeName = cardProfileFormatType.ToString();
+                    newProfileBson.Add(formaterKey, (BsonValue)formatTypeName);
+                    newProfileBson.Add("created", (BsonValue)DateTime.Now);
+                    newProfileBson.Add("defaultprofile", (BsonValue)false);
+                    profileBson = newProfileBson;
+                    WriteConcernResult writeConcernResult = cardProfileCollection.Insert<BsonDocument>(profileBson, WriteConcern.Acknowledged);
                     if (!writeConcernResult.Ok)
                     {
                         Logger.General(nameof(Create)).Error((string)null, "Error: " + writeConcernResult.ErrorMessage);
@@ -132,7 +130,7 @@ namespace quaravan.DataBase.Mongo.DB
                 }
                 // Returns the stored document when one was found, so the defaults above apply only
                 // to newly inserted profiles.
-                return (ICardProfile)new CardProfileFactory.CardProfile(bsonDocument1);
+                return (ICardProfile)new CardProfileFactory.CardProfile(profileBson);
             }
         }
 
@@ -142,14 +140,14 @@ namespace quaravan.DataBase.Mongo.DB
         /// <param name="oids">oid's identify card profiles</param>
         public long Delete(List<OID> oids)
         {
-            List<string> stringList = new List<string>();
+            List<string> profileNames = new List<string>();
             MongoCollection collection = new MongoDbClient().GetDatabase(null).GetCollection(CardProfileFactory.CollectionName);
             // The names are read before removal so the log can list them; ids not in the
             // collection are silently skipped.
-            foreach (BsonDocument bsonDocument in collection.FindAs<BsonDocument>((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include((string[])new string[1] { "name" })))
+            foreach (BsonDocument profileBson in collection.FindAs<BsonDocument>((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include(new string[1] { "name" })))
             {
-                if (bsonDocument.Contains("name"))
-                    stringList.Add(((BsonValue)bsonDocument)["name"].AsString);
+                if (profileBson.Contains("name"))
+                    profileNames.Add(profileBson["name"].AsString);
             }
             WriteConcernResult writeConcernResult = collection.Remove((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids)), WriteConcern.Acknowledged);
             if (!writeConcernResult.Ok)
@@ -157,24 +155,22 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General(nameof(Delete)).Error((string)null, "Error: " + writeConcernResult.ErrorMessage);
                 throw new MongoException(writeConcernResult.ErrorMessage);
             }
-            string str = string.Join("', '", stringList.ToArray());
+            string joinedNames = string.Join("', '", profileNames.ToArray());
             // The logged count is the number of ids requested, which can differ from the returned
             // DocumentsAffected when some ids matched nothing.
-            Logger.General(nameof(Delete)).Info((string)null, string.Format("{0} card profile deleted: '{1}'", (object)oids.Count, (object)str));
+            Logger.General(nameof(Delete)).Info((string)null, string.Format("{0} card profile deleted: '{1}'", (object)oids.Count, (object)joinedNames));
             return writeConcernResult.DocumentsAffected;
         }
 
         internal static void ResetAllDefaultProfileFlags()
         {
             MongoCollection<BsonDocument> collection = new MongoDbClient().GetDatabase(null).GetCollection(CardProfileFactory.CollectionName);
-            QueryDocument queryDocument1 = new QueryDocument();
-            queryDocument1.Add("defaultprofile", (BsonValue)true);
-            QueryDocument queryDocument2 = queryDocument1;
-            UpdateDocument updateDocument1 = new UpdateDocument();
-            updateDocument1.Add("$set", (BsonValue)new BsonDocument("defaultprofile", (BsonValue)false));
-            UpdateDocument updateDocument2 = updateDocument1;
+            QueryDocument query = new QueryDocument();
+            query.Add("defaultprofile", (BsonValue)true);
+            UpdateDocument update = new UpdateDocument();
+            update.Add("$set", new BsonDocument("defaultprofile", (BsonValue)false));
             // Multi is required; without it only the first flagged profile would be cleared.
-            collection.Update((IMongoQuery)queryDocument2, (IMongoUpdate)updateDocument2, UpdateFlags.Multi);
+            collection.Update((IMongoQuery)query, (IMongoUpdate)update, UpdateFlags.Multi);
         }
 
         /// <summary>
