@@ -58,19 +58,19 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     list.Add(new Monitor(item));
                 }
-                IMonitor monitor = null;
-                foreach (IMonitor item2 in list)
+                IMonitor localMonitor = null;
+                foreach (IMonitor candidate in list)
                 {
-                    if (item2.IpAddress == LocalHostIp)
+                    if (candidate.IpAddress == LocalHostIp)
                     {
-                        monitor = item2;
+                        localMonitor = candidate;
                         break;
                     }
                 }
-                if (monitor != null)
+                if (localMonitor != null)
                 {
-                    list.Remove(monitor);
-                    list.Insert(0, monitor);
+                    list.Remove(localMonitor);
+                    list.Insert(0, localMonitor);
                 }
             }
             else
@@ -112,36 +112,36 @@ namespace quaravan.DataBase.Mongo.DB
                 return null;
             }
             SmallBusiness.StaticUid = "bririTo.system";
-            IMonitor monitor;
+            IMonitor systemMonitor;
             try
             {
-                monitor = FindByIP(LocalHostIp);
+                systemMonitor = FindByIP(LocalHostIp);
             }
             finally
             {
                 SmallBusiness.StaticUid = staticUid;
             }
-            if (monitor == null)
+            if (systemMonitor == null)
             {
                 // When no local monitor is found, StaticUid is back on the original uid.
-                return monitor;
+                return systemMonitor;
             }
             SmallBusiness.StaticUid = staticUid;
-            IMonitor monitor2 = FindByOID(monitor.Oid);
-            if (monitor2 == null)
+            IMonitor scopeMonitor = FindByOID(systemMonitor.Oid);
+            if (scopeMonitor == null)
             {
-                monitor2 = FindByIP(LocalHostIp);
-                if (monitor2 != null)
+                scopeMonitor = FindByIP(LocalHostIp);
+                if (scopeMonitor != null)
                 {
-                    Log.Logger.System().Info("[{0}] Patch monitor with old OID '{1}' to '{2}'", SmallBusiness.StaticUid, monitor2.Oid, monitor.Oid);
+                    Log.Logger.System().Info("[{0}] Patch monitor with old OID '{1}' to '{2}'", SmallBusiness.StaticUid, scopeMonitor.Oid, systemMonitor.Oid);
                     // Any local record under a different OID is deleted first. Otherwise Create
                     // would find it by host name and return it instead of inserting the record
                     // with the copied OID.
-                    Delete(monitor2.Oid);
+                    Delete(scopeMonitor.Oid);
                 }
-                monitor2 = Create(monitor.HostName, monitor.IpAddress, monitor.Port, monitor.Oid.ToString());
+                scopeMonitor = Create(systemMonitor.HostName, systemMonitor.IpAddress, systemMonitor.Port, systemMonitor.Oid.ToString());
             }
-            return monitor2;
+            return scopeMonitor;
         }
 
         /// <summary>
