@@ -351,10 +351,9 @@ namespace quaravan.DataBase.Mongo.DB
 
 		public List<IHpJob> FindBySession(IEbxSession session)
 		{
-			IEbxSession ebxSession = session;
 			List<IHpJob> result = new List<IHpJob>();
 			MongoCollection hpJobCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
-			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.EQ("session_oid", ebxSession.Oid.ToBoid()));
+			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.EQ("session_oid", session.Oid.ToBoid()));
 			// Newest jobs come first.
 			SortByBuilder sb = new SortByBuilder().Descending("created");
 			hpJobCursor.SetSortOrder(sb);
@@ -367,11 +366,10 @@ namespace quaravan.DataBase.Mongo.DB
 
 		public List<IHpJob> FindBySession(IEbxSession session, HpJobType type)
 		{
-			IEbxSession ebxSession = session;
-			string type2 = type.ToString();
+			string jobType = type.ToString();
 			List<IHpJob> result = new List<IHpJob>();
 			MongoCollection hpJobCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
-			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.And(Query.EQ("session_oid", ebxSession.Oid.ToBoid()), Query.EQ("job_type", type2)));
+			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.And(Query.EQ("session_oid", session.Oid.ToBoid()), Query.EQ("job_type", jobType)));
 			SortByBuilder sb = new SortByBuilder().Descending("created");
 			hpJobCursor.SetSortOrder(sb);
 			foreach (BsonDocument hpJobBson in hpJobCursor)
@@ -383,12 +381,11 @@ namespace quaravan.DataBase.Mongo.DB
 
 		public List<IHpJob> GetNotCancelledJobs(IEbxSession session)
 		{
-			IEbxSession ebxSession = session;
 			List<IHpJob> result = new List<IHpJob>();
 			MongoCollection hpJobCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
 			// Jobs without a "job_status" field also match, since the not-equal query includes
 			// documents missing the field.
-			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.And(Query.EQ("session_oid", ebxSession.Oid.ToBoid()), Query.NE("job_status", HpJobStatus.Cancelled.ToString())));
+			MongoCursor<BsonDocument> hpJobCursor = hpJobCollection.FindAs<BsonDocument>(Query.And(Query.EQ("session_oid", session.Oid.ToBoid()), Query.NE("job_status", HpJobStatus.Cancelled.ToString())));
 			SortByBuilder sb = new SortByBuilder().Descending("created");
 			hpJobCursor.SetSortOrder(sb);
 			foreach (BsonDocument hpJobBson in hpJobCursor)
