@@ -112,10 +112,9 @@ namespace quaravan.DataBase.Mongo.DB
 			{
 				return configBson;
 			}
-			BsonDocument configBson2 = new BsonDocument();
-			configBson2.Add("config_name", "default");
-			configBson2.Add("durations", new BsonArray(InstantPrintConfig.DefaultDurations()));
-			BsonDocument newConfig = configBson2;
+			BsonDocument newConfig = new BsonDocument();
+			newConfig.Add("config_name", "default");
+			newConfig.Add("durations", new BsonArray(InstantPrintConfig.DefaultDurations()));
 			if (collection.Insert(newConfig, WriteConcern.Acknowledged).Ok)
 			{
 				return newConfig;
