@@ -82,8 +82,8 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 // The pattern is escaped so user text is matched literally as a case-insensitive
                 // substring of name_sort. For example "a.b" only matches a literal dot.
-                string pattern2 = Regex.Escape(pattern.ToLower());
-                IMongoQuery query = Query.Matches("name_sort", pattern2);
+                string escapedPattern = Regex.Escape(pattern.ToLower());
+                IMongoQuery query = Query.Matches("name_sort", escapedPattern);
                 queryAndCombiner.Add(query);
             }
             MongoCursor mongoCursor = collection.FindAs<BsonDocument>(queryAndCombiner.CombinedQuery);
@@ -199,7 +199,7 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public long DeleteQueueIds(List<OID> queuesOids)
         {
-            IEnumerable<BsonObjectId> queuesOids2 = from oid in queuesOids
+            IEnumerable<BsonObjectId> queueBsonIds = from oid in queuesOids
                                                     select new BsonObjectId(Extension.ToObjectId(oid));
             MongoCollection mongoCollection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
             // The query uses the raw OIDs, while the Except below compares against BsonObjectIds
@@ -208,7 +208,7 @@ namespace quaravan.DataBase.Mongo.DB
             WriteConcernResult writeConcernResult = null;
             foreach (BsonDocument current in mongoCursor)
             {
-                List<BsonValue> children = current.GetValue("virtualqueues").AsBsonArray.Except(queuesOids2).ToList();
+                List<BsonValue> children = current.GetValue("virtualqueues").AsBsonArray.Except(queueBsonIds).ToList();
                 writeConcernResult = mongoCollection.Update(Query.EQ("_id", current.GetValue("_id")), Update.Set("virtualqueues", new BsonArray(children)));
                 if (!writeConcernResult.Ok)
                 {
