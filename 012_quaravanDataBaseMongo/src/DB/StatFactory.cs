@@ -611,7 +611,7 @@ namespace quaravan.DataBase.Mongo.DB
                     // Keeps the record with the latest LastUpdate; on a tie, the earlier one in
                     // the list wins.
                     var theMostRecentStat = list.Aggregate((s1, s2) => s1.LastUpdate > s2.LastUpdate ? s1 : s2);
-                    var activeSerialNumbers1 = theMostRecentStat.ActiveSerialNumbers;
+                    var mostRecentSerialNumbers = theMostRecentStat.ActiveSerialNumbers;
                     var duplicateActiveSerialNumbers = new List<string>();
 
                     foreach (var stat in list)
@@ -619,10 +619,10 @@ namespace quaravan.DataBase.Mongo.DB
                         duplicateActiveSerialNumbers.AddRange(stat.ActiveSerialNumbers);
                     }
 
-                    // Dodavanje razlike između elemenata u ActiveSerialNumbers2 i ActiveSerialNumbers1
+                    // Dodavanje razlike između elemenata u duplicateActiveSerialNumbers i mostRecentSerialNumbers
                     foreach (var asn in duplicateActiveSerialNumbers.Distinct())
                     {
-                        if (!activeSerialNumbers1.Contains(asn))
+                        if (!mostRecentSerialNumbers.Contains(asn))
                         {
                             theMostRecentStat.AddActiveSerialNumber(asn);
                         }
