@@ -1755,14 +1755,14 @@ namespace quaravan.DataBase.Mongo.DB
                                                                                if (item.IsBsonDocument)
                                                                                {
                                                                                    price = item.AsBsonDocument;
-                                                                                   var format1 =
+                                                                                   var itemFormat =
                                                                                        (price.Contains(Keys.FORMAT) &&
                                                                                         price[Keys.FORMAT].IsString
                                                                                             ? price[Keys.FORMAT]
                                                                                                   .AsString
                                                                                             : string.Empty).Parse
                                                                                            <PaperFormat>();
-                                                                                   if (format1 == format)
+                                                                                   if (itemFormat == format)
                                                                                    {
                                                                                        bson[Keys.PRICES].AsBsonArray.
                                                                                            Remove(item);
