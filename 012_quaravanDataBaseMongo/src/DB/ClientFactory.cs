@@ -59,13 +59,13 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public long Delete(List<OID> oids)
         {
-            List<string> stringList = new List<string>();
+            List<string> hostNames = new List<string>();
             MongoCollection collection = new MongoDbClient().GetDatabase(null).GetCollection(CollectionName);
             // Host names are collected before removal only for the log; missing ids are skipped.
-            foreach (BsonDocument bsonDocument in collection.FindAs<BsonDocument>((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include((string[])new string[1] { "hostname" })))
+            foreach (BsonDocument clientBson in collection.FindAs<BsonDocument>((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include(new string[1] { "hostname" })))
             {
-                if (bsonDocument.Contains("hostname"))
-                    stringList.Add(((BsonValue)bsonDocument)["hostname"].AsString);
+                if (clientBson.Contains("hostname"))
+                    hostNames.Add(clientBson["hostname"].AsString);
             }
             WriteConcernResult writeConcernResult = collection.Remove((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids)), WriteConcern.Acknowledged);
             if (!writeConcernResult.Ok)
@@ -73,9 +73,9 @@ namespace quaravan.DataBase.Mongo.DB
                 Logger.General(nameof(Delete)).Error((string)null, "Error: " + writeConcernResult.ErrorMessage);
                 throw new MongoException(writeConcernResult.ErrorMessage);
             }
-            string str = string.Join("', '", stringList.ToArray());
+            string joinedHostNames = string.Join("', '", hostNames.ToArray());
             // Logs the requested id count, not the number actually removed.
-            Logger.General(nameof(Delete)).Info((string)null, string.Format("{0} clients deleted: '{1}'", (object)oids.Count, (object)str));
+            Logger.General(nameof(Delete)).Info((string)null, string.Format("{0} clients deleted: '{1}'", (object)oids.Count, (object)joinedHostNames));
             return writeConcernResult.DocumentsAffected;
         }
 
@@ -115,16 +115,16 @@ namespace quaravan.DataBase.Mongo.DB
                 MongoCollection clientCollection = database.GetCollection(CollectionName);
                 // Uniqueness is keyed on the client id only; a second host with the same id gets
                 // the existing record back and only a warning is logged.
-                BsonDocument bsonDocument = clientCollection.FindOneAs<BsonDocument>(Query.EQ("id", (BsonValue)clientId));
-                if (bsonDocument == (BsonDocument)null)
+                BsonDocument clientBson = clientCollection.FindOneAs<BsonDocument>(Query.EQ("id", (BsonValue)clientId));
+                if (clientBson == null)
                 {
-                    bsonDocument = new BsonDocument();
-                    bsonDocument["id"] = (BsonValue)clientId;
-                    bsonDocument["hostname"] = (BsonValue)hostName;
+                    clientBson = new BsonDocument();
+                    clientBson["id"] = (BsonValue)clientId;
+                    clientBson["hostname"] = (BsonValue)hostName;
                     // Keeps the case-insensitive sort key in step with the host name at insert.
-                    bsonDocument["hostname_sort"] = (BsonValue)hostName.ToLower();
-                    bsonDocument["created"] = (BsonValue)DateTime.Now;
-                    WriteConcernResult writeConcernResult = clientCollection.Insert<BsonDocument>(bsonDocument, WriteConcern.Acknowledged);
+                    clientBson["hostname_sort"] = (BsonValue)hostName.ToLower();
+                    clientBson["created"] = (BsonValue)DateTime.Now;
+                    WriteConcernResult writeConcernResult = clientCollection.Insert<BsonDocument>(clientBson, WriteConcern.Acknowledged);
                     if (!writeConcernResult.Ok)
                     {
                         Logger.General(nameof(Create)).Error((string)null, "Error: " + writeConcernResult.ErrorMessage);
@@ -136,7 +136,7 @@ namespace quaravan.DataBase.Mongo.DB
                     Logger.General(nameof(Create)).Warning((string)null, "Client ID=" + clientId + " HostName=" + hostName + " was not created because this clientId already exists in db");
                 // Returns the existing document when the id was already present, with its original
                 // host name, not the one passed in.
-                return (IClient)new Client(bsonDocument);
+                return (IClient)new Client(clientBson);
             }
         }
 
@@ -247,12 +247,12 @@ namespace quaravan.DataBase.Mongo.DB
                 // returned; differently cased serials count as distinct.
                 if (this.AvailableDevices.Exists((Predicate<IAvailableDevice>)(c => c.SerialNumber == serialNumber)))
                     return false;
-                BsonDocument bsonDocument = new BsonDocument();
-                bsonDocument.Add("serial_number", (BsonValue)serialNumber, serialNumber != null);
+                BsonDocument deviceBson = new BsonDocument();
+                deviceBson.Add("serial_number", (BsonValue)serialNumber, serialNumber != null);
                 // The local copy and the stored array are both updated so later reads in this
                 // object match the database without reloading.
-                this.bson["available_devices"].AsBsonArray.Add((BsonValue)bsonDocument);
-                this.PushElement("available_devices", bsonDocument);
+                this.bson["available_devices"].AsBsonArray.Add((BsonValue)deviceBson);
+                this.PushElement("available_devices", deviceBson);
                 return true;
             }
 
@@ -266,9 +266,8 @@ namespace quaravan.DataBase.Mongo.DB
                     return false;
                 // Builds a document with only the serial number, so the removal matches only
                 // entries holding exactly that single field.
-                BsonDocument bsonDocument = new BsonDocument();
-                bsonDocument.Add("serial_number", (BsonValue)availableDevice.SerialNumber, availableDevice.SerialNumber != null);
-                BsonDocument element = bsonDocument;
+                BsonDocument element = new BsonDocument();
+                element.Add("serial_number", (BsonValue)availableDevice.SerialNumber, availableDevice.SerialNumber != null);
                 this.bson["available_devices"].AsBsonArray.Remove((BsonValue)element);
                 this.PullElement("available_devices", element);
                 return true;
