@@ -245,19 +245,19 @@ namespace quaravan.DataBase.Mongo.DB
 				{
 					// Counts only document entries, so the positions handed to HpPagesBson skip
 					// any non-document values in the array.
-					int ij;
+					int pageIndex;
 					List<IPages> list = new List<IPages>();
 					if (bson.Contains("pages") && bson["pages"].IsBsonArray)
 					{
-						List<BsonValue> lista = bson["pages"].AsBsonArray.ToList();
-						ij = 0;
-						lista.ForEach(delegate (BsonValue node)
+						List<BsonValue> pageNodes = bson["pages"].AsBsonArray.ToList();
+						pageIndex = 0;
+						pageNodes.ForEach(delegate (BsonValue node)
 						{
 							if (node.IsBsonDocument)
 							{
-								var ii = ij;
-								ij++;
-								list.Add(new HpPagesBson(this, ii));
+								var index = pageIndex;
+								pageIndex++;
+								list.Add(new HpPagesBson(this, index));
 							}
 						});
 					}
@@ -287,9 +287,9 @@ namespace quaravan.DataBase.Mongo.DB
 				{
 					bson.Add("pages", new BsonArray());
 				}
-				List<BsonValue> lista = bson["pages"].AsBsonArray.ToList();
+				List<BsonValue> pageNodes = bson["pages"].AsBsonArray.ToList();
 				int index = 0;
-				foreach (BsonValue node in lista)
+				foreach (BsonValue node in pageNodes)
 				{
 					if (node.IsBsonDocument)
 					{
