@@ -34,9 +34,8 @@ namespace quaravan.DataBase.Mongo.DB
 				}
 				set
 				{
-					var list = value;
 					bson["durations"].AsBsonArray.Clear();
-					UpdateElement("durations", new BsonArray(list));
+					UpdateElement("durations", new BsonArray(value));
 				}
 			}
 

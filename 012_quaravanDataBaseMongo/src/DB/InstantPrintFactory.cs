@@ -51,11 +51,10 @@ namespace quaravan.DataBase.Mongo.DB
                 {
                     // The whole array is rebuilt from the given list; items left out of the list
                     // are dropped from the stored document.
-                    var values = value;
                     var entries = bson[Keys.QUEUE_DEVICE_RELATIONS].AsBsonArray;
                     entries.Clear();
 
-                    values.ForEach(relation =>
+                    value.ForEach(relation =>
                     {
                         var queueFactory = new QueueFactory();
                         var queue = queueFactory.FindByOID(relation.QueueId);
