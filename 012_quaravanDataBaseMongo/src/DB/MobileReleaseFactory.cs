@@ -162,8 +162,7 @@ namespace quaravan.DataBase.Mongo.DB
             }
             else
             {
-                string text = "empty name for mobile release setting is not allowed";
-                throw new Exception(text);
+                throw new Exception("empty name for mobile release setting is not allowed");
             }
             return result;
         }
