@@ -73,11 +73,11 @@ namespace quaravan.DataBase.Mongo.DB
             bson = new BsonDocument();
             bson[SCRIPT] = string.Empty;
             bson["created"] = DateTime.MinValue;
-            var x = col.Insert(bson);
-            if (!x.Ok)
+            var insertResult = col.Insert(bson);
+            if (!insertResult.Ok)
             {
-                Logger.General().Error(null, $"Error: {x.ErrorMessage}");
-                throw new MongoException(x.ErrorMessage);
+                Logger.General().Error(null, $"Error: {insertResult.ErrorMessage}");
+                throw new MongoException(insertResult.ErrorMessage);
             }
         }
 
@@ -94,11 +94,11 @@ namespace quaravan.DataBase.Mongo.DB
                 bson = new BsonDocument();
                 bson[SCRIPT] = script;
                 bson["created"] = DateTime.Now;
-                var x = col.Insert(bson);
-                if (!x.Ok)
+                var insertResult = col.Insert(bson);
+                if (!insertResult.Ok)
                 {
-                    Logger.General().Error(null, $"Error: {x.ErrorMessage}");
-                    throw new MongoException(x.ErrorMessage);
+                    Logger.General().Error(null, $"Error: {insertResult.ErrorMessage}");
+                    throw new MongoException(insertResult.ErrorMessage);
                 }
             }
             else
@@ -159,11 +159,11 @@ namespace quaravan.DataBase.Mongo.DB
                         bson["created"] = DateTime.Now;
                         bson["order"] = order;
 
-                        var x = rules.Insert(bson, WriteConcern.Acknowledged);
-                        if (!x.Ok)
+                        var insertResult = rules.Insert(bson, WriteConcern.Acknowledged);
+                        if (!insertResult.Ok)
                         {
-                            Logger.General().Error(null, $"Error: {x.ErrorMessage}");
-                            throw new MongoException(x.ErrorMessage);
+                            Logger.General().Error(null, $"Error: {insertResult.ErrorMessage}");
+                            throw new MongoException(insertResult.ErrorMessage);
                         }
                     }
                     else
