@@ -202,10 +202,10 @@ namespace quaravan.DataBase.Mongo.DB
         /// </summary>
         public JObject GetAllQueuesForMonitor(IPaginatedListParameters args)
         {
-            var temp = new PaginatedListHandler(this).GetValues(args);
-            if (temp.ContainsKey("values"))
+            var listJson = new PaginatedListHandler(this).GetValues(args);
+            if (listJson.ContainsKey("values"))
             {
-                var queues = temp["values"];
+                var queues = listJson["values"];
                 foreach (JObject q in queues)
                     if (q.ContainsKey("oid"))
                     {
@@ -217,7 +217,7 @@ namespace quaravan.DataBase.Mongo.DB
                     }
             }
 
-            return temp;
+            return listJson;
         }
 
 
