@@ -121,9 +121,9 @@ namespace quaravan.DataBase.Mongo.DB
             MongoDbClient client = new MongoDbClient();
             var db = client.GetDatabase();
             var col = db.GetCollection(CollectionName);
-            BsonDocument data = col.FindOneAs<BsonDocument>(query);
+            BsonDocument userBson = col.FindOneAs<BsonDocument>(query);
 
-            return data == null ? null : new User(data);
+            return userBson == null ? null : new User(userBson);
         }
 
 
