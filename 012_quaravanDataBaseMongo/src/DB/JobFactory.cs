@@ -637,15 +637,15 @@ namespace quaravan.DataBase.Mongo.DB
 
                 // PrintOrNull cannot be null here because the query requires the print subdocument
                 // to exist.
-                var tup = Tuple.Create(job.PrintOrNull.DeviceID.ToString(), job.PrintOrNull.PrintUserOid.ToString());
+                var deviceAndUser = Tuple.Create(job.PrintOrNull.DeviceID.ToString(), job.PrintOrNull.PrintUserOid.ToString());
 
-                if (singlePrintJobs.ContainsKey(tup))
+                if (singlePrintJobs.ContainsKey(deviceAndUser))
                 {
-                    singlePrintJobs[tup].Add(job);
+                    singlePrintJobs[deviceAndUser].Add(job);
                 }
                 else
                 {
-                    singlePrintJobs.Add(tup, new List<IJob> { job });
+                    singlePrintJobs.Add(deviceAndUser, new List<IJob> { job });
                 }
             }
             return singlePrintJobs;
@@ -674,15 +674,15 @@ namespace quaravan.DataBase.Mongo.DB
             {
                 IJob job = new Job(bson);
 
-                var tup = job.PrintOrNull.DeviceID.ToString();
+                var deviceId = job.PrintOrNull.DeviceID.ToString();
 
-                if (singlePrintJobs.ContainsKey(tup))
+                if (singlePrintJobs.ContainsKey(deviceId))
                 {
-                    singlePrintJobs[tup].Add(job);
+                    singlePrintJobs[deviceId].Add(job);
                 }
                 else
                 {
-                    singlePrintJobs.Add(tup, new List<IJob> { job });
+                    singlePrintJobs.Add(deviceId, new List<IJob> { job });
                 }
             }
             return singlePrintJobs;
@@ -712,7 +712,7 @@ namespace quaravan.DataBase.Mongo.DB
                         if (first && sleep > 0)
                         {
                             first = false;
-                            var th = new System.Threading.Thread(() =>
+                            var worker = new System.Threading.Thread(() =>
                             {
                                 try
                                 {
@@ -733,7 +733,7 @@ namespace quaravan.DataBase.Mongo.DB
                             {
                                 Name = SmallBusiness.GetNameForThread()
                             };
-                            th.Start();
+                            worker.Start();
                         }
                         else
                         {
@@ -747,7 +747,7 @@ namespace quaravan.DataBase.Mongo.DB
                         if (first && sleep > 0)
                         {
                             first = false;
-                            var th = new System.Threading.Thread(() =>
+                            var worker = new System.Threading.Thread(() =>
                             {
                                 try
                                 {
@@ -784,7 +784,7 @@ namespace quaravan.DataBase.Mongo.DB
                             {
                                 Name = SmallBusiness.GetNameForThread()
                             };
-                            th.Start();
+                            worker.Start();
                         }
                         else
                         {
