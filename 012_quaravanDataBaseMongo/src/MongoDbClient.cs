@@ -231,21 +231,21 @@ namespace quaravan.DataBase.Mongo
 		/// </summary>
 		public static bool CheckDbIsAccessible(SystemLogWriter logger)
 		{
-			var firstRun = true;
+			var keepTrying = true;
 
-			var i = 0;
+			var attempts = 0;
 
-			while (firstRun)
+			while (keepTrying)
 			{
 				try
 				{
 					//force-evaluate IEnumerable
-					var checkDb = new MongoDbClient();
-					var checkBd = checkDb.GetDatabase();
+					var checkClient = new MongoDbClient();
+					var checkDatabase = checkClient.GetDatabase();
 
 					// Listing collection names forces a round trip, which is what proves the
 					// server answers.
-					foreach (var item in checkBd.GetCollectionNames())
+					foreach (var item in checkDatabase.GetCollectionNames())
 					{
 						logger.Info("DB collection found: " + item);
 					}
@@ -257,9 +257,9 @@ namespace quaravan.DataBase.Mongo
 					logger.Error(ex);
 				}
 				Thread.Sleep(1000);
-				i++;
+				attempts++;
 
-				if (i >= 60)
+				if (attempts >= 60)
 				{
 					logger.Error("Could not connect to Mongo DB");
 

@@ -324,19 +324,19 @@ namespace quaravan.DataBase.Mongo
         /// </summary>
         public Boolean Check()
         {
-            var firstRun = true;
+            var keepTrying = true;
 
-			var i = 0;
+			var attempts = 0;
 
-			while (firstRun)
+			while (keepTrying)
 			{
 				try
 				{
 					//force-evaluate IEnumerable
-					var checkDb = new MongoDbClient();
-					var checkBd = checkDb.GetDatabase();
+					var checkClient = new MongoDbClient();
+					var checkDatabase = checkClient.GetDatabase();
 
-					foreach(var item in checkBd.GetCollectionNames())
+					foreach(var item in checkDatabase.GetCollectionNames())
 					{
 						Logger.System(nameof(Check)).Info("DB collection found: " + item);
 					}
@@ -349,9 +349,9 @@ namespace quaravan.DataBase.Mongo
 					Logger.System(nameof(Check)).Error(ex);
 				}
 				Thread.Sleep(1000);
-				i++;
+				attempts++;
 
-				if (i >= 60)
+				if (attempts >= 60)
 				{
 					Logger.System(nameof(Check)).Error("Could not connect to Mongo DB");
 					isRunning = false;
