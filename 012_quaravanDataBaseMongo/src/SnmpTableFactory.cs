@@ -57,8 +57,8 @@ namespace quaravan.DataBase.Mongo
         {
             List<ISnmpTable> list = new List<ISnmpTable>();
             // Reads the whole collection; an empty collection yields an empty list, never null.
-            var collection = new MongoDbClient().GetDatabase(null).GetCollection(CollectionName).FindAllAs(typeof(BsonDocument));
-            foreach (BsonDocument snmpTableBson in collection)
+            var cursor = new MongoDbClient().GetDatabase(null).GetCollection(CollectionName).FindAllAs(typeof(BsonDocument));
+            foreach (BsonDocument snmpTableBson in cursor)
             {
                 list.Add(new SnmpTable(snmpTableBson));
             }
