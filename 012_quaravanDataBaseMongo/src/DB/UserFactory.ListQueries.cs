@@ -143,8 +143,8 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 	private HashSet<string> GetAllCardIds()
 	{
 		var cardIds = new HashSet<string>();
-		var mongoDbProvider = new MongoDbClient();
-		var collection = mongoDbProvider.GetDatabase().GetCollection(CollectionName);
+		var mongoDbClient = new MongoDbClient();
+		var collection = mongoDbClient.GetDatabase().GetCollection(CollectionName);
 
 		var query = Query.And(
 			Query.Exists("cards")
@@ -184,8 +184,8 @@ public sealed partial class UserFactory : IUserFactory, PaginatedListStrategy, I
 	private HashSet<string> GetAllPins()
     {
         var pins = new HashSet<string>();
-        var mongoDbProvider = new MongoDbClient();
-        var collection = mongoDbProvider.GetDatabase().GetCollection(CollectionName);
+        var mongoDbClient = new MongoDbClient();
+        var collection = mongoDbClient.GetDatabase().GetCollection(CollectionName);
 
         var query = Query.And(
             Query.Exists("pin")
