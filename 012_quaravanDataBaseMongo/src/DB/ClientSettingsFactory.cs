@@ -206,35 +206,35 @@ namespace quaravan.DataBase.Mongo.DB
 
             // New records start with only an empty queue list and a creation time; the identifier,
             // version and upgrade code stay unset until assigned.
-            var cs = new BsonDocument
+            var clientSettingBson = new BsonDocument
                 {
                     {ClientSettingsFactory.ClientSetting.Keys.QUEUES, new BsonArray()},
                     {ClientSettingsFactory.ClientSetting.Keys.CREATED, DateTime.Now}
                 };
-            collection.Insert(cs, WriteConcern.Acknowledged);
+            collection.Insert(clientSettingBson, WriteConcern.Acknowledged);
 
-            return new ClientSetting(cs);
+            return new ClientSetting(clientSettingBson);
         }
 
         public long Delete(List<OID> oids)
         {
             var collection = new MongoDbClient().GetDatabase().GetCollection(CollectionName);
 
-            var oidsNames = new List<string>();
+            var foundIds = new List<string>();
             // Reads only the ids before deleting so the log can list which records existed; ids
             // with no record are left out of that list.
-            foreach (var p in collection.FindAs<BsonDocument>(Query.In("_id", new BsonArray(oids))).SetFields(new string[] { "_id" }))
+            foreach (var settingBson in collection.FindAs<BsonDocument>(Query.In("_id", new BsonArray(oids))).SetFields(new string[] { "_id" }))
             {
-                if (p.Contains("_id"))
+                if (settingBson.Contains("_id"))
                 {
-                    oidsNames.Add(p["_id"].ToString());
+                    foundIds.Add(settingBson["_id"].ToString());
                 }
             }
 
             var res = collection.Remove(Query.In("_id", new BsonArray(oids)), WriteConcern.Acknowledged);
             // The logged count is the number of ids requested, which can be higher than the count
             // actually deleted that is returned.
-            Logger.System().Info(string.Format("{0} client configurations deleted: '{1}'", oids.Count, string.Join("', '", oidsNames.ToArray())));
+            Logger.System().Info(string.Format("{0} client configurations deleted: '{1}'", oids.Count, string.Join("', '", foundIds.ToArray())));
             return res.DocumentsAffected;
         }
 
