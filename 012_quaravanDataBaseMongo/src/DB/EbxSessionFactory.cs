@@ -487,7 +487,7 @@ namespace quaravan.DataBase.Mongo.DB
                 // The age is measured from login_time when the session has logged in, otherwise
                 // from created. With 24 hours, a session logged in 25 hours ago is removed even if
                 // it was created recently.
-                var queryCondittion =
+                var queryCondition =
                     Query.And(
                         Query.Or(
                             Query.And(
@@ -503,7 +503,7 @@ namespace quaravan.DataBase.Mongo.DB
                     );
 
                 var result = mongoCollection.Remove(
-                                queryCondittion,
+                                queryCondition,
                                 WriteConcern.Acknowledged);
 
                 if (!result.Ok)
