@@ -124,7 +124,7 @@ namespace quaravan.DataBase.Mongo.DB
                 if (device == null)
                     return;
 
-                var sn = string.Empty;
+                var serialNumber = string.Empty;
 
                 try
                 {
@@ -136,15 +136,15 @@ namespace quaravan.DataBase.Mongo.DB
                     if (device.Type != DeviceType.EbCloud && device.Type != DeviceType.Ebx)
                         return;
 
-                    sn = device.SerialNumber;
+                    serialNumber = device.SerialNumber;
                     
-                    AddActiveSerialNumber(sn);
+                    AddActiveSerialNumber(serialNumber);
                 }
                 catch (Exception ex)
                 {
                     // Failures are logged with the serial number read so far and never passed to
                     // the caller.
-                    Logger.General("AddActiveSerialNumber").Error(sn, ex);
+                    Logger.General("AddActiveSerialNumber").Error(serialNumber, ex);
                 }
             }
 
