@@ -144,12 +144,12 @@ namespace quaravan.DataBase.Mongo.DB
             MongoCollection collection = new MongoDbClient().GetDatabase(null).GetCollection(CardProfileFactory.CollectionName);
             // The names are read before removal so the log can list them; ids not in the
             // collection are silently skipped.
-            foreach (BsonDocument profileBson in collection.FindAs<BsonDocument>((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include(new string[1] { "name" })))
+            foreach (BsonDocument profileBson in collection.FindAs<BsonDocument>(Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include(new string[1] { "name" })))
             {
                 if (profileBson.Contains("name"))
                     profileNames.Add(profileBson["name"].AsString);
             }
-            WriteConcernResult writeConcernResult = collection.Remove((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids)), WriteConcern.Acknowledged);
+            WriteConcernResult writeConcernResult = collection.Remove(Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids)), WriteConcern.Acknowledged);
             if (!writeConcernResult.Ok)
             {
                 Logger.General(nameof(Delete)).Error((string)null, "Error: " + writeConcernResult.ErrorMessage);

@@ -62,12 +62,12 @@ namespace quaravan.DataBase.Mongo.DB
             List<string> hostNames = new List<string>();
             MongoCollection collection = new MongoDbClient().GetDatabase(null).GetCollection(CollectionName);
             // Host names are collected before removal only for the log; missing ids are skipped.
-            foreach (BsonDocument clientBson in collection.FindAs<BsonDocument>((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include(new string[1] { "hostname" })))
+            foreach (BsonDocument clientBson in collection.FindAs<BsonDocument>(Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids))).SetFields((IMongoFields)Fields.Include(new string[1] { "hostname" })))
             {
                 if (clientBson.Contains("hostname"))
                     hostNames.Add(clientBson["hostname"].AsString);
             }
-            WriteConcernResult writeConcernResult = collection.Remove((IMongoQuery)Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids)), WriteConcern.Acknowledged);
+            WriteConcernResult writeConcernResult = collection.Remove(Query.In("_id", (IEnumerable<BsonValue>)new BsonArray((IEnumerable)oids)), WriteConcern.Acknowledged);
             if (!writeConcernResult.Ok)
             {
                 Logger.General(nameof(Delete)).Error((string)null, "Error: " + writeConcernResult.ErrorMessage);
