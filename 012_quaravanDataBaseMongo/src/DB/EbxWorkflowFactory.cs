@@ -165,7 +165,7 @@ namespace quaravan.DataBase.Mongo.DB
 
         public List<IEbxWorkflow> GetAllNotCompleted(IDevice device, IUser user)
         {
-            var wfs = new List<IEbxWorkflow>();
+            var workflows = new List<IEbxWorkflow>();
             var collection = new MongoDbClient().GetDatabase()
                 .GetCollection(CollectionName);
 
@@ -187,10 +187,10 @@ namespace quaravan.DataBase.Mongo.DB
                 bsons.SetSortOrder(SortBy.Ascending(Keys.WORKFLOW_ID));
                 foreach (var bson in bsons)
                 {
-                    wfs.Add(new EbxWorkflow(bson));
+                    workflows.Add(new EbxWorkflow(bson));
                 }
             }
-            return wfs;
+            return workflows;
         }
 
         public List<IEbxWorkflow> GetAll()
@@ -256,7 +256,7 @@ namespace quaravan.DataBase.Mongo.DB
 
         public bool HasUserActiveJobs(IUser user)
         {
-            var object_count = new MongoDbClient()
+            var activeJobCount = new MongoDbClient()
                 .GetDatabase()
                 .GetCollection(CollectionName)
                 .FindAs<BsonDocument>(
@@ -270,7 +270,7 @@ namespace quaravan.DataBase.Mongo.DB
                         )
                     ).Count();
 
-            return (object_count > 0);
+            return (activeJobCount > 0);
         }
 
         public bool HasUserActiveJobsOnOtherDevices(IDevice device, IUser user)
