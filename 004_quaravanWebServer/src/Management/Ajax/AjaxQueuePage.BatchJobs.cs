@@ -37,128 +37,123 @@ namespace quaravan.WebServer.Management.Ajax
 			JObject result;
 			try
 			{
-				string stringValue = args.GetStringValue("target");
-				bool @bool = args.GetBool("keep", false);
-				bool flag = args.GetStringValue("allSelected") == "true";
+				string deviceOid = args.GetStringValue("target");
+				bool keep = args.GetBool("keep", false);
+				bool allSelected = args.GetStringValue("allSelected") == "true";
 				// FilterJobOidsForBatch keeps only ids whose job still exists. If every posted job
 				// has vanished and allSelected is off, the request ends with the "in process"
 				// error.
-				List<OID> list = this.FilterJobOidsForBatch(args.GetOidList("elements"));
+				List<OID> jobOids = this.FilterJobOidsForBatch(args.GetOidList("elements"));
 				// With allSelected an empty element list is valid, because the elements then only
 				// name jobs to leave out.
-				if (list.Count <= 0 && !flag)
+				if (jobOids.Count <= 0 && !allSelected)
 				{
 					result = WebTools.CreateErrorJson(Text.GetText("queue.box.batch.in.process", language));
 				}
 				else
 				{
-					IDevice device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(stringValue));
+					IDevice device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(deviceOid));
 					if (device != null)
 					{
-						if (flag)
+						if (allSelected)
 						{
 							// In "all selected" mode the posted ids are exclusions, not targets.
 							// The list becomes every job of queueOid that matches the posted user
 							// filter, minus those ids.
-							list = this.GetJobOidsForAllSelected(args, list);
+							jobOids = this.GetJobOidsForAllSelected(args, jobOids);
 						}
-						long num = 0L;
-						List<IJob> list2 = new List<IJob>();
-						foreach (OID oid in list)
+						long releasedCount = 0L;
+						List<IJob> jobs = new List<IJob>();
+						foreach (OID oid in jobOids)
 						{
 							IJob job = DataBase.JobFactory.FindByOID(oid);
 							if (job != null)
 							{
-								list2.Add(job);
+								jobs.Add(job);
 							}
 						}
 						// Jobs are grouped by owner name, so each owner is looked up once and
 						// released through one Printing instance per owner.
-						Dictionary<string, List<IJob>> dictionary = new Dictionary<string, List<IJob>>();
-						foreach (IJob job2 in list2)
+						Dictionary<string, List<IJob>> jobsByOwner = new Dictionary<string, List<IJob>>();
+						foreach (IJob ownedJob in jobs)
 						{
-							if (dictionary.ContainsKey(job2.UserName))
+							if (jobsByOwner.ContainsKey(ownedJob.UserName))
 							{
-								dictionary[job2.UserName].Add(job2);
+								jobsByOwner[ownedJob.UserName].Add(ownedJob);
 							}
 							else
 							{
-								dictionary.Add(job2.UserName, new List<IJob>
+								jobsByOwner.Add(ownedJob.UserName, new List<IJob>
 								{
-									job2
+									ownedJob
 								});
 							}
 						}
-						using (Dictionary<string, List<IJob>>.Enumerator enumerator2 = dictionary.GetEnumerator())
+						using (Dictionary<string, List<IJob>>.Enumerator enumerator = jobsByOwner.GetEnumerator())
 						{
 							while (true)
 							{
-								bool flag2 = !enumerator2.MoveNext();
-								if (flag2)
+								if (!enumerator.MoveNext())
 								{
 									break;
 								}
-								KeyValuePair<string, List<IJob>> keyValuePair = enumerator2.Current;
+								KeyValuePair<string, List<IJob>> ownerJobs = enumerator.Current;
 								// Jobs whose owner name does not resolve are skipped. They stay
-								// held, but they are still counted in list.Count for the reply
+								// held, but they are still counted in jobOids.Count for the reply
 								// message.
-								IUser user = DataBase.UserFactory.FindByName(keyValuePair.Key, true);
-								bool flag3 = user != null;
-								if (flag3)
+								IUser user = DataBase.UserFactory.FindByName(ownerJobs.Key, true);
+								if (user != null)
 								{
-									foreach (IJob job3 in keyValuePair.Value)
+									foreach (IJob ownedJob in ownerJobs.Value)
 									{
 										// A job without a print object gets one for the target
 										// device and owner. An existing one is moved to the target
 										// device.
-										bool flag4 = job3.PrintOrNull == null;
-										if (flag4)
+										if (ownedJob.PrintOrNull == null)
 										{
-											job3.CreatePrintObject(device, user);
+											ownedJob.CreatePrintObject(device, user);
 										}
 										else
 										{
-											job3.PrintOrNull.SetDevice(device);
+											ownedJob.PrintOrNull.SetDevice(device);
 										}
 										// This runs after both branches, so CreatePrintObject must
 										// leave PrintOrNull set, or this line throws and aborts
 										// the whole batch.
-										job3.PrintOrNull.Keep = @bool;
+										ownedJob.PrintOrNull.Keep = keep;
 									}
 									// For every device type except LocalPrinter, the login init
 									// for the owner runs before that owner's jobs are released.
-									bool flag5 = device.Type != DeviceType.SOLVIMEXGENERIC;
-									if (flag5)
+									if (device.Type != DeviceType.SOLVIMEXGENERIC)
 									{
 										new LoginInitProcess().ProcessAtNewJob(device, user, user.Name);
 									}
-									new Printing(device, user).ReleaseJobs(keyValuePair.Value);
+									new Printing(device, user).ReleaseJobs(ownerJobs.Value);
 									// Printing releases nothing to a device that is neither
 									// licensed nor in trial (Demo), so those jobs are not counted.
 									if (device.IsLicensedOrTrial())
 									{
-										num += keyValuePair.Value.Count;
+										releasedCount += ownerJobs.Value.Count;
 									}
 								}
 							}
 						}
-						JObject jobject = new JObject();
+						JObject reply = new JObject();
 						// The message tells how many of the requested jobs were released; the
 						// single-job text is chosen by the number of requested ids.
-						bool flag6 = list.Count == 1;
-						if (flag6)
+						if (jobOids.Count == 1)
 						{
-							jobject.Add("message", Text.GetText("queue.box.batch.print.eb.one.message", language));
+							reply.Add("message", Text.GetText("queue.box.batch.print.eb.one.message", language));
 						}
 						else
 						{
-							jobject.Add("message", string.Format(Text.GetText("queue.box.batch.print.eb.message", language), num, list.Count));
+							reply.Add("message", string.Format(Text.GetText("queue.box.batch.print.eb.message", language), releasedCount, jobOids.Count));
 						}
-						result = jobject;
+						result = reply;
 					}
 					else
 					{
-						Logger.Management("QueueDoBatchPrintEb", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2344).Error(string.Format("[{0}] unknown device BsonId '{1}'", this.execUser, stringValue), Array.Empty<object>());
+						Logger.Management("QueueDoBatchPrintEb", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2344).Error(string.Format("[{0}] unknown device BsonId '{1}'", this.execUser, deviceOid), Array.Empty<object>());
 						result = WebTools.CreateErrorJson("unknown device");
 					}
 				}
@@ -177,13 +172,12 @@ namespace quaravan.WebServer.Management.Ajax
 			JObject result;
 			try
 			{
-				bool flag = args.GetStringValue("allSelected") == "true";
+				bool allSelected = args.GetStringValue("allSelected") == "true";
 				// Unlike the other batch actions, these ids are not checked for existence first.
 				// MultipleChangeUser receives them as posted.
-				List<OID> list = args.GetOidList("elements");
-				string stringValue = args.GetStringValue("userOid");
-				bool flag2 = list.Count <= 0 && !flag;
-				if (flag2)
+				List<OID> jobOids = args.GetOidList("elements");
+				string userOid = args.GetStringValue("userOid");
+				if (jobOids.Count <= 0 && !allSelected)
 				{
 					result = WebTools.CreateErrorJson(Text.GetText("queue.box.batch.in.process", language));
 				}
@@ -191,33 +185,30 @@ namespace quaravan.WebServer.Management.Ajax
 				{
 					// The target user is resolved before the allSelected expansion, so an unknown
 					// user fails without querying jobs.
-					IUser user = DataBase.UserFactory.FindByOID(DataBase.Oid.Parse(stringValue));
-					bool flag3 = user != null;
-					if (flag3)
+					IUser user = DataBase.UserFactory.FindByOID(DataBase.Oid.Parse(userOid));
+					if (user != null)
 					{
-						bool flag4 = flag;
-						if (flag4)
+						if (allSelected)
 						{
-							list = this.GetJobOidsForAllSelected(args, list);
+							jobOids = this.GetJobOidsForAllSelected(args, jobOids);
 						}
-						// num is the count reported by MultipleChangeUser. It is shown against the
+						// changedCount is the count reported by MultipleChangeUser. It is shown against the
 						// requested count, e.g. "3 of 5".
-						long num = (long)DataBase.JobFactory.MultipleChangeUser(this.execUser, list, user);
-						JObject jobject = new JObject();
-						bool flag5 = list.Count == 1;
-						if (flag5)
+						long changedCount = DataBase.JobFactory.MultipleChangeUser(this.execUser, jobOids, user);
+						JObject reply = new JObject();
+						if (jobOids.Count == 1)
 						{
-							jobject.Add("message", Text.GetText("queue.box.batch.change.user.one.message", language));
+							reply.Add("message", Text.GetText("queue.box.batch.change.user.one.message", language));
 						}
 						else
 						{
-							jobject.Add("message", string.Format(Text.GetText("queue.box.batch.change.user.message", language), num, list.Count));
+							reply.Add("message", string.Format(Text.GetText("queue.box.batch.change.user.message", language), changedCount, jobOids.Count));
 						}
-						result = jobject;
+						result = reply;
 					}
 					else
 					{
-						Logger.Management("QueueDoBatchChangeUser", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2377).Error(string.Format("[{0}] unknown user BsonId '{1}'", this.execUser, stringValue), Array.Empty<object>());
+						Logger.Management("QueueDoBatchChangeUser", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2377).Error(string.Format("[{0}] unknown user BsonId '{1}'", this.execUser, userOid), Array.Empty<object>());
 						result = WebTools.CreateErrorJson("unknown user");
 					}
 				}
@@ -236,25 +227,23 @@ namespace quaravan.WebServer.Management.Ajax
 			JObject result;
 			try
 			{
-				bool flag = args.GetStringValue("allSelected") == "true";
-				List<OID> list = this.FilterJobOidsForBatch(args.GetOidList("elements"));
-				bool flag2 = list.Count <= 0 && !flag;
-				if (flag2)
+				bool allSelected = args.GetStringValue("allSelected") == "true";
+				List<OID> jobOids = this.FilterJobOidsForBatch(args.GetOidList("elements"));
+				if (jobOids.Count <= 0 && !allSelected)
 				{
 					result = WebTools.CreateErrorJson(Text.GetText("queue.box.batch.in.process", language));
 				}
 				else
 				{
-					bool flag3 = flag;
-					if (flag3)
+					if (allSelected)
 					{
-						list = this.GetJobOidsForAllSelected(args, list);
+						jobOids = this.GetJobOidsForAllSelected(args, jobOids);
 					}
 					// The log counts requested ids. GetAllForOIDs below may return fewer jobs if
 					// some were removed in between.
-					Logger.Management("QueueDoBatchDeleteJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2401).Info(string.Format("[{0}] delete {1} jobs", this.execUser, list.Count), Array.Empty<object>());
-					List<IJob> allForOIDs = DataBase.JobFactory.GetAllForOIDs(list);
-					new JobRemover().DeleteJobsNoSourceLog(allForOIDs, EcoReason.DeletedByUser);
+					Logger.Management("QueueDoBatchDeleteJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2401).Info(string.Format("[{0}] delete {1} jobs", this.execUser, jobOids.Count), Array.Empty<object>());
+					List<IJob> jobs = DataBase.JobFactory.GetAllForOIDs(jobOids);
+					new JobRemover().DeleteJobsNoSourceLog(jobs, EcoReason.DeletedByUser);
 					result = new JObject();
 				}
 			}
@@ -272,39 +261,36 @@ namespace quaravan.WebServer.Management.Ajax
 			JObject result;
 			try
 			{
-				bool flag = args.GetStringValue("allSelected") == "true";
-				List<OID> list = this.FilterJobOidsForBatch(args.GetOidList("elements"));
-				string stringValue = args.GetStringValue("queueOid");
+				bool allSelected = args.GetStringValue("allSelected") == "true";
+				List<OID> jobOids = this.FilterJobOidsForBatch(args.GetOidList("elements"));
+				string queueOid = args.GetStringValue("queueOid");
 				// The queue is resolved before the empty check, so a malformed queueOid throws and
 				// is reported as an error even for an empty request.
-				IQueue queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue));
-				bool flag2 = list.Count <= 0 && !flag;
-				if (flag2)
+				IQueue queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid));
+				if (jobOids.Count <= 0 && !allSelected)
 				{
 					result = WebTools.CreateErrorJson(Text.GetText("queue.box.batch.in.process", language));
 				}
 				else
 				{
-					bool flag3 = flag;
-					if (flag3)
+					if (allSelected)
 					{
-						list = this.GetJobOidsForAllSelected(args, list);
+						jobOids = this.GetJobOidsForAllSelected(args, jobOids);
 					}
-					Logger.Management("QueueDoDeleteDirectJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2430).Info(string.Format("[{0}] delete {1} jobs", this.execUser, list.Count), Array.Empty<object>());
-					List<IJob> allForOIDs = DataBase.JobFactory.GetAllForOIDs(list);
+					Logger.Management("QueueDoDeleteDirectJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2430).Info(string.Format("[{0}] delete {1} jobs", this.execUser, jobOids.Count), Array.Empty<object>());
+					List<IJob> jobs = DataBase.JobFactory.GetAllForOIDs(jobOids);
 					// One connector to the queue's monitor serves every job in the batch.
 					IMonitor monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID);
 					PrinterManagerConnector printerManagerConnector = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
 					// Per job the order is accounting record, then cancel on the printer manager,
 					// then database delete. An exception stops the loop, leaving earlier jobs
 					// deleted and later ones untouched.
-					foreach (IJob job in allForOIDs)
+					foreach (IJob job in jobs)
 					{
 						// Accounting goes to the print user when a print object exists, otherwise
 						// to the job owner.
 						IUser user;
-						bool flag4 = job.PrintOrNull != null;
-						if (flag4)
+						if (job.PrintOrNull != null)
 						{
 							user = DataBase.UserFactory.FindByOID(job.PrintOrNull.PrintUserOid);
 						}
@@ -312,8 +298,7 @@ namespace quaravan.WebServer.Management.Ajax
 						{
 							user = DataBase.UserFactory.FindByOID(job.UserOid);
 						}
-						bool flag5 = user != null;
-						if (flag5)
+						if (user != null)
 						{
 							RecordData recordData = new RecordData();
 							// Removed direct-queue jobs are accounted with reason Completed, not
@@ -322,15 +307,13 @@ namespace quaravan.WebServer.Management.Ajax
 							// Multi-user copies are booked on their template only when the config
 							// flag is on and the template still exists. The record data was
 							// already built from the copy, so only the owning user changes.
-							bool flag6 = user.IsMultiUserCopy && user.MultiUserTemplate != null && App.Config.ChromeMultiUsersAccountAsTemplate;
-							if (flag6)
+							if (user.IsMultiUserCopy && user.MultiUserTemplate != null && App.Config.ChromeMultiUsersAccountAsTemplate)
 							{
-								IUser user2 = DataBase.UserFactory.FindByOID(user.MultiUserTemplate);
-								bool flag7 = user2 != null;
-								if (flag7)
+								IUser templateUser = DataBase.UserFactory.FindByOID(user.MultiUserTemplate);
+								if (templateUser != null)
 								{
-									Logger.System("QueueDoDeleteDirectJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2451).Info("MultiUser accounting will be changed from user " + user.Name + " to template " + user2.Name, Array.Empty<object>());
-									user = user2;
+									Logger.System("QueueDoDeleteDirectJobs", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2451).Info("MultiUser accounting will be changed from user " + user.Name + " to template " + templateUser.Name, Array.Empty<object>());
+									user = templateUser;
 								}
 							}
 							DataBase.RecordFactory.Create(user, recordData, RecordType.Eco);
@@ -357,16 +340,16 @@ namespace quaravan.WebServer.Management.Ajax
 			JObject result;
 			try
 			{
-				string stringValue = args.GetStringValue("attr");
+				string attr = args.GetStringValue("attr");
 				// The target queues come from the list parameters of the request, not from a
-				// posted element list. The reply compares num changed with that count.
+				// posted element list. The reply compares changedCount with that count.
 				List<OID> oidsForBatchOperation = DataBase.QueueFactory.GetOidsForBatchOperation(new PaginatedListParameters(args));
-				long num = (long)DataBase.QueueFactory.MultipleChangeQueueSettings(oidsForBatchOperation, args.ToMap());
+				long changedCount = DataBase.QueueFactory.MultipleChangeQueueSettings(oidsForBatchOperation, args.ToMap());
 				result = new JObject
 				{
 					{
 						"message",
-						string.Format(Text.GetText("queue.box.batch.settings.message", language), num, oidsForBatchOperation.Count)
+						string.Format(Text.GetText("queue.box.batch.settings.message", language), changedCount, oidsForBatchOperation.Count)
 					}
 				};
 			}
@@ -397,12 +380,12 @@ namespace quaravan.WebServer.Management.Ajax
 
 		public JObject QueueGetDirectQueuesWithFallbackActive(WebRequestArguments args)
 		{
-			JObject jobject = new JObject();
+			JObject result = new JObject();
 			OID queueOid = DataBase.Oid.Parse(args.GetStringValue("queueOid"));
 			// Only direct-type queues are checked. The inner filter drops queues without a
 			// fallback before Equals compares against queueOid. DirectOrNull is dereferenced for
 			// all three types.
-			List<IQueue> list = (from q in (from q in DataBase.QueueFactory.GetAllForTypes(new QueueType[]
+			List<IQueue> queues = (from q in (from q in DataBase.QueueFactory.GetAllForTypes(new QueueType[]
 			{
 				QueueType.Direct,
 				QueueType.IppDirect,
@@ -412,10 +395,10 @@ namespace quaravan.WebServer.Management.Ajax
 			select q)
 			where q.DirectOrNull.FallbackQueueID.Equals(queueOid)
 			select q).ToList<IQueue>();
-			JArray jarray = new JArray();
-			foreach (IQueue queue in list)
+			JArray fallbackQueues = new JArray();
+			foreach (IQueue queue in queues)
 			{
-				jarray.Add(new JObject
+				fallbackQueues.Add(new JObject
 				{
 					{
 						"oid",
@@ -427,8 +410,8 @@ namespace quaravan.WebServer.Management.Ajax
 					}
 				});
 			}
-			jobject.Add("fallbackQueuesArray", jarray);
-			return jobject;
+			result.Add("fallbackQueuesArray", fallbackQueues);
+			return result;
 		}
 
 		/// <summary>
@@ -450,8 +433,7 @@ namespace quaravan.WebServer.Management.Ajax
 					{
 						queue
 					})[0];
-					bool flag = !string.IsNullOrEmpty(result);
-					if (flag)
+					if (!string.IsNullOrEmpty(result))
 					{
 						queue.DirectOrNull.IpAddress = result;
 					}
@@ -463,8 +445,7 @@ namespace quaravan.WebServer.Management.Ajax
 				// This checks the stored address after any update. Raw printing and SNMP
 				// accounting are turned off only when neither detection nor an earlier setting
 				// supplied an address.
-				bool flag2 = disableRawPrintingAndSnmpAccountingIfNeeded && string.IsNullOrEmpty(queue.DirectOrNull.IpAddress);
-				if (flag2)
+				if (disableRawPrintingAndSnmpAccountingIfNeeded && string.IsNullOrEmpty(queue.DirectOrNull.IpAddress))
 				{
 					queue.DirectOrNull.RawPrint = false;
 					queue.DirectOrNull.IsSnmpAccounted = false;
@@ -505,12 +486,12 @@ namespace quaravan.WebServer.Management.Ajax
 		/// </summary>
 		private bool IsAlive(IMonitor monitor)
 		{
-			string input = string.Empty;
+			string answer = string.Empty;
 			this.UpdateMonitorIppAndIppsPort(monitor);
-			string text = "http://" + monitor.IpAddress + ":" + monitor.IppPort.ToString() + "/isalive";
+			string url = "http://" + monitor.IpAddress + ":" + monitor.IppPort.ToString() + "/isalive";
 			try
 			{
-				HttpWebRequest httpWebRequest = (HttpWebRequest)System.Net.WebRequest.Create(text);
+				HttpWebRequest httpWebRequest = (HttpWebRequest)System.Net.WebRequest.Create(url);
 				httpWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
 				using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
 				{
@@ -518,16 +499,15 @@ namespace quaravan.WebServer.Management.Ajax
 					{
 						using (StreamReader streamReader = new StreamReader(responseStream))
 						{
-							input = streamReader.ReadToEnd();
+							answer = streamReader.ReadToEnd();
 						}
 					}
 				}
-				bool flag = input == "ok";
-				if (flag)
+				if (answer == "ok")
 				{
 					return true;
 				}
-				Logger.General("IsAlive", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2961).Error(null, "Error at isalive for IppsServer. Answers: " + input, Array.Empty<object>());
+				Logger.General("IsAlive", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2961).Error(null, "Error at isalive for IppsServer. Answers: " + answer, Array.Empty<object>());
 			}
 			catch (Exception ex)
 			{
@@ -548,21 +528,19 @@ namespace quaravan.WebServer.Management.Ajax
 				try
 				{
 					PrinterManagerConnector printerManagerConnector = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
-					string s = printerManagerConnector.GetParameter("IppHttpPort").ToString();
-					string s2 = printerManagerConnector.GetParameter("IppHttpsPort").ToString();
-					int num = 0;
-					int.TryParse(s, out num);
-					int num2 = 0;
-					int.TryParse(s2, out num2);
-					bool flag = num != 0;
-					if (flag)
+					string ippPortText = printerManagerConnector.GetParameter("IppHttpPort").ToString();
+					string ippsPortText = printerManagerConnector.GetParameter("IppHttpsPort").ToString();
+					int ippPort = 0;
+					int.TryParse(ippPortText, out ippPort);
+					int ippsPort = 0;
+					int.TryParse(ippsPortText, out ippsPort);
+					if (ippPort != 0)
 					{
-						monitor.IppPort = num;
+						monitor.IppPort = ippPort;
 					}
-					bool flag2 = num2 != 0;
-					if (flag2)
+					if (ippsPort != 0)
 					{
-						monitor.IppsPort = num2;
+						monitor.IppsPort = ippsPort;
 					}
 				}
 				catch (Exception ex)
@@ -581,74 +559,69 @@ namespace quaravan.WebServer.Management.Ajax
 		{
 			OID oid = args.GetOID("oid");
 			IQueue queue = DataBase.QueueFactory.FindByOID(oid);
-			bool flag = queue == null;
+			bool unknownQueue = queue == null;
 			JObject result;
-			if (flag)
+			if (unknownQueue)
 			{
 				Logger.Management("QueueDoChangeDrawerPaperConfig", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 2997).Error(string.Format("[{0}] unknown queue BsonId '{1}'", this.execUser, oid), Array.Empty<object>());
 				result = WebTools.CreateErrorJson("unknown queue");
 			}
 			else
 			{
-				string stringValue = args.GetStringValue("drawer");
-				string @string = args.GetString("paperSize");
-				string string2 = args.GetString("paperType");
-				string string3 = args.GetString("scalingType");
-				string string4 = args.GetString("convertImageSize");
-				bool flag2 = App.Config.DrawerPaperConfigAllDrawers.Contains(stringValue) || string.IsNullOrEmpty(stringValue);
-				if (flag2)
+				string drawer = args.GetStringValue("drawer");
+				string paperSize = args.GetString("paperSize");
+				string paperType = args.GetString("paperType");
+				string scalingType = args.GetString("scalingType");
+				string convertImageSize = args.GetString("convertImageSize");
+				if (App.Config.DrawerPaperConfigAllDrawers.Contains(drawer) || string.IsNullOrEmpty(drawer))
 				{
-					queue.SetDrawer = stringValue;
+					queue.SetDrawer = drawer;
 				}
 				else
 				{
-					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), stringValue, App.Config.DrawerPaperConfigAllDrawers));
+					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), drawer, App.Config.DrawerPaperConfigAllDrawers));
 					return result;
 				}
-				bool flag3 = App.Config.DrawerPaperConfigAllPaperSizes.Contains(@string) || string.IsNullOrEmpty(@string);
-				if (flag3)
+				if (App.Config.DrawerPaperConfigAllPaperSizes.Contains(paperSize) || string.IsNullOrEmpty(paperSize))
 				{
-					queue.SetPaperSize = @string;
+					queue.SetPaperSize = paperSize;
 				}
 				else
 				{
-					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), @string, App.Config.DrawerPaperConfigAllPaperSizes));
+					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), paperSize, App.Config.DrawerPaperConfigAllPaperSizes));
 					return result;
 				}
-				bool flag4 = App.Config.DrawerPaperConfigAllPaperTypes.Contains(string2) || string.IsNullOrEmpty(string2);
-				if (flag4)
+				if (App.Config.DrawerPaperConfigAllPaperTypes.Contains(paperType) || string.IsNullOrEmpty(paperType))
 				{
-					queue.SetPaperType = string2;
+					queue.SetPaperType = paperType;
 				}
 				else
 				{
-					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), string2, App.Config.DrawerPaperConfigAllPaperTypes));
+					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), paperType, App.Config.DrawerPaperConfigAllPaperTypes));
 					return result;
 				}
-				bool flag5 = App.Config.DrawerPaperConfigAllScalingTypes.Contains(string3) || string.IsNullOrEmpty(string3);
-				if (flag5)
+				if (App.Config.DrawerPaperConfigAllScalingTypes.Contains(scalingType) || string.IsNullOrEmpty(scalingType))
 				{
-					queue.SetScalingType = string3;
+					queue.SetScalingType = scalingType;
 				}
 				else
 				{
-					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), string3, App.Config.DrawerPaperConfigAllScalingTypes));
+					result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), scalingType, App.Config.DrawerPaperConfigAllScalingTypes));
 					return result;
 				}
 				// An empty convertImageSize leaves the current value untouched, unlike the other
 				// fields, where empty clears.
-				bool flag6 = !string.IsNullOrEmpty(string4);
-				if (flag6)
+				if (!string.IsNullOrEmpty(convertImageSize))
 				{
 					try
 					{
-						queue.ConvertImageSize = EnumUtil.Parse<AsposePaperFormat>(string4);
+						queue.ConvertImageSize = EnumUtil.Parse<AsposePaperFormat>(convertImageSize);
 					}
 					catch (Exception ex)
 					{
 						Logger.General("QueueDoChangeDrawerPaperConfig", "C:\\workspace_vs\\Projects\\bririTo\\WebServer\\Management\\Ajax\\AjaxQueuePage.cs", 3035).Error(queue.Name, "Error while parsing convertImageSize: " + ((ex != null) ? ex.ToString() : null), Array.Empty<object>());
 						// The error lists every AsposePaperFormat name as the accepted values.
-						result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), string4, string.Join(", ", (from v in Enum.GetValues(typeof(AsposePaperFormat)).Cast<AsposePaperFormat>()
+						result = WebTools.CreateErrorJson(string.Format(Text.GetText("queue.box.drawer_paper_config.error_insert"), convertImageSize, string.Join(", ", (from v in Enum.GetValues(typeof(AsposePaperFormat)).Cast<AsposePaperFormat>()
 						select v.ToString()).ToArray<string>())));
 						return result;
 					}
@@ -667,16 +640,13 @@ namespace quaravan.WebServer.Management.Ajax
 		{
 			status = string.Empty;
 			statusHint = string.Empty;
-			bool flag = printOrNull == null;
-			if (!flag)
+			if (printOrNull != null)
 			{
-				PrintJobStatus status2 = printOrNull.Status;
-				switch (status2)
+				switch (printOrNull.Status)
 				{
 				case PrintJobStatus.Printed:
 				{
-					bool flag2 = isForJobTable;
-					if (flag2)
+					if (isForJobTable)
 					{
 						status = "status_printed";
 						statusHint = " <span class='statusbar_hint_status_printed'>" + Text.GetText("queue.jobs.table.hint.printed") + "</span>";
@@ -692,25 +662,23 @@ namespace quaravan.WebServer.Management.Ajax
 				{
 					// Fills {0} of the error hint with ": " plus the last error, or with nothing
 					// when there is none.
-					string arg = string.IsNullOrEmpty(printOrNull.LastError) ? "" : (": " + printOrNull.LastError);
-					bool flag3 = isForJobTable;
-					if (flag3)
+					string lastError = string.IsNullOrEmpty(printOrNull.LastError) ? "" : (": " + printOrNull.LastError);
+					if (isForJobTable)
 					{
 						status = "status_error";
-						statusHint = " <span class='statusbar_hint_status_error'>" + string.Format(Text.GetText("queue.jobs.table.hint.error"), arg) + "</span>";
+						statusHint = " <span class='statusbar_hint_status_error'>" + string.Format(Text.GetText("queue.jobs.table.hint.error"), lastError) + "</span>";
 					}
 					else
 					{
 						status = "<span class='hint_status_error'>" + Text.GetText("queue.box.job.props.status.error") + "</span>";
-						arg = (string.IsNullOrEmpty(printOrNull.LastError) ? "" : (": " + printOrNull.LastError));
-						statusHint = "<span class='hint_status_error'>" + string.Format(Text.GetText("queue.jobs.table.hint.error"), arg) + "</span>";
+						lastError = (string.IsNullOrEmpty(printOrNull.LastError) ? "" : (": " + printOrNull.LastError));
+						statusHint = "<span class='hint_status_error'>" + string.Format(Text.GetText("queue.jobs.table.hint.error"), lastError) + "</span>";
 					}
 					break;
 				}
 				case PrintJobStatus.Transfer:
 				{
-					bool flag4 = isForJobTable;
-					if (flag4)
+					if (isForJobTable)
 					{
 						status = "status_process";
 						statusHint = " <span class='statusbar_hint_status_process'>" + Text.GetText("queue.jobs.table.hint.transfer") + "</span>";
@@ -724,8 +692,7 @@ namespace quaravan.WebServer.Management.Ajax
 				}
 				case PrintJobStatus.PrinterManager:
 				{
-					bool flag5 = isForJobTable;
-					if (flag5)
+					if (isForJobTable)
 					{
 						status = "status_process";
 						statusHint = " <span class='statusbar_hint_status_process'>" + Text.GetText("queue.jobs.table.hint.printer_manager") + "</span>";
@@ -741,8 +708,7 @@ namespace quaravan.WebServer.Management.Ajax
 				}
 				case PrintJobStatus.Ready:
 				{
-					bool flag6 = isForJobTable;
-					if (flag6)
+					if (isForJobTable)
 					{
 						status = "status_process";
 						statusHint = " <span class='statusbar_hint_status_process'>" + Text.GetText("queue.jobs.table.hint.ready") + "</span>";
@@ -756,8 +722,7 @@ namespace quaravan.WebServer.Management.Ajax
 				}
 				case PrintJobStatus.Queued:
 				{
-					bool flag7 = isForJobTable;
-					if (flag7)
+					if (isForJobTable)
 					{
 						status = "status_process";
 						statusHint = " <span class='statusbar_hint_status_process'>" + Text.GetText("queue.jobs.table.hint.queued") + "</span>";
