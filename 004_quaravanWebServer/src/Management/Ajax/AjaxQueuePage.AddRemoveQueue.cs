@@ -25,10 +25,10 @@ namespace quaravan.WebServer.Management.Ajax
 			ToolBox.Misc.Lang language = quaravan.Core.App.Config.Language;
 			try
 			{
-				string stringValue = args.GetStringValue("monitor");
-				if (!string.IsNullOrEmpty(stringValue))
+				string monitorOid = args.GetStringValue("monitor");
+				if (!string.IsNullOrEmpty(monitorOid))
 				{
-					var monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(stringValue));
+					var monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(monitorOid));
 
 					if (monitor != null)
 					{
@@ -67,18 +67,18 @@ namespace quaravan.WebServer.Management.Ajax
 							// With no free slots the array becomes empty.
 							Array.Resize<string>(ref array, Math.Min(num2, array.Length));
 							// Check queues
-							foreach (string text in array)
+							foreach (string name in array)
 							{
 								// Every name is checked before any queue is created, so one clash
 								// with a device's or queue's report name leaves nothing created.
 								if (quaravan.Core.App.Config.ReportUseNameForReportQueue)
 								{
-									IDevice deviceForReport = DataBase.DeviceFactory.FindByNameForReport(text, true);
+									IDevice deviceForReport = DataBase.DeviceFactory.FindByNameForReport(name, true);
 									if (deviceForReport != null)
 									{
 										return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("ebx.panel.name_for_report_already_in_use"), deviceForReport.UniqueIdentifier + " (" + deviceForReport.Type.ToString() + ")"));
 									}
-									IQueue queueForReport = DataBase.QueueFactory.FindByNameForReport(text);
+									IQueue queueForReport = DataBase.QueueFactory.FindByNameForReport(name);
 									if (queueForReport != null)
 									{
 										return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("ebx.panel.name_for_report_already_in_use"), queueForReport.Name + " (" + quaravan.Core.Misc.Text.GetText("queue.direct.printer") + ")"));
@@ -90,16 +90,16 @@ namespace quaravan.WebServer.Management.Ajax
 						// every name, because an empty list already returned above.
 						int num3 = array.Length;
 						List<IQueue> list = new List<IQueue>();
-						foreach (string text2 in array)
+						foreach (string name in array)
 						{
-							IQueue nqueue = DataBase.QueueFactory.Create(monitor, text2, queue_type);
+							IQueue nqueue = DataBase.QueueFactory.Create(monitor, name, queue_type);
 							list.Add(nqueue);
 							if (queue_type == QueueType.Direct || queue_type == QueueType.IppDirect)
 							{
-								string @string = args.GetString("ippUrl");
-								if (!string.IsNullOrEmpty(@string))
+								string ippUrl = args.GetString("ippUrl");
+								if (!string.IsNullOrEmpty(ippUrl))
 								{
-									nqueue.DirectOrNull.IppPrinterUrl = @string;
+									nqueue.DirectOrNull.IppPrinterUrl = ippUrl;
 								}
 								// Every direct or mobile queue gets a zero-priced NONE entry. The
 								// price handler only edits formats that already exist and uses
@@ -111,7 +111,7 @@ namespace quaravan.WebServer.Management.Ajax
 								}
 								if (quaravan.Core.App.Config.ReportUseNameForReportQueue)
 								{
-									nqueue.DirectOrNull.NameForReport = text2;
+									nqueue.DirectOrNull.NameForReport = name;
 								}
 							}
 						}
@@ -142,7 +142,7 @@ namespace quaravan.WebServer.Management.Ajax
 					}
 				}
 				// Reached when the monitor argument is empty or no monitor has that oid.
-				Logger.Management().Error($"[{execUser}] unknown monitor BsonId '{stringValue}'", Array.Empty<object>());
+				Logger.Management().Error($"[{execUser}] unknown monitor BsonId '{monitorOid}'", Array.Empty<object>());
 				return WebTools.CreateErrorJson("unknown monitor");
 			}
 			catch (Exception ex2)
@@ -154,15 +154,15 @@ namespace quaravan.WebServer.Management.Ajax
 		
 		public JObject QueueGetIppHelperUrl(WebRequestArguments args)
 		{
-			string text = string.Empty;;
+			string helperUrl = string.Empty;;
 			// Any failure yields an empty helperUrl rather than an error response.
 			try
 			{
-				string stringValue = args.GetStringValue("monitor");
-				if (!string.IsNullOrEmpty(stringValue))
+				string monitorOid = args.GetStringValue("monitor");
+				if (!string.IsNullOrEmpty(monitorOid))
 				{
 					IMonitor monitor;
-					if ((monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
+					if ((monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(monitorOid))) != null)
 					{
 						string hostName = monitor.IpAddress;
 						
@@ -178,7 +178,7 @@ namespace quaravan.WebServer.Management.Ajax
 							{
 							}
 						string ippsPort = new PrinterManagerConnector(monitor.IpAddress, monitor.Port).GetParameter("IppHttpsPort").ToString();
-						text = quaravan.Core.Misc.Text.GetText("printers.box.add.helper_url") + hostName + ":" + ippsPort + "/";
+						helperUrl = quaravan.Core.Misc.Text.GetText("printers.box.add.helper_url") + hostName + ":" + ippsPort + "/";
 					}
 				}
 			} 
@@ -186,7 +186,7 @@ namespace quaravan.WebServer.Management.Ajax
 			{
 				
 			}
-			return new JObject{{"helperUrl", new JValue(text)}};
+			return new JObject{{"helperUrl", new JValue(helperUrl)}};
 		}
 		
 		public JObject QueueDoAddIppQueue(WebRequestArguments args)
@@ -196,60 +196,60 @@ namespace quaravan.WebServer.Management.Ajax
 			{
 				return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("index.error.only.pro.version"));
 			}
-			string stringValue = args.GetStringValue("monitor");
-			if (!string.IsNullOrEmpty(stringValue))
+			string monitorOid = args.GetStringValue("monitor");
+			if (!string.IsNullOrEmpty(monitorOid))
 			{
 				IMonitor monitor;
-				if ((monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
+				if ((monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(monitorOid))) != null)
 				{
 					if (!IsAlive(monitor))
 					{
 						return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.error.no.ipp.server.connection"));
 					}
 					QueueType queueType = EnumUtil.Parse<QueueType>(args.GetStringValue("type"));
-					string stringValue2 = args.GetStringValue("name");
-					string stringValue3 = args.GetStringValue("nameForReport");
+					string name = args.GetStringValue("name");
+					string nameForReport = args.GetStringValue("nameForReport");
 					// The name becomes the last path segment of the IPP URL, so only these
 					// characters are allowed. An empty name passes this test vacuously and is
 					// rejected by the whitespace check below.
-					bool flag3 = stringValue2.All((char c) => "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789-._#[]@!$'()*+,;=".Contains(c));
-					if (string.IsNullOrWhiteSpace(stringValue2) || !flag3)
+					bool nameCharsAllowed = name.All((char c) => "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789-._#[]@!$'()*+,;=".Contains(c));
+					if (string.IsNullOrWhiteSpace(name) || !nameCharsAllowed)
 					{
 						return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.add.name_forbidden"), new object[0]));
 					}
 					// Inserter and follow queues skip the report-name rules.
 					if (queueType != QueueType.IppVirtual && queueType != QueueType.Virtual && quaravan.Core.App.Config.ReportUseNameForReportQueue)
 					{
-						if (string.IsNullOrWhiteSpace(stringValue3))
+						if (string.IsNullOrWhiteSpace(nameForReport))
 						{
 							return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("ebx.panel.name_for_report_not_empty"));
 						}
-						IDevice deviceForReport = DataBase.DeviceFactory.FindByNameForReport(stringValue3, true);
+						IDevice deviceForReport = DataBase.DeviceFactory.FindByNameForReport(nameForReport, true);
 						if (deviceForReport != null)
 						{
 							return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("ebx.panel.name_for_report_already_in_use.change"), deviceForReport.UniqueIdentifier + " (" + deviceForReport.Type.ToString() + ")"));
 						}
-						IQueue queueForReport = DataBase.QueueFactory.FindByNameForReport(stringValue3);
+						IQueue queueForReport = DataBase.QueueFactory.FindByNameForReport(nameForReport);
 						if (queueForReport != null)
 						{
 							return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("ebx.panel.name_for_report_already_in_use.change"), queueForReport.Name + " (" + quaravan.Core.Misc.Text.GetText("queue.direct.printer") + ")"));
 						}
 					}
 					// A queue with the same name on this monitor blocks creation.
-					IQueue queue = DataBase.QueueFactory.FindByName(monitor.Oid, stringValue2, true);
+					IQueue queue = DataBase.QueueFactory.FindByName(monitor.Oid, name, true);
 					if (queue != null)
 					{
-						return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.add.already_exists"), stringValue2, queue.Name + " - " + queue.Type.ToString()));
+						return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.add.already_exists"), name, queue.Name + " - " + queue.Type.ToString()));
 					}
-					string IPAddress = monitor.IpAddress;
-					IQueue queue2 = null;
+					string hostAddress = monitor.IpAddress;
+					IQueue newQueue = null;
 					if (IsLocalIpAddress(monitor.IpAddress))
 					{
 						try
 						{
 							// Unlike the helper URL, a failed resolution here aborts the request
 							// with an error.
-							IPAddress = Dns.GetHostEntry(monitor.HostName).AddressList.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork).ToString();
+							hostAddress = Dns.GetHostEntry(monitor.HostName).AddressList.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork).ToString();
 						}
 						catch (Exception ex)
 						{
@@ -274,64 +274,64 @@ namespace quaravan.WebServer.Management.Ajax
 							return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.box.add.type.no.more.license"));
 						}
 						IDevice device;
-						queue2 = DataBase.QueueFactory.Create(monitor, stringValue2, queueType);
+						newQueue = DataBase.QueueFactory.Create(monitor, name, queueType);
 						if (queueType == QueueType.IppDirect)
 						{
-							string string2 = args.GetStringValue("ip");
-							string string3 = args.GetStringValue("desc");
-							string string4 = args.GetStringValue("printerIpp");
-							queue2.DirectOrNull.Description = string3;
-							queue2.DirectOrNull.NameForReport = stringValue3;
-							queue2.DirectOrNull.IpAddress = string2;
+							string ip = args.GetStringValue("ip");
+							string description = args.GetStringValue("desc");
+							string printerIppUrl = args.GetStringValue("printerIpp");
+							newQueue.DirectOrNull.Description = description;
+							newQueue.DirectOrNull.NameForReport = nameForReport;
+							newQueue.DirectOrNull.IpAddress = ip;
 							// With a target IPP URL the job is forwarded over IPP. Otherwise the
 							// queue prints raw with IP auto-detection off.
-							if (!string.IsNullOrEmpty(string4))
+							if (!string.IsNullOrEmpty(printerIppUrl))
 							{
-								queue2.DirectOrNull.RawPrint = false;
-								queue2.DirectOrNull.IppPrint = true;
-								queue2.DirectOrNull.IppPrinterUrl = string4;
+								newQueue.DirectOrNull.RawPrint = false;
+								newQueue.DirectOrNull.IppPrint = true;
+								newQueue.DirectOrNull.IppPrinterUrl = printerIppUrl;
 							}
 							else
 							{
-								queue2.DirectOrNull.RawPrint = true;
-								queue2.DirectOrNull.AutoDetectIp = false;
+								newQueue.DirectOrNull.RawPrint = true;
+								newQueue.DirectOrNull.AutoDetectIp = false;
 							}
 							// The ports are refreshed first because the URL below is built from
 							// monitor.IppsPort.
 							UpdateMonitorIppAndIppsPort(monitor);
-							queue2.IppQueue = "https://" + IPAddress + ":" + monitor.IppsPort + "/" + stringValue2;
+							newQueue.IppQueue = "https://" + hostAddress + ":" + monitor.IppsPort + "/" + name;
 							new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
 						}
 						else
 						{
-							string stringValue4 = args.GetStringValue("oid");
-							if (!string.IsNullOrEmpty(stringValue4) && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(stringValue4))) != null)
+							string deviceOid = args.GetStringValue("oid");
+							if (!string.IsNullOrEmpty(deviceOid) && (device = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(deviceOid))) != null)
 							{
 								UpdateMonitorIppAndIppsPort(monitor);
-								queue2.IppQueue = "https://" + IPAddress + ":" + monitor.IppsPort + "/" + stringValue2;
-								queue2.TargetDeviceID = device.Oid;
-								queue2.DirectOrNull.FallbackQueueID = device.FallbackQueueID;
-								queue2.DirectOrNull.NotifyUserAboutFailedJobs = device.NotifyUserAboutFailedJobs;
+								newQueue.IppQueue = "https://" + hostAddress + ":" + monitor.IppsPort + "/" + name;
+								newQueue.TargetDeviceID = device.Oid;
+								newQueue.DirectOrNull.FallbackQueueID = device.FallbackQueueID;
+								newQueue.DirectOrNull.NotifyUserAboutFailedJobs = device.NotifyUserAboutFailedJobs;
 								new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
 								// Network card queues answer with the incoming IPP URL instead of
 								// the queue oid.
-								return new JObject{{"income_ipp_queue", new JValue(queue2.IppQueue)}};
+								return new JObject{{"income_ipp_queue", new JValue(newQueue.IppQueue)}};
 							}
-							DataBase.QueueFactory.Delete(new List<OID> { queue2.Oid });
+							DataBase.QueueFactory.Delete(new List<OID> { newQueue.Oid });
 							return WebTools.CreateErrorJson("unknown device");
 						}
 					}
 					else if (queueType == QueueType.IppVirtual)
 					{
-						queue2 = DataBase.QueueFactory.Create(monitor, stringValue2, queueType);
+						newQueue = DataBase.QueueFactory.Create(monitor, name, queueType);
 						UpdateMonitorIppAndIppsPort(monitor);
-						queue2.IppQueue = "https://" + IPAddress + ":" + monitor.IppsPort + "/" + stringValue2;
+						newQueue.IppQueue = "https://" + hostAddress + ":" + monitor.IppsPort + "/" + name;
 						new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
 					}
-					return new JObject { { "queue", new JValue(queue2.Oid.ToString()) } };
+					return new JObject { { "queue", new JValue(newQueue.Oid.ToString()) } };
 				}
 			}
-			Logger.Management().Error($"[{execUser}] unknown monitor BsonId '{stringValue}'", Array.Empty<object>());
+			Logger.Management().Error($"[{execUser}] unknown monitor BsonId '{monitorOid}'", Array.Empty<object>());
 			return WebTools.CreateErrorJson("unknown monitor");
 		}
 
@@ -340,45 +340,45 @@ namespace quaravan.WebServer.Management.Ajax
 			ToolBox.Misc.Lang language = quaravan.Core.App.Config.Language;
 			try
 			{
-				var oid_list = DataBase.QueueFactory.GetOidsForBatchQuery(new PaginatedListParameters(args));
+				var queueOids = DataBase.QueueFactory.GetOidsForBatchQuery(new PaginatedListParameters(args));
 
-				IQueue queueFactory = null;
+				IQueue queue = null;
 				IMonitor monitor = null;
-				List<OID> oid_array = new List<OID>();
+				List<OID> oidsToDelete = new List<OID>();
 
-				foreach (var oid in oid_list) {
+				foreach (var oid in queueOids) {
 					if (!DataBase.Oid.IsNull(oid))
 					{
-						if ((queueFactory = DataBase.QueueFactory.FindByOID(oid)) != null)
+						if ((queue = DataBase.QueueFactory.FindByOID(oid)) != null)
 						{
-							bool flag = false;
-							bool flag2 = false;
-							bool flag3 = false;
+							bool usedByNetcard = false;
+							bool usedByMobileRelease = false;
+							bool usedByTerminal = false;
 							INetcard netcard = null;
 							IMobileRelease mobileRelease = null;
 							IDalvoVia dalvoVia = null;
 							// Only these types are checked for use by a mobile release, a network
 							// card or a terminal.
-							if (queueFactory.Type == QueueType.Direct || queueFactory.Type == QueueType.IppDirect || queueFactory.Type == QueueType.EbxDirect)
+							if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
 							{
-								mobileRelease = DataBase.MobileReleaseFactory.FindOneByTargetqueue(queueFactory.Oid);
-								flag2 = (mobileRelease != null);
-								netcard = DataBase.NetcardFactory.FindOneByTargetqueue(queueFactory.Oid);
-								flag = (netcard != null);
-								dalvoVia = DataBase.DalvoViaFactory.FindOneByTargetqueue(queueFactory.Oid);
-								flag3 = (dalvoVia != null);
+								mobileRelease = DataBase.MobileReleaseFactory.FindOneByTargetqueue(queue.Oid);
+								usedByMobileRelease = (mobileRelease != null);
+								netcard = DataBase.NetcardFactory.FindOneByTargetqueue(queue.Oid);
+								usedByNetcard = (netcard != null);
+								dalvoVia = DataBase.DalvoViaFactory.FindOneByTargetqueue(queue.Oid);
+								usedByTerminal = (dalvoVia != null);
 							}
 							// The loop returns at the first queue that is in use or whose monitor
 							// is unknown. Mobile and inserter queues handled before that point are
 							// already deleted. Other earlier queues have had monitoring stopped
 							// but stay in the database, because the batch delete after the loop is
 							// not reached.
-							if (!flag && !flag2 && !flag3)
+							if (!usedByNetcard && !usedByMobileRelease && !usedByTerminal)
 							{
-								if ((monitor = DataBase.MonitorFactory.FindByOID(queueFactory.MonitorID)) != null)
+								if ((monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID)) != null)
 								{
-									Logger.Management().Info($"[{execUser}] remove queue '{queueFactory.Name}'", Array.Empty<object>());
-									List<IJob> allForQueue = DataBase.JobFactory.GetAllForQueue(queueFactory);
+									Logger.Management().Info($"[{execUser}] remove queue '{queue.Name}'", Array.Empty<object>());
+									List<IJob> allForQueue = DataBase.JobFactory.GetAllForQueue(queue);
 									if (allForQueue.Count > 0)
 									{
 										Logger.Management().Info($"[{execUser}] delete {allForQueue.Count} jobs", Array.Empty<object>());
@@ -389,32 +389,32 @@ namespace quaravan.WebServer.Management.Ajax
 									// monitor's IPP queue list is refreshed. All other types have
 									// monitoring stopped and are collected for a single delete
 									// after the loop.
-									if (queueFactory.Type == QueueType.IppDirect || queueFactory.Type == QueueType.IppVirtual)
+									if (queue.Type == QueueType.IppDirect || queue.Type == QueueType.IppVirtual)
 									{
-										DataBase.QueueFactory.Delete(new List<OID> { queueFactory.Oid });
+										DataBase.QueueFactory.Delete(new List<OID> { queue.Oid });
 										new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
 										continue;
 									}
-									new PrinterManagerConnector(monitor.IpAddress, monitor.Port).StopMonitoring(queueFactory);
-									oid_array.Add(oid);
+									new PrinterManagerConnector(monitor.IpAddress, monitor.Port).StopMonitoring(queue);
+									oidsToDelete.Add(oid);
 									continue;
 								}
 								else
 								{
-									Logger.Management().Error($"[{execUser}] unknown monitor BsonId '{queueFactory.MonitorID}'", Array.Empty<object>());
+									Logger.Management().Error($"[{execUser}] unknown monitor BsonId '{queue.MonitorID}'", Array.Empty<object>());
 									return WebTools.CreateErrorJson("unknown monitor");
 								}
 							}
-							Logger.Management().Error($"[{execUser}] queue '{queueFactory.Name}' is in use", Array.Empty<object>());
+							Logger.Management().Error($"[{execUser}] queue '{queue.Name}' is in use", Array.Empty<object>());
 							// When a queue is in use by several things, the message names the
 							// mobile release first, then the network card, then the terminal.
-							if (flag2)
+							if (usedByMobileRelease)
 							{
-								return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.queue.remove.in.use.mobile", language), queueFactory.Name, mobileRelease.Name));
+								return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.queue.remove.in.use.mobile", language), queue.Name, mobileRelease.Name));
 							}
-							if (flag)
+							if (usedByNetcard)
 							{
-								return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.queue.remove.in.use.netcard", language), queueFactory.Name, netcard.IpAddress));
+								return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.queue.remove.in.use.netcard", language), queue.Name, netcard.IpAddress));
 							}
 							return WebTools.CreateErrorJson(string.Format(quaravan.Core.Misc.Text.GetText("queue.box.queue.remove.in.use.terminal", language), dalvoVia.TerminalIp));
 						}
@@ -423,7 +423,7 @@ namespace quaravan.WebServer.Management.Ajax
 					return WebTools.CreateErrorJson("unknown queue");
 				}
 
-				DataBase.QueueFactory.Delete(oid_array);
+				DataBase.QueueFactory.Delete(oidsToDelete);
 				// Returns the monitor of the last processed queue. With an empty selection the
 				// monitor stays null, and the exception handler answers with an error.
 				return new JObject { { "monitor", new JValue(monitor.Oid.ToString()) } };
@@ -445,15 +445,15 @@ namespace quaravan.WebServer.Management.Ajax
 				{
 					return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("index.error.only.pro.version", language));
 				}
-				string stringValue = args.GetStringValue("oid");
+				string queueOid = args.GetStringValue("oid");
 				// A missing or unknown format falls back to NONE.
 				PaperFormat paperFormat = EnumUtil.Parse(args.GetStringValue("format"), PaperFormat.Unknown);
-				string text = args.GetStringValue("type");
-				string stringValue2 = args.GetStringValue("value");
+				string priceType = args.GetStringValue("type");
+				string value = args.GetStringValue("value");
 				IQueue queue = null;
-				if (!string.IsNullOrEmpty(stringValue))
+				if (!string.IsNullOrEmpty(queueOid))
 				{
-					if ((queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
+					if ((queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
 					{
 						if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
 						{
@@ -464,30 +464,30 @@ namespace quaravan.WebServer.Management.Ajax
 								IDirectQueuePrice directQueuePrice = queue.DirectOrNull.Prices[paperFormat];
 								// Parsed before the type is checked, so an unparsable value
 								// reaches the exception handler even when the type is unknown.
-								int num = CurrencyParser.ParseFromRequest(stringValue2, currencyFormatUsage);
-								switch (text)
+								int price = CurrencyParser.ParseFromRequest(value, currencyFormatUsage);
+								switch (priceType)
 								{
 									case "black_simplex":
-										directQueuePrice.BlackSimplex = num;
+										directQueuePrice.BlackSimplex = price;
 										break;
 									case "black_duplex":
-										directQueuePrice.BlackDuplex = num;
+										directQueuePrice.BlackDuplex = price;
 										break;
 									case "color_simplex":
-										directQueuePrice.ColorSimplex = num;
+										directQueuePrice.ColorSimplex = price;
 										break;
 									case "color_duplex":
-										directQueuePrice.ColorDuplex = num;
+										directQueuePrice.ColorDuplex = price;
 										break;
 									default:
 										// An unknown price type changes nothing and returns an
 										// empty object.
 										return new JObject();
 								}
-								Logger.Management().Info($"[{execUser}] queue '{queue.Name}': {paperFormat}.{text} > '{num}'", Array.Empty<object>());
+								Logger.Management().Info($"[{execUser}] queue '{queue.Name}': {paperFormat}.{priceType} > '{price}'", Array.Empty<object>());
 								// The stored integer is formatted back through CurrencyBuilder, so
 								// the client shows the value as the server holds it.
-								return new JObject{{"value", new JValue(new CurrencyBuilder().Create(num, currencyFormatUsage, false))}};
+								return new JObject{{"value", new JValue(new CurrencyBuilder().Create(price, currencyFormatUsage, false))}};
 							}
 							return new JObject();
 						}
@@ -495,7 +495,7 @@ namespace quaravan.WebServer.Management.Ajax
 						return WebTools.CreateErrorJson(quaravan.Core.Misc.Text.GetText("queue.error.not.direct", language));
 					}
 				}
-				Logger.Management().Error($"[{execUser}] unknown queue BsonId '{stringValue}'", Array.Empty<object>());
+				Logger.Management().Error($"[{execUser}] unknown queue BsonId '{queueOid}'", Array.Empty<object>());
 				return WebTools.CreateErrorJson("unknown queue");
 			}
 			catch (Exception ex)
