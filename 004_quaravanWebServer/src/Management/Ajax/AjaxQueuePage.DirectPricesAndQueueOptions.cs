@@ -29,14 +29,14 @@ namespace quaravan.WebServer.Management.Ajax
         // anything.
         if (!App.Installation.ProVersion)
           return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", language));
-        string stringValue = args.GetStringValue("oid");
+        string queueOid = args.GetStringValue("oid");
         // A missing or unrecognised format name falls back to A4, so such a request deletes the A4
         // entry.
         PaperFormat paperFormat = EnumUtil.Parse<PaperFormat>(args.GetStringValue("format"), PaperFormat.A4);
         IQueue queue = (IQueue) null;
         // The lookup runs only for a non-empty oid. An empty or unknown oid gets the plain
         // "unknown queue" error.
-        if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
+        if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           // Both Direct and EbxDirect carry direct prices. DirectSolvimex queues are refused here.
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
@@ -48,7 +48,7 @@ namespace quaravan.WebServer.Management.Ajax
           Logger.Management(nameof (QueueDoDeleteDirectPrice), SourceFile, 1967).Error("[" + this.execUser + "] queue '" + queue.Name + "' is not Direct (" + queue.Oid.ToString() + ")");
           return WebTools.CreateErrorJson(Text.GetText("queue.error.not.direct", language));
         }
-        Logger.Management(nameof (QueueDoDeleteDirectPrice), SourceFile, 1971).Error("[" + this.execUser + "] unknown queue BsonId '" + stringValue + "'");
+        Logger.Management(nameof (QueueDoDeleteDirectPrice), SourceFile, 1971).Error("[" + this.execUser + "] unknown queue BsonId '" + queueOid + "'");
         return WebTools.CreateErrorJson("unknown queue");
       }
       catch (Exception ex)
@@ -65,10 +65,10 @@ namespace quaravan.WebServer.Management.Ajax
       {
         if (!App.Installation.ProVersion)
           return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", language));
-        string stringValue = args.GetStringValue("oid");
+        string queueOid = args.GetStringValue("oid");
         List<string> stringList = args.GetStringList("formats");
         IQueue queue = (IQueue) null;
-        if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
+        if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
           {
@@ -85,7 +85,7 @@ namespace quaravan.WebServer.Management.Ajax
           Logger.Management(nameof (QueueDoAddDirectPriceFormats), SourceFile, 1998).Error("[" + this.execUser + "] queue '" + queue.Name + "' is not Direct (" + queue.Oid.ToString() + ")");
           return WebTools.CreateErrorJson(Text.GetText("queue.error.not.direct", language));
         }
-        Logger.Management(nameof (QueueDoAddDirectPriceFormats), SourceFile, 2002).Error("[" + this.execUser + "] unknown queue BsonId '" + stringValue + "'");
+        Logger.Management(nameof (QueueDoAddDirectPriceFormats), SourceFile, 2002).Error("[" + this.execUser + "] unknown queue BsonId '" + queueOid + "'");
         return WebTools.CreateErrorJson("unknown queue");
       }
       catch (Exception ex)
@@ -100,29 +100,29 @@ namespace quaravan.WebServer.Management.Ajax
       Lang language = App.Config.Language;
       try
       {
-        string stringValue1 = args.GetStringValue("oid");
-        string stringValue2 = args.GetStringValue("device");
+        string queueOid = args.GetStringValue("oid");
+        string deviceOid = args.GetStringValue("device");
         IQueue queue = (IQueue) null;
-        if (!string.IsNullOrEmpty(stringValue1) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue1))) != null)
+        if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           // Only DirectSolvimex queues take a device here, and that device must itself be of type
           // Solvimex.
           if (queue.Type == QueueType.EbxDirect)
           {
-            IDevice deviceById = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(stringValue2));
+            IDevice deviceById = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(deviceOid));
             if (deviceById != null && deviceById.Type == DeviceType.Ebx)
             {
               queue.TargetDeviceID = deviceById.Oid;
               Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2023).Info("[" + this.execUser + "] queue '" + queue.Name + "': EbxDevice > '" + deviceById.UniqueIdentifier + "'");
               return new JObject();
             }
-            Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2026).Error("[" + this.execUser + "] queue '" + queue.Name + "': device " + stringValue2 + " is not found or is not Ebx");
+            Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2026).Error("[" + this.execUser + "] queue '" + queue.Name + "': device " + deviceOid + " is not found or is not Ebx");
             return WebTools.CreateErrorJson(Text.GetText("queue.error.no.device", language));
           }
           Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2030).Error("[" + this.execUser + "] queue '" + queue.Name + "' is not EbxDirect (" + queue.Oid.ToString() + ")");
           return WebTools.CreateErrorJson(Text.GetText("queue.error.not.ebx", language));
         }
-        Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2034).Error("[" + this.execUser + "] unknown queue BsonId '" + stringValue1 + "'");
+        Logger.Management(nameof (QueueDoChangeEbxDevice), SourceFile, 2034).Error("[" + this.execUser + "] unknown queue BsonId '" + queueOid + "'");
         return WebTools.CreateErrorJson("unknown queue");
       }
       catch (Exception ex)
@@ -137,10 +137,10 @@ namespace quaravan.WebServer.Management.Ajax
       Lang language = App.Config.Language;
       try
       {
-        string stringValue = args.GetStringValue("oid");
+        string queueOid = args.GetStringValue("oid");
         string str1 = args.GetStringValue("target");
         IQueue queue = (IQueue) null;
-        if (!string.IsNullOrEmpty(stringValue) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue))) != null)
+        if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
           {
@@ -177,7 +177,7 @@ namespace quaravan.WebServer.Management.Ajax
                   {
                     {
                       "queue",
-                      (JToken) queue.DirectOrNull.FallbackQueueID.ToString()
+                      queue.DirectOrNull.FallbackQueueID.ToString()
                     }
                   };
                 }
@@ -202,7 +202,7 @@ namespace quaravan.WebServer.Management.Ajax
                   {
                     {
                       "queue",
-                      (JToken) queue.DirectOrNull.FallbackQueueID.ToString()
+                      queue.DirectOrNull.FallbackQueueID.ToString()
                     }
                   };
                 }
@@ -212,9 +212,9 @@ namespace quaravan.WebServer.Management.Ajax
           // Reached after a removal, and also when nothing was applied: wrong queue type, no
           // direct part, unknown target, or a target of a refused type. The client gets an empty
           // "queue" either way and nothing is logged.
-          return new JObject() { { "queue", (JToken) "" } };
+          return new JObject() { { "queue", "" } };
         }
-        Logger.Management(nameof (QueueChangeVQueue), SourceFile, 2087).Error("[" + this.execUser + "] unknown queue BsonId '" + stringValue + "'");
+        Logger.Management(nameof (QueueChangeVQueue), SourceFile, 2087).Error("[" + this.execUser + "] unknown queue BsonId '" + queueOid + "'");
         return WebTools.CreateErrorJson("unknown queue");
       }
       catch (Exception ex)
@@ -229,10 +229,10 @@ namespace quaravan.WebServer.Management.Ajax
       Lang language = App.Config.Language;
       try
       {
-        string stringValue1 = args.GetStringValue("oid");
-        string stringValue2 = args.GetStringValue("on");
+        string queueOid = args.GetStringValue("oid");
+        string on = args.GetStringValue("on");
         IQueue queue = (IQueue) null;
-        if (!string.IsNullOrEmpty(stringValue1) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue1))) != null)
+        if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
           {
@@ -240,13 +240,13 @@ namespace quaravan.WebServer.Management.Ajax
             {
               // Only the exact string "true" turns notices on. Any other value, including a
               // missing one, turns them off. The reply echoes the stored flag.
-              queue.DirectOrNull.NotifyUserAboutFailedJobs = stringValue2 == "true";
-              Logger.Management(nameof (QueueDoNotifyFailedJobs), SourceFile, 2107).Info("[" + this.execUser + "] queue '" + queue.Name + "': NotifyUserAboutFailedJobs > " + stringValue2);
+              queue.DirectOrNull.NotifyUserAboutFailedJobs = on == "true";
+              Logger.Management(nameof (QueueDoNotifyFailedJobs), SourceFile, 2107).Info("[" + this.execUser + "] queue '" + queue.Name + "': NotifyUserAboutFailedJobs > " + on);
               return new JObject()
               {
                 {
                   "on",
-                  (JToken) queue.DirectOrNull.NotifyUserAboutFailedJobs
+                  queue.DirectOrNull.NotifyUserAboutFailedJobs
                 }
               };
             }
@@ -254,7 +254,7 @@ namespace quaravan.WebServer.Management.Ajax
           Logger.Management(nameof (QueueDoNotifyFailedJobs), SourceFile, 2110).Error("[" + this.execUser + "] queue '" + queue.Name + "' is not (Ebx)Direct (" + queue.Oid.ToString() + ")");
           return WebTools.CreateErrorJson(Text.GetText("queue.error.nor.ebx.direct", language));
         }
-        Logger.Management(nameof (QueueDoNotifyFailedJobs), SourceFile, 2114).Error("[" + this.execUser + "] unknown queue BsonId '" + stringValue1 + "'");
+        Logger.Management(nameof (QueueDoNotifyFailedJobs), SourceFile, 2114).Error("[" + this.execUser + "] unknown queue BsonId '" + queueOid + "'");
         return WebTools.CreateErrorJson("unknown queue");
       }
       catch (Exception ex)
@@ -269,13 +269,13 @@ namespace quaravan.WebServer.Management.Ajax
       Lang language = App.Config.Language;
       try
       {
-        string stringValue = args.GetStringValue("oid");
+        string queueOid = args.GetStringValue("oid");
         int result;
         // A failed parse leaves result at 0. Outside cloud mode that 0, or any negative number, is
         // stored as given.
         int.TryParse(args.GetStringValue("value"), out result);
         // Unlike the other handlers, there is no empty check on oid before the lookup.
-        IQueue queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue));
+        IQueue queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid));
         // In cloud mode the hours must lie in 1..336 (up to 14 days). Anything outside, including
         // an unparsable value, is not stored. The reply then echoes the queue's current setting,
         // or 1 when the queue is unknown, so the page can reset its field. Example: value=400
@@ -286,13 +286,13 @@ namespace quaravan.WebServer.Management.Ajax
           {
             {
               "value",
-              (JToken) queue.DeleteJobsAfterHours
+              queue.DeleteJobsAfterHours
             }
           } : new JObject()
           {
             {
               "value",
-              (JToken) 1
+              1
             }
           };
         }
@@ -304,11 +304,11 @@ namespace quaravan.WebServer.Management.Ajax
           {
             {
               "value",
-              (JToken) queue.DeleteJobsAfterHours
+              queue.DeleteJobsAfterHours
             }
           };
         }
-        Logger.Management(nameof (QueueDoChangeJobsDeleteTime), SourceFile, 2143).Error("[" + this.execUser + "] unknown queue BsonId '" + stringValue + "'");
+        Logger.Management(nameof (QueueDoChangeJobsDeleteTime), SourceFile, 2143).Error("[" + this.execUser + "] unknown queue BsonId '" + queueOid + "'");
         return WebTools.CreateErrorJson("unknown queue");
       }
       catch (Exception ex)
@@ -323,16 +323,16 @@ namespace quaravan.WebServer.Management.Ajax
       Lang language = App.Config.Language;
       try
       {
-        string stringValue = args.GetStringValue("target");
+        string targetQueueOid = args.GetStringValue("target");
         // Only the exact string "true" selects all. A missing or differently written value means
         // only the sent elements.
-        bool flag = args.GetStringValue("allSelected") == "true";
+        bool allSelected = args.GetStringValue("allSelected") == "true";
         List<OID> jobOidsForBatch = this.FilterJobOidsForBatch(args.GetOidList("elements"));
         // The non-short-circuit | lets the batch proceed when either the filtered list has entries
         // or allSelected is set. With neither, the reply is the "in process" message.
-        if (jobOidsForBatch.Count > 0 | flag)
+        if (jobOidsForBatch.Count > 0 | allSelected)
         {
-          IQueue queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(stringValue));
+          IQueue queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(targetQueueOid));
           if (queue != null)
           {
             // Unless the config allows direct targets, only VirtualPrinter and SendAndHold queues
@@ -342,15 +342,15 @@ namespace quaravan.WebServer.Management.Ajax
               return WebTools.CreateErrorJson("Only virtual queues are supported");
             // The expansion receives the already filtered list. The count used in the reply below
             // is taken after this step.
-            if (flag)
+            if (allSelected)
               jobOidsForBatch = this.GetJobOidsForAllSelected(args, jobOidsForBatch);
-            long num = 0;
+            long movedCount = 0;
             switch (queue.Type)
             {
               case QueueType.Virtual:
               case QueueType.IppVirtual:
                 Logger.General(nameof (QueueDoBatchMoveToQueue), SourceFile, 2174).Info(1, " MoveTo virtual queue ");
-                num = DataBase.JobFactory.MultipleJobsMove(this.execUser, jobOidsForBatch, queue);
+                movedCount = DataBase.JobFactory.MultipleJobsMove(this.execUser, jobOidsForBatch, queue);
                 break;
               case QueueType.EbxDirect:
                 bool keep = args.GetBool("keep", false);
@@ -439,22 +439,22 @@ namespace quaravan.WebServer.Management.Ajax
                 break;
             }
             // Exactly one job gives the fixed singular message. Any other count fills the template
-            // with num and the job count.
+            // with movedCount and the job count.
             return jobOidsForBatch.Count != 1 ? new JObject()
             {
               {
                 "message",
-                (JToken) string.Format(Text.GetText("queue.box.batch.move.to.queue.message", language), (object) num, (object) jobOidsForBatch.Count)
+                string.Format(Text.GetText("queue.box.batch.move.to.queue.message", language), movedCount, jobOidsForBatch.Count)
               }
             } : new JObject()
             {
               {
                 "message",
-                (JToken) Text.GetText("queue.box.batch.move.to.queue.one.message", language)
+                Text.GetText("queue.box.batch.move.to.queue.one.message", language)
               }
             };
           }
-          Logger.Management(nameof (QueueDoBatchMoveToQueue), SourceFile, 2267).Error("[" + this.execUser + "] unknown target queue BsonId '" + stringValue + "'");
+          Logger.Management(nameof (QueueDoBatchMoveToQueue), SourceFile, 2267).Error("[" + this.execUser + "] unknown target queue BsonId '" + targetQueueOid + "'");
           return WebTools.CreateErrorJson("unknown target queue");
         }
         return WebTools.CreateErrorJson(Text.GetText("queue.box.batch.in.process", language));
