@@ -22,36 +22,36 @@ namespace quaravan.WebServer.Html
       WebRequestArguments args,
       WebRequest request);
 
-    internal abstract JObject GetResponseForQuery(string querst, WebRequest request);
+    internal abstract JObject GetResponseForQuery(string query, WebRequest request);
 
     internal WebResponse GetResponse(WebRequest request, ref WebResponse response)
     {
       if (request.HttpMethod == RestfulHttpMethod.Options)
         return response;
-      JObject json = (JObject) null;
+      JObject json = null;
       response.ContentType = ResponseContentType.Json;
       WebRequestArguments parameters = request.Parameters;
       WebRequestSource sourceType = request.SourceType;
-      WebSessionBase sessionBase = (WebSessionBase) null;
-      string stringValue = parameters.GetStringValue("query");
+      WebSessionBase sessionBase = null;
+      string query = parameters.GetStringValue("query");
       try
       {
         if (sourceType == WebRequestSource.HpPanel)
         {
-          json = this.GetResponseForQuery(stringValue, request);
+          json = this.GetResponseForQuery(query, request);
         }
         else if (sourceType == WebRequestSource.Ewb2)
         {
-          json = this.GetResponseForQuery(stringValue, request);
+          json = this.GetResponseForQuery(query, request);
         }
         else if (sourceType == WebRequestSource.Chrome)
         {
-          json = this.GetResponseForQuery(stringValue, request);
+          json = this.GetResponseForQuery(query, request);
         }
         else
         {
           sessionBase = WebSessions.GetSession<WebSessionBase>(request);
-          if (stringValue == "DoLogin")
+          if (query == "DoLogin")
           {
             json = sessionBase.DoLogin(parameters.GetStringValue("auth"), parameters.GetStringValue("remember"));
             if (json.ContainsKey("sid"))
@@ -62,36 +62,36 @@ namespace quaravan.WebServer.Html
                 response.SetCookie("klmbvl2czV2c", json.GetStringValue("sid"), true);
             }
           }
-          else if (stringValue == "DoFirstLogin")
+          else if (query == "DoFirstLogin")
           {
             json = sessionBase.DoFirstLogin(parameters.GetStringValue("oneTimePassword"), parameters.GetStringValue("password1"), parameters.GetStringValue("password2"));
             if (json.ContainsKey("sid"))
               response.SetCookie("klmbvl2czV2c", json.GetStringValue("sid"), true);
           }
-          else if (stringValue == "DoSendResetPasswordRequest")
+          else if (query == "DoSendResetPasswordRequest")
           {
             json = new UserPortalResetPasswordRequest(parameters, request).GetResponse();
           }
-          else if (stringValue.StartsWith("WebPopupClient"))
+          else if (query.StartsWith("WebPopupClient"))
           {
-            json = new UserPortalWebPopupClientAjaxRouter(parameters, sessionBase, request).GetResponse(stringValue);
+            json = new UserPortalWebPopupClientAjaxRouter(parameters, sessionBase, request).GetResponse(query);
           }
-          else if (stringValue.StartsWith("DoUserportal"))
+          else if (query.StartsWith("DoUserportal"))
           {
-            json = this.GetResponseForQuery(stringValue, sessionBase, parameters, request);
+            json = this.GetResponseForQuery(query, sessionBase, parameters, request);
           }
-          else if (stringValue == "GetLang")
+          else if (query == "GetLang")
           {
             json = new JObject();
           }
           else if (!sessionBase.Authorized)
           {
             response.Status = ResponseStatus.Unauthorized;
-            Logger.Management().Error("Unauthorized ajax request '" + stringValue + "'");
-            json = WebTools.CreateErrorJson("Unauthorized request '" + stringValue + "'");
+            Logger.Management().Error("Unauthorized ajax request '" + query + "'");
+            json = WebTools.CreateErrorJson("Unauthorized request '" + query + "'");
             json.Add("siderr", (JToken) true);
           }
-          else if (stringValue == "DoLogout")
+          else if (query == "DoLogout")
           {
             WebSessions.DoLogout(sessionBase);
             Logger.Management().Info("[" + sessionBase.ExecUser + " - " + sessionBase.RemoteAddress + "] logged out.");
@@ -103,14 +103,14 @@ namespace quaravan.WebServer.Html
               }
             };
           }
-          else if (stringValue == "DarkModeSwitch")
+          else if (query == "DarkModeSwitch")
           {
             json = new JObject();
             Config.UseDarkMode = !parameters.GetBool("on", false);
             json.Add("on", (JToken) Config.UseDarkMode);
           }
           else
-            json = this.GetResponseForQuery(stringValue, sessionBase, parameters, request);
+            json = this.GetResponseForQuery(query, sessionBase, parameters, request);
         }
       }
       catch (Exception ex)
@@ -121,10 +121,10 @@ namespace quaravan.WebServer.Html
       if (json == null)
       {
         response.Status = ResponseStatus.BadRequest;
-        Logger.Management().Error("Unknown request: " + stringValue);
-        json = WebTools.CreateErrorJson("Unknown request: " + stringValue);
+        Logger.Management().Error("Unknown request: " + query);
+        json = WebTools.CreateErrorJson("Unknown request: " + query);
       }
-      if (!string.IsNullOrEmpty(parameters.GetString("get_lang")) || stringValue == "GetLang" || stringValue == "SettingGetAll")
+      if (!string.IsNullOrEmpty(parameters.GetString("get_lang")) || query == "GetLang" || query == "SettingGetAll")
       {
         json.Add("languages", (JToken) JObject.FromObject((object) Text.GetAvailableLanguages()));
         json.Add("language_default", (JToken) Config.Language.ToString());
