@@ -30,13 +30,13 @@ namespace quaravan.WebServer.Management.Ajax {
         /// errorQueueOids and get no queue.
         /// </summary>
         private static void UpdateClientQueues (WebRequestArguments args, IClientSetting clientSetting, out List<OID> errorQueueOids) {
-            List<OID> queueOidsOfac  = args.GetOidList("queuesOids");
+            List<OID> requestedQueueOids  = args.GetOidList("queuesOids");
             List<IClientQueue> deleteList = new List<IClientQueue>();
             foreach (IClientQueue clientQueue in clientSetting.Queues) {
-                // Removing IDs that already exist leaves only the new ones in queueOidsOfac, so
+                // Removing IDs that already exist leaves only the new ones in requestedQueueOids, so
                 // existing queues keep their ports.
-                if (queueOidsOfac.Contains(clientQueue.Oid)) {
-                    queueOidsOfac.Remove(clientQueue.Oid);
+                if (requestedQueueOids.Contains(clientQueue.Oid)) {
+                    requestedQueueOids.Remove(clientQueue.Oid);
                 } else {
                     deleteList.Add(clientQueue);
                 }
@@ -49,7 +49,7 @@ namespace quaravan.WebServer.Management.Ajax {
             }
 
             errorQueueOids = new List<OID>();
-            if (queueOidsOfac.Any()) {
+            if (requestedQueueOids.Any()) {
                 // Ports are collected across every client setting, not only this one, so two
                 // clients never get the same local port.
                 var usedPorts = DataBase.ClientSettingFactory.GetAll().SelectMany(c => c.Queues.Select(q => q.LocalPrintPort)).ToList();
@@ -64,7 +64,7 @@ namespace quaravan.WebServer.Management.Ajax {
                 var availablePorts = Enumerable.Range(startPort, endPort - startPort).Except(usedPorts)
                     .ToList();
 
-                foreach (OID queueId in queueOidsOfac) {
+                foreach (OID queueId in requestedQueueOids) {
                     IQueue queue = DataBase.QueueFactory.FindByOID(queueId);
                     if (queue == null) {
                         errorQueueOids.Add(queueId);

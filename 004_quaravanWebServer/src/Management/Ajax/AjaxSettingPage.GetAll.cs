@@ -711,12 +711,12 @@ namespace quaravan.WebServer.Management.Ajax
                     #region expert
                     case "expert":
                         var servers = new JArray();
-                        var list = MonitorFactory.GetAll();
+                        var monitors = MonitorFactory.GetAll();
                         // The DataManager comes first with the fixed oid "dm", named after the first
                         // (local) monitor, or this host while no PrinterManager has asked yet (a new
                         // installation has no monitor). Then every monitor as a PrinterManager.
-                        servers.Add(new JObject() { { "name", "DataManager " + (list.Count > 0 ? list[0].HostName + " (" + list[0].IpAddress + ") " : System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).HostName + " (" + MonitorFactory.LocalHostIp + ") ") }, { "oid", "dm" } });
-                        foreach (IMonitor m in list)
+                        servers.Add(new JObject() { { "name", "DataManager " + (monitors.Count > 0 ? monitors[0].HostName + " (" + monitors[0].IpAddress + ") " : System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).HostName + " (" + MonitorFactory.LocalHostIp + ") ") }, { "oid", "dm" } });
+                        foreach (IMonitor m in monitors)
                         {
                             servers.Add(new JObject() { { "name", "PrinterManager " + m.HostName + " (" + m.IpAddress + ") " }, { "oid", m.Oid.ToString() } });
                         }

@@ -52,9 +52,9 @@ namespace quaravan.WebServer.Management.Ajax {
 
             // "id" uses the same enum name as GetCurrentAccountingPriority, so the current entry
             // can be matched in this list.
-            EnumUtil.GetValues<AccountingPriority>().ToList().ForEach(accountingProperty => accountingPriorities.Add(new JObject {
-                { "id", accountingProperty.ToString() },
-                { "title", GetTextForAccountingPriority(accountingProperty) }
+            EnumUtil.GetValues<AccountingPriority>().ToList().ForEach(accountingPriority => accountingPriorities.Add(new JObject {
+                { "id", accountingPriority.ToString() },
+                { "title", GetTextForAccountingPriority(accountingPriority) }
             }));
 
             return accountingPriorities;
