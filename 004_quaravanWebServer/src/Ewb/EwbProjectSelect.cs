@@ -485,7 +485,7 @@ namespace quaravan.WebServer.Ewb
     /// <returns></returns>
     private string GetProjectButtons(int rows, int columns, long projectCount)
     {
-      int num = 0;
+      int projectIndex = 0;
       string bottom = "";
       bottom += "<table id='tbl_projects'>";
       for (int r = 0; r < rows; r++)
@@ -494,13 +494,13 @@ namespace quaravan.WebServer.Ewb
         for (int c = 0; c < columns; c++)
         {
           bottom += "<td>";
-          bottom += "<button class='btn_project' id='btn_project" + num.ToString() + "'><div class='div_project' id='div_project" + num.ToString() + "'></div></button>";
+          bottom += "<button class='btn_project' id='btn_project" + projectIndex.ToString() + "'><div class='div_project' id='div_project" + projectIndex.ToString() + "'></div></button>";
           bottom += "</td>";
-          num++;
-          if (num == projectCount) { break; }
+          projectIndex++;
+          if (projectIndex == projectCount) { break; }
         }
         bottom += "</tr>";
-        if (num == projectCount) { break; }
+        if (projectIndex == projectCount) { break; }
       }
       bottom += "</table>";
       return bottom;
