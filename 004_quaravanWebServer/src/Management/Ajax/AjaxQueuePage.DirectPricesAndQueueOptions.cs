@@ -33,7 +33,7 @@ namespace quaravan.WebServer.Management.Ajax
         // A missing or unrecognised format name falls back to A4, so such a request deletes the A4
         // entry.
         PaperFormat paperFormat = EnumUtil.Parse<PaperFormat>(args.GetStringValue("format"), PaperFormat.A4);
-        IQueue queue = (IQueue) null;
+        IQueue queue = null;
         // The lookup runs only for a non-empty oid. An empty or unknown oid gets the plain
         // "unknown queue" error.
         if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
@@ -67,7 +67,7 @@ namespace quaravan.WebServer.Management.Ajax
           return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", language));
         string queueOid = args.GetStringValue("oid");
         List<string> stringList = args.GetStringList("formats");
-        IQueue queue = (IQueue) null;
+        IQueue queue = null;
         if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect)
@@ -102,7 +102,7 @@ namespace quaravan.WebServer.Management.Ajax
       {
         string queueOid = args.GetStringValue("oid");
         string deviceOid = args.GetStringValue("device");
-        IQueue queue = (IQueue) null;
+        IQueue queue = null;
         if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           // Only DirectSolvimex queues take a device here, and that device must itself be of type
@@ -138,18 +138,18 @@ namespace quaravan.WebServer.Management.Ajax
       try
       {
         string queueOid = args.GetStringValue("oid");
-        string str1 = args.GetStringValue("target");
-        IQueue queue = (IQueue) null;
+        string fallbackQueueOid = args.GetStringValue("target");
+        IQueue queue = null;
         if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
           {
             if (queue.DirectOrNull != null)
             {
-              IQueue vqueue = (IQueue) null;
+              IQueue vqueue = null;
               // An empty target removes the fallback. For a DirectSolvimex queue it is also removed
               // from every queue returned by GetAllEbxForSolvimexDevice for this queue.
-              if (string.IsNullOrEmpty(str1))
+              if (string.IsNullOrEmpty(fallbackQueueOid))
               {
                 queue.DirectOrNull.RemoveFallbackQueue();
                 switch (queue.Type)
@@ -165,7 +165,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 Logger.Management(nameof (QueueChangeVQueue), SourceFile, 2061).Info("[" + this.execUser + "] queue '" + queue.Name + "': HandleFailedJobs > delete");
               }
-              else if ((vqueue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(str1))) != null)
+              else if ((vqueue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(fallbackQueueOid))) != null)
               {
                 // With this config flag any existing queue is accepted as fallback, whatever its
                 // type, and the handler returns at once.
@@ -231,7 +231,7 @@ namespace quaravan.WebServer.Management.Ajax
       {
         string queueOid = args.GetStringValue("oid");
         string on = args.GetStringValue("on");
-        IQueue queue = (IQueue) null;
+        IQueue queue = null;
         if (!string.IsNullOrEmpty(queueOid) && (queue = DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(queueOid))) != null)
         {
           if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppDirect || queue.Type == QueueType.EbxDirect)
