@@ -89,7 +89,7 @@ namespace quaravan.WebServer.Html
             response.Status = ResponseStatus.Unauthorized;
             Logger.Management().Error("Unauthorized ajax request '" + query + "'");
             json = WebTools.CreateErrorJson("Unauthorized request '" + query + "'");
-            json.Add("siderr", (JToken) true);
+            json.Add("siderr", true);
           }
           else if (query == "DoLogout")
           {
@@ -99,7 +99,7 @@ namespace quaravan.WebServer.Html
             {
               {
                 "siderr",
-                (JToken) true
+                true
               }
             };
           }
@@ -107,7 +107,7 @@ namespace quaravan.WebServer.Html
           {
             json = new JObject();
             Config.UseDarkMode = !parameters.GetBool("on", false);
-            json.Add("on", (JToken) Config.UseDarkMode);
+            json.Add("on", Config.UseDarkMode);
           }
           else
             json = this.GetResponseForQuery(query, sessionBase, parameters, request);
@@ -126,8 +126,8 @@ namespace quaravan.WebServer.Html
       }
       if (!string.IsNullOrEmpty(parameters.GetString("get_lang")) || query == "GetLang" || query == "SettingGetAll")
       {
-        json.Add("languages", (JToken) JObject.FromObject((object) Text.GetAvailableLanguages()));
-        json.Add("language_default", (JToken) Config.Language.ToString());
+        json.Add("languages", JObject.FromObject(Text.GetAvailableLanguages()));
+        json.Add("language_default", Config.Language.ToString());
         if (sessionBase != null && sessionBase.Authorized && (!string.IsNullOrEmpty(sessionBase.ExecUser) && (object) sessionBase.ExecUserOid != null) && !sessionBase.ExecUserOid.IsNull)
         {
           IUser byOid = DataBase.UserFactory.FindByOID(sessionBase.ExecUserOid);
@@ -135,11 +135,11 @@ namespace quaravan.WebServer.Html
           {
             if (!json.ContainsKey("language"))
               json.Add("language", (JToken) (byOid.Language == Languages.Auto ? (string) null : byOid.Language.ToString()));
-            json.Add("authorized", (JToken) true);
+            json.Add("authorized", true);
           }
         }
       }
-      response.Message = ((JToken) json).ToString(Config.DevelopmentMode ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None);
+      response.Message = json.ToString(Config.DevelopmentMode ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None);
       return response;
     }
   }
