@@ -69,7 +69,7 @@ namespace quaravan.WebServer.Http
 
     public static X509Certificate2 GenerateCertificate()
     {
-      X509Certificate2 certificate = (X509Certificate2) null;
+      X509Certificate2 certificate = null;
       try
       {
         if (Config.WebSslCertificate == null || new X509Certificate2(Config.WebSslCertificate, "", X509KeyStorageFlags.MachineKeySet).NotAfter <= DateTime.Now)
@@ -77,7 +77,7 @@ namespace quaravan.WebServer.Http
           Logger.System().Info("Generating new WebServer certificate...");
           // The builder's own PFX is kept: Mono's Export pads the key's integers to full length (non-DER),
           // and Mono reloads such a PFX without its private key (no TLS handshake).
-          Config.WebSslCertificate = SslCertificateBuilder.Build(Config.IpAddress, "", Config.IpAddressExternal == "" ? (string) null : Config.IpAddressExternal);
+          Config.WebSslCertificate = SslCertificateBuilder.Build(Config.IpAddress, "", Config.IpAddressExternal == "" ? null : Config.IpAddressExternal);
         }
         certificate = new X509Certificate2(Config.WebSslCertificate, "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
       }
@@ -92,7 +92,7 @@ namespace quaravan.WebServer.Http
           Logger.System().Error("Could not initialize WebServer certificate. Disabling ssl, removing old certificate if exists");
           Config.UseSSL = false;
           Config.UserportalUseSSL = false;
-          Config.WebSslCertificate = (byte[]) null;
+          Config.WebSslCertificate = null;
         }
         else
           SslCertificate.WritePublicCertificateFile(certificate);
@@ -107,8 +107,8 @@ namespace quaravan.WebServer.Http
       x509Store.Open(OpenFlags.ReadWrite);
       x509Store.Remove(certificate);
       x509Store.Close();
-      SslCertificate.serverCertificate = (X509Certificate2) null;
-      Config.WebSslCertificate = (byte[]) null;
+      SslCertificate.serverCertificate = null;
+      Config.WebSslCertificate = null;
     }
 
     internal static string GetRelativeFilePath()
