@@ -69,9 +69,9 @@ namespace quaravan.WebServer.Management.Ajax {
             /// </summary>
             private JObject ChangeDirectQueue(string type, string value)
             {
-                // queue2 is the direct part of this.queue. Queues without one get an error and
+                // directQueue is the direct part of this.queue. Queues without one get an error and
                 // nothing is changed.
-                if (queue.DirectOrNull is not IDirectQueue queue2)
+                if (queue.DirectOrNull is not IDirectQueue directQueue)
                     return WebTools.CreateErrorJson("queue is no direct queue attribute");
 
                 switch (type)
@@ -84,36 +84,36 @@ namespace quaravan.WebServer.Management.Ajax {
                         // Enabling SNMP needs an address. Auto-detection is tried only when
                         // AutoDetectIp is set. If no address comes back, both SNMP flags are
                         // turned off and the user is asked to enter the address manually.
-                        if (isUseSnmpEnabled && string.IsNullOrEmpty(queue2.IpAddress))
+                        if (isUseSnmpEnabled && string.IsNullOrEmpty(directQueue.IpAddress))
                         {
-                            if (queue2.AutoDetectIp)
+                            if (directQueue.AutoDetectIp)
                             {
                                 autoDetectAddress = GetIpFor(this.queue, true);
                             }
                             if (string.IsNullOrEmpty(autoDetectAddress))
                             {
-                                queue2.IsSnmpEnabled = false;
-                                queue2.IsSnmpAccounted = false;
+                                directQueue.IsSnmpEnabled = false;
+                                directQueue.IsSnmpAccounted = false;
                                 result = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.manually"));
                             }
                             else
                             {
-                                queue2.IpAddress = autoDetectAddress;
-                                queue2.IsSnmpEnabled = true;
+                                directQueue.IpAddress = autoDetectAddress;
+                                directQueue.IsSnmpEnabled = true;
                             }
                         }
-                        else if (isUseSnmpEnabled && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
+                        else if (isUseSnmpEnabled && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && directQueue.SnmpTableID.IsNull)
                         {
                             result = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.snmp_table"));
                         }
                         else if (isUseSnmpEnabled)
                         {
-                            queue2.IsSnmpEnabled = true;
+                            directQueue.IsSnmpEnabled = true;
                         }
                         else
                         {
-                            queue2.IsSnmpEnabled = false;
-                            queue2.IsSnmpAccounted = false;
+                            directQueue.IsSnmpEnabled = false;
+                            directQueue.IsSnmpAccounted = false;
 
                             // After SNMP is turned off, this queue can no longer serve as a
                             // fallback. Every Direct, IppDirect or EbxDirect queue pointing to
@@ -161,48 +161,48 @@ namespace quaravan.WebServer.Management.Ajax {
                         result.Add("value", this.queue.DirectOrNull.IsSnmpEnabled);
                         return result;
                     case "direct.description":
-                        queue2.Description = value;
-                        return new JObject { { "value", queue2.Description } };
+                        directQueue.Description = value;
+                        return new JObject { { "value", directQueue.Description } };
                     case "direct.ipAddress":
                         JObject output = new JObject();
 
                         // The address is stored even when it is empty. Clearing it while SNMP
                         // accounting is on turns accounting off and returns a warning.
-                        queue2.IpAddress = value;
-                        if (queue2.IsSnmpAccounted && string.IsNullOrEmpty(value))
+                        directQueue.IpAddress = value;
+                        if (directQueue.IsSnmpAccounted && string.IsNullOrEmpty(value))
                         {
-                            queue2.IsSnmpAccounted = false;
+                            directQueue.IsSnmpAccounted = false;
                             output = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.manually"));
                         }
-                        output.Add("value", queue2.IpAddress);
+                        output.Add("value", directQueue.IpAddress);
                         // The "snmpEnabled" key carries IsSnmpAccounted, not IsSnmpEnabled.
-                        output.Add("snmpEnabled", queue2.IsSnmpAccounted);
+                        output.Add("snmpEnabled", directQueue.IsSnmpAccounted);
 
                         return output;
                     case "direct.bwPrinter":
                         bool bwPrinter = WebRequestArguments.ParseBool(value);
-                        queue2.BwPrinter = bwPrinter;
+                        directQueue.BwPrinter = bwPrinter;
                         return new JObject {
-                            { "value", queue2.BwPrinter }
+                            { "value", directQueue.BwPrinter }
                         };
                     case "direct.usb2print":
                         bool usb2print = WebRequestArguments.ParseBool(value);
-                        queue2.Usb2PrintEnabled = usb2print;
+                        directQueue.Usb2PrintEnabled = usb2print;
                         return new JObject {
-                            { "value", queue2.Usb2PrintEnabled }
+                            { "value", directQueue.Usb2PrintEnabled }
                         };
                     case "direct.rawPrint":
-                        JObject output2 = new JObject();
+                        JObject rawPrintOutput = new JObject();
 
-                        queue2.RawPrint = WebRequestArguments.ParseBool(value);
+                        directQueue.RawPrint = WebRequestArguments.ParseBool(value);
 
                         string rawPrinterUrl = null;
                         // Enabling raw print without an address tries auto-detection. If that
                         // fails, only general queues have raw print switched back off. Other queue
                         // types keep it and get only the warning.
-                        if (queue2.RawPrint && string.IsNullOrEmpty(queue2.IpAddress))
+                        if (directQueue.RawPrint && string.IsNullOrEmpty(directQueue.IpAddress))
                         {
-                            if (queue2.AutoDetectIp)
+                            if (directQueue.AutoDetectIp)
                             {
                                 rawPrinterUrl = GetIpFor(this.queue, true);
                             }
@@ -210,26 +210,26 @@ namespace quaravan.WebServer.Management.Ajax {
                             {
                                 if (this.queue.Type == QueueType.Direct)
                                 {
-                                    queue2.RawPrint = false;
+                                    directQueue.RawPrint = false;
                                 }
-                                output2 = WebTools.CreateWarningJson(Text.GetText("queue.rawprint.address.warning.manually"));
+                                rawPrintOutput = WebTools.CreateWarningJson(Text.GetText("queue.rawprint.address.warning.manually"));
                             }
                             else
                             {
-                                queue2.IpAddress = rawPrinterUrl;
+                                directQueue.IpAddress = rawPrinterUrl;
                             }
                         }
 
-                        output2.Add("value", queue2.RawPrint);
+                        rawPrintOutput.Add("value", directQueue.RawPrint);
                         // Raw and IPP printing are exclusive, so turning raw print on turns IPP
                         // off.
-                        if (queue2.RawPrint)
-                            queue2.IppPrint = false;
+                        if (directQueue.RawPrint)
+                            directQueue.IppPrint = false;
 
                         // With neither print protocol active, this queue is removed as a fallback
                         // from the other queues. Only the queue links are cleared here, not device
                         // links.
-                        if (!queue2.IppPrint && !queue2.RawPrint && Config.AllowRedirectToDirectOrEbx)
+                        if (!directQueue.IppPrint && !directQueue.RawPrint && Config.AllowRedirectToDirectOrEbx)
                         {
                             var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect, QueueType.EbxDirect)
                                 .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(this.queue.Oid))
@@ -237,7 +237,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             if (queues.Count > 0)
                             {
                                 string queueNames = queues.Select(q => q.Name).ToList().Aggregate((current, next) => $"</br>{current}</br>{next}");
-                                output2 = WebTools.CreateWarningJson(string.Format(Text.GetText("printer.warning.fallback.disable"), queueNames));
+                                rawPrintOutput = WebTools.CreateWarningJson(string.Format(Text.GetText("printer.warning.fallback.disable"), queueNames));
                                 queues.ForEach(q => q.DirectOrNull.RemoveFallbackQueue());
                             }
                         }
@@ -256,31 +256,31 @@ namespace quaravan.WebServer.Management.Ajax {
                             return WebTools.CreateErrorJson($"Couldn't update queue on PrinterManager ({monitor.IpAddress}:{monitor.Port}). {exc.Message})");
                         }
 
-                        return output2;
+                        return rawPrintOutput;
                     case "direct.ippPrint":
-                        var output3 = new JObject();
+                        var ippPrintOutput = new JObject();
 
                         // Parsed by exact comparison, so any other text, including "True", counts
                         // as false.
-                        queue2.IppPrint = value == "true"; // "true" or "false"
-                        output3.Add("value", queue2.IppPrint);
+                        directQueue.IppPrint = value == "true"; // "true" or "false"
+                        ippPrintOutput.Add("value", directQueue.IppPrint);
                         // Turning IPP on turns raw print off and returns the current IPP URL.
                         // Turning it off switches raw print on.
-                        if (queue2.IppPrint == true)
+                        if (directQueue.IppPrint == true)
                         {
-                            queue2.RawPrint = false;
-                            output3.Add("ippPrinterUrl", queue2.IppPrinterUrl);
+                            directQueue.RawPrint = false;
+                            ippPrintOutput.Add("ippPrinterUrl", directQueue.IppPrinterUrl);
                         }
                         else
                         {
-                            queue2.RawPrint = true;
+                            directQueue.RawPrint = true;
                         }
-                        if (this.queue.Type == QueueType.IppDirect && queue2.IppPrint == false)
+                        if (this.queue.Type == QueueType.IppDirect && directQueue.IppPrint == false)
                         {
-                            queue2.RawPrint = true;
+                            directQueue.RawPrint = true;
                         }
 
-                        if (queue2.IppPrint == false && queue2.RawPrint == false && Config.AllowRedirectToDirectOrEbx)
+                        if (directQueue.IppPrint == false && directQueue.RawPrint == false && Config.AllowRedirectToDirectOrEbx)
                         {
                             var queues = DataBase.QueueFactory.GetAllForTypes(QueueType.Direct, QueueType.IppDirect, QueueType.EbxDirect)
                                 .Where(q => !q.DirectOrNull.FallbackQueueID.IsNull).Where(q => q.DirectOrNull.FallbackQueueID.Equals(queue.Oid))
@@ -288,7 +288,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             if (queues.Count > 0)
                             {
                                 string queueNames = queues.Select(q => q.Name).ToList().Aggregate((current, next) => $"</br>{current}</br>{next}");
-                                output3 = WebTools.CreateWarningJson(string.Format(Text.GetText("printer.warning.fallback.disable"), queueNames));
+                                ippPrintOutput = WebTools.CreateWarningJson(string.Format(Text.GetText("printer.warning.fallback.disable"), queueNames));
                                 queues.ForEach(q => q.DirectOrNull.RemoveFallbackQueue());
                             }
                         }
@@ -305,55 +305,55 @@ namespace quaravan.WebServer.Management.Ajax {
                             Logger.General("ChangeDirectQueue").Error(null, exc);
                             return WebTools.CreateErrorJson($"Couldn't update queue on PrinterManager ({monitor.IpAddress}:{monitor.Port}). {exc.Message})");
                         }
-                        return output3;
+                        return ippPrintOutput;
                     case "direct.location":
-                        queue2.Location = value;
+                        directQueue.Location = value;
                         return new JObject {
-                            { "value", queue2.Location }
+                            { "value", directQueue.Location }
                         };
                     case "direct.model":
-                        queue2.Model = value;
+                        directQueue.Model = value;
                         return new JObject
                             {
-                                { "value", queue2.Model }
+                                { "value", directQueue.Model }
                             };
                     case "direct.serial":
-                        queue2.Serial = value;
+                        directQueue.Serial = value;
                         return new JObject {
-                            { "value", queue2.Serial }
+                            { "value", directQueue.Serial }
                         };
                     case "direct.print":
                         bool print = WebRequestArguments.ParseBool(value);
-                        queue2.PrintModeEnabled = print;
+                        directQueue.PrintModeEnabled = print;
                         return new JObject
                             {
-                                { "value", queue2.PrintModeEnabled }
+                                { "value", directQueue.PrintModeEnabled }
                             };
                     case "direct.copy":
                         var copy = WebRequestArguments.ParseBool(value);
-                        queue2.CopyModeEnabled = copy;
+                        directQueue.CopyModeEnabled = copy;
                         return new JObject {
-                            { "value", queue2.CopyModeEnabled }
+                            { "value", directQueue.CopyModeEnabled }
                         };
                     case "direct.scan":
                         var scan = WebRequestArguments.ParseBool(value);
-                        queue2.ScanModeEnabled = scan;
+                        directQueue.ScanModeEnabled = scan;
                         return new JObject
                             {
-                                { "value", queue2.ScanModeEnabled }
+                                { "value", directQueue.ScanModeEnabled }
                             };
                     case "direct.duplex":
                         var duplex = WebRequestArguments.ParseBool(value);
-                        queue2.DuplexEnabled = duplex;
+                        directQueue.DuplexEnabled = duplex;
                         return new JObject
                             {
-                                { "value", queue2.DuplexEnabled }
+                                { "value", directQueue.DuplexEnabled }
                             };
                     case "direct.ippPrinterUrl":
                         JObject jOb = new JObject();
-                        queue2.IppPrinterUrl = value;
-                        jOb.Add("ippPrinterUrl", queue2.IppPrinterUrl);
-                        jOb.Add("ippPrint", queue2.IppPrint);
+                        directQueue.IppPrinterUrl = value;
+                        jOb.Add("ippPrinterUrl", directQueue.IppPrinterUrl);
+                        jOb.Add("ippPrint", directQueue.IppPrint);
                         return jOb;
                     case "direct.snmpAccounted":
                         // Mirrors direct.snmpEnabled: the same address and SNMP table checks are
@@ -362,9 +362,9 @@ namespace quaravan.WebServer.Management.Ajax {
                         JObject accountedOutput = new JObject();
                         string accountedAddress = null;
 
-                        if (useSnmpAccounted && string.IsNullOrEmpty(queue2.IpAddress))
+                        if (useSnmpAccounted && string.IsNullOrEmpty(directQueue.IpAddress))
                         {
-                            if (queue2.AutoDetectIp)
+                            if (directQueue.AutoDetectIp)
                             {
                                 accountedAddress = GetIpFor(this.queue, true);
                             }
@@ -372,16 +372,16 @@ namespace quaravan.WebServer.Management.Ajax {
                             // accounting.
                             if (string.IsNullOrEmpty(accountedAddress))
                             {
-                                queue2.IsSnmpAccounted = false;
-                                queue2.IsSnmpEnabled = false;
+                                directQueue.IsSnmpAccounted = false;
+                                directQueue.IsSnmpEnabled = false;
                                 accountedOutput = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.manually"));
                             }
                             else
                             {
-                                queue2.IpAddress = accountedAddress;
+                                directQueue.IpAddress = accountedAddress;
                             }
                         }
-                        else if (useSnmpAccounted && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && queue2.SnmpTableID.IsNull)
+                        else if (useSnmpAccounted && Application.CSProduct == CSProduct.TALLEZO && Config.UseDalvoViaCommunicationProtocol && directQueue.SnmpTableID.IsNull)
                         {
                             accountedOutput = WebTools.CreateWarningJson(Text.GetText("queue.snmp.address.warning.snmp_table"));
                         }
@@ -414,7 +414,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             }
                             // The requested value is stored only in this branch. When an
                             // auto-detected address was just stored, the flag keeps its old value.
-                            queue2.IsSnmpAccounted = useSnmpAccounted;
+                            directQueue.IsSnmpAccounted = useSnmpAccounted;
                         }
 
                         accountedOutput.Add("value", this.queue.DirectOrNull.IsSnmpAccounted);
@@ -423,26 +423,26 @@ namespace quaravan.WebServer.Management.Ajax {
                         // An empty value clears the SNMP table; anything else must parse as an
                         // Oid.
                         if (!string.IsNullOrEmpty(value))
-                            queue2.SnmpTableID = DataBase.Oid.Parse(value);
+                            directQueue.SnmpTableID = DataBase.Oid.Parse(value);
                         else
-                            queue2.SnmpTableID = null;
+                            directQueue.SnmpTableID = null;
                         return new JObject
                             {
-                                { "value", queue2.SnmpTableID.ToString() }
+                                { "value", directQueue.SnmpTableID.ToString() }
                             };
                     case "direct.deleteCommand":
                         JObject jsonOb = new JObject();
-                        queue2.DeleteCommand = value;
-                        jsonOb.Add("value", queue2.DeleteCommand);
+                        directQueue.DeleteCommand = value;
+                        jsonOb.Add("value", directQueue.DeleteCommand);
                         return jsonOb;
 
                     case "direct.ipAutodetect":
                         // Raw print and accounting flags are captured before the change. They
                         // decide whether a missing address needs a warning.
                         bool ipAutodetect = WebRequestArguments.ParseBool(value, false);
-                        bool rawPrint = queue2.RawPrint;
-                        bool useSnmpEnabled2 = queue2.IsSnmpAccounted;
-                        queue2.AutoDetectIp = ipAutodetect;
+                        bool rawPrint = directQueue.RawPrint;
+                        bool snmpAccounted = directQueue.IsSnmpAccounted;
+                        directQueue.AutoDetectIp = ipAutodetect;
 
                         JObject ob = new JObject();
                         if (ipAutodetect) {
@@ -452,7 +452,7 @@ namespace quaravan.WebServer.Management.Ajax {
                             GetIpFor(this.queue, true);
                             // A warning is returned only when auto-detection is on, no address was
                             // found, and raw print or accounting needed one.
-                            if (string.IsNullOrEmpty(this.queue.DirectOrNull.IpAddress) && (rawPrint || useSnmpEnabled2))
+                            if (string.IsNullOrEmpty(this.queue.DirectOrNull.IpAddress) && (rawPrint || snmpAccounted))
                             {
                                 ob = WebTools.CreateWarningJson(Text.GetText("queue.snmp.rawprint.address.warning.manually"));
                             }
@@ -460,7 +460,7 @@ namespace quaravan.WebServer.Management.Ajax {
 
 
                         ob.Add("ipAddress", this.queue.DirectOrNull.IpAddress);
-                        ob.Add("value", queue2.AutoDetectIp);
+                        ob.Add("value", directQueue.AutoDetectIp);
                         return ob;
 
                     case "direct.name_for_report":
@@ -488,36 +488,36 @@ namespace quaravan.WebServer.Management.Ajax {
 
                             // The old name is needed to rename the records already stored under
                             // it.
-                            string currentName = queue2.NameForReport;
-                            queue2.NameForReport = value;
+                            string currentName = directQueue.NameForReport;
+                            directQueue.NameForReport = value;
 
                             // If renaming fails, an error is returned, but the queue already holds
                             // the new name at this point.
-                            if (!DataBase.RecordFactory.UpdateNameForReport(currentName, queue2.NameForReport))
+                            if (!DataBase.RecordFactory.UpdateNameForReport(currentName, directQueue.NameForReport))
                             {
                                 return WebTools.CreateErrorJson(Text.GetText("ebx.panel.name_for_report_already_running"));
                             }
                         }
                         else
                         {
-                            queue2.NameForReport = value;
+                            directQueue.NameForReport = value;
                         }
-                        queue2.NameForReport = value;
+                        directQueue.NameForReport = value;
                         return new JObject
                             {
-                                { "value", queue2.NameForReport }
+                                { "value", directQueue.NameForReport }
                             };
                     case "direct.price_table_id":
                         // An empty value clears the price table; anything else must parse as an
                         // Oid.
                         if (string.IsNullOrEmpty(value))
-                            queue2.PriceTableID = null;
+                            directQueue.PriceTableID = null;
                         else
-                            queue2.PriceTableID = DataBase.Oid.Parse(value);
+                            directQueue.PriceTableID = DataBase.Oid.Parse(value);
 
                         return new JObject
                         {
-                             { "value", queue2.PriceTableID.ToString() }
+                             { "value", directQueue.PriceTableID.ToString() }
                         };
                     default:
                         return WebTools.CreateErrorJson(string.Format("unknown attribute '{0}'", type));
