@@ -264,13 +264,13 @@ namespace quaravan.WebServer.Management.Ajax
         {
             Lang l = Core.App.Config.Language;
             try {
-                string oidStr = args.GetStringValue("oid");
+                string monitorOid = args.GetStringValue("oid");
                 // An empty or unknown oid falls through to the "unknown monitor" error below.
-                if (!string.IsNullOrEmpty(oidStr)) {
-                    IMonitor t = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(oidStr));
-                    if (t != null) {
-                        List<IQueue> dbQueues = DataBase.QueueFactory.GetAllForMonitor(t.Oid);
-                        PrinterManagerConnector pmc = new PrinterManagerConnector(t.IpAddress, t.Port);
+                if (!string.IsNullOrEmpty(monitorOid)) {
+                    IMonitor monitor = DataBase.MonitorFactory.FindByOID(DataBase.Oid.Parse(monitorOid));
+                    if (monitor != null) {
+                        List<IQueue> dbQueues = DataBase.QueueFactory.GetAllForMonitor(monitor.Oid);
+                        PrinterManagerConnector pmc = new PrinterManagerConnector(monitor.IpAddress, monitor.Port);
                         // Names come from the printer manager on that monitor. Names already
                         // stored for the monitor are removed by exact, case-sensitive match,
                         // leaving only queues not yet managed.
@@ -283,7 +283,7 @@ namespace quaravan.WebServer.Management.Ajax
                         return new JObject {{ "queues", new JArray(lstQueues) }};
                     }
                 }
-                Logger.Management().Error(string.Format("[{0}] unknown monitor BsonId '{1}'", execUser, oidStr));
+                Logger.Management().Error(string.Format("[{0}] unknown monitor BsonId '{1}'", execUser, monitorOid));
                 return WebTools.CreateErrorJson("unknown monitor");
             } catch (Exception e) {
                 Logger.Management().Error(e);
@@ -336,8 +336,8 @@ namespace quaravan.WebServer.Management.Ajax
                 string oid = args.GetStringValue("oid");
                 string device = args.GetStringValue("device");
                 if (!string.IsNullOrEmpty(oid)) {
-                    IDevice q = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid));
-                    if (q != null) {
+                    IDevice ebxDevice = DataBase.DeviceFactory.FindByOID(DataBase.Oid.Parse(oid));
+                    if (ebxDevice != null) {
                         // Entries are separated by "|" and empty segments are dropped, so
                         // "srv1\Q1||srv2\Q2" yields two entries.
                         string[] arrQueueHost = args.GetStringValue("names").Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
@@ -345,7 +345,7 @@ namespace quaravan.WebServer.Management.Ajax
                             Logger.Management().Error(string.Format("[{0}] queue array was empty: {1}", execUser, arrQueueHost));
                             return WebTools.CreateErrorJson("No valid queue names found");
                         }
-                        int jobsCount = arrQueueHost.Length;
+                        int entryCount = arrQueueHost.Length;
                         List<IQueue> newQueues = new List<IQueue>();
                         IMonitor monitor = null;
                         foreach (var item in arrQueueHost) {
@@ -376,11 +376,11 @@ namespace quaravan.WebServer.Management.Ajax
                             }
                             IQueue newQ = DataBase.QueueFactory.Create(monitor, queueName, QueueType.EbxDirect);
                             newQueues.Add(newQ);
-                            newQ.TargetDeviceID = q.Oid;
-                            newQ.DirectOrNull.FallbackQueueID = q.FallbackQueueID;
-                            newQ.DirectOrNull.NotifyUserAboutFailedJobs = q.NotifyUserAboutFailedJobs;
+                            newQ.TargetDeviceID = ebxDevice.Oid;
+                            newQ.DirectOrNull.FallbackQueueID = ebxDevice.FallbackQueueID;
+                            newQ.DirectOrNull.NotifyUserAboutFailedJobs = ebxDevice.NotifyUserAboutFailedJobs;
                         }
-                        if (jobsCount > 0 && newQueues.Count > 0) {
+                        if (entryCount > 0 && newQueues.Count > 0) {
                             try {
                                 // A failure here is only logged. The queues stay created and the
                                 // reply below still lists them.
@@ -399,19 +399,19 @@ namespace quaravan.WebServer.Management.Ajax
                             // The reply lists only this device's queues that have no IPP queue set
                             // yet. Each one gets a hint with the host and IP of its monitor, but
                             // only if that monitor is in the list read at the start.
-                            List<IQueue> lq = DataBase.QueueFactory.GetAllEbxForSolvimexDevice(q.Oid);
-                            foreach (var item in lq) {
+                            List<IQueue> deviceQueues = DataBase.QueueFactory.GetAllEbxForSolvimexDevice(ebxDevice.Oid);
+                            foreach (var item in deviceQueues) {
                                 if (string.IsNullOrEmpty(item.IppQueue)) {
-                                    JObject res = new JObject();
-                                    res.Add("oid", item.Oid.ToString());
-                                    res.Add("name", item.Name);
+                                    JObject queueJson = new JObject();
+                                    queueJson.Add("oid", item.Oid.ToString());
+                                    queueJson.Add("name", item.Name);
                                     foreach (IMonitor m in lstMonitors) {
                                         if (m.Oid.Equals(item.MonitorID)) {
-                                            res.Add("hint", string.Format(Text.GetText("ebx.panel.queues.hint", Core.App.Config.Language), item.Name, m.HostName, m.IpAddress));
+                                            queueJson.Add("hint", string.Format(Text.GetText("ebx.panel.queues.hint", Core.App.Config.Language), item.Name, m.HostName, m.IpAddress));
                                             break;
                                         }
                                     }
-                                    jsonResult.Add(res);
+                                    jsonResult.Add(queueJson);
                                 }
                             }
                             return new JObject {{ "queues", jsonResult }};
