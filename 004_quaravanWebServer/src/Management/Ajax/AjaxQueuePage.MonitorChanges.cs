@@ -33,13 +33,13 @@ namespace quaravan.WebServer.Management.Ajax
             try
             {
                 var deviceOidValue = args.GetStringValue("oid");
-                var queuesList = args.GetStringValue("queues");
+                var queueOidsValue = args.GetStringValue("queues");
                 var oidList = new List<OID>();
                 var returnList = new Newtonsoft.Json.Linq.JArray();
 
-                if (!string.IsNullOrEmpty(queuesList))
+                if (!string.IsNullOrEmpty(queueOidsValue))
                 {
-                    var queue_list = DataBase.QueueFactory.GetAllForOIDs(WebRequestArguments.ParseOidList(queuesList));
+                    var queues = DataBase.QueueFactory.GetAllForOIDs(WebRequestArguments.ParseOidList(queueOidsValue));
                     IDevice device = null;
 
                     if (!string.IsNullOrEmpty(deviceOidValue))
@@ -51,7 +51,7 @@ namespace quaravan.WebServer.Management.Ajax
                             // "unknown monitor". Queues before it have already lost their jobs and
                             // monitoring, and none of the records is deleted, because the delete
                             // call comes after the loop.
-                            foreach (IQueue queue in queue_list)
+                            foreach (IQueue queue in queues)
                             {
                                 if ((monitor = DataBase.MonitorFactory.FindByOID(queue.MonitorID)) != null)
                                 {
@@ -81,20 +81,19 @@ namespace quaravan.WebServer.Management.Ajax
 
                             // Monitors are loaded once here, so the hint lookup below is an
                             // in-memory scan instead of one query per queue.
-                            var list_of_monitors = DataBase.MonitorFactory.GetAll();
-                            var list_of_queues_where_ebx_ipp_not_null = DataBase.QueueFactory.GetAllEbxForSolvimexDevice(device.Oid);
+                            var monitors = DataBase.MonitorFactory.GetAll();
+                            var deviceQueues = DataBase.QueueFactory.GetAllEbxForSolvimexDevice(device.Oid);
 
-                            foreach (var queue in list_of_queues_where_ebx_ipp_not_null)
+                            foreach (var queue in deviceQueues)
                             {
-                                // Only queues with an empty IppQueue are reported back, whatever
-                                // the list is called.
+                                // Only queues with an empty IppQueue are reported back.
                                 if (string.IsNullOrEmpty(queue.IppQueue))
                                 {
                                     JObject objToAdd = new Newtonsoft.Json.Linq.JObject();
                                     objToAdd.Add("oid", queue.Oid.ToString());
                                     objToAdd.Add("name", queue.Name);
 
-                                    foreach (var monitorOfList in list_of_monitors)
+                                    foreach (var monitorOfList in monitors)
                                     {
                                         if (monitorOfList.Oid.Equals(queue.MonitorID))
                                         {
@@ -126,9 +125,9 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         if ((device = DataBase.DeviceFactory.FindByOID(Oid.Parse(deviceOidValue))) != null)
                         {
-                            var list_of_queues_where_ebx_ipp_not_null = DataBase.QueueFactory.GetAllEbxForSolvimexDevice(device.Oid);
+                            var deviceQueues = DataBase.QueueFactory.GetAllEbxForSolvimexDevice(device.Oid);
                             IMonitor monitor = null;
-                            foreach (var queue in list_of_queues_where_ebx_ipp_not_null)
+                            foreach (var queue in deviceQueues)
                             {
                                 // This mode touches only queues with an IppQueue set. Queues
                                 // without one are skipped and stay in place.
