@@ -30,8 +30,8 @@ namespace quaravan.WebServer.Management.Ajax
 		/// </summary>
 		public JObject QueueGetQueue(WebRequestArguments args)
 		{
-			var c = App.Config.Language;
-			var f = App.Config.CurrencyFormatUsage;
+			var language = App.Config.Language;
+			var currencyFormatUsage = App.Config.CurrencyFormatUsage;
 
 			try
 			{
@@ -259,7 +259,7 @@ namespace quaravan.WebServer.Management.Ajax
 							// sent, but as an empty array.
 							if (App.Installation.ProVersion || ApplicationInfo.Product.Name == "MOPS")
 							{
-								var unknown = Core.Misc.Text.GetText(TextID.Unknown, c);
+								var unknown = Core.Misc.Text.GetText(TextID.Unknown, language);
 
 								foreach (var p in queueForEdit.DirectOrNull.Prices)
 								{
@@ -267,10 +267,10 @@ namespace quaravan.WebServer.Management.Ajax
 
 									var price = new JObject();
 									var currencyBuilder = new CurrencyBuilder();
-									price.Add("black_simplex", currencyBuilder.Create(pv.BlackSimplex, f));
-									price.Add("black_duplex", currencyBuilder.Create(pv.BlackDuplex, f));
-									price.Add("color_simplex", currencyBuilder.Create(pv.ColorSimplex, f));
-									price.Add("color_duplex", currencyBuilder.Create(pv.ColorDuplex, f));
+									price.Add("black_simplex", currencyBuilder.Create(pv.BlackSimplex, currencyFormatUsage));
+									price.Add("black_duplex", currencyBuilder.Create(pv.BlackDuplex, currencyFormatUsage));
+									price.Add("color_simplex", currencyBuilder.Create(pv.ColorSimplex, currencyFormatUsage));
+									price.Add("color_duplex", currencyBuilder.Create(pv.ColorDuplex, currencyFormatUsage));
 
 									// The default replacement entry is shown as not deletable and
 									// labelled with the localized "Unknown" text instead of its
