@@ -729,9 +729,9 @@ namespace quaravan.WebServer.Management.Ajax
             period.Add("template", filter.PeriodTemplate.ToString());
             period.Add("template_name", Text.GetText("report.filter.timespan." + filter.PeriodTemplate.ToString().ToLowerInvariant(), this.language));
 
-            var t = ReportFilterTimespan.RecalculateTimespanFrom(filter);
-            period.Add("from", t.From.ToDateString());
-            period.Add("to", t.To.ToDateString());
+            var timespan = ReportFilterTimespan.RecalculateTimespanFrom(filter);
+            period.Add("from", timespan.From.ToDateString());
+            period.Add("to", timespan.To.ToDateString());
 
             json.Add("period", period);
 
