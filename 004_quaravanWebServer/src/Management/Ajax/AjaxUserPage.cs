@@ -110,7 +110,7 @@ namespace quaravan.WebServer.Management.Ajax
         public JObject UserGetUser(WebRequestArguments args)
         {
             Lang lang = App.Config.Language;
-            bool curFormateUsage = App.Config.CurrencyFormatUsage;
+            bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
 
             try
             {
@@ -257,16 +257,16 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         CurrencyBuilder cb = new CurrencyBuilder();
 
-                        json.Add("balance", cb.Create(user.Balance.Value, curFormateUsage));
-                        json.Add("limit", cb.Create(user.Balance.Limit, curFormateUsage));
+                        json.Add("balance", cb.Create(user.Balance.Value, currencyFormatUsage));
+                        json.Add("limit", cb.Create(user.Balance.Limit, currencyFormatUsage));
                         json.Add("warning", user.Balance.Warning);
-                        json.Add("warn_limit", cb.Create(user.Balance.WarnLimit, curFormateUsage));
+                        json.Add("warn_limit", cb.Create(user.Balance.WarnLimit, currencyFormatUsage));
                         json.Add("use_ebx_prices", user.Balance.UseEbxPrices);
                         JArray priceData = new JArray();
 
                         foreach (KeyValuePair<string, int> kvPair in user.Balance.Prices.GetAllPrices())
                         {
-                            priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, curFormateUsage) } });
+                            priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, currencyFormatUsage) } });
                         }
                         json.Add("prices", priceData);
                     }
@@ -283,16 +283,16 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         CurrencyBuilder cb = new CurrencyBuilder();
 
-                        json.Add("balance", cb.Create(user.Balance.Value, curFormateUsage));
-                        json.Add("limit", cb.Create(user.Balance.Limit, curFormateUsage));
+                        json.Add("balance", cb.Create(user.Balance.Value, currencyFormatUsage));
+                        json.Add("limit", cb.Create(user.Balance.Limit, currencyFormatUsage));
                         json.Add("warning", user.Balance.Warning);
-                        json.Add("warn_limit", cb.Create(user.Balance.WarnLimit, curFormateUsage));
+                        json.Add("warn_limit", cb.Create(user.Balance.WarnLimit, currencyFormatUsage));
                         json.Add("use_ebx_prices", user.Balance.UseEbxPrices);
                         JArray priceData = new JArray();
 
                         foreach (KeyValuePair<string, int> kvPair in user.Balance.Prices.GetAllPrices())
                         {
-                            priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, curFormateUsage) } });
+                            priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, currencyFormatUsage) } });
                         }
 
                         JArray quotaData = new JArray();
@@ -643,7 +643,7 @@ namespace quaravan.WebServer.Management.Ajax
         public JObject UserBatchChangeAttribute(WebRequestArguments args)
         {
             Lang lang = App.Config.Language;
-            bool curFormateUsage = App.Config.CurrencyFormatUsage;
+            bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
 
             try
             {
@@ -692,7 +692,7 @@ namespace quaravan.WebServer.Management.Ajax
                             {
                                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", lang));
                             }
-                            int intBalance = CurrencyParser.ParseFromRequest(args.GetStringValue("value"), curFormateUsage);
+                            int intBalance = CurrencyParser.ParseFromRequest(args.GetStringValue("value"), currencyFormatUsage);
                             switch (type)
                             {
                                 case "setBalance":
@@ -1680,17 +1680,17 @@ namespace quaravan.WebServer.Management.Ajax
 
             if (user.AccountingType == UserAccType.Balance && App.Installation.ProVersion)
             {
-                bool curFormateUsage = App.Config.CurrencyFormatUsage;
+                bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
                 CurrencyBuilder cb = new CurrencyBuilder();
-                res.Add("balance", cb.Create(user.Balance.Value, curFormateUsage));
-                res.Add("limit", cb.Create(user.Balance.Limit, curFormateUsage));
+                res.Add("balance", cb.Create(user.Balance.Value, currencyFormatUsage));
+                res.Add("limit", cb.Create(user.Balance.Limit, currencyFormatUsage));
                 res.Add("warning", user.Balance.Warning);
-                res.Add("warn_limit", cb.Create(user.Balance.WarnLimit, curFormateUsage));
+                res.Add("warn_limit", cb.Create(user.Balance.WarnLimit, currencyFormatUsage));
                 res.Add("use_ebx_prices", user.Balance.UseEbxPrices);
                 JArray priceData = new JArray();
                 foreach (KeyValuePair<string, int> kvPair in user.Balance.Prices.GetAllPrices())
                 {
-                    priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, curFormateUsage) } });
+                    priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, currencyFormatUsage) } });
                 }
                 res.Add("prices", priceData);
 
@@ -1715,17 +1715,17 @@ namespace quaravan.WebServer.Management.Ajax
                 JArray quotaData = new JArray();
                 quotaData.Add(new JObject { { "name", "total" }, { "enabled", user.Quota.Total.HasValue }, { "text", Text.GetText("user.panel.accounting.quota.total", lang) }, { "value", user.Quota.Total } });
 
-                bool curFormateUsage = App.Config.CurrencyFormatUsage;
+                bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
                 CurrencyBuilder cb = new CurrencyBuilder();
-                res.Add("balance", cb.Create(user.Balance.Value, curFormateUsage));
-                res.Add("limit", cb.Create(user.Balance.Limit, curFormateUsage));
+                res.Add("balance", cb.Create(user.Balance.Value, currencyFormatUsage));
+                res.Add("limit", cb.Create(user.Balance.Limit, currencyFormatUsage));
                 res.Add("warning", user.Balance.Warning);
-                res.Add("warn_limit", cb.Create(user.Balance.WarnLimit, curFormateUsage));
+                res.Add("warn_limit", cb.Create(user.Balance.WarnLimit, currencyFormatUsage));
                 res.Add("use_ebx_prices", user.Balance.UseEbxPrices);
                 JArray priceData = new JArray();
                 foreach (KeyValuePair<string, int> kvPair in user.Balance.Prices.GetAllPrices())
                 {
-                    priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, curFormateUsage) } });
+                    priceData.Add(new JObject { { "name", kvPair.Key }, { "text", Text.GetText("user.panel.accounting.prices." + kvPair.Key, lang) }, { "value", cb.Create(kvPair.Value, currencyFormatUsage) } });
                 }
 
                 res.Add("quotas", quotaData);
@@ -1795,7 +1795,7 @@ namespace quaravan.WebServer.Management.Ajax
         private JObject DoChangeBalanceData(string subtype, string stringValue, IUser user)
         {
             Lang lang = App.Config.Language;
-            bool curFormateUsage = App.Config.CurrencyFormatUsage;
+            bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
 
             if (!(App.Installation.ProVersion || App.Config.CloudMode))
             {
@@ -1852,7 +1852,7 @@ namespace quaravan.WebServer.Management.Ajax
                 }
                 else if (number)
                 {
-                    int CurrencyToSet = CurrencyParser.ParseFromRequest(stringValue, curFormateUsage);
+                    int CurrencyToSet = CurrencyParser.ParseFromRequest(stringValue, currencyFormatUsage);
                     CurrencyBuilder currencyBuilder = new CurrencyBuilder();
                     switch (subtype)
                     {
@@ -1860,21 +1860,21 @@ namespace quaravan.WebServer.Management.Ajax
                             int oldBalance = user.Balance.Value;
                             user.SetBalance(CurrencyToSet);
                             DataBase.ActivityFactory.Create(ActivityType.SetBalance, user, CurrencyToSet, user.Balance.Value, oldBalance, execUser);
-                            res.Add("value", currencyBuilder.Create(user.Balance.Value, curFormateUsage));
+                            res.Add("value", currencyBuilder.Create(user.Balance.Value, currencyFormatUsage));
                             break;
                         case "limit":
                             user.Balance.Limit = CurrencyToSet;
-                            res.Add("value", currencyBuilder.Create(user.Balance.Limit, curFormateUsage));
+                            res.Add("value", currencyBuilder.Create(user.Balance.Limit, currencyFormatUsage));
                             break;
                         case "warn_limit":
                             user.Balance.WarnLimit = CurrencyToSet;
-                            res.Add("value", currencyBuilder.Create(user.Balance.WarnLimit, curFormateUsage));
+                            res.Add("value", currencyBuilder.Create(user.Balance.WarnLimit, currencyFormatUsage));
                             break;
                     }
                 }
                 else if (bPrice)
                 {
-                    int CurrencyToSet = CurrencyParser.ParseFromRequest(stringValue, curFormateUsage);
+                    int CurrencyToSet = CurrencyParser.ParseFromRequest(stringValue, currencyFormatUsage);
 
                     if (CurrencyToSet < 0)
                     {
@@ -1916,7 +1916,7 @@ namespace quaravan.WebServer.Management.Ajax
                             break;
                     }
                     CurrencyBuilder currencyBuilder = new CurrencyBuilder();
-                    res.Add("value", currencyBuilder.Create(CurrencyToSet, curFormateUsage));
+                    res.Add("value", currencyBuilder.Create(CurrencyToSet, currencyFormatUsage));
                 }
                 else
                 {
@@ -1934,32 +1934,32 @@ namespace quaravan.WebServer.Management.Ajax
 
         private JObject DoAddBalance(string value, IUser user)
         {
-            bool curFormateUsage = App.Config.CurrencyFormatUsage;
+            bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
 
             if (!App.Installation.ProVersion)
             {
                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", App.Config.Language));
             }
-            int toAdd = CurrencyParser.ParseFromRequest(value, curFormateUsage);
+            int toAdd = CurrencyParser.ParseFromRequest(value, currencyFormatUsage);
             int oldValue = user.Balance.Value;
             user.AddBalance(toAdd);
             DataBase.ActivityFactory.Create(ActivityType.AddBalance, user, toAdd, user.Balance.Value, oldValue, execUser);
-            return new JObject { { "value", new CurrencyBuilder().Create(user.Balance.Value, curFormateUsage) } };
+            return new JObject { { "value", new CurrencyBuilder().Create(user.Balance.Value, currencyFormatUsage) } };
         }
 
         private JObject DoReduceBalance(string value, IUser user)
         {
-            bool curFormateUsage = App.Config.CurrencyFormatUsage;
+            bool currencyFormatUsage = App.Config.CurrencyFormatUsage;
 
             if (!App.Installation.ProVersion)
             {
                 return WebTools.CreateErrorJson(Text.GetText("index.error.only.pro.version", App.Config.Language));
             }
-            int toReduce = CurrencyParser.ParseFromRequest(value, curFormateUsage);
+            int toReduce = CurrencyParser.ParseFromRequest(value, currencyFormatUsage);
             int oldValue = user.Balance.Value;
             user.ReduceBalance(toReduce);
             DataBase.ActivityFactory.Create(ActivityType.ReduceBalance, user, toReduce, user.Balance.Value, oldValue, execUser);
-            return new JObject { { "value", new CurrencyBuilder().Create(user.Balance.Value, curFormateUsage) } };
+            return new JObject { { "value", new CurrencyBuilder().Create(user.Balance.Value, currencyFormatUsage) } };
         }
 
         // print
