@@ -423,8 +423,7 @@ namespace quaravan.WebServer.Management.Ajax
 		private static string GetIpFor(IQueue queue, bool disableRawPrintingAndSnmpAccountingIfNeeded)
 		{
 			string result = string.Empty;
-			bool autoDetectIp = queue.DirectOrNull.AutoDetectIp;
-			if (autoDetectIp)
+			if (queue.DirectOrNull.AutoDetectIp)
 			{
 				try
 				{
