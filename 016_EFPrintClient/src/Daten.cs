@@ -81,33 +81,33 @@ namespace EF.PrintClient
             {
                 try
                 {
-                    using (TcpClient mTCP = new TcpClient())
+                    using (TcpClient tcpClient = new TcpClient())
                     {
-                        var result = mTCP.BeginConnect(Program.argsServerIP, Program.argsServerPort, null, null);
-                        WaitHandle waitHandle = result.AsyncWaitHandle;
+                        var asyncResult = tcpClient.BeginConnect(Program.argsServerIP, Program.argsServerPort, null, null);
+                        WaitHandle waitHandle = asyncResult.AsyncWaitHandle;
                         try
                         {
                             // The wait is bounded by connectionTimeout. Without it, BeginConnect
                             // to a dead host would block for the OS default.
-                            var success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromMilliseconds(Program.connectionTimeout), false);
+                            var success = asyncResult.AsyncWaitHandle.WaitOne(TimeSpan.FromMilliseconds(Program.connectionTimeout), false);
 
-                            if (!success || !mTCP.Connected)
+                            if (!success || !tcpClient.Connected)
                             {
-                                mTCP.Close();
+                                tcpClient.Close();
                                 // Thrown so this case, and an attempt that finished but failed, goes
                                 // into the TimeoutException handler, which counts it toward the retry limit.
                                 throw new TimeoutException();
                             }
                             // we have connected
 
-                            mTCP.EndConnect(result);
+                            tcpClient.EndConnect(asyncResult);
                         }
                         finally
                         {
                             waitHandle.Close();
                         }
 
-                        ssl = new SslStream(mTCP.GetStream(), false, new RemoteCertificateValidationCallback(Program.ValidateServerCertificate), null);
+                        ssl = new SslStream(tcpClient.GetStream(), false, new RemoteCertificateValidationCallback(Program.ValidateServerCertificate), null);
                         // The empty target host means name checking rests on
                         // Program.ValidateServerCertificate.
                         ssl.AuthenticateAsClient("");
