@@ -32,8 +32,8 @@ namespace EF.PrintClient
         {
             try
             {
-                object[] Paras = (object[])o;
-                StartJobChecker((PopUp)Paras[0], (string)Paras[1]);
+                object[] parameters = (object[])o;
+                StartJobChecker((PopUp)parameters[0], (string)parameters[1]);
             }
             catch (Exception e)
             {
@@ -139,23 +139,23 @@ namespace EF.PrintClient
 
             try
             {
-                using (TcpClient mTCP = new TcpClient())
+                using (TcpClient tcpClient = new TcpClient())
                 {
-                    var result = mTCP.BeginConnect(Program.argsServerIP, Program.argsServerPort, null, null);
-                    var waitHandler = result.AsyncWaitHandle;
-                    waitHandler.WaitOne(TimeSpan.FromMilliseconds(Program.connectionTimeout), false);
+                    var asyncResult = tcpClient.BeginConnect(Program.argsServerIP, Program.argsServerPort, null, null);
+                    var asyncResultHandle = asyncResult.AsyncWaitHandle;
+                    asyncResultHandle.WaitOne(TimeSpan.FromMilliseconds(Program.connectionTimeout), false);
                     // The result of WaitOne is ignored. The connection state is used instead,
                     // which also catches an attempt that finished but failed.
-                    if (!mTCP.Connected)
+                    if (!tcpClient.Connected)
                     {
-                        mTCP.Close();
+                        tcpClient.Close();
                         throw new TimeoutException();
                     }
                     // we have connected
-                    mTCP.EndConnect(result);
-                    waitHandler.Close();
+                    tcpClient.EndConnect(asyncResult);
+                    asyncResultHandle.Close();
 
-                    ssl = new SslStream(mTCP.GetStream(), false, new RemoteCertificateValidationCallback(Program.ValidateServerCertificate), null);
+                    ssl = new SslStream(tcpClient.GetStream(), false, new RemoteCertificateValidationCallback(Program.ValidateServerCertificate), null);
                     ssl.AuthenticateAsClient("");
 
                     Program.missedConnections = 0;
