@@ -153,28 +153,28 @@ namespace EF.PrintClient
             string curTime = DateTime.Now.ToString("HH:mm:ss");
             // Line width in characters: 50 normally and 84 in debug mode, to match the larger
             // debug window set in doShowInfoFenster.
-            int neutralLength = 50;
+            int lineWidth = 50;
 
             if (Program.debug)
             {
-                neutralLength = 84;
+                lineWidth = 84;
             }
 
-            if (tmpLogString.Length > neutralLength)
+            if (tmpLogString.Length > lineWidth)
             {
                 // A 120-character line at width 50 becomes pieces of 50, 50 and 20 characters. The
                 // later pieces get a ".." prefix.
-                string[] temp = SplitSpecial(tmpLogString, neutralLength);
+                string[] pieces = SplitSpecial(tmpLogString, lineWidth);
 
-                for (int i=0; i < temp.Length; i++)
+                for (int i=0; i < pieces.Length; i++)
                 {
-                    string temp2 = temp[i];
+                    string piece = pieces[i];
                     if (i > 0)
                     {
-                        temp2 = ".." + temp2;
+                        piece = ".." + piece;
                     }
 
-		            listBoxLogger.Items.Add(string.Format(curTime) + " " + temp2);
+		            listBoxLogger.Items.Add(string.Format(curTime) + " " + piece);
                 }
             }
             else
