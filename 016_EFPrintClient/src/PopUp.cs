@@ -130,17 +130,17 @@ namespace EF.PrintClient
                 data.Add("chk_teamprint_private", Program.user.ChkTeamPrintPrivate);
                 // The stored username, password, project and subproject are sent exactly as the
                 // last manual answer saved them.
-                var serversaysTemp = new Daten().DatenSenden(data.ToString());
+                var storedAnswerReply = new Daten().DatenSenden(data.ToString());
 
                 try
                 {
-                    JObject tmp_jsonObject = JObject.Parse(serversaysTemp);
+                    JObject replyObject = JObject.Parse(storedAnswerReply);
                     // A non-empty "message" replaces the incoming job JSON with the reply. The
                     // rest of the constructor then reads job_id, doc_name, pages and popup_type
                     // from that reply.
-                    if (!string.IsNullOrEmpty((string) tmp_jsonObject["message"]))
+                    if (!string.IsNullOrEmpty((string) replyObject["message"]))
                     {
-                        jsonObject = tmp_jsonObject;
+                        jsonObject = replyObject;
                         correctJob = true;
                     }
                 }
@@ -154,7 +154,7 @@ namespace EF.PrintClient
                 {
                     // The literal reply "ok" means the server accepted the stored answer. No
                     // window is needed for this job.
-                    if (serversaysTemp == "ok")
+                    if (storedAnswerReply == "ok")
                     {
                         // Only the job counter is counted down here; a minute-based skip has no
                         // counter to decrement. Example: SaveJobs 3 becomes 2 and the menu text
@@ -179,8 +179,8 @@ namespace EF.PrintClient
                         return;
                     }
 
-                    if (serversaysTemp.StartsWith("error:"))
-                        MessageBox.Show(serversaysTemp.Substring("error:".Length));
+                    if (storedAnswerReply.StartsWith("error:"))
+                        MessageBox.Show(storedAnswerReply.Substring("error:".Length));
                     else
                         MessageBox.Show(Program.noConnection);
                 }
@@ -712,7 +712,7 @@ namespace EF.PrintClient
         /// its placeholder. The placeholder text must match Program.text[45, 1], which the Enter
         /// handlers compare against.
         /// </summary>
-        private void ProjectInsert(string data_projects)
+        private void ProjectInsert(string projectsReply)
         {
             lst_subProjects.Items.Clear();
             subProjects.Clear();
@@ -723,7 +723,7 @@ namespace EF.PrintClient
             dontSearchSubProjectDesc = true;
             txt_subProjectDescriptionSearch.Text = Program.text[45, 1];
 
-            JObject jsonObject = JObject.Parse(data_projects);
+            JObject jsonObject = JObject.Parse(projectsReply);
 
             var projects = new JArray();
             var favorites = new JArray();
@@ -795,12 +795,12 @@ namespace EF.PrintClient
         /// Fills the subproject list and returns false when the reply says it has no subprojects.
         /// The list is cleared first, so a "false" reply leaves it empty.
         /// </summary>
-        private bool SubProjectInsert(string data_projects)
+        private bool SubProjectInsert(string subProjectsReply)
         {
             lst_subProjects.Items.Clear();
             subProjects.Clear();
 
-            JObject jsonObject = JObject.Parse(data_projects);
+            JObject jsonObject = JObject.Parse(subProjectsReply);
             var subprojects = new JArray();
 
             // The flag is compared as a string. A JSON boolean false also casts to "false".
@@ -884,8 +884,8 @@ namespace EF.PrintClient
             printjob_id = string.Empty; // es darf kein check mehr gemacht werden
             JobChecker.doCheck = false;
 
-            var thread2 = new System.Threading.Thread(Program.StartAction);
-            thread2.Start();
+            var nextActionThread = new System.Threading.Thread(Program.StartAction);
+            nextActionThread.Start();
         }
 
         /// <summary>
