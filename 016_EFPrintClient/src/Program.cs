@@ -92,11 +92,11 @@ namespace EF.PrintClient
 				allowClosing = false;
 				language = System.Globalization.CultureInfo.CurrentCulture.Name;
 				language = language.Substring(0, language.IndexOf("-"));
-				var vi = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
+				var versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
 				//Kommandozeile einlesen falls vorhanden.
-				if (!string.IsNullOrEmpty(vi.LegalTrademarks))
+				if (!string.IsNullOrEmpty(versionInfo.LegalTrademarks))
 				{
-					foreach (var s in vi.LegalTrademarks.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+					foreach (var s in versionInfo.LegalTrademarks.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 					{
 						if (s == "allow_closing" || s == "-allow_closing")
 						{
@@ -110,9 +110,9 @@ namespace EF.PrintClient
 						{
 							language = s.Substring("-lang=".Length);
 						}
-						if (s.StartsWith("-port=") && int.TryParse(s.Substring("-port=".Length), out int tmp))
+						if (s.StartsWith("-port=") && int.TryParse(s.Substring("-port=".Length), out int port))
 						{
-							argsServerPort = tmp;
+							argsServerPort = port;
 						}
 						if (s == "-debug" || s == "debug") { debug = true; }
 						if (s == "-cloud" || s == "cloud") { cloud = true; }
@@ -138,9 +138,9 @@ namespace EF.PrintClient
 						{
 							language = s.Substring("lang=".Length);
 						}
-						else if (s.StartsWith("port=") && int.TryParse(s.Substring("port=".Length), out int tmp))
+						else if (s.StartsWith("port=") && int.TryParse(s.Substring("port=".Length), out int port))
 						{
-							argsServerPort = tmp;
+							argsServerPort = port;
 						}
 						else if (s.StartsWith("debug"))
 						{
@@ -168,9 +168,9 @@ namespace EF.PrintClient
 					{
 						language = s.Substring("-lang=".Length);
 					}
-					if (s.StartsWith("-port=") && int.TryParse(s.Substring("-port=".Length), out int tmp))
+					if (s.StartsWith("-port=") && int.TryParse(s.Substring("-port=".Length), out int port))
 					{
-						argsServerPort = tmp;
+						argsServerPort = port;
 					}
 					if (s == "-debug" || s == "debug") { debug = true; }
 					if (s == "-cloud" || s == "cloud") { cloud = true; }
@@ -212,8 +212,8 @@ namespace EF.PrintClient
 				//Username und Computername für spätere Verwendung abfragen.
 				try
 				{
-					WindowsIdentity wi = WindowsIdentity.GetCurrent();
-					user.WindowsIdentity = wi.Name;
+					WindowsIdentity identity = WindowsIdentity.GetCurrent();
+					user.WindowsIdentity = identity.Name;
 				}
 				catch { }
 				user.MachineName = Environment.MachineName;
@@ -381,11 +381,11 @@ namespace EF.PrintClient
 					{
 						//Es handelt sich um einen DNS-Namen. Diesen in eine IP auflösen.
 						infoFenster.addLog("Args IP not an IP. " + argsServerIP);
-						var hs = Dns.GetHostEntry(argsServerIP);
+						var hostEntry = Dns.GetHostEntry(argsServerIP);
 
 						if (argsServerIP.Contains(CLOUD_DOMAIN) || cloud)
 						{
-							if (hs.AddressList.Length != 0)
+							if (hostEntry.AddressList.Length != 0)
 							{
 								SetHttpSecurityProtocol();
 
@@ -394,9 +394,9 @@ namespace EF.PrintClient
 						}
 						else
 						{
-							if (hs.AddressList.Length != 0)
+							if (hostEntry.AddressList.Length != 0)
 							{
-								var ip = hs.AddressList[0];
+								var ip = hostEntry.AddressList[0];
 								infoFenster.addLog("Args IP not an IP. Resolved IP - " + ip);
 								argsServerIP = ip.ToString();
 								isAddressValid = true;
@@ -435,15 +435,15 @@ namespace EF.PrintClient
 
 				List<IPAddress> servers = new List<IPAddress>();
 
-				ManagementObjectSearcher Searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Printer");
+				ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_Printer");
 				infoFenster.addDebug("ManagementObjectSearcher Object created");
 
-				if (Searcher == null) { infoFenster.addLog("Error: ManagementObjectSearcher == null"); }
+				if (searcher == null) { infoFenster.addLog("Error: ManagementObjectSearcher == null"); }
 
 				//Alle gefundenen Drucker anzeigen
 				try
 				{
-					foreach (ManagementObject queryObj in Searcher.Get())
+					foreach (ManagementObject queryObj in searcher.Get())
 					{
 						try
 						{
@@ -452,8 +452,8 @@ namespace EF.PrintClient
 								string host = queryObj["ServerName"].ToString();
 								infoFenster.addDebug("host=" + host);
 								//Servername vom WMI ergänzen um die Checks. WMI liefert \\\\Server wobei nur \\Server laufen.
-								var hostip = Dns.GetHostEntry(host.Substring(2)).AddressList[0];
-								string ipString = hostip.ToString();
+								var hostAddress = Dns.GetHostEntry(host.Substring(2)).AddressList[0];
+								string ipString = hostAddress.ToString();
 								infoFenster.addDebug("ipString=" + ipString);
 								var ip = IPAddress.Parse(ipString);
 								if (!servers.Contains(ip))
