@@ -57,7 +57,7 @@ namespace PrinterManager.Tests
         }
     }
 
-    /// <summary>Jobs spooled to the queues the DataManager has this PrinterManager monitor (issue 27).</summary>
+    /// <summary>Jobs spooled to the queues the DataManager has this PrinterManager monitor.</summary>
     [Collection("DataManager")]
     public class MonitoredQueueTests : IClassFixture<TrialDataManager>
     {
@@ -143,7 +143,7 @@ namespace PrinterManager.Tests
             Assert.Empty(DB.JobFactory.FindAllForUser(alice, 0, 10));
         }
 
-        /// <summary>An IppDirect queue (issue 38): its IPP job is printed raw to its printer and booked.</summary>
+        /// <summary>An IppDirect queue: its IPP job is printed raw to its printer and booked.</summary>
         [Fact]
         public void AnIppDirectQueuesJobIsPrintedToItsPrinterAndBooked()
         {
@@ -188,7 +188,7 @@ namespace PrinterManager.Tests
         }
 
         /// <summary>
-        /// Issue 48: a held PDF released to an Ebx device (what the console's QueueDoBatchPrintEb does) arrives unchanged
+        /// A held PDF released to an Ebx device (what the console's QueueDoBatchPrintEb does) arrives unchanged
         /// inside its PJL wrapper, its bytes above 127 too.
         /// </summary>
         [Fact]
@@ -217,7 +217,7 @@ namespace PrinterManager.Tests
         }
 
         /// <summary>
-        /// Issue 43: a held job released to a Direct queue that does not print raw is handed to PrintJobMove.exe, which the
+        /// A held job released to a Direct queue that does not print raw is handed to PrintJobMove.exe, which the
         /// PrinterManager starts by name (README: out/bin on PATH); a queue the spooler does not know gets nothing.
         /// </summary>
         [Fact]
