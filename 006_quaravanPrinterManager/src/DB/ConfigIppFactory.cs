@@ -84,7 +84,7 @@ namespace quaravan.PrinterManager.DB
 						{
 							try
 							{
-								MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("ippserver");
+								MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 								// FindOne returns null on an empty collection; the null is cached
 								// until the TTL passes again.
 								cacheSmallBusiness[SmallBusiness.StaticUid] = collection.FindOne();
@@ -112,7 +112,7 @@ namespace quaravan.PrinterManager.DB
 					{
 						try
 						{
-							MongoCollection<BsonDocument> collection2 = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("ippserver");
+							MongoCollection<BsonDocument> collection2 = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 							cache = collection2.FindOne();
 						}
 						catch (Exception exception2)
@@ -162,7 +162,7 @@ namespace quaravan.PrinterManager.DB
 				BsonValue bsonValue = BsonTypeMapper.MapToBsonValue(value);
 				try
 				{
-					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("ippserver");
+					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 					// Query.Null with a plain Update touches only the first matching document,
 					// which is the one FindOne reads.
 					WriteConcernResult writeConcernResult = ((collection.FindOne() != null) ? ((MongoCollection)collection).Update(Query.Null, (IMongoUpdate)Update.Set(key, bsonValue), WriteConcern.Acknowledged) : collection.Insert(new BsonDocument
@@ -224,7 +224,7 @@ namespace quaravan.PrinterManager.DB
 			{
 				try
 				{
-					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("ippserver");
+					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 					if (collection.FindOne() == null)
 					{
 						return true;

@@ -82,7 +82,7 @@ namespace quaravan.PrinterManager.DB
 						{
 							try
 							{
-								MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("config_pm");
+								MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 								cacheSmallBusiness[SmallBusiness.StaticUid] = collection.FindOne();
 							}
 							catch (Exception exception)
@@ -107,7 +107,7 @@ namespace quaravan.PrinterManager.DB
 					{
 						try
 						{
-							MongoCollection<BsonDocument> collection2 = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("config_pm");
+							MongoCollection<BsonDocument> collection2 = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 							cache = collection2.FindOne();
 						}
 						catch (Exception exception2)
@@ -157,7 +157,7 @@ namespace quaravan.PrinterManager.DB
 				BsonValue bsonValue = BsonTypeMapper.MapToBsonValue(value);
 				try
 				{
-					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("config_pm");
+					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 					WriteConcernResult writeConcernResult = ((collection.FindOne() != null) ? ((MongoCollection)collection).Update(Query.Null, (IMongoUpdate)Update.Set(key, bsonValue), WriteConcern.Acknowledged) : collection.Insert(new BsonDocument
 					{
 						{
@@ -217,7 +217,7 @@ namespace quaravan.PrinterManager.DB
 			{
 				try
 				{
-					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>("config_pm");
+					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 					if (collection.FindOne() == null)
 					{
 						return true;
