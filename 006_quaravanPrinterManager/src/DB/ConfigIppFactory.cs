@@ -112,15 +112,15 @@ namespace quaravan.PrinterManager.DB
 					{
 						try
 						{
-							MongoCollection<BsonDocument> collection2 = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
-							cache = collection2.FindOne();
+							MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
+							cache = collection.FindOne();
 						}
-						catch (Exception exception2)
+						catch (Exception exception)
 						{
 							new StackTrace();
-							string message2 = "key=" + key + " --- " + Path.GetFileNameWithoutExtension(filePath) + "." + functionName + " [" + lineNumber + "]";
-							Logger.System().Error(message2 + " ==> " + exception2);
-							throw exception2;
+							string message = "key=" + key + " --- " + Path.GetFileNameWithoutExtension(filePath) + "." + functionName + " [" + lineNumber + "]";
+							Logger.System().Error(message + " ==> " + exception);
+							throw exception;
 						}
 						configCacheLastRead = DateTime.Now;
 					}
@@ -165,7 +165,7 @@ namespace quaravan.PrinterManager.DB
 					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
 					// Query.Null with a plain Update touches only the first matching document,
 					// which is the one FindOne reads.
-					WriteConcernResult writeConcernResult = ((collection.FindOne() != null) ? ((MongoCollection)collection).Update(Query.Null, (IMongoUpdate)Update.Set(key, bsonValue), WriteConcern.Acknowledged) : collection.Insert(new BsonDocument
+					WriteConcernResult writeConcernResult = ((collection.FindOne() != null) ? collection.Update(Query.Null, Update.Set(key, bsonValue), WriteConcern.Acknowledged) : collection.Insert(new BsonDocument
 					{
 						{
 							key,
@@ -202,9 +202,9 @@ namespace quaravan.PrinterManager.DB
 					throw ex;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Logger.System().Error("key=" + key + " Exception=" + ex2);
+				Logger.System().Error("key=" + key + " Exception=" + ex);
 				return false;
 			}
 		}
@@ -229,7 +229,7 @@ namespace quaravan.PrinterManager.DB
 					{
 						return true;
 					}
-					WriteConcernResult writeConcernResult = ((MongoCollection)collection).Update(Query.Null, (IMongoUpdate)Update.Pull(key, query), WriteConcern.Acknowledged);
+					WriteConcernResult writeConcernResult = collection.Update(Query.Null, Update.Pull(key, query), WriteConcern.Acknowledged);
 					if (writeConcernResult.Ok)
 					{
 						if (CloudManager.StartupInfo.IsSmallBusinessHost)
@@ -252,9 +252,9 @@ namespace quaravan.PrinterManager.DB
 					throw ex;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Logger.System().Error("key=" + key + " Exception=" + ex2);
+				Logger.System().Error("key=" + key + " Exception=" + ex);
 				return false;
 			}
 		}

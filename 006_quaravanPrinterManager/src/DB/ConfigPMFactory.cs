@@ -107,15 +107,15 @@ namespace quaravan.PrinterManager.DB
 					{
 						try
 						{
-							MongoCollection<BsonDocument> collection2 = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
-							cache = collection2.FindOne();
+							MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
+							cache = collection.FindOne();
 						}
-						catch (Exception exception2)
+						catch (Exception exception)
 						{
 							new StackTrace();
-							string message2 = "key=" + key + " --- " + Path.GetFileNameWithoutExtension(filePath) + "." + functionName + " [" + lineNumber + "]";
-							Logger.System().Error(message2 + " ==> " + exception2);
-							throw exception2;
+							string message = "key=" + key + " --- " + Path.GetFileNameWithoutExtension(filePath) + "." + functionName + " [" + lineNumber + "]";
+							Logger.System().Error(message + " ==> " + exception);
+							throw exception;
 						}
 						configCacheLastRead = DateTime.Now;
 					}
@@ -158,7 +158,7 @@ namespace quaravan.PrinterManager.DB
 				try
 				{
 					MongoCollection<BsonDocument> collection = MongoDbClient.GetDatabase().GetCollection<BsonDocument>(COLLECTION_NAME);
-					WriteConcernResult writeConcernResult = ((collection.FindOne() != null) ? ((MongoCollection)collection).Update(Query.Null, (IMongoUpdate)Update.Set(key, bsonValue), WriteConcern.Acknowledged) : collection.Insert(new BsonDocument
+					WriteConcernResult writeConcernResult = ((collection.FindOne() != null) ? collection.Update(Query.Null, Update.Set(key, bsonValue), WriteConcern.Acknowledged) : collection.Insert(new BsonDocument
 					{
 						{
 							key,
@@ -195,9 +195,9 @@ namespace quaravan.PrinterManager.DB
 					throw ex;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Logger.System().Error("key=" + key + " Exception=" + ex2);
+				Logger.System().Error("key=" + key + " Exception=" + ex);
 				return false;
 			}
 		}
@@ -222,7 +222,7 @@ namespace quaravan.PrinterManager.DB
 					{
 						return true;
 					}
-					WriteConcernResult writeConcernResult = ((MongoCollection)collection).Update(Query.Null, (IMongoUpdate)Update.Pull(key, query), WriteConcern.Acknowledged);
+					WriteConcernResult writeConcernResult = collection.Update(Query.Null, Update.Pull(key, query), WriteConcern.Acknowledged);
 					if (writeConcernResult.Ok)
 					{
 						if (CloudManager.StartupInfo.IsSmallBusinessHost)
@@ -245,9 +245,9 @@ namespace quaravan.PrinterManager.DB
 					throw ex;
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Logger.System().Error("key=" + key + " Exception=" + ex2);
+				Logger.System().Error("key=" + key + " Exception=" + ex);
 				return false;
 			}
 		}
