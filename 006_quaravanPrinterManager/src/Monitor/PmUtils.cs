@@ -27,10 +27,10 @@ namespace quaravan.PrinterManager.Monitor
 			Byte.Parse("00", System.Globalization.NumberStyles.HexNumber), Byte.Parse("F8", System.Globalization.NumberStyles.HexNumber),
 			Byte.Parse("31", System.Globalization.NumberStyles.HexNumber) };
 
-		private List<string> list1 = new List<string>();
-		private List<string> list2 = new List<string>();
-		private bool list1Done = false;
-		private bool list2Done = false;
+		private List<string> wmiPrinterNames = new List<string>();
+		private List<string> installedPrinterNames = new List<string>();
+		private bool wmiPrinterNamesDone = false;
+		private bool installedPrinterNamesDone = false;
 
 		/// <summary>
 		/// Both threads start, and the first list marked done wins. The other thread is not
@@ -47,7 +47,7 @@ namespace quaravan.PrinterManager.Monitor
 			new Thread(GetAllPrinterNames2) { Name = SmallBusiness.GetNameForThread("GetAllPrinterNames") }.Start();
 			DateTime timeoutTime = DateTime.Now.AddSeconds(30);
 			// The loop ends as soon as either list is done, or after 30 seconds.
-			while (!list1Done && !list2Done && DateTime.Now < timeoutTime) {
+			while (!wmiPrinterNamesDone && !installedPrinterNamesDone && DateTime.Now < timeoutTime) {
 				Thread.Sleep(10);
 			}
 			sw.Stop();
@@ -55,13 +55,13 @@ namespace quaravan.PrinterManager.Monitor
 				Logger.General().Error(null, "GetAllPrinterNames Timeout (30s) reached.");
 			}
 
-			if (list1Done) {
+			if (wmiPrinterNamesDone) {
 				Logger.General().Info(null, "GetAllPrinterNames1 read in " + sw.ElapsedMilliseconds + "ms");
-				return list1;
+				return wmiPrinterNames;
 			}
-			else if (list2Done) {
+			else if (installedPrinterNamesDone) {
 				Logger.General().Info(null, "GetAllPrinterNames2 read in " + sw.ElapsedMilliseconds + "ms");
-				return list2;
+				return installedPrinterNames;
 			}
 			else {
 				Logger.General().Error(null, "GetAllPrinterNames returning empty list.");
@@ -72,7 +72,7 @@ namespace quaravan.PrinterManager.Monitor
 		private void GetAllPrinterNames1()
 		{
 			try {
-				// When this flag is off, list1Done stays false, so only GetAllPrinterNames2 can
+				// When this flag is off, wmiPrinterNamesDone stays false, so only GetAllPrinterNames2 can
 				// finish.
 				if (Config.UseManagementObjectSearcher) {
 					System.Management.ManagementObjectSearcher coll = new ManagementObjectSearcher(Tools.ServerNameForScope() +
@@ -83,15 +83,15 @@ namespace quaravan.PrinterManager.Monitor
 						// Keeps HTTP printer connections and local names without a backslash.
 						// Ports ending in ":" are left out.
 						if (name.StartsWith("\\\\http") && portName.StartsWith("http")) {
-							list1.Add(name);
+							wmiPrinterNames.Add(name);
 						}
 						else if (name.IndexOf("\\") == -1 && !portName.EndsWith(":")) {
 							//no LPR ports either
-							list1.Add(name);
+							wmiPrinterNames.Add(name);
 						}
 					}
-					list1.Sort();
-					list1Done = true;
+					wmiPrinterNames.Sort();
+					wmiPrinterNamesDone = true;
 				}
 			}
 			catch (Exception e) {
@@ -108,23 +108,23 @@ namespace quaravan.PrinterManager.Monitor
 				}
 				foreach (string printerName in PrinterSettings.InstalledPrinters) {
 					if (printerName.StartsWith("\\\\http")) {
-						list2.Add(printerName);
+						installedPrinterNames.Add(printerName);
 					}
 					else if (printerName.IndexOf("\\") == -1) {
-						list2.Add(printerName);
+						installedPrinterNames.Add(printerName);
 					}
 				}
 				// The spooler's own queue list; where neither WMI nor the installed-printer list reaches
 				// the spooler (Mono), it is the only source.
 				using (var server = new LocalPrintServer()) {
 					foreach (var queue in server.GetPrintQueues()) {
-						if (!list2.Contains(queue.Name)) {
-							list2.Add(queue.Name);
+						if (!installedPrinterNames.Contains(queue.Name)) {
+							installedPrinterNames.Add(queue.Name);
 						}
 					}
 				}
-				list2.Sort();
-				list2Done = true;
+				installedPrinterNames.Sort();
+				installedPrinterNamesDone = true;
 			}
 			catch (Exception e) {
 				Logger.General().Error(null, e);
@@ -264,16 +264,16 @@ namespace quaravan.PrinterManager.Monitor
 				// syntax such as "/NumCopies 2>>".
 				String numAsString = endOfLine >= 0 ? byteString.Substring(index, endOfLine - index).Trim() : "";
 				String numAsStringIgnoreLineEnd = endOfNum >= 0 ? byteString.Substring(index, endOfNum - index).Trim() : "";
-				int num = 0;
+				int copies = 0;
 
-				if (int.TryParse(numAsString, out num)) {
-					analysis.Copies = num;
+				if (int.TryParse(numAsString, out copies)) {
+					analysis.Copies = copies;
 				}
-				else if (int.TryParse(numAsStringIgnoreLineEnd, out num)) {
-					analysis.Copies = num;
+				else if (int.TryParse(numAsStringIgnoreLineEnd, out copies)) {
+					analysis.Copies = copies;
 				}
 				if (analysis.Copies != 0) { //noone knows if we really could determine copies from stream but we want to know that :-)
-					Logger.General().Info(jobIdForLog, "AnalyzePostscript-->Copies=" + num);
+					Logger.General().Info(jobIdForLog, "AnalyzePostscript-->Copies=" + copies);
 				}
 			}
 			targetString = "Duplex ";
@@ -347,10 +347,10 @@ namespace quaravan.PrinterManager.Monitor
 
 			// Only the low two bytes are written, little-endian: copies=3 gives 03 00 and
 			// copies=258 gives 02 01. Counts above 65535 lose their high bits.
-			Byte[] copies2 = IntToLittleEndian(copies);
+			Byte[] copiesBytes = IntToLittleEndian(copies);
 			foreach (int copyLoc in copyLocations) {
-				bytes[copyLoc + 1] = copies2[0];
-				bytes[copyLoc + 2] = copies2[1];
+				bytes[copyLoc + 1] = copiesBytes[0];
+				bytes[copyLoc + 2] = copiesBytes[1];
 
 			}
 			return bytes;
