@@ -712,11 +712,11 @@ namespace quaravan.PrinterManager.Monitor
             var retVal = false;
             // Each header byte is turned into two-digit hex text for comparison.
             string[] stringArray = new string[header.Count];
-            int num = 0;
-            foreach (byte num1 in header)
+            int index = 0;
+            foreach (byte headerByte in header)
             {
-                stringArray[num] = num1.ToString("X2");
-                num++;
+                stringArray[index] = headerByte.ToString("X2");
+                index++;
             }
             // A JPEG stream starts with FF D8 and has the JFIF identifier at offsets 6 to 9;
             // headers shorter than 10 bytes never match.
@@ -757,8 +757,7 @@ namespace quaravan.PrinterManager.Monitor
             ansi = ansi.Replace("\r", "");
             ansi = ansi.Replace(" = ", "=");
 
-            var retVal = ansi.IndexOf(search);
-            return retVal;
+            return ansi.IndexOf(search);
         }
     }
 }
