@@ -30,32 +30,32 @@ namespace quaravan.PrinterManager.Monitor
             PJAnalysis pjAnalysis = new PJAnalysis();
             try
             {
-                FileStream r1 = null;
+                FileStream encryptedFile = null;
                 // IPP spool files are stored encrypted, so they are read through a decrypting
                 // stream positioned by seeking the underlying file.
                 if (jobInfo.IsIpp)
                 {
                     try
                     {
-                        using (CryptoStream cs2 = Crypter.GetCsDecrypt(fileName, out r1))
+                        using (CryptoStream decryptStream = Crypter.GetCsDecrypt(fileName, out encryptedFile))
                         {
                             int n = 1024;
                             if (jobInfo.Size < n)
                                 n = (Int32)jobInfo.Size;
                             // The seek goes to the underlying file, so it only lines up with
                             // decrypted bytes if the cipher keeps byte positions unchanged.
-                            r1.Seek(-n, SeekOrigin.End);
-                            byte[] bytes2 = new byte[n];
-                            cs2.Read(bytes2, 0, bytes2.Length);
-                            pjAnalysis = AnalyzePclXlCopies(bytes2, jobInfo.JobIdForLog, pjAnalysis);
+                            encryptedFile.Seek(-n, SeekOrigin.End);
+                            byte[] lastBytes = new byte[n];
+                            decryptStream.Read(lastBytes, 0, lastBytes.Length);
+                            pjAnalysis = AnalyzePclXlCopies(lastBytes, jobInfo.JobIdForLog, pjAnalysis);
                         }
                     }
                     finally
                     {
                         try
                         {
-                            if (r1 != null)
-                                r1.Close();
+                            if (encryptedFile != null)
+                                encryptedFile.Close();
                         }
                         catch (Exception)
                         {
@@ -64,15 +64,15 @@ namespace quaravan.PrinterManager.Monitor
                 }
                 else
                 {
-                    using (FileStream str2 = File.OpenRead(fileName))
+                    using (FileStream fileStream = File.OpenRead(fileName))
                     {
                         int n = 1024;
-                        if (str2.Length < n)
-                            n = (Int32)str2.Length;
-                        str2.Seek(-n, SeekOrigin.End);
-                        byte[] bytes2 = new byte[n];
-                        str2.Read(bytes2, 0, n);
-                        pjAnalysis = AnalyzePclXlCopies(bytes2, jobInfo.JobIdForLog, pjAnalysis);
+                        if (fileStream.Length < n)
+                            n = (Int32)fileStream.Length;
+                        fileStream.Seek(-n, SeekOrigin.End);
+                        byte[] lastBytes = new byte[n];
+                        fileStream.Read(lastBytes, 0, n);
+                        pjAnalysis = AnalyzePclXlCopies(lastBytes, jobInfo.JobIdForLog, pjAnalysis);
                     }
                 }
 
@@ -82,14 +82,14 @@ namespace quaravan.PrinterManager.Monitor
                 {
                     try
                     {
-                        using (CryptoStream style = Crypter.GetCsDecrypt(fileName, out r1))
+                        using (CryptoStream decryptStream = Crypter.GetCsDecrypt(fileName, out encryptedFile))
                         {
                             int n = 131072;
                             if (jobInfo.Size < n)
                                 n = (Int32)jobInfo.Size;
-                            r1.Seek(0, SeekOrigin.Begin);
+                            encryptedFile.Seek(0, SeekOrigin.Begin);
                             byte[] bytes = new byte[n];
-                            style.Read(bytes, 0, bytes.Length);
+                            decryptStream.Read(bytes, 0, bytes.Length);
                             pjAnalysis = AnalyzePclXlDuplex(bytes, jobInfo.JobIdForLog, pjAnalysis);
                         }
                     }
@@ -97,8 +97,8 @@ namespace quaravan.PrinterManager.Monitor
                     {
                         try
                         {
-                            if (r1 != null)
-                                r1.Close();
+                            if (encryptedFile != null)
+                                encryptedFile.Close();
                         }
                         catch (Exception)
                         {
