@@ -97,24 +97,24 @@ namespace quaravan.PrinterManager.Printing
 			// Example: bytes 0x07 0xE8 reversed to 0xE8 0x07 read as 2024.
 			int yearIntValue = BitConverter.ToInt16(year, 0);
 
-			byte[] bytes1 = bytes.Skip(2).ToArray();
-			Array.Copy(bytes1, month, 1);
+			byte[] fromMonth = bytes.Skip(2).ToArray();
+			Array.Copy(fromMonth, month, 1);
 			int monthIntValue = month[0];
 
-			byte[] bytes2 = bytes1.Skip(1).ToArray();
-			Array.Copy(bytes2, day, 1);
+			byte[] fromDay = fromMonth.Skip(1).ToArray();
+			Array.Copy(fromDay, day, 1);
 			int dayIntValue = day[0];
 
-			byte[] bytes3 = bytes2.Skip(1).ToArray();
-			Array.Copy(bytes3, hour, 1);
+			byte[] fromHour = fromDay.Skip(1).ToArray();
+			Array.Copy(fromHour, hour, 1);
 			int hourIntValue = hour[0];
 
-			byte[] bytes4 = bytes3.Skip(1).ToArray();
-			Array.Copy(bytes4, minute, 1);
+			byte[] fromMinute = fromHour.Skip(1).ToArray();
+			Array.Copy(fromMinute, minute, 1);
 			int minuteIntValue = minute[0];
 
-			byte[] bytes5 = bytes4.Skip(1).ToArray();
-			Array.Copy(bytes5, second, 1);
+			byte[] fromSecond = fromMinute.Skip(1).ToArray();
+			Array.Copy(fromSecond, second, 1);
 			int secondIntValue = second[0];
 
 			return new DateTime(yearIntValue, monthIntValue, dayIntValue,
