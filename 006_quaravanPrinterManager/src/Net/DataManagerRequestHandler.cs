@@ -642,13 +642,13 @@ namespace quaravan.PrinterManager.Net
             ippDevices.Remove(ippDevice);
             continue;
           }
-          int po1 = ippDevice.Name.IndexOf("e-STUDIO");
-          if (po1 > 0)
+          int studioPos = ippDevice.Name.IndexOf("e-STUDIO");
+          if (studioPos > 0)
           {
-            int po2 = ippDevice.Name.IndexOf("-", po1 + "e-STUDIO".Length);
-            if (po2 > 0)
+            int dashPos = ippDevice.Name.IndexOf("-", studioPos + "e-STUDIO".Length);
+            if (dashPos > 0)
             {
-              ippDevice.Name = ippDevice.Name.Substring(0, po2);
+              ippDevice.Name = ippDevice.Name.Substring(0, dashPos);
             }
           }
           Interlocked.Increment(ref runningThreads);
