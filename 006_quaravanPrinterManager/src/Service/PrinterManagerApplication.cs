@@ -397,12 +397,12 @@ namespace quaravan.PrinterManager.Service
       }
 
       // Stop monitor winspool instances
-      var li = Process.GetProcesses().Where(p => p.ProcessName.ToLower().StartsWith("e-winspool")).ToList();
+      var winspoolProcesses = Process.GetProcesses().Where(p => p.ProcessName.ToLower().StartsWith("e-winspool")).ToList();
       // Matching is by lower-cased process name prefix, so every process starting with e-winspool
       // on the machine is hit, not only ones this instance started.
       try
       {
-        li.ForEach(p => p.Kill());
+        winspoolProcesses.ForEach(p => p.Kill());
       }
       catch(Exception)
       {
@@ -410,10 +410,10 @@ namespace quaravan.PrinterManager.Service
       }
 
       // Stop all ipps instances
-      var li1 = Process.GetProcesses().Where(p => p.ProcessName.ToLower().Contains("ippserver")).ToList();
+      var ippServerProcesses = Process.GetProcesses().Where(p => p.ProcessName.ToLower().Contains("ippserver")).ToList();
       try
       {
-        li1.ForEach(p => p.Kill());
+        ippServerProcesses.ForEach(p => p.Kill());
       }
       catch(Exception)
       {
