@@ -178,8 +178,8 @@ namespace quaravan.PrinterManager.Net
                                 return;
                             }
                             try {
-                                string hn = quaravan.PrinterManager.Misc.Tools.ResolveIpAddress(quaravan.PrinterManager.Misc.Config.DebugResolveSendingHostForIp);
-                                Logger.General().Info(null, "DebugResolveIpAddressThreadRunning-> hostname=" + hn);
+                                string hostName = quaravan.PrinterManager.Misc.Tools.ResolveIpAddress(quaravan.PrinterManager.Misc.Config.DebugResolveSendingHostForIp);
+                                Logger.General().Info(null, "DebugResolveIpAddressThreadRunning-> hostname=" + hostName);
                             }
                             catch (Exception exRes) {
                                 Logger.General().Error(null, "DebugResolveIpAddressThreadRunning-> " + exRes.ToString());
@@ -360,18 +360,18 @@ namespace quaravan.PrinterManager.Net
                     string scope = Tools.ServerNameForScope() + @"\root\CIMV2";
                     string query = "SELECT * FROM Win32_PrintJob WHERE JobId=" + spoolerJob.JobIdentifier;
                     ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-                    foreach (ManagementObject obj in searcher.Get())
+                    foreach (ManagementObject wmiJob in searcher.Get())
                     {
-                        if (obj["TotalPages"] != null)
+                        if (wmiJob["TotalPages"] != null)
                         {
                             try {
                                 // WMI TotalPages fills in the count only when the spooler reported
                                 // 0 pages. A non-numeric value is swallowed by the empty catch and
                                 // leaves Pages unchanged.
-                                if (newJob.Pages == 0 && int.Parse(obj["TotalPages"].ToString()) != 0)
+                                if (newJob.Pages == 0 && int.Parse(wmiJob["TotalPages"].ToString()) != 0)
                                 {
-                                    Log.Logger.General().Info(jobId, "Using WMI Pages=" + obj["TotalPages"]);
-                                    newJob.Pages = int.Parse(obj["TotalPages"].ToString());
+                                    Log.Logger.General().Info(jobId, "Using WMI Pages=" + wmiJob["TotalPages"]);
+                                    newJob.Pages = int.Parse(wmiJob["TotalPages"].ToString());
                                 }
                             }
                             catch (Exception) {};
@@ -380,23 +380,23 @@ namespace quaravan.PrinterManager.Net
                         // When WMI gives no Color property, the job defaults to colour rather than
                         // black-and-white.
                         Boolean isClr = true;
-                        if (obj["Color"] == null)
+                        if (wmiJob["Color"] == null)
                         {
                             Log.Logger.General().Info(jobId, "Can't detect color from WMI informatons. Using True for color.");
                         }
                         else
                         {
-                            isClr = obj["Color"].ToString().ToLower() == "color";
+                            isClr = wmiJob["Color"].ToString().ToLower() == "color";
                         }
                         newJob.IsColor = isClr;
 
-                        newJob.SendingHost = obj["HostPrintQueue"] == null ? "" : obj["HostPrintQueue"].ToString();
+                        newJob.SendingHost = wmiJob["HostPrintQueue"] == null ? "" : wmiJob["HostPrintQueue"].ToString();
                         if (!String.IsNullOrEmpty(newJob.SendingHost))
                         {
                             Log.Logger.General().Info(jobId, "SendingHost[HostPrintQueue]=" + newJob.SendingHost);
                         }
 
-                        String parameters = obj["Parameters"] == null ? "" : obj["Parameters"].ToString();
+                        String parameters = wmiJob["Parameters"] == null ? "" : wmiJob["Parameters"].ToString();
                         // A Parameters value beginning "PpPp Mach=" overrides HostPrintQueue as
                         // the sending host. Only the text up to the first space after the prefix
                         // is used.
@@ -422,15 +422,15 @@ namespace quaravan.PrinterManager.Net
                             Log.Logger.General().Info(jobId, "Changed sendingHost from " + oldSendingHost + " to " + newJob.SendingHost);
                         }
 
-                        String paperSzie = obj["PaperSize"] == null ? "" : obj["PaperSize"].ToString();
-                        newJob.Format = EnumUtil.Parse<PaperFormat>(paperSzie, PaperFormat.Unknown);
+                        String paperSize = wmiJob["PaperSize"] == null ? "" : wmiJob["PaperSize"].ToString();
+                        newJob.Format = EnumUtil.Parse<PaperFormat>(paperSize, PaperFormat.Unknown);
 
                         int pMM = 0;
-                        int.TryParse((obj["PaperLength"] == null ? "" : obj["PaperLength"].ToString()), out pMM);
+                        int.TryParse((wmiJob["PaperLength"] == null ? "" : wmiJob["PaperLength"].ToString()), out pMM);
                         newJob.PaperLength = pMM;
 
                         pMM = 0;
-                        int.TryParse((obj["PaperWidth"] == null ? "" : obj["PaperWidth"].ToString()), out pMM);
+                        int.TryParse((wmiJob["PaperWidth"] == null ? "" : wmiJob["PaperWidth"].ToString()), out pMM);
                         newJob.PaperWidth = pMM;
                     }
                 }
