@@ -37,18 +37,18 @@ namespace quaravan.PrinterManager.Misc {
 		/// </summary>
 		public static void EnableJobEndPjl(string queueName) {
 			try {
-				var vs1 = ReadBinaryFromRegistryAsString(GetRegistryKey(queueName), TOSH_REG_VALUE_1);
-				if (vs1 == null) {
-					throw new Exception("Registry Value " + GetRegistryKey(queueName) + "\\TOSHPrinterDefaultsPSettings not found.");
+				var defaultsPSettings = ReadBinaryFromRegistryAsString(GetRegistryKey(queueName), TOSH_REG_VALUE_1);
+				if (defaultsPSettings == null) {
+					throw new Exception("Registry Value " + GetRegistryKey(queueName) + "\\" + TOSH_REG_VALUE_1 + " not found.");
 				}
-				vs1 = ReplaceJobEndPjlStrings(vs1);
-				WriteStringToRegistryAsBinary(GetRegistryKey(queueName), TOSH_REG_VALUE_1, vs1);
-				var vs2 = ReadBinaryFromRegistryAsString(GetRegistryKey(queueName), TOSH_REG_VALUE_2);
-				if (vs2 == null) {
-					throw new Exception("Registry Value " + GetRegistryKey(queueName) + "\\TOSHPrinterInstallDefaultsPSettings not found.");
+				defaultsPSettings = ReplaceJobEndPjlStrings(defaultsPSettings);
+				WriteStringToRegistryAsBinary(GetRegistryKey(queueName), TOSH_REG_VALUE_1, defaultsPSettings);
+				var installDefaultsPSettings = ReadBinaryFromRegistryAsString(GetRegistryKey(queueName), TOSH_REG_VALUE_2);
+				if (installDefaultsPSettings == null) {
+					throw new Exception("Registry Value " + GetRegistryKey(queueName) + "\\" + TOSH_REG_VALUE_2 + " not found.");
 				}
-				vs2 = ReplaceJobEndPjlStrings(vs2);
-				WriteStringToRegistryAsBinary(GetRegistryKey(queueName), TOSH_REG_VALUE_2, vs2);
+				installDefaultsPSettings = ReplaceJobEndPjlStrings(installDefaultsPSettings);
+				WriteStringToRegistryAsBinary(GetRegistryKey(queueName), TOSH_REG_VALUE_2, installDefaultsPSettings);
 			} catch (Exception e) {
 				Console.WriteLine("Can't enabled JobEndPjl. Exception: " + e);
 			}
@@ -56,10 +56,10 @@ namespace quaravan.PrinterManager.Misc {
 
 		public static string ShowJobEndPjl(string queueName) {
 			var output = string.Empty;
-			output += GetRegistryKey(queueName) + "\\TOSHPrinterDefaultsPSettings" + Environment.NewLine + Environment.NewLine;
+			output += GetRegistryKey(queueName) + "\\" + TOSH_REG_VALUE_1 + Environment.NewLine + Environment.NewLine;
 			output += PrintXML(ReadBinaryFromRegistryAsString(GetRegistryKey(queueName), TOSH_REG_VALUE_1));
 			output += Environment.NewLine + Environment.NewLine + Environment.NewLine;
-			output += GetRegistryKey(queueName) + "\\TOSHPrinterInstallDefaultsPSettings" + Environment.NewLine + Environment.NewLine;
+			output += GetRegistryKey(queueName) + "\\" + TOSH_REG_VALUE_2 + Environment.NewLine + Environment.NewLine;
 			output += PrintXML(ReadBinaryFromRegistryAsString(GetRegistryKey(queueName), TOSH_REG_VALUE_2));
 			return output;
 		}
