@@ -163,15 +163,15 @@ namespace quaravan.PrinterManager.Monitor
                                                 // The option name is the first descendant's first
                                                 // attribute. For example, "psk:ISOA4" becomes
                                                 // "ISOA4" and then Format "A4".
-                                                string s = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
-                                                string sOrg = s;
-                                                if (s.StartsWith("ISO"))
-                                                    s = s.Substring("ISO".Length);
+                                                string format = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
+                                                string mediaSizeOption = format;
+                                                if (format.StartsWith("ISO"))
+                                                    format = format.Substring("ISO".Length);
                                                 // An empty name after stripping the prefix leaves
                                                 // the previous Format unchanged.
-                                                if (!string.IsNullOrEmpty(s))
-                                                    pjAnalysis.Format = s;
-                                                if (debug) Logger.General().Info(logName, "pageMediaSize=" + sOrg + " Format=" + pjAnalysis.Format);
+                                                if (!string.IsNullOrEmpty(format))
+                                                    pjAnalysis.Format = format;
+                                                if (debug) Logger.General().Info(logName, "pageMediaSize=" + mediaSizeOption + " Format=" + pjAnalysis.Format);
                                             }
                                         }
                                         catch (Exception ex)
@@ -184,15 +184,15 @@ namespace quaravan.PrinterManager.Monitor
                                         {
                                             if (element.HasElements && element.Descendants().First().HasAttributes)
                                             {
-                                                string s = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
+                                                string colorOption = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
                                                 // Any option containing "grayscale" or "monochrome"
                                                 // marks the job black and white. Once set, the flag
                                                 // is never reset by a later colour option.
-                                                if (s.ToLower().Contains("grayscale") || s.ToLower().Contains("monochrome"))
+                                                if (colorOption.ToLower().Contains("grayscale") || colorOption.ToLower().Contains("monochrome"))
                                                 {
                                                     isBw = true;
                                                 }
-                                                if (debug) Logger.General().Info(logName, "color=" + s + " isBW=" + isBw);
+                                                if (debug) Logger.General().Info(logName, "color=" + colorOption + " isBW=" + isBw);
                                             }
                                         }
                                         catch (Exception ex)
@@ -205,20 +205,20 @@ namespace quaravan.PrinterManager.Monitor
                                         {
                                             if (element.HasElements && element.Descendants().First().HasAttributes)
                                             {
-                                                string s = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
+                                                string duplexOption = RemoveLeading(element.Descendants().First().FirstAttribute.Value);
                                                 // Checking "onesided" first matters, since the
                                                 // two-sided names would not match it anyway. Any
                                                 // unrecognised option is recorded as UNKNOWN rather
                                                 // than keeping an earlier value.
-                                                if (s.ToLower().Contains("onesided"))
+                                                if (duplexOption.ToLower().Contains("onesided"))
                                                 {
                                                     pjAnalysis.DuplexMode = EbxDuplexMode.Simplex;
                                                 }
-                                                else if (s.ToLower().Contains("twosidedlongedge"))
+                                                else if (duplexOption.ToLower().Contains("twosidedlongedge"))
                                                 {
                                                     pjAnalysis.DuplexMode = EbxDuplexMode.DuplexBook;
                                                 }
-                                                else if (s.ToLower().Contains("twosidedshortedge"))
+                                                else if (duplexOption.ToLower().Contains("twosidedshortedge"))
                                                 {
                                                     pjAnalysis.DuplexMode = EbxDuplexMode.DuplexCalendar;
                                                 }
@@ -226,7 +226,7 @@ namespace quaravan.PrinterManager.Monitor
                                                 {
                                                     pjAnalysis.DuplexMode = EbxDuplexMode.None;
                                                 }
-                                                if (debug) Logger.General().Info(logName, "plex=" + s + " DuplexMode=" + pjAnalysis.DuplexMode);
+                                                if (debug) Logger.General().Info(logName, "plex=" + duplexOption + " DuplexMode=" + pjAnalysis.DuplexMode);
                                             }
                                         }
                                         catch (Exception ex)
@@ -259,13 +259,13 @@ namespace quaravan.PrinterManager.Monitor
                                             // previous value.
                                             if (element.HasElements && !element.Descendants().First().IsEmpty)
                                             {
-                                                string s = element.Descendants().First().Value;
+                                                string copiesString = element.Descendants().First().Value;
                                                 int copies = 1;
-                                                if (int.TryParse(s, out copies))
+                                                if (int.TryParse(copiesString, out copies))
                                                 {
                                                     pjAnalysis.Copies = copies;
                                                 }
-                                                if (debug) Logger.General().Info(logName, "copiesString=" + s + " copies=" + pjAnalysis.Copies);
+                                                if (debug) Logger.General().Info(logName, "copiesString=" + copiesString + " copies=" + pjAnalysis.Copies);
                                             }
                                         }
                                         catch (Exception ex)
