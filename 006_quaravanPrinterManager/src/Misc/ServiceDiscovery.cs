@@ -44,12 +44,12 @@ namespace quaravan.PrinterManager.Misc
 
 						if (device.Services.TryGetValue("_ipps._tcp.local.", out service))
 						{
-							foreach (IReadOnlyDictionary<string, string> r in service.Properties)
+							foreach (IReadOnlyDictionary<string, string> txtRecord in service.Properties)
 							{
-								string v;
-								if (r.TryGetValue("rp", out v))
+								string resourcePath;
+								if (txtRecord.TryGetValue("rp", out resourcePath))
 								{
-									ippDevice.IppUrl = "https://" + ippDevice.Ip + ":" + service.Port + "/" + v;
+									ippDevice.IppUrl = "https://" + ippDevice.Ip + ":" + service.Port + "/" + resourcePath;
 								}
 							}
 						}
@@ -72,12 +72,12 @@ namespace quaravan.PrinterManager.Misc
 
 						if (device.Services.TryGetValue("_ipp._tcp.local.", out service))
 						{
-							foreach (IReadOnlyDictionary<string, string> r in service.Properties)
+							foreach (IReadOnlyDictionary<string, string> txtRecord in service.Properties)
 							{
-								string v;
-								if (r.TryGetValue("rp", out v))
+								string resourcePath;
+								if (txtRecord.TryGetValue("rp", out resourcePath))
 								{
-									ippDevice.IppUrl = "http://" + ippDevice.Ip + ":" + service.Port + "/" + v;
+									ippDevice.IppUrl = "http://" + ippDevice.Ip + ":" + service.Port + "/" + resourcePath;
 								}
 							}
 						}
