@@ -125,10 +125,10 @@ namespace quaravan.PrinterManager.Monitor
                     // EndsWith("") is true for every name, which would ignore all jobs.
                     if (!string.IsNullOrEmpty(Config.IgnoreJobsEndsWith))
                     {
-                        var list = new System.Collections.Generic.List<string>(Config.IgnoreJobsEndsWith.Split(','));
-                        foreach (string s in list)
+                        var ignoredEndings = new System.Collections.Generic.List<string>(Config.IgnoreJobsEndsWith.Split(','));
+                        foreach (string ending in ignoredEndings)
                         {
-                            if (job.Name.EndsWith(s))
+                            if (job.Name.EndsWith(ending))
                             {
                                 Logger.General().Info(job.JobIdentifier, "Job ignored because name ('" + job.Name + "') ends with one of these strings '" + Config.IgnoreJobsEndsWith + "' Queue: " + queueName);
                                 // An ignored spooler job returns without cancel or resume, so it
@@ -141,11 +141,11 @@ namespace quaravan.PrinterManager.Monitor
 
                     if (!string.IsNullOrEmpty(Config.IgnoreJobs))
                     {
-                        var list = new System.Collections.Generic.List<string>(Config.IgnoreJobs.Split(','));
-                        foreach (string s in list)
+                        var ignoredNames = new System.Collections.Generic.List<string>(Config.IgnoreJobs.Split(','));
+                        foreach (string ignoredName in ignoredNames)
                         {
                             // This is an exact, case-sensitive match on the whole job name.
-                            if (job.Name == s)
+                            if (job.Name == ignoredName)
                             {
                                 Logger.General().Info(job.JobIdentifier, "Job ignored because name ('" + job.Name + "') equals one of these strings '" + Config.IgnoreJobs + "'  Queue: " + queueName);
                                 return;
@@ -206,10 +206,10 @@ namespace quaravan.PrinterManager.Monitor
             {
                 if (!string.IsNullOrEmpty(Config.IgnoreJobsEndsWith))
                 {
-                    var list = new System.Collections.Generic.List<string>(Config.IgnoreJobsEndsWith.Split(','));
-                    foreach (string s in list)
+                    var ignoredEndings = new System.Collections.Generic.List<string>(Config.IgnoreJobsEndsWith.Split(','));
+                    foreach (string ending in ignoredEndings)
                     {
-                        if (ippJob.JobName.EndsWith(s))
+                        if (ippJob.JobName.EndsWith(ending))
                         {
                             Logger.General().Info(ippJob.IppJobId, "Job ignored because name ('" + ippJob.JobName + "') ends with one of these strings '" + Config.IgnoreJobsEndsWith + "' Queue: " + ippJob.QueueName);
                             PrintJobCancel(ippJob.IppJobId, null, ippJob);
@@ -220,10 +220,10 @@ namespace quaravan.PrinterManager.Monitor
 
                 if (!string.IsNullOrEmpty(Config.IgnoreJobs))
                 {
-                    var list = new System.Collections.Generic.List<string>(Config.IgnoreJobs.Split(','));
-                    foreach (string s in list)
+                    var ignoredNames = new System.Collections.Generic.List<string>(Config.IgnoreJobs.Split(','));
+                    foreach (string ignoredName in ignoredNames)
                     {
-                        if (ippJob.JobName == s)
+                        if (ippJob.JobName == ignoredName)
                         {
                             Logger.General().Info(ippJob.IppJobId, "Job ignored because name ('" + ippJob.JobName + "') equals one of these strings '" + Config.IgnoreJobs + "'  Queue: " + ippJob.QueueName);
                             PrintJobCancel(ippJob.IppJobId, null, ippJob);
