@@ -388,8 +388,8 @@ namespace quaravan.PrinterManager.Service
 
       try
       {
-        var s = SnmpDeviceEmulator.GetInstance();
-        s.Stop();
+        var snmpEmulator = SnmpDeviceEmulator.GetInstance();
+        snmpEmulator.Stop();
       }
       catch(Exception)
       {
