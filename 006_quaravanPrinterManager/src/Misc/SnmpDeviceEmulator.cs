@@ -148,7 +148,7 @@ namespace quaravan.PrinterManager.Misc
 					if (ver == (int)SnmpVersion.Ver1)
 					{
 						SnmpV1Packet resPkt = new SnmpV1Packet();
-						resPkt.decode(indata, (int)inlen);
+						resPkt.decode(indata, inlen);
 						int requestId = resPkt.Pdu.RequestId;
 						// Only the first variable binding is answered. Any others in the request
 						// are dropped along with it below.
@@ -197,7 +197,7 @@ namespace quaravan.PrinterManager.Misc
 
 					// Version = v2
 					SnmpV2Packet resP = new SnmpV2Packet();
-					resP.decode(indata, (int)inlen);
+					resP.decode(indata, inlen);
 					int req_Id = resP.Pdu.RequestId;
 					string req_Oid = resP.Pdu.GetVb(0).Oid.ToString();
 
