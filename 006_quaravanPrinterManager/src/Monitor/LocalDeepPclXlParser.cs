@@ -510,21 +510,21 @@ namespace quaravan.PrinterManager.Monitor
                                 // as grey.
                                 if ((arrayHeaderData != null) && (arrayHeaderData.Count == 3))
                                 {
-                                    var r1 = arrayHeaderData.ElementAt(0).ToString("X2");
-                                    var g1 = arrayHeaderData.ElementAt(1).ToString("X2");
-                                    var b1 = arrayHeaderData.ElementAt(2).ToString("X2");
-                                    if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} RGBColor={r1}{g1}{b1}");
-                                    if (parsingParameters.DebugImportant && $"{r1}{g1}{b1}" != "000000") Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} RGBColor={r1}{g1}{b1}");
-                                    if (r1 != g1 || g1 != b1 || r1 != b1) foundColor = true;
+                                    var red = arrayHeaderData.ElementAt(0).ToString("X2");
+                                    var green = arrayHeaderData.ElementAt(1).ToString("X2");
+                                    var blue = arrayHeaderData.ElementAt(2).ToString("X2");
+                                    if (parsingParameters.DebugAll) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} RGBColor={red}{green}{blue}");
+                                    if (parsingParameters.DebugImportant && $"{red}{green}{blue}" != "000000") Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} RGBColor={red}{green}{blue}");
+                                    if (red != green || green != blue || red != blue) foundColor = true;
                                 }
                                 if ((arrayHeaderBytes != null) && (arrayHeaderBytes.Count == 3))
                                 {
-                                    var r1 = arrayHeaderBytes.ElementAt(0).ToString("X2");
-                                    var g1 = arrayHeaderBytes.ElementAt(1).ToString("X2");
-                                    var b1 = arrayHeaderBytes.ElementAt(2).ToString("X2");
-                                    if (parsingParameters.DebugAll || parsingParameters.DebugImportant) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} RGBColor={r1}{g1}{b1}");
+                                    var red = arrayHeaderBytes.ElementAt(0).ToString("X2");
+                                    var green = arrayHeaderBytes.ElementAt(1).ToString("X2");
+                                    var blue = arrayHeaderBytes.ElementAt(2).ToString("X2");
+                                    if (parsingParameters.DebugAll || parsingParameters.DebugImportant) Logger.General().Info(parsingParameters.LogName, $"{bytecounterFile.ToString("X8")}: {b.ToString("X2")} RGBColor={red}{green}{blue}");
 
-                                    if (!(r1 == g1 && g1 == b1 && r1 == b1))
+                                    if (!(red == green && green == blue && red == blue))
                                     {
                                         foundColor = true;
                                     }
