@@ -49,7 +49,7 @@ namespace quaravan.PrinterManager.Printing
 			return Encoding.UTF8.GetString(attribute.GetValueBytes());
 		}
 
-		private string AttributeToString2(IppAttribute attribute)
+		private string AttributeToPrefixAndString(IppAttribute attribute)
 		{
 			byte[] bytes = attribute.GetValueBytes();
 			byte[] first2bytes = new byte[2];
@@ -418,7 +418,7 @@ namespace quaravan.PrinterManager.Printing
 						case "job-name":
 						case "job-originating-user-name":
 							Logger.General().Info(ip, "jobId=" + jobId + " " + attributeName40
-								+ AttributeToString2(realAttribute));
+								+ AttributeToPrefixAndString(realAttribute));
 							break;
 						case "job-id":
 						case "job-state":
