@@ -52,7 +52,7 @@ namespace quaravan.LdapProxy.Ldap
 			int result = 0;
 			var ident = ReadIdentifier(stream, ref count);
 
-			if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 2) // Integer (Universal type)
+			if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.Integer)
 			{
 				var len = ReadLength(stream, ref count);
 				if (len > 0)
@@ -71,7 +71,7 @@ namespace quaravan.LdapProxy.Ldap
 		{
 			string result = String.Empty;
 			var ident = ReadIdentifier(stream, ref count);
-			if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 4) // OctetString (Universal type)
+			if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.OctetString)
 			{
 				var len = ReadLength(stream, ref count);
 				if (len > 0)
@@ -121,7 +121,7 @@ namespace quaravan.LdapProxy.Ldap
 				var count1 = count;
 				var ident = ReadIdentifier(stream, ref count);
 				var len1 = ReadLength(stream, ref count);
-				if (len1 > 0 && count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 4) // OctetString (Universal type)
+				if (len1 > 0 && count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.OctetString)
 				{
 					ReadContent(stream, len1, ref count, out result);
 					if ((count1 - count) < len)
@@ -129,7 +129,7 @@ namespace quaravan.LdapProxy.Ldap
 						// next parameter is present
 						var ident2 = ReadIdentifier(stream, ref count);
 						var len2 = ReadLength(stream, ref count);
-						if (len2 > 0 && count > 0 && ident2.Class == Asn1Class.Universal && ident2.Primitive && ident2.TagNumber == 4) // OctetString (Universal type)
+						if (len2 > 0 && count > 0 && ident2.Class == Asn1Class.Universal && ident2.Primitive && ident2.TagNumber == (int)Asn1Tag.OctetString)
 						{
 							var value = string.Empty;
 							ReadContent(stream, len2, ref count, out value);

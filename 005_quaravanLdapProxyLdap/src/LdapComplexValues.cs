@@ -11,7 +11,7 @@ namespace quaravan.LdapProxy.Ldap
             {
                 Class = Asn1Class.Universal,
                 Primitive = false,
-                TagNumber = 16, // SEQUENCE
+                TagNumber = (int)Asn1Tag.Sequence,
             };
             return GetComplexValue(asn1Identifier, args);
         }
@@ -25,7 +25,7 @@ namespace quaravan.LdapProxy.Ldap
             {
                 Class = Asn1Class.Universal,
                 Primitive = false,
-                TagNumber = 17, // SET
+                TagNumber = (int)Asn1Tag.Set,
             };
             return GetComplexValue(asn1Identifier, args);
         }

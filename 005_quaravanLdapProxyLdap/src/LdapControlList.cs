@@ -50,7 +50,7 @@ namespace quaravan.LdapProxy.Ldap
                 ControlValue = string.Empty,
             };
             var ident = ReadIdentifier(stream, ref count);
-            if (count > 0 && ident.Class == Asn1Class.Universal && !ident.Primitive && ident.TagNumber == 16) // 16 = SEQUENCE, Universal
+            if (count > 0 && ident.Class == Asn1Class.Universal && !ident.Primitive && ident.TagNumber == (int)Asn1Tag.Sequence)
             {
                 /*
                  Control [0] 
@@ -64,7 +64,7 @@ namespace quaravan.LdapProxy.Ldap
                 if (len > 0 && count > 0)
                 {
                     ident = ReadIdentifier(stream, ref count);
-                    if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 4) // 4 = OCTET STRING, Universal
+                    if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.OctetString)
                     {
                         len = ReadLength(stream, ref count);
                         if (len > 0 && count > 0)
@@ -86,7 +86,7 @@ namespace quaravan.LdapProxy.Ldap
                     if (count > seqEnd)
                     {
                         ident = ReadIdentifier(stream, ref count);
-                        if (ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 1) // 1 = BOOLEAN, Universal
+                        if (ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.Bool)
                         {
                             len = ReadLength(stream, ref count);
                             if (len > 0 && count > 0)
@@ -107,7 +107,7 @@ namespace quaravan.LdapProxy.Ldap
                         {
                             ident = ReadIdentifier(stream, ref count);
                         }
-                        if (ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 4) // 4 = OCTET STRING, Universal
+                        if (ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.OctetString)
                         {
                             len = ReadLength(stream, ref count);
                             if (len > 0 && count > 0)

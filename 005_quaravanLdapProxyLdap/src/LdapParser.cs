@@ -13,7 +13,7 @@ namespace quaravan.LdapProxy.Ldap
 				int count = int.MaxValue;
 				var ident = ReadIdentifier(stream, ref count);
 
-                if (ident.Class == Asn1Class.Universal && !ident.Primitive && ident.TagNumber == 16) // SEQUENCE
+                if (ident.Class == Asn1Class.Universal && !ident.Primitive && ident.TagNumber == (int)Asn1Tag.Sequence)
 				{
 					result = ReadLength(stream, ref count);
 				}
@@ -33,7 +33,7 @@ namespace quaravan.LdapProxy.Ldap
 		{
 			int result = 0;
 			var ident = ReadIdentifier(stream, ref count);
-			if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == 2) // Integer (Universal type)
+			if (count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.Integer)
 			{
 				var len = ReadLength(stream, ref count);
 				if (len > 0)

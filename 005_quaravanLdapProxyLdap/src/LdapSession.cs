@@ -1284,7 +1284,7 @@ namespace quaravan.LdapProxy.Ldap {
 				}
 			}
 			
-			EbxRightStatus ebxStatus = 0;
+			EbxRightStatus ebxStatus = EbxRightStatus.OK;
 
 			sw.Restart();
 			var hasLicenseAndPermission = Core.DB.DataBase.PermissionFactory.CheckUserEbxPermission(user, userSecurityGroups, device, permission, ref azureAdGroups);
@@ -1367,10 +1367,10 @@ namespace quaravan.LdapProxy.Ldap {
 							ebxStatus = MatchQuotaCheckerResult(quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Jobs));
 							break;
 						case EbxPermission.AdministratorSettings:
-							ebxStatus = 0; //Right AdministratorSettings doesn't have quotas
+							ebxStatus = EbxRightStatus.OK; //Right AdministratorSettings doesn't have quotas
 							break;
 						default:
-							ebxStatus = 0;
+							ebxStatus = EbxRightStatus.OK;
 							break;
 					}
 				}
