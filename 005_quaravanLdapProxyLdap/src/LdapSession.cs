@@ -596,27 +596,27 @@ namespace quaravan.LdapProxy.Ldap {
 
 				string baseObj = (string.IsNullOrEmpty(ldapMsg.BaseObject)) ? baseDN : ldapMsg.BaseObject;
 
-				var filterTmp = "no filter";
+				var filterText = "no filter";
 				if (ldapMsg.Filter != null)
 				{
 					try
 					{
-						filterTmp = ldapMsg.Filter.ToString();
+						filterText = ldapMsg.Filter.ToString();
 					} 
 					catch (Exception) { }
 				}
 				
-				var attributesTmp = "no attributes";
+				var attributesText = "no attributes";
 				if (ldapMsg.Attributes != null)
 				{
 					try
 					{
-						attributesTmp = string.Join(",", ldapMsg.Attributes.ToArray());
+						attributesText = string.Join(",", ldapMsg.Attributes.ToArray());
 					}
 					catch (Exception) { }
 				}
 
-				Logger.General().Info(device.UniqueIdentifier, $"SEARCH: {filterTmp} {{{attributesTmp}}}");
+				Logger.General().Info(device.UniqueIdentifier, $"SEARCH: {filterText} {{{attributesText}}}");
 
 				IUser user = null;
 
@@ -626,9 +626,9 @@ namespace quaravan.LdapProxy.Ldap {
 					String cardNumber = GetCardNumber(ldapMsg.Filter);
 					if (device.CardProfileID != null)
 					{
-						var cp = CardProfileFactory.FindByOID(device.CardProfileID);
-						if (cp != null)
-							cardNumber = cp.PrepareCardID(device.UniqueIdentifier, cardNumber);
+						var cardProfile = CardProfileFactory.FindByOID(device.CardProfileID);
+						if (cardProfile != null)
+							cardNumber = cardProfile.PrepareCardID(device.UniqueIdentifier, cardNumber);
 						else
 							cardNumber = CardProfileFactory.PrepareDefaultCardID(device.UniqueIdentifier, cardNumber);
 					}
@@ -757,11 +757,11 @@ namespace quaravan.LdapProxy.Ldap {
 					StatFactory.AddActiveSerialNumberToCurrentMonth(device);
 					var sw = new Stopwatch();
 					sw.Start();
-					IUser tmp_user = GetForPin(ldapMsg.Filter);
+					IUser pinUser = GetForPin(ldapMsg.Filter);
 
-					if (tmp_user != null)
+					if (pinUser != null)
 					{
-						user = tmp_user;
+						user = pinUser;
 						if (user.Name != UserFactory.GetNoUser().Name)
 						{
 							EventLogger.Info("event.user.login.ldap.pin", user.Name, deviceIpOrSerial);
@@ -788,11 +788,11 @@ namespace quaravan.LdapProxy.Ldap {
 				else if (ldapMsg.Filter.ToString().ToLower().Contains("permission="))
 				{
 
-					IUser tmp = GetForUserName(ldapMsg.Filter);
+					IUser namedUser = GetForUserName(ldapMsg.Filter);
 
-					if (tmp != null)
+					if (namedUser != null)
 					{
-						user = tmp;
+						user = namedUser;
 						EbxPermission perm;
 						try
 						{
@@ -831,8 +831,8 @@ namespace quaravan.LdapProxy.Ldap {
 
 					// return a search response with the following message
 					List<string> tracer = new List<string>();
-					LdapSearchResultEntry se = new LdapSearchResultEntry (messageID);
-					se.ObjectName = baseObj;
+					LdapSearchResultEntry resultEntry = new LdapSearchResultEntry (messageID);
+					resultEntry.ObjectName = baseObj;
 
 					var isLockedState = (EbxSessionFactory.GetDeviceLockedSession(device) != null) && userOrJobLogin;
 					IEbxSession ebxSession;
@@ -946,14 +946,14 @@ namespace quaravan.LdapProxy.Ldap {
 						if( attr != "uid" ) 
 							tracer.Add(  $"     {attr} >>> '{(attr.ToLower() == "ebmuserpin" ? "****" : val)}'" );
 
-						se.AddAttribute(new LdapPartialAttribute(attr) { val });
+						resultEntry.AddAttribute(new LdapPartialAttribute(attr) { val });
 
 					}
 
 					Logger.General().Info(device.UniqueIdentifier, tracer);
 
 					// add to response
-					res.Add( se );
+					res.Add( resultEntry );
 				}
 			} catch (Exception e) {
 				Console.WriteLine(e);
@@ -1107,10 +1107,9 @@ namespace quaravan.LdapProxy.Ldap {
 			{
 
 				// return settings for user
-				LdapAndFilter orFilter = (LdapAndFilter)filter;
-				string user = string.Empty;
+				LdapAndFilter andFilter = (LdapAndFilter)filter;
 
-				foreach (LdapFilter f in orFilter.Filters)
+				foreach (LdapFilter f in andFilter.Filters)
 				{
 					if (f is LdapEqualityMatchFilter)
 					{
@@ -1142,9 +1141,9 @@ namespace quaravan.LdapProxy.Ldap {
 			if (filter is LdapAndFilter)
 			{
 
-				LdapAndFilter orFilter = (LdapAndFilter)filter;
+				LdapAndFilter andFilter = (LdapAndFilter)filter;
 
-				foreach (LdapFilter f in orFilter.Filters)
+				foreach (LdapFilter f in andFilter.Filters)
 				{
 					if (f is LdapEqualityMatchFilter)
 					{
@@ -1338,9 +1337,9 @@ namespace quaravan.LdapProxy.Ldap {
 			else
 			{
 				var quotaChecker = new QuotaChecker();
-				var userDepartmentTypeHasEnoughQuota = quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Total);
+				var totalQuotaResult = quotaChecker.HasUserEnoughQuota(user, device, QuotaTypes.Total);
 
-				if (userDepartmentTypeHasEnoughQuota == QuotaChecker.QuotaCheckerResult.OK)
+				if (totalQuotaResult == QuotaChecker.QuotaCheckerResult.OK)
 				{
 					switch (permission)
 					{	 
@@ -1376,7 +1375,7 @@ namespace quaravan.LdapProxy.Ldap {
 				}
 				else
 				{
-					ebxStatus = MatchQuotaCheckerResult(userDepartmentTypeHasEnoughQuota);
+					ebxStatus = MatchQuotaCheckerResult(totalQuotaResult);
 				}
 			}
 
