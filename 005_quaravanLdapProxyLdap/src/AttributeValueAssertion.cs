@@ -42,8 +42,8 @@ namespace quaravan.LdapProxy.Ldap {
 					}
 
 					value = String.Empty;
-					Asn1Identifier identifier2 = ReadIdentifier(stream, ref count);
-					if (count > 0 && identifier2.Class == Asn1Class.Universal && identifier2.Primitive == true && identifier2.TagNumber == (int)Asn1Tag.OctetString) {
+					Asn1Identifier valueIdentifier = ReadIdentifier(stream, ref count);
+					if (count > 0 && valueIdentifier.Class == Asn1Class.Universal && valueIdentifier.Primitive == true && valueIdentifier.TagNumber == (int)Asn1Tag.OctetString) {
 						int valueLength = ReadLength(stream, ref count);
 						if (valueLength > 0) {
 							ReadContent(stream, valueLength, ref count, out value);

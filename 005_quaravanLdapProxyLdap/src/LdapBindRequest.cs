@@ -118,21 +118,21 @@ namespace quaravan.LdapProxy.Ldap
 			var len = ReadLength(stream, ref count);
 			if (len > 0)
 			{
-				var count1 = count;
+				var startCount = count;
 				var ident = ReadIdentifier(stream, ref count);
-				var len1 = ReadLength(stream, ref count);
-				if (len1 > 0 && count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.OctetString)
+				var mechanismLength = ReadLength(stream, ref count);
+				if (mechanismLength > 0 && count > 0 && ident.Class == Asn1Class.Universal && ident.Primitive && ident.TagNumber == (int)Asn1Tag.OctetString)
 				{
-					ReadContent(stream, len1, ref count, out result);
-					if ((count1 - count) < len)
+					ReadContent(stream, mechanismLength, ref count, out result);
+					if ((startCount - count) < len)
 					{
 						// next parameter is present
-						var ident2 = ReadIdentifier(stream, ref count);
-						var len2 = ReadLength(stream, ref count);
-						if (len2 > 0 && count > 0 && ident2.Class == Asn1Class.Universal && ident2.Primitive && ident2.TagNumber == (int)Asn1Tag.OctetString)
+						var credentialsIdent = ReadIdentifier(stream, ref count);
+						var credentialsLength = ReadLength(stream, ref count);
+						if (credentialsLength > 0 && count > 0 && credentialsIdent.Class == Asn1Class.Universal && credentialsIdent.Primitive && credentialsIdent.TagNumber == (int)Asn1Tag.OctetString)
 						{
-							var value = string.Empty;
-							ReadContent(stream, len2, ref count, out value);
+							var credentials = string.Empty;
+							ReadContent(stream, credentialsLength, ref count, out credentials);
 						}
 					}
 				}

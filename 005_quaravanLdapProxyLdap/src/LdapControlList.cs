@@ -24,9 +24,9 @@ namespace quaravan.LdapProxy.Ldap
                 var len = ReadLength(stream, ref count);
                 while (count > 0 && len > 0)
                 {
-                    var count1 = len;
+                    var lenBefore = len;
                     var ctrl = ReadControl(stream, ref len);
-                    count -= (count1 - len);
+                    count -= (lenBefore - len);
                     if (ctrl == null)
                     {
                         break;

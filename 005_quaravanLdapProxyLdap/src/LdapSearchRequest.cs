@@ -247,7 +247,7 @@ namespace quaravan.LdapProxy.Ldap {
 		/// <returns>System.Collections.Generic.List&lt;System.String&gt;.</returns>
 		/// <exception cref="InvalidDataException"></exception>
 		private List<String> ReadAttributes(Stream stream, ref int count) {
-			List<String> ret = new List<String>();
+			List<String> attributes = new List<String>();
 
 			Asn1Identifier identifier = ReadIdentifier(stream, ref count);
 			if (count > 0 && identifier.Class == Asn1Class.Universal && identifier.Primitive == false && identifier.TagNumber == (int)Asn1Tag.Sequence) {
@@ -262,14 +262,14 @@ namespace quaravan.LdapProxy.Ldap {
 						string element;
 						this.ReadContent(stream, elementlength, ref count, out element);
 						if (!string.IsNullOrEmpty(element)) {
-							ret.Add(element);
+							attributes.Add(element);
 						}
 					} while ((curCount - count) < length);
 				}
 			} else {
 				throw new InvalidDataException();
 			}
-			return ret;
+			return attributes;
 		}
 	}
 }

@@ -49,31 +49,31 @@ namespace quaravan.LdapProxy.Ldap {
 							ReadContent(stream, valueLength, ref count, out value);
 							Type = value;
 
-							Asn1Identifier identifier2 = ReadIdentifier(stream, ref count);
-							if (identifier2.Class == Asn1Class.Universal && identifier2.Primitive == false && identifier2.TagNumber == (int)Asn1Tag.Sequence) {
-								int length2 = ReadLength(stream, ref count);
-								while(count > 0 && length2 > 0) {
+							Asn1Identifier substringsIdentifier = ReadIdentifier(stream, ref count);
+							if (substringsIdentifier.Class == Asn1Class.Universal && substringsIdentifier.Primitive == false && substringsIdentifier.TagNumber == (int)Asn1Tag.Sequence) {
+								int substringsLength = ReadLength(stream, ref count);
+								while(count > 0 && substringsLength > 0) {
 									int curCount = count;
-									Asn1Identifier identifier3 = ReadIdentifier(stream, ref count);
-									if (identifier3.Class == Asn1Class.ContextSpec) {
-										int valueLength2 = ReadLength(stream, ref count);
-										string value2 = string.Empty;
-										ReadContent(stream, valueLength2, ref count, out value2);
-										switch (identifier3.TagNumber) {
+									Asn1Identifier substringIdentifier = ReadIdentifier(stream, ref count);
+									if (substringIdentifier.Class == Asn1Class.ContextSpec) {
+										int substringLength = ReadLength(stream, ref count);
+										string substring = string.Empty;
+										ReadContent(stream, substringLength, ref count, out substring);
+										switch (substringIdentifier.TagNumber) {
 											case 0:
 												// ;Attribute Value
-												Initial = value2;
+												Initial = substring;
 												break;
 											case 1:
 												// ;Attribute Value
-												any.Add(value2);
+												any.Add(substring);
 												break;
 											case 2:
 												// ;Attribute Value
-												Final = value2;
+												Final = substring;
 												break;
 										}
-										length2 -= (curCount - count);
+										substringsLength -= (curCount - count);
 									} else {
 										throw new InvalidDataException();
 									}
