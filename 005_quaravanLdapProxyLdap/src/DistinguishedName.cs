@@ -11,7 +11,7 @@ namespace quaravan.LdapProxy.Ldap
 		private static readonly string DC = "dc";
         private static readonly string SERIAL = "serial";
         private static readonly string DISPLAY_NAME = "displayname";
-        private List<string> rnds = new List<string>();
+        private List<string> rdns = new List<string>();
 
 		public DistinguishedName(string value)
 		{
@@ -28,7 +28,7 @@ namespace quaravan.LdapProxy.Ldap
 					}
 					else
 					{
-						rnds.Add(sb.ToString().Trim());
+						rdns.Add(sb.ToString().Trim());
 						sb = new StringBuilder();
 					}
 				}
@@ -45,7 +45,7 @@ namespace quaravan.LdapProxy.Ldap
 					sb.Append(ch);
 				}
 			}
-			rnds.Add(sb.ToString().Trim());
+			rdns.Add(sb.ToString().Trim());
 		}
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace quaravan.LdapProxy.Ldap
 			{
                 var result = string.Empty;
                 var isCloud = Config.CloudMode;
-                foreach (var item in rnds)
+                foreach (var item in rdns)
                 {
                     if (item.ToLower().StartsWith(UID + "="))
                     {
@@ -83,7 +83,7 @@ namespace quaravan.LdapProxy.Ldap
 			{
                 var result = string.Empty;
                 bool isFirstValue = true;
-				foreach (var item in rnds)
+				foreach (var item in rdns)
 				{
 					if (item.ToLower().StartsWith(DC + "="))
 					{
@@ -108,7 +108,7 @@ namespace quaravan.LdapProxy.Ldap
 			{
                 var result = string.Empty;
                 bool isFirstValue = true;
-				foreach (var item in rnds)
+				foreach (var item in rdns)
 				{
 					if (item.ToLower().StartsWith(SERIAL + "="))
 					{
@@ -132,7 +132,7 @@ namespace quaravan.LdapProxy.Ldap
                 bool isFirstValue = true;
                 var isCloud = Config.CloudMode;
 
-                foreach (var item in rnds)
+                foreach (var item in rdns)
                 {
                     if (!item.ToLower().StartsWith(UID + "=") && (!isCloud || !item.ToLower().StartsWith(DISPLAY_NAME + "=")))
                     {
@@ -153,7 +153,7 @@ namespace quaravan.LdapProxy.Ldap
 		{
 			string result = String.Empty;
 			bool isFirstValue = true;
-			foreach (var item in rnds)
+			foreach (var item in rdns)
 			{
 				if (!isFirstValue)
 				{
