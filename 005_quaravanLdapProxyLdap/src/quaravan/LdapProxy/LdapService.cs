@@ -114,14 +114,14 @@ namespace quaravan.LdapProxy
 			}
 		}
 
-		private void HandleRequestSSL(object obj)
+		private void HandleRequestSSL(object client)
 		{
 			TcpClient tcpClient = null;
 			SslStream stream = null;
 			bool hasData = false;
 			try
 			{
-				tcpClient = (TcpClient)obj;
+				tcpClient = (TcpClient)client;
 				hasData = tcpClient.Client.Available != 0;
 				if (Config.DebugLdap && hasData)
 				{
@@ -240,14 +240,14 @@ namespace quaravan.LdapProxy
 			}
 		}
 
-		private void HandleRequest(object obj)
+		private void HandleRequest(object client)
 		{
 			TcpClient tcpClient = null;
 			NetworkStream stream = null;
 			bool hasData = false;
 			try
 			{
-				tcpClient = (TcpClient)obj;
+				tcpClient = (TcpClient)client;
 				hasData = tcpClient.Client.Available != 0;
 				if (Config.DebugLdap && hasData)
 				{
