@@ -45,18 +45,18 @@ namespace quaravan.PmBridge.GetFromDM
                         request.Server = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).HostName;
                         byte[] enc = Crypter.Encrypt(request);
                         networkStream.Write(enc, 0, enc.Length);
-                        string strBuf = string.Empty;
+                        string responseData = string.Empty;
                         int len;
                         do
                         {
                             byte[] buf = new byte[bufsize];
                             len = networkStream.Read(buf, 0, buf.Length);
-                            strBuf += Encoding.Default.GetString(buf, 0, len);
+                            responseData += Encoding.Default.GetString(buf, 0, len);
                         }
                         while (len > 0);
                         //-1 Close() being blocked for longer than the required time will cause an error of WSACancelBlockingCall to throw(think there might be code if the thread already exit while making blocking Close()).
                         client.Client.Close(CloseTimeoutGetter());
-                        return strBuf;
+                        return responseData;
                     }
                 }
             }
@@ -81,8 +81,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<GetMonitoringPrinterListResponse>(ret);
+                return Crypter.ParseResponse<GetMonitoringPrinterListResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -94,8 +93,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<NewJobEventResponse>(ret);
+                return Crypter.ParseResponse<NewJobEventResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -107,8 +105,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<ReadyToPrintEbxDirectResponse>(ret);
+                return Crypter.ParseResponse<ReadyToPrintEbxDirectResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -120,8 +117,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<ReadyToPrintInstantResponse>(ret);
+                return Crypter.ParseResponse<ReadyToPrintInstantResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -133,8 +129,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<SendHeartbeatResponse>(ret);
+                return Crypter.ParseResponse<SendHeartbeatResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -146,8 +141,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<SetJobStatusResponse>(ret);
+                return Crypter.ParseResponse<SetJobStatusResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -159,8 +153,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<MonitorEventLogResponse>(ret);
+                return Crypter.ParseResponse<MonitorEventLogResponse>(this.Send(request));
             }
             catch (SocketException ex)
             {
@@ -176,8 +169,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<PrintErrorResponse>(ret);
+                return Crypter.ParseResponse<PrintErrorResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -189,8 +181,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<NewJobDoneResponse>(ret);
+                return Crypter.ParseResponse<NewJobDoneResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -202,8 +193,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<SetHpJobIdResponse>(ret);
+                return Crypter.ParseResponse<SetHpJobIdResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -215,8 +205,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<SetHpGuidResponse>(ret);
+                return Crypter.ParseResponse<SetHpGuidResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
@@ -228,8 +217,7 @@ namespace quaravan.PmBridge.GetFromDM
         {
             try
             {
-                string ret = this.Send(request);
-                return Crypter.ParseResponse<RemoveHiddenAndPrintEbxDirectResponse>(ret);
+                return Crypter.ParseResponse<RemoveHiddenAndPrintEbxDirectResponse>(this.Send(request));
             }
             catch (Exception ex)
             {
