@@ -16,7 +16,7 @@ namespace quaravan.PmBridge.GetFromPM
 
         public static Func<int> CloseTimeoutGetter = () => -1;
 
-        public static readonly object CopieJobLock = new object();
+        public static readonly object CopyJobsLock = new object();
 
         public PrinterManagerBridge(string ip, int port)
         {
@@ -32,7 +32,7 @@ namespace quaravan.PmBridge.GetFromPM
                 sbRequest.SmallBusinessUid = SmallBusiness.StaticUid;
             }
 
-            int BUFFERSIZE = Config.PmBridgeBufferSize;
+            int bufferSize = Config.PmBridgeBufferSize;
             try
             {
                 using (TcpClient client = new TcpClient(this.ip, this.port))
@@ -41,18 +41,18 @@ namespace quaravan.PmBridge.GetFromPM
                     {
                         byte[] dataToSend = Crypter.Encrypt(request);
                         stream.Write(dataToSend, 0, dataToSend.Length);
-                        string responsData = string.Empty;
+                        string responseData = string.Empty;
 
                         int bytes;
                         do
                         {
-                            byte[] buffer = new Byte[BUFFERSIZE];
+                            byte[] buffer = new Byte[bufferSize];
                             bytes = stream.Read(buffer, 0, buffer.Length);
-                            responsData = responsData + Encoding.Default.GetString(buffer, 0, bytes);
+                            responseData = responseData + Encoding.Default.GetString(buffer, 0, bytes);
                         }
                         while (bytes > 0);
                         client.Client.Close(CloseTimeoutGetter());
-                        return responsData;
+                        return responseData;
                     }
                 }
             }
@@ -229,7 +229,7 @@ namespace quaravan.PmBridge.GetFromPM
 
         public CopyJobsToDirectQueueResponse CopyJobsToDirectQueue(CopyJobsToDirectQueueRequest request)
         {
-            lock (CopieJobLock)
+            lock (CopyJobsLock)
             {
                 try
                 {
