@@ -27,7 +27,7 @@ namespace quaravan.PmBridge.GetFromDM
         public abstract ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request);
         public abstract SendHeartbeatResponse OnHeartbeat(SendHeartbeatRequest request);
         public abstract SetJobStatusResponse OnSetJobStatus(SetJobStatusRequest request);
-        public abstract MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress);
+        public abstract MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest request, string ipAddress);
         public abstract PrintErrorResponse OnPrintError(PrintErrorRequest request);
         public abstract NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request);
         public abstract SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request);
@@ -78,7 +78,7 @@ namespace quaravan.PmBridge.GetFromDM
                     catch (SocketException ex)
                     {
                         // "A blocking Windows Sockets 1.1 call was canceled through WSACancelBlockingCall."
-                        if (ex.ErrorCode != 10004)
+                        if (ex.ErrorCode != (int)SocketError.Interrupted)
                         {
                             Logger.System().Error(ex);
                         }
@@ -100,29 +100,29 @@ namespace quaravan.PmBridge.GetFromDM
 
         #endregion
 
-        private void HandleRequest(object obj)
+        private void HandleRequest(object acceptedClient)
         {
             int bufsize = Config.PmBridgeBufferSize;
             try
             {
-                using (TcpClient client = (TcpClient)obj)
+                using (TcpClient client = (TcpClient)acceptedClient)
                 {
                     using (NetworkStream networkStream = client.GetStream())
                     {
-                        string buffer = string.Empty;
+                        string reqString = string.Empty;
                         int len;
                         do
                         {
                             byte[] buf = new byte[bufsize];
                             len = networkStream.Read(buf, 0, buf.Length);
-                            buffer += Encoding.Default.GetString(buf, 0, len);
+                            reqString += Encoding.Default.GetString(buf, 0, len);
                         }
-                        while (networkStream.DataAvailable || (len > 0 && !IsCompleteRequest(buffer)));
+                        while (networkStream.DataAvailable || (len > 0 && !IsCompleteRequest(reqString)));
 
                         // get IP to determine translate IP to ID in monitor request
                         string ipAddress = ((System.Net.IPEndPoint)client.Client.RemoteEndPoint).Address.ToString();
 
-                        byte[] enc = Crypter.Encrypt(this.GetResponse(buffer.Trim(), ipAddress));
+                        byte[] enc = Crypter.Encrypt(this.GetResponse(reqString.Trim(), ipAddress));
                         networkStream.Write(enc, 0, enc.Length);
                     }
                 }
@@ -151,7 +151,7 @@ namespace quaravan.PmBridge.GetFromDM
             }
         }
 
-        private void HandleFileReqest(NetworkStream networkStream, string firstBuf)
+        private void HandleFileRequest(NetworkStream networkStream, string firstBuf)
         {
             networkStream.Position = 0;
 
