@@ -94,7 +94,7 @@ namespace quaravan.PmBridge.GetFromPM
 					catch (SocketException ex)
 					{
 						// If error is "Underlying socket stream has been Disposed" => ignore
-						if (ex.ErrorCode != 10004)
+						if (ex.ErrorCode != (int)SocketError.Interrupted)
 						{
 							Logger.System().Error(ex);
 						}
@@ -114,13 +114,13 @@ namespace quaravan.PmBridge.GetFromPM
 			}
 		}
 
-		void HandleRequest(object obj)
+		void HandleRequest(object acceptedClient)
 		{
 			try
 			{
 				int bufferSize = Config.PmBridgeBufferSize;
 
-				using(TcpClient client = (TcpClient)obj)
+				using(TcpClient client = (TcpClient)acceptedClient)
 				{
 					using (NetworkStream stream = client.GetStream())
 					{
