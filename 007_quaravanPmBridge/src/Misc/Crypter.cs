@@ -105,9 +105,8 @@ namespace quaravan.PmBridge.Misc
 
         internal static TResponse CreateErrorResponse<TResponse>(Exception ex) where TResponse : IResponse
         {
-            if (ex is SocketException)
+            if (ex is SocketException socketEx)
             {
-                SocketException socketEx = (SocketException)ex;
                 return CreateErrorResponse<TResponse>(BridgeErrorCode.SocketException, $"{socketEx.ErrorCode}");
             }
             else
