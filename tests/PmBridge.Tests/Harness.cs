@@ -53,7 +53,7 @@ namespace PmBridge.Tests
         public override ReadyToPrintEbxDirectResponse OnReadyToPrintEbxDirect(ReadyToPrintEbxDirectRequest request) => throw new NotSupportedException();
         public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) => throw new NotSupportedException();
         public override SendHeartbeatResponse OnHeartbeat(SendHeartbeatRequest request) => throw new NotSupportedException();
-        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => throw new NotSupportedException();
+        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest request, string ipAddress) => throw new NotSupportedException();
         public override PrintErrorResponse OnPrintError(PrintErrorRequest request) => throw new NotSupportedException();
         public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) => throw new NotSupportedException();
         public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) => throw new NotSupportedException();

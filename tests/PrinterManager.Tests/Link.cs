@@ -40,7 +40,7 @@ namespace PrinterManager.Tests
         public override void TryUpdateMonitorIpAddressAndHostname(string monitorOid, string ipAddress, string hostName) { }
         public override ReadyToPrintEbxDirectResponse OnReadyToPrintEbxDirect(ReadyToPrintEbxDirectRequest request) => throw new NotSupportedException();
         public override ReadyToPrintInstantResponse OnReadyToPrintInstant(ReadyToPrintInstantRequest request) { Statuses.Add(request.JobID + ":ReadyToPrintInstant"); return new ReadyToPrintInstantResponse(); }
-        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest reques, string ipAddress) => new MonitorEventLogResponse();
+        public override MonitorEventLogResponse OnMonitorEventLog(MonitorEventLogRequest request, string ipAddress) => new MonitorEventLogResponse();
         public override PrintErrorResponse OnPrintError(PrintErrorRequest request) { Statuses.Add(request.JobID + ":PrintError:" + request.Reason); return new PrintErrorResponse { Delete = true }; }
         public override NewJobDoneResponse OnNewJobDone(NewJobDoneRequest request) { Statuses.Add(request.JobID + ":NewJobDone"); return new NewJobDoneResponse(); }
         public override SetHpJobIdResponse OnSetHpJobId(SetHpJobIdRequest request) { Statuses.Add(request.JobId + ":HpJobId:" + request.HpJobID); return new SetHpJobIdResponse(); }
