@@ -66,14 +66,14 @@ namespace quaravan.Hp.EventHandler
 
                 // A session still in the Unknown state means the card was not recognized. Its jobs
                 // and the session itself are removed so the next tap starts clean.
-                var userSessionTmp = DataBase.EbxSessionFactory.FindSession(device, EbxSessionStatus.HpUnknownCard);
-                if (userSessionTmp != null)
+                var unknownCardSession = DataBase.EbxSessionFactory.FindSession(device, EbxSessionStatus.HpUnknownCard);
+                if (unknownCardSession != null)
                 {
                     postPromptResult.failureMessage = ApplicationInfo.Product.DisplayName + " - " + Text.GetText("hp.login.unknown_card");
                     postPromptResult.resultCode = PostPromptResultCode.Canceled;
                     device.HpOrNull.LastPage = HpPage.UNKNOWN;
-                    DataBase.HpJobFactory.RemoveAllHpJobs(userSessionTmp);
-                    DataBase.EbxSessionFactory.DeleteHpSession(userSessionTmp);
+                    DataBase.HpJobFactory.RemoveAllHpJobs(unknownCardSession);
+                    DataBase.EbxSessionFactory.DeleteHpSession(unknownCardSession);
 
                     EventLogger.Error("hp.event.user.login.fail", new string[] { serverContextId, postPromptResult.failureMessage });
                     return postPromptResult;
@@ -105,7 +105,7 @@ namespace quaravan.Hp.EventHandler
 
                 postPromptResult.authenticationInfo = new AuthenticationInfo();
                 postPromptResult.authenticationInfo.authenticatedUserInfo = new OXPd.Domain.Security.AuthenticatedUserInfo();
-                postPromptResult.authenticationInfo.authenticatedUserInfo.authenticationType = (OXPd.Domain.Security.AuthenticationType)5;
+                postPromptResult.authenticationInfo.authenticatedUserInfo.authenticationType = OXPd.Domain.Security.AuthenticationType.Other;
                 postPromptResult.authenticationInfo.authenticatedUserInfo.userName = user.Name;
                 postPromptResult.authenticationInfo.authenticatedUserInfo.sAMAccountName = user.Name;
                 // Display and fully qualified names fall back to the account name when there is no
