@@ -31,25 +31,25 @@ namespace quaravan.Hp.EventHandler
                 Logger.General("GetPostAuthCreditsString", "C:\\workspace_vs\\Projects\\bririTo\\Hp.EventHandler\\QuotaAgentService.cs").Info(serverContextId, "GetPostAuthCreditsString");
 
                 var balance = string.Empty;
-                var deviceBasis = DataBase.DeviceFactory.FindByIpOrResolvedIp(serverContextId);
+                var device = DataBase.DeviceFactory.FindByIpOrResolvedIp(serverContextId);
                 // Each lookup failure returns a readable message in place of a balance. This way
                 // the panel shows the product name and the device address instead of an empty
                 // field.
-                if (deviceBasis == null)
+                if (device == null)
                 {
                     balance = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.unknown_device"), serverContextId);
                     Logger.General("GetPostAuthCreditsString", "C:\\workspace_vs\\Projects\\bririTo\\Hp.EventHandler\\QuotaAgentService.cs").Error(serverContextId, balance);
                     return new GetPostAuthCreditsStringResult() { creditsString = balance };
                 }
 
-                if (deviceBasis.HpOrNull == null)
+                if (device.HpOrNull == null)
                 {
                     balance = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.hp_device"), serverContextId);
                     Logger.General("GetPostAuthCreditsString", "C:\\workspace_vs\\Projects\\bririTo\\Hp.EventHandler\\QuotaAgentService.cs").Error(serverContextId, balance);
                     return new GetPostAuthCreditsStringResult() { creditsString = balance };
                 }
 
-                var hpSession = DataBase.EbxSessionFactory.FindHpOkSession(deviceBasis);
+                var hpSession = DataBase.EbxSessionFactory.FindHpOkSession(device);
                 if (hpSession == null)
                 {
                     balance = ApplicationInfo.Product.DisplayName + " - " + string.Format(Text.GetText("hp.general.error.no_session"), serverContextId);
@@ -67,7 +67,7 @@ namespace quaravan.Hp.EventHandler
 
                 // The money amount is shown only in money mode. Otherwise a fixed text says that
                 // no balance is used.
-                if (HpTools.IsMoneyModeEnabled(deviceBasis, user))
+                if (HpTools.IsMoneyModeEnabled(device, user))
                 {
                     balance = string.Format(Text.GetText("hp.panel.quota.balance"), new CurrencyBuilder().Create(hpSession.BudgetTotal, true));
                 }
@@ -208,15 +208,15 @@ namespace quaravan.Hp.EventHandler
                 // The unit price is always one single-sided mono A4 page from the device's price
                 // table, whatever the job type. It is only used to turn the configured page count
                 // into a money amount.
-                int a0Price = priceCalculator.GetPrintPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), 1, 1, 0, 0, true, PaperFormat.A4);
+                int a4Price = priceCalculator.GetPrintPriceTallezo(DataBase.PriceTableFactory.GetForDeviceOrDefault(device), 1, 1, 0, 0, true, PaperFormat.A4);
                 // This is an int product, so a large page count times a large price can overflow
                 // before it is subtracted from the balance.
-                int overrunA0Pages = a0Price * device.HpOrNull.OverrunPages;
+                int overrunPrice = a4Price * device.HpOrNull.OverrunPages;
 
                 // The limit given to the device is the session balance minus the price of
                 // OverrunPages single A4 pages. For example, with an A4 price of 10, OverrunPages
                 // 5 and a balance of 300, the job may spend 250 before the limit is reached.
-                result.jobProcessingLimits.totalCredits = ebxSession.BudgetTotal - overrunA0Pages;
+                result.jobProcessingLimits.totalCredits = ebxSession.BudgetTotal - overrunPrice;
                 result.jobProcessingLimits.colorImpressionCredits = long.MaxValue;
                 result.jobProcessingLimits.monoImpressionCredits = long.MaxValue;
                 result.message = null;
