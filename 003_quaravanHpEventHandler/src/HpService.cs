@@ -174,9 +174,9 @@ namespace quaravan.Hp.EventHandler
                 address = GetServiceAddress() + "/StatisticsAgent/StatisticsAgentService.svc";
                 var channelFactory = new ChannelFactory<IStatisticsAgentService>(GetCustomBinding(), address);
                 var statisticsAgentServiceClient = channelFactory.CreateChannel();
-                var containter = new XMLElementContainer();
+                var container = new XMLElementContainer();
                 global::quaravan.Hp.EventHandler.Log.Logger.System().Info("SelfTest HpService start. Address=" + address);
-                statisticsAgentServiceClient.PrintedSheetDeliveredNotification("SelfTest", "SelfTest", containter, "SelfTest");
+                statisticsAgentServiceClient.PrintedSheetDeliveredNotification("SelfTest", "SelfTest", container, "SelfTest");
             }
             catch (Exception ex)
             {
