@@ -45,7 +45,7 @@ namespace quaravan.Hp.EventHandler
                 if (Core.App.Config.HpUpdateAllPermissionsBackground)
                 {
                     IDevice deviceToUpdate = device;
-                    Thread t = new Thread(() =>
+                    Thread updateThread = new Thread(() =>
                          {
                              try
                              {
@@ -58,8 +58,8 @@ namespace quaravan.Hp.EventHandler
                              }
                              return;
                          });
-                    t.Name = ToolBox.Cloud.SmallBusiness.GetNameForThread("AuthorizeUser");
-                    t.Start();
+                    updateThread.Name = ToolBox.Cloud.SmallBusiness.GetNameForThread("AuthorizeUser");
+                    updateThread.Start();
                 }
                 else
                 {
@@ -108,21 +108,21 @@ namespace quaravan.Hp.EventHandler
 
                 if (userSecurityGroups == null)
                 {
-                    Stopwatch s = new Stopwatch();
-                    s.Start();
+                    Stopwatch stopwatch = new Stopwatch();
+                    stopwatch.Start();
                     // A lookup slower than 4.5 s is recorded as a warning, with the time in
                     // seconds to one decimal, for example 5230 ms becomes "5.2".
                     userSecurityGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
-                    s.Stop();
-                    if (s.ElapsedMilliseconds > 4500)
+                    stopwatch.Stop();
+                    if (stopwatch.ElapsedMilliseconds > 4500)
                     {
                         EventLogger.Warning("event.user.login.ad_groups.timeout",
-                            new string[] { user?.Name ?? "user==null" , Convert.ToDouble(Math.Round(s.ElapsedMilliseconds / (decimal)1000, 1)).ToString() ?? "", device.IpAddress });
+                            new string[] { user?.Name ?? "user==null" , Convert.ToDouble(Math.Round(stopwatch.ElapsedMilliseconds / (decimal)1000, 1)).ToString() ?? "", device.IpAddress });
                     }
 
                 }
 
-                List<string> userPermissionsArray = new List<string>();
+                List<string> userPermissionGuids = new List<string>();
                 foreach (var devicepermission in devicepermissions)
                 {
                     // Permissions without a valid mapped name are skipped, so they are never
@@ -130,15 +130,15 @@ namespace quaravan.Hp.EventHandler
                     var validName = Core.DB.Device.HpPermission.ValidPermissionsMapper(devicepermission.Name);
                     if (validName != null)
                     {
-                        string permisisonNameInTuiTables = Core.DB.Device.HpPermission.GetKeyFromName(validName);
-                        permisisonNameInTuiTables = Core.DB.Device.HpPermission.HandleTopLevelButtonPermission(devicepermission, device, permisisonNameInTuiTables);
-                        if (Core.DB.DataBase.PermissionFactory.CheckUserHpPermission(user, userSecurityGroups, device, permisisonNameInTuiTables) == PermissionCheckerResult.OK)
+                        string permissionNameInTuiTables = Core.DB.Device.HpPermission.GetKeyFromName(validName);
+                        permissionNameInTuiTables = Core.DB.Device.HpPermission.HandleTopLevelButtonPermission(devicepermission, device, permissionNameInTuiTables);
+                        if (Core.DB.DataBase.PermissionFactory.CheckUserHpPermission(user, userSecurityGroups, device, permissionNameInTuiTables) == PermissionCheckerResult.OK)
                         {
-                            userPermissionsArray.Add(devicepermission.Guid);
+                            userPermissionGuids.Add(devicepermission.Guid);
                         }
                     }
                 }
-                userAuthorizationResult.userPermissionSet = userPermissionsArray.ToArray();
+                userAuthorizationResult.userPermissionSet = userPermissionGuids.ToArray();
                 // Marks the home page as reached only after a successful authorization.
                 device.HpOrNull.LastPage = HpPage.MFP;
                 return userAuthorizationResult;
