@@ -82,14 +82,14 @@ namespace quaravan.Hp.EventHandler
                 var hpConnector = new HpConnector(device);
                 try
                 {
-                    IUser userByHpCredentialSet = DataBase.UserFactory.FindByCardNumber(cardId);
+                    IUser cardUser = DataBase.UserFactory.FindByCardNumber(cardId);
                     if (session != null)
                     {
-                        if (userByHpCredentialSet != null)
+                        if (cardUser != null)
                         {
                             // Only the card of the user who is signed in ends the session. Any
                             // other card, known or unknown, is ignored while a session is active.
-                            if (session.UserId.Equals(userByHpCredentialSet.Oid))
+                            if (session.UserId.Equals(cardUser.Oid))
                             {
                                 HpLoginLogout.Logout(device, HpLogoutCaller.Card, "Card");
                             }
@@ -97,11 +97,11 @@ namespace quaravan.Hp.EventHandler
                         return;
                     }
 
-                    if (userByHpCredentialSet != null)
+                    if (cardUser != null)
                     {
                         // If the user already holds a session, no second login or PIN prompt is
                         // started.
-                        if (HpLoginLogout.CheckForExistingSession(device, userByHpCredentialSet))
+                        if (HpLoginLogout.CheckForExistingSession(device, cardUser))
                         {
                             // Existing session found.
                             return;
@@ -112,7 +112,7 @@ namespace quaravan.Hp.EventHandler
                     // same self-registration path as the normal login flow.
                     if (device.HpOrNull.LoginCardPinConfirmation)
                     {
-                        if (userByHpCredentialSet != null)
+                        if (cardUser != null)
                         {
                             showPinConfirmationScreen(device, cardId);
                         }
@@ -123,8 +123,8 @@ namespace quaravan.Hp.EventHandler
                     }
                     else
                     {
-                        userByHpCredentialSet = new Authentication().AuthenticateByCard(cardId);
-                        session = HpLoginLogout.LoginEmbedded(device, userByHpCredentialSet, true, HpLoginCaller.Card);
+                        cardUser = new Authentication().AuthenticateByCard(cardId);
+                        session = HpLoginLogout.LoginEmbedded(device, cardUser, true, HpLoginCaller.Card);
                     }
                 }
                 catch (AuthException ex)
@@ -186,9 +186,9 @@ namespace quaravan.Hp.EventHandler
         {
             Thread screenThread = new Thread(() =>
             {
-                bool s = false;
+                bool pinScreenReserved = false;
 
-                while (s == false)
+                while (pinScreenReserved == false)
                 {
                     try
                     {
@@ -196,13 +196,13 @@ namespace quaravan.Hp.EventHandler
                         // for the credentials page with the card number in its query.
                         new HpConnector(device).UiEndSession();
                         new HpConnector(device).UiReserveContext(HpTools.GetWebServerAddress() + "/?page=credentials&pin_required=true&card_id=" + cardId);
-                        s = true;
+                        pinScreenReserved = true;
                     }
                     catch (Exception e)
                     {
                         Log.Logger.General().Info(device.IpAddress, "UiEndSession-->" + e);
                         Thread.Sleep(250);
-                        s = false;
+                        pinScreenReserved = false;
                     }
                 }
 
