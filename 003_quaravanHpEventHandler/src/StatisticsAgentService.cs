@@ -180,9 +180,8 @@ namespace quaravan.Hp.EventHandler
                     }
 
 
-                    // EW-336  Fehler bei EW Workflow Einstellung "Auftrag nach Ausgabe löschen"
-                    // EW-384	EW Workflow - Auftrag nach Ausgabe löschen
-                    // [TFS 189364]
+                    // Fehler bei EW Workflow Einstellung "Auftrag nach Ausgabe löschen"
+                    // EW Workflow - Auftrag nach Ausgabe löschen
 
                     bool isSinglePrint = accounting.User.Ewb.WorkflowDeleteOnLogout || accounting.User.Ewb.WorkflowDeleteOnError;
 
