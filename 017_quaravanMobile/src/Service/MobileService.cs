@@ -676,7 +676,7 @@ namespace quaravan.Mobile.Service
                             }
                         }
 
-                        result.Balance = (long)user.Balance.Value;
+                        result.Balance = user.Balance.Value;
                     }
                     else if (user.AccountingType == UserAccType.Quota)
                     {
@@ -720,7 +720,7 @@ namespace quaravan.Mobile.Service
                             }
                         }
 
-                        result.Balance = (long)user.Balance.Value;
+                        result.Balance = user.Balance.Value;
                         MobileQuota quota = new MobileQuota();
                         quota.Total = user.Quota.Total;
                         result.Quota = quota;
