@@ -283,14 +283,14 @@ namespace quaravan.Mobile.Service
 
             if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
             {
-                MobileUserInfo.CurrencyFormatJson cfj = new MobileUserInfo.CurrencyFormatJson();
-                cfj.Symbol = App.Config.CurrencySymbol;
-                cfj.DecimalSeperator = App.Config.CurrencyDecimalSymbol;
-                cfj.DigitsAfterDecimal = App.Config.CurrencyDigitsAfterDecimal;
-                cfj.NegativePattern = Core.Misc.Currency.CurrencyBuilder.GetNegativePattern(App.Config.CurrencyFormatUsage);
-                cfj.PositivePattern = Core.Misc.Currency.CurrencyBuilder.GetPositivePattern(App.Config.CurrencyFormatUsage);
+                MobileUserInfo.CurrencyFormatJson currencyFormat = new MobileUserInfo.CurrencyFormatJson();
+                currencyFormat.Symbol = App.Config.CurrencySymbol;
+                currencyFormat.DecimalSeperator = App.Config.CurrencyDecimalSymbol;
+                currencyFormat.DigitsAfterDecimal = App.Config.CurrencyDigitsAfterDecimal;
+                currencyFormat.NegativePattern = Core.Misc.Currency.CurrencyBuilder.GetNegativePattern(App.Config.CurrencyFormatUsage);
+                currencyFormat.PositivePattern = Core.Misc.Currency.CurrencyBuilder.GetPositivePattern(App.Config.CurrencyFormatUsage);
 
-                userInfo.Currency = cfj;
+                userInfo.Currency = currencyFormat;
             }
 
             Log.Logger.System().Info("Login successful " + userInfo.Username, new object[0]);
@@ -368,10 +368,10 @@ namespace quaravan.Mobile.Service
                     var project = DataBase.ProjectFactory.FindByOID(DataBase.Oid.Parse(projectId));
                     foreach (var subproject in project.Subprojects)
                     {
-                        var ms = new MobileSubproject();
-                        ms.Name = subproject.Name;
-                        ms.Description = subproject.Description;
-                        result.Add(ms);
+                        var mobileSubproject = new MobileSubproject();
+                        mobileSubproject.Name = subproject.Name;
+                        mobileSubproject.Description = subproject.Description;
+                        result.Add(mobileSubproject);
                     }
                 }
 
@@ -418,17 +418,17 @@ namespace quaravan.Mobile.Service
                     throw new ArgumentException("user '" + username + "' not found in database");
                 }
 
-                List<IMobileRelease> mds = DataBase.MobileReleaseFactory.GetAllForMobileService(pattern, skip, limit, (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance));
-                result.Total = mds.Count;
+                List<IMobileRelease> mobileReleases = DataBase.MobileReleaseFactory.GetAllForMobileService(pattern, skip, limit, (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance));
+                result.Total = mobileReleases.Count;
                 List<SecurityGroup> secGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
-                foreach (IMobileRelease mobileRelease in mds)
+                foreach (IMobileRelease mobileRelease in mobileReleases)
                 {
                     try
                     {
-                        var mobileJd = CreateMobileReleaseDevice(user, mobileRelease, secGroups);
-                        if (mobileJd != null)
+                        var mobileDevice = CreateMobileReleaseDevice(user, mobileRelease, secGroups);
+                        if (mobileDevice != null)
                         {
-                            resultList.Add(mobileJd);
+                            resultList.Add(mobileDevice);
                         }
                     }
                     catch (Exception exc)
@@ -471,10 +471,10 @@ namespace quaravan.Mobile.Service
             {
                 try
                 {
-                    var mobileJq = CreateQueue(resultListItem);
-                    if (mobileJq != null)
+                    var mobileQueue = CreateQueue(resultListItem);
+                    if (mobileQueue != null)
                     {
-                        resultList.Add(mobileJq);
+                        resultList.Add(mobileQueue);
                     }
                 }
                 catch (Exception exc)
@@ -732,45 +732,45 @@ namespace quaravan.Mobile.Service
 
                     foreach (IJob job in printing.GetJobsMobile())
                     {
-                        MobileJob mj = new MobileJob();
+                        MobileJob mobileJob = new MobileJob();
 
-                        mj.JobId = job.JobId;
-                        mj.DocumentName = job.DocumentName;
-                        mj.Pages = job.Pages * job.Copies;
-                        mj.HasPrice = user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance;
+                        mobileJob.JobId = job.JobId;
+                        mobileJob.DocumentName = job.DocumentName;
+                        mobileJob.Pages = job.Pages * job.Copies;
+                        mobileJob.HasPrice = user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance;
 
-                        mj.Submitted = job.Submitted.ToString();
-                        mj.Copies = 1; // The user can define copies and must not multiply ourselves
-                        mj.PaperFormat = job.Format;
+                        mobileJob.Submitted = job.Submitted.ToString();
+                        mobileJob.Copies = 1; // The user can define copies and must not multiply ourselves
+                        mobileJob.PaperFormat = job.Format;
 
                         if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
                         {
                             if (isEbxAssociate && targetDevice != null)
                             {
-                                mj.ColorPrice = new Core.Util.PriceCalculator().CalcPrice(user,
+                                mobileJob.ColorPrice = new Core.Util.PriceCalculator().CalcPrice(user,
                                     targetDevice, job.Format.ToString(), job.RenderMode, job.Color, job.Pages, job.PagesBw, job.PagesColor, 1);
-                                mj.MonoPrice = new Core.Util.PriceCalculator().CalcPrice(user,
+                                mobileJob.MonoPrice = new Core.Util.PriceCalculator().CalcPrice(user,
                                     targetDevice, job.Format.ToString(), null, false, job.Pages, 0, 0, 1);
                             }
                             else if (!isEbxAssociate && targetQueue != null)
                             {
                                 if (Core.App.Application.CSProduct == quaravan.ToolBox.Misc.CSProduct.TALLEZO)
                                 {
-                                    IPriceTable pt = DataBase.PriceTableFactory.GetForQueueOrDefault(targetQueue);
-                                    mj.ColorPrice = new Core.Util.PriceCalculator().GetPrintPriceTallezo(pt, job.Pages, job.PagesBw, job.PagesColor, job.Copies, job.Color, job.Format);
-                                    mj.MonoPrice = new Core.Util.PriceCalculator().GetPrintPriceTallezo(pt, job.Pages, 0, 0, job.Copies, false, job.Format);
+                                    IPriceTable priceTable = DataBase.PriceTableFactory.GetForQueueOrDefault(targetQueue);
+                                    mobileJob.ColorPrice = new Core.Util.PriceCalculator().GetPrintPriceTallezo(priceTable, job.Pages, job.PagesBw, job.PagesColor, job.Copies, job.Color, job.Format);
+                                    mobileJob.MonoPrice = new Core.Util.PriceCalculator().GetPrintPriceTallezo(priceTable, job.Pages, 0, 0, job.Copies, false, job.Format);
                                 }
                                 else
                                 {
-                                    mj.ColorPrice = new Core.Util.PriceCalculator().GetDirectPrintPrice(targetQueue,
+                                    mobileJob.ColorPrice = new Core.Util.PriceCalculator().GetDirectPrintPrice(targetQueue,
                                         job.Pages, job.PagesBw, job.PagesColor, job.Copies, job.Color, job.Duplex, job.Format);
-                                    mj.MonoPrice = new Core.Util.PriceCalculator().GetDirectPrintPrice(targetQueue,
+                                    mobileJob.MonoPrice = new Core.Util.PriceCalculator().GetDirectPrintPrice(targetQueue,
                                         job.Pages, 0, 0, job.Copies, false, job.Duplex, job.Format);
                                 }
                             }
                         }
 
-                        resultList.Add(mj);
+                        resultList.Add(mobileJob);
                     }
                 }
                 Log.Logger.System().Info("Send jobs [" + resultList.Count + "]", new object[0]);
@@ -791,8 +791,8 @@ namespace quaravan.Mobile.Service
                 SmallBusiness.SetUidFromHost(OperationContext.Current.RequestContext.RequestMessage.Headers.To.ToString());
             }
 
-            MobileReleaseHandler mrh = new MobileReleaseHandler();
-            return mrh.ReleaseJobs(username, deviceId, projectId, subprojectName, jobsToRelease);
+            MobileReleaseHandler releaseHandler = new MobileReleaseHandler();
+            return releaseHandler.ReleaseJobs(username, deviceId, projectId, subprojectName, jobsToRelease);
         }
 
         public MobileString DeleteJobs(List<MobileDeleteJob> mobileDeleteJobs)
@@ -1046,9 +1046,9 @@ namespace quaravan.Mobile.Service
 
             Log.Logger.System().Info("Received file {0} will be proceeded", fileName);
             string path = UploadJobHandler(fileName, sourceDevice, mobileStream);
-            Core.FilePrint.WebUploadItem ul = new Core.FilePrint.WebUploadItem(fileName, path, user, targetQueue, CreatorType.MOBILE_UPLOAD);
+            Core.FilePrint.WebUploadItem uploadItem = new Core.FilePrint.WebUploadItem(fileName, path, user, targetQueue, CreatorType.MOBILE_UPLOAD);
 
-            Core.FilePrint.WebUploadHandler.GetInstance().AddToQueue(ul);
+            Core.FilePrint.WebUploadHandler.GetInstance().AddToQueue(uploadItem);
             return "ok";
         }
 
@@ -1065,7 +1065,6 @@ namespace quaravan.Mobile.Service
                 }
 
                 fileName = Path.Combine(App.Application.UploadDirectory, Path.GetFileName(fileName));
-                var stm = mobileStream;
                 byte[] buffer = new byte[67072];
                 long length = 0;
 
@@ -1073,13 +1072,13 @@ namespace quaravan.Mobile.Service
                 FileStream fs;
                 using (var cs = Crypter.GetCsEncrypt(fileName, out fs))
                 {
-                    int n = stm.Read(buffer, 0, buffer.Length);
+                    int n = mobileStream.Read(buffer, 0, buffer.Length);
                     length = n;
 
                     while (n > 0)
                     {
                         cs.Write(buffer, 0, n);
-                        n = stm.Read(buffer, 0, buffer.Length);
+                        n = mobileStream.Read(buffer, 0, buffer.Length);
                         length += n;
                     }
                     cs.Close();
