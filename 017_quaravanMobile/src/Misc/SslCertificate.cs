@@ -23,7 +23,7 @@ namespace quaravan.Mobile.Misc
 
         public X509Certificate2 CreateCertificate()
         {
-            X509Certificate2 serverCertificate = null;
+            X509Certificate2 certificate = null;
 
             try
             {
@@ -38,7 +38,7 @@ namespace quaravan.Mobile.Misc
                     Config.MobileSslCertificate = SslCertificateBuilder.Build("CN=" + Config.IpAddress, "");
                 }
 
-                serverCertificate = new X509Certificate2(
+                certificate = new X509Certificate2(
                     Config.MobileSslCertificate,
                     "",
                     X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable |
@@ -50,7 +50,7 @@ namespace quaravan.Mobile.Misc
             }
             finally
             {
-                if (serverCertificate == null)
+                if (certificate == null)
                 {
                     Logger.System().Error(
                         "Could not initialize Mobile certificate. " +
@@ -60,11 +60,11 @@ namespace quaravan.Mobile.Misc
                 }
                 else
                 {
-                    WritePublicCertificateFile(serverCertificate);
+                    WritePublicCertificateFile(certificate);
                 }
             }
 
-            return serverCertificate;
+            return certificate;
         }
 
         internal string GetRelativeFilePath()
