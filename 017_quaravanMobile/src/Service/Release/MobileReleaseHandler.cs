@@ -104,8 +104,8 @@ namespace quaravan.Mobile.Service.Release
                         }
                     }
 
-                    MobilePrinting mp = new MobilePrinting(mobileRelease, user);
-                    mp.ReleaseJobs(releasejobs);
+                    MobilePrinting mobilePrinting = new MobilePrinting(mobileRelease, user);
+                    mobilePrinting.ReleaseJobs(releasejobs);
 
                     response.ResponseString = "Ok";
                 }
