@@ -75,10 +75,10 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         IDevice device = DataBase.DeviceFactory.FindByOID(devGroup.Key);
                         if (device != null)
                         {
-                            OutputManager om;
+                            OutputManager outputManager;
                             try
                             {
-                                om = OutputManager.GetInstance(device, "OpenPlatform.WorkflowHandler.ProcessWorkflows");
+                                outputManager = OutputManager.GetInstance(device, "OpenPlatform.WorkflowHandler.ProcessWorkflows");
 
                                 var users = devGroup.GroupBy(wf => wf.UserId).ToList();
                                 users.ForEach(userGroup =>
@@ -94,7 +94,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 
                                         Stopwatch stopWatch = new Stopwatch();
                                         stopWatch.Start();
-                                        ProcessWorkflows(device, user, userGroup.ToList(), om);
+                                        ProcessWorkflows(device, user, userGroup.ToList(), outputManager);
                                         if (debug)
                                         {
                                             Logger.General().Info(device.IpAddress, "DebugProcessWorkflows end in " + stopWatch.ElapsedMilliseconds.ToString() + " ms for user=" + user.Name + " count=" + userGroup.ToList().Count.ToString() + " @" + tickCountStart.ToString());
@@ -330,11 +330,11 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 {
                     foreach (copyLogEntryType entry in opLog.JobLog.CopyLog.CopyLogEntry)
                     {
-                        IEbxWorkflow wf_cop = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                        // wf_cop.WorkflowId is read even when no job in the list matches, so the
+                        IEbxWorkflow copyWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
+                        // copyWorkflow.WorkflowId is read even when no job in the list matches, so the
                         // null checks on the two fields before it do not prevent an exception in
                         // that case.
-                        RecordData rd = converter.CreateDataFromCopyLogEntry(entry, prices, wf_cop == null ? string.Empty : wf_cop.Project, wf_cop == null ? string.Empty : wf_cop.Subproject, wf_cop.WorkflowId);
+                        RecordData rd = converter.CreateDataFromCopyLogEntry(entry, prices, copyWorkflow == null ? string.Empty : copyWorkflow.Project, copyWorkflow == null ? string.Empty : copyWorkflow.Subproject, copyWorkflow.WorkflowId);
                         if (rd != null)
                         {
                             accounting.RecordCopy(rd, device, true);
@@ -346,8 +346,8 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 {
                     foreach (scanLogEntryType entry in opLog.JobLog.ScanLog.ScanLogEntry)
                     {
-                        IEbxWorkflow wf_scn = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                        RecordData rd = converter.CreateDataFromScanLogEntry(entry, prices, wf_scn == null ? string.Empty : wf_scn.Project, wf_scn == null ? string.Empty : wf_scn.Subproject, wf_scn.WorkflowId);
+                        IEbxWorkflow scanWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
+                        RecordData rd = converter.CreateDataFromScanLogEntry(entry, prices, scanWorkflow == null ? string.Empty : scanWorkflow.Project, scanWorkflow == null ? string.Empty : scanWorkflow.Subproject, scanWorkflow.WorkflowId);
                         if (rd != null)
                         {
                             accounting.RecordScan(rd, device, true);
@@ -361,8 +361,8 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                     {
                         foreach (faxSentLogEntryType entry in opLog.JobLog.FaxLog.FaxSentLog.FaxSentLogEntry)
                         {
-                            IEbxWorkflow wf_fax = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                            RecordData rd = converter.CreateDataFromFaxLogEntry(entry, wf_fax == null ? string.Empty : wf_fax.Project, wf_fax == null ? string.Empty : wf_fax.Subproject, wf_fax.WorkflowId);
+                            IEbxWorkflow faxWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
+                            RecordData rd = converter.CreateDataFromFaxLogEntry(entry, faxWorkflow == null ? string.Empty : faxWorkflow.Project, faxWorkflow == null ? string.Empty : faxWorkflow.Subproject, faxWorkflow.WorkflowId);
                             if (rd != null)
                             {
                                 accounting.RecordFaxSent(rd, device, true);
@@ -381,8 +381,8 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 {
                     foreach (eraseLogEntryType entry in opLog.JobLog.EraseLog.EraseLogEntry)
                     {
-                        IEbxWorkflow wf_era = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                        RecordData rd = converter.CreateDataFromEraseLogEntry(entry, wf_era == null ? string.Empty : wf_era.Project, wf_era == null ? string.Empty : wf_era.Subproject, wf_era.WorkflowId);
+                        IEbxWorkflow eraseWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
+                        RecordData rd = converter.CreateDataFromEraseLogEntry(entry, eraseWorkflow == null ? string.Empty : eraseWorkflow.Project, eraseWorkflow == null ? string.Empty : eraseWorkflow.Subproject, eraseWorkflow.WorkflowId);
                         if (rd != null)
                         {
                             accounting.RecordEraseEbx(rd, device);
