@@ -22,12 +22,12 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             // for it. If the template can't be found, the original user is kept.
             if (user.IsMultiUserCopy && user.MultiUserTemplate is not null && Core.App.Config.ChromeMultiUsersAccountAsTemplate)
             {
-                IUser newUser = DataBase.UserFactory.FindByOID(user.MultiUserTemplate);
+                IUser templateUser = DataBase.UserFactory.FindByOID(user.MultiUserTemplate);
 
-                if (newUser is not null)
+                if (templateUser is not null)
                 {
-                    Logger.System().Info($"MultiUser accounting will be changed from user {user.Name} to template {newUser.Name}");
-                    user = newUser;
+                    Logger.System().Info($"MultiUser accounting will be changed from user {user.Name} to template {templateUser.Name}");
+                    user = templateUser;
                 }
             }
 
@@ -283,11 +283,11 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 bool isColor = false;
                 if (scanLog.ColorMode is not null)
                 {
-                    foreach (string aColorMode in scanLog.ColorMode)
+                    foreach (string colorMode in scanLog.ColorMode)
                     {
                         // If any one of the reported modes is a color mode, every scanned page is
                         // charged at the color price.
-                        if (aColorMode == "AutoColor" || aColorMode == "FullColor" || aColorMode == "TwinColor")
+                        if (colorMode == "AutoColor" || colorMode == "FullColor" || colorMode == "TwinColor")
                         {
                             isColor = true;
                         }
@@ -458,7 +458,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 
             // The raw color string is parsed again here instead of reading data.ColorMode. An
             // unparsable value and "Unknown" both land in the default branch, so they are priced
-            // as full color, which matches the mode stored at line 413.
+            // as full color, which matches the mode stored above.
             switch (EnumUtil.Parse(printCount.PrintInfo.ColorMode, RecordColorMode.FullColor))
             {
                 case RecordColorMode.Monochrome:
