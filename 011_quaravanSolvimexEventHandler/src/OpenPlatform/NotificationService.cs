@@ -24,12 +24,12 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 
 		public static NotificationService GetInstance()
 		{
-			if (server == null)
+			if (instance == null)
 			{
-				server = new NotificationService();
+				instance = new NotificationService();
 			}
 
-			return server;
+			return instance;
 		}
 
 		// CTOR 
@@ -298,7 +298,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 				int id = 0;
 				int.TryParse(myEvent.WorkflowID, out id);
 
-				string str = myEvent.WorkflowName + " is " + myEvent.Name + " (ID: " + id + ", Reason: " + parseWorkflowReason(myEvent.WorkflowStatusReason) + ") User: " + myEvent.UserName;
+				string eventDescription = myEvent.WorkflowName + " is " + myEvent.Name + " (ID: " + id + ", Reason: " + parseWorkflowReason(myEvent.WorkflowStatusReason) + ") User: " + myEvent.UserName;
 
 				if (myEvent.UserName != null && myEvent.UserName.ToLower() != "admin")
 				{
@@ -308,9 +308,9 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 					{
 						if (Config.EbxOnlyPrintDirectly)
 						{
-							Logger.General().Info(device.IpAddress, str + " (EbxOnlyPrintDirectly)");
+							Logger.General().Info(device.IpAddress, eventDescription + " (EbxOnlyPrintDirectly)");
 
-							#region parse name from str
+							#region parse name from event
 							Acc::WorkflowEventNameType workflowEventName = Acc::WorkflowEventNameType._StringInvalid_;
 							try
 							{
@@ -328,7 +328,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 									try
 									{
 										user = DataBase.UserFactory.FindByOID(Config.AccountingUserSystem);
-										Logger.General().Error(device.IpAddress, str + " unknown user >>> using AccountingUserSystem " + user.Name);
+										Logger.General().Error(device.IpAddress, eventDescription + " unknown user >>> using AccountingUserSystem " + user.Name);
 									}
 									catch (Exception) { }
 								}
@@ -347,7 +347,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 								}
 								else
 								{
-									Logger.General().Error(device.IpAddress, str + " unknown user");
+									Logger.General().Error(device.IpAddress, eventDescription + " unknown user");
 								}
 
 								// create workflow object for parsing events
@@ -362,14 +362,14 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 							{
 								if ((myEvent.Domain == null) || (myEvent.Domain != Config.LdapName))
 								{
-									Logger.General().Info(device.IpAddress, str + " Wrong domain: " + (myEvent.Domain ?? "null"));
+									Logger.General().Info(device.IpAddress, eventDescription + " Wrong domain: " + (myEvent.Domain ?? "null"));
 									EventLogger.Warning("event.workflow.wrong_domain", device.IpAddress, myEvent.Domain ?? "null", Config.LdapName);
 								}
 							}
 
 							#endregion
 
-							Logger.General().Info(device.IpAddress, str);
+							Logger.General().Info(device.IpAddress, eventDescription);
 
 							// get the user - if not in DB use system user
 							IUser? user = DataBase.UserFactory.FindByNameOrAliasOrUpn(myEvent.UserName, true);
@@ -379,7 +379,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 								try
 								{
 									user = DataBase.UserFactory.FindByOID(Config.AccountingUserSystem);
-									Logger.General().Error(device.IpAddress, str + " unknown user >>> using AccountingUserSystem " + user.Name);
+									Logger.General().Error(device.IpAddress, eventDescription + " unknown user >>> using AccountingUserSystem " + user.Name);
 								}
 								catch (Exception) { }
 							}
@@ -390,7 +390,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 							{
 								user = DataBase.UserFactory.FindByNameOrAlias(Acc::Common.Printope, true);
 
-								Logger.General().Info(device.IpAddress, str + " AccountPrintOpe is active.");
+								Logger.General().Info(device.IpAddress, eventDescription + " AccountPrintOpe is active.");
 							}
 
 							#endregion
@@ -494,8 +494,6 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 										{
                                             try
 											{
-                                                IEbxWorkflow workflow1 = workflow;
-
                                                 lock (WorkflowErrorLock)
                                                 if (WorkflowErrorDict.ContainsKey(deviceIp))
 												{
@@ -547,7 +545,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 													if (stillActive)
 													{
 														DataBase.JobFactory.ResetEwbSinglePrint(device, user, "WorkflowDeleteOnError");
-														OutputManager.GetInstance(device, "NotificationService.workflowEventNotification").EndWorkflow(workflow1, "WorkflowDeleteOnError");
+														OutputManager.GetInstance(device, "NotificationService.workflowEventNotification").EndWorkflow(workflow, "WorkflowDeleteOnError");
 
 														lock (WorkflowErrorLock) { activeThreads.Remove(workflowId); }
 													}
@@ -575,13 +573,13 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 							}
 							else
 							{
-								Logger.General().Error(device.IpAddress, str + " unknown user");
+								Logger.General().Error(device.IpAddress, eventDescription + " unknown user");
 							}
 						}
 					}
 					else
 					{
-						Logger.General().Error(null, str + " No device found for SerialNumber: " + myEvent.DeviceID);
+						Logger.General().Error(null, eventDescription + " No device found for SerialNumber: " + myEvent.DeviceID);
 						EventLogger.Error("event.workflow.unknown_serial", myEvent.DeviceID);
 					}
 				}
@@ -746,6 +744,6 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
 			}
 		}
 
-		private static NotificationService? server = null;
+		private static NotificationService? instance = null;
 	}
 }
