@@ -121,11 +121,11 @@ namespace EF.DataManager.Service
 				_SmallBusinessUid = true;
 				// Start() runs once per tenant, with the static Uid switched beforehand so that
 				// everything it starts binds to that tenant.
-				foreach (StartupInfoData SmallBusiness in CloudManager.StartupInfo.SmallBusinessDatas)
+				foreach (StartupInfoData smallBusinessData in CloudManager.StartupInfo.SmallBusinessDatas)
 				{
-					quaravan.ToolBox.Cloud.SmallBusiness.StaticUid = SmallBusiness.Uid;
-					if (!Config.AzureMode) Config.IpAddressExternal = SmallBusiness.Uid + ".dalravik.local";
-					SmallBusiness.Lang = Config.Language;
+					SmallBusiness.StaticUid = smallBusinessData.Uid;
+					if (!Config.AzureMode) Config.IpAddressExternal = smallBusinessData.Uid + ".dalravik.local";
+					smallBusinessData.Lang = Config.Language;
 					Start();
 				}
 			}
