@@ -21,14 +21,14 @@ namespace EF.DataManager.Service
 	{
 		/// <summary>
 		/// Starts everything the DataManager hosts: the wiring and background work once per process
-		/// (System), the data set-up once per tenant (SmallBusinessUid), then the servers, each in its
+		/// (ForSystem), the data set-up once per tenant (ForTenant), then the servers, each in its
 		/// own try/catch as Stop() does.
 		/// </summary>
 		public void Start()
 		{
 			Logger.System().Info("Starting " + ApplicationInfo.Product.Name + " DataManager " + Application.PackageVersion + " (built " + RetrieveLinkerTimestamp() + ")");
 
-			if (System)
+			if (ForSystem)
 			{
 				RegisterFactories();
 				ServerController.Register(this);
@@ -39,7 +39,7 @@ namespace EF.DataManager.Service
 				SmartOneFactory.EndSessionHandler = (session, reason, isError) => SmartOneService.GetInstance().EndSession(session, reason, isError);
 			}
 
-			if (SmallBusinessUid)
+			if (ForTenant)
 			{
 				try { Installation.GetInstance().InitAndCheck(); } catch (Exception ex) { Logger.System().Error(ex); }
 				try { DataBase.TaskFactory.CreateDefaults(); } catch (Exception ex) { Logger.System().Error(ex); }
@@ -58,7 +58,7 @@ namespace EF.DataManager.Service
 				try { if (Config.CloudMode) CloudAsposeWorker.StartMailPrint(); else AsposeWorker.StartMailPrint(); } catch (Exception ex) { Logger.System().Error(ex); }
 			}
 
-			if (!System) return;
+			if (!ForSystem) return;
 
 			try { Scheduler.Start(); } catch (Exception ex) { Logger.System().Error(ex); }
 			try { Watchdog.StartWatchdogThread(); } catch (Exception ex) { Logger.System().Error(ex); }

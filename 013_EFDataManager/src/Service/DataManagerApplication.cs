@@ -46,37 +46,37 @@ namespace EF.DataManager.Service
 	{
 		public static string ServerHardwareData = string.Empty;
 
-		private bool _SmallBusinessUid;
+		private bool _forTenant;
 
-		private bool _System = true;
+		private bool _forSystem = true;
 
 		/// <summary>
-		/// Outside small-business hosting this is always true, whatever _System holds.
+		/// Outside small-business hosting this is always true, whatever _forSystem holds.
 		/// </summary>
-		private bool System
+		private bool ForSystem
 		{
 			get
 			{
 				if (!CloudManager.StartupInfo.IsSmallBusinessHost) return true;
-				return _System;
+				return _forSystem;
 			}
 		}
 
 		/// <summary>
-		/// Outside small-business hosting this is always true, whatever _SmallBusinessUid holds.
+		/// Outside small-business hosting this is always true, whatever _forTenant holds.
 		/// </summary>
-		private bool SmallBusinessUid
+		private bool ForTenant
 		{
 			get
 			{
 				if (!CloudManager.StartupInfo.IsSmallBusinessHost) return true;
-				return _SmallBusinessUid;
+				return _forTenant;
 			}
 		}
 
 		/// <summary>
-		/// Only meaningful when hosting several small-business tenants; the System and
-		/// SmallBusinessUid flags it sets are ignored otherwise.
+		/// Only meaningful when hosting several small-business tenants; the ForSystem and
+		/// ForTenant flags it sets are ignored otherwise.
 		/// </summary>
 		public void StartSmallBusiness(string uid = null)
 		{
@@ -92,7 +92,7 @@ namespace EF.DataManager.Service
 				SyncProcess.InitSmallBusiness();
 
 				//SYSTEM
-				_System = true;
+				_forSystem = true;
 				// The system Start() runs after the text, session and sync state is prepared for
 				// the system uid, but before the per-component InitSmallBusiness calls below.
 				Start();
@@ -117,8 +117,8 @@ namespace EF.DataManager.Service
 				ClientServer.InitSmallBusiness();
 				// From here on every Start() runs in tenant mode, so the system pass above must
 				// finish before these flags flip.
-				_System = false;
-				_SmallBusinessUid = true;
+				_forSystem = false;
+				_forTenant = true;
 				// Start() runs once per tenant, with the static Uid switched beforehand so that
 				// everything it starts binds to that tenant.
 				foreach (StartupInfoData smallBusinessData in CloudManager.StartupInfo.SmallBusinessDatas)
@@ -132,8 +132,8 @@ namespace EF.DataManager.Service
 			else
 			{
 				SmallBusiness.StaticUid = uid;
-				_System = false;
-				_SmallBusinessUid = true;
+				_forSystem = false;
+				_forTenant = true;
 				Installation.InitSmallBusiness(uid);
 				ConfigFactory.InitSmallBusiness(uid);
 				DeviceFactory.InitSmallBusiness(uid);
@@ -507,7 +507,7 @@ namespace EF.DataManager.Service
 			try
 			{
 
-				string filePath = global::System.Reflection.Assembly.GetCallingAssembly().Location;
+				string filePath = Assembly.GetCallingAssembly().Location;
 
 				// Offset 60 (0x3C) of the DOS header holds the file offset of the PE signature;
 				// the COFF header follows that signature, and its TimeDateStamp field sits 8 bytes
