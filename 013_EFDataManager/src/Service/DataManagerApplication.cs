@@ -530,11 +530,11 @@ namespace EF.DataManager.Service
 				}
 				// For example, if the four bytes at offset 60 hold 128, the timestamp is read at
 				// 128 + 8 = 136.
-				int i = BitConverter.ToInt32(b, c_PeHeaderOffset);
+				int peSignatureOffset = BitConverter.ToInt32(b, c_PeHeaderOffset);
 				// If the PE offset read above lands past the 2048 buffered bytes, this read
 				// throws; the empty catch then makes the method return DateTime.MinValue instead
 				// of failing.
-				int secondsSince1970 = BitConverter.ToInt32(b, i + c_LinkerTimestampOffset);
+				int secondsSince1970 = BitConverter.ToInt32(b, peSignatureOffset + c_LinkerTimestampOffset);
 				DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 				dt = dt.AddSeconds(secondsSince1970);
 				// The stamp counts seconds since 1970-01-01 UTC; it is converted to local time
