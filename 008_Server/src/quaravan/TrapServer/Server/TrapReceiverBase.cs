@@ -67,8 +67,7 @@ namespace quaravan.TrapServer.Server {
                         byte[] indata = new byte[16*1024];
                         // 16KB receive buffer should be good enough for a trap
                         // 484 bytes is probably sufficient too
-                        IPEndPoint peer = new IPEndPoint(IPAddress.Any,0);
-                        EndPoint inep = (EndPoint)peer;
+                        EndPoint inep = new IPEndPoint(IPAddress.Any,0);
                         // A new buffer is allocated per receive because the queued work item keeps
                         // a reference to it; reusing one buffer would let the next datagram
                         // overwrite data still being decoded.
@@ -94,13 +93,13 @@ namespace quaravan.TrapServer.Server {
             catch(Exception ex) { 
                 // 10048 is the Winsock code for an address already in use, so a busy port gets its
                 // own message instead of the full exception text.
-                if(ex.GetType()==typeof(SocketException) && ((SocketException)ex).ErrorCode == 10048) {
+                if(ex.GetType()==typeof(SocketException) && ((SocketException)ex).ErrorCode == (int)SocketError.AddressAlreadyInUse) {
                     Logger.System().Error("Port {0} is already in use",port);
                     EventLogError("event.trapreceiver.start.failed",$"Port {port} is already in use");
                 }
                 else {
                     Logger.System().Error(ex);
-                    EventLogError("event.trapreceiver.start.failed",$"{ex.ToString()}");
+                    EventLogError("event.trapreceiver.start.failed",ex.ToString());
                 }
 
             }
@@ -136,7 +135,7 @@ namespace quaravan.TrapServer.Server {
                         // Parse SNMP Version 2 TRAP packet
                         SnmpV2Packet pkt = new SnmpV2Packet();
                         pkt.decode(indata,inlen);
-                        if((int)pkt.Pdu.Type !=(int)PduType.V2Trap) {
+                        if(pkt.Pdu.Type != PduType.V2Trap) {
                             Logger.System().Error("NOT a SNMPv2 trap");
                         }
                         else {
