@@ -67,14 +67,14 @@ namespace quaravan.TrapServer.Server {
                         byte[] indata = new byte[16*1024];
                         // 16KB receive buffer should be good enough for a trap
                         // 484 bytes is probably sufficient too
-                        EndPoint inep = new IPEndPoint(IPAddress.Any,0);
+                        EndPoint sender = new IPEndPoint(IPAddress.Any,0);
                         // A new buffer is allocated per receive because the queued work item keeps
                         // a reference to it; reusing one buffer would let the next datagram
                         // overwrite data still being decoded.
-                        int inlen = socket.ReceiveFrom(indata,ref inep);
+                        int inlen = socket.ReceiveFrom(indata,ref sender);
                         ThreadPool.QueueUserWorkItem(_=>{
                             try {
-                                Process(inlen,indata,inep);
+                                Process(inlen,indata,sender);
                             }
                             catch(Exception ex) {
                                 Logger.System().Error(ex);
@@ -106,7 +106,7 @@ namespace quaravan.TrapServer.Server {
 
         }
 
-        void Process(int inlen,byte[] indata,EndPoint inep) {
+        void Process(int inlen,byte[] indata,EndPoint sender) {
             try { 
                 Trap trap = null;
                 var ip = "";
@@ -114,8 +114,8 @@ namespace quaravan.TrapServer.Server {
                     // The sender address is taken as the text before the first colon of the
                     // endpoint, which matches IPv4 endpoints only; the socket is bound to
                     // InterNetwork.
-                    string[] ay = inep.ToString().Split(':');
-                    ip = ay[0];
+                    string[] hostAndPort = sender.ToString().Split(':');
+                    ip = hostAndPort[0];
                     if(!string.IsNullOrEmpty(TrapFilter()) && FilterContains(TrapFilter(), ip)) {
                         return;
                     }
