@@ -735,19 +735,19 @@ namespace quaravan.TrapServer.Server
             if (octect.IndexOf(' ') >= 0)
             {
                 // Input is read as space-separated hex bytes in little-endian 16-bit order.
-                string[] arr = octect.Split(' ');
+                string[] hexBytes = octect.Split(' ');
                 octect = "";
                 // Bytes are taken two at a time and each pair is swapped, so "41 00 42 00" becomes
                 // "0041" + "0042". With an odd byte count, the last byte has no partner and is
                 // dropped.
-                for (int j = 0; j < arr.Length - 1; j += 2)
+                for (int j = 0; j < hexBytes.Length - 1; j += 2)
                 {
                     // Putting the high byte first gives a big-endian four-digit group per
                     // character, which the next loop parses directly.
-                    octect += arr[j + 1] + arr[j];
+                    octect += hexBytes[j + 1] + hexBytes[j];
                 }
             }
-            string str = "";
+            string name = "";
             // Each character needs exactly four hex digits. A length not divisible by 4 yields an
             // empty string rather than a partial name.
             if (octect.Length % 4 == 0)
@@ -757,12 +757,12 @@ namespace quaravan.TrapServer.Server
                     // Each four-digit group is one UTF-16 code unit, for example "0041" becomes
                     // 'A'. A surrogate pair comes out as two separate units, which still join into
                     // one character in the final string.
-                    str += ((char)System.Convert.ToUInt16(octect.Substring(i, 4), 16)).ToString();
+                    name += ((char)System.Convert.ToUInt16(octect.Substring(i, 4), 16)).ToString();
                 }
             }
             // The result is empty when the input is empty or when its length is not a multiple of
             // 4.
-            return str.ToString();
+            return name;
         }
 
         /// <summary>
