@@ -225,7 +225,9 @@ namespace quaravan.PrinterManager.Printing
                         System.Threading.Thread.Sleep(quaravan.PrinterManager.Misc.Config.SpoolerInterval);
                     }
                 }
-                catch (Exception e)
+                // An abort (its AppDomain being unloaded) ends the worker: a new one started then
+                // would run in the dying domain and crash the host.
+                catch (Exception e) when (!(e is System.Threading.ThreadAbortException))
                 {
                     quaravan.PrinterManager.Log.Logger.General().Error(null, e);
 
