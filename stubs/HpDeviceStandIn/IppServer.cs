@@ -62,27 +62,30 @@ namespace HpDeviceStandIn
 
         private static X509Certificate2 SelfSigned(string name)
         {
-            RSA rsa = RSA.Create();
-            rsa.KeySize = 2048;
-            var builder = new Mono.Security.X509.X509CertificateBuilder(3)
+            // Mono loads the PKCS#12 without its private key when a part of the RSA key has a
+            // leading zero byte (about one key in fifty); TLS then fails on the first handshake,
+            // and loading the same bytes again fails the same way, so a new key is made.
+            while (true)
             {
-                SerialNumber = Guid.NewGuid().ToByteArray(),
-                IssuerName = "CN=" + name,
-                SubjectName = "CN=" + name,
-                NotBefore = DateTime.UtcNow.AddDays(-1),
-                NotAfter = DateTime.UtcNow.AddYears(1),
-                SubjectPublicKey = rsa,
-            };
-            byte[] der = builder.Sign(rsa);
-            var p12 = new Mono.Security.X509.PKCS12 { Password = "standin" };
-            p12.AddCertificate(new Mono.Security.X509.X509Certificate(der));
-            p12.AddPkcs8ShroudedKeyBag(rsa);
-            // Mono now and then loads the PKCS#12 without its private key (README "Known faults under
-            // Mono"); TLS then fails on the first handshake, so load it again (a few times at most).
-            X509Certificate2 certificate = new X509Certificate2(p12.GetBytes(), "standin");
-            for (int tries = 1; !certificate.HasPrivateKey && tries < 5; tries++)
-                certificate = new X509Certificate2(p12.GetBytes(), "standin");
-            return certificate;
+                RSA rsa = RSA.Create();
+                rsa.KeySize = 2048;
+                var builder = new Mono.Security.X509.X509CertificateBuilder(3)
+                {
+                    SerialNumber = Guid.NewGuid().ToByteArray(),
+                    IssuerName = "CN=" + name,
+                    SubjectName = "CN=" + name,
+                    NotBefore = DateTime.UtcNow.AddDays(-1),
+                    NotAfter = DateTime.UtcNow.AddYears(1),
+                    SubjectPublicKey = rsa,
+                };
+                byte[] der = builder.Sign(rsa);
+                var p12 = new Mono.Security.X509.PKCS12 { Password = "standin" };
+                p12.AddCertificate(new Mono.Security.X509.X509Certificate(der));
+                p12.AddPkcs8ShroudedKeyBag(rsa);
+                X509Certificate2 certificate = new X509Certificate2(p12.GetBytes(), "standin");
+                if (certificate.HasPrivateKey)
+                    return certificate;
+            }
         }
 
         private void Accept()

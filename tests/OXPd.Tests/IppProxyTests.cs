@@ -17,24 +17,31 @@ namespace OXPd.Tests
 {
     public class IppProxyTests
     {
+        // Mono loads the PKCS#12 without its private key when a part of the RSA key has a leading
+        // zero byte (about one key in fifty), so a new key is made until the certificate has it.
         static X509Certificate2 SelfSigned()
         {
-            RSA rsa = RSA.Create();
-            rsa.KeySize = 2048;
-            var builder = new Mono.Security.X509.X509CertificateBuilder(3)
+            while (true)
             {
-                SerialNumber = new byte[] { 1, 2, 3, 4 },
-                IssuerName = "CN=127.0.0.1",
-                SubjectName = "CN=127.0.0.1",
-                NotBefore = DateTime.UtcNow.AddDays(-1),
-                NotAfter = DateTime.UtcNow.AddDays(1),
-                SubjectPublicKey = rsa,
-            };
-            byte[] der = builder.Sign(rsa);
-            var p12 = new Mono.Security.X509.PKCS12 { Password = "test" };
-            p12.AddCertificate(new Mono.Security.X509.X509Certificate(der));
-            p12.AddPkcs8ShroudedKeyBag(rsa);
-            return new X509Certificate2(p12.GetBytes(), "test");
+                RSA rsa = RSA.Create();
+                rsa.KeySize = 2048;
+                var builder = new Mono.Security.X509.X509CertificateBuilder(3)
+                {
+                    SerialNumber = new byte[] { 1, 2, 3, 4 },
+                    IssuerName = "CN=127.0.0.1",
+                    SubjectName = "CN=127.0.0.1",
+                    NotBefore = DateTime.UtcNow.AddDays(-1),
+                    NotAfter = DateTime.UtcNow.AddDays(1),
+                    SubjectPublicKey = rsa,
+                };
+                byte[] der = builder.Sign(rsa);
+                var p12 = new Mono.Security.X509.PKCS12 { Password = "test" };
+                p12.AddCertificate(new Mono.Security.X509.X509Certificate(der));
+                p12.AddPkcs8ShroudedKeyBag(rsa);
+                var certificate = new X509Certificate2(p12.GetBytes(), "test");
+                if (certificate.HasPrivateKey)
+                    return certificate;
+            }
         }
 
         static string ReadLine(Stream stream)
