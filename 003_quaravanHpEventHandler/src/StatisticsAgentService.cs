@@ -283,6 +283,8 @@ namespace quaravan.Hp.EventHandler
 
 
                 bool isColor = false;
+                // the classification of each printed sheet, in the order the payload lists the sheets
+                var sheetIsColor = new Queue<bool>();
                 var anys = payload.Any;
                 // check if the used paper was color and set the type and price values accordingly
                 if (device.IsColor)
@@ -325,7 +327,7 @@ namespace quaravan.Hp.EventHandler
 
                             }
 
-
+                            sheetIsColor.Enqueue(isColor);
                         }
                     }
                 }
@@ -340,6 +342,8 @@ namespace quaravan.Hp.EventHandler
 
                 foreach (OXPd.Domain.Statistics.PrintedSheet printedSheet in printedSheets)
                 {
+                    isColor = sheetIsColor.Count > 0 && sheetIsColor.Dequeue();
+
                     var mediaSizeId = printedSheet.mediaSizeId;
 
                     var tallezoMediaSize = HpTools.ConvertFromHpMediaSize(mediaSizeId);

@@ -427,6 +427,27 @@ namespace Hp.Tests
             Assert.Equal(60, print.Price);
         }
 
+        // Several sheets told in one notification: each is charged and added to its HP job by its
+        // own impression classification, a colour sheet at the colour price, a monochrome one at
+        // the black and white price.
+        [Fact]
+        public void SheetsOfOneNotificationAreChargedByTheirOwnColour()
+        {
+            hp.OkSession = hp.Session.Object;
+            hp.Session.Set("BudgetTotal", 1234);
+            lock (hp.Charges) hp.Charges.Clear();
+            IHpJob print = hp.NewHpJob("print-mixed", HpJobType.PRINT);
+
+            hp.Driver.PrintedSheetsDelivered("print-mixed",
+                new PrintedSheet { frontImpressionClassification = ImpressionClassification.Color, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex },
+                new PrintedSheet { frontImpressionClassification = ImpressionClassification.Monochrome, mediaSizeId = MediaSizeId.ISO_A4_210x297mm, plex = Plex.Simplex });
+
+            Assert.True(Within(20, () => { lock (hp.Charges) return hp.Charges.Count == 2; }));
+            lock (hp.Charges)
+                Assert.Equal(new[] { Tuple.Create(40, HpJobType.PRINT), Tuple.Create(10, HpJobType.PRINT) }, hp.Charges);
+            Assert.Equal(50, print.Price);
+        }
+
         // Statistics: a finished print job reported by the device is booked as a print record of
         // the signed-in user, its pages priced from the device's price table.
         [Fact]
