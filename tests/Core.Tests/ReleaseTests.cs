@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using quaravan.Core.App;
 using quaravan.Core.DB;
+using quaravan.Core.DB.Device;
 using quaravan.Core.Util;
 using quaravan.PmBridge.GetFromPM;
 using quaravan.PmBridge.GetFromPM.Data;
@@ -145,6 +146,32 @@ namespace Core.Tests
             Assert.Equal("2", released.SetCopies);
             Assert.Equal(EbxRenderModes.GRAYSCALE, released.SetColor);
             Assert.Equal(PrintJobStatus.PrinterManager, print.Status);
+        }
+
+        [Fact]
+        public void AllHeldJobsReachAnOpenPrintingDeviceAlsoWhenItsSessionIsGone()
+        {
+            TestConfigFactory.Register();
+            var queue = new Fake<IQueue>().Set("MonitorID", new Fake<OID>().Object).Object;
+            var hp = new Fake<IHp>().Set("LoginType", EHpPanelLoginType.Embedded).Object;
+            var device = new Fake<IDevice>().Set("Type", DeviceType.Hp).Set("ConnectionType", DeviceConnectionType.Cloud).Set("HpOrNull", hp)
+                .Set("IpAddress", "10.1.2.6").On("IsLicensedOrTrial", a => true).Object;
+            var anna = new Fake<IUser>().Set("Name", "anna").Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
+            var jobs = new List<IJob>();
+            foreach (string id in new[] { "J7", "J8" })
+                jobs.Add(new Fake<IJob>().Set("JobId", id).Set("DocumentName", id + ".pdf").Set("Copies", 1).Set("PrintOrNull", new Fake<IPrint>().Object).Object);
+            SchedulerTests.Register(
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => queue).Object),
+                ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => monitor).Object),
+                ("deviceFactory", new Fake<IDeviceFactory>().On("FindByOID", a => device).Object),
+                ("ebxSessionFactory", new Fake<IEbxSessionFactory>().On("FindHpOkSession", a => new Fake<IEbxSession>().Object).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => jobs.Find(j => j.JobId == (string)a[0])).Object),
+                ("userFactory", new Fake<IUserFactory>().Object));
+
+            // The device's session is no longer found when the jobs are prepared.
+            new Printing(device, anna).ReleaseJobs(jobs);
+
+            Assert.Equal(new[] { "J7", "J8" }, server.Side.Released.ConvertAll(r => r.JobID).ToArray());
         }
 
         [Fact]

@@ -584,10 +584,10 @@ namespace quaravan.Core.Util
                                 // This reads ebxSession.Oid, so this path needs the session
                                 // obtained above. If the session is no longer found, the job is
                                 // still added, just without an HP print record.
-                                ebxSession = EbxSessionFactory.FindSessionById(ebxSession.Oid);
-                                if (ebxSession != null)
+                                IEbxSession hpSession = EbxSessionFactory.FindSessionById(ebxSession.Oid);
+                                if (hpSession != null)
                                 {
-                                    HpJobFactory.CreatePrint(ebxSession, job);
+                                    HpJobFactory.CreatePrint(hpSession, job);
                                 }
                                 else
                                 {
