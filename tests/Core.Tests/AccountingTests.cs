@@ -1,8 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Stat;
 using quaravan.Core.Util;
+using quaravan.Core.Util.Snmp;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -93,6 +97,40 @@ namespace Core.Tests
             print();
 
             Assert.Equal(new[] { "limited", "full", "limited" }, made.ToArray());
+        }
+
+        [Fact]
+        public void OlderJobsGivenUpWithTheJobWaitingForABusyDeviceAreHandledAsTheirOwnUsersJobs()
+        {
+            var config = TestConfigFactory.Register();
+            using (var silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                // The device never answers, and the job gives up waiting at once.
+                config.Values["SnmpPort"] = ((IPEndPoint)silent.Client.LocalEndPoint).Port;
+                config.Values["SnmpTimeout"] = 100;
+                config.Values["SnmpWaitForDeviceIsReadyBeforeJobStartTimeout"] = 0.0;
+                IQueue fallback = new Fake<IQueue>().Set("Name", "held").Set("Type", QueueType.Virtual).Object;
+                IQueue queue = new Fake<IQueue>().Set("Oid", new Fake<OID>().Object).Set("Name", "floor-3").Set("DirectOrNull",
+                    new Fake<IDirectQueue>().Set("IpAddress", "127.0.0.1").Set("FallbackQueueID", new Fake<OID>().Object).Object).Object;
+                OID annaOid = new Fake<OID>().Object, bertOid = new Fake<OID>().Object;
+                IUser anna = new Fake<IUser>().Set("Name", "anna").Object, bert = new Fake<IUser>().Set("Name", "bert").Object;
+                IJob current = new Fake<IJob>().Set("JobId", "J1").Set("DocumentName", "a.pdf").Set("UserOid", annaOid).Set("DirectRawPrint", true).Set("Created", DateTime.Now).Object;
+                IJob older = new Fake<IJob>().Set("JobId", "J2").Set("DocumentName", "b.pdf").Set("UserOid", bertOid).Set("DirectRawPrint", true).Set("Created", DateTime.Now.AddHours(-1)).Object;
+                bool taken = false;
+                var moved = new List<string>();
+                SchedulerTests.Register(
+                    ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Object).Object),
+                    ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => fallback).Object),
+                    ("userFactory", new Fake<IUserFactory>().On("FindByOID", a => a[0] == annaOid ? anna : a[0] == bertOid ? bert : null).Object),
+                    ("jobFactory", new Fake<IJobFactory>().On("FindOneForSnmpAccounting", a => taken ? null : (taken = true) ? current : null)
+                        .On("FindByOID", a => current).On("GetAllForSnmpAccounting", a => new List<IJob> { current, older }).Object),
+                    ("eventLogFactory", new Fake<IEventLogFactory>().On("Create", a => { if ((string)a[1] == "event.pm.job_action.move") moved.Add(string.Join(" ", ((List<string>)a[2]).GetRange(0, 2))); return null; }).Object));
+
+                new SnmpAccounting(queue).StartSnmpAccounting();
+
+                // Both jobs go to the fallback queue, each for its own user.
+                Assert.Equal(new[] { "anna a.pdf", "bert b.pdf" }, moved.ToArray());
+            }
         }
     }
 }

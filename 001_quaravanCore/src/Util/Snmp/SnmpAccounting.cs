@@ -258,19 +258,23 @@ namespace quaravan.Core.Util.Snmp
                                 {
                                     if ( otherJob.JobId != job.JobId )
                                     {
-                                        if ( otherJob.Created.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now )
+                                        // The other job is handled and logged as its own user's;
+                                        // one without a user is left to the outer loop.
+                                        IUser otherUser = DataBase.UserFactory.FindByOID(otherJob.UserOid);
+                                        if ( otherUser != null && otherJob.Created.AddMilliseconds(Config.SnmpWaitForDeviceIsReadyBeforeJobStartTimeout) <= DateTime.Now )
                                         {
+                                            string otherJobNameString = " User: '" + otherUser.Name + "' Docname: '" + otherJob.DocumentName + "'";
                                             moveToQueue = null;
-                                            if ( new JobErrorHandler().HandleErrorDirectPrint(queue, user, otherJob, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueIp), out moveToQueue) )
+                                            if ( new JobErrorHandler().HandleErrorDirectPrint(queue, otherUser, otherJob, JobErrorReason.SnmpError, string.Format(Text.GetText("notification.snmp.before_start"), queueIp), out moveToQueue) )
                                             {
-                                                Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be deleted." + jobNameString);
-                                                EventLogger.Error("event.snmp_accounting.before_job_start", eventLogInfo);
+                                                Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be deleted." + otherJobNameString);
+                                                EventLogger.Error("event.snmp_accounting.before_job_start", "User: '" + otherUser.Name + "' Docname: '" + otherJob.DocumentName + "' Queue: '" + queue.Name + "' (" + queueIp + ")");
                                                 pmConnector.CancelDirectJob(otherJob, queue);
                                                 DataBase.JobFactory.Delete(otherJob);
                                             }
                                             else
                                             {
-                                                Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be moved to queue " + moveToQueue.Name + jobNameString);
+                                                Logger.General().Error(queue.Name, "Before job start. Timeout reached. Job will also be moved to queue " + moveToQueue.Name + otherJobNameString);
                                                 otherJob.SnmpAccountingStatus = SnmpAccountingStatus.None;
                                                 otherJob.RemovePrintObject();
                                                 pmConnector.MoveDirectJobToVirualQueue(otherJob, moveToQueue);
