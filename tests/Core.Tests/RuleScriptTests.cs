@@ -60,5 +60,27 @@ namespace Core.Tests
             Assert.Throws<FormatException>(() => PythonScript.GenerateScript());
             Assert.Equal(script, stored);
         }
+
+        [Fact]
+        public void ARuleOnTheReceiveTimeLeavesTheOtherRulesRunning()
+        {
+            TestConfigFactory.Register();
+            string stored = null;
+            var rules = new List<IRule>
+            {
+                Rule("old jobs", RuleConditionType.DateBefore, "2024-01-01", RuleActionType.Delete),
+                Rule("pdf in b/w", RuleConditionType.DocumentNameEndsWith, ".pdf", RuleActionType.ConvertToBW),
+            };
+            IJob job = Job("J-4", "plan.pdf", 2, 1);
+            SchedulerTests.Register(
+                ("ruleFactory", new Fake<IRuleFactory>().On("GetAll", a => rules).On("WriteScript", a => { stored = (string)a[0]; return null; }).On("ReadScript", a => stored).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => job).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByName", a => new Fake<IUser>().Set("Name", "anna").Object).Object),
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => new Fake<IQueue>().Set("Name", "follow-me").Object).Object));
+
+            PythonScript.RunScript(job, PythonScript.GenerateScript());
+
+            Assert.True(job.ScriptConvertToBW);
+        }
     }
 }

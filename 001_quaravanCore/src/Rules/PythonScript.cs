@@ -107,12 +107,13 @@ namespace quaravan.Core.Rules
                     data += "if job.Pages < " + ToNumber(rule.Condition.Value) + "";
                     break;
 
+                // Date conditions are not implemented yet, so such a rule matches no job.
                 case ToolBox.Misc.RuleConditionType.DateBefore:
-                    data += "#datetime not implemented yet";
+                    data += "if False";
                     break;
 
                 case ToolBox.Misc.RuleConditionType.DateAfter:
-                    data += "#datetime not implemented yet";
+                    data += "if False";
                     break;
 
                 case ToolBox.Misc.RuleConditionType.Client:
