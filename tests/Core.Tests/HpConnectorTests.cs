@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using HpDeviceStandIn;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Device;
+using quaravan.Core.DB.Terminal;
 using quaravan.Core.Hp;
 using quaravan.ToolBox.Misc;
 using Xunit;
@@ -68,6 +70,23 @@ namespace Core.Tests
                 UiInactivityTimer.GetInstance(device).Stop();
                 hpDevice.Dispose();
             }
+        }
+
+        [Fact]
+        public void ASignInWithoutATerminalSessionLeavesNoSessionThatRefusesTheNextSignIn()
+        {
+            TestConfigFactory.Register();
+            var sessions = new List<IEbxSession>();
+            var device = new Fake<IDevice>().Set("IpAddress", "10.1.2.5").Set("HpOrNull", new Fake<IHp>().Object).Object;
+            var anna = new Fake<IUser>().Set("Name", "anna").Object;
+            SchedulerTests.Register(
+                ("ebxSessionFactory", new Fake<IEbxSessionFactory>().On("GetSessionsForUser", a => sessions)
+                    .On("CreateHpSingletonSession", a => { var s = new Fake<IEbxSession>().Object; sessions.Add(s); return s; }).Object),
+                ("smartOneFactory", new Fake<ISmartOneFactory>().Object));
+
+            // The device's SmartOne has no open session: the sign-in fails and opens no session.
+            Assert.Throws<Exception>(() => HpLoginLogout.Login(device, anna, null, HpLoginCaller.CardSelfAssignment));
+            Assert.Empty(sessions);
         }
     }
 }

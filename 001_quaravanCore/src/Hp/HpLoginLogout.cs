@@ -58,8 +58,6 @@ namespace quaravan.Core.Hp
                     }
                 }                
             }
-            var session = DataBase.EbxSessionFactory.CreateHpSingletonSession(device, user);
-
             if (terminalSession == null)
             {
                 ISmartOne smartone = DataBase.SmartOneFactory.FindByOID(device.HpOrNull.SmartOneOID);
@@ -72,6 +70,8 @@ namespace quaravan.Core.Hp
             // Login needs a terminal session, either passed in or found through the device's
             // SmartOne.
             if (terminalSession == null) throw new Exception("TerminalSession == null");
+
+            var session = DataBase.EbxSessionFactory.CreateHpSingletonSession(device, user);
 
             session.HpSession.TerminalSessionOid = terminalSession.Oid;
             // The external budget is the terminal's balance at session start.
