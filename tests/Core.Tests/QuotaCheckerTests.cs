@@ -48,5 +48,18 @@ namespace Core.Tests
             Assert.Equal(QuotaChecker.QuotaCheckerResult.OK,
                 checker.PreEbxPrintReleaseCheck(User(UserAccType.Protocol, 1, 1), null, ColorJob(5), out message));
         }
+
+        [Fact]
+        public void AUsedUpLimitIsRefusedAlsoWithoutADevice()
+        {
+            TestConfigFactory.Register();
+            SchedulerTests.Register(("departmentFactory", new Fake<IDepartmentFactory>().Object));
+            var checker = new QuotaChecker();
+
+            Assert.Equal(QuotaChecker.QuotaCheckerResult.NoUserQuota,
+                checker.HasUserEnoughQuota(User(UserAccType.Quota, 0, null), null, QuotaTypes.Total));
+            Assert.Equal(QuotaChecker.QuotaCheckerResult.NoUserQuota,
+                checker.HasUserEnoughTotalQuota(User(UserAccType.Balance, 0, null), null));
+        }
     }
 }

@@ -727,7 +727,7 @@ namespace quaravan.Core.Util.Checker
                 }
                 if (ret != QuotaCheckerResult.OK)
                 {
-                    Logger.General().Info(id: device.UniqueIdentifier,
+                    Logger.General().Info(id: device?.UniqueIdentifier,
                                           line: string.Format("not enough '{0}' quota for user '{1}'",
                                                                  type.ToString(),
                                                                  user.Name));
@@ -744,7 +744,7 @@ namespace quaravan.Core.Util.Checker
                 }
                 if (ret != QuotaCheckerResult.OK)
                 {
-                    Logger.General().Info(id: device.UniqueIdentifier,
+                    Logger.General().Info(id: device?.UniqueIdentifier,
                                           line: string.Format("not enough '{0}' quota for user '{1}'",
                                                                  type.ToString(),
                                                                  user.Name));
@@ -797,7 +797,7 @@ namespace quaravan.Core.Util.Checker
                     }
                     if (ret != QuotaCheckerResult.OK)
                     {
-                        Logger.General().Info(id: device.UniqueIdentifier,
+                        Logger.General().Info(id: device?.UniqueIdentifier,
                                               line: string.Format("not enough '{0}' quota for department '{1}'",
                                                                      type.ToString(),
                                                                      department.Name));
@@ -875,7 +875,7 @@ namespace quaravan.Core.Util.Checker
                 }
                 if (ret != QuotaCheckerResult.OK)
                 {
-                    Logger.General().Info(id: device.UniqueIdentifier,
+                    Logger.General().Info(id: device?.UniqueIdentifier,
                                           line: string.Format("not enough Total quota for user '{0}'",
                                                                  user.Name));
                 }
@@ -891,7 +891,7 @@ namespace quaravan.Core.Util.Checker
                     }
                     if (ret != QuotaCheckerResult.OK)
                     {
-                        Logger.General().Info(id: device.UniqueIdentifier,
+                        Logger.General().Info(id: device?.UniqueIdentifier,
                                               line: string.Format("not enough Total quota for department '{0}'",
                                                                      department.Name));
                     }
