@@ -148,7 +148,8 @@ namespace quaravan.Core.DB
             IMailTemplateFactory mailTemplateFactory,
             IIcLicenseHelper icLicenseHelper,
             IHpJobFactory hpJobFactory,
-            IWixInstallerFactory wixInstallerFactory
+            IWixInstallerFactory wixInstallerFactory,
+            IGatewaySettingFactory gatewaySettingFactory = null
             )
         {
             // The assignments run one after another with no lock, so a thread reading during
@@ -159,6 +160,7 @@ namespace quaravan.Core.DB
             CardProfileFactory = cardProfileFactory;
             ClientFactory = clientFactory;
             GatewayFactory = gatewayFactory;
+            GatewaySettingFactory = gatewaySettingFactory;
             ClientSettingFactory = clientSettingFactory;
             DepartmentFactory = departmentFactory;
             DeviceFactory = deviceFactory;

@@ -12,7 +12,7 @@ namespace quaravan.DataBase.Mongo.DB
     /// <summary>
     /// Stores gateway configuration entries in the "gateway_setting" collection.
     /// </summary>
-    internal class GatewaySettingsFactory : IGatewaySettingFactory
+    public class GatewaySettingsFactory : IGatewaySettingFactory
     {
         private static readonly string CollectionName = "gateway_setting";
 

@@ -243,7 +243,8 @@ namespace EF.DataManager.Service
 				new MailTemplateFactory(),
 				new IcLicenseHelper(),
 				new HpJobFactory(),
-				new WixInstallerFactory()
+				new WixInstallerFactory(),
+				new GatewaySettingsFactory()
 				);
 		}
 
