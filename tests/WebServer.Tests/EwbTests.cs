@@ -106,5 +106,28 @@ namespace WebServer.Tests
             }
             Assert.Equal("72", DataBase.RecordFactory.FindForUser(ulla, 0, 10, false).Single().WorkflowID);
         }
+
+        /// <summary>
+        /// The EWB delete sent by an e-BRIDGE cloud panel (named by its serial) deletes only the requesting user's jobs: the
+        /// id of another user's job is answered as not found and that job stays; the user's own job is deleted.
+        /// </summary>
+        [Fact]
+        public void AnEwbDeleteRemovesOnlyTheRequestingUsersJobs()
+        {
+            IQueue queue = DataBase.QueueFactory.Create(DataBase.MonitorFactory.Create("ewb-delete-host", "127.0.0.1", FreePort()), "EwbHeld", QueueType.Virtual);
+            IDevice device = DataBase.DeviceFactory.Create("EBC-0002", DeviceType.EbCloud);
+            device.SerialNumber = "EBC-0002";
+            device.CreateEbx();
+            device.AddQueues(new System.Collections.Generic.List<IQueue> { queue });
+            IJob Held(string name) => DataBase.JobFactory.Create(DataBase.UserFactory.Create(name, UserCreatorType.INTERNAL), queue, new PrintJobInfo { DocumentName = name + ".pdf", JobOwner = name, Pages = 1, PagesBw = 1 }, CreatorType.WIN_SPOOLER);
+            IJob ines = Held("ines"), jan = Held("jan");
+            string Delete(IJob job) => new HttpClient().PostAsync(Url(Management, "/ewb/ajax"), new StringContent("query=EwbDeleteJobs&ewb2_serial=EBC-0002&userBsonId=" + jan.UserOid
+                + "&jobs=[" + job.JobId + "]", Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
+
+            Assert.Contains("No Job found", Delete(ines));
+            Assert.NotNull(DataBase.JobFactory.FindByOID(ines.Oid));
+            Assert.Equal("{\"ok\":true}", Delete(jan));
+            Assert.Null(DataBase.JobFactory.FindByOID(jan.Oid));
+        }
     }
 }

@@ -76,9 +76,10 @@ namespace quaravan.WebServer.Ewb
                     string[] jobList = jobs.Substring(1, jobs.Length - 2)
                         .Split("][".ToArray(), StringSplitOptions.RemoveEmptyEntries);
                     List<IJob> printJobs = new List<IJob>();
+                    HashSet<string> userJobIds = new HashSet<string>(printer.GetJobs(false).Select(job => job.JobId));
                     foreach (string jobId in jobList)
                     {
-                        IJob j = DataBase.JobFactory.FindByJobId(jobId);
+                        IJob j = userJobIds.Contains(jobId) ? DataBase.JobFactory.FindByJobId(jobId) : null;
                         JobDetails jobDetail = new JobDetails();
                         if (j != null)
                         {
@@ -600,9 +601,11 @@ namespace quaravan.WebServer.Ewb
             {
                 string[] jobList = jobs.Substring(1, jobs.Length - 2).Split("][".ToArray(), StringSplitOptions.RemoveEmptyEntries);
                 List<IJob> deleteJobs = new List<IJob>();
+                IUser user = DataBase.UserFactory.FindByOID(DataBase.Oid.Parse(userBsonId));
+                HashSet<string> userJobIds = new HashSet<string>(new quaravan.Core.Util.Printing(device, user).GetJobs(false).Select(job => job.JobId));
                 foreach (string jobId in jobList)
                 {
-                    IJob j = DataBase.JobFactory.FindByJobId(jobId);
+                    IJob j = userJobIds.Contains(jobId) ? DataBase.JobFactory.FindByJobId(jobId) : null;
                     if (j != null)
                     {
                         deleteJobs.Add(j);
