@@ -129,5 +129,22 @@ namespace WebServer.Tests
             Assert.Equal("{\"ok\":true}", Delete(jan));
             Assert.Null(DataBase.JobFactory.FindByOID(jan.Oid));
         }
+
+        /// <summary>
+        /// An e-BRIDGE cloud panel whose app is outdated gets the outdated message in place of the page it asked for,
+        /// also while no user is known for its request: the page's head then greets "User Not Found".
+        /// </summary>
+        [Fact]
+        public void AnOutdatedPanelAppWithoutAKnownUserGetsTheOutdatedPage()
+        {
+            IDevice device = DataBase.DeviceFactory.Create("127.0.47.1", DeviceType.EbCloud);
+            device.SerialNumber = "EBC-0003";
+            device.CreateEbx();
+            string get = "GET /ewb?op=select&ewb2_serial=EBC-0003 HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n";
+            var request = new quaravan.WebServer.Web.Request.WebRequest(new System.IO.StreamReader(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(get))), "127.0.0.1", "127.0.47.1", quaravan.Core.App.Config.Ewb2Port);
+            var response = new quaravan.WebServer.Web.WebResponse();
+            new quaravan.WebServer.Ewb2.Ewb2HtmlRouter().GetHtmlForPage("select", null, request, ref response);
+            Assert.Contains("User Not Found", response.Message);
+        }
     }
 }

@@ -434,7 +434,7 @@ namespace quaravan.WebServer.Ewb
 
             html += "<div id='div_bson_id_user' class='hidden'>" + userBsonId + "</div>";
             html += "<div id='div_refresh_interval' class='hidden'>" + device.RefreshInterval.ToString() + "</div>";
-            html += "<div id='div_use_balance' class='hidden'>" + (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance).ToString() + "</div>";
+            html += "<div id='div_use_balance' class='hidden'>" + (user != null && (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)).ToString() + "</div>";
             if (EwbTools.isEBN(request, device))
             {
                 html += "<div id='div_is_ebn' class='hidden'></div>";
@@ -496,7 +496,7 @@ namespace quaravan.WebServer.Ewb
             }
 
             var textGreeting = Text.GetTextEwb("ewb.welcome", lang) + " " + userFullname + "!";
-            if ((device != null) && (DataBase.UserFactory.GetUnknownCard() != null) && user.Name == DataBase.UserFactory.GetUnknownCard().Name)
+            if ((device != null) && (user != null) && (DataBase.UserFactory.GetUnknownCard() != null) && user.Name == DataBase.UserFactory.GetUnknownCard().Name)
             {
                 IEbxSession deviceReservedSession = DataBase.EbxSessionFactory.GetOrCreateSession(device, DataBase.UserFactory.GetUnknownCard());
                 if (deviceReservedSession.Card != string.Empty)
@@ -511,14 +511,14 @@ namespace quaravan.WebServer.Ewb
                     }
                 }
             }
-            if (user.Name == DataBase.UserFactory.GetNoUser().Name)
+            if (user != null && user.Name == DataBase.UserFactory.GetNoUser().Name)
             {
                 textGreeting = string.Empty;
             }
 
             var textBalance = "";
             var balance = 0;
-            if (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)
+            if (user != null && (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance))
             {
                 balance = new BalanceChecker().GetBalanceEwb(user, device);
                 textBalance = Text.GetTextEwb("ewb.balance", lang) + " " + new CurrencyBuilder().Create(balance, true);
