@@ -79,6 +79,8 @@ namespace quaravan.WebServer.Html
           else if (query.StartsWith("DoUserportal"))
           {
             json = this.GetResponseForQuery(query, sessionBase, parameters, request);
+            if (json != null && json.ContainsKey("state"))
+              response.SetCookie("selfEnrollmentState", json.GetStringValue("state"), true);
           }
           else if (query == "GetLang")
           {

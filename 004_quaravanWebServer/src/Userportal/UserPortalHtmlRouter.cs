@@ -238,9 +238,14 @@ namespace quaravan.WebServer.Userportal
 				return false;
 			}
 
-			// state carries the OID of the domain the sign-in was started for.
-			OID stateDomain = args.GetOID("state");
-			IDomain domain = DataBase.DomainFactory.FindByOID(stateDomain);
+			// state carries the OID of the domain the sign-in was started for and a random part; it
+			// must equal the cookie set for the browser that started the sign-in.
+			string state = args.GetString("state");
+			IDomain domain = null;
+			if (request.Headers.Cookie.ContainsKey("selfEnrollmentState") && request.Headers.Cookie["selfEnrollmentState"] == state)
+			{
+				domain = DataBase.DomainFactory.FindByOID(DataBase.Oid.Parse(state.Split('.')[0]));
+			}
 			if (domain == null)
 			{
 				// Cross-site request forgery, ignore

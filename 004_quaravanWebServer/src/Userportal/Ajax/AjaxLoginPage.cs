@@ -261,13 +261,15 @@ namespace quaravan.WebServer.Userportal.Ajax
 						}
 						prompt = "consent";
 
-						// The state carries the domain's OID.
-						string domainId = domain.Oid.ToString();
+						// The state carries the domain's OID and a random part, which the router
+						// also puts in this browser's cookie for the callback to compare.
+						string domainId = domain.Oid.ToString() + "." + Tools.GetUniqueKey(16);
 						string loginUrl = string.Format(loginUrlTemplate, domain.AzureAd.TenantId, domain.AzureAd.ClientId, domainId, prompt);
 						return new JObject
 						{
 							{ "ok", true },
-							{ "loginUrl", loginUrl }
+							{ "loginUrl", loginUrl },
+							{ "state", domainId }
 						};
 					}
 					else
@@ -293,12 +295,13 @@ namespace quaravan.WebServer.Userportal.Ajax
 					return WebTools.CreateErrorJson(Text.GetText("userportal.login.self_enrollment.domain.no_domain" ,Config.Language));
 				}
 
-				var state = domain.Oid.ToString();
+				var state = domain.Oid.ToString() + "." + Tools.GetUniqueKey(16);
 				var enrollmentUrl = string.Format(loginUrlTemplate, domain.AzureAd.TenantId, domain.AzureAd.ClientId, state, prompt);
 				return new JObject
 				{
 					{ "ok", true },
-					{ "loginUrl", enrollmentUrl }
+					{ "loginUrl", enrollmentUrl },
+					{ "state", state }
 				};
 			}
 			catch (Exception e)
