@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
+using quaravan.Core.DB;
+using quaravan.ToolBox.Misc;
 using Xunit;
 using static WebServer.Tests.WebServerFixture;
 
@@ -427,6 +429,24 @@ namespace WebServer.Tests
             Assert.False(string.IsNullOrEmpty((string)added["oid"]), added.ToString());
             Assert.Equal("error", (string)Ajax(admin, Management, "EsfAddDevice", "ip", "127.0.0.8", "isOffline", "true")["msg_state"]);
             Assert.Contains((string)added["oid"], Ajax(admin, Management, "EsfGetAll", "skip", "0", "limit", "50").ToString());
+        }
+
+        /// <summary>
+        /// A DalvoVia terminal without a target queue takes Budget accounting for copies and prints; once its target is a
+        /// Direct queue, Budget for copies switches SNMP accounting on for that queue.
+        /// </summary>
+        [Fact]
+        public void ADalvoViaTerminalTakesBudgetAccountingWithOrWithoutADirectTarget()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "DalvoViaCreateDalvoVia", "ip", "127.0.0.19", "description", "Print shop")["oid"];
+            Assert.Equal("Snmp", (string)Ajax(admin, Management, "DalvoViaChangeSetting", "oid", oid, "name", "copyAccountingType", "value", "Snmp")["copyAccountingType"]);
+            Assert.Equal("Snmp", (string)Ajax(admin, Management, "DalvoViaChangeSetting", "oid", oid, "name", "printAccountingType", "value", "Snmp")["printAccountingType"]);
+
+            IQueue counter = DataBase.QueueFactory.Create(DataBase.MonitorFactory.Create("dalvovia-host", "127.0.0.1", FreePort()), "ShopCounter", QueueType.Direct);
+            Ajax(admin, Management, "DalvoViaChangeSetting", "oid", oid, "name", "targetqueue", "value", counter.Oid.ToString());
+            Ajax(admin, Management, "DalvoViaChangeSetting", "oid", oid, "name", "copyAccountingType", "value", "Snmp");
+            Assert.True(DataBase.QueueFactory.FindByOID(counter.Oid).DirectOrNull.IsSnmpAccounted);
         }
     }
 }

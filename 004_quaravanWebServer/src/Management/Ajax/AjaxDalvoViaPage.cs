@@ -494,8 +494,8 @@ namespace quaravan.WebServer.Management.Ajax
                     {
                         dalvoVia.CopyAccountingType = EnumUtil.Parse<AccountingType>(value);
                         // Budget accounting for copies turns on SNMP accounting on the target's
-                        // direct queue. Moving away from Budget leaves that flag as it is.
-                        if (dalvoVia.CopyAccountingType == AccountingType.Snmp)
+                        // direct queue, if it has one. Moving away from Budget leaves that flag as it is.
+                        if (dalvoVia.CopyAccountingType == AccountingType.Snmp && DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue)?.DirectOrNull != null)
                         {
                             DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue).DirectOrNull.IsSnmpAccounted = true;
                         }
@@ -509,7 +509,7 @@ namespace quaravan.WebServer.Management.Ajax
                         dalvoVia.PrintAccountingType = EnumUtil.Parse<AccountingType>(value);
                         // Same rule as for copies: Budget print accounting turns on SNMP
                         // accounting on the target's direct queue.
-                        if (dalvoVia.PrintAccountingType == AccountingType.Snmp)
+                        if (dalvoVia.PrintAccountingType == AccountingType.Snmp && DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue)?.DirectOrNull != null)
                         {
                             DataBase.QueueFactory.FindByOID(dalvoVia.TargetQueue).DirectOrNull.IsSnmpAccounted = true;
                         }
