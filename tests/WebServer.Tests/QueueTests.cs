@@ -153,5 +153,25 @@ namespace WebServer.Tests
             Assert.All(fixture.PrinterManager.Released, r => Assert.EndsWith(" 127.0.44.8", r));
             Assert.Null(DataBase.JobFactory.FindByOID(jobs[2]).PrintOrNull);
         }
+
+        /// <summary>
+        /// The job list of a Direct queue comes in pages of the asked size: three jobs listed two at a time give a first
+        /// page of two and a second of one, with the total of three.
+        /// </summary>
+        [Fact]
+        public void TheJobsOfADirectQueueArePagedByTheAskedLimit()
+        {
+            IQueue direct = DataBase.QueueFactory.Create(DataBase.MonitorFactory.Create("paging-host", "127.0.0.1", FreePort()), "Paged", QueueType.Direct);
+            IUser owner = DataBase.UserFactory.Create("paula", UserCreatorType.INTERNAL);
+            foreach (string name in new[] { "a", "b", "c" })
+                DataBase.JobFactory.Create(owner, direct, new PrintJobInfo { DocumentName = name + ".pdf", JobOwner = "paula", Pages = 1, PagesBw = 1 }, CreatorType.WIN_SPOOLER);
+            var admin = Admin();
+
+            JObject first = Ajax(admin, Management, "QueueGetJobsForQueue", "oid", direct.Oid.ToString(), "skip", "0", "limit", "2");
+            Assert.Equal(2, first["jobs"].Count());
+            Assert.Equal(2, (int)first["entriesPerPage"]);
+            Assert.Equal(3, (int)first["maxEntries"]);
+            Assert.Single(Ajax(admin, Management, "QueueGetJobsForQueue", "oid", direct.Oid.ToString(), "skip", "2", "limit", "2")["jobs"]);
+        }
     }
 }

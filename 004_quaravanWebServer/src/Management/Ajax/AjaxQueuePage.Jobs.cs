@@ -120,10 +120,9 @@ namespace quaravan.WebServer.Management.Ajax
 						if (queue.Type == QueueType.Direct || queue.Type == QueueType.IppVirtual || queue.Type == QueueType.IppDirect)
 						{
 							JArray pullJobs = new JArray();
-							// This branch asks only for pull-print jobs and passes 0 as the limit,
-							// not the parsed one. The response below still reports the parsed
-							// limit as entriesPerPage.
-							foreach (IJob pullJob in DataBase.JobFactory.GetJobsForManagement(queue, skip, 0, sort, sortBy, oidList, includePrinted: false))
+							// This branch asks only for pull-print jobs, one page of the parsed
+							// limit, as entriesPerPage reports below.
+							foreach (IJob pullJob in DataBase.JobFactory.GetJobsForManagement(queue, skip, limit, sort, sortBy, oidList, includePrinted: false))
 							{
 								JObject jobJson = new JObject();
 								jobJson.Add("oid", pullJob.Oid.ToString());
