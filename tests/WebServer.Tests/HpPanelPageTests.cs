@@ -32,7 +32,7 @@ namespace WebServer.Tests
 
         /// <summary>
         /// Every form, list and filled field of the shipped HP panel pages, posted as the panel script posts it (data-args, the sign-in's
-        /// auth from data-auth), is answered by the HP panel router: the login page shows its title, a wrong PIN is refused, the PIN signs in, and no
+        /// auth from data-auth), is answered by the HP panel router: the login page shows its title, a wrong PIN is refused, the PIN signs in, a copy cancel for an unknown user gets the panel's error, and no
         /// query the pages call is unknown to the router (sign-out last).
         /// </summary>
         [Fact]
@@ -69,6 +69,8 @@ namespace WebServer.Tests
             Assert.Equal("error", (string)JObject.Parse(FromHpDevice(device, "HpDoLogin", wrongPin))["msg_state"]);
             JObject signedIn = JObject.Parse(FromHpDevice(device, "HpDoLogin", pinSignIn.args));
             Assert.NotEqual("error", (string)signedIn["msg_state"]);
+            // A copy cancel naming no known user is answered with the panel's error text, as the copy page shows it.
+            Assert.StartsWith(quaravan.Core.Misc.Text.GetTextEwb("hp.panel.error") + ":", (string)JObject.Parse(FromHpDevice(device, "HpCancelCopy", new Dictionary<string, string> { ["userOid"] = "" }))["msg_text"]);
 
             foreach (var call in calls.OrderBy(c => c.query == "HpDoLogoutOtherDevices"))
             {

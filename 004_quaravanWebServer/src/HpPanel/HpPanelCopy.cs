@@ -60,11 +60,11 @@ namespace quaravan.WebServer.HpPanel
         {
             string Method = null;
 
-            HpPanelTools.ParseRequest(request, out Method, out IEbxSession Session2, out IDevice Device, out IUser User);
-            IEbxSession Session = Session2;
-
             try
             {
+                HpPanelTools.ParseRequest(request, out Method, out IEbxSession Session2, out IDevice Device, out IUser User);
+                IEbxSession Session = Session2;
+
                 // Each copy job of this session is stopped before its record is removed. If
                 // stopping throws, that job and the rest stay recorded and an error is returned.
                 foreach (IHpJob Job in HpJobFactory.FindBySession(Session, HpJobType.COPY))
