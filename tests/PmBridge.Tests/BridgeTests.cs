@@ -209,5 +209,40 @@ namespace PmBridge.Tests
                 handler.Stop();
             }
         }
+
+        [Fact]
+        public void DataManagerRequestArrivingInTwoPartsIsReadWhole()
+        {
+            int port = FreePort();
+            var handler = new PrinterManagerSide();
+            handler.Start(port);
+            try
+            {
+                var watch = Stopwatch.StartNew();
+                TcpClient client = null;
+                while (client == null)
+                {
+                    try { client = new TcpClient("127.0.0.1", port); }
+                    catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(20)) { Thread.Sleep(200); }
+                }
+                string reply = string.Empty;
+                using (client)
+                using (NetworkStream stream = client.GetStream())
+                {
+                    WriteInTwoParts(stream, Crypter.Encrypt(new GetQueueListRequest()));
+                    var buffer = new byte[65536];
+                    int len;
+                    while ((len = stream.Read(buffer, 0, buffer.Length)) > 0) reply += Encoding.Default.GetString(buffer, 0, len);
+                }
+
+                var response = Crypter.ParseResponse<GetQueueListResponse>(reply);
+                Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
+                Assert.Equal(new List<string> { "Secure", "Direct Ä" }, response.QueueList);
+            }
+            finally
+            {
+                handler.Stop();
+            }
+        }
     }
 }
