@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using quaravan.PrinterManager.Misc;
@@ -44,6 +46,20 @@ namespace PrinterManager.Tests
             Assert.Equal(data, Crypter.GetDecryptedCryptoStreamAsMemoryStream(Crypter.GetCsDecrypt(SpoolDir.GetVirtualSpoolDirectory() + "\\V" + id + ".IPP", out file)).ToArray());
             file.Dispose();
             Assert.Null(Registry.GetValue(ippServer + @"\Jobs", id, null));
+        }
+
+        [Fact]
+        public void StopEndsTheIppServerWatchdog()
+        {
+            // An instance as Init leaves it, its health check looping (Init starts it after 60 s).
+            var starter = Activator.CreateInstance(typeof(IppServerStarter), true);
+            typeof(IppServerStarter).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, starter);
+            var check = new Thread(() => typeof(IppServerStarter).GetMethod("Check", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(starter, null)) { IsBackground = true };
+            check.Start();
+
+            IppServerStarter.Stop();
+
+            Assert.True(check.Join(20000), "the health check still runs after Stop and would start the server again");
         }
 
         /// <summary>As the IPP server stores a Print-Job: the document encrypted, its attributes as JSON.</summary>

@@ -78,7 +78,8 @@ namespace quaravan.PrinterManager.Monitor
                         instance.isStarting = false;
                     }
                     // The first health check starts only after 60 s, which gives the server time
-                    // to come up. Check then loops on a pool thread until it restarts the server.
+                    // to come up. Check then loops on a pool thread until it restarts the server or Stop
+                    // clears the instance.
                     Task.Delay(60000).ContinueWith(t =>
                     {
                         try
@@ -305,7 +306,8 @@ namespace quaravan.PrinterManager.Monitor
             }
 
             int counter = 0;
-            while (true)
+            // Stop clears instance, which ends this loop; the next Init starts a new one.
+            while (instance == this)
             {
                 try
                 {
