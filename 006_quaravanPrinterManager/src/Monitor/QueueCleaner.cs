@@ -160,26 +160,23 @@ namespace quaravan.PrinterManager.Monitor
                                     }
 
                                     // The logging pass walks the same collection first and
-                                    // disposes each job info, so the processing loop below
-                                    // receives already-disposed items.
+                                    // leaves each job info open for the processing loop below,
+                                    // which disposes it.
                                     if (Config.LogAllPrintJobs)
                                     {
                                         bool anyProcessed = false;
                                         foreach (PrintSystemJobInfo pji in pjic)
                                         {
-                                            using (pji)
+                                            try
                                             {
-                                                try
+                                                if (pji != null && Config.LogAllPrintJobs)
                                                 {
-                                                    if (pji != null && Config.LogAllPrintJobs)
-                                                    {
-                                                        Logger.General().Info(queueName, "LogAllPrintJobs: ID=" + pji.JobIdentifier + " Status=" + pji.JobStatus + " Submitted=" + pji.TimeJobSubmitted + " Page="+pji.NumberOfPages + " Submitter="+pji.Submitter + " Name="+pji.Name);
-                                                        anyProcessed = true;
-                                                    }
+                                                    Logger.General().Info(queueName, "LogAllPrintJobs: ID=" + pji.JobIdentifier + " Status=" + pji.JobStatus + " Submitted=" + pji.TimeJobSubmitted + " Page="+pji.NumberOfPages + " Submitter="+pji.Submitter + " Name="+pji.Name);
+                                                    anyProcessed = true;
                                                 }
-                                                catch (Exception)
-                                                {
-                                                }
+                                            }
+                                            catch (Exception)
+                                            {
                                             }
                                         }
                                         if (!anyProcessed)
