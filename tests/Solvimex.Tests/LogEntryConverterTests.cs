@@ -69,5 +69,29 @@ namespace Solvimex.Tests
             Assert.Equal(20, data.Cost);
             Assert.Single(deleted);
         }
+
+        // A document printed without a held job, whose quoted name is shorter than a separator and a
+        // job id: the record keeps the name as the device gives it and prices the counts.
+        [Fact]
+        public void PrintLogEntry_KeepsAShortQuotedName()
+        {
+            TestConfigFactory.Register();
+            DataBase.RegisterFactories(null, null, null, null, null, null, null, null,
+                new Fake<IDomainFactory>().Object, null, null, null, new Fake<IJobFactory>().Object, null, null, null, null, null, null, null,
+                null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            IUser user = new Fake<IUser>().Set("Name", "anna").Set("Login", new Fake<ILogin>().Object).Object;
+            IDevice device = new Fake<IDevice>().Set("UniqueIdentifier", "SN-1").Object;
+
+            RecordData data = new LogEntryConverter(user, device).CreateDataFromPrintLogEntry(new printLogEntryType
+            {
+                DocumentName = "\"Memo.txt\"",
+                WorkflowId = "19",
+                BasicInfo = new workflowInfoLogEntryTypeBasicInfo(),
+                PrintCountList = new printCountListType { PrintCount = new[] { Count(2, "A4", "Monochrome") } }
+            }, new PriceCalculator.Prices { BlackSmall = 5 });
+
+            Assert.Equal("\"Memo.txt\"", data.DocumentName);
+            Assert.Equal(10, data.Cost);
+        }
     }
 }

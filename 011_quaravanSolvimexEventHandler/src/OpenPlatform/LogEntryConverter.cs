@@ -69,7 +69,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
             {
                 data.DocumentName = printLog.DocumentName;
             }
-            else if (printLog.DocumentName is not null && printLog.DocumentName.Length >= 9)
+            else if (printLog.DocumentName is not null && printLog.DocumentName.Trim('"').Length >= 9)
             {
                 // Surrounding quotes are removed first, so that the job id is cut from the real
                 // end of the name and not from a trailing quote.
