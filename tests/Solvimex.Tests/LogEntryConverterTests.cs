@@ -93,5 +93,39 @@ namespace Solvimex.Tests
             Assert.Equal("\"Memo.txt\"", data.DocumentName);
             Assert.Equal(10, data.Cost);
         }
+
+        // In cloud mode a held job that has no print data is taken as one not kept: the record takes
+        // the job and books its upload size.
+        [Fact]
+        public void PrintLogEntry_InCloudModeTakesAHeldJobWithoutPrintData()
+        {
+            TestConfigFactory.Register();
+            IJob job = new Fake<IJob>().Set("DocumentName", "Report.pdf").Set("Creator", CreatorType.WIN_SPOOLER).Set("Size", 1234L).Object;
+            DataBase.RegisterFactories(null, null, null, null, null, null, null, null,
+                new Fake<IDomainFactory>().Object, null, null, null, new Fake<IJobFactory>().On("FindByJobId", a => job).Object, null, null, null, null, null, null, null,
+                null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
+            IUser user = new Fake<IUser>().Set("Name", "anna").Set("Login", new Fake<ILogin>().Object).Object;
+            IDevice device = new Fake<IDevice>().Set("UniqueIdentifier", "SN-1").Object;
+
+            Config.CloudMode = true;
+            try
+            {
+                RecordData data = new LogEntryConverter(user, device).CreateDataFromPrintLogEntry(new printLogEntryType
+                {
+                    DocumentName = "Report.pdf_AB12CD34",
+                    WorkflowId = "20",
+                    BasicInfo = new workflowInfoLogEntryTypeBasicInfo(),
+                    PrintCountList = new printCountListType { PrintCount = new[] { Count(2, "A4", "Monochrome") } }
+                }, new PriceCalculator.Prices { BlackSmall = 5 });
+
+                Assert.Equal("Report.pdf", data.DocumentName);
+                Assert.True(data.AddUploadJobSize);
+                Assert.Equal(10, data.Cost);
+            }
+            finally
+            {
+                Config.CloudMode = false;
+            }
+        }
     }
 }

@@ -96,7 +96,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                 if (job is not null)
                 {
                     data.JobSize = job.Size;
-                    if (Core.App.Config.CloudMode && !job.PrintOrNull.Keep && job.Creator != CreatorType.CLIENT_SERVICE)
+                    if (Core.App.Config.CloudMode && (job.PrintOrNull is null || !job.PrintOrNull.Keep) && job.Creator != CreatorType.CLIENT_SERVICE)
                     {
                         data.AddUploadJobSize = true;
                     }
