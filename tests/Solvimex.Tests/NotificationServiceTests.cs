@@ -38,6 +38,7 @@ namespace Solvimex.Tests
         private readonly IUser system;
         private readonly List<Tuple<IUser, RecordData, RecordType>> records = new List<Tuple<IUser, RecordData, RecordType>>();
         private bool accounting;
+        private string refused;
         private bool over;
         private OutputManager deviceSession;
 
@@ -81,7 +82,7 @@ namespace Solvimex.Tests
                 .On("GetWorkflow", a => { lock (workflows) return workflows.TryGetValue((int)a[2], out IEbxWorkflow w) ? w : null; })
                 .On("CreateWorkflow", a =>
                 {
-                    var w = new Fake<IEbxWorkflow>().Set("WorkflowId", (int)a[2]).Set("Type", (WorkflowType)a[3]).Set("UserId", ((IUser)a[1]).Oid).Object;
+                    var w = new Fake<IEbxWorkflow>().Set("Oid", new Fake<OID>().Object).Set("WorkflowId", (int)a[2]).Set("Type", (WorkflowType)a[3]).Set("UserId", ((IUser)a[1]).Oid).Object;
                     lock (workflows) workflows[(int)a[2]] = w;
                     return w;
                 })
@@ -93,10 +94,20 @@ namespace Solvimex.Tests
                     if (over) throw new ObjectDisposedException("test over");
                     lock (workflows) return accounting ? workflows.Values.Where(w => w.Status == WorkflowEventNameType.Complete).ToList() : new List<IEbxWorkflow>();
                 })
-                .On("Delete", a => { lock (workflows) workflows.Clear(); return a[0] is IEbxWorkflow ? (object)true : 1L; })
+                .On("Delete", a =>
+                {
+                    lock (workflows)
+                        foreach (var w in workflows.Values.Where(x => a[0] is IEbxWorkflow ? x == a[0] : ((List<OID>)a[0]).Contains(x.Oid)).ToList()) workflows.Remove(w.WorkflowId);
+                    return a[0] is IEbxWorkflow ? (object)true : 1L;
+                })
                 .On("DeleteLogout", a => { lock (calls) calls.Add("DeleteLogout " + ((IUser)a[1]).Name); return null; });
             var jobs = new Fake<IJobFactory>().On("ResetEwbSinglePrint", a => { lock (calls) calls.Add("ResetEwbSinglePrint " + ((IUser)a[1]).Name + " " + a[2]); return null; });
-            var recordFactory = new Fake<IRecordFactory>().On("Create", a => { lock (records) records.Add(Tuple.Create((IUser)a[0], (RecordData)a[1], (RecordType)a[2])); return null; });
+            var recordFactory = new Fake<IRecordFactory>().On("Create", a =>
+            {
+                if (((RecordData)a[1]).WorkflowID == refused) throw new InvalidOperationException("database unavailable");
+                lock (records) records.Add(Tuple.Create((IUser)a[0], (RecordData)a[1], (RecordType)a[2]));
+                return null;
+            });
             DataBase.RegisterFactories(new Fake<OIDFactory>().On("Parse", a => "system".Equals(a[0]) ? systemUserOid : null).Object, null, null, null, null, null, new Fake<IDepartmentFactory>().Object, devices.Object,
                 new Fake<IDomainFactory>().Object, sessions.Object, workflowFactory.Object, null, jobs.Object, null, null, null, null, null, null, recordFactory.Object,
                 null, null, null, null, users.Object, null, null, null, null, null, null, new Fake<quaravan.Core.DB.Stat.IStatFactory>().Object, null, null, null, null, null, null, null, null);
@@ -220,6 +231,29 @@ namespace Solvimex.Tests
             Assert.Same(anna, booked.Item1);
             Assert.Equal(RecordType.Print, booked.Item3);
             Assert.Equal(2, booked.Item2.Prints.Single().Pages);
+        }
+
+        // A user with more finished jobs than the handler fetches at once (one here): when booking a
+        // later one fails, as when the database refuses the write, that job stays to be booked later.
+        [Fact]
+        public void FailedBookingOfALaterBatchKeepsItsJob()
+        {
+            Config.ProcessWorkflowsNumberAtOnce = 1;
+            mfp.AddPrintLog("31", "anna", "Report.pdf", 1, "Monochrome", "A4", false);
+            mfp.AddPrintLog("32", "anna", "Letter.pdf", 2, "Monochrome", "A4", false);
+            refused = "32";
+            Workflow("Complete", "31");
+            Until(() => { lock (workflows) return workflows.ContainsKey(31) && workflows[31].Status == WorkflowEventNameType.Complete; });
+            Workflow("Complete", "32");
+            Until(() => { lock (workflows) return workflows.ContainsKey(32) && workflows[32].Status == WorkflowEventNameType.Complete; });
+            IEbxWorkflow second = workflows[32];
+
+            deviceSession = OutputManager.GetInstance(device, "test"); // the session the handler uses
+            accounting = true;
+            WorkflowHandler.GetInstance();
+            Until(() => second.MarkedAsDeleted.HasValue);
+
+            lock (workflows) Assert.Equal(new[] { 32 }, workflows.Keys.ToArray());
         }
     }
 }

@@ -164,9 +164,8 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         Account(device, accounting, converter, prices, workflows, opLog);
 
                         numberOfWorkflowsToGo -= workflowsToGet.Count;
-                        // Deletes every job in the list, not just the current batch, after each
-                        // batch succeeds.
-                        DataBase.EbxWorkflowFactory.Delete(workflows.Select(wf => wf.Oid).ToList(), "accounted");
+                        // Deletes only the jobs of this batch; later batches stay until they are booked.
+                        DataBase.EbxWorkflowFactory.Delete(workflows.Skip((skipNumber - 1) * takeNumber).Take(takeNumber).Select(wf => wf.Oid).ToList(), "accounted");
                     }
                     catch (Exception ex)
                     {
