@@ -234,9 +234,10 @@ namespace Solvimex.Tests
         }
 
         // A user with more finished jobs than the handler fetches at once (one here): when booking a
-        // later one fails, as when the database refuses the write, that job stays to be booked later.
+        // later one fails, as when the database refuses the write, that job stays to be booked later
+        // and the jobs booked before it are not booked again.
         [Fact]
-        public void FailedBookingOfALaterBatchKeepsItsJob()
+        public void FailedBookingOfALaterBatchKeepsItsJobAndBooksNoEarlierOneTwice()
         {
             Config.ProcessWorkflowsNumberAtOnce = 1;
             mfp.AddPrintLog("31", "anna", "Report.pdf", 1, "Monochrome", "A4", false);
@@ -254,6 +255,7 @@ namespace Solvimex.Tests
             Until(() => second.MarkedAsDeleted.HasValue);
 
             lock (workflows) Assert.Equal(new[] { 32 }, workflows.Keys.ToArray());
+            lock (records) Assert.Equal(new[] { "31" }, records.Select(r => r.Item2.WorkflowID).ToArray());
         }
     }
 }

@@ -170,8 +170,9 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                     catch (Exception ex)
                     {
                         Logger.General().Info(device.IpAddress, "Error while reading workflows for user '" + user.Name + "' >>> try each workflow. ex: '" + ex);
-                        // if we could not get workflows then iterate through the workflows one by one
-                        workflows.ForEach(workflow =>
+                        // if we could not get workflows then iterate through the workflows one by one,
+                        // from this batch on, as the earlier batches are booked already
+                        workflows.Skip((skipNumber - 1) * takeNumber).ToList().ForEach(workflow =>
                         {
                             operationLogType singleOpLog = null;
                             try
