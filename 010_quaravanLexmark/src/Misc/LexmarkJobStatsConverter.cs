@@ -87,7 +87,7 @@ namespace quaravan.Lexmark.Misc
 
                     // Upload size is added only in cloud mode, for jobs not kept after printing
                     // and not coming from the print directory.
-                    if (Config.CloudMode && !job.PrintOrNull.Keep && job.Creator != CreatorType.CLIENT_SERVICE) {
+                    if (Config.CloudMode && (job.PrintOrNull == null || !job.PrintOrNull.Keep) && job.Creator != CreatorType.CLIENT_SERVICE) {
                         accountingData.AddUploadJobSize = true;
                     }
 
