@@ -52,7 +52,8 @@ namespace WebServer.Tests
         /// Direct one is no virtual queue for mobile release), is kept while a card reader targets it and
         /// loses its fallback to the Direct queue when that one's SNMP is switched off; behind the licence check (a trial
         /// installation, set by the test) a queue added for an Ebx device is an EbxDirect queue listed for that device, and (Pro)
-        /// an IPP queue added as IppDirect forwards to its printer's IPP address and is handed to the PrinterManager.
+        /// an IPP queue added as IppDirect forwards to its printer's IPP address and is handed to the PrinterManager, while one of a type
+        /// no IPP queue has (Virtual) is refused.
         /// </summary>
         [Fact]
         public void TheQueuePagesActionsOnDirectAndEbxQueues()
@@ -103,6 +104,7 @@ namespace WebServer.Tests
                 string desk = (string)Ajax(admin, Management, "QueueDoAddIppQueue", "monitor", moid, "type", "IppDirect", "name", "Desk", "nameForReport", "Desk", "printerIpp", "ipp://127.0.38.7/ipp/print")["queue"];
                 Assert.Equal("ipp://127.0.38.7/ipp/print", DataBase.QueueFactory.FindByOID(DataBase.Oid.Parse(desk)).DirectOrNull.IppPrinterUrl);
                 Assert.Contains("Desk IppDirect", fixture.PrinterManager.IppQueues);
+                Assert.Equal("unknown queue type", (string)Ajax(admin, Management, "QueueDoAddIppQueue", "monitor", moid, "type", "Virtual", "name", "Annex")["msg_text"]);
             }
             finally
             {

@@ -328,6 +328,10 @@ namespace quaravan.WebServer.Management.Ajax
 						newQueue.IppQueue = "https://" + hostAddress + ":" + monitor.IppsPort + "/" + name;
 						new PrinterManagerConnector(monitor.IpAddress, monitor.Port).UpdateIppQueues();
 					}
+					else
+					{
+						return WebTools.CreateErrorJson("unknown queue type");
+					}
 					return new JObject { { "queue", new JValue(newQueue.Oid.ToString()) } };
 				}
 			}
