@@ -146,5 +146,22 @@ namespace WebServer.Tests
             new quaravan.WebServer.Ewb2.Ewb2HtmlRouter().GetHtmlForPage("select", null, request, ref response);
             Assert.Contains("User Not Found", response.Message);
         }
+
+        /// <summary>
+        /// An e-BRIDGE cloud panel known by its serial number alone (no device has the address it calls from) gets the
+        /// page with its head built for that device.
+        /// </summary>
+        [Fact]
+        public void APanelKnownOnlyByItsSerialNumberGetsThePageWithItsHead()
+        {
+            IDevice device = DataBase.DeviceFactory.Create("EBC-0004", DeviceType.EbCloud);
+            device.SerialNumber = "EBC-0004";
+            device.CreateEbx();
+            string get = "GET /ewb?op=select&ewb2_serial=EBC-0004 HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n";
+            var request = new quaravan.WebServer.Web.Request.WebRequest(new System.IO.StreamReader(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(get))), "127.0.0.1", "127.0.47.2", quaravan.Core.App.Config.Ewb2Port);
+            var response = new quaravan.WebServer.Web.WebResponse();
+            new quaravan.WebServer.Ewb2.Ewb2HtmlRouter().GetHtmlForPage("select", null, request, ref response);
+            Assert.Contains("<div id='div_refresh_interval' class='hidden'>" + device.RefreshInterval + "</div>", response.Message);
+        }
     }
 }

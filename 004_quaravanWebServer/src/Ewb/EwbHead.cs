@@ -369,8 +369,6 @@ namespace quaravan.WebServer.Ewb
         {
             var lang = EwbTools.GetLanguage(request);
 
-            var ipAddressClient = request.RemoteAddress;
-            ipAddressClient = EwbTools.GetIp(ipAddressClient);
             IDevice device;
 
             if (Config.CloudMode)
@@ -379,7 +377,8 @@ namespace quaravan.WebServer.Ewb
             }
             else
             {
-                device = DataBase.DeviceFactory.FindByIpOrResolvedIp(ipAddressClient);
+                // The device the callers checked: by its panel serial number, else by address.
+                Ewb2Tools.CheckForEwb2(request, out _, out _, out device);
             }
 
             var agent = request.Headers.UserAgent;
