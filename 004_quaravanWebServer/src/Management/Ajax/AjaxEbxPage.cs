@@ -249,7 +249,7 @@ namespace quaravan.WebServer.Management.Ajax
                         // instead of a date. The same holds for last_accounted below.
                         devicejson.Add("last_login", device.LastLogin == DateTime.MinValue ? Text.GetText("ebx.panel.never") : DateTimeTools.ToDateTimeString(device.LastLogin));
                         devicejson.Add("last_accounted", device.LastAccounted == DateTime.MinValue ? Text.GetText("ebx.panel.never") : DateTimeTools.ToDateTimeString(device.LastAccounted));
-                        devicejson.Add("last_accounted_workflow_id", device.EbxOrNull.LastAccountedWorkflowId);
+                        devicejson.Add("last_accounted_workflow_id", device.EbxOrNull?.LastAccountedWorkflowId);
                         // Mode and resolution are joined as "<mode> (<resolution>)". For example,
                         // mode A with resolution B reads "A (B)". With no resolution only the mode
                         // is sent.
