@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
@@ -174,6 +175,24 @@ namespace WebServer.Tests
             Assert.Equal(2, (int)first["entriesPerPage"]);
             Assert.Equal(3, (int)first["maxEntries"]);
             Assert.Single(Ajax(admin, Management, "QueueGetJobsForQueue", "oid", direct.Oid.ToString(), "skip", "2", "limit", "2")["jobs"]);
+        }
+
+        /// <summary>
+        /// A favorite project deselected in the web pop-up's confirm (a query every site of the web servers answers) leaves the
+        /// user's favorites; the other one stays.
+        /// </summary>
+        [Fact]
+        public void AFavoriteDeselectedInTheWebPopupLeavesTheUsersFavorites()
+        {
+            IUser owner = DataBase.UserFactory.Create("fiona", UserCreatorType.INTERNAL);
+            IProject kept = DataBase.ProjectFactory.Create("Kept", "kept", false);
+            IProject dropped = DataBase.ProjectFactory.Create("Dropped", "dropped", false);
+            owner.ProjectSettings.AddFavoriteProjects(new List<OID> { kept.Oid, dropped.Oid });
+            IQueue queue = DataBase.QueueFactory.Create(DataBase.MonitorFactory.Create("popup-host", "127.0.0.1", FreePort()), "PopupHeld", QueueType.Virtual);
+            IJob job = DataBase.JobFactory.Create(owner, queue, new PrintJobInfo { DocumentName = "fiona.pdf", JobOwner = "fiona", Pages = 1, PagesBw = 1 }, CreatorType.WIN_SPOOLER);
+
+            Ajax(Browser(), Management, "WebPopupClientConfirm", "job_oid", job.Oid.ToString(), "project_favorites_deselected", dropped.Oid.ToString());
+            Assert.Equal(new[] { kept.Oid }, DataBase.UserFactory.FindByOID(owner.Oid).ProjectSettings.FavoriteProjectIds);
         }
     }
 }

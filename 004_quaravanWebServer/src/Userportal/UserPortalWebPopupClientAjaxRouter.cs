@@ -569,15 +569,17 @@ namespace quaravan.WebServer.Userportal
 
             userFavProjectOids.ForEach(fav =>
             {
-                // If not existing already and not deselected
-                if (!popupUser.ProjectSettings.FavoriteProjectIds.Contains(fav))
+                var favoriteProj = DataBase.ProjectFactory.FindByOID(fav);
+                if (favoriteProj != null)
                 {
-                    var favoriteProj = DataBase.ProjectFactory.FindByOID(fav);
                     userFavProjects.Add(favoriteProj);
-                    // If once changed -> SetFavoriteProjects makes an update on Db.
-                    popupUser.ProjectSettings.SetFavoriteProjects(userFavProjects);
                 }
             });
+            // If added or deselected -> SetFavoriteProjects makes an update on Db.
+            if (userFavProjectOids.Count != popupUser.ProjectSettings.FavoriteProjectIds.Count || userFavProjectOids.Except(popupUser.ProjectSettings.FavoriteProjectIds).Any())
+            {
+                popupUser.ProjectSettings.SetFavoriteProjects(userFavProjects);
+            }
 
             try
             {
