@@ -186,14 +186,13 @@ namespace quaravan.WebServer.Management.Ajax
                         // Lookup exceptions are deliberately swallowed here, so a bad OID produces
                         // the "none" text instead of failing the whole tab.
                         IUser user = null;
-                        try { user = UserFactory.FindByOID(App.Config.AccountingUserSystem); }
+                        // A lookup that finds no user also writes to the configuration: opening
+                        // this tab replaces the stored OID with one parsed from an empty string.
+                        // A lookup that throws leaves the stored OID as it is.
+                        try { user = UserFactory.FindByOID(App.Config.AccountingUserSystem); if (user == null) App.Config.AccountingUserSystem = Oid.Parse(string.Empty); }
                         catch (Exception) { }
-                        // A failed lookup (no user, or an exception swallowed above) also writes
-                        // to the configuration. Merely opening this tab replaces the stored OID
-                        // with one parsed from an empty string.
                         if (user == null)
                         {
-                            App.Config.AccountingUserSystem = Oid.Parse(string.Empty);
                             // The angle brackets are sent as HTML entities, so the page shows them
                             // literally around the localized "none" text.
                             buffer.Add("accounting_user_system", "&lt;" + Text.GetText("setting.application.accountinguser.none", App.Config.Language) + "&gt;");
@@ -211,11 +210,10 @@ namespace quaravan.WebServer.Management.Ajax
                         // still hold the system user from the block above, and that user's name
                         // would be shown for the fax account.
                         user = null;
-                        try { user = UserFactory.FindByOID(App.Config.AccountingUserFaxReceived); }
+                        try { user = UserFactory.FindByOID(App.Config.AccountingUserFaxReceived); if (user == null) App.Config.AccountingUserFaxReceived = Oid.Parse(string.Empty); }
                         catch (Exception) { }
                         if (user == null)
                         {
-                            App.Config.AccountingUserFaxReceived = Oid.Parse(string.Empty);
                             buffer.Add("accounting_user_fax_received", "&lt;" + Text.GetText("setting.application.accountinguser.none", App.Config.Language) + "&gt;");
                         }
                         else
