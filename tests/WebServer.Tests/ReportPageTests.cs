@@ -43,5 +43,20 @@ namespace WebServer.Tests
             Assert.Contains("rita-plan.pdf", csv);
             Assert.Contains("sven-memo.docx", csv);
         }
+
+        /// <summary>
+        /// The built-in eco summary counts eco records: one eco record of a user, reported for that user, is one job.
+        /// </summary>
+        [Fact]
+        public void TheEcoSummaryCountsEcoRecords()
+        {
+            var data = new RecordData { Username = "erik", DocumentName = "erik-saved.pdf", Device = "HP-1", SubmissionTime = System.DateTime.Now, FinishTime = System.DateTime.Now };
+            data.Prints.Add(new RecordData.Print { Pages = 3, PagesBw = 3, ColorMode = RecordColorMode.Monochrome });
+            quaravan.Core.DB.DataBase.RecordFactory.Create(null, data, RecordType.Eco);
+            var admin = Admin();
+            string eco = (string)Ajax(admin, Management, "ReportGetAll")["eco"]["reports"].Single()["oid"];
+            string csv = Get(admin, Management, (string)Ajax(admin, Management, "ReportGenerate", "oid", eco, "type", "Csv", "filter_usernames", "erik")["file"]);
+            Assert.Contains("\"1\"", csv.Split('\n')[0]);
+        }
     }
 }

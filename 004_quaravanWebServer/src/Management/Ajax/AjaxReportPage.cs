@@ -407,9 +407,6 @@ namespace quaravan.WebServer.Management.Ajax
             var type = args.GetStringValue("type").Parse(ReportFileType.Pdf);
 
             IReportFilter filter = report.Filter;
-            if (report.isEco) {
-                filter.JobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax | ReportFilterRecordTypes.Eco;
-            }
             // Built-in templates take the filter from the request, so the caller's current
             // selection is used. Custom templates use the filter stored with the template.
             if (report.Category != ReportCategory.Custom) {
@@ -417,6 +414,9 @@ namespace quaravan.WebServer.Management.Ajax
             }
             else {
                 filter = report.Filter;
+            }
+            if (report.isEco) {
+                filter.JobTypes = ReportFilterRecordTypes.Print | ReportFilterRecordTypes.Copy | ReportFilterRecordTypes.Scan | ReportFilterRecordTypes.Fax | ReportFilterRecordTypes.Eco;
             }
             var encryptPassword = args.GetStringValue("encryptPassword");
             // The proxy generator is used only when cloud mode and the service generator setting
