@@ -171,5 +171,23 @@ namespace WebServer.Tests
             Assert.Contains("?page=user\"", page);
             Assert.DoesNotContain("?page=department\"", page);
         }
+
+        /// <summary>
+        /// An operator whose department grants only the queue print role lands on the queue page.
+        /// </summary>
+        [Fact]
+        public void AnOperatorWithOnlyTheQueuePrintRoleLandsOnTheQueuePage()
+        {
+            var admin = Admin();
+            string oid = (string)Ajax(admin, Management, "UserAddUser", "name", "printop", "fullname", "Print Op", "pass", B64("printop-pass-1"), "confirm", B64("printop-pass-1"), "email", "printop@example.org")["oid"];
+            string department = (string)Ajax(admin, Management, "DepartmentAddDepartment", "name", "Printroom", "desc", "print room")["oid"];
+            Ajax(admin, Management, "DepartmentAddUsers", "oid", department, "users", oid);
+            Ajax(admin, Management, "DepartmentDoChangeRoleSetting", "department_oid", department, "type", "adminrole_use", "value", "true");
+            Ajax(admin, Management, "DepartmentDoChangeRoleSetting", "department_oid", department, "type", "adminrole_queues_print", "value", "true");
+
+            var op = Browser();
+            Assert.True(SignIn(op, Management, "printop", "printop-pass-1").ContainsKey("sid"));
+            Assert.Contains("data-list=\"QueueGetMonitors\"", Get(op, Management, "/?page=dashboard"));
+        }
     }
 }

@@ -73,8 +73,8 @@ namespace quaravan.WebServer.Management
             { AdminRole.PROJECT, "project" },
             { AdminRole.DOMAIN, "domain" },
             { AdminRole.QUEUE, "queue" },
-            { AdminRole.QUEUE_PRINT, "queue_print" },
-            { AdminRole.QUEUE_CHANGE_USER, "queue_change_user" },
+            { AdminRole.QUEUE_PRINT, "queue" },
+            { AdminRole.QUEUE_CHANGE_USER, "queue" },
             { AdminRole.PRINTERS, "printer" },
             { AdminRole.SOLVIMEX, "ebx" },
             { AdminRole.SOLVIMEX_ESF, "esf" },
@@ -95,8 +95,8 @@ namespace quaravan.WebServer.Management
             { AdminRole.INVALID, "invalid" },
             { AdminRole.SNMP_TABLE, "snmp_table" },
             { AdminRole.PRICE_LINES, "price_lines" },
-            { AdminRole.ENCRYPT_RECORD, "encrypt_record" },
-            { AdminRole.ADMIN_ROLE_MANAGER, "admin_role_manager" }
+            { AdminRole.ENCRYPT_RECORD, "setting_server" },
+            { AdminRole.ADMIN_ROLE_MANAGER, "user" }
         };
 
         public ManagementHtmlRouter(WebSessionBase session) {
