@@ -175,6 +175,39 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ADirectRawJobLeavesTheDatabaseOnlyOnceItsPrintServerTookIt()
+        {
+            TestConfigFactory.Register();
+            var direct = new Fake<IDirectQueue>().Set("IpAddress", "10.1.2.5").Object;
+            var queue = new Fake<IQueue>().Set("MonitorID", new Fake<OID>().Object).Set("DirectOrNull", direct).Object;
+            var job = new Fake<IJob>().Set("JobId", "J6").Set("SnmpAccountingStatus", SnmpAccountingStatus.None).Object;
+            IMonitor current = new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Set("Port", PrinterManagerRequestTests.FreePort()).Object;
+            var deleted = new List<object>();
+            SchedulerTests.Register(
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => queue).Object),
+                ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => current).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => job).On("Delete", a => { deleted.Add(a[0]); return true; }).Object));
+            var mode = typeof(Installation).GetField("mode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object was = mode.GetValue(Installation.GetInstance());
+            mode.SetValue(Installation.GetInstance(), Installation.Mode.Licensed);
+            try
+            {
+                // No print server answers: the job stays held for a later release.
+                Assert.ThrowsAny<Exception>(() => quaravan.Core.PrinterManager.PrinterManagerConnector.ReleaseJobDirectRawOrIppPrint(job));
+                Assert.Empty(deleted);
+
+                current = monitor;
+                Assert.True(quaravan.Core.PrinterManager.PrinterManagerConnector.ReleaseJobDirectRawOrIppPrint(job));
+                Assert.Equal("J6", Assert.Single(server.Side.Released).JobID);
+                Assert.Same(job, Assert.Single(deleted));
+            }
+            finally
+            {
+                mode.SetValue(Installation.GetInstance(), was);
+            }
+        }
+
+        [Fact]
         public void DeletedJobsLeaveTheirPrintServerAndTheDatabaseAndAreBookedAsSavedPaper()
         {
             TestConfigFactory.Register();

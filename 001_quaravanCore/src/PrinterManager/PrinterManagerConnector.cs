@@ -421,12 +421,6 @@ namespace quaravan.Core.PrinterManager
                             info.FileName = job.IsIpp ? job.JobId + ".IPP" : job.JobId + ".SPL";
                         }
 
-                        // If this job is SNMP accounted we have to keep it in the database to compare it later
-                        if (job.SnmpAccountingStatus == SnmpAccountingStatus.None)
-                        {
-                            Core.DB.DataBase.JobFactory.Delete(job);
-                        }
-
                         if (jobsByMonitor.ContainsKey(monitor.IpAddress + delimiter + monitor.Port))
                         {
                             jobsByMonitor[monitor.IpAddress + delimiter + monitor.Port].Add(info);
@@ -466,7 +460,7 @@ namespace quaravan.Core.PrinterManager
                 Logger.General().Info(ip, jobsLog);
 
                 // A PM error throws out of this method. Monitor groups not yet sent are then never
-                // released, and their jobs keep their current print status.
+                // released, and their jobs stay in the database with their current print status.
                 pmCon.ReleaseJobs(jobInfos);
 
                 // set Direct PrintStatus to print_ok
@@ -475,7 +469,12 @@ namespace quaravan.Core.PrinterManager
                     try
                     {
                         var job = Core.DB.DataBase.JobFactory.FindByJobId(jobInfo.JobID);
-                        if (job != null && job.PrintOrNull != null)
+                        // If this job is SNMP accounted we have to keep it in the database to compare it later
+                        if (job != null && job.SnmpAccountingStatus == SnmpAccountingStatus.None)
+                        {
+                            Core.DB.DataBase.JobFactory.Delete(job);
+                        }
+                        else if (job != null && job.PrintOrNull != null)
                         {
                             job.PrintOrNull.Status = PrintJobStatus.Printed;
                             job.PrintOrNull.LastOk = DateTime.Now;
