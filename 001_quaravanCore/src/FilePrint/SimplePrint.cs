@@ -15,8 +15,8 @@ namespace quaravan.Core.FilePrint
     {
         /// <summary>
         /// Fills jobInfo from the analysis, creates the job and writes the stream encrypted to the
-        /// spool directory. The stream is copied from its current position. The job is returned
-        /// even if writing failed; that failure is only logged.
+        /// spool directory. The stream is copied from its current position. If writing fails, the
+        /// job is deleted again and the exception is thrown on.
         /// </summary>
         public static Core.DB.IJob CreatePrintJob(
             Core.DB.IUser user,
@@ -98,6 +98,8 @@ namespace quaravan.Core.FilePrint
             catch (Exception e)
             {
                 quaravan.Core.Log.Logger.General().Error(identifier, "Exception during encryption: ", e);
+                Core.DB.DataBase.JobFactory.Delete(job);
+                throw;
             }
             finally
             {
