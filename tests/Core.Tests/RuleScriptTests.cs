@@ -82,5 +82,29 @@ namespace Core.Tests
 
             Assert.True(job.ScriptConvertToBW);
         }
+
+        [Fact]
+        public void ARuleWhoseTargetQueueWasDeletedLeavesTheOtherRulesRunning()
+        {
+            TestConfigFactory.Register();
+            string stored = null;
+            var rules = new List<IRule>
+            {
+                Rule("to the old queue", RuleConditionType.PagesLarger, "1", RuleActionType.MoveTo),
+                Rule("pdf in b/w", RuleConditionType.DocumentNameEndsWith, ".pdf", RuleActionType.ConvertToBW),
+            };
+            IJob job = Job("J-5", "plan.pdf", 2, 1);
+            OID deleted = new Fake<OID>().Object;
+            SchedulerTests.Register(
+                ("ruleFactory", new Fake<IRuleFactory>().On("GetAll", a => rules).On("WriteScript", a => { stored = (string)a[0]; return null; }).On("ReadScript", a => stored).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => job).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByName", a => new Fake<IUser>().Set("Name", "anna").Object).Object),
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => a[0] == deleted ? null : new Fake<IQueue>().Set("Name", "follow-me").Object).Object),
+                ("oidFactory", new Fake<OIDFactory>().On("Parse", a => deleted).Object));
+
+            PythonScript.RunScript(job, PythonScript.GenerateScript());
+
+            Assert.True(job.ScriptConvertToBW);
+        }
     }
 }

@@ -359,7 +359,8 @@ namespace quaravan.Core.Rules
                     data += "job.SetPopupType(\"" + Escape(rule.Action.Value) + "\", " + t;
                     break;
             }
-            return data;
+            // An action whose target is gone leaves the rule's if-body empty; "pass" keeps the script valid.
+            return data == string.Empty ? "pass" : data;
         }
 
         #endregion generate script
