@@ -508,6 +508,7 @@ namespace quaravan.Core.App.SecurityGroups
                                 {
                                     if (group.Name == permission.Group)
                                     {
+                                        quaravan.Core.DB.DataBase.PermissionFactory.UpdateToNewGroupFormat(permission.Oid, group);
                                         foundSecurityGroup = true;
                                         Logger.System().Info("Successfully converted SecurityGroup '" + domain.Name + ":" + permission.Group + "' in permissions to new format.");
                                         break;
