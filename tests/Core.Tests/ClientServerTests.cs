@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.Client;
 using quaravan.Core.DB;
 using quaravan.Core.DB.Client;
+using quaravan.ToolBox.Cloud;
 using quaravan.ToolBox.Misc;
 using Xunit;
 
@@ -62,6 +65,39 @@ namespace Core.Tests
             var state = new ClientServer.ClientOperationState { OperationId = (string)operation["clientOperationId"], Ok = true };
             await router.GetResponseForQueryAsync(client, "ClientOperationState", JsonConvert.SerializeObject(state));
             Assert.Equal(string.Empty, await delete);
+        }
+
+        [Fact]
+        public void ASmallBusinessHostAnswersATenantWithoutTheClientServiceAtOnce()
+        {
+            var config = TestConfigFactory.Register();
+            int port = PrinterManagerRequestTests.FreePort();
+            config.Values["ClientPort"] = port;
+            StartupInfoData info = CloudManager.StartupInfo;
+            info.IsSmallBusinessHost = true;
+            info.Uid = "host-1";
+            info.SmallBusinessDatas.Add(new StartupInfoData { Uid = "shop-7", ClientServiceEnabled = false });
+            ClientServer server = ClientServer.GetInstance();
+            server.Start();
+            try
+            {
+                // The tenant with the service off, and the host itself, which has no tenant data.
+                foreach (string host in new[] { "client-shop-7.tenant-cloud.example", "client-host-1.tenant-cloud.example" })
+                {
+                    var request = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + port + "/?query=ClientLongPoll");
+                    request.Host = host;
+                    request.Timeout = 5000;
+                    using (var response = (HttpWebResponse)request.GetResponse())
+                        Assert.Equal(string.Empty, new StreamReader(response.GetResponseStream()).ReadToEnd());
+                }
+            }
+            finally
+            {
+                info.IsSmallBusinessHost = false;
+                info.Uid = null;
+                info.SmallBusinessDatas.Clear();
+                server.Stop();
+            }
         }
     }
 }

@@ -207,12 +207,14 @@ namespace quaravan.Core.Client
                 if (startupInfoData == null)
                 {
                     Logger.System().Warning("SmallBusiness. ClientService (LocalPrintModule). No startupInfoData found for uid=" + SmallBusiness.StaticUid);
+                    context.Response.Close();
                     return;
                 }
 
                 if (!startupInfoData.ClientServiceEnabled)
                 {
                     Logger.System().Warning("SmallBusiness. ClientService (LocalPrintModule) is not enabled for uid=" + SmallBusiness.StaticUid);
+                    context.Response.Close();
                     return;
                 }
             }
