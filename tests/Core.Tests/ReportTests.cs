@@ -53,6 +53,25 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ASummaryRowOfMixedTypesAndColoursShowsThemAsVarious()
+        {
+            var (report, _, _) = SummaryByUser();
+            var records = new List<IRecord>
+            {
+                Record("anna", RecordType.Print, (2, RecordColorMode.FullColor)),
+                Record("anna", RecordType.Copy, (1, RecordColorMode.Monochrome)),
+                Record("anna", RecordType.Print, (3, RecordColorMode.FullColor)),
+                Record("bob", RecordType.Copy, (4, RecordColorMode.Monochrome)),
+            };
+            var fields = new List<ReportField> { ReportField.LoginName, ReportField.RecordType, ReportField.JobColorType };
+            FileInfo file = new CsvReport(report, records, ReportField.LoginName, false).CreateFile("Usage", "all time", fields, true);
+
+            string[] lines = File.ReadAllLines(file.FullName, Encoding.UTF8);
+            Assert.Equal("\"anna\";\"(various)\";\"(various)\";", lines[1]);
+            Assert.Equal("\"bob\";\"Copy\";\"Black and white\";", lines[2]);
+        }
+
+        [Fact]
         public void TheDefaultColumnsOfADetailedReportShowTheUploadSizeOnlyInTheOperationsEdition()
         {
             var (_, records, _) = SummaryByUser();

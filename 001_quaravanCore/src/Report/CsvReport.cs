@@ -161,6 +161,7 @@ namespace quaravan.Core.Report
 
             RecordType type = RecordType.Unknown;
             bool? hasColorPages = null;
+            bool firstRecord = true;
 
             int cost = 0;
             int pagesTotal = 0;
@@ -193,12 +194,12 @@ namespace quaravan.Core.Report
                     userProject = (String.IsNullOrEmpty(userProject) || userProject == proj) ? proj : diffVariuousInfo;
                 }
 
-                // RecordType.Unknown stands both for "nothing seen yet" and for "mixed". The Type
-                // column prints the "different" text whenever the value is Invalid.
-                type = (type == RecordType.Unknown || type == record.Type) ? record.Type : RecordType.Unknown;
-                // A null hasColorPages stands both for "unset" and for "mixed". The Color column
-                // prints the "different" text for null.
-                hasColorPages = (hasColorPages == null || hasColorPages == record.HasColorPages) ? (bool?)record.HasColorPages : null;
+                // The first record sets type and colour; after that RecordType.Unknown and a null
+                // hasColorPages stand for "mixed", which the Type and Color columns print as the
+                // "different" text.
+                type = (firstRecord || type == record.Type) ? record.Type : RecordType.Unknown;
+                hasColorPages = (firstRecord || hasColorPages == record.HasColorPages) ? (bool?)record.HasColorPages : null;
+                firstRecord = false;
 
                 cost += record.Cost;
                 pagesTotal += GetPageCount(record, ColorType.All);
