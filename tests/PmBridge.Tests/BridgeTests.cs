@@ -182,24 +182,7 @@ namespace PmBridge.Tests
             try
             {
                 var request = new SetJobStatusRequest { MonitorOid = "monitor-oid-1", Server = "pm-host", JobId = "job-18", Status = PrintJobStatus.Printed };
-                var watch = Stopwatch.StartNew();
-                TcpClient client = null;
-                while (client == null)
-                {
-                    try { client = new TcpClient("127.0.0.1", port); }
-                    catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(20)) { Thread.Sleep(200); }
-                }
-                string reply = string.Empty;
-                using (client)
-                using (NetworkStream stream = client.GetStream())
-                {
-                    WriteInTwoParts(stream, Crypter.Encrypt(request));
-                    var buffer = new byte[65536];
-                    int len;
-                    while ((len = stream.Read(buffer, 0, buffer.Length)) > 0) reply += Encoding.Default.GetString(buffer, 0, len);
-                }
-
-                var response = Crypter.ParseResponse<SetJobStatusResponse>(reply);
+                var response = Crypter.ParseResponse<SetJobStatusResponse>(SendInTwoParts(port, Crypter.Encrypt(request)));
                 Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
                 Assert.True(response.Ok);
                 Assert.Equal("job-18", handler.Received.JobId);
@@ -218,24 +201,7 @@ namespace PmBridge.Tests
             handler.Start(port);
             try
             {
-                var watch = Stopwatch.StartNew();
-                TcpClient client = null;
-                while (client == null)
-                {
-                    try { client = new TcpClient("127.0.0.1", port); }
-                    catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(20)) { Thread.Sleep(200); }
-                }
-                string reply = string.Empty;
-                using (client)
-                using (NetworkStream stream = client.GetStream())
-                {
-                    WriteInTwoParts(stream, Crypter.Encrypt(new GetQueueListRequest()));
-                    var buffer = new byte[65536];
-                    int len;
-                    while ((len = stream.Read(buffer, 0, buffer.Length)) > 0) reply += Encoding.Default.GetString(buffer, 0, len);
-                }
-
-                var response = Crypter.ParseResponse<GetQueueListResponse>(reply);
+                var response = Crypter.ParseResponse<GetQueueListResponse>(SendInTwoParts(port, Crypter.Encrypt(new GetQueueListRequest())));
                 Assert.Equal(BridgeErrorCode.None, response.ErrorCode);
                 Assert.Equal(new List<string> { "Secure", "Direct Ä" }, response.QueueList);
             }
@@ -243,6 +209,28 @@ namespace PmBridge.Tests
             {
                 handler.Stop();
             }
+        }
+
+        /// <summary>Sends a message to the listener on port in two parts and reads its reply to the end.</summary>
+        private static string SendInTwoParts(int port, byte[] message)
+        {
+            var watch = Stopwatch.StartNew();
+            TcpClient client = null;
+            while (client == null)
+            {
+                try { client = new TcpClient("127.0.0.1", port); }
+                catch (SocketException) when (watch.Elapsed < TimeSpan.FromSeconds(20)) { Thread.Sleep(200); }
+            }
+            string reply = string.Empty;
+            using (client)
+            using (NetworkStream stream = client.GetStream())
+            {
+                WriteInTwoParts(stream, message);
+                var buffer = new byte[65536];
+                int len;
+                while ((len = stream.Read(buffer, 0, buffer.Length)) > 0) reply += Encoding.Default.GetString(buffer, 0, len);
+            }
+            return reply;
         }
     }
 }
