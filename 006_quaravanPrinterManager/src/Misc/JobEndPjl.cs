@@ -157,8 +157,7 @@ namespace quaravan.PrinterManager.Misc {
 			if (rawValue == null) {
 				return null;
 			}
-			// Hyphens are removed from the decoded text before any matching.
-			return System.Text.Encoding.ASCII.GetString(rawValue).Replace("-", "");
+			return System.Text.Encoding.ASCII.GetString(rawValue);
 		}
 
 		/// <summary>
