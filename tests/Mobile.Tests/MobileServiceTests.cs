@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Remoting;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -313,6 +314,21 @@ namespace Mobile.Tests
             Assert.True((bool)scanned["Verified"]);
             Assert.Equal("Lobby", (string)scanned["Device"]["Name"]);
             Assert.False((bool)JObject.Parse(Get("VerifyQRCode?username=anna&deviceId=r9"))["Verified"]);
+        }
+
+        // A page of the release list tells how many releases match in all, so the app can ask for
+        // the next page.
+        [Fact]
+        public void ReleasePageReportsTheTotalOfAllMatchingReleases()
+        {
+            var hall = new Fake<IMobileRelease>().Set("Oid", new Id("r2")).Set("Name", "Hall").Set("Targetqueue", new Id("q2")).Object;
+            ((Fake<IMobileReleaseFactory>)RemotingServices.GetRealProxy(DataBase.MobileReleaseFactory)).On("GetAllForMobileService",
+                a => new List<IMobileRelease> { hall, lobby.Object }.Skip((int)a[1]).Take((int)a[2] == 0 ? 2 : (int)a[2]).ToList());
+
+            var page = JObject.Parse(Get("GetDevices?username=anna&searchId=1&pattern=&skip=0&limit=1"));
+
+            Assert.Equal("Hall", (string)page["Devices"].Single()["Name"]);
+            Assert.Equal(2, (int)page["Total"]);
         }
 
         // Upload targets are the queues that accept uploads.

@@ -419,7 +419,7 @@ namespace quaravan.Mobile.Service
                 }
 
                 List<IMobileRelease> mobileReleases = DataBase.MobileReleaseFactory.GetAllForMobileService(pattern, skip, limit, (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance));
-                result.Total = mobileReleases.Count;
+                result.Total = DataBase.MobileReleaseFactory.GetAllForMobileService(pattern, 0, 0, (user.AccountingType == UserAccType.Balance || user.AccountingType == UserAccType.QuotaAndBalance)).Count;
                 List<SecurityGroup> secGroups = new ActiveDirectoryGroups().GetSecurityGroupsForUser(user, true);
                 foreach (IMobileRelease mobileRelease in mobileReleases)
                 {
