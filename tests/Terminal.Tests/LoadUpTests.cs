@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -42,6 +43,42 @@ namespace Terminal.Tests
                 Stopwatch watch = Stopwatch.StartNew();
                 while (created == null && watch.Elapsed < TimeSpan.FromSeconds(15)) Thread.Sleep(50);
                 Assert.Equal(new[] { terminal.Address.ToString(), "44AB" }, created);
+            }
+        }
+
+        [Fact]
+        public void TerminalWhoseEmbeddedIdAnswerComesLateIsStillRegisteredAsDalvoVia()
+        {
+            TestConfigFactory.Register();
+            string[] dalvoVia = null;
+            bool loadUp = false;
+            TerminalServerFixture.Set("JobFactory", new Fake<IJobFactory>().On("GetAll", a => new List<IJob>()).Object);
+            TerminalServerFixture.Set("DalvoViaFactory", new Fake<IDalvoViaFactory>()
+                .On("Create", a => { dalvoVia = new[] { (string)a[0], (string)a[1] }; return new Fake<IDalvoVia>().Object; }).Object);
+            TerminalServerFixture.Set("LoadUpFactory", new Fake<ILoadUpFactory>().On("Create", a => { loadUp = true; return new Fake<ILoadUp>().Object; }).Object);
+            IPAddress address = new IPAddress(new byte[] { 127, 65, 57, (byte)new Random().Next(2, 255) });
+            TcpListener listener1234 = new TcpListener(address, 1234), listener1235 = new TcpListener(address, 1235);
+            listener1234.Start();
+            listener1235.Start();
+            try
+            {
+                // The terminal answers the embedded-id request (6 bytes) 600 ms later, with a DalvoVia's id.
+                new Thread(() =>
+                {
+                    NetworkStream stream = listener1234.AcceptTcpClient().GetStream();
+                    for (int i = 0; i < 6; i++) stream.ReadByte();
+                    Thread.Sleep(600);
+                    byte[] ack = LoadUpTerminal.LoadUpTerminal.Frame(0x06, new byte[] { (byte)'D', (byte)',', 0x01 });
+                    stream.Write(ack, 0, ack.Length);
+                }) { IsBackground = true }.Start();
+                new ConnectedThread(address, "0011223344EF");
+                Assert.Equal(new[] { address.ToString(), "machine ID: 44EF" }, dalvoVia);
+                Assert.False(loadUp);
+            }
+            finally
+            {
+                listener1234.Stop();
+                listener1235.Stop();
             }
         }
 

@@ -69,6 +69,7 @@ namespace quaravan.Terminal.Communication {
         public bool isDalvoVia;
         private TcpClient client1234, client1235;
         private COMMANDS lastcmdsent;
+        private readonly ManualResetEvent embeddedIdAnswered = new ManualResetEvent(false);
         private readonly ToolBox.Misc.Lang language = Config.Language;
         private IUser user;
         private IDalvoVia dalvoVia;
@@ -282,7 +283,7 @@ namespace quaravan.Terminal.Communication {
         private void OperateTerminal() {
             new Thread(ReceiveResponse) { Name = SmallBusiness.GetNameForThread("OperateTerminal"), IsBackground = true, Priority = ThreadPriority.Lowest }.Start();  
             onOperation(COMMANDS.EMBEDDED_ID, string.Empty);
-            Thread.Sleep(200);
+            embeddedIdAnswered.WaitOne(5000);
             if(isDalvoVia) {
                 dalvoVia = DataBase.DalvoViaFactory.FindByIp(ipAddress);
             } else {
@@ -552,6 +553,7 @@ namespace quaravan.Terminal.Communication {
                         isDalvoVia = true;
                         Logger.General().Info(ipAddress, "Found DalvoVia");
                     }
+                    embeddedIdAnswered.Set();
                     break;
                 case COMMANDS.DISP_STATUS:
                     Logger.General().Info(ipAddress, "Current Dispenser status {0}", Encoding.ASCII.GetString(VCCPacket.VCCPacketStruct.data));
