@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using quaravan.Core.DB;
+using quaravan.Solvimex.Connector.OpenPlatform;
 using quaravan.ToolBox.Misc;
 using Xunit;
 using static WebServer.Tests.WebServerFixture;
@@ -105,6 +106,42 @@ namespace WebServer.Tests
                 mode.SetValue(quaravan.Core.App.Installation.GetInstance(), was);
             }
             Assert.Equal("72", DataBase.RecordFactory.FindForUser(ulla, 0, 10, false).Single().WorkflowID);
+        }
+
+        /// <summary>
+        /// An Open Platform print log entry of the print operator's account (accounted to the real user) for a held job of
+        /// a user whose balance is used up: it is that user's single-print queue on the device that is cleared.
+        /// </summary>
+        [Fact]
+        public void AnOpenPlatformPrintOfThePrintOperatorClearsTheRealUsersSinglePrintQueue()
+        {
+            IQueue queue = DataBase.QueueFactory.Create(DataBase.MonitorFactory.Create("ewb-printope-host", "127.0.0.1", FreePort()), "EwbOpe", QueueType.Virtual);
+            IDevice device = DataBase.DeviceFactory.Create("EBC-0005", DeviceType.EbCloud);
+            device.CreateEbx();
+            DataBase.UserFactory.Create(Common.Printope, UserCreatorType.INTERNAL);
+            IUser rita = DataBase.UserFactory.Create("rita", UserCreatorType.INTERNAL);
+            rita.AccountingType = UserAccType.Balance;
+            rita.Ewb.WorkflowDeleteOnLogout = true;
+            IJob Held(string name) => DataBase.JobFactory.Create(rita, queue, new PrintJobInfo { DocumentName = name, JobOwner = "rita", Pages = 1, PagesBw = 1 }, CreatorType.WIN_SPOOLER);
+            IJob printed = Held("memo.pdf"), next = Held("next.pdf");
+            next.CreatePrintObject(device, rita).EwbSinglePrint = true;
+            var entry = new printLogEntryType { Id = 1, WorkflowId = "81", DocumentName = "memo.pdf_" + printed.JobId, BasicInfo = new workflowInfoLogEntryTypeBasicInfo { UserName = Common.Printope },
+                PrintCountList = new printCountListType { PrintCount = new[] { new printCountType { Pages = 1, PrintInfo = new printInfoType { PaperSize = "A4", ColorMode = "Monochrome", Duplex = "Simplex" } } } } };
+            var xml = new StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(xml, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+                new System.Xml.Serialization.XmlSerializer(typeof(getLogResponse)).Serialize(writer, new getLogResponse { Log = new getLogResponseLog { OperationLog = new operationLogType { JobLog = new operationLogTypeJobLog { PrintLog = new operationLogTypeJobLogPrintLog { PrintLogEntry = new[] { entry } } } } } });
+            quaravan.Core.App.Config.AccountPrintOpe = true;
+            quaravan.Core.App.Config.SinglePrintResetFirstJobSleep = 0;
+            try
+            {
+                quaravan.WebServer.Ewb2.Ewb2Account.AccountOpenPlatformLogs(device, new JObject { { "xmlString", xml.ToString() } }.ToString());
+            }
+            finally
+            {
+                quaravan.Core.App.Config.AccountPrintOpe = false;
+                quaravan.Core.App.Config.SinglePrintResetFirstJobSleep = 1000;
+            }
+            Assert.Null(DataBase.JobFactory.FindByOID(next.Oid).PrintOrNull);
         }
 
         /// <summary>

@@ -782,7 +782,7 @@ namespace quaravan.WebServer.Ewb2
                     }
                 }
 
-                AccountPrint(device, printLogEntry, accounting, logEntryConverter, prices);
+                AccountPrint(device, printLogEntry, ref accounting, logEntryConverter, prices);
 
                 //in some cases then printing we got jobId and user by job
                 if (accounting.User.Ewb.WorkflowDeleteOnLogout || accounting.User.Ewb.WorkflowDeleteOnError)
@@ -978,7 +978,7 @@ namespace quaravan.WebServer.Ewb2
             accounting.RecordScan(data, device, true);
         }
 
-        private static void AccountPrint(IDevice device, printLogEntryType printLogEntry, Core.Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices)
+        private static void AccountPrint(IDevice device, printLogEntryType printLogEntry, ref Core.Util.Accounting accounting, LogEntryConverter converter, PriceCalculator.Prices prices)
         {
             //accounting
             var data = converter.CreateDataFromPrintLogEntry(printLogEntry, prices);
