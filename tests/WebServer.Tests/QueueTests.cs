@@ -194,5 +194,19 @@ namespace WebServer.Tests
             Ajax(Browser(), Management, "WebPopupClientConfirm", "job_oid", job.Oid.ToString(), "project_favorites_deselected", dropped.Oid.ToString());
             Assert.Equal(new[] { kept.Oid }, DataBase.UserFactory.FindByOID(owner.Oid).ProjectSettings.FavoriteProjectIds);
         }
+
+        /// <summary>
+        /// The web pop-up client's subproject search by description lists only the subprojects whose description starts
+        /// with the text, whatever their name.
+        /// </summary>
+        [Fact]
+        public void TheWebPopupSubprojectSearchByDescriptionFiltersByDescription()
+        {
+            IProject project = DataBase.ProjectFactory.Create("Quay", "", true);
+            project.AddSubproject("Alpha", "Kitchen");
+            project.AddSubproject("Beta", "Harbour crane");
+            JObject found = Ajax(Browser(), Management, "WebPopupClientGetSubprojects", "project_id", project.Oid.ToString(), "search_subproject", "", "search_subproject_desc", "harb");
+            Assert.Equal(new[] { "Beta" }, found["subprojects"].Select(s => (string)s["name"]));
+        }
     }
 }

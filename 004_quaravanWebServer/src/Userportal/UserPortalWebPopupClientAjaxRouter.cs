@@ -435,8 +435,9 @@ namespace quaravan.WebServer.Userportal
             int nbSubprojectsPerPage = 10;
 
             long count = 0;
+            bool searchDesc = String.IsNullOrEmpty(searchSubproject) && !String.IsNullOrEmpty(searchSubprojectDesc);
             List<ISubproject> subLis =
-                DataBase.ProjectFactory.GetSubprojectsByProjectOid(DataBase.Oid.Parse(projectId), searchSubproject, (page * nbSubprojectsPerPage), nbSubprojectsPerPage, false, ref count);
+                DataBase.ProjectFactory.GetSubprojectsByProjectOid(DataBase.Oid.Parse(projectId), searchDesc ? searchSubprojectDesc : searchSubproject, (page * nbSubprojectsPerPage), nbSubprojectsPerPage, searchDesc, ref count);
 
             // Build JSON.
             var subArray = new JArray();

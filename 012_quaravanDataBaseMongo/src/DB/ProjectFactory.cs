@@ -332,7 +332,7 @@ namespace quaravan.DataBase.Mongo.DB
 
             for (int i = 0; (i < count); i++)
             {
-                // The skip and limit apply to array positions before the name filter, so a page
+                // The skip and limit apply to array positions before the filter, so a page
                 // can hold fewer than limit matches. With skip 10 and limit 5, only positions 10
                 // onward are looked at, and entries there that fail the prefix test still use up
                 // positions.
@@ -341,7 +341,7 @@ namespace quaravan.DataBase.Mongo.DB
                     ISubproject sp = p.Subprojects[i];
                     // Throws when search is null, since StartsWith rejects a null argument; an
                     // empty search matches every subproject.
-                    if (sp.Name.StartsWith(search, StringComparison.InvariantCultureIgnoreCase))
+                    if ((desc ? sp.Description : sp.Name).StartsWith(search, StringComparison.InvariantCultureIgnoreCase))
                         ret.Add(sp);
                 }
             }
