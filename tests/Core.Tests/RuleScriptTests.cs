@@ -106,5 +106,26 @@ namespace Core.Tests
 
             Assert.True(job.ScriptConvertToBW);
         }
+
+        [Fact]
+        public void ARuleWhoseUsersWereAllDeletedActsOnNoJob()
+        {
+            TestConfigFactory.Register();
+            string stored = null;
+            IRule rule = new Fake<IRule>().Set("Name", "bob's pdf in b/w").Set("Users", new List<OID> { new Fake<OID>().Object })
+                .Set("Condition", new Fake<IRuleCondition>().Set("Type", RuleConditionType.DocumentNameEndsWith).Set("Value", ".pdf").Object)
+                .Set("Action", new Fake<IRuleAction>().Set("Type", RuleActionType.ConvertToBW).Object).Object;
+            IJob job = Job("J-7", "plan.pdf", 2, 1);
+            SchedulerTests.Register(
+                ("ruleFactory", new Fake<IRuleFactory>().On("GetAll", a => new List<IRule> { rule }).On("WriteScript", a => { stored = (string)a[0]; return null; }).On("ReadScript", a => stored).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => job).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByName", a => new Fake<IUser>().Set("Name", "anna").Object).Object),
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => new Fake<IQueue>().Set("Name", "follow-me").Object).Object));
+
+            // The rule's only user is gone: anna's job stays as it is.
+            PythonScript.RunScript(job, PythonScript.GenerateScript());
+
+            Assert.False(job.ScriptConvertToBW);
+        }
     }
 }

@@ -161,12 +161,13 @@ namespace quaravan.Core.Rules
 
         /// <summary>
         /// Every clause starts with " and ", so it has to follow the header made by
-        /// GenerateCondition. A null or unresolved list adds nothing.
+        /// GenerateCondition. A null or empty list adds nothing, as does an unresolved group list; a
+        /// user, department or queue list none of whose entries is found matches no job.
         /// </summary>
         private static string GenerateConditionUserDepartmentGroupQueue(IRule rule)
         {
             string data = string.Empty;
-            if (rule.Users != null)
+            if (rule.Users != null && rule.Users.Count > 0)
             {
                 string u = string.Empty;
                 u += " and job.Username in [";
@@ -183,14 +184,12 @@ namespace quaravan.Core.Rules
                 if (found)
                 {
                     // Drops the trailing ", " left by the loop, e.g. ["a", "b", becomes ["a", "b".
-                    // If no user was found, the whole clause is left out and the rule does not
-                    // filter by user at all.
                     u = u.Substring(0, u.Length - 2);
-                    data += u + "]";
                 }
+                data += u + "]";
             }
 
-            if (rule.Departments != null)
+            if (rule.Departments != null && rule.Departments.Count > 0)
             {
                 string d = string.Empty;
                 d += " and job.Department in [";
@@ -207,11 +206,11 @@ namespace quaravan.Core.Rules
                 if (found)
                 {
                     d = d.Substring(0, d.Length - 2);
-                    data += d + "]";
                 }
+                data += d + "]";
             }
 
-            if (rule.Queues != null)
+            if (rule.Queues != null && rule.Queues.Count > 0)
             {
                 string q = string.Empty;
                 q += " and job.QueueName in [";
@@ -228,8 +227,8 @@ namespace quaravan.Core.Rules
                 if (found)
                 {
                     q = q.Substring(0, q.Length - 2);
-                    data += q + "]";
                 }
+                data += q + "]";
             }
 
             if (rule.SecurityGroups != null)
