@@ -108,6 +108,24 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ARuleNameWithALineBreakKeepsTheScriptValid()
+        {
+            TestConfigFactory.Register();
+            string stored = null;
+            var rules = new List<IRule> { Rule("pdf\r\nin b/w", RuleConditionType.DocumentNameEndsWith, ".pdf", RuleActionType.ConvertToBW) };
+            IJob job = Job("J-6", "plan.pdf", 2, 1);
+            SchedulerTests.Register(
+                ("ruleFactory", new Fake<IRuleFactory>().On("GetAll", a => rules).On("WriteScript", a => { stored = (string)a[0]; return null; }).On("ReadScript", a => stored).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => job).Object),
+                ("userFactory", new Fake<IUserFactory>().On("FindByName", a => new Fake<IUser>().Set("Name", "anna").Object).Object),
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => new Fake<IQueue>().Set("Name", "follow-me").Object).Object));
+
+            PythonScript.RunScript(job, PythonScript.GenerateScript());
+
+            Assert.True(job.ScriptConvertToBW);
+        }
+
+        [Fact]
         public void ARuleWhoseUsersWereAllDeletedActsOnNoJob()
         {
             TestConfigFactory.Register();

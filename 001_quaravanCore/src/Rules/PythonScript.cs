@@ -288,6 +288,7 @@ namespace quaravan.Core.Rules
             name = name.Replace("'", "");
             name = name.Replace("\"", "");
             name = name.Replace("\\", "");
+            name = name.Replace("\r", " ").Replace("\n", " ");
             name = "\"" + name + "\"";
             string notificationString = rule.Notification.ToString();
             // The trailing ")" closes the call that each case below opens, so every action ends
