@@ -121,5 +121,16 @@ namespace Core.Tests
 
             Assert.Equal(new[] { "new 15, old 10" }, recorded.ToArray());
         }
+
+        [Fact]
+        public void ARecordsSyncBlockThatTheDatabaseDoesNotTakeFailsTheInsert()
+        {
+            TestConfigFactory.Register();
+            var conn = new quaravan.Core.Schedules.RecordsSync.TSqlConnection(new Map<string, object> { { "hostname", "sql1" }, { "port", "1433" },
+                { "windows", "true" }, { "username", "" }, { "password", "" }, { "databaseName", "print" }, { "schemaName", "" }, { "tableName", "records" } });
+
+            // Never connected: the block is not written, so the sync must not count it as done.
+            Assert.ThrowsAny<Exception>(() => conn.InsertBulk(new List<IRecord>()));
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace quaravan.Core.Schedules.RecordsSync
 		public static object copyLock = new object();
 		/// <summary>
 		/// Keyed by small-business uid. InitSmallBusiness must add the key before InsertBulk locks
-		/// on it, otherwise the indexer throws KeyNotFoundException and InsertBulk only logs it.
+		/// on it, otherwise the indexer throws KeyNotFoundException, which InsertBulk logs and rethrows.
 		/// </summary>
 		public static ConcurrentDictionary<string, object> copyLockSmallBusiness = new ConcurrentDictionary<string, object>();
 
@@ -487,9 +487,10 @@ IF EXISTS (
 							}
 							catch (Exception ex)
 							{
-								// The failure is logged and swallowed, and the batch is not
+								// The failure is logged and rethrown, and the batch is not
 								// retried here.
 								Logger.System().Error("SqlException, used command: " + ex.ToString());
+								throw;
 							}
 						}
 					}
@@ -514,6 +515,7 @@ IF EXISTS (
 							catch (Exception ex)
 							{
 								Logger.System().Error("SqlException, used command: " + ex.ToString());
+								throw;
 							}
 						}
 					}
@@ -521,8 +523,9 @@ IF EXISTS (
 			}
 			catch (Exception ex)
 			{
-				// Nothing propagates, so callers never see an insert failure.
+				// The failure reaches the caller, so the sync keeps its last sync time.
 				Logger.System().Error("Exception: " + ex.ToString());
+				throw;
 			}
 		}
 
@@ -683,7 +686,7 @@ IF EXISTS (
 			table.Columns.Add(column);
 
 			// Two records with the same Oid in one batch make Rows.Add throw a
-			// ConstraintException, which InsertBulk logs.
+			// ConstraintException, which InsertBulk logs and rethrows.
 			table.PrimaryKey = new DataColumn[] { column = table.Columns[Keys.OID] };
 		}
 
