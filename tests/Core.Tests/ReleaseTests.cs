@@ -33,7 +33,7 @@ namespace Core.Tests
             public override RestartPMResponse OnRestartPM(RestartPMRequest request) => throw new NotSupportedException();
             public override ChangeIppSettingResponse OnChangeIppSetting(ChangeIppSettingRequest request) => throw new NotSupportedException();
             public override SetDataManagerAddressResponse OnSetDataManagerAddress(SetDataManagerAddressRequest request) => throw new NotSupportedException();
-            public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request) => throw new NotSupportedException();
+            public override PrepareJobsForCloudPrintResponse OnPrepareJobsForCloudPrint(PrepareJobsForCloudPrintRequest request) => new PrepareJobsForCloudPrintResponse { Urls = request.Jobs.ConvertAll(j => j.JobID) };
             public override DeleteJobsResponse OnDeleteJobs(DeleteJobsRequest request) { Deleted.AddRange(request.IDs); return new DeleteJobsResponse { Result = true }; }
             public override CopyJobsToDirectQueueResponse OnCopyJobsToDirectQueue(CopyJobsToDirectQueueRequest request) => throw new NotSupportedException();
             public override GetIpsForQueuesResponse OnGetIpsForQueues(GetIpsForQueuesRequest request) => throw new NotSupportedException();
@@ -146,6 +146,38 @@ namespace Core.Tests
             Assert.Equal("2", released.SetCopies);
             Assert.Equal(EbxRenderModes.GRAYSCALE, released.SetColor);
             Assert.Equal(PrintJobStatus.PrinterManager, print.Status);
+        }
+
+        [Fact]
+        public void ACloudReleaseOverTwoPrintServersAnswersWithTheJobsOfBoth()
+        {
+            TestConfigFactory.Register();
+            var second = new PrintServer();
+            IMonitor other = new Fake<IMonitor>().Set("IpAddress", "127.0.0.1").Set("Port", second.Port).Object;
+            OID here = new Fake<OID>().Object, there = new Fake<OID>().Object;
+            var device = new Fake<IDevice>().Set("Type", DeviceType.Ebx).Set("IpAddress", "10.1.2.7").On("IsLicensedOrTrial", a => true).Object;
+            var anna = new Fake<IUser>().Set("Name", "anna").Set("Ewb", new Fake<IUserEwbSettings>().Object).Object;
+            var jobs = new List<IJob>();
+            foreach (var (id, queueId) in new[] { ("J1", here), ("J2", there) })
+                jobs.Add(new Fake<IJob>().Set("JobId", id).Set("Copies", 1).Set("PrintOrNull", new Fake<IPrint>().Object).Set("QueueId", queueId).Object);
+            SchedulerTests.Register(
+                ("queueFactory", new Fake<IQueueFactory>().On("FindByOID", a => new Fake<IQueue>().Set("MonitorID", a[0]).Object).Object),
+                ("monitorFactory", new Fake<IMonitorFactory>().On("FindByOID", a => a[0] == here ? monitor : other).Object),
+                ("deviceFactory", new Fake<IDeviceFactory>().On("FindByOID", a => device).Object),
+                ("jobFactory", new Fake<IJobFactory>().On("FindByJobId", a => jobs.Find(j => j.JobId == (string)a[0])).Object),
+                ("userFactory", new Fake<IUserFactory>().Object));
+            quaravan.Core.App.Config.CloudMode = true;
+            try
+            {
+                var result = new Printing(device, anna).ReleaseJobsEmbedded(jobs, out string error);
+
+                Assert.Equal(new[] { "J1", "J2" }, result.Urls.ToArray());
+            }
+            finally
+            {
+                quaravan.Core.App.Config.CloudMode = false;
+                second.Dispose();
+            }
         }
 
         [Fact]

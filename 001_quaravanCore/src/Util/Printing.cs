@@ -296,17 +296,17 @@ namespace quaravan.Core.Util
             public List<string> SetScalingTypes { get; set; } = new List<string>();
             public List<string> DocumentNamesWithJobId { get; set; } = new List<string>();
             /// <summary>
-            /// The lists are assigned, not appended, and are the response's own list instances.
+            /// The response's entries are appended, so each print server's jobs are kept.
             /// </summary>
             public void InitializeFromResponse(PrepareJobsForCloudPrintResponse response)
             {
-                Urls = response.Urls;
-                Copies = response.Copies;
-                SetDrawers = response.SetDrawers;
-                SetPaperSizes = response.SetPaperSizes;
-                SetPaperTypes = response.SetPaperTypes;
-                SetScalingTypes = response.SetScalingTypes;
-                DocumentNamesWithJobId = response.DocumentNamesWithJobId;
+                Urls.AddRange(response.Urls);
+                Copies.AddRange(response.Copies);
+                SetDrawers.AddRange(response.SetDrawers);
+                SetPaperSizes.AddRange(response.SetPaperSizes);
+                SetPaperTypes.AddRange(response.SetPaperTypes);
+                SetScalingTypes.AddRange(response.SetScalingTypes);
+                DocumentNamesWithJobId.AddRange(response.DocumentNamesWithJobId);
             }
             /// <summary>
             /// Every list is read at the position of Urls. Each one must be at least as long as
@@ -698,8 +698,8 @@ namespace quaravan.Core.Util
                     if (Config.CloudMode)
                     {
                         // In cloud mode the jobs are only prepared and not printed.
-                        // InitializeFromResponse replaces every list, so with several print
-                        // servers the result holds the last server's answer.
+                        // InitializeFromResponse appends to every list, so with several print
+                        // servers the result holds every server's answer.
                         PrepareJobsForCloudPrintResponse response = pmConnector.PrepareJobsForCloudPrint(record.Value);
                         cloudPrintJobInfo.InitializeFromResponse(response);
                     }
