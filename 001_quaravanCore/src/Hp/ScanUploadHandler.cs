@@ -163,11 +163,11 @@ namespace quaravan.Core.Hp
                     CryptoFile cryptoFile = Crypter.DecryptCsFile(encFilePath);
                     MemoryStream decryptedMemoryStream = Crypter.GetDecryptedCryptoStreamAsMemoryStream(cryptoFile.CryptoStream);
                     string absoluteFilePath;
-                    FileNameUnifier(pathToScanFile, cryptoFile.FileName, cryptoFile.ExtensionName, out absoluteFilePath);
 
                     try
                     {
                         impersonation.Enter();
+                        FileNameUnifier(pathToScanFile, cryptoFile.FileName, cryptoFile.ExtensionName, out absoluteFilePath);
 
                         // A file that already exists is never overwritten.
                         if (!File.Exists(absoluteFilePath))
