@@ -88,5 +88,26 @@ namespace Core.Tests
             Assert.Throws<Exception>(() => HpLoginLogout.Login(device, anna, null, HpLoginCaller.CardSelfAssignment));
             Assert.Empty(sessions);
         }
+
+        [Fact]
+        public void AScanWhoseTicketTheDeviceCannotStartFailsTheStart()
+        {
+            var config = TestConfigFactory.Register();
+            var hpDevice = new HpDevice("127.0.0.2", HpDevice.FreePort(), HpDevice.FreePort(), HpDevice.FreePort());
+            hpDevice.Start();
+            config.Values["HpOxpPort"] = hpDevice.DiscoveryPort;
+            config.Values["HpUsePing"] = 0;
+            var device = new Fake<IDevice>().Set("IpAddress", "127.0.0.2").Set("HpOrNull", new Fake<IHp>().Object).Object;
+            Register(new Fake<IDeviceFactory>().On("FindByOID", a => device).Object);
+            try
+            {
+                // Scan options that make no ticket: neither start works, and the panel must hear of it.
+                Assert.ThrowsAny<Exception>(() => new HpConnector(device).ScanStart(new Fake<IEbxSession>().Object, HpJobType.SCAN_4_MAIL, "colour"));
+            }
+            finally
+            {
+                hpDevice.Dispose();
+            }
+        }
     }
 }

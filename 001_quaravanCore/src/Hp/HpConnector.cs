@@ -1355,8 +1355,7 @@ namespace quaravan.Core.Hp
             /// <summary>
             /// Tries the version 1 scan ticket first and falls back to ScanTicket2 on any
             /// exception. The first exception is discarded without logging. If both fail, the error
-            /// is logged and the method returns without throwing, so the caller cannot tell that no
-            /// job started.
+            /// is logged and the second exception is rethrown, so the caller knows no job started.
             /// </summary>
             public void StartScanJob(ToolBox.Misc.HpJobType scanType, string scanOptions = null)
             {
@@ -1376,7 +1375,7 @@ namespace quaravan.Core.Hp
                     catch (Exception ex)
                     {
                         Core.Log.Logger.General().Error(device.IpAddress, "ScanJob could not be started. " + ex.Message);
-                        return;
+                        throw;
                     }
                 }
 
