@@ -233,6 +233,26 @@ namespace Solvimex.Tests
             Assert.Equal(2, booked.Item2.Prints.Single().Pages);
         }
 
+        // The same stop with her copy in the same device log: the copy is booked too before both
+        // jobs are deleted as accounted.
+        [Fact]
+        public void CopyInTheLogOfAPrintThatStopsTheSinglePrintReleaseIsBooked()
+        {
+            anna.Ewb.WorkflowDeleteOnLogout = true;
+            mfp.AddPrintLog("33", "anna", "Report.pdf", 2, "Monochrome", "A4", false);
+            mfp.AddCopyLog("34", "anna", 3, "Monochrome", "A4");
+            Workflow("Complete", "33");
+            Workflow("Complete", "34", "anna", "Copy");
+            Until(() => { lock (workflows) return workflows.Count == 2 && workflows.Values.All(w => w.Status == WorkflowEventNameType.Complete); });
+
+            deviceSession = OutputManager.GetInstance(device, "test"); // the session the handler uses
+            accounting = true;
+            WorkflowHandler.GetInstance();
+            Until(() => { lock (workflows) return workflows.Count == 0; });
+
+            lock (records) Assert.Equal(new[] { RecordType.Print, RecordType.Copy }, records.Select(r => r.Item3).ToArray());
+        }
+
         // A user with more finished jobs than the handler fetches at once (one here): when booking a
         // later one fails, as when the database refuses the write, that job stays to be booked later
         // and the jobs booked before it are not booked again.

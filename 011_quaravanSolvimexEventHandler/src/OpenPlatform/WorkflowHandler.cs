@@ -282,18 +282,18 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                     }
 
                     // Single-print release only applies when the user's settings delete jobs on
-                    // logout or on error. Each early return here also skips copy, scan, fax and
-                    // erase booking for this log.
+                    // logout or on error.
                     if (accounting.User.Ewb.WorkflowDeleteOnLogout || accounting.User.Ewb.WorkflowDeleteOnError)
                     {
+                        bool singlePrintStop = false;
                         if (PrintSettingsChecker.CheckDoNotPrintIfLowPaper(accounting.User) && new Snmp(device).IsOneDrawerLowOrEmpty(out string drawerText, out string ipName, out string snmpCommunityName))
                         {
                             Logger.General().Info(device.IpAddress, "ResetEwbSinglePrint and DoNotPrintIfLowPaper for user " + accounting.User.Name + " because " + drawerText);
                             DataBase.JobFactory.ResetEwbSinglePrint(device, accounting.User, "DoNotPrintIfLowPaper");
-                            return;
+                            singlePrintStop = true;
                         }
 
-                        if (accounting.User.AccountingType == UserAccType.Balance || accounting.User.AccountingType == UserAccType.QuotaAndBalance)
+                        if (!singlePrintStop && (accounting.User.AccountingType == UserAccType.Balance || accounting.User.AccountingType == UserAccType.QuotaAndBalance))
                         {
                             int ewbBalance = new BalanceChecker().GetBalanceEwb(accounting.User, device);
                             // For self-select and backup accounting types, a zero or negative
@@ -302,7 +302,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                             {
                                 Logger.General().Info(device.IpAddress, "ResetEwbSinglePrint for user " + accounting.User.Name + " because balance=" + ewbBalance);
                                 DataBase.JobFactory.ResetEwbSinglePrint(device, accounting.User, "NotEnoughBalance");
-                                return;
+                                singlePrintStop = true;
                             }
                         }
 
@@ -311,7 +311,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         {
                             // Releases one waiting job at a time, so the next release is decided
                             // only after this job's log has been booked.
-                            IJob job = DataBase.JobFactory.GetNextForEwbSinglePrint(device, accounting.User);
+                            IJob job = singlePrintStop ? null : DataBase.JobFactory.GetNextForEwbSinglePrint(device, accounting.User);
                             if (job != null)
                             {
                                 new Printing(device, accounting.User).ReleaseJobsEmbedded(new List<IJob>() { job }, out _);
@@ -321,7 +321,6 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         {
                             Logger.General().Error(device.UniqueIdentifier, "ResetEwbSinglePrint for user " + accounting.User.Name + " because PrintRelease Error= " + ex);
                             DataBase.JobFactory.ResetEwbSinglePrint(device, accounting.User, "PrintReleaseError");
-                            return;
                         }
                     }
                 }
