@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Threading;
 using Core.Tests;
@@ -10,7 +12,9 @@ using quaravan.Core.App;
 using quaravan.Core.DB;
 using quaravan.Core.DB.NestedBson;
 using quaravan.Core.Solvimex;
+using quaravan.Core.Util;
 using quaravan.Core.Util.Checker;
+using quaravan.Solvimex.Connector.OpenPlatform;
 using quaravan.Solvimex.EventHandler.EventService;
 using quaravan.Solvimex.EventHandler.OpenPlatform;
 using quaravan.ToolBox.Misc;
@@ -251,6 +255,30 @@ namespace Solvimex.Tests
             Until(() => { lock (workflows) return workflows.Count == 0; });
 
             lock (records) Assert.Equal(new[] { RecordType.Print, RecordType.Copy }, records.Select(r => r.Item3).ToArray());
+        }
+
+        // A device log entry whose workflow id is none of the listed jobs' is booked without a
+        // project, as a print entry is booked whatever its workflow id.
+        [Theory]
+        [InlineData("Copy")]
+        public void LogEntryOfNoListedJobIsBookedWithoutAProject(string kind)
+        {
+            var info = new workflowInfoLogEntryTypeBasicInfo { StatusCode = "0" };
+            var counts = new printCountListType { PrintCount = new[] { new printCountType { Pages = 1, PrintInfo = new printInfoType { PaperSize = "A4", ColorMode = "Monochrome", Duplex = "Simplex" } } } };
+            var log = new operationLogTypeJobLog
+            {
+                CopyLog = kind == "Copy" ? new operationLogTypeJobLogCopyLog { CopyLogEntry = new[] { new copyLogEntryType { WorkflowId = "99", BasicInfo = info, PrintCountList = counts } } } : null,
+                ScanLog = kind == "Scan" ? new operationLogTypeJobLogScanLog { ScanLogEntry = new[] { new scanLogEntryType { WorkflowId = "99", BasicInfo = info } } } : null,
+                FaxLog = kind == "Fax" ? new operationLogTypeJobLogFaxLog { FaxSentLog = new operationLogTypeJobLogFaxLogFaxSentLog { FaxSentLogEntry = new[] { new faxSentLogEntryType { WorkflowId = "99", BasicInfo = info } } } } : null,
+                EraseLog = kind == "Erase" ? new operationLogTypeJobLogEraseLog { EraseLogEntry = new[] { new eraseLogEntryType { WorkflowId = "99", BasicInfo = info } } } : null
+            };
+
+            typeof(WorkflowHandler).GetMethod("Account", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(FormatterServices.GetUninitializedObject(typeof(WorkflowHandler)), new object[]
+                { device, new Accounting(anna), new LogEntryConverter(anna, device), new PriceCalculator.Prices(), new List<IEbxWorkflow>(), new operationLogType { JobLog = log } });
+
+            var booked = records.Single();
+            Assert.Equal("99", booked.Item2.WorkflowID);
+            Assert.Equal(string.Empty, booked.Item2.Project);
         }
 
         // A user with more finished jobs than the handler fetches at once (one here): when booking a

@@ -330,10 +330,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                     foreach (copyLogEntryType entry in opLog.JobLog.CopyLog.CopyLogEntry)
                     {
                         IEbxWorkflow copyWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                        // copyWorkflow.WorkflowId is read even when no job in the list matches, so the
-                        // null checks on the two fields before it do not prevent an exception in
-                        // that case.
-                        RecordData rd = converter.CreateDataFromCopyLogEntry(entry, prices, copyWorkflow == null ? string.Empty : copyWorkflow.Project, copyWorkflow == null ? string.Empty : copyWorkflow.Subproject, copyWorkflow.WorkflowId);
+                        RecordData rd = converter.CreateDataFromCopyLogEntry(entry, prices, copyWorkflow == null ? string.Empty : copyWorkflow.Project, copyWorkflow == null ? string.Empty : copyWorkflow.Subproject, copyWorkflow == null ? 0 : copyWorkflow.WorkflowId);
                         if (rd != null)
                         {
                             accounting.RecordCopy(rd, device, true);
