@@ -261,6 +261,7 @@ namespace Solvimex.Tests
         // project, as a print entry is booked whatever its workflow id.
         [Theory]
         [InlineData("Copy")]
+        [InlineData("Scan")]
         public void LogEntryOfNoListedJobIsBookedWithoutAProject(string kind)
         {
             var info = new workflowInfoLogEntryTypeBasicInfo { StatusCode = "0" };

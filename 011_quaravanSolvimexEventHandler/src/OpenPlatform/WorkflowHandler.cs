@@ -343,7 +343,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                     foreach (scanLogEntryType entry in opLog.JobLog.ScanLog.ScanLogEntry)
                     {
                         IEbxWorkflow scanWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                        RecordData rd = converter.CreateDataFromScanLogEntry(entry, prices, scanWorkflow == null ? string.Empty : scanWorkflow.Project, scanWorkflow == null ? string.Empty : scanWorkflow.Subproject, scanWorkflow.WorkflowId);
+                        RecordData rd = converter.CreateDataFromScanLogEntry(entry, prices, scanWorkflow == null ? string.Empty : scanWorkflow.Project, scanWorkflow == null ? string.Empty : scanWorkflow.Subproject, scanWorkflow == null ? 0 : scanWorkflow.WorkflowId);
                         if (rd != null)
                         {
                             accounting.RecordScan(rd, device, true);
