@@ -262,6 +262,7 @@ namespace Solvimex.Tests
         [Theory]
         [InlineData("Copy")]
         [InlineData("Scan")]
+        [InlineData("Fax")]
         public void LogEntryOfNoListedJobIsBookedWithoutAProject(string kind)
         {
             var info = new workflowInfoLogEntryTypeBasicInfo { StatusCode = "0" };

@@ -358,7 +358,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                         foreach (faxSentLogEntryType entry in opLog.JobLog.FaxLog.FaxSentLog.FaxSentLogEntry)
                         {
                             IEbxWorkflow faxWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                            RecordData rd = converter.CreateDataFromFaxLogEntry(entry, faxWorkflow == null ? string.Empty : faxWorkflow.Project, faxWorkflow == null ? string.Empty : faxWorkflow.Subproject, faxWorkflow.WorkflowId);
+                            RecordData rd = converter.CreateDataFromFaxLogEntry(entry, faxWorkflow == null ? string.Empty : faxWorkflow.Project, faxWorkflow == null ? string.Empty : faxWorkflow.Subproject, faxWorkflow == null ? 0 : faxWorkflow.WorkflowId);
                             if (rd != null)
                             {
                                 accounting.RecordFaxSent(rd, device, true);
