@@ -263,6 +263,7 @@ namespace Solvimex.Tests
         [InlineData("Copy")]
         [InlineData("Scan")]
         [InlineData("Fax")]
+        [InlineData("Erase")]
         public void LogEntryOfNoListedJobIsBookedWithoutAProject(string kind)
         {
             var info = new workflowInfoLogEntryTypeBasicInfo { StatusCode = "0" };

@@ -378,7 +378,7 @@ namespace quaravan.Solvimex.EventHandler.OpenPlatform
                     foreach (eraseLogEntryType entry in opLog.JobLog.EraseLog.EraseLogEntry)
                     {
                         IEbxWorkflow eraseWorkflow = workflows.Find(wf => wf.WorkflowId.ToString() == entry.WorkflowId);
-                        RecordData rd = converter.CreateDataFromEraseLogEntry(entry, eraseWorkflow == null ? string.Empty : eraseWorkflow.Project, eraseWorkflow == null ? string.Empty : eraseWorkflow.Subproject, eraseWorkflow.WorkflowId);
+                        RecordData rd = converter.CreateDataFromEraseLogEntry(entry, eraseWorkflow == null ? string.Empty : eraseWorkflow.Project, eraseWorkflow == null ? string.Empty : eraseWorkflow.Subproject, eraseWorkflow == null ? 0 : eraseWorkflow.WorkflowId);
                         if (rd != null)
                         {
                             accounting.RecordEraseEbx(rd, device);
